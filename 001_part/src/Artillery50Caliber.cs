@@ -1,0 +1,439 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Artillery50Caliber : ProjectileBehavior
+{
+	public GameObject dirtParticle;
+
+	public GameObject bloodParticle;
+
+	public GameObject greenParticle;
+
+	public GameObject sparkParticle;
+
+	public SplashDamageScript splashDamage;
+
+	public bool directHitSplash;
+
+	public bool isArmorPiercing;
+
+	public Renderer tracer;
+
+	public GameObject tracerObject;
+
+	public float bulletSpeed = 1000f;
+
+	public bool overrideParticles;
+
+	private float tracerSpeed;
+
+	private int playerID;
+
+	private PlayerController playerControllerScript;
+
+	private float startTime;
+
+	private RaycastHit hit = default(RaycastHit);
+
+	private bool isHit;
+
+	private Vector3 startPosition;
+
+	private Vector3 gunPoint;
+
+	private Transform theTransform;
+
+	private float length;
+
+	private bool isVisible;
+
+	private Transform tracerTransform;
+
+	private Vector3 lastTracerPosition;
+
+	private float distanceTraveled;
+
+	public bool isExploded;
+
+	/// <summary>
+	/// The splash object is unparented so it can be moved to the hit point without following the
+	/// bullet, and kept alive across hits.
+	/// </summary>
+	public override void Awake()
+	{
+		theTransform = ((Component)this).transform;
+		length = 5f;
+		if ((bool)tracer)
+		{
+			((Component)tracer).transform.localPosition = Vector3.zero;
+			((Component)tracer).transform.localScale = new Vector3(0.2f, 0.2f, 0.3f);
+		}
+		stopParticles();
+		if ((bool)splashDamage)
+		{
+			splashDamage.dontDestroySelf = true;
+		}
+		if ((bool)splashDamage)
+		{
+			((Component)splashDamage).transform.parent = null;
+		}
+	}
+
+	/// <summary>
+	/// Resets per-shot state because instances are reused; each shot goes through here via
+	/// setPlayerControllerScript.
+	/// </summary>
+	public override void doStart()
+	{
+		startTime = Time.time;
+		startPosition = theTransform.position;
+		isExploded = false;
+		isHit = false;
+		if ((bool)splashDamage)
+		{
+			splashDamage.init();
+		}
+		((Component)this).gameObject.SetActive(true);
+		((Behaviour)this).enabled = true;
+		// Either a tracer object or a tracer renderer must be assigned; with neither, this throws.
+		if ((UnityEngine.Object)tracerObject != (UnityEngine.Object)null)
+		{
+			tracerObject.SetActive(false);
+		}
+		else
+		{
+			tracer.enabled = false;
+		}
+		distanceTraveled = 0f;
+		tracerSpeed = bulletSpeed;
+	}
+
+	/// <summary>
+	/// The tracer's speed is visual only; damage timing uses distanceTraveled at bulletSpeed.
+	/// Either branch of the slowTrace check overwrites what was set above.
+	/// </summary>
+	public override void setHit(RaycastHit theHit, bool slowTrace)
+	{
+		if ((bool)theHit.transform)
+		{
+			isHit = true;
+			hit = theHit;
+			if (playerControllerScript.networkPlayerScript.isMine())
+			{
+				// Covering the gap in about half a second, e.g. 300 units away gives 600 units/s,
+				// never below half the bullet speed for the owner or below 60 for others.
+				tracerSpeed = Mathf.Max(bulletSpeed * 0.5f, (((Component)tracer).transform.position - theHit.point).magnitude * 2f);
+			}
+			else
+			{
+				tracerSpeed = Mathf.Max(60f, (((Component)tracer).transform.position - theHit.point).magnitude * 2f);
+			}
+		}
+		else
+		{
+			tracerSpeed = maxRange * 0.65f;
+			isHit = false;
+		}
+		if (slowTrace)
+		{
+			tracerSpeed = Mathf.Min(bulletSpeed * 0.5f, tracerSpeed);
+		}
+		else
+		{
+			tracerSpeed = bulletSpeed;
+		}
+	}
+
+	public override void Update()
+	{
+		// Simulated flight distance that decides when the recorded hit lands, independent of the
+		// drawn tracer.
+		distanceTraveled += bulletSpeed * Time.deltaTime;
+		if ((UnityEngine.Object)tracerObject != (UnityEngine.Object)null)
+		{
+			// The tracer stays hidden until it has moved past its length, 5 units, so it does not
+			// appear inside the muzzle.
+			if (isVisible && !tracerObject.activeSelf && !(tracerSpeed * (Time.time - startTime) <= length))
+			{
+				tracerObject.SetActive(true);
+			}
+		}
+		else if (isVisible && !tracer.enabled && !(tracerSpeed * (Time.time - startTime) <= length))
+		{
+			tracer.enabled = true;
+		}
+		if (isVisible)
+		{
+			theTransform.Translate(0f, 0f, tracerSpeed * Time.deltaTime);
+		}
+		// Compared squared to avoid a square root: a hit 100 units away triggers once
+		// distanceTraveled exceeds 100.
+		if (!isExploded && isHit && distanceTraveled * distanceTraveled > (startPosition - hit.point).sqrMagnitude)
+		{
+			if ((bool)splashDamage)
+			{
+				((Component)splashDamage).transform.position = hit.point;
+			}
+			// Past effectiveRange, the hit deals minDamagePoints instead of damagePoints.
+			handleRayCastCollision((!(distanceTraveled <= effectiveRange)) ? minDamagePoints : damagePoints);
+		}
+		if (distanceTraveled > maxRange)
+		{
+			isExploded = true;
+		}
+		// Deactivates after 3 seconds, or once a visible, exploded hit is behind the tracer
+		// (negative local z).
+		if (!(startTime + 3f < Time.time) && (!isVisible || !isExploded || !isHit || !(theTransform.InverseTransformPoint(hit.point).z < 0f)))
+		{
+			return;
+		}
+		((Behaviour)this).enabled = false;
+		stopParticles();
+	}
+
+	public override void stopParticles()
+	{
+		((Component)this).gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// Damage is applied only on the shooter's client; other clients show effects only.
+	/// </summary>
+	public override void handleRayCastCollision(float damage)
+	{
+		if (isExploded)
+		{
+			return;
+		}
+		isExploded = true;
+		string mat = null;
+		Quaternion q = Quaternion.FromToRotation(Vector3.up, hit.normal);
+		Quaternion q2 = Quaternion.FromToRotation(Vector3.forward, hit.normal);
+		string text = ((UnityEngine.Object)hit.collider).name;
+		bool flag = default(bool);
+		// Collider names are cut to their last 11 characters to form the hit-zone name; names
+		// ending in "Collision_10" keep 12 and use damage type 11.
+		if (text.Length >= 12 && text.Substring(text.Length - 12) == "Collision_10")
+		{
+			flag = true;
+			text = "Collision_10";
+		}
+		else if (text.Length >= 11)
+		{
+			text = text.Substring(text.Length - 11);
+		}
+		Transform transform = hit.transform;
+		Transform transform2 = transform.root;
+		OperableController operableController = null;
+		PlayerController playerController = RCUtils.findPlayerControllerParent(hit.transform);
+		if ((bool)playerController)
+		{
+			transform2 = ((Component)playerController).transform;
+			if (playerID == ClientScript.playerID)
+			{
+				if ((bool)splashDamage && directHitSplash)
+				{
+					splashDamage.splash(playerID, transform2, hit, 0);
+				}
+				if (flag)
+				{
+					playerController.applyPlayerDamage((int)damage, text, playerID, 11);
+				}
+				else if (isArmorPiercing)
+				{
+					playerController.applyPlayerDamage((int)damage, text, playerID, 0);
+				}
+				else
+				{
+					playerController.applyPlayerDamage((int)damage, text, playerID, 5);
+				}
+			}
+		}
+		else if (playerID == ClientScript.playerID)
+		{
+			SpawnableObject spawnableObject = (SpawnableObject)((Component)transform2).GetComponent(typeof(SpawnableObject));
+			operableController = (OperableController)((Component)transform2).GetComponent(typeof(OperableController));
+			if ((bool)operableController)
+			{
+				if (isArmorPiercing)
+				{
+					operableController.applyDamage((int)damage, text, ClientScript.serverID, 0, hit.point);
+				}
+				else
+				{
+					operableController.applyDamage((int)damage, text, ClientScript.serverID, 5, hit.point);
+				}
+			}
+			else if ((bool)spawnableObject)
+			{
+				if (isArmorPiercing)
+				{
+					spawnableObject.applyDamage((int)damage, 0);
+				}
+				else
+				{
+					spawnableObject.applyDamage((int)damage, 5);
+				}
+			}
+			TargetScript targetScript = (TargetScript)((Component)hit.transform).GetComponent(typeof(TargetScript));
+			if ((bool)targetScript)
+			{
+				targetScript.ApplyDamage((int)damage, 1);
+				targetScript.ApplyScore();
+			}
+		}
+		else
+		{
+			// Remote shots skip all effects when they hit the shooter's own vehicle.
+			operableController = (OperableController)((Component)transform2).GetComponent(typeof(OperableController));
+			if ((bool)operableController && (bool)playerControllerScript && operableController == playerControllerScript.operable)
+			{
+				return;
+			}
+		}
+		// Splash here covers every local hit when directHitSplash is off; with it on, player hits
+		// already splashed above.
+		if (playerID == ClientScript.playerID && (bool)splashDamage && !directHitSplash)
+		{
+			splashDamage.splash(playerID, transform2, hit, 0);
+		}
+		if ((bool)playerController)
+		{
+			playerController.theCharacter.OnBulletHit(new RayAndHit(new Ray(startPosition, hit.point - startPosition), hit, ((Component)this).transform.forward));
+		}
+		else if ((bool)hit.transform)
+		{
+			((Component)hit.transform).SendMessage("OnBulletHit", new RayAndHit(new Ray(startPosition, hit.point - startPosition), hit, ((Component)this).transform.forward), SendMessageOptions.DontRequireReceiver);
+		}
+		int collisionMaterial = RaycastHandler.GetCollisionMaterial(new Ray(startPosition, hit.point - startPosition), ref hit);
+		if (collisionMaterial != -1)
+		{
+			mat = RaycastHandler.GetMaterialName(collisionMaterial);
+		}
+		bool flag2 = true;
+		if (flag2 && (bool)transform && !((Component)transform).CompareTag("Ignore Decals") && !((Component)transform).CompareTag("Ignore Rat Trap") && !playerController && (!transform2 || (!((Component)transform2).CompareTag("Ignore Decals") && !((Component)transform2).CompareTag("Ignore Rat Trap"))))
+		{
+			// The decal is lifted 0.001 along the normal so it does not z-fight the surface.
+			DecalControllerScript.addBulletDecal(transform, hit.point + hit.normal * 0.001f, q, mat);
+		}
+		// Players get no decals or impact particles here; the character's OnBulletHit handles
+		// them.
+		if (flag2 && (bool)transform && !playerController && DecalControllerScript.canAddParticles())
+		{
+			string text2 = mat;
+			string text3 = text2;
+			if (text3 == "Flesh (Instance)")
+			{
+				if (LobbyController.theInstance.childFriendly)
+				{
+					if (overrideParticles && (UnityEngine.Object)greenParticle != (UnityEngine.Object)null)
+					{
+						ImpactParticlePooler.CreateCustomParticle(greenParticle, hit.point, q2);
+					}
+					else
+					{
+						ImpactParticlePooler.CreateParticle(BulletParticleType.allyFlesh, hit.point, q2);
+					}
+				}
+				else
+				{
+					if (overrideParticles && (UnityEngine.Object)bloodParticle != (UnityEngine.Object)null)
+					{
+						ImpactParticlePooler.CreateCustomParticle(bloodParticle, hit.point, q2);
+					}
+					else
+					{
+						ImpactParticlePooler.CreateParticle(BulletParticleType.enemyFlesh, hit.point, q2);
+					}
+					if (GameSettingsController.bloodlust)
+					{
+						RaycastHit hitInfo = default(RaycastHit);
+						// Looks for a surface within 3 units, slightly below the bullet's
+						// direction, on layer mask 1, to place a blood decal.
+						if (Physics.Raycast(hit.point, Quaternion.Euler(10f, 0f, 0f) * ((Component)this).transform.forward, out hitInfo, 3f, 1))
+						{
+							Transform transform3 = transform.root;
+							if (!transform3)
+							{
+								transform3 = transform;
+							}
+							DecalControllerScript.addBulletDecal(transform, hitInfo.point - hitInfo.normal * 0.001f, Quaternion.FromToRotation(Vector3.up, hitInfo.normal), "Blood", ((UnityEngine.Object)transform3).GetInstanceID());
+						}
+					}
+				}
+			}
+			else if (text3 == "Metal (Instance)")
+			{
+				if (overrideParticles && (UnityEngine.Object)sparkParticle != (UnityEngine.Object)null)
+				{
+					ImpactParticlePooler.CreateCustomParticle(sparkParticle, hit.point, q2);
+				}
+				else
+				{
+					ImpactParticlePooler.CreateParticle(BulletParticleType.metal, hit.point, q2);
+				}
+			}
+			else if (text3 == "Wood (Instance)")
+			{
+				if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+				{
+					ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
+				}
+				else
+				{
+					ImpactParticlePooler.CreateParticle(BulletParticleType.wood, hit.point, q2);
+				}
+			}
+			else if (text3 == "Concrete (Instance)")
+			{
+				if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+				{
+					ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
+				}
+				else
+				{
+					ImpactParticlePooler.CreateParticle(BulletParticleType.concrete, hit.point, q2);
+				}
+			}
+			else if (text3 == "Glass (Instance)")
+			{
+				if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+				{
+					ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
+				}
+				else
+				{
+					ImpactParticlePooler.CreateParticle(BulletParticleType.glass, hit.point, q2);
+				}
+			}
+			else if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+			{
+				ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
+			}
+			else if ((UnityEngine.Object)splashDamage != (UnityEngine.Object)null)
+			{
+				ImpactParticlePooler.CreateParticle(BulletParticleType.sand, hit.point, q2);
+			}
+			else
+			{
+				ImpactParticlePooler.CreateParticle(BulletParticleType.dirt, hit.point, q2);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Must be called before the first Update, since it fills the owner and ranges and runs
+	/// doStart.
+	/// </summary>
+	public override void setPlayerControllerScript(PlayerController aScript, int thePlayerID, bool visible, int maxRange, int effectiveRange)
+	{
+		playerControllerScript = aScript;
+		playerID = thePlayerID;
+		gunPoint = playerControllerScript.gunPoint;
+		isVisible = visible;
+		this.maxRange = maxRange;
+		this.effectiveRange = effectiveRange;
+		doStart();
+	}
+}

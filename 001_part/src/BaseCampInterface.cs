@@ -1,0 +1,24 @@
+/// <summary>
+/// Trigger volume that forwards a named call with an int argument to BaseCampController, but only
+/// for the local player.
+/// </summary>
+[System.Serializable]
+public class BaseCampInterface : UnityEngine.MonoBehaviour
+{
+    public string functionName = default(string);
+    public int functionParameter = default(int);
+    public BaseCampInterface()
+    {
+    }
+    public virtual void OnTriggerEnter(UnityEngine.Collider other)
+    {
+        // The root of the touching collider is searched, so the PlayerController may sit anywhere
+        // up the hierarchy.
+        var playerController = ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.root).GetComponent(typeof(PlayerController)));
+        if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()))
+            ((UnityEngine.Component)BaseCampController.theInstance).SendMessage(functionName, (object)functionParameter, UnityEngine.SendMessageOptions.DontRequireReceiver);
+    }
+    public virtual void Main()
+    {
+    }
+}

@@ -1,0 +1,1267 @@
+using System;
+using Boo.Lang.Runtime;
+using UnityEngine;
+using UnityScript.Lang;
+
+[Serializable]
+public partial class InventoryGUI : INavigable
+{
+	public InventoryViewController controller;
+
+	public VehicleSpawnGUI vehicleGUI;
+
+	public HomePageGUI homeGUI;
+
+	public LocalCharacter characterPreview;
+
+	public InventoryState state;
+
+	public TabbedArea categories;
+
+	public Dropdown currentDropdown;
+
+	public ScrollableList itemList;
+
+	public Label listTitle;
+
+	public TitleBar itemDescription;
+
+	public TitleBar itemTitleBar;
+
+	public Quickbar quickBar;
+
+	public StoreView storeList;
+
+	public Label storeTitle;
+
+	public Button buyButton;
+
+	public UnlockList unlockList;
+
+	public Label unlockTitle;
+
+	public Label unlockAtIndicator;
+
+	public TabbedArea classSelect;
+
+	public Label loadingLabel;
+
+	public ControlGroup contentParent;
+
+	public Label contentTitle;
+
+	public Label contentSubtitle;
+
+	public Label contentCount;
+
+	public ItemListing contentListing;
+
+	public ControlGroup itemNameParent;
+
+	public Label itemTitle;
+
+	public Label itemTitleExtra;
+
+	public Label itemTitleExtra2;
+
+	public ControlGroup itemDetailParent;
+
+	public Label itemDetailComp;
+
+	public CustomControl itemInfoCustom;
+
+	public CustomControl itemStatsCustom;
+
+	public ControlGroup attachmentParent;
+
+	public CustomControl vehicleArmorLegend;
+
+	public Button showArmorButton;
+
+	private CategoryTabs[] inventoryHeaders;
+
+	private CategoryTabs[] simpleInventoryHeaders;
+
+	private CategoryTabs[] storeHeaders;
+
+	private CategoryTabs[] simpleStoreHeaders;
+
+	private CategoryTabs[] progressionHeaders;
+
+	private ItemCategory[] weaponTabs;
+
+	[NonSerialized]
+	public ItemCategory[] vehicleTabs;
+
+	[NonSerialized]
+	public ItemCategory[] extendedVehicleTabs;
+
+	private ItemCategory[] characterTabs;
+
+	private ItemType[] itemTypes;
+
+	private int lastWeaponTab;
+
+	private int lastVehicleTab;
+
+	[NonSerialized]
+	public int lastCharTab;
+
+	private ItemReference[] itemRefs;
+
+	private System.Collections.Hashtable itemStats;
+
+	private ItemReference[] qbItems;
+
+	private ItemReference[] eqItems;
+
+	private ItemReference[] packageItems;
+
+	private int curPackageItem;
+
+	private InventoryItem curInventoryItem;
+
+	private int curInventoryItemCount;
+
+	private float lastItemClickTime;
+
+	private float nextQuickbarUpdateTime;
+
+	private float nextExpirationUpdateTime;
+
+	private bool isCharacterAssetLoaded;
+
+	private string[] packageDescriptions;
+
+	private InventoryGUI.EquipmentInfo[] eqInfo;
+
+	private int selectedCharacter;
+
+	/// <summary>
+	/// Rebuilds the preview character from the controller's equipped items. Does nothing until
+	/// characterPreview exists and the character asset has loaded.
+	/// </summary>
+	public override void ResetDressingRoom()
+	{
+		InventoryGUI inventoryGUI = this;
+		if (!characterPreview)
+		{
+			return;
+		}
+		if (!this.isCharacterAssetLoaded)
+		{
+			return;
+		}
+		inventoryGUI.ClearDressingRoom();
+		// The preview weapon comes from the first Primary slot. When that slot is empty or its
+		// itemID is negative, the fixed ID 11 is used instead, so the preview always holds some
+		// weapon.
+		ItemReference[] equippedItems = this.controller.GetEquippedItems(EquipmentType.Primary);
+		if (equippedItems != null && equippedItems.Length > 0 && equippedItems[0] != null && equippedItems[0].itemID > -1)
+		{
+			this.characterPreview.weapon = equippedItems[0].itemID;
+		}
+		else
+		{
+			this.characterPreview.weapon = 11;
+		}
+		int num;
+		// In simple-character mode only the Hat slot is read. Slot 0 feeds the blue character and
+		// slot 1 feeds the red one, chosen by selectedCharacter. Both sides are zeroed first, so
+		// the side that is not selected stays 0.
+		if (FeatureManager.simpleCharacters)
+		{
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.Hat);
+			this.characterPreview.redCharacter = 0;
+			this.characterPreview.blueCharacter = 0;
+			if (equippedItems != null && equippedItems.Length > 0)
+			{
+				// Slot 1 is read without checking Length > 1. An equipped Hat array of length 1
+				// with selectedCharacter 1 would index out of range.
+				if (this.selectedCharacter == 0 && equippedItems[0] != null)
+				{
+					this.characterPreview.blueCharacter = equippedItems[0].itemID;
+				}
+				else if (this.selectedCharacter == 1 && equippedItems[1] != null)
+				{
+					this.characterPreview.redCharacter = equippedItems[1].itemID;
+				}
+			}
+		}
+		else
+		{
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.Head);
+			// Each slot is zeroed before the loop, so a piece that is no longer equipped does not
+			// linger from an earlier reset.
+			this.characterPreview.skin = 0;
+			this.characterPreview.headGear = 0;
+			this.characterPreview.eyeWear = 0;
+			this.characterPreview.mask = 0;
+			if (equippedItems != null && equippedItems.Length > 0)
+			{
+				num = 0;
+				for (; num < equippedItems.Length; num++)
+				{
+					if (equippedItems[num] != null)
+					{
+						if (equippedItems[num].type == ItemType.HeadGear)
+						{
+							this.characterPreview.headGear = equippedItems[num].itemID;
+						}
+						else if (equippedItems[num].type == ItemType.Skin)
+						{
+							this.characterPreview.skin = equippedItems[num].itemID;
+						}
+						else if (equippedItems[num].type == ItemType.EyeWear)
+						{
+							this.characterPreview.eyeWear = equippedItems[num].itemID;
+						}
+						else
+						{
+							this.characterPreview.mask = equippedItems[num].itemID;
+						}
+					}
+				}
+			}
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.Body);
+			this.characterPreview.vest = 0;
+			this.characterPreview.shirt = 0;
+			this.characterPreview.backpack = 0;
+			this.characterPreview.webgear = 0;
+			this.characterPreview.gloves = 0;
+			if (equippedItems != null && equippedItems.Length > 0)
+			{
+				num = 0;
+				for (; num < equippedItems.Length; num++)
+				{
+					if (equippedItems[num] != null)
+					{
+						if (equippedItems[num].type == ItemType.Vest)
+						{
+							this.characterPreview.vest = equippedItems[num].itemID;
+						}
+						else if (equippedItems[num].type == ItemType.Shirt)
+						{
+							this.characterPreview.shirt = equippedItems[num].itemID;
+						}
+						else if (equippedItems[num].type == ItemType.BackPack)
+						{
+							this.characterPreview.backpack = equippedItems[num].itemID;
+						}
+						else if (equippedItems[num].type == ItemType.WebGear)
+						{
+							this.characterPreview.webgear = equippedItems[num].itemID;
+						}
+						else
+						{
+							this.characterPreview.gloves = equippedItems[num].itemID;
+						}
+					}
+				}
+			}
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.Legs);
+			this.characterPreview.pants = 0;
+			this.characterPreview.belt = 0;
+			this.characterPreview.boots = 0;
+			if (equippedItems != null && equippedItems.Length > 0)
+			{
+				num = 0;
+				for (; num < equippedItems.Length; num++)
+				{
+					if (equippedItems[num] != null)
+					{
+						if (equippedItems[num].type == ItemType.pants)
+						{
+							this.characterPreview.pants = equippedItems[num].itemID;
+						}
+						else if (equippedItems[num].type == ItemType.Belt)
+						{
+							this.characterPreview.belt = equippedItems[num].itemID;
+						}
+						else
+						{
+							this.characterPreview.boots = equippedItems[num].itemID;
+						}
+					}
+				}
+			}
+		}
+		// The load happens after every slot is set, so the character is built once from the
+		// complete outfit.
+		this.characterPreview.load(true, this.selectedCharacter, true);
+		((Component)this.characterPreview).gameObject.SetActive(true);
+		// Puts the preview and all its children on the GUI layer so the menu camera renders it.
+		RCUtils.setGUILayerRecursively(this.characterPreview.transform);
+	}
+
+	private void LoadDressingRoomItem(int itemID)
+	{
+		InventoryGUI inventoryGUI = this;
+		// An itemID of -1 means no item and is ignored. Any other value indexes masterItemList
+		// directly.
+		if (itemID == -1)
+		{
+			return;
+		}
+		InventoryItem inventoryItem = InventoryController.theInstance.masterItemList[itemID].getInventoryItem();
+		if (inventoryItem != null)
+		{
+			inventoryGUI.LoadDressingRoomItem(inventoryItem);
+		}
+	}
+
+	private void LoadDressingRoomItem(InventoryItem item)
+	{
+		if (!characterPreview)
+		{
+			return;
+		}
+		if (!this.isCharacterAssetLoaded)
+		{
+			return;
+		}
+		// When no character has been built yet, a full reset comes first so the single item is
+		// layered onto the equipped outfit.
+		if (!characterPreview.theCharacter)
+		{
+			ResetDressingRoom();
+		}
+		this.controller.item3DPreview.clear();
+		if (item.itemType == ItemType.Team1)
+		{
+			this.characterPreview.SetTeam(0);
+		}
+		else if (item.itemType == ItemType.Team2)
+		{
+			this.characterPreview.SetTeam(1);
+		}
+		this.characterPreview.LoadItem(item);
+		float characterLoadProgress = this.controller.GetCharacterLoadProgress();
+		// The item is applied to the character right away, but the preview is shown only once
+		// character loading reaches 1.
+		if (!(characterLoadProgress >= 1f))
+		{
+			return;
+		}
+		SetDressingRoomVisible(true);
+	}
+
+	private void ClearDressingRoom()
+	{
+	}
+
+	private void UpdateListTitle()
+	{
+		string label = currentDropdown.labels[currentDropdown.selected];
+		if (state == InventoryState.Inventory)
+		{
+			listTitle.text = label;
+		}
+		else if (state == InventoryState.Store)
+		{
+			storeTitle.text = label;
+		}
+		else if (state == InventoryState.Unlocks)
+		{
+			unlockTitle.text = label;
+		}
+	}
+
+	/// <summary>
+	/// Selection handler for the store list. All detail panels are hidden first, so each branch
+	/// below only turns on what it needs. A selection of -1 also clears the titles, the buy button
+	/// and the remembered item ID.
+	/// </summary>
+	private void OnStoreItem(GUIControl c)
+	{
+		InventoryGUI inventoryGUI = this;
+		curPackageItem = -1;
+		if (storeList.selected == -1)
+		{
+			SetCurItem(-1);
+			SetLastItemID(-1);
+			unlockAtIndicator.activeSelf = false;
+			itemTitleBar.text = string.Empty;
+			itemTitleExtra.text = string.Empty;
+			itemTitleExtra2.text = string.Empty;
+			itemDescription.text = string.Empty;
+			buyButton.activeSelf = false;
+			contentParent.activeSelf = false;
+			controller.item3DPreview.clear();
+			itemNameParent.activeSelf = false;
+			itemDetailParent.activeSelf = false;
+			attachmentParent.activeSelf = false;
+			showArmorButton.activeSelf = false;
+			vehicleArmorLegend.activeSelf = false;
+			inventoryGUI.HideItemDetails();
+		}
+		else
+		{
+			contentParent.activeSelf = false;
+			controller.item3DPreview.clear();
+			itemNameParent.activeSelf = false;
+			itemDetailParent.activeSelf = false;
+			attachmentParent.activeSelf = false;
+			showArmorButton.activeSelf = false;
+			vehicleArmorLegend.activeSelf = false;
+			inventoryGUI.HideItemDetails();
+			// Only the Store state fills in details. In any other state the panels simply stay
+			// hidden.
+			if (state != InventoryState.Store)
+			{
+				return;
+			}
+			if (itemRefs == null || itemRefs.Length == 0)
+			{
+				return;
+			}
+			CategoryTabs categoryTabs = default(CategoryTabs);
+			if (FeatureManager.simpleCharacters)
+			{
+				categoryTabs = simpleStoreHeaders[categories.selectedTab];
+			}
+			else
+			{
+				categoryTabs = storeHeaders[categories.selectedTab];
+			}
+			ItemCategory itemCategory = inventoryGUI.GetCurrentCategory(categoryTabs);
+			ItemReference itemReference = itemRefs[storeList.selected];
+			InventoryItem inventoryItem = null;
+			itemTitleBar.text = itemReference.itemName;
+			itemTitleBar.activeSelf = true;
+			itemTitleExtra.text = string.Empty;
+			if (FeatureManager.tier)
+			{
+				// The tier label appears only for weapons, vehicles, head gear and vests with a
+				// tier above 0. For example, tier 3 shows as the uppercased "Tier" text followed
+				// by " 3".
+				if (itemReference.tier > 0 && (itemReference.IsWeapon() || itemReference.IsVehicle() || itemReference.type == ItemType.HeadGear || itemReference.type == ItemType.Vest))
+				{
+					itemTitleExtra2.text = Language.getText("Character", "Tier").ToUpper() + " " + itemReference.tier;
+				}
+				else
+				{
+					itemTitleExtra2.text = string.Empty;
+				}
+			}
+			else
+			{
+				itemTitleExtra2.text = string.Empty;
+			}
+			// For mystery boxes the contents come back later through OnMysteryBoxItemsLoaded, and
+			// the box itself is shown as a 3D model.
+			if (itemReference.type == ItemType.Box)
+			{
+				itemStats = new System.Collections.Hashtable();
+				itemStats.Add("Name", itemReference.itemName);
+				itemStats.Add("ObjectName", itemReference.objectName);
+				itemDescription.text = itemReference.itemName.ToUpper();
+				buyButton.activeSelf = inventoryGUI.CanBuyItem(itemReference);
+				controller.LoadMysteryBoxItems(itemReference.itemID);
+				SetDressingRoomVisible(false);
+				controller.LoadItem3DPreview(itemReference.itemID);
+			}
+			else if (itemReference.type == ItemType.Package)
+			{
+				itemStats = new System.Collections.Hashtable();
+				itemStats.Add("Name", itemReference.itemName);
+				itemStats.Add("ObjectName", itemReference.objectName);
+				itemDescription.text = itemReference.itemName.ToUpper();
+				inventoryItem = controller.GetPackage(itemReference.objectName, itemCategory);
+				// Only bundle packages can be bought as a whole. The contents come back later
+				// through OnPackageItemListLoaded.
+				if (inventoryItem.bundle)
+				{
+					buyButton.activeSelf = inventoryGUI.CanBuyItem(itemReference);
+				}
+				else
+				{
+					buyButton.activeSelf = false;
+				}
+				controller.LoadPackageItemList(itemReference.objectName, itemCategory);
+			}
+			else
+			{
+				inventoryItem = InventoryController.theInstance.masterItemList[itemReference.itemID].getInventoryItem();
+				// Wearable items go on the dressing-room character. Weapons, vehicles and plain
+				// items use the 3D preview when the dressing room should not be shown.
+				if (isCharacterAssetLoaded && ShouldDRBeVisible())
+				{
+					inventoryGUI.LoadDressingRoomItem(inventoryItem);
+				}
+				else if (itemReference.IsWeapon() || itemReference.IsVehicle() || itemReference.IsItem())
+				{
+					SetDressingRoomVisible(false);
+					controller.LoadItem3DPreview(itemReference.itemID);
+				}
+				if (FeatureManager.statNumbers)
+				{
+					inventoryGUI.FormatStats(itemReference);
+				}
+				else
+				{
+					inventoryGUI.FormatItemDetails(itemReference);
+				}
+				itemDescription.text = itemReference.itemName.ToUpper();
+				// Stacks show their size, for example "MEDKIT (5)". A count of 1 or less shows the
+				// name alone.
+				if (itemReference.count > 1)
+				{
+					itemDescription.text = itemDescription.text + " (" + itemReference.count + ")";
+				}
+				buyButton.activeSelf = inventoryGUI.CanBuyItem(itemReference);
+				inventoryGUI.PositionItemModules();
+			}
+			SetLastItemID(itemRefs[storeList.selected].itemID);
+		}
+	}
+
+	/// <summary>
+	/// An item is buyable when it has a positive price in either coins or honors. A null reference
+	/// is never buyable.
+	/// </summary>
+	private bool CanBuyItem(ItemReference ir)
+	{
+		bool result;
+		if (ir == null)
+		{
+			result = false;
+		}
+		else
+		{
+			result = ir.coins > 0;
+			if (!result)
+			{
+				result = ir.honors > 0;
+			}
+		}
+		return result;
+	}
+
+	private bool CanSellItem(ItemReference ir)
+	{
+		if (ir != null)
+		{
+			// Mystery, Skin, Package and Currency items are never sellable, whatever their
+			// sellable flag says.
+			return ir.type != ItemType.Mystery && ir.type != ItemType.Skin && ir.type != ItemType.Package && ir.type != ItemType.Currency && ir.sellable;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Refreshes the count text for each listed item and copies it into any quickbar slot holding
+	/// the same item ID. It schedules its next run 2 seconds ahead.
+	/// </summary>
+	private void UpdateQuickbarCounts()
+	{
+		nextQuickbarUpdateTime = Time.time + 2f;
+		ItemReference itemReference = null;
+		string text = null;
+		for (int i = 0; i < itemRefs.Length; i++)
+		{
+			itemReference = itemRefs[i];
+			if (itemReference == null)
+			{
+				continue;
+			}
+			text = controller.GetItemCount(itemReference.itemID);
+			// extraText is indexed in step with itemRefs, so it must have at least as many
+			// entries.
+			itemList.extraText[i] = text;
+			if (qbItems == null || qbItems.Length == 0)
+			{
+				continue;
+			}
+			for (int j = 0; j < qbItems.Length; j++)
+			{
+				if (qbItems[j] != null && itemRefs[i] != null && qbItems[j].itemID == itemRefs[i].itemID)
+				{
+					// eqInfo is indexed in step with qbItems.
+					eqInfo[j].count = text;
+				}
+				// This check does not depend on j, so it runs once for each quickbar slot. The
+				// result is the same every time.
+				if (itemRefs[i] != null && curInventoryItem != null && curInventoryItem.id == itemRefs[i].itemID)
+				{
+					curInventoryItemCount = itemRefs[i].count;
+				}
+			}
+		}
+	}
+
+	private void UpdateItemExpirations()
+	{
+		// Expiration text changes slowly, so it refreshes every 30 seconds. It writes to the same
+		// extraText slots as the quickbar counts.
+		nextExpirationUpdateTime = Time.time + 30f;
+		string text = null;
+		ItemReference itemReference = null;
+		for (int i = 0; i < itemRefs.Length; i++)
+		{
+			itemReference = itemRefs[i];
+			if (itemReference != null)
+			{
+				text = controller.GetItemExpiration(itemReference.itemID);
+				itemList.extraText[i] = text;
+			}
+		}
+	}
+
+	private void AutoContentTitleSize()
+	{
+		if (contentTitle.text.Length > 20)
+		{
+			// Long titles shrink in inverse proportion to their length. For example, 30 characters
+			// gives 300/30 = 10, and 40 characters gives 8. At 20 characters or fewer the size is
+			// fixed at 15, which matches 300/20 at the cutoff.
+			contentTitle.baseFontSize = Mathf.RoundToInt(300f / contentTitle.text.Length);
+		}
+		else
+		{
+			contentTitle.baseFontSize = 15;
+		}
+	}
+
+	private void AutoItemTitleSize()
+	{
+		if (itemTitle.text.Length > 15)
+		{
+			// Same scaling with a 15-character cutoff: 225/15 = 15, and 30 characters gives 8. The
+			// info and stats panels follow the title size.
+			itemTitle.baseFontSize = Mathf.RoundToInt(225f / itemTitle.text.Length);
+		}
+		else
+		{
+			itemTitle.baseFontSize = 15;
+		}
+		itemInfoCustom.baseFontSize = itemTitle.baseFontSize;
+		itemStatsCustom.baseFontSize = itemTitle.baseFontSize;
+	}
+
+	private void AutoDetailCompSize()
+	{
+		if (itemDetailComp.text.Length > 30)
+		{
+			// The cutoff is 30 characters, and 300/30 = 10 keeps the size continuous with the
+			// default. For example, 50 characters gives 6.
+			itemDetailComp.baseFontSize = Mathf.RoundToInt(300f / itemDetailComp.text.Length);
+		}
+		else
+		{
+			itemDetailComp.baseFontSize = 10;
+		}
+	}
+
+	public override void SetDressingRoomVisible(bool b)
+	{
+		if (!characterPreview)
+		{
+			return;
+		}
+		if (b)
+		{
+			// Showing is skipped until a character has been built. Hiding works at any time.
+			if (!characterPreview.theCharacter)
+			{
+				return;
+			}
+			// Animation 0 is set before activation, so the character appears in that pose.
+			characterPreview.setAnimation(0);
+			((Component)characterPreview).gameObject.SetActive(true);
+		}
+		else
+		{
+			((Component)characterPreview).gameObject.SetActive(false);
+		}
+	}
+
+	public override bool ShouldDRBeVisible()
+	{
+		InventoryGUI inventoryGUI = this;
+		CategoryTabs currentHeader = inventoryGUI.GetCurrentHeader();
+		bool result;
+		switch (currentHeader)
+		{
+		case CategoryTabs.Weapons:
+			// On the Weapons tab the dressing room is used in the inventory only. The store shows
+			// weapons as 3D models.
+			result = state == InventoryState.Inventory;
+			break;
+		case CategoryTabs.Gear:
+		case CategoryTabs.Bundles:
+		case CategoryTabs.Characters:
+			result = true;
+			break;
+		case CategoryTabs.Vehicles:
+		case CategoryTabs.Items:
+		case CategoryTabs.Arenas:
+			result = false;
+			break;
+		case CategoryTabs.Promotions:
+			// Promotions mix item kinds. The dressing room is used only when the selected
+			// promotion is gear and not a weapon.
+			if (itemRefs == null || itemRefs.Length == 0 || storeList.selected == -1)
+			{
+				result = false;
+			}
+			else
+			{
+				ItemReference itemReference = itemRefs[storeList.selected];
+				result = !itemReference.IsWeapon() && itemReference.IsGear();
+			}
+			break;
+		default:
+			result = false;
+			break;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Daily-reward boxes are sent to the home screen. Otherwise the result is used only if the
+	/// selected list entry is still a Box, since the reply may arrive after the selection has
+	/// changed.
+	/// </summary>
+	public override void OnMysteryBoxItemsLoaded(int itemID, int[] coins, int[] honors, int[] xp, ItemReference[] items, bool isDailyReward)
+	{
+		InventoryGUI inventoryGUI = this;
+		if (isDailyReward)
+		{
+			homeGUI.OnDailyBoxLoaded(itemID, coins, honors, xp, items);
+			return;
+		}
+		if (state == InventoryState.Inventory)
+		{
+			if (itemRefs == null || itemRefs.Length == 0 || itemList.selected == -1 || itemRefs[itemList.selected].type != ItemType.Box)
+			{
+				LogMgr.LogError(LogCategory.General, "Got MB items but not looking at MBox itemid: " + itemID);
+				return;
+			}
+		}
+		else if (state == InventoryState.Store && (itemRefs == null || itemRefs.Length == 0 || storeList.selected == -1 || itemRefs[storeList.selected].type != ItemType.Box))
+		{
+			LogMgr.LogError(LogCategory.General, "Got MB items but not looking at MBox (store) itemid: " + itemID);
+			return;
+		}
+		// The capacity leaves room for the concrete items plus up to three reward entries for
+		// coins, honors and XP.
+		System.Collections.Generic.List<ItemReference> list = new System.Collections.Generic.List<ItemReference>(items.Length * 2);
+		ItemReference itemReference = null;
+		InventoryItem inventoryItem = null;
+		int num = default(int);
+		list.AddRange(items);
+		int num2;
+		int num3;
+		if (coins != null && coins.Length > 0)
+		{
+			// Each reward kind is shown as a single entry with its min-max range. For example,
+			// coins {50, 200, 100} give "Coins (50-200)", with coins set to 200.
+			num2 = (num3 = coins[0]);
+			itemReference = ItemReference.NewFromCoins(coins[0]);
+			itemReference.thumbnail = homeGUI.coins;
+			for (num = 1; num < coins.Length; num++)
+			{
+				// Because of else-if, a value that raises the max is not tested against the min.
+				// That is sound only because both start at the first element.
+				if (coins[num] > num3)
+				{
+					num3 = coins[num];
+				}
+				else if (coins[num] < num2)
+				{
+					num2 = coins[num];
+				}
+			}
+			itemReference.coins = num3;
+			itemReference.itemName = Language.getText("General", "Coins") + " (" + num2 + "-" + num3 + ")";
+			list.Add(itemReference);
+		}
+		if (honors != null && honors.Length > 0)
+		{
+			num2 = (num3 = honors[0]);
+			itemReference = ItemReference.NewFromHonors(honors[0]);
+			itemReference.thumbnail = homeGUI.honors;
+			for (num = 1; num < honors.Length; num++)
+			{
+				if (honors[num] > num3)
+				{
+					num3 = honors[num];
+				}
+				else if (honors[num] < num2)
+				{
+					num2 = honors[num];
+				}
+			}
+			itemReference.honors = num3;
+			itemReference.itemName = Language.getText("General", "Honor") + " (" + num2 + "-" + num3 + ")";
+			list.Add(itemReference);
+		}
+		if (xp != null && xp.Length > 0)
+		{
+			num2 = (num3 = xp[0]);
+			itemReference = ItemReference.NewFromXP(xp[0]);
+			itemReference.thumbnail = homeGUI.xp;
+			for (num = 1; num < xp.Length; num++)
+			{
+				if (xp[num] > num3)
+				{
+					num3 = xp[num];
+				}
+				else if (xp[num] < num2)
+				{
+					num2 = xp[num];
+				}
+			}
+			// For XP the maximum is stored in count, not in a price field.
+			itemReference.count = num3;
+			itemReference.itemName = Language.getText("General", "XP") + " (" + num2 + "-" + num3 + ")";
+			list.Add(itemReference);
+		}
+		packageItems = list.ToArray();
+		num2 = packageItems.Length;
+		contentListing.textures = new Texture2D[num2];
+		contentListing.rarities = new int[num2];
+		contentListing.counts = new string[num2];
+		contentListing.names = new string[num2];
+		contentListing.CalcRows();
+		num = 0;
+		for (; num < num2; num++)
+		{
+			itemReference = packageItems[num];
+			// Synthetic reward entries have negative item IDs, so they skip the master list lookup
+			// and get rarity 0.
+			if (itemReference.itemID > -1)
+			{
+				inventoryItem = InventoryController.theInstance.masterItemList[itemReference.itemID].getInventoryItem();
+				contentListing.rarities[num] = inventoryItem.rarity;
+			}
+			else
+			{
+				inventoryItem = null;
+				contentListing.rarities[num] = 0;
+			}
+			contentListing.textures[num] = itemReference.thumbnail;
+			contentListing.counts[num] = string.Empty;
+			contentListing.names[num] = itemReference.itemName;
+		}
+		contentListing.selected = -1;
+		if (state == InventoryState.Inventory)
+		{
+			contentTitle.text = itemRefs[itemList.selected].itemName.ToUpper();
+			contentCount.text = "x" + itemRefs[itemList.selected].count;
+			contentCount.activeSelf = true;
+		}
+		else if (state == InventoryState.Store)
+		{
+			contentTitle.text = itemRefs[storeList.selected].itemName.ToUpper();
+			contentCount.activeSelf = false;
+		}
+		inventoryGUI.AutoContentTitleSize();
+		inventoryItem = InventoryController.theInstance.masterItemList[itemID].getInventoryItem();
+		// Falls back to the generic box description when the box has no description of its own.
+		contentSubtitle.text = ((inventoryItem == null || string.IsNullOrEmpty(inventoryItem.description)) ? packageDescriptions[2] : inventoryItem.description.ToUpper());
+		contentParent.activeSelf = true;
+	}
+
+	/// <summary>
+	/// An open item window takes priority over the daily reward. In any other case the result is
+	/// not displayed here.
+	/// </summary>
+	public override void OnMysteryBoxOpened(int itemID, int coins, int honors, int xp, ItemReference[] items, bool isDailyReward)
+	{
+		if (WindowManager.IsItemWindowOpen())
+		{
+			WindowManager.FillWinnings(itemID, coins, honors, xp, items);
+		}
+		else if (isDailyReward)
+		{
+			homeGUI.FillWinnings(coins, honors, xp, items);
+		}
+	}
+
+	public override void OnEquippedItemsLoaded()
+	{
+		InventoryGUI inventoryGUI = this;
+		CategoryTabs currentHeader = inventoryGUI.GetCurrentHeader();
+		ItemCategory itemCategory = default(ItemCategory);
+		CategoryTabs categoryTabs = currentHeader;
+		// Each tab refreshes its matching equipment slot, then restores the last chosen
+		// subcategory.
+		if (categoryTabs == CategoryTabs.Weapons)
+		{
+			inventoryGUI.UpdateEquipment(EquipmentType.Primary);
+			itemCategory = weaponTabs[lastWeaponTab];
+			classSelect.selectedTab = -1;
+			// The class tab is highlighted only when the equipped primary's weaponType falls in
+			// the Assault..Sniper range. The enum value is used as the tab index.
+			if (eqItems[0] != null && eqItems[0].weaponType >= WeaponItemType.Assault && eqItems[0].weaponType <= WeaponItemType.Sniper)
+			{
+				classSelect.selectedTab = (int)eqItems[0].weaponType;
+			}
+		}
+		else if (categoryTabs == CategoryTabs.Vehicles)
+		{
+			inventoryGUI.UpdateQuickbar(EquipmentType.Vehicle);
+			itemCategory = ((!FeatureManager.antiAirAndArtilleryVehicles) ? vehicleTabs[lastVehicleTab] : extendedVehicleTabs[lastVehicleTab]);
+			if (quickBar.selected == -1)
+			{
+				inventoryGUI.ClearActionButtons();
+			}
+		}
+		else if (categoryTabs == CategoryTabs.Gear)
+		{
+			itemCategory = inventoryGUI.GetCurrentCategory();
+			if (itemCategory == ItemCategory.Perks)
+			{
+				inventoryGUI.UpdateEquipment(EquipmentType.Legs);
+			}
+			else if (itemCategory == ItemCategory.Taunts)
+			{
+				inventoryGUI.UpdateEquipment(EquipmentType.Body);
+			}
+			else
+			{
+				inventoryGUI.UpdateEquipment(EquipmentType.Head);
+			}
+		}
+		else if (categoryTabs == CategoryTabs.Items)
+		{
+			if (itemTypes[currentDropdown.selected] == ItemType.Boost)
+			{
+				inventoryGUI.UpdateQuickbar(EquipmentType.Boosts);
+				if (quickBar.selected == -1)
+				{
+					inventoryGUI.ClearActionButtons();
+				}
+			}
+			else if (itemTypes[currentDropdown.selected] == ItemType.Mystery)
+			{
+				inventoryGUI.UpdateEquipment(EquipmentType.Skins);
+			}
+		}
+		else if (categoryTabs == CategoryTabs.Characters)
+		{
+			inventoryGUI.UpdateEquipment(EquipmentType.Hat);
+			itemCategory = characterTabs[lastCharTab];
+		}
+		if (showGUI)
+		{
+			ResetDressingRoom();
+		}
+
+		// Only the Weapons, Gear and Characters tabs keep the dressing room.
+		if (currentHeader != CategoryTabs.Weapons && currentHeader != CategoryTabs.Gear)
+		{
+			if(currentHeader != CategoryTabs.Characters)
+			{
+				SetDressingRoomVisible(false);
+			}
+		}
+		loadingLabel.activeSelf = false;
+		if (state == InventoryState.Unlocks)
+		{
+			OnProgressionItem(unlockList);
+		}
+		else if (state == InventoryState.Store)
+		{
+			inventoryGUI.OnStoreItem(storeList);
+		}
+		else
+		{
+			// Resetting the click time keeps this programmatic reselection from counting as the
+			// second click of a double click.
+			lastItemClickTime = 0f;
+			inventoryGUI.OnItem(itemList);
+		}
+	}
+
+	/// <summary>
+	/// Vehicle spawn screen lists are handed over to it. Otherwise the list is rebuilt only if the
+	/// loaded category matches the category now shown.
+	/// </summary>
+	public override void OnItemListLoaded(ItemCategory category, InventoryState iState)
+	{
+		InventoryGUI inventoryGUI = this;
+		if (vehicleGUI.IsOpen())
+		{
+			vehicleGUI.OnItemListLoaded(category);
+			return;
+		}
+		if (!IsOpen())
+		{
+			return;
+		}
+		curPackageItem = -1;
+		SetCurEquippedItem(-1);
+		packageItems = null;
+		CategoryTabs categoryTabs = default(CategoryTabs);
+		if (state == InventoryState.Inventory)
+		{
+			if (FeatureManager.simpleCharacters)
+			{
+				categoryTabs = simpleInventoryHeaders[categories.selectedTab];
+			}
+			else
+			{
+				categoryTabs = inventoryHeaders[categories.selectedTab];
+			}
+		}
+		else if (state == InventoryState.Store)
+		{
+			if (FeatureManager.simpleCharacters)
+			{
+				categoryTabs = simpleStoreHeaders[categories.selectedTab];
+			}
+			else
+			{
+				categoryTabs = storeHeaders[categories.selectedTab];
+			}
+		}
+		else
+		{
+			return;
+		}
+		ItemCategory itemCategory = default(ItemCategory);
+		CategoryTabs categoryTabs2 = categoryTabs;
+		if (categoryTabs2 == CategoryTabs.Weapons)
+		{
+			itemCategory = weaponTabs[currentDropdown.selected];
+		}
+		else if (categoryTabs2 == CategoryTabs.Vehicles)
+		{
+			itemCategory = ((!FeatureManager.antiAirAndArtilleryVehicles) ? vehicleTabs[currentDropdown.selected] : extendedVehicleTabs[currentDropdown.selected]);
+		}
+		else if (categoryTabs2 == CategoryTabs.Gear)
+		{
+			itemCategory = inventoryGUI.GetCurrentCategory();
+		}
+		else if (categoryTabs2 == CategoryTabs.Items)
+		{
+			itemCategory = ItemCategory.Boosts;
+		}
+		else if (categoryTabs2 == CategoryTabs.Bundles)
+		{
+			itemCategory = ItemCategory.Bundle;
+		}
+		else if (categoryTabs2 == CategoryTabs.Promotions)
+		{
+			itemCategory = ItemCategory.Promotions;
+		}
+		else if (categoryTabs2 == CategoryTabs.Characters)
+		{
+			itemCategory = characterTabs[currentDropdown.selected];
+		}
+		// Promotions span several categories, so any loaded category refreshes the Promotions
+		// view.
+		if (itemCategory != category && itemCategory != ItemCategory.Promotions)
+		{
+			return;
+		}
+		inventoryGUI.UpdateItemList();
+	}
+
+	public override void OnItemInfoLoaded(ItemReference item)
+	{
+		InventoryGUI inventoryGUI = this;
+		int num = default(int);
+		if (WindowManager.IsItemWindowOpen())
+		{
+			WindowManager.OnItemInfoLoaded(item);
+			return;
+		}
+		if (item.type == ItemType.Box)
+		{
+			if (NavMenuViewController.getMenuState() == MenuState.Home)
+			{
+				homeGUI.OnBoxInfoLoaded(item);
+			}
+			return;
+		}
+		int num2;
+		// On progression tabs other than Arenas, the matching entry is replaced by the fresh data.
+		// The higher of the old and new tiers is kept, so tier never goes down.
+		if (state == InventoryState.Unlocks && progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas)
+		{
+			for (num2 = 0; num2 < itemRefs.Length; num2++)
+			{
+				if (itemRefs[num2].itemID == item.itemID)
+				{
+					num = Mathf.Max(itemRefs[num2].tier, item.tier);
+					itemRefs[num2] = item;
+					itemRefs[num2].tier = num;
+					unlockList.itemTextures[num2] = item.thumbnail;
+					if (num2 == unlockList.selected)
+					{
+						OnProgressionItem(unlockList);
+					}
+					break;
+				}
+			}
+		}
+		else if ((state == InventoryState.Inventory && itemList.selected != -1) || (state == InventoryState.Store && storeList.selected != -1))
+		{
+			ItemReference itemReference = null;
+			if (state == InventoryState.Inventory)
+			{
+				itemReference = itemRefs[itemList.selected];
+			}
+			else
+			{
+				itemReference = itemRefs[storeList.selected];
+			}
+			// Matching is by objectName here, not by itemID as in the progression branch.
+			if (itemReference.objectName == item.objectName)
+			{
+				if (state == InventoryState.Inventory)
+				{
+					num = Mathf.Max(itemRefs[itemList.selected].tier, item.tier);
+					itemReference = (itemRefs[itemList.selected] = item);
+					itemReference.tier = num;
+				}
+				else
+				{
+					num = Mathf.Max(itemRefs[storeList.selected].tier, item.tier);
+					itemReference = (itemRefs[storeList.selected] = item);
+					itemReference.tier = num;
+				}
+				if (FeatureManager.statNumbers)
+				{
+					inventoryGUI.FormatStats(itemReference);
+				}
+				else
+				{
+					inventoryGUI.FormatItemDetails(itemReference);
+				}
+				itemDescription.text = itemReference.itemName.ToUpper();
+				if (itemReference.count > 1)
+				{
+					itemDescription.text = itemDescription.text + " (" + itemReference.count + ")";
+				}
+				inventoryGUI.PositionItemModules();
+			}
+			else if (packageItems != null && packageItems.Length > 0)
+			{
+				LogMgr.LogError(LogCategory.General, "OIIL package " + item.objectName);
+				for (num2 = 0; num2 < packageItems.Length; num2++)
+				{
+					if (packageItems[num2] != null && packageItems[num2].objectName == item.objectName)
+					{
+						num = Mathf.Max(packageItems[num2].tier, item.tier);
+						itemReference = (packageItems[num2] = item);
+						itemReference.tier = num;
+						if (FeatureManager.statNumbers)
+						{
+							inventoryGUI.FormatStats(itemReference);
+						}
+						else
+						{
+							inventoryGUI.FormatItemDetails(itemReference);
+						}
+						inventoryGUI.PositionItemModules();
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Fills the content panel for a package. Bundles and boxes list every item, and bundles also
+	/// dress the preview in each item. Other packages preview only their first item.
+	/// </summary>
+	public override void OnPackageItemListLoaded(string objectName, ItemCategory cat)
+	{
+		InventoryGUI inventoryGUI = this;
+		int num = default(int);
+		int num2 = default(int);
+		InventoryItem package = controller.GetPackage(objectName, cat);
+		ItemReference itemReference = null;
+		InventoryItem inventoryItem = null;
+		bool flag = ShouldDRBeVisible();
+		if (flag)
+		{
+			ResetDressingRoom();
+			SetDressingRoomVisible(true);
+		}
+		else
+		{
+			SetDressingRoomVisible(false);
+		}
+		contentListing.selected = -1;
+		curPackageItem = -1;
+		packageItems = controller.GetPackageItemList(objectName, cat);
+		if (packageItems != null)
+		{
+			num2 = packageItems.Length;
+			// package comes from GetPackage and is dereferenced without a null check, so it is
+			// expected to exist whenever its item list does.
+			if (package.bundle || package.itemType == ItemType.Box)
+			{
+				contentListing.textures = new Texture2D[num2];
+				contentListing.rarities = new int[num2];
+				contentListing.counts = new string[num2];
+				contentListing.names = new string[num2];
+				contentListing.CalcRows();
+				num = 0;
+				for (; num < num2; num++)
+				{
+					itemReference = packageItems[num];
+					inventoryItem = InventoryController.theInstance.masterItemList[itemReference.itemID].getInventoryItem();
+					contentListing.textures[num] = itemReference.thumbnail;
+					contentListing.rarities[num] = inventoryItem.rarity;
+					contentListing.counts[num] = string.Empty;
+					contentListing.names[num] = itemReference.itemName;
+					if (package.bundle)
+					{
+						inventoryGUI.LoadDressingRoomItem(itemReference.itemID);
+					}
+				}
+				contentListing.selected = -1;
+				contentTitle.text = package.title.ToUpper();
+				inventoryGUI.AutoContentTitleSize();
+				contentSubtitle.text = packageDescriptions[1];
+				contentCount.activeSelf = false;
+			}
+			else
+			{
+				// packageItems[0] is read without a length check, so a non-bundle package is
+				// expected to hold at least one item.
+				if (flag)
+				{
+					inventoryGUI.LoadDressingRoomItem(packageItems[0].itemID);
+				}
+				else if (packageItems[0].IsItem())
+				{
+					SetDressingRoomVisible(false);
+					controller.LoadItem3DPreview(packageItems[0].itemID);
+				}
+				contentListing.textures = new Texture2D[num2];
+				contentListing.rarities = new int[num2];
+				contentListing.counts = new string[num2];
+				contentListing.names = new string[num2];
+				contentListing.CalcRows();
+				num = 0;
+				for (; num < num2; num++)
+				{
+					itemReference = packageItems[num];
+					inventoryItem = InventoryController.theInstance.masterItemList[itemReference.itemID].getInventoryItem();
+					contentListing.textures[num] = itemReference.thumbnail;
+					contentListing.rarities[num] = inventoryItem.rarity;
+					contentListing.counts[num] = string.Empty;
+					contentListing.names[num] = itemReference.itemName;
+				}
+				contentTitle.text = package.title.ToUpper();
+				inventoryGUI.AutoContentTitleSize();
+				contentSubtitle.text = packageDescriptions[0];
+				contentCount.activeSelf = false;
+			}
+			contentParent.activeSelf = true;
+		}
+		else
+		{
+			LogMgr.Log(LogCategory.General, cat.ToString() + " got no items!");
+		}
+		// The loading label is cleared whether or not any items arrived.
+		loadingLabel.activeSelf = false;
+	}
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// All is last at 5; inserting a category before it renumbers it.
+/// </summary>
+public enum AchievementFilterCategory
+{
+	Arena,
+	GameMode,
+	Infantry,
+	Vehicles,
+	General,
+	All
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Achievement is 0 and so is the default for an unset value.
+/// </summary>
+public enum AchievementType
+{
+	Achievement,
+	Mission,
+	Medal
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Receives the UnityEngine NetworkDisconnection value describing how the link ended.
+/// </summary>
+public delegate void GameNetworkDisconnectedEventLister(NetworkDisconnection info);

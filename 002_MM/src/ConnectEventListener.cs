@@ -1,0 +1,4 @@
+/// <summary>
+/// Socket-only form; ClientConnectEventListener adds the NetworkUser.
+/// </summary>
+public delegate void ConnectEventListener(SocketConnection socket);

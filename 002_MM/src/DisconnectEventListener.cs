@@ -1,0 +1,4 @@
+/// <summary>
+/// Socket-only counterpart of ClientDisconnectEventListener, without a NetworkUser.
+/// </summary>
+public delegate void DisconnectEventListener(SocketConnection socket);

@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives only the NetworkUser, with no socket, unlike the ClanSystem listeners.
+/// </summary>
+public delegate void GameNetworkUserConnectionEventListener(NetworkUser user);

@@ -1,0 +1,11 @@
+/// <summary>
+/// None is 0 and the default; the other states follow in order.
+/// </summary>
+public enum InventoryState
+{
+	None,
+	Inventory,
+	Store,
+	Equipment,
+	Progression
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives a single PlayerEventInfo for each event.
+/// </summary>
+public delegate void PlayerEventObserver(PlayerEventInfo info);

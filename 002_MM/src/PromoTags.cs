@@ -1,0 +1,12 @@
+/// <summary>
+/// None is last at 5, so default(PromoTags) is Collectable, not None.
+/// </summary>
+public enum PromoTags
+{
+	Collectable,
+	Limited,
+	New,
+	Premium,
+	Special,
+	None
+}

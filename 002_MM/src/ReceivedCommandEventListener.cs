@@ -1,0 +1,6 @@
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// Socket-only form; dataSize is passed separately from the BinaryStream.
+/// </summary>
+public delegate void ReceivedCommandEventListener(SocketConnection socket, byte id, BinaryStream b, int dataSize);

@@ -1,0 +1,14 @@
+public enum SocketConnectionType
+{
+	/// <summary>
+	/// Undefined is 0, so an unset connection type reads as Undefined.
+	/// </summary>
+	Undefined,
+	TCP,
+	UNET,
+	WebSocket,
+	WebSocketSecured,
+	WebRTC,
+	Simulated,
+	LegacyNetwork
+}
