@@ -773,8 +773,7 @@ public class BinaryStream
 
     // Check for End of File
     public bool EOF() {
-		// This is measured against the array capacity, not length. A grown write stream is not at
-		// EOF even when position equals length.
-		return position >= bytes.Length;
+		// Measured against length, the count of bytes in use, not the array capacity.
+		return position >= length;
     }
 }

@@ -1,0 +1,29 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// What this build of the game targets: the scene the client returns to when a match ends or its
+/// connection is lost. init() makes the one instance from the settings (see FeatureManager for how
+/// a setting is read): "clientSceneName" (GAME_CLIENT_SCENE_NAME), default "Lobby".
+/// </summary>
+[Serializable]
+public class BuildTargetController
+{
+	[NonSerialized]
+	public static BuildTargetController theInstance;
+
+	public string clientSceneName;
+
+	/// <summary>
+	/// Makes theInstance if there is none yet; later calls keep the first one.
+	/// </summary>
+	public static void init()
+	{
+		if (theInstance != null)
+			return;
+		BuildTargetController controller = new BuildTargetController();
+		controller.clientSceneName = FeatureManager.GetSetting("clientSceneName", "Lobby");
+		theInstance = controller;
+		LogMgr.Log(LogCategory.Initialization, "Build target: client scene " + controller.clientSceneName);
+	}
+}
