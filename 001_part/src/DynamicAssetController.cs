@@ -465,7 +465,7 @@ public class DynamicAssetController : MonoBehaviour
 		}
 		// Spaces become underscores and the name is lowercased; "+" from escaping becomes %20 and
 		// escaped slashes are restored so subfolders remain.
-		return RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(s_baseURL, "%shared/"), theInstance.downloadPath), WWW.EscapeURL(text.ToLower().Replace(" ", "_")).Replace("+", "%20").Replace("%2f", "/")), assetExtension);
+		return RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(s_baseURL, theInstance.sharedPath), theInstance.downloadPath), WWW.EscapeURL(text.ToLower().Replace(" ", "_")).Replace("+", "%20").Replace("%2f", "/")), assetExtension);
 	}
 
 	public static string getName(string path)

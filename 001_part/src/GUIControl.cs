@@ -292,6 +292,14 @@ using System.Collections.Generic;
             action = _action;
         }
 
+        public delegate void GUIAction(GUIControl c);
+        public delegate void ButtonAction(Button b);
+
+        public virtual void SetAction(System.Delegate _action)
+        {
+            SetAction(_action == null ? null : new WindowManager.Callable(_action));
+        }
+
         /// <summary>
         /// Depths add up along the parent chain. For example, a child with depth 2 under a root
         /// with depth 3 returns 5.

@@ -10,10 +10,10 @@ using UnityEngine;
 /// Controller); "Move" and "Strafe" are also made of the Run Forward/Run Backward and Strafe
 /// Right/Strafe Left keys. Bindings are read through the engine's Input.
 ///
-/// Binding 0 is an unused placeholder: the settings screen lists bindings 1 to KeyCount-1. A
-/// config's changed bindings are stored as JSON (SaveBindingsToJSON) in the preference named after
-/// the config (currentConfigName); loading a config gives its defaults, and LoadBindingsFromJSON
-/// then lays the stored bindings over them.
+/// Binding 0 is an unused placeholder: the settings screen lists bindings 1 to KeyCount-1.
+/// SaveBindings stores the bindings of the current config as JSON (SaveBindingsToJSON) in the
+/// preference named after the config (currentConfigName). Loading a config gives its defaults,
+/// and LoadBindingsFromJSON then lays the stored bindings over them.
 /// </summary>
 [Serializable]
 public class InputMapper

@@ -34,8 +34,8 @@ public class DynamicGear
 		public Material material;
 		public Texture texture;
 		public Texture bumpTexture;
-		public Action<int, Texture> setTextureCallback;
-		public Action<int, Texture> setTextureBumpCallback;
+		public TextureCallback setTextureCallback;
+		public TextureCallback setTextureBumpCallback;
 	
 		public DynamicGear(Dictionary<string, object> data)
 		{
@@ -361,8 +361,8 @@ public class AppearanceOption
 		public Texture texture;
 		public Texture bumpTexture;
 		
-		public Action<int, Texture> setTextureCallback;
-		public Action<int, Texture> setTextureBumpCallback;
+		public TextureCallback setTextureCallback;
+		public TextureCallback setTextureBumpCallback;
 		
 		public AppearanceOption(int id)
 		{
@@ -537,17 +537,13 @@ public class AppearanceOption
 }
 
 /// <summary>
-/// Per-country price list. Prices are kept as strings, so no parsing or rounding happens here.
+/// Per-country (or per-provider) coin price list.
 /// </summary>
 [System.Serializable]
-public class CountryPrice
+public class PriceGroup
 {
 		public string name;
-		/// <summary>
-		/// Prices are kept as strings, so any conversion to numbers or formatting happens wherever
-		/// they are used.
-		/// </summary>
-		public string[] prices;
+		public PriceItem[] prices;
 		public string currencyCode;
 		public string countryCode;
 }

@@ -1151,9 +1151,9 @@ public class InventoryController : MonoBehaviour
         if(!string.IsNullOrEmpty(item.thumbnailPath) && item.thumbnailPath != string.Empty) path = item.thumbnailPath;
         
         if(path.Length > 8 && path.Substring(path.Length-8, 8) == ".unity3d")
-            DynamicAssetController.theInstance.downloadThumb("thumbs/" + path, item.version, item.setImageCallback);
+            DynamicAssetController.theInstance.downloadThumb("thumbs/" + path, item.version, (id, tex) => item.setImageCallback(id, tex as Texture2D));
         else
-            DynamicAssetController.theInstance.downloadThumb("thumbs/" + path, item.setImageCallback);
+            DynamicAssetController.theInstance.downloadThumb("thumbs/" + path, (id, tex) => item.setImageCallback(id, tex as Texture2D));
     }
        
     public String getUnity3DPath(String path)

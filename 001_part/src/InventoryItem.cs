@@ -217,8 +217,8 @@ public class InventoryItem
 
         itemType = (ItemType)b.ReadByte();
 
-        // Gear data is present only for types outside the clothing list in isGear(). Reading it
-        // for any other type would shift every following field.
+        // Gear data is present only for the clothing types of isGear(). Reading it for any other
+        // type would shift every following field.
         if (isGear())
         {
             gear = new DynamicGear(b);
@@ -433,12 +433,12 @@ public class InventoryItem
     }
 
     /// <summary>
-    /// True for every type not listed here, including weapons and None. The binary constructor uses
-    /// this to decide whether gear data follows.
+    /// True for the clothing types listed here only. The binary constructor uses this to decide
+    /// whether gear data follows.
     /// </summary>
     public virtual bool isGear()
     {
-        return !(itemType == ItemType.Headgear || itemType == ItemType.Face || itemType == ItemType.Upper || itemType == ItemType.Hips || itemType == ItemType.Hands || itemType == ItemType.Feet || itemType == ItemType.Backpack || itemType == ItemType.Belt || itemType == ItemType.Vest || itemType == ItemType.Skin || itemType == ItemType.Character || itemType == ItemType.Hair || itemType == ItemType.Accessory || itemType == ItemType.Cape || itemType == ItemType.Nameplate);
+        return (itemType == ItemType.Headgear || itemType == ItemType.Face || itemType == ItemType.Upper || itemType == ItemType.Hips || itemType == ItemType.Hands || itemType == ItemType.Feet || itemType == ItemType.Backpack || itemType == ItemType.Belt || itemType == ItemType.Vest || itemType == ItemType.Skin || itemType == ItemType.Character || itemType == ItemType.Hair || itemType == ItemType.Accessory || itemType == ItemType.Cape || itemType == ItemType.Nameplate);
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ public class MenuController : MonoBehaviour
 	/// Single instance; it stays disabled until a menu opens, so Update and OnGUI only run while a
 	/// menu is active or closing.
 	/// </summary>
-	public override void Awake ()
+	public virtual void Awake ()
 	{
 		if (theInstance)
 			Destroy (gameObject);
@@ -35,7 +35,7 @@ public class MenuController : MonoBehaviour
 		}
 	}
 	
-	public override void Update ()
+	public virtual void Update ()
 	{
 		// A shown menu whose owner stopped calling open() this frame is closed, keeping the
 		// hovered row as the pick.
@@ -91,7 +91,7 @@ public class MenuController : MonoBehaviour
 				}
 	}
 	
-	public override void OnGUI ()
+	public virtual void OnGUI ()
 	{
 		GUI.skin = GameControllerScript.rcskin;
 		GUI.depth = -212;
@@ -324,6 +324,6 @@ public class MenuController : MonoBehaviour
 				theInstance.enabled = false;
 	}
     
-	public override void Main ()
+	public virtual void Main ()
 	{}
 }

@@ -61,6 +61,7 @@ public class MysteryBoxManager : MonoBehaviour
 		else
 		{
 			instance = this;
+			LoadFromFile( string.Empty );
 		}
 	}
 

@@ -122,7 +122,7 @@ public class NetworkFunctions : MonoBehaviour
 
                 if (player.clientTime > 0 && player.timePassed > 0)
                 {
-                    if ((Time.time - player.clientTime) >= clientPingTimeOut)
+                    if ((Time.time - player.clientTime) - (time - player.timePassed) >= clientPingTimeOut)
                     {
                         //Timeout
                         ServerScript.disconnectPlayer(player);

@@ -10,7 +10,7 @@ using UnityEngine;
 [Serializable]
 public class ProcessManager
 {
-	// Time.realtimeSinceStartup of the latest Activate call, -1 before the first.
+	// Time.time of the latest Activate call, -1 before the first.
 	[NonSerialized]
 	public static float lastActivated = -1f;
 
@@ -24,7 +24,7 @@ public class ProcessManager
 
 	public static bool Activate()
 	{
-		lastActivated = Time.realtimeSinceStartup;
+		lastActivated = Time.time;
 		if (!OperatingSystem.IsWindows())
 		{
 			LogMgr.Log(LogCategory.General, "Activate: no window to raise on this platform");

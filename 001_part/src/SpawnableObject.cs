@@ -6,7 +6,7 @@ using System;
 using System.Runtime.CompilerServices;
 
 [Serializable]
-public class SpawnableObject : IRecyclable, IUpdateable, IActor {
+public class SpawnableObject : SpawnableBase, IUpdateable, IActor {
 
 	public int id  = -1;
 	public string tagName = string.Empty;

@@ -116,7 +116,7 @@ public class StoreManager : MonoBehaviour
         {
             NavMenuViewController.openBuyCoinsWindow();
             if (LobbyController.loginMode == LoginMode.Mac)
-                StoreKitRedCrucible.instance.requestAllProducts();
+                StoreKitBridge.instance.requestAllProducts();
         }
     }
 

@@ -560,13 +560,13 @@ public class WindowManViewController : MonoBehaviour
 		{
 			priceGroup = new PriceGroup();
 			priceGroup.name = "Apple";
-			priceGroup.prices = new PriceItem[StoreKitRedCrucible.coinPrices.Length];
+			priceGroup.prices = new PriceItem[StoreKitBridge.coinPrices.Length];
 			for (int i = 0; i < priceGroup.prices.Length; i++)
 			{
 				priceGroup.prices[i] = new PriceItem();
-				priceGroup.prices[i].name = StoreKitRedCrucible.coinPrices[i].name;
-				priceGroup.prices[i].value = StoreKitRedCrucible.coinPrices[i].value;
-				priceGroup.prices[i].coins = StoreKitRedCrucible.coinPrices[i].coins;
+				priceGroup.prices[i].name = StoreKitBridge.coinPrices[i].name;
+				priceGroup.prices[i].value = StoreKitBridge.coinPrices[i].value;
+				priceGroup.prices[i].coins = StoreKitBridge.coinPrices[i].coins;
 			}
 		}
 		else

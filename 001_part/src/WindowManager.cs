@@ -199,7 +199,7 @@ public class WindowManager : MonoBehaviour
 	
 	public Texture2D[] providerIcons;
 
-	private class Callable : Boo.Lang.ICallable
+	public class Callable : Boo.Lang.ICallable
 	{
 		private readonly System.Delegate target;
 		

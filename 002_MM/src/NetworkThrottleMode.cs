@@ -6,5 +6,12 @@ public enum NetworkThrottleMode
 	None,
 	Low,
 	Medium,
-	High
+	High,
+	// Other names the code uses for the same four levels.
+	NONE = None,
+	NoThrottling = None,
+	LOW = Low,
+	HIGH = Medium,
+	INSANE = High,
+	MobileDataConnection = High
 }

@@ -10,5 +10,10 @@ public enum SocketConnectionType
 	WebSocketSecured,
 	WebRTC,
 	Simulated,
-	LegacyNetwork
+	LegacyNetwork,
+	TCPSecure,
+	UDPSecure,
+	TCP_AND_UDP,
+	WEBSOCKET_TCP_AND_UDP,
+	Client = TCP
 }

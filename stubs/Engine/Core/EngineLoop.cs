@@ -108,6 +108,9 @@ namespace Headless
             PlayerPrefs.Unload();
             Screen.ResetState();
             Application.ResetState();
+            PhysicsDriver.Reset();
+            GUIDriver.Reset();
+            InputDriver.Reset();
         }
 
         public static IEnumerable<GameObject> AllGameObjects

@@ -30,6 +30,11 @@ namespace UnityEngine
             get { return scale; }
         }
 
+        public static int frameCount
+        {
+            get { return Headless.EngineLoop.frameCount; }
+        }
+
         public static float fixedDeltaTime
         {
             get { return fixedDelta; }

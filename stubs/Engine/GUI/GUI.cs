@@ -131,7 +131,7 @@ namespace UnityEngine
         {
             int id = GUIDriver.NextControlId();
             string name = GUIDriver.TakeName();
-            string result = GUIDriver.TypeInto(name, id, text ?? string.Empty, maxLength);
+            string result = GUIDriver.TypeInto(position, name, id, text ?? string.Empty, maxLength);
             GUIDriver.Record(kind, position, result, false, null, name);
             return result;
         }

@@ -117,6 +117,28 @@ namespace Headless
             }
         }
 
+        // Forgets the recorded frames, the focus, the mouse and the GUI state (for EngineLoop.Reset).
+        internal static void Reset()
+        {
+            s_Frame = new List<Control>();
+            s_Last = new List<Control>();
+            s_InPass = false;
+            s_Recording = false;
+            s_Offsets.Clear();
+            s_StateObjects.Clear();
+            FocusedName = string.Empty;
+            KeyboardControl = 0;
+            Tooltip = string.Empty;
+            MouseScreen = new Vector2(0f, 0f);
+            ClickText = null;
+            TypeText = null;
+            GUI.BeginPass();
+            GUI.depth = 0;
+            Cursor.lockState = CursorLockMode.None;
+            Cursor.visible = true;
+            Event.current = null;
+        }
+
         // ---------------- passes ----------------
 
         static void Pass(Event e, Action callAll, bool record)
@@ -227,10 +249,20 @@ namespace Headless
         }
 
         // The text a text field shows after this pass: the typed text if it is the target, else current.
-        internal static string TypeInto(string name, int id, string current, int maxLength)
+        // A mouse press inside the field gives it the keyboard focus.
+        internal static string TypeInto(Rect local, string name, int id, string current, int maxLength)
         {
             if (!string.IsNullOrEmpty(name) && name == FocusedName)
                 KeyboardControl = id;
+            if (s_InPass && s_PassType == EventType.MouseDown && GUI.enabled)
+            {
+                Vector2 o = CurrentOffset;
+                if (new Rect(local.x + o.x, local.y + o.y, local.width, local.height).Contains(MouseScreen))
+                {
+                    FocusedName = name ?? string.Empty;
+                    KeyboardControl = id;
+                }
+            }
             if (!s_InPass || TypeText == null || TypeDone || !GUI.enabled)
                 return current;
             if (TypeTarget != null && TypeTarget != name)
@@ -263,15 +295,20 @@ namespace Headless
             return kind == "button" || kind == "toggle" || kind == "toolbar" || kind == "selectiongrid" || kind == "draw";
         }
 
-        // The first enabled clickable control of the last frame whose text contains text.
+        // The first enabled control of the last frame that a click on text means: a clickable control
+        // whose text contains text, or a text field named text (a click there gives it the focus).
+        // direct: an IMGUI control that answers the click by its text.
         internal static bool FindClickTarget(string text, out Rect rect, out bool direct)
         {
             foreach (Control c in s_Last)
             {
-                if (IsClickable(c.Kind) && !c.Disabled && c.Text.IndexOf(text, StringComparison.Ordinal) >= 0)
+                if (c.Disabled)
+                    continue;
+                bool field = (c.Kind == "textfield" || c.Kind == "textarea") && c.Name == text;
+                if (field || (IsClickable(c.Kind) && c.Text.IndexOf(text, StringComparison.Ordinal) >= 0))
                 {
                     rect = c.Rect;
-                    direct = c.Kind != "draw";
+                    direct = !field && c.Kind != "draw";
                     return true;
                 }
             }

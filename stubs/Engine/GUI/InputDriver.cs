@@ -10,7 +10,8 @@ using UnityEngine;
 namespace Headless
 {
     // Commands, taken in order:
-    //   click TEXT          click the first clickable control whose text contains TEXT (waits for one, up to 10 s)
+    //   click TEXT          click the first clickable control whose text contains TEXT, or the text field
+    //                       named TEXT (waits for one, up to 10 s)
     //   type TEXT           set the text of the focused text field, else of the next one drawn (waits likewise)
     //   key KEYCODE         press and release a key this frame (a name that is no KeyCode is a virtual button)
     //   hold KEYCODE SECS   keep a key (or virtual button) down for SECS of game time
@@ -176,6 +177,12 @@ namespace Headless
             s_TypeArmed = false;
             GUIDriver.ClickText = null;
             GUIDriver.TypeText = null;
+        }
+
+        // Forgets the script and all input state (for EngineLoop.Reset).
+        internal static void Reset()
+        {
+            ClearState();
         }
 
         // ---------------- commands ----------------

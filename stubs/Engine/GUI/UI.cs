@@ -10,18 +10,15 @@ namespace UnityEngine.UI
         public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
 
-        // The object's RectTransform (added if the object has none).
+        // The object's RectTransform (a plain Transform is replaced by one, as UI objects always have one).
         public RectTransform rectTransform
         {
             get
             {
                 RectTransform rt = transform as RectTransform;
-                if (rt != null)
+                if ((object)rt != null)
                     return rt;
-                rt = GetComponent<RectTransform>();
-                if (rt == null)
-                    rt = gameObject.AddComponent<RectTransform>();
-                return rt;
+                return gameObject.AddComponent<RectTransform>();
             }
         }
     }

@@ -7,6 +7,7 @@ namespace UnityEngine
 {
     // A downloaded bundle holds no real assets here: each asset asked for is a blank placeholder of the
     // requested type (a GameObject, a 1x1 Texture2D, ...), named after the bundle or the requested name.
+    // Like assets, placeholder GameObjects outlive scene loads; Unload(true) destroys them.
     public sealed class AssetBundle : Object
     {
         private readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
@@ -89,7 +90,9 @@ namespace UnityEngine
         {
             if (type == typeof(Object) || type == typeof(GameObject))
             {
-                return new GameObject(assetName);
+                GameObject prefab = new GameObject(assetName);
+                DontDestroyOnLoad(prefab);
+                return prefab;
             }
             if (type.IsAssignableFrom(typeof(Texture2D)))
             {
@@ -100,6 +103,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
             {
                 GameObject holder = new GameObject(assetName);
+                DontDestroyOnLoad(holder);
                 Component component = holder.GetComponent(type);
                 return component != null ? component : holder.AddComponent(type);
             }

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which mouse button opens a MenuController popup menu over its control.
+/// </summary>
+public enum ClickMode
+{
+	LeftClick,
+	RightClick,
+	Both
+}
