@@ -32,16 +32,16 @@ public class AchievementViewController : INavigable {
 	public RectTransform categoryContentParent;
 	public GameObject headerObject;
 	public Text headerText;
-	public Button achievementButton;
-	public Button missionButton;
+	public UnityEngine.UI.Button achievementButton;
+	public UnityEngine.UI.Button missionButton;
 	public GameObject achievementListParent;
 	public GameObject achievementTabsObj;
 	public GameObject achievementSummaryParent;
 	public Toggle[] achievementToggles;
 	public Toggle[] missionToggles;
-	public Button missionStart;
-	public Button missionStop;
-	public Button missionLaunch;
+	public UnityEngine.UI.Button missionStart;
+	public UnityEngine.UI.Button missionStop;
+	public UnityEngine.UI.Button missionLaunch;
 	public Text noRepeat;
 	public Text missionFilter1;
 	public Text missionFilter2;
@@ -55,7 +55,7 @@ public class AchievementViewController : INavigable {
 	public ProgressContainer saProgress;
 
 	public UIAchievement[] activeMissions;
-	public Button localPlayerButton;
+	public UnityEngine.UI.Button localPlayerButton;
 
 	public Text playerName;
 	public Text totalPoints;
@@ -78,7 +78,7 @@ public class AchievementViewController : INavigable {
 	public int selectedMissionID = -1;
 
 	public ProgressContainer[] progressBars;
-	public Button[] categoryButtons;
+	public UnityEngine.UI.Button[] categoryButtons;
 	public GameObject[] subcategories;
 	public Sprite[] buttonSprites;
 	public Sprite[] missionSprites;
@@ -117,8 +117,8 @@ public class AchievementViewController : INavigable {
 	private int curSubfilter = 0;
 	private int lastSubfilter = -1;
 
-	private Button selectedCategory;
-	private Button selectedSubcategory;
+	private UnityEngine.UI.Button selectedCategory;
+	private UnityEngine.UI.Button selectedSubcategory;
 
 	private int categoryFilterID = 0;
 	
@@ -1704,7 +1704,7 @@ public class AchievementViewController : INavigable {
 	/// <summary>
 	/// The button swap happens before the controller call, so the panel changes right away.
 	/// </summary>
-	public override void OnMissionButton(Button b) {
+	public override void OnMissionButton(UnityEngine.UI.Button b) {
 		if (b == missionStart) {
 			LogMgr.Log("clicked on Start Mission!");
 			missionStart.gameObject.SetActive(false);
@@ -1831,7 +1831,7 @@ public class AchievementViewController : INavigable {
 	}
 	
 	//  begin click handlers
-	public override void OnCategoryButton(Button b) {
+	public override void OnCategoryButton(UnityEngine.UI.Button b) {
 		if (selectedSubcategory && selectedSubcategory.gameObject.activeInHierarchy) {
 			selectedSubcategory.GetComponentInChildren<Text>().color = Color.white;
 		}
@@ -1860,7 +1860,7 @@ public class AchievementViewController : INavigable {
 	/// Highlights the chosen subcategory and maps it to its child position. null clears the
 	/// highlight and keeps the current position.
 	/// </summary>
-	public override void OnSubcategoryButton(Button b) {
+	public override void OnSubcategoryButton(UnityEngine.UI.Button b) {
 		if (selectedSubcategory) {
 			selectedSubcategory.interactable = true;
 			selectedSubcategory.GetComponent<Image>().sprite = buttonSprites[0];
@@ -1883,11 +1883,11 @@ public class AchievementViewController : INavigable {
 		if (subcategories[curCategory]) {
 			int count = subcategories[curCategory].transform.childCount;
 			Transform item = null;
-			Button itemButton = null;
+			UnityEngine.UI.Button itemButton = null;
 
 			for (int i = 0; i < count; i++) {
 				item = subcategories[curCategory].transform.GetChild(i);
-				itemButton = item.GetComponent<Button>();
+				itemButton = item.GetComponent<UnityEngine.UI.Button>();
 				if (itemButton && itemButton == b ) {
 					curSubcategory = i;
 					break;
@@ -1940,7 +1940,7 @@ public class AchievementViewController : INavigable {
 				OnSubcategoryButton(null);
 			} else {
 				Transform subcat = null;
-				Button subcatButton = null;
+				UnityEngine.UI.Button subcatButton = null;
 				int index = 0;
 				// A remembered subcategory out of range falls back to the first child.
 				if (curSubcategory < subcategories[curCategory].transform.childCount) {
@@ -1950,7 +1950,7 @@ public class AchievementViewController : INavigable {
 					subcat = subcategories[curCategory].transform.GetChild(index);
 				}
 				if (subcat) {
-					subcatButton = subcat.GetComponent<Button>();
+					subcatButton = subcat.GetComponent<UnityEngine.UI.Button>();
 				}
 				OnSubcategoryButton(subcatButton);
 			}
@@ -1971,7 +1971,7 @@ public class AchievementViewController : INavigable {
 		}
 	}
 
-	public override void OnToggleViews(Button b) {
+	public override void OnToggleViews(UnityEngine.UI.Button b) {
 		LogMgr.LogWarning("hit button " + b.gameObject.name);
 		if (stateID == 0) {
 			Show("missions");

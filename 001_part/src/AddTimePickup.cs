@@ -34,7 +34,7 @@ public class AddTimePickup : SpawnableObject {
 		}
 	}
 	
-	public override void OnStateChanged()
+	public virtual void OnStateChanged()
 	{
 		if(state == 0)
 		{	
@@ -46,7 +46,7 @@ public class AddTimePickup : SpawnableObject {
 		}
 	}
 	
-	public override void OnTriggerEnter(Collider other)
+	public virtual void OnTriggerEnter(Collider other)
 	{		
 		PlayerController theCharacter = null;
 		theCharacter = RCUtils.findPlayerControllerParent(other.transform);
@@ -78,7 +78,7 @@ public class AddTimePickup : SpawnableObject {
 		}
 	}
 	
-	public override void OnDeath()
+	public virtual void OnDeath()
 	{
 		LogMgr.Log("Survivor Pickup OnDeath");
 		
@@ -98,7 +98,7 @@ public class AddTimePickup : SpawnableObject {
 		LogMgr.Log("OnDestroy");
 	}
 	
-	public override void playConsumeAnimation(PlayerController p, AnimationClip a, string name, bool hideWeapon, bool ignoreFirstPerson) {
+	public virtual void playConsumeAnimation(PlayerController p, AnimationClip a, string name, bool hideWeapon, bool ignoreFirstPerson) {
 		p.theCharacter.theAnimationController.StartCoroutine(p.theCharacter.theAnimationController.playCustomAnimation(p, injectionAnimation, "injection", hideWeapon, ignoreFirstPerson));
 		healthBox.SetActive(false);
 		syringe.SetActive(true);

@@ -55,6 +55,20 @@ public class AnalyticsManager : MonoBehaviour {
 		ammoHack = false;
 	}
 	
+	/// <summary>
+	/// The session and match steps of UserFlowType, as the numbers logProgress takes.
+	/// </summary>
+	public static class GameProgress {
+		public const int SessionJoinedBaseCamp = (int)UserFlowType.SessionJoinedBaseCamp, SessionJoinedTutorial = (int)UserFlowType.SessionJoinedTutorial,
+			SessionClosedBaseCamp = (int)UserFlowType.SessionClosedBaseCamp, SessionJoined = (int)UserFlowType.SessionJoined,
+			SessionClosedSpawned = (int)UserFlowType.SessionClosedSpawned, SessionSpawned = (int)UserFlowType.SessionSpawned,
+			MatchCompleted = (int)UserFlowType.MatchCompleted, RoundCompleted = (int)UserFlowType.RoundCompleted,
+			ModeTDMCompleted = (int)UserFlowType.ModeTDMCompleted, ModeDMCompleted = (int)UserFlowType.ModeDMCompleted,
+			ModeCTFCompleted = (int)UserFlowType.ModeCTFCompleted, ModeQDMCompleted = (int)UserFlowType.ModeQDMCompleted,
+			ModeADCompleted = (int)UserFlowType.ModeADCompleted, ModeSCompleted = (int)UserFlowType.ModeSCompleted,
+			ModeHPCompleted = (int)UserFlowType.ModeHPCompleted;
+	}
+	
 	public static void logProgress(int progress) {
 		if(!theInstance || !trackNewPlayer)	return;
 			

@@ -192,7 +192,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		stopParticles();
 	}
 
-	public override void stopParticles()
+	public new void stopParticles()
 	{
 		((Component)this).gameObject.SetActive(false);
 	}
@@ -382,7 +382,7 @@ public class Artillery50Caliber : ProjectileBehavior
 				}
 				else
 				{
-					ImpactParticlePooler.CreateParticle(BulletParticleType.wood, hit.point, q2);
+					ImpactParticlePooler.CreateParticle(BulletParticleType.Wood, hit.point, q2);
 				}
 			}
 			else if (text3 == "Concrete (Instance)")
@@ -393,7 +393,7 @@ public class Artillery50Caliber : ProjectileBehavior
 				}
 				else
 				{
-					ImpactParticlePooler.CreateParticle(BulletParticleType.concrete, hit.point, q2);
+					ImpactParticlePooler.CreateParticle(BulletParticleType.Concrete, hit.point, q2);
 				}
 			}
 			else if (text3 == "Glass (Instance)")
@@ -404,7 +404,7 @@ public class Artillery50Caliber : ProjectileBehavior
 				}
 				else
 				{
-					ImpactParticlePooler.CreateParticle(BulletParticleType.glass, hit.point, q2);
+					ImpactParticlePooler.CreateParticle(BulletParticleType.Glass, hit.point, q2);
 				}
 			}
 			else if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
@@ -417,7 +417,7 @@ public class Artillery50Caliber : ProjectileBehavior
 			}
 			else
 			{
-				ImpactParticlePooler.CreateParticle(BulletParticleType.dirt, hit.point, q2);
+				ImpactParticlePooler.CreateParticle(BulletParticleType.Dirt, hit.point, q2);
 			}
 		}
 	}

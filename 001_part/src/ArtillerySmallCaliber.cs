@@ -152,7 +152,7 @@ public class ArtillerySmallCaliber : ProjectileBehavior
 		stopParticles();
 	}
 	
-	override public void stopParticles()
+	new public void stopParticles()
 	{
 		gameObject.SetActive(false);
 	}

@@ -141,7 +141,7 @@ public class ArtillerySniper : ProjectileBehavior
 		stopParticles();
 	}
 	
-	override public void stopParticles()
+	new public void stopParticles()
 	{
 		gameObject.SetActive(false);
 	}

@@ -118,7 +118,7 @@ public class ArtilleryTankShellsUnguided : ProjectileBehavior
     return;
   }
   
-  public override void stopParticles()
+  public new void stopParticles()
   {
     enabled = false;
     if (tracer)

@@ -224,13 +224,13 @@ public class CharacterControllerScript : IRecyclable
 		theAnimationController = (CharacterAnimationScript)((Component)this).GetComponent(typeof(CharacterAnimationScript));
 	}
 
-	public virtual IEnumerator Init()
+	public override IEnumerator Init()
 	{
 		InitImmediate();
 		return UnityRuntimeServices.EmptyEnumerator;
 	}
 
-	public virtual void InitImmediate()
+	public override void InitImmediate()
 	{
 		myTransform = ((Component)this).transform;
 		theGameObject = ((Component)this).gameObject;
@@ -269,7 +269,7 @@ public class CharacterControllerScript : IRecyclable
 		CaptureTransformState();
 	}
 
-	public virtual void OnSpawn()
+	public override void OnSpawn()
 	{
 		lastPosition = Vector3.zero;
 		wasFiring = false;
@@ -319,7 +319,7 @@ public class CharacterControllerScript : IRecyclable
 		}
 	}
 
-	public virtual void OnDespawn()
+	public override void OnDespawn()
 	{
 		((Behaviour)this).enabled = false;
 		if (!NetworkFunctions.network.isServer)
@@ -881,7 +881,7 @@ public class CharacterControllerScript : IRecyclable
 				{
 					appearanceController.eyeWear.setDefault();
 				}
-				item = equipedItems[InventoryController.getItemSlot(ItemType.Masks)];
+				item = equipedItems[InventoryController.getItemSlot(ItemType.Mask)];
 				if (item != null && item.gear != null)
 				{
 					loadGear(item.gear, teamID);
@@ -890,7 +890,7 @@ public class CharacterControllerScript : IRecyclable
 				{
 					appearanceController.masks.setDefault();
 				}
-				item = equipedItems[InventoryController.getItemSlot(ItemType.Shirts)];
+				item = equipedItems[InventoryController.getItemSlot(ItemType.Shirt)];
 				if (item != null && item.gear != null)
 				{
 					loadGear(item.gear, teamID);
@@ -899,7 +899,7 @@ public class CharacterControllerScript : IRecyclable
 				{
 					appearanceController.shirts.setDefault();
 				}
-				item = equipedItems[InventoryController.getItemSlot(ItemType.Vests)];
+				item = equipedItems[InventoryController.getItemSlot(ItemType.Vest)];
 				if (item != null && item.gear != null)
 				{
 					loadGear(item.gear, teamID);
@@ -935,7 +935,7 @@ public class CharacterControllerScript : IRecyclable
 				{
 					appearanceController.legs.setDefault();
 				}
-				item = equipedItems[InventoryController.getItemSlot(ItemType.Boots)];
+				item = equipedItems[InventoryController.getItemSlot(ItemType.Foot)];
 				if (item != null && item.gear != null)
 				{
 					loadGear(item.gear, teamID);
@@ -972,7 +972,7 @@ public class CharacterControllerScript : IRecyclable
 				{
 					simpleAppearanceController.blueCharacter.disableItems();
 					teamCharacter = simpleAppearanceController.redCharacter;
-					item = equipedItems[InventoryController.getItemSlot(ItemType.TeamIndicatorRed)];
+					item = equipedItems[InventoryController.getItemSlot(ItemType.RedCharacter)];
 					if (item != null && item.gear != null)
 					{
 						itemIndex = item.gear.itemIndex;
@@ -991,7 +991,7 @@ public class CharacterControllerScript : IRecyclable
 				{
 					simpleAppearanceController.redCharacter.disableItems();
 					teamCharacter = simpleAppearanceController.blueCharacter;
-					item = equipedItems[InventoryController.getItemSlot(ItemType.TeamIndicatorBlue)];
+					item = equipedItems[InventoryController.getItemSlot(ItemType.BlueCharacter)];
 					if (item != null && item.gear != null)
 					{
 						itemIndex = item.gear.itemIndex;

@@ -22,7 +22,7 @@ public class CharacterCulling : CullingBehaviour {
 
 	private bool visible;
 
-	public override void Awake() {
+	public virtual void Awake() {
 		if (NetworkFunctions.network.isServer) { return; }
 		// need to rely on awake since awake is called before startups from NetworkSpawnObject()
 		Init();
@@ -63,11 +63,11 @@ public class CharacterCulling : CullingBehaviour {
 		}
 	}
 
-	public override void SetVisible(bool b) {
+	public virtual void SetVisible(bool b) {
 		SetVisible(b, false);
 	}
 
-	public override void SetVisible(bool b, bool force) {
+	public virtual void SetVisible(bool b, bool force) {
 		// Force bypasses a suspended culling state.
 		if (ignoreCulling && !force) { return; }
 		if (b) {
@@ -106,7 +106,7 @@ public class CharacterCulling : CullingBehaviour {
 		}
 	}
 
-	public override void IgnoreCulling(bool b) {
+	public virtual void IgnoreCulling(bool b) {
 		ignoreCulling = b;
 	}
 

@@ -17,6 +17,11 @@ public class ClanController : UnityEngine.MonoBehaviour
 	[System.NonSerialized]
 	public static System.Int32 role;
 	
+	// Values of role: 0 waits for approval, 1 captain, 2 admin, 3 member.
+	public const System.Int32 ROLE_UNAPPROVED = 0;
+	public const System.Int32 ROLE_CAPTAIN = 1;
+	public const System.Int32 ROLE_ADMIN = 2;
+	
 	[System.NonSerialized]
 	public static System.Int32 totalSlots;
 	

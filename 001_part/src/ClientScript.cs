@@ -1731,7 +1731,7 @@ public class ClientScript : MonoBehaviour
         PlayerAchievement playerAchievement = AchievementController.GetPlayerAchievement(achievementID);
         if (RuntimeServices.EqualityOperator((object) playerAchievement, (object) null) || playerAchievement.IsFailed || playerAchievement.IsCompleted || playerAchievement.objectiveProgress[objectiveIndex] >= playerAchievement.achievement.ranks[playerAchievement.achievement.ranks.Length - 1].objectiveValues[objectiveIndex])
             return;
-        if (playerAchievement.achievement.objectives[objectiveIndex].submissionRule == ObjectiveSubmissionRule.VALUE)
+        if (playerAchievement.achievement.objectives[objectiveIndex].submissionRule == ObjectiveSubmissionRule.Session)
         {
             if (progress <= playerAchievement.objectiveProgress[objectiveIndex])
                 return;
@@ -1940,13 +1940,13 @@ public class ClientScript : MonoBehaviour
                 }
                 if (attackerID == victim.id)
                 {
-                    AchievementController.OnPlayerEvent(victim.getPlayerEventInfo(PlayerEventType.SUICIDE, 1, victim));
-                    AchievementController.OnPlayerEvent(victim.getPlayerEventInfo(PlayerEventType.DEATH, 1, victim));
+                    AchievementController.OnPlayerEvent(victim.getPlayerEventInfo(PlayerEventType.Suicide, 1, victim));
+                    AchievementController.OnPlayerEvent(victim.getPlayerEventInfo(PlayerEventType.Death, 1, victim));
                 }
                 else
                 {
-                    AchievementController.OnPlayerEvent(attacker.getPlayerEventInfo(PlayerEventType.KILL, 1, victim));
-                    AchievementController.OnPlayerEvent(victim.getPlayerEventInfo(PlayerEventType.DEATH, 1, attacker));
+                    AchievementController.OnPlayerEvent(attacker.getPlayerEventInfo(PlayerEventType.Kill, 1, victim));
+                    AchievementController.OnPlayerEvent(victim.getPlayerEventInfo(PlayerEventType.Death, 1, attacker));
                 }
                 victim.addDeaths(1);
                 victim.addScore(-gameSession.gameMode.pointsPerDeath);
@@ -2575,7 +2575,7 @@ public class ClientScript : MonoBehaviour
             {
                 for (int index2 = 0; index2 < playerAchievement.achievement.objectives.Count; ++index2)
                 {
-                    if (playerAchievement.achievement.objectives[index2].submissionRule == ObjectiveSubmissionRule.VALUE && playerAchievement.objectiveProgress[index2] < playerAchievement.achievement.ranks[playerAchievement.achievement.ranks.Length - 1].objectiveValues[index2] && !playerAchievement.achievement.Verify(playerAchievement.objectiveProgress, -1))
+                    if (playerAchievement.achievement.objectives[index2].submissionRule == ObjectiveSubmissionRule.Session && playerAchievement.objectiveProgress[index2] < playerAchievement.achievement.ranks[playerAchievement.achievement.ranks.Length - 1].objectiveValues[index2] && !playerAchievement.achievement.Verify(playerAchievement.objectiveProgress, -1))
                         playerAchievement.objectiveProgress[index2] = 0;
                 }
             }
@@ -3050,9 +3050,9 @@ public class ClientScript : MonoBehaviour
     public static void updateAchievement(BinaryStream b)
     {
         bool earned = false;
-        PlayerAchievement playerAchievement = AchievementController.UpdateAchievement(b, ref earned);
+        PlayerAchievement playerAchievement = AchievementController.UpdateAchievement(b, out earned);
         AchievementViewController.OnAchievementChanged(playerAchievement, earned);
-        if (playerAchievement.achievement.type == AchievementType.MISSION)
+        if (playerAchievement.achievement.type == AchievementType.Mission)
         {
             if (playerAchievement.IsCompleted)
                 GlobalAudio.play(17, teamID, 0.5f);
@@ -3062,11 +3062,11 @@ public class ClientScript : MonoBehaviour
         if (!playerAchievement.IsCompleted)
             return;
         string msg = (string)null;
-        if (playerAchievement.achievement.type == AchievementType.KILL_STREAK)
+        if (playerAchievement.achievement.type == AchievementType.General)
             msg = Language.getText("Achievements", "^0 earned achievement:") + " " + playerAchievement.achievement.achievementName;
-        else if (playerAchievement.achievement.type == AchievementType.MISSION)
+        else if (playerAchievement.achievement.type == AchievementType.Mission)
             msg = Language.getText("Achievements", "^0 completed mission:") + " " + playerAchievement.achievement.achievementName;
-        else if (playerAchievement.achievement.type == AchievementType.ACHIEVEMENT_AWARD)
+        else if (playerAchievement.achievement.type == AchievementType.Medal)
             msg = Language.getText("Achievements", "^0 earned award:") + " " + playerAchievement.achievement.achievementName;
         ClanController.sendAchievementChatToMembers(msg.Replace("^0", nickName));
         if (!NetworkFunctions.network.isClient)
@@ -3592,7 +3592,7 @@ public class ClientScript : MonoBehaviour
                 for (int index2 = 0; index2 < objectiveCount; ++index2)
                 {
                     AchievementObjective achievementObjective = playerAchievement.achievement.objectives[index2];
-                    if (achievementObjective != null && (playerAchievement.achievement.type == AchievementType.MISSION || achievementObjective.owner == ObjectiveControl.LOCAL) && (playerAchievement.achievement.lifetime == AchievementLifetime.MATCH && !playerAchievement.achievement.Verify(playerAchievement.objectiveProgress, -1)))
+                    if (achievementObjective != null && (playerAchievement.achievement.type == AchievementType.Mission || achievementObjective.owner == ObjectiveControl.Client) && (playerAchievement.achievement.lifetime == AchievementLifetime.Match && !playerAchievement.achievement.Verify(playerAchievement.objectiveProgress, -1)))
                     {
                         playerAchievement.objectiveProgress[index2] = 0;
                         changed = true;

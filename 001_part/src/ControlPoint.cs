@@ -102,7 +102,7 @@ public class ControlPoint : ObjectiveObject
 	/// trigger is turned off and back on with two frames between steps. This makes the physics
 	/// engine report a fresh overlap instead of relying on a stale one.
 	/// </summary>
-	public override System.Collections.IEnumerator evaluate(
+	public virtual System.Collections.IEnumerator evaluate(
 		PlayerController p)
 	{
 		if (p == player)
@@ -211,7 +211,7 @@ public class ControlPoint : ObjectiveObject
 	/// Picks the first collider that is non-null, enabled and a trigger, and records its size as
 	/// the baseline. If none qualifies, trigger stays null.
 	/// </summary>
-	public override void findTrigger()
+	public virtual void findTrigger()
 	{
 		UnityEngine.Collider c = null;
 		if (colliders != null && colliders.Length > 0)
@@ -230,7 +230,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void networkUpdate()
+	public virtual void networkUpdate()
 	{
 		if (NetworkFunctions.network.isServer)
 		{
@@ -332,7 +332,7 @@ public class ControlPoint : ObjectiveObject
 	/// red progress 4, and point E (red = 5) needs 0, so the two teams unlock the points from
 	/// opposite ends.
 	/// </summary>
-	public override void serverPushControl(int blue, int red)
+	public virtual void serverPushControl(int blue, int red)
 	{
 		if (getRegistrationCount(0) > getRegistrationCount(1))
 		{
@@ -374,7 +374,7 @@ public class ControlPoint : ObjectiveObject
 	/// Clients repeat the server's once-per-second increments locally so the display moves between
 	/// the 2.5-second syncs. The synced values overwrite these local values when they arrive.
 	/// </summary>
-	public override void clientUpdate()
+	public virtual void clientUpdate()
 	{
 		if (getRegistrationCount(0) > 0 || getRegistrationCount(1) > 0)
 		{
@@ -491,7 +491,7 @@ public class ControlPoint : ObjectiveObject
 	/// <summary>
 	/// Uses the same thresholds as serverPushControl, plus the indicator colouring.
 	/// </summary>
-	public override void clientPushControl(int blue, int red)
+	public virtual void clientPushControl(int blue, int red)
 	{
 		if (getRegistrationCount(0) > getRegistrationCount(1))
 		{
@@ -701,7 +701,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void OnStateChanged()
+	public virtual void OnStateChanged()
 	{
 		getControllingTeam();
 		LogMgr.Log("State Changed: " + state);
@@ -965,7 +965,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void OnPlayerRegistered(
+	public virtual void OnPlayerRegistered(
 		int playerID)
 	{
 		LogMgr.Log(string.Concat(new object[]
@@ -1047,7 +1047,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void OnPlayerUnregistered(
+	public virtual void OnPlayerUnregistered(
 		int playerID)
 	{
 		LogMgr.Log(string.Concat(new object[]
@@ -1092,7 +1092,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void OnObjectiveActivated()
+	public virtual void OnObjectiveActivated()
 	{
 		if (NetworkFunctions.network.isServer)
 		{
@@ -1111,7 +1111,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void OnObjectiveCancelled()
+	public virtual void OnObjectiveCancelled()
 	{
 	}
 
@@ -1119,7 +1119,7 @@ public class ControlPoint : ObjectiveObject
 	/// Resets occupancy, both counts, both progress values, the state and the visuals to neutral,
 	/// so the point can be captured again from zero.
 	/// </summary>
-	public override void OnObjectiveCompleted()
+	public virtual void OnObjectiveCompleted()
 	{
 		LogMgr.Log(string.Concat("Control point Completed", id));
 		HUDController.HideProgress();
@@ -1153,12 +1153,12 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void OnObjectiveRestarted()
+	public virtual void OnObjectiveRestarted()
 	{
 		LogMgr.Log("Control point reset. State is: " + state);
 	}
 
-	public override void OnTriggerEnter(
+	public virtual void OnTriggerEnter(
 		UnityEngine.Collider other)
 	{
 		// Other trigger colliders and the named hit-box colliders are ignored. This keeps one
@@ -1231,7 +1231,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void OnTriggerExit(
+	public virtual void OnTriggerExit(
 		UnityEngine.Collider other)
 	{
 		if (other.isTrigger || other.name == "Chest_Collision_10" || other.name == "Head_Collision_9")
@@ -1277,7 +1277,7 @@ public class ControlPoint : ObjectiveObject
 	/// Clients switch the HUD to the neutral texture at once, wait t seconds and then show the bar
 	/// full. The server writes full progress into the controller's value slot instead.
 	/// </summary>
-	public override IEnumerator closeControlPoint(int t)
+	public virtual IEnumerator closeControlPoint(int t)
 	{
         if (getControllingTeam() == ControllingTeam.Team1)
         {
@@ -1341,7 +1341,7 @@ public class ControlPoint : ObjectiveObject
 							}));
     }
 
-	public override void openControlPoint()
+	public virtual void openControlPoint()
 	{
 		m_collider.enabled = true;
 		int childCount = transform.childCount;
@@ -1364,7 +1364,7 @@ public class ControlPoint : ObjectiveObject
 							}));
 	}
 
-	public override void playerDied(
+	public virtual void playerDied(
 		PlayerController player)
 	{
 		if (player == null)
@@ -1379,7 +1379,7 @@ public class ControlPoint : ObjectiveObject
 		playerExit(player);
 	}
 
-	public override void playerExit(
+	public virtual void playerExit(
 		PlayerController player)
 	{
 		if (player == null)
@@ -1401,7 +1401,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void playerExit()
+	public virtual void playerExit()
 	{
 		thePlayer = null;
 		player = null;
@@ -1413,7 +1413,7 @@ public class ControlPoint : ObjectiveObject
         }
 	}
 
-	public override void reset()
+	public virtual void reset()
 	{
 		activated = false;
 		if (NetworkFunctions.network.isServer)
@@ -1427,7 +1427,7 @@ public class ControlPoint : ObjectiveObject
 		LogMgr.Log("Control point reset. State is: " + state);
 	}
 
-	public override void syncProgress()
+	public virtual void syncProgress()
 	{
         if (NetworkFunctions.network.isServer)
         {
@@ -1442,7 +1442,7 @@ public class ControlPoint : ObjectiveObject
         }
     }
 
-	public override void addPerSecond(int index)
+	public virtual void addPerSecond(int index)
 	{
 		// tick is shared by addPerSecond and subtractPerSecond. Across both of them, progress
 		// changes by at most one step per second, which is the capture rate.
@@ -1462,7 +1462,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override void subtractPerSecond(int index)
+	public virtual void subtractPerSecond(int index)
 	{
 		if (tick < UnityEngine.Time.time)
 		{
@@ -1480,7 +1480,7 @@ public class ControlPoint : ObjectiveObject
 		}
 	}
 
-	public override ControllingTeam getControllingTeam()
+	public virtual ControllingTeam getControllingTeam()
 	{
 		// For any state other than Neutral, Team1 or Team2, this returns the enum default and
 		// leaves controllingTeam unchanged.

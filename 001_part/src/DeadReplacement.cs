@@ -31,7 +31,7 @@ public class DeadReplacement : IRecyclable {
 		StartCoroutine(autoDestruct());
 	}
 	
-	public override IEnumerator autoDestruct () {
+	public virtual IEnumerator autoDestruct () {
 		
 		// Listed while pending, so removeAllDestroyed can despawn bodies whose timer has not run
 		// out.

@@ -70,7 +70,7 @@ public class DeployableObject : SpawnableObject
 	/// An object that arrives already deployed gets its colliders back here, since deploy is not
 	/// run for it.
 	/// </summary>
-	public override void OnNetworkAwake( bool deployed )
+	public virtual void OnNetworkAwake( bool deployed )
 	{
 		if( !deployed && m_colliders != null )
 		{
@@ -84,7 +84,7 @@ public class DeployableObject : SpawnableObject
 		}
 	} 
 
-	public override void init( UnityEngine.Vector3 position, UnityEngine.Quaternion rotation )
+	public virtual void init( UnityEngine.Vector3 position, UnityEngine.Quaternion rotation )
 	{
 		targetPosition = position;
 		targetRotation = rotation;
@@ -95,7 +95,7 @@ public class DeployableObject : SpawnableObject
 	/// Restores the saved collider states, fires OnDeploy and plays the deploy sound at the owner's
 	/// character.
 	/// </summary>
-	public override void deploy()
+	public virtual void deploy()
 	{
 		// Assumes ownerID is a key in ClientScript.players; the player is read even when no sound
 		// is played.
@@ -137,7 +137,7 @@ public class DeployableObject : SpawnableObject
 			setFPSmode( false );
 	}
 	
-	public override void setFPSmode( bool FPSmode )
+	public virtual void setFPSmode( bool FPSmode )
 	{
 		Renderer[] renderers = GetComponentsInChildren<Renderer>( true );
 		
@@ -158,7 +158,7 @@ public class DeployableObject : SpawnableObject
 			RCUtils.setLayerRecursivelyNotRaycast( transform, defaultLayer );
 	}
 	
-	public override void OnDeploy()
+	public virtual void OnDeploy()
 	{
 	}
 }

@@ -33,6 +33,13 @@ public class Dropdown : GUIControl
 	public float hoverTime = 0.3f;
 
 	/// <summary>
+	/// Height of the gap above the box that still counts as over the dropdown, so the mouse can
+	/// travel from the control that popped the list out (an inventory tab) down to it.
+	/// </summary>
+	[System.NonSerialized]
+	public float hoverHeight;
+
+	/// <summary>
 	/// Seconds the list takes to unroll or roll up.
 	/// </summary>
 	public float openTime = 0.15f;
@@ -189,7 +196,8 @@ public class Dropdown : GUIControl
 
 		bool showList = open && listCount > 0 && percent > 0;
 
-		containsMouse = ContainsMouse() || (showList && ContainsMouse(listRect));
+		Rect hoverGap = new Rect(alignedPos.x, alignedPos.y - hoverHeight, alignedPos.width, hoverHeight);
+		containsMouse = ContainsMouse() || (showList && ContainsMouse(listRect)) || (hoverHeight > 0 && ContainsMouse(hoverGap));
 
 		// A press anywhere else rolls the list up.
 		if(open && !closing && Event.current.type == EventType.MouseDown && !containsMouse)

@@ -69,16 +69,16 @@ public class EvaIntegration : MonoBehaviour
 			user = prof[0];
 			StartCoroutine(LoadAvatar(prof[0].PicBig, user));
 			StartCoroutine(IntegationProxy.Adapter.GetFirends(OnGetFriends));
-			// vk, odn and mailru map to portal ids 0, 1 and 2. Any other network gets no login.
-			if (IntegationProxy.SocialNetwork == SocialNetworkType.vk)
+			// VK, OK and My World map to portal ids 0, 1 and 2. Any other network gets no login.
+			if (IntegationProxy.SocialNetwork == SocialNetworkType.VKONTAKTE)
 			{
 				DoEVALogin(0);
 			}
-			else if (IntegationProxy.SocialNetwork == SocialNetworkType.odn)
+			else if (IntegationProxy.SocialNetwork == SocialNetworkType.ODNOKLASSNIKI)
 			{
 				DoEVALogin(1);
 			}
-			else if (IntegationProxy.SocialNetwork == SocialNetworkType.mailru)
+			else if (IntegationProxy.SocialNetwork == SocialNetworkType.MY_WORLD)
 			{
 				DoEVALogin(2);
 			}

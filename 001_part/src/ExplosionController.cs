@@ -22,7 +22,7 @@ public partial class ExplosionController : IRecyclable
     /// Prepares a pooled explosion. It stops audio and particles and removes any
     /// TimedObjectDestructor so that pooling, not a timer, controls its lifetime.
     /// </summary>
-    public virtual IEnumerator Init()
+    public override IEnumerator Init()
     {
         if ((decal != null))
         {
@@ -63,7 +63,7 @@ public partial class ExplosionController : IRecyclable
         this.StartCoroutine(Init());
     }
 
-    public virtual void OnSpawn()
+    public override void OnSpawn()
     {
         gameObject.SetActive(true);
         isReady = true;
@@ -134,7 +134,7 @@ public partial class ExplosionController : IRecyclable
         yield break;
     }
 
-    public override void updateTransparency(float f)
+    public virtual void updateTransparency(float f)
     {
         decal.position = lastPosition;
         // Moves the decal 0.12 units back along its local z for each second of fade.

@@ -387,7 +387,7 @@ public class FirstPersonScript : MonoBehaviour
                     if (player.teamID == 1)
                         inventoryItem = player.equipedItems[InventoryController.getItemSlot(ItemType.Torso2)];
                     else
-                        inventoryItem = player.equipedItems[InventoryController.getItemSlot(ItemType.Torso)];
+                        inventoryItem = player.equipedItems[InventoryController.getItemSlot(ItemType.Shirt)];
                     for (int i = 0; i < armList.Length; i++) armList[i].SetActive(false);
                     GameObject armObject = null;
                     if (inventoryItem!=null && inventoryItem.gear!=null)

@@ -592,6 +592,8 @@ public class GameControllerScript  : MonoBehaviour
         ClientScript.teamCounter = new int[c];
     }
 
+    public static string getDateTime() => System.DateTime.Now.ToString();
+
     public static void printChat(string msg)
     {
         NetworkChatScript.theInstance.printChat(msg, string.Empty);

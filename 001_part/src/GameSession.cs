@@ -1247,7 +1247,7 @@ public class GameSession : MonoBehaviour
 				var objectiveCount = playerAchievement.achievement.objectives.Count;
 				for (var j = 0; j<objectiveCount; j++ ) {
 					theObjective = playerAchievement.achievement.objectives[j];
-					if ( theObjective.submissionRule == ObjectiveSubmissionRule.GameEnd ) { 
+					if ( theObjective.submissionRule == ObjectiveSubmissionRule.Session ) { 
 						AchievementController.OnSubmitAchievement(p.serverID, playerAchievement, j, false);
 					}
 				}

@@ -221,14 +221,14 @@ public class Grenades : MonoBehaviour
 		// effect.
 		if(QualitySettings.GetQualityLevel() != 0 )
 		{
-			if(impactType == ExplosiveParticleType.none || overrideParticles)
+			if(impactType == ExplosiveParticleType.None || overrideParticles)
 				ImpactParticlePooler.CreateCustomParticle(explosionPrefabHigh, transform.position, Quaternion.identity);
 			else
 				ImpactParticlePooler.CreateExplosionParticle(impactType, true, transform.position, Quaternion.identity);	
 		}
 		else
 		{
-			if(impactType == ExplosiveParticleType.none|| overrideParticles)
+			if(impactType == ExplosiveParticleType.None|| overrideParticles)
 				ImpactParticlePooler.CreateCustomParticle(explosionPrefab, transform.position, Quaternion.identity);
 			else
 				ImpactParticlePooler.CreateExplosionParticle(impactType, false, transform.position, Quaternion.identity);	

@@ -44,7 +44,7 @@ public class HelpdeskController : MonoBehaviour {
 		NavMenuViewController.HideHelpdesk();
 	}
 	public virtual void OnSend(int option, string gamerID, string loginID, string userEmail, string emailMessage) {
-		StartCoroutine(MSConnectionClientSide.theInstance.sendMessagetoSupport(option, gamerID, loginID, userEmail, emailMessage, OnSendComplete));
+		StartCoroutine(MSConnectionClientSide.theInstance.sendMessagetoSupport(option, gamerID, loginID, userEmail, emailMessage, new WindowManager.Callable(new Action<string>(OnSendComplete))));
 	}
 	public virtual void OnSendComplete(string errorMsg) {
 		// An empty error string is the only success signal; any other text is shown to the player.

@@ -813,7 +813,7 @@ public class HomePageGUI : INavigable
         if(news)
             news.Init();
         
-        controller.init(OnReady, OnLogin);
+        controller.init(new WindowManager.Callable(OnReady), new WindowManager.Callable(OnLogin));
         isInit = true;
         showGUI = false;
         didLevelUp = false;
@@ -1151,11 +1151,11 @@ public class HomePageGUI : INavigable
         {
             if (FeatureManager.emailAsLogin)
             {
-                controller.Create(loginEmailField.text, pwField.text, dNameField.text, veriCodeField.text, OnCreate);
+                controller.Create(loginEmailField.text, pwField.text, dNameField.text, veriCodeField.text, new WindowManager.Callable(OnCreate));
             }
             else
             {
-                controller.Create(idField.text, pwField.text, dNameField.text, emailField.text, OnCreate);
+                controller.Create(idField.text, pwField.text, dNameField.text, emailField.text, new WindowManager.Callable(OnCreate));
             }
             connectionStatus = ConnectionStatus.Creating;
             creating.activeSelf = true;
@@ -1569,14 +1569,14 @@ public class HomePageGUI : INavigable
             else
             {
                 if(checkItem.itemID == -1)
-                    invCtrl.LoadPackagePreview(checkItem.objectName, ItemCategory.Package);
+                    invCtrl.LoadPackagePreview(checkItem.objectName, ItemCategory.Bundles);
                 else
                     invCtrl.LoadItemPreview(checkItem.itemID);
             }
             InventoryItem item = null;
             if(checkItem.itemID == -1)
             {
-                item = invCtrl.GetPackage(checkItem.objectName, ItemCategory.Package);
+                item = invCtrl.GetPackage(checkItem.objectName, ItemCategory.Bundles);
                 if(item != null)
                 {
                     featuredItems.rarities[i] = item.rarity;

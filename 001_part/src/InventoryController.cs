@@ -302,7 +302,7 @@ public class InventoryController : MonoBehaviour
                 break;
             }
         
-        if(item.itemType == ItemType.PRIMARY_WEAPON || item.itemType == ItemType.SECONDARY_WEAPON)
+        if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
         {
             foreach(ItemScript placeHolder in testObjects)
                 if(item.objectName == placeHolder.objectName) return;
@@ -349,7 +349,7 @@ public class InventoryController : MonoBehaviour
         int weaponSlot;
         
         if(allPlayers != null)
-            if(item.isGear() || item.itemType == ItemType.PRIMARY_WEAPON || item.itemType == ItemType.SECONDARY_WEAPON)
+            if(item.isGear() || item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
             {
                 weaponSlot = 0;
                 foreach(Player player in allPlayers)
@@ -374,7 +374,7 @@ public class InventoryController : MonoBehaviour
             if(equipedItems[i] != null)
             {
                 equipedItems[i] = itemList[equipedItems[i].id];
-                if(equipedItems[i].isGear() || equipedItems[i].itemType == ItemType.PRIMARY_WEAPON || equipedItems[i].itemType == ItemType.SECONDARY_WEAPON)
+                if(equipedItems[i].isGear() || equipedItems[i].itemType == ItemType.PrimaryWeapon || equipedItems[i].itemType == ItemType.SecondaryItem)
                     if(!equipedItems[i].downloadItemCompleted) return;
             }
 
@@ -383,7 +383,7 @@ public class InventoryController : MonoBehaviour
         foreach(InventoryItem item in equipedItems)
             if(item != null) if(item.isGear())
                 p.networkPlayerController.networkCharacter.theCharacterController.loadGear(item.gear, p.teamID);
-            else if(item.itemType == ItemType.PRIMARY_WEAPON || item.itemType == ItemType.SECONDARY_WEAPON)
+            else if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
             {
                 weaponSlot = 0;
                 while(weaponSlot < 3)
@@ -595,7 +595,7 @@ public class InventoryController : MonoBehaviour
         for(int i = 0; i < equipedItems.Length; i++)
         {
             invItem = equipedItems[i];
-            if(invItem != null && getSlotType(i) != ItemType.OPERABLE && getSlotType(i) != ItemType.HAT)
+            if(invItem != null && getSlotType(i) != ItemType.Operable && getSlotType(i) != ItemType.Hat)
                 armor += itemList[invItem.id].add_armor;
         }
         return 1 + (armor/100f);
@@ -603,12 +603,12 @@ public class InventoryController : MonoBehaviour
 
     public static int getItemSlot(ItemType type)
     {
-        return type == ItemType.PRIMARY_WEAPON ? 0 : (type == ItemType.SECONDARY_WEAPON ? 1 : (type == ItemType.GRENADE ? 3 : (type == ItemType.HAT ? 7 : (type == ItemType.BOOTS ? 8 : (type == ItemType.CONSUMABLE ? 9 : (type == ItemType.THROWABLE ? 10 : (type == ItemType.OPERABLE ? 11 : (type == ItemType.TANK_RESKIN ? 12 : (type == ItemType.GENERAL_SKIN ? 13 : (type == ItemType.WEAR ? 14 : (type == ItemType.HELMET ? 15 : (type == ItemType.PATCH ? 16 : (type == ItemType.ARMOR ? 17 : (type == ItemType.MELEE ? 18 : (type == ItemType.ACCESSORIES ? 19 : (type == ItemType.STICKER ? 26 : (type == ItemType.HELI_SKIN ? 26 : (type == ItemType.JET_SKIN ? 26 : (type == ItemType.TRUCK_SKIN ? 26 : (type == ItemType.BOAT_SKIN ? 26 : (type == ItemType.WEAPON_SKIN ? 26 : (type == ItemType.EMBLEM ? 26 : (type == ItemType.BADGE ? 26 : (type == ItemType.BANNER ? 26 : (type == ItemType.BACKPACK ? 37 : (type == ItemType.MIXED ? 38 : -1))))))))))))))))))))))))));
+        return type == ItemType.PrimaryWeapon ? 0 : (type == ItemType.SecondaryItem ? 1 : (type == ItemType.Grenade ? 3 : (type == ItemType.Hat ? 7 : (type == ItemType.Foot ? 8 : (type == ItemType.Consumable ? 9 : (type == ItemType.Throwable ? 10 : (type == ItemType.Operable ? 11 : (type == ItemType.TankReskin ? 12 : (type == ItemType.Skin ? 13 : (type == ItemType.Wear ? 14 : (type == ItemType.HeadGear ? 15 : (type == ItemType.Patch ? 16 : (type == ItemType.Vest ? 17 : (type == ItemType.Melee ? 18 : (type == ItemType.AddOn ? 19 : (type == ItemType.Sticker ? 26 : (type == ItemType.HeliSkin ? 26 : (type == ItemType.JetSkin ? 26 : (type == ItemType.TruckSkin ? 26 : (type == ItemType.BoatSkin ? 26 : (type == ItemType.WeaponSkin ? 26 : (type == ItemType.Emblem ? 26 : (type == ItemType.Badge ? 26 : (type == ItemType.Banner ? 26 : (type == ItemType.BackPack ? 37 : (type == ItemType.Mixed ? 38 : -1))))))))))))))))))))))))));
     }
     
     public static ItemType getSlotType(int slot)
     {
-        return slot == 0 ? ItemType.PRIMARY_WEAPON : (slot == 1 ? ItemType.SECONDARY_WEAPON : (slot == 2 ? ItemType.SECONDARY_WEAPON : (slot == 3 ? ItemType.GRENADE : (slot == 4 ? ItemType.GRENADE : (slot == 5 ? ItemType.GRENADE : (slot == 6 ? ItemType.GRENADE : (slot == 7 ? ItemType.HAT : (slot == 8 ? ItemType.BOOTS : (slot == 9 ? ItemType.CONSUMABLE : (slot == 10 ? ItemType.THROWABLE : (slot == 11 ? ItemType.OPERABLE : (slot == 12 ? ItemType.TANK_RESKIN : (slot == 13 ? ItemType.GENERAL_SKIN : (slot == 14 ? ItemType.WEAR : (slot == 15 ? ItemType.HELMET : (slot == 16 ? ItemType.PATCH : (slot == 17 ? ItemType.ARMOR : (slot == 18 ? ItemType.MELEE : (slot == 19 ? ItemType.ACCESSORIES : (slot == 20 ? ItemType.ACCESSORIES : (slot == 21 ? ItemType.ACCESSORIES : (slot == 22 ? ItemType.ACCESSORIES : (slot == 23 ? ItemType.ACCESSORIES : (slot == 24 ? ItemType.ACCESSORIES : (slot == 25 ? ItemType.ACCESSORIES : ((slot >= 26 && slot <= 36) ? ItemType.STICKER : (slot == 37 ? ItemType.BACKPACK : (slot == 38 ? ItemType.MIXED : ItemType.ALL))))))))))))))))))))))))))));
+        return slot == 0 ? ItemType.PrimaryWeapon : (slot == 1 ? ItemType.SecondaryItem : (slot == 2 ? ItemType.SecondaryItem : (slot == 3 ? ItemType.Grenade : (slot == 4 ? ItemType.Grenade : (slot == 5 ? ItemType.Grenade : (slot == 6 ? ItemType.Grenade : (slot == 7 ? ItemType.Hat : (slot == 8 ? ItemType.Foot : (slot == 9 ? ItemType.Consumable : (slot == 10 ? ItemType.Throwable : (slot == 11 ? ItemType.Operable : (slot == 12 ? ItemType.TankReskin : (slot == 13 ? ItemType.Skin : (slot == 14 ? ItemType.Wear : (slot == 15 ? ItemType.HeadGear : (slot == 16 ? ItemType.Patch : (slot == 17 ? ItemType.Vest : (slot == 18 ? ItemType.Melee : (slot == 19 ? ItemType.AddOn : (slot == 20 ? ItemType.AddOn : (slot == 21 ? ItemType.AddOn : (slot == 22 ? ItemType.AddOn : (slot == 23 ? ItemType.AddOn : (slot == 24 ? ItemType.AddOn : (slot == 25 ? ItemType.AddOn : ((slot >= 26 && slot <= 36) ? ItemType.Sticker : (slot == 37 ? ItemType.BackPack : (slot == 38 ? ItemType.Mixed : ItemType.Undefined))))))))))))))))))))))))))));
     }
 
     public static int getItemCount(int id)
@@ -1053,7 +1053,7 @@ public class InventoryController : MonoBehaviour
                     }
                 }
                         
-            if(item.itemType == ItemType.PRIMARY_WEAPON || item.itemType == ItemType.SECONDARY_WEAPON)
+            if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
                 foreach(ItemScript placeHolder__ in placeHolderWeapons)
                 {
                     placeHolder = placeHolder__ as ItemScript;
@@ -1070,7 +1070,7 @@ public class InventoryController : MonoBehaviour
                     }
                 }
                 
-            if(item.itemType == ItemType.PRIMARY_WEAPON || item.itemType == ItemType.SECONDARY_WEAPON)
+            if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
                 foreach(ItemScript placeHolder__ in testObjects)
                 {
                     placeHolder = placeHolder__ as ItemScript;
@@ -1082,7 +1082,7 @@ public class InventoryController : MonoBehaviour
                     }
                 }
             
-            if(item.itemType == ItemType.COMMANDER_SPAWNABLE || item.isOperable() || item.itemType == ItemType.ACCESSORIES)
+            if(item.itemType == ItemType.Spawnable || item.isOperable() || item.itemType == ItemType.AddOn)
                 foreach(ItemScript placeHolder__ in testObjects)
                 {
                     placeHolder = placeHolder__ as ItemScript;
@@ -1100,7 +1100,7 @@ public class InventoryController : MonoBehaviour
             {
                 StartCoroutine(downloadGear(item.id, item.gear, item.version));
             }
-            else if(item.itemType == ItemType.COMMANDER_SPAWNABLE || item.isOperable() || item.itemType == ItemType.ACCESSORIES || item.itemType == ItemType.GRENADE || item.itemType == ItemType.CLASS)
+            else if(item.itemType == ItemType.Spawnable || item.isOperable() || item.itemType == ItemType.AddOn || item.itemType == ItemType.Grenade || item.itemType == ItemType.Class)
             {
                 if(path == string.Empty) path = item.objectName + ".spn";
                 if(theInstance.allowLowSpawnables && (GameSettingsController.qualitySetting == GameSettingsController.QualitySetting.POOR || Application.platform == RuntimePlatform.WebGLPlayer))
@@ -1245,13 +1245,13 @@ public class InventoryController : MonoBehaviour
                 invItem = new InventoryItem(b);
                 count = invItem.count;
 
-                if(invItem.itemType != ItemType.PROMOTION)
+                if(invItem.itemType != ItemType.Promotion)
                     invItem = theInstance.checkMasterList(invItem);
 
                 invItem.count = count;
                 expire = b.ReadFloat();
 
-                if(invItem.itemType == ItemType.PROMOTION)
+                if(invItem.itemType == ItemType.Promotion)
                 {
                     invItem.bundle = b.ReadBoolean();
                     invItem.contentType = (ItemType)b.ReadByte();
@@ -1271,7 +1271,7 @@ public class InventoryController : MonoBehaviour
                         for(int j = 0; j < debug__; j++)
                         {
                             removeItem = storeBags[bag].items[j];
-                            if(removeItem != null && invItem.id == removeItem.id && expire == -1 && removeItem.itemType != ItemType.ACCESSORIES && removeItem.itemType != ItemType.CLASS && removeItem.itemType != ItemType.GRENADE && removeItem.itemType != ItemType.PROMOTION)
+                            if(removeItem != null && invItem.id == removeItem.id && expire == -1 && removeItem.itemType != ItemType.AddOn && removeItem.itemType != ItemType.Class && removeItem.itemType != ItemType.Grenade && removeItem.itemType != ItemType.Promotion)
                             {
                                 storeBags[bag].items[j] = null;
                                 requiresReload = true;
@@ -1281,7 +1281,7 @@ public class InventoryController : MonoBehaviour
 
                     if(justUpdated && !invItem.consumable && isValidItemID(invItem.id)) hasItem[invItem.id] = true;
 
-                    if(expire != -1 || invItem.itemType == ItemType.CLASS || invItem.itemType == ItemType.ACCESSORIES || invItem.itemType == ItemType.GRENADE)
+                    if(expire != -1 || invItem.itemType == ItemType.Class || invItem.itemType == ItemType.AddOn || invItem.itemType == ItemType.Grenade)
                     {
                         currentItemData = getEquippedItemData(invItem.id);
                         if(currentItemData != null)
@@ -1538,7 +1538,7 @@ public class InventoryController : MonoBehaviour
     
     public InventoryItem checkMasterList(InventoryItem item)
     {
-        if(item.itemType == ItemType.PROMOTION || item.id < 0 || item.id >= masterItemList.Length)
+        if(item.itemType == ItemType.Promotion || item.id < 0 || item.id >= masterItemList.Length)
         {
             if(!item.image) item.image = genericItem.image;
             return item;
@@ -1548,13 +1548,13 @@ public class InventoryController : MonoBehaviour
         itemList[item.id] = master.getInventoryItem();
        
         if(!NetworkFunctions.network.isServer && 
-           (item.itemType == ItemType.PRIMARY_WEAPON || item.itemType == ItemType.SECONDARY_WEAPON || item.receivedInfo) && 
+           (item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem || item.receivedInfo) && 
            (item.version != -1 && item.downloadItemRequested))
             downloadItem(item);
 
         if(item.receivedInfo && !item.downloadImageStarted)
         {
-            if(item.itemType != ItemType.COMMANDER_SPAWNABLE || item.isOperable())
+            if(item.itemType != ItemType.Spawnable || item.isOperable())
                 InventoryController.downloadThumb(item);
         }
         
@@ -1570,7 +1570,7 @@ public class InventoryController : MonoBehaviour
         else
         {
             theInstance.viewController.OnItemInfoLoaded(invItem); 
-            if((invItem.itemType == ItemType.PRIMARY_WEAPON || invItem.itemType == ItemType.SECONDARY_WEAPON || invItem.receivedInfo) && invItem.version != -1 && invItem.downloadItemRequested) theInstance.downloadItem(invItem);
+            if((invItem.itemType == ItemType.PrimaryWeapon || invItem.itemType == ItemType.SecondaryItem || invItem.receivedInfo) && invItem.version != -1 && invItem.downloadItemRequested) theInstance.downloadItem(invItem);
         }
     }
     

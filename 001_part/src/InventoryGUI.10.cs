@@ -48,7 +48,7 @@ public partial class InventoryGUI : INavigable
 
         // if not in a regular inventory state (weapons/gear/vehicles/items)
         // there is no need to try to add highlights to the tabs
-        if (state != InventoryState.Regular)
+        if (state != InventoryState.Inventory)
         {
             // The mini-tab corner stays on outside the regular state, because the early return
             // comes after it is set.
@@ -97,25 +97,25 @@ public partial class InventoryGUI : INavigable
             type = i.Value.itemType;
 
             // add an arrow to the weapon-type tab and dropdown element if it is a weapon
-            if (type == ItemType.MeleeWeapon || type == ItemType.RangedWeapon)
+            if (type == ItemType.SecondaryItem || type == ItemType.PrimaryWeapon)
             {
                 categories.tabs[weaponsTabIndex].highlight = true;
 
                 // if this tab is currently selected and the dropdown has been added
                 if (currentTabIndex == weaponsTabIndex && currentDropdown.highlight != null && currentDropdown.highlight.Length > 0)
                 {
-                    weaponType = i.Value.weaponType;
+                    weaponType = (ItemWeaponType)i.Value.weaponType;
 
                     // handle weapon types that do not fit in a specific
                     // slot when there are not actually elements of that type
-                    if (weaponType == ItemWeaponType.Ballistic)
+                    if (weaponType == ItemWeaponType.Melee)
                     {
-                        // Ballistic, energy and melee weapons have no slot of their own in the
-                        // weapon dropdown, so they are routed to fixed slots 5, 4 and 0. The
-                        // highlight array must hold at least six entries.
+                        // Melee weapons, SMGs and handguns have no slot of their own in the weapon
+                        // dropdown, so they are routed to the fixed slots 5 and 4. The highlight
+                        // array must hold at least six entries.
                         currentDropdown.highlight[5] = true;
                     }
-                    else if (weaponType == ItemWeaponType.EnergyRifle || weaponType == ItemWeaponType.EnergyPistol)
+                    else if (weaponType == ItemWeaponType.SMG || weaponType == ItemWeaponType.Handgun)
                     {
                         currentDropdown.highlight[4] = true;
                     }
@@ -133,7 +133,7 @@ public partial class InventoryGUI : INavigable
             }
 
             // if new item is equipment
-            else if ((type >= ItemType.Head && type < ItemType.Arms) || (type >= ItemType.Waist && type < ItemType.Utility))
+            else if ((type >= ItemType.Skin && type < ItemType.Consumable) || (type >= ItemType.Mask && type < ItemType.Spawnable))
             {
                 categories.tabs[gearTabIndex].highlight = true;
 
@@ -154,7 +154,7 @@ public partial class InventoryGUI : INavigable
             }
 
             // if the item is a vehicle
-            else if ((int)type >= (int)ItemType.VehicleChassis && (int)type <= (int)ItemType.VehicleHardpoint5)
+            else if ((int)type >= (int)ItemType.Tank && (int)type <= (int)ItemType.Artillery)
             {
                 categories.tabs[vehiclesTabIndex].highlight = true;
 

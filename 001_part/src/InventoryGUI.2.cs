@@ -216,14 +216,14 @@ public partial class InventoryGUI : INavigable
 
         // the custom itemInfo thing exists to lay out all the sub-elements
         itemDetailParent.AddChild(itemInfoCustom);
-        itemInfoCustom.drawCall = DrawItemInfo;
+        itemInfoCustom.drawCall = new WindowManager.Callable((System.Action)DrawItemInfo);
 
-        itemStatsCustom.drawCall = DrawItemStats;
+        itemStatsCustom.drawCall = new WindowManager.Callable((System.Action)DrawItemStats);
 
-        vehicleInfoCustom.drawCall = DrawVehicleInfo;
+        vehicleInfoCustom.drawCall = new WindowManager.Callable((System.Action)DrawVehicleInfo);
 
         itemNameParent.AddChild(itemDetailMapModes);
-        itemDetailMapModes.drawCall = DrawMapModes;
+        itemDetailMapModes.drawCall = new WindowManager.Callable((System.Action)DrawMapModes);
 
         showArmorButton.SetAction(OnShowArmorButton);
         vehicleInfoCustom.AddChild(showArmorButton);
@@ -239,16 +239,16 @@ public partial class InventoryGUI : INavigable
         attachmentParent.AddChild(attachmentTitle);
         attachmentParent.AddChild(attachmentCustom);
 
-        attachmentCustom.drawCall = DrawAttachments;
+        attachmentCustom.drawCall = new WindowManager.Callable((System.Action)DrawAttachments);
 
         vehicleArmorLegend.Init();
 
-        vehicleArmorLegend.drawCall = DrawVehicleLegend;
+        vehicleArmorLegend.drawCall = new WindowManager.Callable((System.Action)DrawVehicleLegend);
 
         // The sort button only gets a draw call when both its position and screen anchor are
         // non-zero, so a button left unplaced in layout never draws.
         if (listSortButton.position != new Rect(0, 0, 0, 0) && listSortButton.screenAnchor != new Rect(0, 0, 0, 0))
-            listSortButton.drawCall = DrawSortButton;
+            listSortButton.drawCall = new WindowManager.Callable((System.Action)DrawSortButton);
 
         area.AddChild(itemNameParent);
 
@@ -302,11 +302,11 @@ public partial class InventoryGUI : INavigable
 
         equippedConsumables.Init();
 
-        equippedWeapons.drawCall = DrawEqWeaponSlots;
+        equippedWeapons.drawCall = new WindowManager.Callable((System.Action)DrawEqWeaponSlots);
 
-        equippedGear.drawCall = DrawEqGearSlots;
+        equippedGear.drawCall = new WindowManager.Callable((System.Action)DrawEqGearSlots);
 
-        equippedConsumables.drawCall = DrawEqConsumableSlots;
+        equippedConsumables.drawCall = new WindowManager.Callable((System.Action)DrawEqConsumableSlots);
 
         equipmentBackground.AddChild(equippedWeapons);
         equipmentBackground.AddChild(equippedGear);
@@ -361,7 +361,7 @@ public partial class InventoryGUI : INavigable
 
         // After a class change the owned view jumps to the weapon type of the item equipped in
         // slot 0.
-        if (setPlayerClass && state == InventoryState.OWNED)
+        if (setPlayerClass && state == InventoryState.Inventory)
         {
             lastCat = CategoryTabs.Weapons;
 
@@ -388,7 +388,7 @@ public partial class InventoryGUI : INavigable
 
         switch (state)
         {
-            case InventoryState.OWNED:
+            case InventoryState.Inventory:
 
                 categories.screenAnchor.width = 0.9f;
 
@@ -422,7 +422,7 @@ public partial class InventoryGUI : INavigable
 
                         // The gear sub-tab is kept only when coming from the owned or shop view;
                         // any other source starts the Gear tab at 0.
-                        if (lastState == InventoryState.OWNED || lastState == InventoryState.SHOP)
+                        if (lastState == InventoryState.Inventory || lastState == InventoryState.Store)
                             SetDropdownSelected(lastGearTab);
                         else
                             SetDropdownSelected(0);
@@ -454,7 +454,7 @@ public partial class InventoryGUI : INavigable
                 
                 break;
 
-            case InventoryState.SHOP:
+            case InventoryState.Store:
 
                 // The shop tab strip is wider than the owned and progression strips, to fit more
                 // headers.
@@ -490,7 +490,7 @@ public partial class InventoryGUI : INavigable
 
                     case CategoryTabs.Gear:
 
-                        if (lastState == InventoryState.OWNED || lastState == InventoryState.SHOP)
+                        if (lastState == InventoryState.Inventory || lastState == InventoryState.Store)
                             SetDropdownSelected(lastGearTab);
                         else
                             SetDropdownSelected(0);
@@ -529,7 +529,7 @@ public partial class InventoryGUI : INavigable
 
                 break;
 
-            case InventoryState.PROGRESSION:
+            case InventoryState.Progression:
 
                 categories.screenAnchor.width = 0.9f;
 
@@ -627,14 +627,14 @@ public partial class InventoryGUI : INavigable
 
         // One flag per header tab: true lets that tab open a type dropdown. The shop lists have
         // five or six entries, matching the longer store header lists.
-        if (state == InventoryState.OWNED)
+        if (state == InventoryState.Inventory)
         {
             if (FeatureManager.simpleCharacters)
                 categories.SetShowDropdowns(new bool[] { true, true, true, true });
             else
                 categories.SetShowDropdowns(new bool[] { true, true, true, true });
         }
-        else if (state == InventoryState.SHOP)
+        else if (state == InventoryState.Store)
         {
             if (FeatureManager.simpleCharacters)
                 categories.SetShowDropdowns(new bool[] { false, true, true, true, true });
@@ -675,13 +675,13 @@ public partial class InventoryGUI : INavigable
 
             case CategoryTabs.Items:
 
-                curWeaponCat = ItemCategory.ALL_ITEMS;
+                curWeaponCat = ItemCategory.Items;
 
                 break;
 
             case CategoryTabs.Bundles:
 
-                curWeaponCat = ItemCategory.PACKAGES;
+                curWeaponCat = ItemCategory.Bundles;
 
                 SetDropdownSelected(0);
 
@@ -700,9 +700,9 @@ public partial class InventoryGUI : INavigable
                 break;
         }
 
-        if (state == InventoryState.SHOP)
+        if (state == InventoryState.Store)
             buyButton.text = Language.getText("Store", "Buy").ToUpper();
-        else if (state == InventoryState.PROGRESSION)
+        else if (state == InventoryState.Progression)
             buyButton.text = Language.getText("Progression", "Unlock").ToUpper();
 
         sellButton.activeSelf = false;
@@ -760,7 +760,7 @@ public partial class InventoryGUI : INavigable
 
         switch (state)
         {
-            case InventoryState.OWNED:
+            case InventoryState.Inventory:
 
                 if (FeatureManager.simpleCharacters)
                 {
@@ -779,7 +779,7 @@ public partial class InventoryGUI : INavigable
 
                 break;
 
-            case InventoryState.SHOP:
+            case InventoryState.Store:
 
                 if (FeatureManager.simpleCharacters)
                 {
@@ -798,7 +798,7 @@ public partial class InventoryGUI : INavigable
 
                 break;
 
-            case InventoryState.PROGRESSION:
+            case InventoryState.Progression:
                 
                 if (!useHighlighted)
                     ret = progressionHeaders[categories.selectedTab];
@@ -835,24 +835,24 @@ public partial class InventoryGUI : INavigable
 
                 switch (type)
                 {
-                    case ItemType.ARMOR:
+                    case ItemType.Vest:
                     case ItemType.AIRCRAFT_ARMOR:
                     case ItemType.GROUND_ARMOR:
-                    case ItemType.SKIN:
+                    case ItemType.Skin:
 
                         lastGearCat = 0;
 
-                        return ItemCategory.ALL_GEAR;
+                        return ItemCategory.UpperBody;
 
                     case ItemType.UNIFORM:
-                    case ItemType.HELMET:
-                    case ItemType.ACCESSORY:
-                    case ItemType.FACE:
-                    case ItemType.BACKPACK:
+                    case ItemType.HeadGear:
+                    case ItemType.Accessory:
+                    case ItemType.Mask:
+                    case ItemType.BackPack:
 
                         lastGearCat = 1;
 
-                        return ItemCategory.ALL_APPAREL;
+                        return ItemCategory.Head;
 
                     case ItemType.MODEL:
                     case ItemType.VOICE:
@@ -860,22 +860,22 @@ public partial class InventoryGUI : INavigable
 
                         lastGearCat = 2;
 
-                        return ItemCategory.ALL_COSMETICS;
+                        return ItemCategory.LowerBody;
                 }
 
-                return ItemCategory.ALL_ITEMS;
+                return ItemCategory.Items;
 
             case CategoryTabs.Items:
 
-                return ItemCategory.ALL_ITEMS;
+                return ItemCategory.Items;
 
             case CategoryTabs.Bundles:
 
-                return ItemCategory.PACKAGES;
+                return ItemCategory.Bundles;
 
             case CategoryTabs.Promotions:
 
-                return ItemCategory.COUPONS;
+                return ItemCategory.Promotions;
 
             case CategoryTabs.Characters:
 
@@ -883,7 +883,7 @@ public partial class InventoryGUI : INavigable
         }
 
         // Headers without a case, such as Arenas, fall back to PACKAGES.
-        return ItemCategory.PACKAGES;
+        return ItemCategory.Bundles;
     }
 
     ItemType GetCurrentFilter(CategoryTabs header, ItemCategory cat)
@@ -894,9 +894,9 @@ public partial class InventoryGUI : INavigable
                 
                 // The arena categories inside Weapons list consumables, not weapons.
                 if (cat == ItemCategory.ARENA_KOTH || cat == ItemCategory.ARENA_BAS)
-                    return ItemType.CONSUMABLE;
+                    return ItemType.Consumable;
                 else
-                    return ItemType.WEAPON;
+                    return ItemType.Weapon;
                 
             case CategoryTabs.Gear:
                 
@@ -915,22 +915,22 @@ public partial class InventoryGUI : INavigable
 
             case CategoryTabs.Bundles:
 
-                return ItemType.NONE;
+                return ItemType.Undefined;
 
             case CategoryTabs.Promotions:
 
-                return ItemType.NONE;
+                return ItemType.Undefined;
 
             case CategoryTabs.Arenas:
 
-                return ItemType.NONE;
+                return ItemType.Undefined;
 
             case CategoryTabs.Characters:
 
                 return characterTypes[currentDropdown.selected];
         }
 
-        return ItemType.NONE;
+        return ItemType.Undefined;
     }
 
     ItemCategory GetCurrentCategory()
@@ -942,7 +942,7 @@ public partial class InventoryGUI : INavigable
     {
         // A type filter is passed only for Gear and Items; every other header lists the whole
         // category.
-        if ((header == CategoryTabs.Gear && filter != ItemType.NONE) || (header == CategoryTabs.Items && filter != ItemType.NONE))
+        if ((header == CategoryTabs.Gear && filter != ItemType.Undefined) || (header == CategoryTabs.Items && filter != ItemType.Undefined))
             return controller.GetItemList(cat, filter, state);
         else
             return controller.GetItemList(cat, state);

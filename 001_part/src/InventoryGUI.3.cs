@@ -67,7 +67,7 @@ public partial class InventoryGUI : INavigable
 				currentCategory = weaponTabs[selected];
 				switch (currentCategory)
 				{
-				case ItemCategory.Special:
+				case ItemCategory.Melee:
 					// The slot mapping is Special to 2, Secondary to 1, and everything else
 					// (primary) to 0.
 					selectedEquipmentSlot = 2;
@@ -98,7 +98,7 @@ public partial class InventoryGUI : INavigable
 				equipmentBackground.activeSelf = true;
 				equippedGear.activeSelf = true;
 				inventoryGUI.SetDropdownSelected(lastGearTab);
-				inventoryGUI.UpdateEquipment(EquipmentType.Gear);
+				inventoryGUI.UpdateEquipment(EquipmentType.Headgear);
 				SetDressingRoomVisible(true);
 				currentCategory = inventoryGUI.GetCurrentCategory();
 				lastGearTab = selected;
@@ -115,12 +115,12 @@ public partial class InventoryGUI : INavigable
 					inventoryGUI.UpdateQuickbar(EquipmentType.Consumables);
 					equippedConsumables.activeSelf = true;
 				}
-				else if (itemTypes[currentDropdown.selected] == ItemType.Addon)
+				else if (itemTypes[currentDropdown.selected] == ItemType.AddOn)
 				{
-					inventoryGUI.UpdateEquipment(EquipmentType.Addons);
+					inventoryGUI.UpdateEquipment(EquipmentType.Boosts);
 				}
 				SetDressingRoomVisible(false);
-				currentCategory = ItemCategory.All;
+				currentCategory = ItemCategory.Items;
 				if (equippedConsumables.activeSelf)
 				{
 					equipButton.text = Language.getText("Character", "Assign").ToUpper();
@@ -128,7 +128,7 @@ public partial class InventoryGUI : INavigable
 					// Setting the time to now forces a quickbar refresh on the next update.
 					nextQuickbarUpdateTime = Time.time;
 				}
-				if (itemTypes[currentDropdown.selected] == ItemType.Addon)
+				if (itemTypes[currentDropdown.selected] == ItemType.AddOn)
 				{
 					nextExpirationUpdateTime = Time.time + 30f;
 				}
@@ -153,7 +153,7 @@ public partial class InventoryGUI : INavigable
 				SetDressingRoomVisible(true);
 				currentCategory = characterTabs[selected];
 				// Any character category other than MaleCharacter maps to index 1.
-				selectedCharacter = ((currentCategory == ItemCategory.MaleCharacter) ? 0 : 1);
+				selectedCharacter = ((currentCategory == ItemCategory.BlueCharacter) ? 0 : 1);
 				lastCharTab = selected;
 				ResetDressingRoom();
 				break;
@@ -190,40 +190,40 @@ public partial class InventoryGUI : INavigable
 				// The gear equipment view is updated twice. The first pass uses the category from
 				// before the dropdown changed, and the second uses the new one, so the final state
 				// matches the new selection.
-				if (currentCategory == ItemCategory.LegGear)
+				if (currentCategory == ItemCategory.LowerBody)
 				{
-					inventoryGUI.UpdateEquipment(EquipmentType.Legs);
+					inventoryGUI.UpdateEquipment(EquipmentType.LowerBody);
 				}
-				else if (currentCategory == ItemCategory.TorsoGear)
+				else if (currentCategory == ItemCategory.UpperBody)
 				{
-					inventoryGUI.UpdateEquipment(EquipmentType.Torso);
+					inventoryGUI.UpdateEquipment(EquipmentType.UpperBody);
 				}
 				else
 				{
-					inventoryGUI.UpdateEquipment(EquipmentType.Gear);
+					inventoryGUI.UpdateEquipment(EquipmentType.Headgear);
 				}
 				inventoryGUI.SetDropdownSelected(lastGearTab);
 				SetDressingRoomVisible(true);
 				currentCategory = inventoryGUI.GetCurrentCategory();
 				lastGearTab = selected;
 				ResetDressingRoom();
-				if (currentCategory == ItemCategory.LegGear)
+				if (currentCategory == ItemCategory.LowerBody)
 				{
-					inventoryGUI.UpdateEquipment(EquipmentType.Legs);
+					inventoryGUI.UpdateEquipment(EquipmentType.LowerBody);
 				}
-				else if (currentCategory == ItemCategory.TorsoGear)
+				else if (currentCategory == ItemCategory.UpperBody)
 				{
-					inventoryGUI.UpdateEquipment(EquipmentType.Torso);
+					inventoryGUI.UpdateEquipment(EquipmentType.UpperBody);
 				}
 				else
 				{
-					inventoryGUI.UpdateEquipment(EquipmentType.Gear);
+					inventoryGUI.UpdateEquipment(EquipmentType.Headgear);
 				}
 				break;
 			case CategoryTabs.Items:
 				inventoryGUI.SetDropdownSelected(lastItemTab);
 				SetDressingRoomVisible(false);
-				currentCategory = ItemCategory.All;
+				currentCategory = ItemCategory.Items;
 				lastItemTab = selected;
 				break;
 			case CategoryTabs.Bundles:
@@ -812,7 +812,7 @@ public partial class InventoryGUI : INavigable
 			upgradeButton.activeSelf = controller.isUpgradeAvailable(itemID);
 			upgradeButton.highlight = true;
 			// Tier labels show only for weapons, torso and legs with a positive tier.
-			if (itemReference.tier > 0 && (itemReference.IsWeapon() || itemReference.type == ItemType.Torso || itemReference.type == ItemType.Legs))
+			if (itemReference.tier > 0 && (itemReference.IsWeapon() || itemReference.type == ItemType.Shirt || itemReference.type == ItemType.Legs))
 			{
 				itemTitleExtra2.text = Language.getText("Character", "Tier").ToUpper() + " " + itemReference.tier;
 				itemTitleExtra2.activeSelf = true;
@@ -850,7 +850,7 @@ public partial class InventoryGUI : INavigable
 					unequipButton.activeSelf = false;
 				}
 			}
-			else if (itemReference.type == ItemType.Addon)
+			else if (itemReference.type == ItemType.AddOn)
 			{
 				activateAddonButton.activeSelf = !controller.isEquipped(itemReference.itemID);
 				// Exactly one of the activate and deactivate buttons is shown, depending on the
@@ -868,7 +868,7 @@ public partial class InventoryGUI : INavigable
 			else
 			{
 				equipButton.activeSelf = !controller.isEquipped(itemID);
-				if (categoryTabs == CategoryTabs.Gear && (itemReference.type == ItemType.Glasses || itemReference.type == ItemType.Mask || itemReference.type == ItemType.Hat || itemReference.type == ItemType.Backpack || itemReference.type == ItemType.Torso))
+				if (categoryTabs == CategoryTabs.Gear && (itemReference.type == ItemType.EyeWear || itemReference.type == ItemType.Mask || itemReference.type == ItemType.HeadGear || itemReference.type == ItemType.BackPack || itemReference.type == ItemType.Shirt))
 				{
 					unequipButton.activeSelf = !equipButton.activeSelf;
 				}

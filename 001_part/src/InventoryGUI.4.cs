@@ -215,7 +215,7 @@ public partial class InventoryGUI : INavigable
 	private void OnBuyButton( GUIControl c ) {
 		InventoryGUI self = this;
 		// In the unlock state the buy button acts as the unlock button.
-		if(state == InventoryState.kUnlock) {
+		if(state == InventoryState.Progression) {
 			self.OnUnlockButton(unlockButton);
 			return;
 		}
@@ -255,7 +255,7 @@ public partial class InventoryGUI : INavigable
 	}
 	
 	private void OnUnlockButton( GUIControl c ) {
-		if(state == InventoryState.kUnlock ) {
+		if(state == InventoryState.Progression ) {
 		  // Progression type 8 is taken to mean arenas here, so the unlock window is given the
 		  // list index rather than an item reference.
 		  if(curProgressionType == 8)
@@ -274,11 +274,11 @@ public partial class InventoryGUI : INavigable
     	if(c.id == showArmorButton.id) {
     		showArmorButton.active = !showArmorButton.active;
     		ItemReference reference = null;
-    		if(state == InventoryState.kInventory && itemRefs != null && itemList.selected != -1)
+    		if(state == InventoryState.Inventory && itemRefs != null && itemList.selected != -1)
     			reference = itemRefs[itemList.selected];
-    		else if(state == InventoryState.kStore && itemRefs != null && storeList.selected != -1)
+    		else if(state == InventoryState.Store && itemRefs != null && storeList.selected != -1)
     			reference = itemRefs[storeList.selected];
-    		else if(state == InventoryState.kUnlock && itemRefs != null && unlockList.selected != -1)
+    		else if(state == InventoryState.Progression && itemRefs != null && unlockList.selected != -1)
     			reference = itemRefs[unlockList.selected];
 
 			//if we are an item reference, check if it has a vehicle, otherwise, curVehicleData
@@ -350,9 +350,9 @@ public partial class InventoryGUI : INavigable
 		InventoryItem item = null;
 		// itemRef stays null in any other state and the next line would throw, so this listing is
 		// only expected in inventory or store.
-		if(state == InventoryState.kInventory)
+		if(state == InventoryState.Inventory)
 			itemRef = itemRefs[itemList.selected];
-		else if(state == InventoryState.kStore)
+		else if(state == InventoryState.Store)
 			itemRef = itemRefs[storeList.selected];
 
 		if(itemRef.type == ItemType.kUnknown)
@@ -481,11 +481,11 @@ public partial class InventoryGUI : INavigable
 
     	var gameType = MatchMakerViewController.GetArenaGameType(arenaProg.id);
     	int iconIndex;
-    	// The map icon index is 0 for team deathmatch and 1 for care package. Index 2 covers every
-    	// other game type, so mapTypeIcons must have at least three entries.
-    	if(gameType == BaseGame.GameType.TeamDeathmatch)
+    	// The map icon index is 0 for infantry maps and 1 for vehicle maps. Index 2 covers every
+    	// other match type, so mapTypeIcons must have at least three entries.
+    	if(gameType == MatchType.Infantry)
     		iconIndex = 0;
-    	else if(gameType == BaseGame.GameType.CarePackage)
+    	else if(gameType == MatchType.Vehicle)
     		iconIndex = 1;
     	else
     		iconIndex = 2;

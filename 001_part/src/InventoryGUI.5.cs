@@ -155,7 +155,7 @@ public partial class InventoryGUI : INavigable
                     curInventoryItemCount = ir.count;
 
                     // find the item info associated
-                    if (state == InventoryState.PLAYER_INVENTORY)
+                    if (state == InventoryState.Inventory)
                     {
                         curInventoryItemData = controller.getItemData(ir.itemID, state);
                     }
@@ -167,9 +167,9 @@ public partial class InventoryGUI : INavigable
                     // Chooses which equipped slot to compare against: index 0 for primaries, 2 for
                     // melee, 1 for other secondaries. This assumes eqItems holds at least three
                     // entries.
-                    if (ir.type == ItemType.WEAPON_PRIMARY)
+                    if (ir.type == ItemType.PrimaryWeapon)
                         compare = eqItems[0];
-                    else if (inventoryItem.weaponType == WeaponType.MELEE)
+                    else if (inventoryItem.weaponType == (int)ItemWeaponType.Melee)
                         compare = eqItems[2];
                     else
                         compare = eqItems[1];
@@ -185,42 +185,42 @@ public partial class InventoryGUI : INavigable
                     switch (inventoryItem.weaponType)   // what type of weapon is this?
                     {
                         // weapons with damage, accuracy, zoom., recoil, fireRate and reload value.
-                        case WeaponType.ASSAULT_RIFLE:
+                        case (int)ItemWeaponType.Assault:
                             limit = 8;
                             minimums = assaultMinimums;
                             maximums = assaultMaximums;
                             break;
-                        case WeaponType.SUPPORT:
+                        case (int)ItemWeaponType.Support:
                             limit = 8;
                             minimums = supportMinimums;
                             maximums = supportMaximums;
                             break;
-                        case WeaponType.SNIPER_RIFLE:
+                        case (int)ItemWeaponType.Sniper:
                             limit = 8;
                             minimums = sniperMinimums;
                             maximums = sniperMaximums;
                             break;
-                        case WeaponType.DEMOLITION:
+                        case (int)ItemWeaponType.Demolitions:
                             limit = 7;
                             minimums = demoMinimums;
                             maximums = demoMaximums;
                             break;
-                        case WeaponType.PISTOL:
+                        case (int)ItemWeaponType.Handgun:
                             limit = 8;
                             minimums = pistolMinimums;
                             maximums = pistolMaximums;
                             break;
-                        case WeaponType.SIDEARM:
+                        case (int)ItemWeaponType.SMG:
                             limit = 8;
                             minimums = pistolMinimums;
                             maximums = pistolMaximums;
                             break;
-                        case WeaponType.SHOTGUN:
+                        case (int)ItemWeaponType.Shotgun:
                             limit = 8;
                             minimums = shotgunMinimums;
                             maximums = shotgunMaximums;
                             break;
-                        case WeaponType.MELEE:
+                        case (int)ItemWeaponType.Melee:
                             limit = 3;
                             minimums = meleeMinimums;
                             maximums = meleeMaximums;
@@ -269,7 +269,7 @@ public partial class InventoryGUI : INavigable
                         // Sniper fire rate is multiplied by 10 before scaling to suit the sniper
                         // tables. The comparison delta for slot 5 below does not apply this
                         // factor.
-                        if (inventoryItem.weaponType == WeaponType.SNIPER_RIFLE)
+                        if (inventoryItem.weaponType == (int)ItemWeaponType.Sniper)
                             itemStatValues[5] = Mathf.InverseLerp(minimums[5], maximums[5], inventoryItem.stats_fireRate * 10);
                         else
                             itemStatValues[5] = Mathf.InverseLerp(minimums[5], maximums[5], inventoryItem.stats_fireRate);
@@ -280,7 +280,7 @@ public partial class InventoryGUI : INavigable
                         itemStatDeltas = new float[8];
                         itemStatText = new string[8];
 
-                        if (inventoryItem.weaponType == WeaponType.SNIPER_RIFLE)
+                        if (inventoryItem.weaponType == (int)ItemWeaponType.Sniper)
                             itemStatText[2] = "x" + inventoryItem.stats_zoom;
 
                         itemStatText[7] = "x" + inventoryItem.stats_clips;
@@ -457,7 +457,7 @@ public partial class InventoryGUI : INavigable
                     curInventoryItemCount = ir.count;
 
                     // find the item info associated
-                    if (state == InventoryState.PLAYER_INVENTORY)
+                    if (state == InventoryState.Inventory)
                     {
                         curInventoryItemData = controller.getItemData(ir.itemID, state);
                     }
@@ -468,7 +468,7 @@ public partial class InventoryGUI : INavigable
 
                     // Only shirts and vests show a tier. They are compared with the first equipped
                     // item of the same type, skipping null slots and the item itself.
-                    if (ir.type == ItemType.GEAR_SHIRT || ir.type == ItemType.GEAR_VEST)
+                    if (ir.type == ItemType.Shirt || ir.type == ItemType.Vest)
                     {
                         itemTitleExtra2.text = Language.getText("Character", "Tier").ToUpper() + " " + ir.tier;
                         itemTitleExtra2.activeSelf = true;
@@ -557,7 +557,7 @@ public partial class InventoryGUI : INavigable
                             curInventoryItemCount = ir.count;
 
                         // find the item info associated
-                        if (state == InventoryState.PLAYER_INVENTORY)
+                        if (state == InventoryState.Inventory)
                         {
                             curInventoryItemData = controller.getItemData(ir.itemID, state);
                         }
@@ -696,7 +696,7 @@ public partial class InventoryGUI : INavigable
                 curItemDamage = curInventoryItem.getDamage(ir.tier + 1);
                 curItemMinDamage = curInventoryItem.getMinDamage(ir.tier + 1);
 
-                if (state == InventoryState.PLAYER_INVENTORY)
+                if (state == InventoryState.Inventory)
                 {
                     curInventoryItemData = controller.getItemData(ir.itemID, state);
                 }
@@ -712,10 +712,10 @@ public partial class InventoryGUI : INavigable
                     attachmentList = new int[0];
 
                 // A weapon that is neither primary nor secondary keeps drawOption -1.
-                if (curInventoryItem.itemType == ItemType.WEAPON_PRIMARY)
+                if (curInventoryItem.itemType == ItemType.PrimaryWeapon)
                     drawOption = 0;
-                else if (curInventoryItem.itemType == ItemType.WEAPON_SECONDARY)
-                    if (curInventoryItem.weaponType == WeaponType.MELEE)
+                else if (curInventoryItem.itemType == ItemType.SecondaryItem)
+                    if (curInventoryItem.weaponType == (int)ItemWeaponType.Melee)
                         drawOption = 2;
                     else
                         drawOption = 1;
@@ -745,7 +745,7 @@ public partial class InventoryGUI : INavigable
                 curInventoryItemCount = ir.count;
                 curItemArmor = curInventoryItem.getArmor(ir.tier);
 
-                if (state == InventoryState.PLAYER_INVENTORY)
+                if (state == InventoryState.Inventory)
                 {
                     curInventoryItemData = controller.getItemData(ir.itemID, state);
                 }
@@ -770,7 +770,7 @@ public partial class InventoryGUI : INavigable
                     curInventoryItem = InventoryController.theInstance.masterItemList[ir.itemID].getInventoryItem();
                     curInventoryItemCount = ir.count;
 
-                    if (state == InventoryState.PLAYER_INVENTORY)
+                    if (state == InventoryState.Inventory)
                     {
                         curInventoryItemData = controller.getItemData(ir.itemID, state);
                     }

@@ -25,7 +25,7 @@ public partial class InventoryGUI : INavigable
 		// The preview weapon comes from the first Primary slot. When that slot is empty or its
 		// itemID is negative, the fixed ID 11 is used instead, so the preview always holds some
 		// weapon.
-		ItemReference[] equippedItems = this.controller.GetEquippedItems(EquipmentType.Primary);
+		ItemReference[] equippedItems = this.controller.GetEquippedItems(EquipmentType.Weapons);
 		if (equippedItems != null && equippedItems.Length > 0 && equippedItems[0] != null && equippedItems[0].itemID > -1)
 		{
 			this.characterPreview.weapon = equippedItems[0].itemID;
@@ -40,7 +40,7 @@ public partial class InventoryGUI : INavigable
 		// the side that is not selected stays 0.
 		if (FeatureManager.simpleCharacters)
 		{
-			equippedItems = this.controller.GetEquippedItems(EquipmentType.Hat);
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.Characters);
 			this.characterPreview.redCharacter = 0;
 			this.characterPreview.blueCharacter = 0;
 			if (equippedItems != null && equippedItems.Length > 0)
@@ -59,7 +59,7 @@ public partial class InventoryGUI : INavigable
 		}
 		else
 		{
-			equippedItems = this.controller.GetEquippedItems(EquipmentType.Head);
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.Headgear);
 			// Each slot is zeroed before the loop, so a piece that is no longer equipped does not
 			// linger from an earlier reset.
 			this.characterPreview.skin = 0;
@@ -92,7 +92,7 @@ public partial class InventoryGUI : INavigable
 					}
 				}
 			}
-			equippedItems = this.controller.GetEquippedItems(EquipmentType.Body);
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.UpperBody);
 			this.characterPreview.vest = 0;
 			this.characterPreview.shirt = 0;
 			this.characterPreview.backpack = 0;
@@ -128,7 +128,7 @@ public partial class InventoryGUI : INavigable
 					}
 				}
 			}
-			equippedItems = this.controller.GetEquippedItems(EquipmentType.Legs);
+			equippedItems = this.controller.GetEquippedItems(EquipmentType.LowerBody);
 			this.characterPreview.pants = 0;
 			this.characterPreview.belt = 0;
 			this.characterPreview.boots = 0;
@@ -139,11 +139,11 @@ public partial class InventoryGUI : INavigable
 				{
 					if (equippedItems[num] != null)
 					{
-						if (equippedItems[num].type == ItemType.pants)
+						if (equippedItems[num].type == ItemType.Legs)
 						{
 							this.characterPreview.pants = equippedItems[num].itemID;
 						}
-						else if (equippedItems[num].type == ItemType.Belt)
+						else if (equippedItems[num].type == ItemType.Belts)
 						{
 							this.characterPreview.belt = equippedItems[num].itemID;
 						}
@@ -196,11 +196,11 @@ public partial class InventoryGUI : INavigable
 			ResetDressingRoom();
 		}
 		this.controller.item3DPreview.clear();
-		if (item.itemType == ItemType.Team1)
+		if (item.itemType == ItemType.BlueCharacter)
 		{
 			this.characterPreview.SetTeam(0);
 		}
-		else if (item.itemType == ItemType.Team2)
+		else if (item.itemType == ItemType.RedCharacter)
 		{
 			this.characterPreview.SetTeam(1);
 		}
@@ -230,7 +230,7 @@ public partial class InventoryGUI : INavigable
 		{
 			storeTitle.text = label;
 		}
-		else if (state == InventoryState.Unlocks)
+		else if (state == InventoryState.Progression)
 		{
 			unlockTitle.text = label;
 		}
@@ -319,7 +319,7 @@ public partial class InventoryGUI : INavigable
 			}
 			// For mystery boxes the contents come back later through OnMysteryBoxItemsLoaded, and
 			// the box itself is shown as a 3D model.
-			if (itemReference.type == ItemType.Box)
+			if (itemReference.type == ItemType.MysteryBox)
 			{
 				itemStats = new System.Collections.Hashtable();
 				itemStats.Add("Name", itemReference.itemName);
@@ -413,7 +413,7 @@ public partial class InventoryGUI : INavigable
 		{
 			// Mystery, Skin, Package and Currency items are never sellable, whatever their
 			// sellable flag says.
-			return ir.type != ItemType.Mystery && ir.type != ItemType.Skin && ir.type != ItemType.Package && ir.type != ItemType.Currency && ir.sellable;
+			return ir.type != ItemType.MysteryBox && ir.type != ItemType.Skin && ir.type != ItemType.Package && ir.type != ItemType.Currency && ir.sellable;
 		}
 		return false;
 	}
@@ -602,13 +602,13 @@ public partial class InventoryGUI : INavigable
 		}
 		if (state == InventoryState.Inventory)
 		{
-			if (itemRefs == null || itemRefs.Length == 0 || itemList.selected == -1 || itemRefs[itemList.selected].type != ItemType.Box)
+			if (itemRefs == null || itemRefs.Length == 0 || itemList.selected == -1 || itemRefs[itemList.selected].type != ItemType.MysteryBox)
 			{
 				LogMgr.LogError(LogCategory.General, "Got MB items but not looking at MBox itemid: " + itemID);
 				return;
 			}
 		}
-		else if (state == InventoryState.Store && (itemRefs == null || itemRefs.Length == 0 || storeList.selected == -1 || itemRefs[storeList.selected].type != ItemType.Box))
+		else if (state == InventoryState.Store && (itemRefs == null || itemRefs.Length == 0 || storeList.selected == -1 || itemRefs[storeList.selected].type != ItemType.MysteryBox))
 		{
 			LogMgr.LogError(LogCategory.General, "Got MB items but not looking at MBox (store) itemid: " + itemID);
 			return;
@@ -759,19 +759,19 @@ public partial class InventoryGUI : INavigable
 		// subcategory.
 		if (categoryTabs == CategoryTabs.Weapons)
 		{
-			inventoryGUI.UpdateEquipment(EquipmentType.Primary);
+			inventoryGUI.UpdateEquipment(EquipmentType.Weapons);
 			itemCategory = weaponTabs[lastWeaponTab];
 			classSelect.selectedTab = -1;
 			// The class tab is highlighted only when the equipped primary's weaponType falls in
 			// the Assault..Sniper range. The enum value is used as the tab index.
-			if (eqItems[0] != null && eqItems[0].weaponType >= WeaponItemType.Assault && eqItems[0].weaponType <= WeaponItemType.Sniper)
+			if (eqItems[0] != null && eqItems[0].weaponType >= ItemWeaponType.Assault && eqItems[0].weaponType <= ItemWeaponType.Sniper)
 			{
 				classSelect.selectedTab = (int)eqItems[0].weaponType;
 			}
 		}
 		else if (categoryTabs == CategoryTabs.Vehicles)
 		{
-			inventoryGUI.UpdateQuickbar(EquipmentType.Vehicle);
+			inventoryGUI.UpdateQuickbar(EquipmentType.Vehicles);
 			itemCategory = ((!FeatureManager.antiAirAndArtilleryVehicles) ? vehicleTabs[lastVehicleTab] : extendedVehicleTabs[lastVehicleTab]);
 			if (quickBar.selected == -1)
 			{
@@ -781,22 +781,22 @@ public partial class InventoryGUI : INavigable
 		else if (categoryTabs == CategoryTabs.Gear)
 		{
 			itemCategory = inventoryGUI.GetCurrentCategory();
-			if (itemCategory == ItemCategory.Perks)
+			if (itemCategory == ItemCategory.LowerBody)
 			{
-				inventoryGUI.UpdateEquipment(EquipmentType.Legs);
+				inventoryGUI.UpdateEquipment(EquipmentType.LowerBody);
 			}
-			else if (itemCategory == ItemCategory.Taunts)
+			else if (itemCategory == ItemCategory.UpperBody)
 			{
-				inventoryGUI.UpdateEquipment(EquipmentType.Body);
+				inventoryGUI.UpdateEquipment(EquipmentType.UpperBody);
 			}
 			else
 			{
-				inventoryGUI.UpdateEquipment(EquipmentType.Head);
+				inventoryGUI.UpdateEquipment(EquipmentType.Headgear);
 			}
 		}
 		else if (categoryTabs == CategoryTabs.Items)
 		{
-			if (itemTypes[currentDropdown.selected] == ItemType.Boost)
+			if (itemTypes[currentDropdown.selected] == ItemType.AddOn)
 			{
 				inventoryGUI.UpdateQuickbar(EquipmentType.Boosts);
 				if (quickBar.selected == -1)
@@ -804,14 +804,14 @@ public partial class InventoryGUI : INavigable
 					inventoryGUI.ClearActionButtons();
 				}
 			}
-			else if (itemTypes[currentDropdown.selected] == ItemType.Mystery)
+			else if (itemTypes[currentDropdown.selected] == ItemType.MysteryBox)
 			{
-				inventoryGUI.UpdateEquipment(EquipmentType.Skins);
+				inventoryGUI.UpdateEquipment(EquipmentType.Mystery);
 			}
 		}
 		else if (categoryTabs == CategoryTabs.Characters)
 		{
-			inventoryGUI.UpdateEquipment(EquipmentType.Hat);
+			inventoryGUI.UpdateEquipment(EquipmentType.Characters);
 			itemCategory = characterTabs[lastCharTab];
 		}
 		if (showGUI)
@@ -828,7 +828,7 @@ public partial class InventoryGUI : INavigable
 			}
 		}
 		loadingLabel.activeSelf = false;
-		if (state == InventoryState.Unlocks)
+		if (state == InventoryState.Progression)
 		{
 			OnProgressionItem(unlockList);
 		}
@@ -907,11 +907,11 @@ public partial class InventoryGUI : INavigable
 		}
 		else if (categoryTabs2 == CategoryTabs.Items)
 		{
-			itemCategory = ItemCategory.Boosts;
+			itemCategory = ItemCategory.Items;
 		}
 		else if (categoryTabs2 == CategoryTabs.Bundles)
 		{
-			itemCategory = ItemCategory.Bundle;
+			itemCategory = ItemCategory.Bundles;
 		}
 		else if (categoryTabs2 == CategoryTabs.Promotions)
 		{
@@ -939,7 +939,7 @@ public partial class InventoryGUI : INavigable
 			WindowManager.OnItemInfoLoaded(item);
 			return;
 		}
-		if (item.type == ItemType.Box)
+		if (item.type == ItemType.MysteryBox)
 		{
 			if (NavMenuViewController.getMenuState() == MenuState.Home)
 			{
@@ -950,7 +950,7 @@ public partial class InventoryGUI : INavigable
 		int num2;
 		// On progression tabs other than Arenas, the matching entry is replaced by the fresh data.
 		// The higher of the old and new tiers is kept, so tier never goes down.
-		if (state == InventoryState.Unlocks && progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas)
+		if (state == InventoryState.Progression && progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas)
 		{
 			for (num2 = 0; num2 < itemRefs.Length; num2++)
 			{
@@ -1064,7 +1064,7 @@ public partial class InventoryGUI : INavigable
 			num2 = packageItems.Length;
 			// package comes from GetPackage and is dereferenced without a null check, so it is
 			// expected to exist whenever its item list does.
-			if (package.bundle || package.itemType == ItemType.Box)
+			if (package.bundle || package.itemType == ItemType.MysteryBox)
 			{
 				contentListing.textures = new Texture2D[num2];
 				contentListing.rarities = new int[num2];

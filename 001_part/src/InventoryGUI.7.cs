@@ -33,7 +33,7 @@ public partial class InventoryGUI : INavigable
 
         // In the unlock list, every entry with a matching ID gets the image, since the loop does
         // not stop at the first match. unlockList.itemTextures is indexed in step with itemRefs.
-        if (state == InventoryState.ProgressionList) //looking at unlocks
+        if (state == InventoryState.Progression) //looking at unlocks
         {
             int i;
             if (itemRefs != null && (itemRefs.Length > 0))
@@ -51,7 +51,7 @@ public partial class InventoryGUI : INavigable
         }
 
         ItemReference lookingFor = null;
-        if (state == InventoryState.StoreView)
+        if (state == InventoryState.Store)
         {
             int i;
             // In the store, the first matching store entry wins and returns, so package contents
@@ -150,7 +150,7 @@ public partial class InventoryGUI : INavigable
         }
 
         // Only the store view matches by objectName; the first match wins.
-        if ((state == InventoryState.StoreView))
+        if ((state == InventoryState.Store))
         {
             ItemReference lookingFor = null;
             for (int i=0; i < (itemRefs.Length); i++)
@@ -186,7 +186,7 @@ public partial class InventoryGUI : INavigable
         loadingLabel.activeSelf = false;
 
         int lookingFor = -1;
-        if (state == InventoryState.ProgressionList)
+        if (state == InventoryState.Progression)
         {
             if (unlockList.selected == -1)
             {
@@ -196,7 +196,7 @@ public partial class InventoryGUI : INavigable
         }
         else
         {
-            if (state == InventoryState.StoreView)
+            if (state == InventoryState.Store)
             {
                 if (storeList.selected == -1)
                 {
@@ -244,13 +244,13 @@ public partial class InventoryGUI : INavigable
             // Gear and characters, and weapons in the equipped view, go on the dressing room
             // character. Other weapons, items and vehicles are shown as standalone objects with
             // the dressing room hidden.
-            if ((heads == CategoryTabs.Weapons && state == InventoryState.EquippedView) || heads == CategoryTabs.Gear || heads == CategoryTabs.Characters)
+            if ((heads == CategoryTabs.Weapons && state == InventoryState.Inventory) || heads == CategoryTabs.Gear || heads == CategoryTabs.Characters)
             {
                 controller.item3DPreview.clear();
                 ResetDressingRoom();
                 LoadDressingRoomItem(itemID);
             }
-            else if ((heads == CategoryTabs.Weapons && state != InventoryState.EquippedView) || heads == CategoryTabs.Items || heads == CategoryTabs.Vehicles)
+            else if ((heads == CategoryTabs.Weapons && state != InventoryState.Inventory) || heads == CategoryTabs.Items || heads == CategoryTabs.Vehicles)
             {
                 SetDressingRoomVisible(false);
                 controller.LoadItemObjectIntoPreview(itemID);
@@ -289,7 +289,7 @@ public partial class InventoryGUI : INavigable
     {
         // Arena images apply only while the Arenas tab of the progression list is open. unlockList
         // rows are assumed to line up with getArenaProgression() order.
-        if ((state != InventoryState.ProgressionList || progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas))
+        if ((state != InventoryState.Progression || progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas))
         {
             return;
         }
@@ -312,7 +312,7 @@ public partial class InventoryGUI : INavigable
     /// </summary>
     public override void OnArenaScreenLoaded(int arenaID, Texture screen)
     {
-        if ((state != InventoryState.ProgressionList || progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas))
+        if ((state != InventoryState.Progression || progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas))
         {
             return;
         }
@@ -332,7 +332,7 @@ public partial class InventoryGUI : INavigable
     /// </summary>
     public override void NavigateTo(ItemType item, ItemWeaponType weapon, int id)
     {
-        if (item == ItemType.ColorPack)
+        if (item == ItemType.Promotion)
         {
             lastCat = CategoryTabs.Promotions;
             if (FeatureManager.simpleCharacters)
@@ -389,13 +389,13 @@ public partial class InventoryGUI : INavigable
             lastItemTab = 1;
             SetDropdownSelected(0);
         }
-        else if ((item == ItemType.Character))
+        else if ((item == ItemType.BlueCharacter))
         {
             lastCat = CategoryTabs.Characters;
             lastCharTab = 0;
             SetDropdownSelected(0);
         }
-        else if (item == ItemType.CharacterHair)
+        else if (item == ItemType.RedCharacter)
         {
             lastCat = CategoryTabs.Characters;
             lastCharTab = 1;
@@ -409,22 +409,22 @@ public partial class InventoryGUI : INavigable
             lastCat = CategoryTabs.Gear;
             switch (item)
             {
-                case ItemType.Hat:
+                case ItemType.HeadGear:
                     lastGearTab = 0;
                     break;
-                case ItemType.Pants:
+                case ItemType.Legs:
                     lastGearTab = 1;
                     break;
-                case ItemType.Gloves:
+                case ItemType.Hands:
                     lastGearTab = 2;
                     break;
-                case ItemType.Chest:
+                case ItemType.Vest:
                     lastGearTab = 3;
                     break;
-                case ItemType.Shoes:
+                case ItemType.Foot:
                     lastGearTab = 4;
                     break;
-                case ItemType.Facegear:
+                case ItemType.Mask:
                     lastGearTab = 5;
                     break;
                 case ItemType.Skin:
@@ -455,14 +455,14 @@ public partial class InventoryGUI : INavigable
 
         // The same category maps to different tab indices in each header set, so the index is
         // looked up for the current state and the simple-characters mode.
-        if (state == InventoryState.EquippedView)
+        if (state == InventoryState.Inventory)
         {
             if (FeatureManager.simpleCharacters)
                 categories.selectedTab = IndexOf(simpleInventoryHeaders, lastCat);
             else
                 categories.selectedTab = IndexOf(inventoryHeaders, lastCat);
         }
-        else if (state == InventoryState.StoreView)
+        else if (state == InventoryState.Store)
         {
             
             if (FeatureManager.simpleCharacters)
@@ -470,7 +470,7 @@ public partial class InventoryGUI : INavigable
             else
                 categories.selectedTab = IndexOf(storeHeaders, lastCat);
         }
-        else if (state == InventoryState.ProgressionList)
+        else if (state == InventoryState.Progression)
         {
             categories.selectedTab = IndexOf(progressionHeaders, lastCat);
         }
@@ -524,7 +524,7 @@ public partial class InventoryGUI : INavigable
             itemTitleBar.activeSelf = true;
 
             itemTitleExtra.text = "";
-            if (curItem.tier > 0 && (curItem.IsWeapon() || curItem.IsVehicle() || curItem.type == ItemType.Hat || curItem.type == ItemType.Shoes))
+            if (curItem.tier > 0 && (curItem.IsWeapon() || curItem.IsVehicle() || curItem.type == ItemType.HeadGear || curItem.type == ItemType.Foot))
             {
                 itemTitleExtra2.text = Language.getText("Character", "Tier").ToUpper() + " " + curItem.tier;
             }
@@ -587,7 +587,7 @@ public partial class InventoryGUI : INavigable
     /// </summary>
     public override void OnReceivedProgress()
     {
-        if ((state != InventoryState.ProgressionList))
+        if ((state != InventoryState.Progression))
         {
             return;
         }

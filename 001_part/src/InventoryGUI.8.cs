@@ -13,9 +13,9 @@ public partial class InventoryGUI : INavigable {
 		// An empty slot falls back to a fixed weapon type, so the index into weaponTextures stays
 		// valid and there is always an icon to draw.
 		if(eqItems[0]!=null) weptype1 = (int)eqItems[0].weaponType;
-		else weptype1 = (int)ItemWeaponType.Swords;
+		else weptype1 = (int)ItemWeaponType.Assault;
 		if(eqItems[1]!=null) weptype2 = (int)eqItems[1].weaponType;
-		else weptype2 = (int)ItemWeaponType.Pistols;
+		else weptype2 = (int)ItemWeaponType.Handgun;
 
 		// Cleared every call. Only a hovered row sets these again, so the tooltip disappears once
 		// the mouse leaves all rows.
@@ -95,7 +95,7 @@ public partial class InventoryGUI : INavigable {
 			// The toggle value differs from the selection only on the frame a click flips it. An
 			// empty slot navigates with item id -1.
 			if(toggle!=(selectedCharacter==0))
-				NavigateTo(ItemType.Character, ItemWeaponType.Swords, eqItems[3]==null? -1 : eqItems[3].itemID);
+				NavigateTo(ItemType.BlueCharacter, ItemWeaponType.Assault, eqItems[3]==null? -1 : eqItems[3].itemID);
 			
 			tempW = 1.0f*(simpleCharacterTextures[0]).width/(simpleCharacterTextures[0]).height;
 
@@ -171,7 +171,7 @@ public partial class InventoryGUI : INavigable {
 			}
 			else toggle = GUI.Toggle(itemRect,selectedCharacter==1,string.Empty,GUI.skin.button);
 			if(toggle!=(selectedCharacter==1))
-				NavigateTo(ItemType.CharacterB, ItemWeaponType.Swords, eqItems[4]==null? -1 : eqItems[4].itemID);
+				NavigateTo(ItemType.RedCharacter, ItemWeaponType.Assault, eqItems[4]==null? -1 : eqItems[4].itemID);
 			
 			tempW = 1.0f*(simpleCharacterTextures[1]).width/(simpleCharacterTextures[1]).height;
 
@@ -320,7 +320,7 @@ public partial class InventoryGUI : INavigable {
 		}
 		else toggle = GUI.Toggle(itemRect, selectedEquipmentSlot==1, string.Empty,  GUI.skin.button);
 		if(toggle!=(selectedEquipmentSlot==1))
-			NavigateTo(ItemType.SecondaryWeapon, ItemWeaponType.Swords, eqItems[1]==null? -1 : eqItems[1].itemID);
+			NavigateTo(ItemType.SecondaryItem, ItemWeaponType.Assault, eqItems[1]==null? -1 : eqItems[1].itemID);
 		
 		tempW = 1.0f*(promoPage.weaponTextures[weptype2]).width/(promoPage.weaponTextures[weptype2]).height;
 		
@@ -392,11 +392,11 @@ public partial class InventoryGUI : INavigable {
 		}
 		else toggle = (GUI.Toggle(itemRect, selectedEquipmentSlot==2, string.Empty,  GUI.skin.button));
 		if(toggle!=(selectedEquipmentSlot==2))
-			NavigateTo(ItemType.SecondaryWeapon, ItemWeaponType.Crossbows, eqItems[2]==null? -1 : eqItems[2].itemID);
+			NavigateTo(ItemType.SecondaryItem, ItemWeaponType.Melee, eqItems[2]==null? -1 : eqItems[2].itemID);
 		
 		// This row always shows the crossbow icon, whatever item is equipped in slot 2.
-		tempW = 1.0f*(promoPage.weaponTextures[(int)ItemWeaponType.Crossbows]).width/
-				(promoPage.weaponTextures[(int)ItemWeaponType.Crossbows]).height;
+		tempW = 1.0f*(promoPage.weaponTextures[(int)ItemWeaponType.Melee]).width/
+				(promoPage.weaponTextures[(int)ItemWeaponType.Melee]).height;
 		
 		graphicRegion = new Rect(itemRect.x,itemRect.y,graphicSize*tempW,graphicSize);
 		if(mouseOver)
@@ -414,7 +414,7 @@ public partial class InventoryGUI : INavigable {
 		GUI.color=cachedAlpha_38;
 		
 		GUI.DrawTexture(graphicRegion, 
-		                promoPage.weaponTextures[(int)ItemWeaponType.Crossbows]);
+		                promoPage.weaponTextures[(int)ItemWeaponType.Melee]);
 		
 		GUI.color = tempColor2;
 		
@@ -448,9 +448,9 @@ public partial class InventoryGUI : INavigable {
 		
 		ItemType[] itemTypes= new ItemType[]
 		{
-			ItemType.Headgear, ItemType.Chestgear, ItemType.Backgear, ItemType.Eyegear,
-			ItemType.Facegear, ItemType.Legsgear, ItemType.Footgear, ItemType.TeamKitA,
-			ItemType.TeamKitB, ItemType.Killstreak, ItemType.Skin, ItemType.Trinket
+			ItemType.HeadGear, ItemType.Vest, ItemType.BackPack, ItemType.EyeWear,
+			ItemType.Mask, ItemType.Legs, ItemType.Foot, ItemType.BlueCharacter,
+			ItemType.RedCharacter, ItemType.Killstreak, ItemType.Skin, ItemType.Trinket
 		};
 		GUI.skin = GUIControl.TheSkin;
 		

@@ -45,10 +45,10 @@ public partial class InventoryGUI : INavigable
         GUI.Label(r_03, curInventoryItem.title.ToUpper(), statStyle1); // title
         if (FeatureManager.tier && curInventoryItem.tier > 0)
         {
-            if (curInventoryItem.itemType == ItemType.WEAPON ||
+            if (curInventoryItem.itemType == ItemType.Weapon ||
                     curInventoryItem.itemType == ItemType.DUAL_WEAPON ||
-                    curInventoryItem.itemType == ItemType.HEAD ||
-                    curInventoryItem.itemType == ItemType.CHEST)
+                    curInventoryItem.itemType == ItemType.HeadGear ||
+                    curInventoryItem.itemType == ItemType.Vest)
             {
                 // The tier label uses size 10 here, and statStyle2 is then left at 15 for later
                 // callers.
@@ -164,7 +164,7 @@ public partial class InventoryGUI : INavigable
 			
 			return;
 			
-		if (curInventoryItem.itemType == ItemType.CHEST)
+		if (curInventoryItem.itemType == ItemType.Vest)
 		{
 			GUI.color = r_02[r_04];
 			r_04 = (r_04 + 1) % 2;
@@ -546,7 +546,7 @@ public partial class InventoryGUI : INavigable
         {
             // The armour view draws rows only for chest and head items, and it returns without
             // drawing attachments.
-            if (curInventoryItem.itemType == ItemType.CHEST || curInventoryItem.itemType == ItemType.HEAD)
+            if (curInventoryItem.itemType == ItemType.Vest || curInventoryItem.itemType == ItemType.HeadGear)
             {
                 GUI.color = r_02[r_05];
                 r_05 = (r_05 + 1) % 2;
@@ -556,7 +556,7 @@ public partial class InventoryGUI : INavigable
                 GUI.Label(r_04, "ARMOR", statStyle1);
                 GUI.Label(r_04, curItemArmor.ToString(), statStyle2);
 
-                if (curInventoryItem.itemType == ItemType.CHEST)
+                if (curInventoryItem.itemType == ItemType.Vest)
                 {
                     r_03.y += r_03.height;
                     r_04.y += r_03.height;
@@ -607,7 +607,7 @@ public partial class InventoryGUI : INavigable
                 GUI.Label(r_04, "COUNT", statStyle1);
                 GUI.Label(r_04, "x" + curInventoryItemCount, statStyle2);
             }
-            else if (state == InventoryState.CANISTER_STORE)
+            else if (state == InventoryState.Store)
             {
                 string gco = null;
                 // The first non-null reference whose itemID matches supplies the text from the

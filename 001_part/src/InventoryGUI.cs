@@ -233,27 +233,27 @@ public partial class InventoryGUI : INavigable
 	ItemCategory[] weaponTabs = new ItemCategory[] { ItemCategory.Assault, ItemCategory.Support, ItemCategory.Sniper, ItemCategory.Demolitions, ItemCategory.Secondary, ItemCategory.Melee };
 	
 	[System.NonSerialized]
-	public ItemCategory[] vehicleTabs = new ItemCategory[] { ItemCategory.Tank, ItemCategory.APC, ItemCategory.AttackHeli, ItemCategory.TransportHeli, ItemCategory.Transport };
+	public ItemCategory[] vehicleTabs = new ItemCategory[] { ItemCategory.Tank, ItemCategory.APC, ItemCategory.AttackHelicopter, ItemCategory.TransportHelicopter, ItemCategory.Transport };
 
 	[System.NonSerialized]
-	public ItemCategory[] extendedVehicleTabs = new ItemCategory[] { ItemCategory.Tank, ItemCategory.APC, ItemCategory.AttackHeli, ItemCategory.TransportHeli, ItemCategory.Transport, ItemCategory.AntiAir, ItemCategory.Artillery };
+	public ItemCategory[] extendedVehicleTabs = new ItemCategory[] { ItemCategory.Tank, ItemCategory.APC, ItemCategory.AttackHelicopter, ItemCategory.TransportHelicopter, ItemCategory.Transport, ItemCategory.AntiAir, ItemCategory.Artillery };
 	
-	ItemCategory[] gearTabs = new ItemCategory[] { ItemCategory.Head, ItemCategory.FullBody, ItemCategory.Legs };
+	ItemCategory[] gearTabs = new ItemCategory[] { ItemCategory.Head, ItemCategory.UpperBody, ItemCategory.LowerBody };
 	
-	ItemCategory[] characterTabs = new ItemCategory[] { ItemCategory.BlueTeamSkin, ItemCategory.RedTeamSkin };
+	ItemCategory[] characterTabs = new ItemCategory[] { ItemCategory.BlueCharacter, ItemCategory.RedCharacter };
 	
 	/// <summary>
 	/// Parallel to gearTypeNames, 12 entries. Clip is shown as "Web gear".
 	/// </summary>
-	ItemType[] gearTypes = new ItemType[] { ItemType.Head, ItemType.Mask, ItemType.Eyes, ItemType.Skin, ItemType.Vest, ItemType.Shirt, ItemType.Gloves, ItemType.Backpack, ItemType.Clip, ItemType.Pants, ItemType.Boots, ItemType.Belt };
+	ItemType[] gearTypes = new ItemType[] { ItemType.HeadGear, ItemType.Mask, ItemType.EyeWear, ItemType.Skin, ItemType.Vest, ItemType.Shirt, ItemType.Hands, ItemType.BackPack, ItemType.WebGear, ItemType.Legs, ItemType.Foot, ItemType.Belts };
 	
-	ItemType[] itemTypes = new ItemType[] { ItemType.Consumable, ItemType.Booster, ItemType.Chest };
+	ItemType[] itemTypes = new ItemType[] { ItemType.Consumable, ItemType.AddOn, ItemType.MysteryBox };
 	
-	ItemType[] vehicleTypes = new ItemType[] { ItemType.Tank, ItemType.APC, ItemType.AttackHeli, ItemType.TransportHeli, ItemType.Transport };
+	ItemType[] vehicleTypes = new ItemType[] { ItemType.Tank, ItemType.APC, ItemType.AttackHelicopter, ItemType.TransportHelicopter, ItemType.Transport };
 	
-	ItemType[] extendedVehicleTypes = new ItemType[] { ItemType.Tank, ItemType.APC, ItemType.AttackHeli, ItemType.TransportHeli, ItemType.Transport, ItemType.AntiAir, ItemType.Artillery };
+	ItemType[] extendedVehicleTypes = new ItemType[] { ItemType.Tank, ItemType.APC, ItemType.AttackHelicopter, ItemType.TransportHelicopter, ItemType.Transport, ItemType.AntiAir, ItemType.Artillery };
 	
-	ItemType[] characterTypes = new ItemType[] { ItemType.BlueCharacterSkin, ItemType.RedCharacterSkin };
+	ItemType[] characterTypes = new ItemType[] { ItemType.BlueCharacter, ItemType.RedCharacter };
 	
 	ProgressionType[] weaponUnlockHeaders = new ProgressionType[] { ProgressionType.Assault, ProgressionType.Support, ProgressionType.Sniper, ProgressionType.Demolitions, ProgressionType.Secondary, ProgressionType.Melee };
 	

@@ -13,7 +13,7 @@ public class InventoryItem
 {
     public int id = -1;
     public int promoID = -1;
-    public ItemType itemType = ItemType.None;
+    public ItemType itemType = ItemType.Undefined;
     public string title = string.Empty;
     public string objectName = string.Empty;
     public int referenceID = -1;
@@ -129,7 +129,7 @@ public class InventoryItem
             {
                 this.image = downloadedTexture;
 
-                if (id != -1 && itemType != ItemType.Bundle)
+                if (id != -1 && itemType != ItemType.Package)
                 {
                     InventoryController.theInstance.masterItemList[id].image = image;
                     // The catalog entry is rebuilt from the master list so later lookups by id see
@@ -137,7 +137,7 @@ public class InventoryItem
                     InventoryController.itemList[id] = InventoryController.theInstance.masterItemList[id].getInventoryItem(id);
                     InventoryController.theInstance.viewController.OnPreviewLoaded(id, this.image);
                 }
-                else if (itemType == ItemType.Bundle)
+                else if (itemType == ItemType.Package)
                 {
                     InventoryController.theInstance.viewController.OnPreviewLoaded(objectName, category, image);
                 }
@@ -155,13 +155,13 @@ public class InventoryItem
             {
                 this.image = downloadedTexture;
 
-                if (id != -1 && itemType != ItemType.Bundle)
+                if (id != -1 && itemType != ItemType.Package)
                 {
                     InventoryController.theInstance.masterItemList[id].image = image;
                     InventoryController.itemList[id] = InventoryController.theInstance.masterItemList[id].getInventoryItem(id);
                     InventoryController.theInstance.viewController.OnPreviewLoaded(id, image);
                 }
-                else if (itemType == ItemType.Bundle)
+                else if (itemType == ItemType.Package)
                 {
                     InventoryController.theInstance.viewController.OnPreviewLoaded(objectName, category, image);
                 }
@@ -179,13 +179,13 @@ public class InventoryItem
                 {
                     image = downloadedTexture;
 
-                    if (id != -1 && itemType != ItemType.Bundle)
+                    if (id != -1 && itemType != ItemType.Package)
                     {
                         InventoryController.theInstance.masterItemList[id].image = image;
                         InventoryController.itemList[id] = InventoryController.theInstance.masterItemList[id].getInventoryItem(id);
                         InventoryController.theInstance.viewController.OnPreviewLoaded(id, image);
                     }
-                    else if (itemType == ItemType.Bundle)
+                    else if (itemType == ItemType.Package)
                     {
                         InventoryController.theInstance.viewController.OnPreviewLoaded(objectName, category, image);
                     }
@@ -353,7 +353,7 @@ public class InventoryItem
 
         itemset = b.ReadString();
 
-        if (itemType == ItemType.Primary || itemType == ItemType.Secondary)
+        if (itemType == ItemType.PrimaryWeapon || itemType == ItemType.SecondaryItem)
         {
             weaponType = b.ReadByte();
             fireMode = b.ReadByte();
@@ -400,7 +400,7 @@ public class InventoryItem
                 stats_minDamage = stats_damage;
             }
         }
-        else if (itemType == ItemType.Equipment)
+        else if (itemType == ItemType.Spawnable)
         {
             stats_range = b.ReadInt16();
             stats_reload = b.ReadFloat();
@@ -425,7 +425,7 @@ public class InventoryItem
         // those types.
         if (add_armor == 0)
         {
-            if (itemType == ItemType.Backpack || itemType == ItemType.Vest)
+            if (itemType == ItemType.BackPack || itemType == ItemType.Vest)
             {
                 add_armor = 50;
             }
@@ -438,16 +438,16 @@ public class InventoryItem
     /// </summary>
     public virtual bool isGear()
     {
-        return (itemType == ItemType.Headgear || itemType == ItemType.Face || itemType == ItemType.Upper || itemType == ItemType.Hips || itemType == ItemType.Hands || itemType == ItemType.Feet || itemType == ItemType.Backpack || itemType == ItemType.Belt || itemType == ItemType.Vest || itemType == ItemType.Skin || itemType == ItemType.Character || itemType == ItemType.Hair || itemType == ItemType.Accessory || itemType == ItemType.Cape || itemType == ItemType.Nameplate);
+        return (itemType == ItemType.HeadGear || itemType == ItemType.Mask || itemType == ItemType.Shirt || itemType == ItemType.Legs || itemType == ItemType.Hands || itemType == ItemType.Foot || itemType == ItemType.BackPack || itemType == ItemType.Belts || itemType == ItemType.Vest || itemType == ItemType.Skin || itemType == ItemType.BlueCharacter || itemType == ItemType.Hair || itemType == ItemType.Accessory || itemType == ItemType.Cape || itemType == ItemType.Nameplate);
     }
 
     /// <summary>
-    /// This depends on the ItemType enum keeping every operable type declared between Aircraft and
-    /// Drone.
+    /// This depends on the ItemType enum keeping every operable type declared between Tank and
+    /// Artillery.
     /// </summary>
     public virtual bool isOperable()
     {
-        return (itemType >= ItemType.Aircraft && itemType <= ItemType.Drone);
+        return (itemType >= ItemType.Tank && itemType <= ItemType.Artillery);
     }
 
     /// <summary>
@@ -503,7 +503,7 @@ public class InventoryItem
     /// </summary>
     public virtual int getHonorPrice(BuyMethod method)
     {
-        if (!consumable && itemType != ItemType.Weapon && itemType != ItemType.Equipment)
+        if (!consumable && itemType != ItemType.Weapon && itemType != ItemType.Spawnable)
         {
             switch (method)
             {
@@ -595,8 +595,8 @@ public class InventoryItem
 
         switch (itemType)
         {
-            case ItemType.Primary:
-            case ItemType.Secondary:
+            case ItemType.PrimaryWeapon:
+            case ItemType.SecondaryItem:
                 if(weaponType == (int)GunType.Assault || weaponType == (int)GunType.LMG)
                     progression = getStartingTier(ProgressionController.assaultProgression, startingLevel);
                 else if(weaponType == (int)GunType.Support)
@@ -611,7 +611,7 @@ public class InventoryItem
             case ItemType.Vest:
                 progression = getStartingTier(ProgressionController.armorProgression1, 0);
                 break;
-            case ItemType.Backpack:
+            case ItemType.BackPack:
                 progression = getStartingTier(ProgressionController.helmetProgression1, 0);
                 break;
         }
@@ -671,8 +671,8 @@ public class InventoryItem
 
         switch (itemType)
         {
-            case ItemType.Primary:
-            case ItemType.Secondary:
+            case ItemType.PrimaryWeapon:
+            case ItemType.SecondaryItem:
                 if (weaponType == (int)GunType.Assault || weaponType == (int)GunType.LMG)
                     progression = getNextTier(ProgressionController.assaultProgression, playerLevel);
                 else if (weaponType == (int)GunType.Support)
@@ -689,7 +689,7 @@ public class InventoryItem
             case ItemType.Vest:
                 progression = getNextTier(ProgressionController.armorProgression1, playerLevel);
                 break;
-            case ItemType.Backpack:
+            case ItemType.BackPack:
                 progression = getNextTier(ProgressionController.helmetProgression1, playerLevel);
                 break;
         }
@@ -758,10 +758,10 @@ public class InventoryItem
         version = RuntimeServices.UnboxInt32(data["version"]);
 
         // Bundles stop after the shared fields, so their stats, arrays and path are not read.
-        if (itemType == ItemType.Bundle)
+        if (itemType == ItemType.Package)
         {
             bundle = RuntimeServices.UnboxBoolean(data["bundle"]);
-            contentType = (ItemType)data["contentType"];
+            contentType = (ItemType)RuntimeServices.UnboxInt32(data["contentType"]);
 
             receivedInfo = true;
             antiHackHash = getAntiHackHash();
@@ -821,7 +821,7 @@ public class InventoryItem
         startLevel = RuntimeServices.UnboxInt32(data["startLevel"]);
         endLevel = RuntimeServices.UnboxInt32(data["endLevel"]);
 
-        if (itemType == ItemType.Primary || itemType == ItemType.Secondary)
+        if (itemType == ItemType.PrimaryWeapon || itemType == ItemType.SecondaryItem)
         {
             weaponType = RuntimeServices.UnboxInt32(data["weaponType"]);
             fireMode = RuntimeServices.UnboxInt32(data["fireMode"]);
@@ -838,7 +838,7 @@ public class InventoryItem
             stats_capacity = RuntimeServices.UnboxInt32(data["stats_capacity"]);
             stats_clips = RuntimeServices.UnboxInt32(data["stats_clips"]);
         }
-        else if (itemType == ItemType.Equipment)
+        else if (itemType == ItemType.Spawnable)
         {
             stats_reload = RuntimeServices.UnboxSingle(data["stats_reload"]);
             stats_range = RuntimeServices.UnboxSingle(data["stats_range"]);
@@ -859,14 +859,14 @@ public class InventoryItem
 
         if (add_armor == 0)
         {
-            if (itemType == ItemType.Backpack || itemType == ItemType.Vest)
+            if (itemType == ItemType.BackPack || itemType == ItemType.Vest)
             {
                 add_armor = 50;
             }
         }
 
         // Spawnable data is looked up by objectName, so objectName must be set before this point.
-        if (isOperable() || itemType == ItemType.Equipment || itemType == ItemType.Melee)
+        if (isOperable() || itemType == ItemType.Spawnable || itemType == ItemType.Melee)
         {
             spawnableData = SpawnableDataManager.GetItem(objectName);
         }
@@ -944,7 +944,7 @@ public class InventoryItem
     public virtual bool validateAntiHack()
     {
         // A primary weapon with mobility above 1 always fails, whatever its hash.
-        if (itemType == ItemType.Primary && stats_mobility > 1f)
+        if (itemType == ItemType.PrimaryWeapon && stats_mobility > 1f)
         {
             return false;
         }
@@ -992,13 +992,13 @@ public class InventoryItem
         {
             image = downloadedTexture;
 
-            if (id != -1 && itemType != ItemType.Bundle)
+            if (id != -1 && itemType != ItemType.Package)
             {
                 InventoryController.theInstance.masterItemList[id].image = image;
                 InventoryController.itemList[id] = InventoryController.theInstance.masterItemList[id].getInventoryItem(id);
                 InventoryController.theInstance.viewController.OnPreviewLoaded(id, image);
             }
-            else if (itemType == ItemType.Bundle)
+            else if (itemType == ItemType.Package)
             {
                 InventoryController.theInstance.viewController.OnPreviewLoaded(objectName, category, image);
             }

@@ -123,8 +123,8 @@ public class InventoryViewController : MonoBehaviour
 		ItemScript item = InventoryController.theInstance.masterItemList[itemID];
 		if(!item) return;
 		if( item.getInventoryItem().isOperable()
-		   || item.itemType == ItemType.Box
-		   || item.itemType == ItemType.Boost
+		   || item.itemType == ItemType.MysteryBox
+		   || item.itemType == ItemType.AddOn
 		   || item.itemType == ItemType.Consumable
 		   || item.itemType == ItemType.Disguise){
 			if(item.spawnable){
@@ -165,7 +165,7 @@ public class InventoryViewController : MonoBehaviour
 	// Interface
 	public virtual string[] GetHeaderNames(InventoryState state)
 	{
-		if(state == InventoryState.StoreMenu){
+		if(state == InventoryState.Store){
 			// The simple-characters feature replaces the Bundles and Appearance tabs with a
 			// Characters tab.
 			if( FeatureManager.simpleCharacters ){
@@ -186,7 +186,7 @@ public class InventoryViewController : MonoBehaviour
 					Language.getText("GUI", "Appearance").ToUpper()
 				};
 			}
-		}else if(state == InventoryState.InventoryMenu){
+		}else if(state == InventoryState.Inventory){
 			if( FeatureManager.simpleCharacters ){
 				return new string[]{
 					Language.getText("GUI", "Weapons").ToUpper(),
@@ -320,7 +320,7 @@ public class InventoryViewController : MonoBehaviour
 	
 	public virtual void LoadItemList(ItemCategory category, InventoryState location)
 	{
-		if(location == InventoryState.StoreMenu){
+		if(location == InventoryState.Store){
 			if(category == ItemCategory.Promotions){
 				// Promotions are not fetched as a bag. They are listed straight from
 				// PromoController.
@@ -476,7 +476,7 @@ public class InventoryViewController : MonoBehaviour
 	
 	public virtual ItemReference[] GetItemList(ItemCategory category, InventoryState location){
 
-		return GetItemList(category, ItemType.Unset, location);
+		return GetItemList(category, ItemType.Undefined, location);
 	}
 	public virtual ItemReference GetItemReference(int itemID, InventoryState location){
 		InventoryItem item = InventoryController.itemList[itemID];
@@ -505,7 +505,7 @@ public class InventoryViewController : MonoBehaviour
 		List<ItemData> foundData = new List<ItemData>();
 		InventoryBag bag = null;
 		InventoryItem item = null;
-		if(location == InventoryState.StoreMenu){
+		if(location == InventoryState.Store){
 			if(category == ItemCategory.Promotions){
 				List<ItemReference> refs = new List<ItemReference>();
 				ItemReference ref1 = null;
@@ -560,7 +560,7 @@ public class InventoryViewController : MonoBehaviour
 			if(item != null){
 				// Unset returns everything. A package passes any filter if it is a bundle, or if
 				// its content type matches the filter.
-				if(filter == ItemType.Unset || item.itemType == filter || (item.itemType == ItemType.Package && (item.bundle || item.contentType == filter))){
+				if(filter == ItemType.Undefined || item.itemType == filter || (item.itemType == ItemType.Package && (item.bundle || item.contentType == filter))){
 					foundItems.Add(item);
 					// itemData is read at the same index as items, so the two arrays in a bag must
 					// stay parallel.
@@ -634,7 +634,7 @@ public class InventoryViewController : MonoBehaviour
 		ItemData foundData = null;	
 		int j;
 		int k;
-		if(location == InventoryState.LoadoutMenu){
+		if(location == InventoryState.Equipment){
 			k = InventoryController.equipedItems.Length;
 			for(j = 0; j < k; j++){
 				item = InventoryController.equipedItems[j];
@@ -647,9 +647,9 @@ public class InventoryViewController : MonoBehaviour
 			return null;
 		}else{// for now they're all inventory items unless they're from the loadout menu
 			InventoryBag[] bags = null;
-			if(location == InventoryState.StoreMenu){
+			if(location == InventoryState.Store){
 				bags = InventoryController.storeBags;
-			}else if(location == InventoryState.InventoryMenu){
+			}else if(location == InventoryState.Inventory){
 				bags = InventoryController.inventoryBags;
 			}else{
 				return null;
@@ -750,7 +750,7 @@ public class InventoryViewController : MonoBehaviour
 	public virtual bool isUpgradeAvailable(int itemID){
 		InventoryItem item = InventoryController.itemList[itemID];
 		if(item == null) return false;
-		ItemData data = getItemData(itemID, InventoryState.InventoryMenu);
+		ItemData data = getItemData(itemID, InventoryState.Inventory);
 		if(data == null) return false;
 		int level = data.level;
 		// A level of 0 counts as level 1, so an item that has never been upgraded compares as tier
@@ -849,7 +849,7 @@ public class InventoryViewController : MonoBehaviour
 
 	public virtual Hashtable GetInventoryItemInfo(int itemID)
 	{
-		ItemData data = getItemData(itemID, InventoryState.InventoryMenu);
+		ItemData data = getItemData(itemID, InventoryState.Inventory);
 		if(null == data) return null;
 		Hashtable info = new Hashtable();
 		info.Add("Tier", data.level);// the tier level the item's been upgraded to
@@ -887,7 +887,7 @@ public class InventoryViewController : MonoBehaviour
 			text =	data.expiration > 0?formatExpiration(data.expiration):string.Empty;
 		}
 		else{
- 			ItemData itemData = getItemData(itemID, InventoryState.InventoryMenu);
+ 			ItemData itemData = getItemData(itemID, InventoryState.Inventory);
 			text = itemData != null && itemData.expiration >= 0? formatExpiration( itemData.expiration ) : string.Empty;
 		}
 		
@@ -904,7 +904,7 @@ public class InventoryViewController : MonoBehaviour
 			text =	data.count > 1?"x" + data.count:string.Empty;	
 		}
 		else{
- 			ItemData itemData = getItemData(itemID, InventoryState.InventoryMenu);
+ 			ItemData itemData = getItemData(itemID, InventoryState.Inventory);
 			text = itemData != null && itemData.count > 1? "x" + itemData.count : string.Empty;
 		}
 		
@@ -975,7 +975,7 @@ public class InventoryViewController : MonoBehaviour
 		
 		int val = 0;
 
-		if(item.itemType == ItemType.Primary || item.itemType == ItemType.Secondary){
+		if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem){
 			stats.Add("WeaponType", item.weaponType);
 			val = item.getDamage(tier+1);
 			if(val > 0){
@@ -996,7 +996,7 @@ public class InventoryViewController : MonoBehaviour
 			if(item.stats_accuracy > 0)
 				displayedStats.Add(Language.getText("Store", "Accuracy") + ";" + (item.stats_accuracy * 100) + "%");
 			count++;
-			if(item.itemType == ItemType.Primary && item.stats_mobility > 0){
+			if(item.itemType == ItemType.PrimaryWeapon && item.stats_mobility > 0){
 				displayedStats.Add(Language.getText("Store", "Mobility") + ";" + (item.stats_mobility * 100) + "%");
 			}
 			count++;
@@ -1036,12 +1036,12 @@ public class InventoryViewController : MonoBehaviour
 			count++;
 			if(item.stats_recoil > 0)
 				displayedStats.Add(Language.getText("Store", "Recoil") + ";" + Mathf.Round(item.stats_recoil * 100) + "%");
-		}else if (item.itemType == ItemType.VestChest || item.itemType == ItemType.HeadGear ){
+		}else if (item.itemType == ItemType.Vest || item.itemType == ItemType.HeadGear ){
 			val = item.getArmor(tier);
 			count++;
 			if(val > 0)
 				displayedStats.Add(Language.getText("Store", "Armor") + ";" + val);
-		}else if (item.itemType == ItemType.Boost){
+		}else if (item.itemType == ItemType.AddOn){
 			count++;
 			displayedStats.Add(Language.getText("Store", "Cool Down") + ";" + item.stats_reload + Language.getText("Store", "s"));
 		}else if(FeatureManager.vehicleStats && item.isOperable()){
@@ -1149,21 +1149,21 @@ public class InventoryViewController : MonoBehaviour
 		int j;
 		List<InventoryItem> items = new List<InventoryItem>();
 		List<ItemData> itemData = new List<ItemData>();
-		if(type == EquipmentType.HeadGear){
+		if(type == EquipmentType.Weapons){
 			j = 0;
 			i = 3;
-		}else if(type == EquipmentType.Weapon){
+		}else if(type == EquipmentType.Consumables){
 			j = 26;
 			i = 10;
-		}else if(type == EquipmentType.Backpack){
-			// Backpack puts slot 18 first and then reads slots 7..9, so index 0 of the result is
+		}else if(type == EquipmentType.UpperBody){
+			// UpperBody puts slot 18 first and then reads slots 7..9, so index 0 of the result is
 			// always slot 18.
 			j = 7;
 			i = 3;
 			items.Add(InventoryController.equipedItems[18]);
 			itemData.Add(InventoryController.equippedItemData[18]);
-		}else if(type == EquipmentType.Avatars){
-			// Avatars puts slots 16 and 17 first and then reads slots 10..12, five references in
+		}else if(type == EquipmentType.Characters){
+			// Characters puts slots 16 and 17 first and then reads slots 10..12, five references in
 			// all.
 			j = 10;
 			i = 3;
@@ -1174,10 +1174,10 @@ public class InventoryViewController : MonoBehaviour
 		}else if(type == EquipmentType.SpawnBoosts){
 			j = 13;
 			i = 3;		
-		}else if(type == EquipmentType.Vehicle){// Vehicles
+		}else if(type == EquipmentType.Vehicles){// Vehicles
 			j = 3;
 			i = 4;
-		}else if(type == EquipmentType.Items){
+		}else if(type == EquipmentType.Boosts){
 			j = 19;
 			i = 7;
 		}else if(type == EquipmentType.Mystery){
@@ -1187,8 +1187,8 @@ public class InventoryViewController : MonoBehaviour
 			j = 0;
 			i = 0;
 		}
-		// Walks a contiguous run of equipped slots starting at j for i entries, so Weapon reads
-		// 26..35, Items 19..25, Vehicle 3..6, HeadGear 0..2 and Mystery 37..38. The i > 1 test
+		// Walks a contiguous run of equipped slots starting at j for i entries, so Consumables
+		// read 26..35, Boosts 19..25, Vehicles 3..6, Weapons 0..2 and Mystery 37..38. The i > 1 test
 		// means an unknown type (i = 0) returns an empty array, and a count of 1 would read
 		// nothing.
 		if(i > 1){
@@ -1217,9 +1217,9 @@ public class InventoryViewController : MonoBehaviour
 			// so a UI slot of 2 becomes equipped slot 28. GetEquippedSlotNumber maps it back by
 			// subtracting 26.
 			MSConnectionClientSide.equipItem(itemID, 26 + slot );
-		}else	if(item.itemType == ItemType.Boost){
+		}else	if(item.itemType == ItemType.AddOn){
 			// A boost in UI slot 0 goes to equipped slot 19. These slots must stay in step with
-			// the 19..25 Items range in GetEquippedItems and the 19-based lookup in
+			// the 19..25 Boosts range in GetEquippedItems and the 19-based lookup in
 			// GetEquippedSlotNumber.
 			MSConnectionClientSide.equipItem(itemID, 19 + slot );// boost slots start at 19
 		}else{
@@ -1256,9 +1256,9 @@ public class InventoryViewController : MonoBehaviour
 		if(InventoryController.equipedItems == null)
 			return -1;
 		switch(type){
-		case ItemType.Boost: case ItemType.Equippable:
+		case ItemType.AddOn: case ItemType.Equippable:
 			int startingIndex = 0;
-			if(type == ItemType.Boost){
+			if(type == ItemType.AddOn){
 				startingIndex = 19;
 			}else{
 				startingIndex = 26;
@@ -1424,7 +1424,7 @@ public class InventoryViewController : MonoBehaviour
 		string enQouteStyle = ")\n";
 		string delta = string.Empty;
 			
-		if(ref1.type == ItemType.Primary){
+		if(ref1.type == ItemType.PrimaryWeapon){
 			// The delta is always item2 minus item1. Each stat adds exactly one line, either
 			// "(...)" or a bare newline, so row positions line up with the stats list. Both start
 			// markers are "(", so higher and lower are told apart only by the sign.
@@ -1518,10 +1518,10 @@ public class InventoryViewController : MonoBehaviour
 				delta += redStart + "+" + comp + "%" + enQouteStyle;
 			else
 				delta += "\n";
-		}else if (ref1.type == ItemType.Secondary){
+		}else if (ref1.type == ItemType.SecondaryItem){
 			// Launchers compare only range, damage, optional minimum damage and fire rate, in that
 			// order.
-			if(ref1.weaponType == ItemWeaponType.Launcher){
+			if(ref1.weaponType == ItemWeaponType.Demolitions){
 				comp = (int)(item2.stats_range - item1.stats_range);
 				if(comp > 0)
 					delta += redStart + "+" + comp + "m" + enQouteStyle;
@@ -1628,7 +1628,7 @@ public class InventoryViewController : MonoBehaviour
 				else
 					delta += "\n";
 			}
-		}else if (ref1.type == ItemType.VestChest || ref1.type == ItemType.HeadGear){
+		}else if (ref1.type == ItemType.Vest || ref1.type == ItemType.HeadGear){
 			// Armor compares tiers as given, without the +1 used for damage.
 			comp = item2.getArmor(ref2.tier) - item1.getArmor(ref1.tier);
 			if(comp > 0)
@@ -1670,7 +1670,7 @@ public class InventoryViewController : MonoBehaviour
 		string redEnd = "</color>\n";
 		string delta = string.Empty;
 			
-		if(ref1.type == ItemType.Primary){
+		if(ref1.type == ItemType.PrimaryWeapon){
 			if( FeatureManager.damageOverDistance ){
 				comp = item2.getDamage(ref2.tier+1) - item1.getDamage(ref1.tier+1);
 				if(comp > 0){
@@ -1822,8 +1822,8 @@ public class InventoryViewController : MonoBehaviour
 				delta += redStart + (item2.stats_recoil*100) + "%" + redEnd;
 			else
 				delta += (item2.stats_recoil*100) + "%" + "\n";
-		}else if (ref1.type == ItemType.Secondary){
-			if(ref1.weaponType == ItemWeaponType.Launcher){
+		}else if (ref1.type == ItemType.SecondaryItem){
+			if(ref1.weaponType == ItemWeaponType.Demolitions){
 				if( FeatureManager.damageOverDistance ){
 					comp = (int)(item2.stats_effectiveRange - item1.stats_effectiveRange);
 					if(comp > 0){
@@ -2056,7 +2056,7 @@ public class InventoryViewController : MonoBehaviour
 				else
 					delta += (item2.stats_recoil*100) + "%" + "\n";
 			}
-		}else if (ref1.type == ItemType.VestChest || ref1.type == ItemType.HeadGear){
+		}else if (ref1.type == ItemType.Vest || ref1.type == ItemType.HeadGear){
 			comp = item2.getArmor(ref2.tier) - item1.getArmor(ref1.tier);
 			// A higher armor value at the compared tier is green.
 			if(comp > 0)

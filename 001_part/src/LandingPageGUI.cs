@@ -107,7 +107,7 @@ public class LandingPageGUI : INavigable
 
 		// The dark backdrop fades in over about a third of a second when the inventory is closed
 		// and fades out otherwise, whether or not the page is shown.
-		if (showGUI && NavMenuViewController.GetInventoryState() == InventoryState.CLOSED)
+		if (showGUI && NavMenuViewController.GetInventoryState() == InventoryState.None)
 			bgAlpha = Mathf.MoveTowards(bgAlpha, 1, Time.deltaTime * 3);
 		else
 			bgAlpha = Mathf.MoveTowards(bgAlpha, 0, Time.deltaTime * 3);
@@ -118,7 +118,7 @@ public class LandingPageGUI : INavigable
 			
 		// The character area, with its drag region and loading bar, is active only while the
 		// inventory is not closed.
-		characterArea.activeSelf = NavMenuViewController.GetInventoryState() != InventoryState.CLOSED;
+		characterArea.activeSelf = NavMenuViewController.GetInventoryState() != InventoryState.None;
 
 		//control button states/manipulate visuals
 		if (Time.time > nextRefresh)
@@ -220,7 +220,7 @@ public class LandingPageGUI : INavigable
 			if (NavMenuViewController.isCharacterVisible())
 				CharacterGUI.theInstance.RotateCharacter();
 		}
-		else if (Input.GetMouseButtonDown(0) && characterArea.activeSelf && dragTest.containsMouse && NavMenuViewController.GetInventoryState() == InventoryState.OPEN)
+		else if (Input.GetMouseButtonDown(0) && characterArea.activeSelf && dragTest.containsMouse && NavMenuViewController.GetInventoryState() == InventoryState.Inventory)
 		{
 			if (WindowManager.IsWindowOpen() || WindowManager.IsItemWindowOpen() || WindowManager.IsCoinWindowOpen())
 				return;
@@ -314,7 +314,7 @@ public class LandingPageGUI : INavigable
 		if (!isRunningUI)
 			this.StartCoroutine(UpdateInfo());
 			
-		if (NavMenuViewController.GetInventoryState() == InventoryState.CLOSED)
+		if (NavMenuViewController.GetInventoryState() == InventoryState.None)
 		{
 			GetPromoItems(-1);
 			nextRefresh = Time.time + refreshDelay;
@@ -349,7 +349,7 @@ public class LandingPageGUI : INavigable
 		// seconds for as long as it runs, but only while shown with the inventory closed.
 		while(isRunningUI)
 		{
-			if (showGUI && NavMenuViewController.GetInventoryState() == InventoryState.CLOSED)
+			if (showGUI && NavMenuViewController.GetInventoryState() == InventoryState.None)
 				GetFeaturedItems();
 			
 			yield return new WaitForSeconds(refreshDelay);
@@ -727,7 +727,7 @@ public class LandingPageGUI : INavigable
 		}
 		
 		// Opens the inventory on the chosen promotion.
-		invCtrl.view.NavigateTo(ItemType.PROMO, ItemWeaponType.NONE, promotion.id);
+		invCtrl.view.NavigateTo(ItemType.Promotion, ItemWeaponType.NONE, promotion.id);
 	}
 	
 	public void OnBuyCoinsDialog(int provider, int selection)

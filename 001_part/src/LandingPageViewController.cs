@@ -279,7 +279,7 @@ public class LandingPageViewController : MonoBehaviour
 	
 	public void OnCompletedVPPurchase() //called if the value pack was purchased while still in the main menus. if the value pack was purchased from gameplay
 	{						//this method is never called.
-		if (NavMenuViewController.GetInventoryState() == InventoryState.CLOSED)
+		if (NavMenuViewController.GetInventoryState() == InventoryState.None)
 			view.GetPromoItems(-1);										//instead, the value pack purchase is processed in the ClientScript.OnConnectionToPlayerLost
 	}																	//which happens when the player dies or goes back to the main menu.
 	

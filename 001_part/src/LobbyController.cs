@@ -892,7 +892,7 @@ public class LobbyController : MonoBehaviour {
 
 		if (profileAchievements != null && profileAchievements.Length > 0) {
 			for (int x=0; x<profileAchievements.Length; x++)
-				if (profileAchievements[x] != null && profileAchievements[x].achievement.type == AchievementType.Progressive) 
+				if (profileAchievements[x] != null && profileAchievements[x].achievement.type == AchievementType.General) 
 					res = res + profileAchievements[x].GetTotalPointsAchieved();
 		}
 		return res;
@@ -1667,7 +1667,7 @@ public class LobbyController : MonoBehaviour {
 			Rect iconRect;
 			
 			foreach (PlayerAchievement award in profileAchievements) {
-				if (award != null && award.achievement.type == AchievementType.Award && award.IsCompleted && award.achievement.thumbnailID > -1) {
+				if (award != null && award.achievement.type == AchievementType.Medal && award.IsCompleted && award.achievement.thumbnailID > -1) {
 					if (award.achievement.thumbnailID >= AchievementViewController.instance.iconList.Length) continue;
 					
 					// Awards are laid out 4 per row. The row is closed after the 4th entry or at

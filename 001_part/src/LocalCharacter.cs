@@ -76,7 +76,7 @@ public class LocalCharacter : MonoBehaviour
 		{
 			int weaponSlot;
 			weaponSlot = default(int);
-			weaponSlot = InventoryController.getItemSlot(ItemType.Primary);
+			weaponSlot = InventoryController.getItemSlot(ItemType.PrimaryWeapon);
 			// The gun is built only once its download is complete. gunsLoaded stops it being
 			// rebuilt every frame.
 			if (!gunsLoaded && (null != equippedItems[weaponSlot]) && (equippedItems[weaponSlot].id > 0) && equippedItems[weaponSlot].downloadItemCompleted)
@@ -267,21 +267,21 @@ public class LocalCharacter : MonoBehaviour
 		equippedItems = new InventoryItem[39];
 		this.teamID = teamID;
 		this.isHD = isHD;
-		if (weapon > 0) equippedItems[InventoryController.getItemSlot(ItemType.Primary)] = InventoryController.itemList[weapon];
-		if (headGear > 0) equippedItems[InventoryController.getItemSlot(ItemType.Headgear)] = InventoryController.itemList[headGear];
-		if (eyeWear > 0) equippedItems[InventoryController.getItemSlot(ItemType.Eyewear)] = InventoryController.itemList[eyeWear];
+		if (weapon > 0) equippedItems[InventoryController.getItemSlot(ItemType.PrimaryWeapon)] = InventoryController.itemList[weapon];
+		if (headGear > 0) equippedItems[InventoryController.getItemSlot(ItemType.HeadGear)] = InventoryController.itemList[headGear];
+		if (eyeWear > 0) equippedItems[InventoryController.getItemSlot(ItemType.EyeWear)] = InventoryController.itemList[eyeWear];
 		if (skin > 0) equippedItems[InventoryController.getItemSlot(ItemType.Skin)] = InventoryController.itemList[skin];
 		if (mask > 0) equippedItems[InventoryController.getItemSlot(ItemType.Mask)] = InventoryController.itemList[mask];
 		if (vest > 0) equippedItems[InventoryController.getItemSlot(ItemType.Vest)] = InventoryController.itemList[vest];
 		if (shirt > 0) equippedItems[InventoryController.getItemSlot(ItemType.Shirt)] = InventoryController.itemList[shirt];
-		if (gloves > 0) equippedItems[InventoryController.getItemSlot(ItemType.Gloves)] = InventoryController.itemList[gloves];
-		if (belt > 0) equippedItems[InventoryController.getItemSlot(ItemType.Belt)] = InventoryController.itemList[belt];
-		if (pants > 0) equippedItems[InventoryController.getItemSlot(ItemType.Pants)] = InventoryController.itemList[pants];
-		if (boots > 0) equippedItems[InventoryController.getItemSlot(ItemType.Boots)] = InventoryController.itemList[boots];
-		if (webgear > 0) equippedItems[InventoryController.getItemSlot(ItemType.Webgear)] = InventoryController.itemList[webgear];
-		if (backpack > 0) equippedItems[InventoryController.getItemSlot(ItemType.Backpack)] = InventoryController.itemList[backpack];
-		if (blueCharacter > 0) equippedItems[InventoryController.getItemSlot(ItemType.BlueTeam)] = InventoryController.itemList[blueCharacter];
-		if (redCharacter > 0) equippedItems[InventoryController.getItemSlot(ItemType.RedTeam)] = InventoryController.itemList[redCharacter];
+		if (gloves > 0) equippedItems[InventoryController.getItemSlot(ItemType.Hands)] = InventoryController.itemList[gloves];
+		if (belt > 0) equippedItems[InventoryController.getItemSlot(ItemType.Belts)] = InventoryController.itemList[belt];
+		if (pants > 0) equippedItems[InventoryController.getItemSlot(ItemType.Legs)] = InventoryController.itemList[pants];
+		if (boots > 0) equippedItems[InventoryController.getItemSlot(ItemType.Foot)] = InventoryController.itemList[boots];
+		if (webgear > 0) equippedItems[InventoryController.getItemSlot(ItemType.WebGear)] = InventoryController.itemList[webgear];
+		if (backpack > 0) equippedItems[InventoryController.getItemSlot(ItemType.BackPack)] = InventoryController.itemList[backpack];
+		if (blueCharacter > 0) equippedItems[InventoryController.getItemSlot(ItemType.BlueCharacter)] = InventoryController.itemList[blueCharacter];
+		if (redCharacter > 0) equippedItems[InventoryController.getItemSlot(ItemType.RedCharacter)] = InventoryController.itemList[redCharacter];
 		for (int i = 0; i < equippedItems.Length; i++)
 		{
 			if (null != equippedItems[i] && (equippedItems[i].id > 0) && !equippedItems[i].downloadItemCompleted) InventoryController.theInstance.downloadItem(equippedItems[i]);
@@ -321,11 +321,11 @@ public class LocalCharacter : MonoBehaviour
 		int slot;
 		slot = default(int);
 		// Secondaries share the primary slot, so only one gun is shown.
-		if (item.itemType == ItemType.Secondary) slot = InventoryController.getItemSlot(ItemType.Primary);
+		if (item.itemType == ItemType.SecondaryItem) slot = InventoryController.getItemSlot(ItemType.PrimaryWeapon);
 		else slot = InventoryController.getItemSlot(item.itemType);
 		RemoveItem(slot);
 		equippedItems[slot] = InventoryController.itemList[item.id];
-		if (item.itemType == ItemType.Primary || item.itemType == ItemType.Secondary) gunsLoaded = false;
+		if (item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem) gunsLoaded = false;
 		InventoryController.theInstance.downloadItem(equippedItems[slot]);
 		theCharacter.updateAppearance(equippedItems, teamID);
 	}
@@ -334,7 +334,7 @@ public class LocalCharacter : MonoBehaviour
 	{
 		ItemType type;
 		type = InventoryController.getSlotType(slot);
-		if (type == ItemType.Primary || type == ItemType.Secondary)
+		if (type == ItemType.PrimaryWeapon || type == ItemType.SecondaryItem)
 		{
 			if (theCharacter)
 			{

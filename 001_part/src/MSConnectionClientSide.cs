@@ -549,7 +549,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		}
 		else if (command == 22)
 		{
-			receivedInventory(b, InventoryState.Credits);
+			receivedInventory(b, InventoryState.Store);
 		}
 		else if (command == 23)
 		{
@@ -630,7 +630,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		}
 		else if (command == 30)
 		{
-			receivedInventory(b, InventoryState.Storage);
+			receivedInventory(b, InventoryState.Inventory);
 		}
 		else if (command == 31)
 		{

@@ -3260,8 +3260,8 @@ public class MatchGUI : INavigable
 
 	public override void OnEquippedItemsLoaded()
 	{
-		this.consumables = InventoryViewController.instance.GetEquippedItems(EquipmentType.UsableConsumable);
-		this.boosts = InventoryViewController.instance.GetEquippedItems(EquipmentType.Boost);
+		this.consumables = InventoryViewController.instance.GetEquippedItems(EquipmentType.Consumables);
+		this.boosts = InventoryViewController.instance.GetEquippedItems(EquipmentType.Boosts);
 	}
 
 	private void OnBuyDialog(ItemReference itemToBuy, bool rent, int durationOption, int quantity, bool useCoins)

@@ -5,11 +5,12 @@ public class Message
 {
     public int sendID;
     public string name;
+    public string date = GameControllerScript.getDateTime();
     public string text;
     public Color color;
 
     /// <summary>
-    /// Without a given colour, the message defaults to white.
+    /// Without a given colour, the message defaults to white. A sender of 0 marks a local line.
     /// </summary>
     public Message(string theName, string theText)
     {
@@ -30,6 +31,7 @@ public class Message
         sendID = id;
         name = theName;
         text = theText;
+        color = Color.white;
     }
 
     public Message(int id, string theText)

@@ -76,7 +76,7 @@ public class MobileSpawnPoint : ConsumableBehavior
 		(transform as Transform).rotation = deployable.targetRotation;
 	}
 
-	public override void OnOwnerLeft(){
+	public virtual void OnOwnerLeft(){
 		// Only the server removes the beacon when its owner leaves.
 		if ( NetworkFunctions.network.isClient )
 		{
@@ -85,7 +85,7 @@ public class MobileSpawnPoint : ConsumableBehavior
 		NetworkFunctions.theInstance.destroyObject( deployable.id, -1, false );
 	}
 
-	public override void OnDeath(){
+	public virtual void OnDeath(){
 		if ( deployable.ownerID == ClientScript.playerID )
 		{
 			// Cleared only if this beacon is the current one.

@@ -254,11 +254,11 @@ public class MysteryBoxGUI : MonoBehaviour {
 					if (rect.Contains(mousePos)) {
 						switch (contentItem.itemType){
 		
-							case ItemType.ADDON :
+							case ItemType.AddOn :
 								tooltip = contentItem.title + " (AddOn)";
 								break;
 							
-							case ItemType.WEAPON :	
+							case ItemType.Weapon :	
 								switch (contentItem.weapon.type){
 										case WeaponType.ASSAULT : tooltip = contentItem.title + " (Aassault)";break;
 										case WeaponType.SUPPORT : tooltip = contentItem.title + " (Support)";break;
@@ -267,30 +267,30 @@ public class MysteryBoxGUI : MonoBehaviour {
 								}	
 								break;
 								
-							case ItemType.SECONDARY :
+							case ItemType.SecondaryItem :
 								tooltip = contentItem.title + " (Secondary)";
 								break;
 							
 							case ItemType.COSTUME :
 								tooltip = contentItem.title + " (Character Skin)";
 								break;
-							case ItemType.BELT:
-							case ItemType.HELMET:
-							case ItemType.GOGGLES:
+							case ItemType.Belts:
+							case ItemType.HeadGear:
+							case ItemType.EyeWear:
 							case ItemType.RESPIRATOR:
-							case ItemType.ARMOUR:
+							case ItemType.Vest:
 							case ItemType.RING:
-							case ItemType.MASK:							
+							case ItemType.Mask:							
 							case ItemType.COLLAR:
 							case ItemType.GILLIE:
-							case ItemType.BACKPACK:
-							case ItemType.TORSO:
-							case ItemType.GLOVES:
+							case ItemType.BackPack:
+							case ItemType.Shirt:
+							case ItemType.Hands:
 								ItemType type = contentItem.itemType;
 								tooltip = contentItem.title + " (" + type + ")";
 								break;
 								
-							case ItemType.BUNDLE :
+							case ItemType.Package :
 								tooltip = boxContents.quantity.ToString() + " " + contentItem.title;
 								break;
 							default:

@@ -537,14 +537,14 @@ public class NetworkChatScript : MonoBehaviour {
 		chatText.Add(new Message(name, message, color));
 		if (chatText.Count > 30)
 			chatText.RemoveAt(0);
-		ChatMessageType type = ChatMessageType.NONE;
+		ChatMessageType type = ChatMessageType.Message;
 		if (name == string.Empty || message == string.Empty)
 			if (color == new Color(255f/255f, 102f/255f, 0f/255f, 255f/255f))
-				type = ChatMessageType.NEWXP;
+				type = ChatMessageType.Award;
 			else if (color == Color.yellow)
-				type = ChatMessageType.XPADJUST;
+				type = ChatMessageType.Warning;
 			else
-				type = ChatMessageType.DEFAULT;
+				type = ChatMessageType.System;
 		else{
 			if (color == Color.yellow)
 				color *= new Color(0.8f, 0.8f, 0.8f, 1);

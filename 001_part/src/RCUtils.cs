@@ -121,6 +121,22 @@ public class RCUtils
 	}
 
 	/// <summary>
+	/// The PlayerController the transform belongs to: the nearest one on it or above it (a
+	/// character is a child of its player object), or null.
+	/// </summary>
+	public static PlayerController findPlayerControllerParent(Transform t)
+	{
+		while (t != null)
+		{
+			PlayerController p = (PlayerController)t.GetComponent(typeof(PlayerController));
+			if (p != null)
+				return p;
+			t = t.parent;
+		}
+		return null;
+	}
+
+	/// <summary>
 	/// Whether the point is in front of the camera and inside its view.
 	/// </summary>
 	public static bool isPointWithinView(Camera cam, Vector3 point)

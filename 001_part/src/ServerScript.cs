@@ -582,7 +582,7 @@ public class ServerScript : MonoBehaviour
 		if (pa == null)
 			return;
 
-		if (pa.achievement.objectives [objectiveID].owner != ObjectiveControl.PLAYER)
+		if (pa.achievement.objectives [objectiveID].owner != ObjectiveControl.Client)
 			return;
 
 		pa.objectiveProgress [objectiveID] = progress;

@@ -661,7 +661,7 @@ public class SettingsGUI:INavigable
 		keysParent.AddChild (presetLabel);
 		keysParent.AddChild (presetDropdown);
 		// The key list has no child controls. It is drawn immediate-mode by DrawKeyBindingList.
-		keyList.drawCall = DrawKeyBindingList;
+		keyList.drawCall = new WindowManager.Callable((System.Action)DrawKeyBindingList);
 		presetDropdown.SetAction (OnKeysButton);
 
 		okButton.Init ();
@@ -1344,7 +1344,7 @@ public class SettingsGUI:INavigable
 
 			if (editingKeys)
 			{
-				if (keyBinding.primaryBindingType == KeyBindingType.DigitalAxis)
+				if (keyBinding.primaryBindingType == KeyBindingType.Key)
 				{
 					checkBox.x = primaryXPos;//P1
 					if (selectedRow == VisibleCounter && selectedColumn == 0)
@@ -1383,7 +1383,7 @@ public class SettingsGUI:INavigable
 			}
 			else
 			{
-				if (keyBinding.primaryBindingType == KeyBindingType.DigitalAxis)
+				if (keyBinding.primaryBindingType == KeyBindingType.Key)
 				{
 					if (keyBinding.locked)
 					{

@@ -571,11 +571,11 @@ public class SocialController : MonoBehaviour
 	public virtual IEnumerator postToEVAWall(string achievementDetails, string imageURL)
 	{
 		string appURL = null;
-		if( IntegationProxy.SocialNetwork == SocialNetworkType.VK)				
+		if( IntegationProxy.SocialNetwork == SocialNetworkType.VKONTAKTE)				
 			appURL = "http://vk.com/appYOUR_VK_APP_ID";
-		else if( IntegationProxy.SocialNetwork == SocialNetworkType.OK)
+		else if( IntegationProxy.SocialNetwork == SocialNetworkType.ODNOKLASSNIKI)
 			appURL = "http://www.odnoklassniki.ru/games/redcrucible";
-		else if( IntegationProxy.SocialNetwork == SocialNetworkType.EVA)
+		else if( IntegationProxy.SocialNetwork == SocialNetworkType.MY_WORLD)
 			appURL = string.Empty;
 					
 		yield return IntegationProxy.Adapter.PostToWall(achievementDetails,appURL);		
@@ -2968,7 +2968,7 @@ public class SocialController : MonoBehaviour
 		// createClanCallback with the chosen currency.
 		if (GUILayout.Button(Language.getText("Create"), GUI.skin.GetStyle("BorderedButton"), GUILayout.MinWidth(100)) || SocialController.clickDefault())
 		    if (newClanName != string.Empty)
-				StoreManager.askPayment(Language.getText("Friends","Create Clan"),Language.getText("Profile","Service fee")+":",2000,550, createClanCallback);
+				StoreManager.askPayment(Language.getText("Friends","Create Clan"),Language.getText("Profile","Service fee")+":",2000,550, new WindowManager.Callable(new System.Action<bool>(createClanCallback)));
 
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();

@@ -28,7 +28,7 @@ public class VehicleExplosionScript : IRecyclable
     {
     }
 
-    public override void doExplosion(Vector3 vehicleVelocity)
+    public virtual void doExplosion(Vector3 vehicleVelocity)
     {
     	
         // Child bodies first take on the vehicle's velocity, so wreck parts keep its motion before

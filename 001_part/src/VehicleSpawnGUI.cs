@@ -298,7 +298,7 @@ public class VehicleSpawnGUI : INavigable
 		types.SetAction(OnType);
 		list.SetAction(OnList);
 		spawnButton.SetAction(OnSpawnButton);
-		closeButton.SetAction(OnCloseButton);
+		closeButton.SetAction((GUIControl.GUIAction)OnCloseButton);
 
 		statsCustom.drawCall = inventory.DrawVehicleInfo;
 
@@ -359,15 +359,15 @@ public class VehicleSpawnGUI : INavigable
 			// OnType.
 			bool[] values = new bool[types.tabs.Count];
 			OperableTypeAttribute allowedTypes = SpawnTrigger.ActiveTrigger.operableTypes;
-			values[0] = (allowedTypes & OperableTypeAttribute.TANKS) != 0;
-			values[1] = (allowedTypes & OperableTypeAttribute.APCS) != 0;
-			values[2] = (allowedTypes & OperableTypeAttribute.ATTACK_HELICOPTERS) != 0;
-			values[3] = (allowedTypes & OperableTypeAttribute.TRANSPORT_HELICOPTERS) != 0;
-			values[4] = (allowedTypes & OperableTypeAttribute.TRANSPORTS) != 0;
+			values[0] = (allowedTypes & OperableTypeAttribute.Tank) != 0;
+			values[1] = (allowedTypes & OperableTypeAttribute.APC) != 0;
+			values[2] = (allowedTypes & OperableTypeAttribute.AttackHelicopter) != 0;
+			values[3] = (allowedTypes & OperableTypeAttribute.TransportHelicopter) != 0;
+			values[4] = (allowedTypes & OperableTypeAttribute.Transport) != 0;
 			if (FeatureManager.antiAirAndArtilleryVehicles)
 			{
-				values[5] = (allowedTypes & OperableTypeAttribute.ANTI_AIRS) != 0;
-				values[6] = (allowedTypes & OperableTypeAttribute.ARTILLERIES) != 0;
+				values[5] = (allowedTypes & OperableTypeAttribute.AntiAir) != 0;
+				values[6] = (allowedTypes & OperableTypeAttribute.Artillery) != 0;
 			}
 			this.types.SetEnabledStates(values);
 			// If the last selected tab is not allowed at this trigger, select the first allowed
@@ -682,7 +682,7 @@ public class VehicleSpawnGUI : INavigable
 		else if (type == ItemType.Transport) maxCount = LevelSettingsScript.theInstance.maxTransports;
 		else if (type == ItemType.AttackHelicopter) maxCount = LevelSettingsScript.theInstance.maxAttackHelicopters;
 		else if (type == ItemType.TransportHelicopter) maxCount = LevelSettingsScript.theInstance.maxTransportHelicopters;
-		else if (type == ItemType.Aircraft) maxCount = LevelSettingsScript.theInstance.maxAircrafts;
+		else if (type == ItemType.Jet) maxCount = LevelSettingsScript.theInstance.maxAircrafts;
 		else if (type == ItemType.AntiAir)  maxCount = LevelSettingsScript.theInstance.maxAntiAirs;
 		else if (type == ItemType.Artillery) maxCount = LevelSettingsScript.theInstance.maxArtilleries;
 

@@ -117,7 +117,7 @@ public class WindowManViewController : MonoBehaviour
 		// Promotion items are searched in PromoController; every other category uses the store bag
 		// indexed by the category value. In both cases the first matching objectName is returned,
 		// and null if none matches.
-		if (category == ItemCategory.PROMOTION)
+		if (category == ItemCategory.Promotions)
 		{
 			{
 				for (int i = 0; i < PromoController.items.Length; i++)
@@ -222,7 +222,7 @@ public class WindowManViewController : MonoBehaviour
 			}
 		}
 		Hashtable hashtable = new Hashtable();
-		ItemData itemData = invCtrl.getItemData(itemID, InventoryState.INVENTORY);
+		ItemData itemData = invCtrl.getItemData(itemID, InventoryState.Inventory);
 		// Items that expire in the inventory are worth nothing when sold.
 		if (num2 > 0 && itemData.expiration == - 1)
 		{
@@ -260,7 +260,7 @@ public class WindowManViewController : MonoBehaviour
 		{
 			return null;
 		}
-		ItemData itemData = invCtrl.getItemData(itemID, InventoryState.INVENTORY);
+		ItemData itemData = invCtrl.getItemData(itemID, InventoryState.Inventory);
 		int level = ProgressionController.getLevel(ClientScript.xp);
 		Hashtable hashtable = new Hashtable();
 		if (!invCtrl.isUpgradeAvailable(itemID))

@@ -210,10 +210,16 @@ public class WindowManager : MonoBehaviour
 		
 		public object Call(object[] args)
 		{
-			int count = target.Method.GetParameters().Length;
+			System.Reflection.ParameterInfo[] ps = target.Method.GetParameters();
+			int count = ps.Length;
 			object[] used = new object[count];
 			if(args != null)
 				System.Array.Copy(args, used, System.Math.Min(count, args.Length));
+			// A simple value of another type is converted as the script runtime did, so a bool
+			// flag passed for an int option arrives as 1 or 0.
+			for(int i = 0; i < count; i++)
+				if(used[i] is System.IConvertible && ps[i].ParameterType.IsPrimitive && !ps[i].ParameterType.IsInstanceOfType(used[i]))
+					used[i] = System.Convert.ChangeType(used[i], ps[i].ParameterType);
 			return target.DynamicInvoke(used);
 		}
 	}
@@ -719,7 +725,7 @@ public class WindowManager : MonoBehaviour
 		
 		dummyWinning.Init ();
 		// Draws the won coins, honor and XP next to the winnings list.
-		dummyWinning.drawCall = CheckDrawCHX;
+		dummyWinning.drawCall = new WindowManager.Callable((System.Action)CheckDrawCHX);
 		
 		itemWinnings.Init ();
 		// Each Callable turns an ICallable.Call into a delegate call, so these handlers receive
@@ -769,7 +775,7 @@ public class WindowManager : MonoBehaviour
 		method.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
 		
 		quantityField.SetAction(new Callable((System.Action<GUIControl>)OnItemButton));
-		quantityField.drawCall = DrawQuantityField;
+		quantityField.drawCall = new WindowManager.Callable((System.Action)DrawQuantityField);
 		
 		duration1.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
 		duration2.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
@@ -855,7 +861,7 @@ public class WindowManager : MonoBehaviour
 		rewardCloseButton.Init();
 		rewardCloseButton.SetAction(new Callable((System.Action)OnRewardButton));
 		rewardContent.Init();
-		rewardContent.drawCall = DrawRewardInfo;
+		rewardContent.drawCall = new WindowManager.Callable((System.Action)DrawRewardInfo);
 		rewardWindow.AddChild(rewardCloseButton);
 		rewardWindow.AddChild(rewardContent);
 		
@@ -1079,7 +1085,7 @@ public class WindowManager : MonoBehaviour
 				default:
 					// bsud values outside 0 to 4 open a confirm window with null title and
 					// message; its answer goes to OnConfirmBSU.
-					OKCancelWindow(title, message, new Callable((System.Action<int>)OnConfirmBSU));
+					OKCancelWindow(title, message, (System.Action<int>)OnConfirmBSU);
 					break;
 			}
 			
@@ -1563,21 +1569,21 @@ public class WindowManager : MonoBehaviour
 	/// Returns false without showing anything if a message window is already open; the caller's
 	/// callback is then never called.
 	/// </summary>
-	public static bool OKWindow(string title, string message, Boo.Lang.ICallable callback)
+	public static bool OKWindow(string title, string message, System.Delegate callback)
 	{
 		if(instance.isWindowOpen)
 			return false;
 		
-		instance.makeWindow(title, message, callback, false);
+		instance.makeWindow(title, message, callback == null ? null : new Callable(callback), false);
 		return true;
 	}
 	
-	public static bool OKCancelWindow(string title, string message, Boo.Lang.ICallable callback)
+	public static bool OKCancelWindow(string title, string message, System.Delegate callback)
 	{
 		if(instance.isWindowOpen)
 			return false;
 		
-		instance.makeWindow(title, message, callback, true);
+		instance.makeWindow(title, message, callback == null ? null : new Callable(callback), true);
 		return true;
 	}
 	
@@ -1585,55 +1591,55 @@ public class WindowManager : MonoBehaviour
 	/// Item windows do not open while an item, message or coins window is showing, since they share
 	/// one set of controls.
 	/// </summary>
-	public static bool BuyWindow(ItemReference item, Boo.Lang.ICallable callback)
+	public static bool BuyWindow(ItemReference item, System.Delegate callback)
 	{
 		if(instance.isItemWindowOpen || instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
 		
-		instance.makeWindow(item, 0, callback);
+		instance.makeWindow(item, 0, callback == null ? null : new Callable(callback));
 		return true;
 	}
 	
-	public static bool SellWindow(ItemReference item, Boo.Lang.ICallable callback)
+	public static bool SellWindow(ItemReference item, System.Delegate callback)
 	{
 		if(instance.isItemWindowOpen || instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
 		
-		instance.makeWindow(item, 1, callback);
+		instance.makeWindow(item, 1, callback == null ? null : new Callable(callback));
 		
 		return true;
 	}
 	
-	public static bool UnlockWindow(ItemReference item, Boo.Lang.ICallable callback)
+	public static bool UnlockWindow(ItemReference item, System.Delegate callback)
 	{
 		if(instance.isItemWindowOpen || instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
 		
-		instance.makeWindow(item, 2, callback);
+		instance.makeWindow(item, 2, callback == null ? null : new Callable(callback));
 		
 		return true;
 	}
 	
-	public static bool UnlockWindow(int arenaID, Boo.Lang.ICallable callback)
+	public static bool UnlockWindow(int arenaID, System.Delegate callback)
 	{
 		if(instance.isItemWindowOpen || instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
 		
-		instance.unlockArenaWindow(arenaID, callback);
+		instance.unlockArenaWindow(arenaID, callback == null ? null : new Callable(callback));
 		
 		return true;
 	}
 	
-	public static bool ItemDetailsWindow(ItemReference item, Boo.Lang.ICallable callback)
+	public static bool ItemDetailsWindow(ItemReference item, System.Delegate callback)
 	{
 		if(instance.isItemWindowOpen || instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
 		
-		instance.makeWindow (item, 3, callback);
+		instance.makeWindow (item, 3, callback == null ? null : new Callable(callback));
 		return true;
 	}
 	
-	public static bool BuyCoinsWindow(Boo.Lang.ICallable callback)
+	public static bool BuyCoinsWindow(System.Delegate callback)
 	{
 		if(instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
@@ -1647,39 +1653,39 @@ public class WindowManager : MonoBehaviour
 		}
 		else
 		{
-			instance.makeCoinsWindow(callback);
+			instance.makeCoinsWindow(callback == null ? null : new Callable(callback));
 			return true;
 		}
 	}
 	
-	public static bool TosWindow(bool showAccept, Boo.Lang.ICallable callback)
+	public static bool TosWindow(bool showAccept, System.Delegate callback)
 	{
 		if(instance.isItemWindowOpen || instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
 		
-		instance.makeTosWindow(showAccept, callback);
+		instance.makeTosWindow(showAccept, callback == null ? null : new Callable(callback));
 		return true;
 	}
 	
 	/// <summary>
 	/// Always returns false, even when the box window opens.
 	/// </summary>
-	public static bool MysteryBoxWindow(ItemReference item, Boo.Lang.ICallable callback)
+	public static bool MysteryBoxWindow(ItemReference item, System.Delegate callback)
 	{
 		if(instance.isItemWindowOpen || instance.isWindowOpen || instance.isCoinsWindowOpen)
 			return false;
 		
-		instance.boxWindow(item, callback);
+		instance.boxWindow(item, callback == null ? null : new Callable(callback));
 		
 		return false;
 	}
 	
-	public static bool MakeWindow(WindowData data, Boo.Lang.ICallable callback)
+	public static bool MakeWindow(WindowData data, System.Delegate callback)
 	{
 		if(instance.isWindowOpen)
 			return false;
 		
-		instance.makeWindow(data, callback);
+		instance.makeWindow(data, callback == null ? null : new Callable(callback));
 		return true;
 	}
 	
@@ -1835,9 +1841,9 @@ public class WindowManager : MonoBehaviour
 			if(itemRef.itemID == -1 || itemRef.type == ItemType.MyItems)
 			{
 				if(itemRef.promoID > -1)
-					extraInfo = controller.GetPackageCostInfo (itemRef, ItemCategory.Promo);
+					extraInfo = controller.GetPackageCostInfo (itemRef, ItemCategory.Promotions);
 				else
-					extraInfo = controller.GetPackageCostInfo (itemRef, ItemCategory.Weapon);
+					extraInfo = controller.GetPackageCostInfo (itemRef, ItemCategory.Weapons);
 			}
 			else
 				extraInfo = controller.GetCostInfo (itemRef);

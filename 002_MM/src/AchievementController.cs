@@ -118,7 +118,7 @@ public class AchievementController : MonoBehaviour
 			a = new Achievement();
 			a.FromDictionary((Dictionary<string, object>)o);
 
-			if (a.type == AchievementType.Achievement)
+			if (a.type == AchievementType.General)
 			{
 				achievements.Add(a);
 			}
@@ -201,7 +201,7 @@ public class AchievementController : MonoBehaviour
 		if (instance.isServer && owner != ObjectiveControl.GameServer)
 			return;
 
-		if (!instance.isServer && owner != ObjectiveControl.GameClient)
+		if (!instance.isServer && owner != ObjectiveControl.Client)
 			return;
 
 		RegisterEventObserver(eventType, observer);
@@ -224,7 +224,7 @@ public class AchievementController : MonoBehaviour
 		if (instance.isServer && owner != ObjectiveControl.GameServer)
 			return;
 
-		if (!instance.isServer && owner != ObjectiveControl.GameClient)
+		if (!instance.isServer && owner != ObjectiveControl.Client)
 			return;
 
 		RegisterCustomEventObserver(customID, observer);
@@ -246,7 +246,7 @@ public class AchievementController : MonoBehaviour
 		if (instance.isServer && owner != ObjectiveControl.GameServer)
 			return;
 
-		if (!instance.isServer && owner != ObjectiveControl.GameClient)
+		if (!instance.isServer && owner != ObjectiveControl.Client)
 			return;
 
 		UnregisterEventObserver(eventType, observer);
@@ -270,7 +270,7 @@ public class AchievementController : MonoBehaviour
 		if (instance.isServer && owner != ObjectiveControl.GameServer)
 			return;
 
-		if (!instance.isServer && owner != ObjectiveControl.GameClient)
+		if (!instance.isServer && owner != ObjectiveControl.Client)
 			return;
 
 		UnregisterCustomEventObserver(customID, observer);
@@ -550,7 +550,7 @@ public class AchievementController : MonoBehaviour
 	public static void OnPlayerEvent(PlayerEventInfo e)
 	{
 		// Progress is only tracked in ranked games.
-		if (e.type == PlayerEventType.Unknown || !AchievementController.isGameRanked)
+		if (e.type == PlayerEventType.None || !AchievementController.isGameRanked)
 			return;
 
 		// A custom event with a matching observer stops here and never reaches the general
@@ -590,7 +590,7 @@ public class AchievementController : MonoBehaviour
 		ObjectiveSubmissionRule rule = a.objectives[objectiveIndex].submissionRule;
 
 		//check if we're submitting match achievements
-		if (rule == ObjectiveSubmissionRule.DoNotSubmit || a.lifetime == AchievementLifetime.Match)
+		if (rule == ObjectiveSubmissionRule.Session || a.lifetime == AchievementLifetime.Match)
 		{
 			//ignore progress even if not recorded because objective is already complete/failed
 			ComparisonType rt = a.objectives[objectiveIndex].activationRule;
@@ -619,7 +619,7 @@ public class AchievementController : MonoBehaviour
 		}
 
 		//reset progress if fail
-		if (isFailed && a.type != AchievementType.Mission && rule == ObjectiveSubmissionRule.DoNotSubmit)
+		if (isFailed && a.type != AchievementType.Mission && rule == ObjectiveSubmissionRule.Session)
 		{
 			pa.Reset();
 		}
@@ -634,7 +634,7 @@ public class AchievementController : MonoBehaviour
 		else if (instance.submitToClient != null && pa.achievement.type == AchievementType.Mission)
 		{
 			//send current progress
-			if (rule == ObjectiveSubmissionRule.DoNotSubmit)
+			if (rule == ObjectiveSubmissionRule.Session)
 			{
 				instance.submitToClient(e.serverID, a.id, objectiveIndex, pa.objectiveProgress[objectiveIndex]);
 			}
@@ -658,7 +658,7 @@ public class AchievementController : MonoBehaviour
 		instance.submitToMasterServer(serverID, pa, objectiveIndex, isFailed);
 
 		//reset progress if it won't be reported at the end of match
-		if (pa.achievement.objectives[objectiveIndex].submissionRule != ObjectiveSubmissionRule.DoNotSubmit
+		if (pa.achievement.objectives[objectiveIndex].submissionRule != ObjectiveSubmissionRule.Session
 			&& pa.achievement.lifetime != AchievementLifetime.Match)
 		{
 			pa.objectiveProgress[objectiveIndex] = 0;

@@ -1,12 +1,12 @@
 /// <summary>
-/// All is last at 5; inserting a category before it renumbers it.
+/// Mission is last at 5; inserting a category before it renumbers it.
 /// </summary>
 public enum AchievementFilterCategory
 {
 	Arena,
 	GameMode,
-	Infantry,
-	Vehicles,
-	General,
-	All
+	ClassInfantry,
+	Vehicle,
+	Misc,
+	Mission
 }

@@ -1,9 +1,9 @@
 /// <summary>
-/// Achievement is 0 and so is the default for an unset value.
+/// General is 0 and so is the default for an unset value.
 /// </summary>
 public enum AchievementType
 {
-	Achievement,
+	General,
 	Mission,
 	Medal
 }

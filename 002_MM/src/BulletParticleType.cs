@@ -10,5 +10,14 @@ public enum BulletParticleType
 	Concrete,
 	Glass,
 	Wood,
-	Cal50Explosive
+	Cal50Explosive,
+	/// <summary>
+	/// Names the projectile and character code uses for the kinds above.
+	/// </summary>
+	allyFlesh = Green,
+	enemyFlesh = Blood,
+	metal = Spark,
+	sand = Cal50Explosive,
+	Generic = Blood,
+	GenericLowViolence = Green
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Values run 0 to 7 in declaration order; Weapons is the default.
+/// Values run in declaration order; Weapons is the default.
 /// </summary>
 public enum EquipmentType
 {
@@ -10,5 +10,12 @@ public enum EquipmentType
 	LowerBody,
 	Boosts,
 	Consumables,
-	Characters
+	Characters,
+	SpawnBoosts,
+	Mystery,
+	kHead,
+	kNeck,
+	kLegs,
+	kWeapon,
+	kAddon
 }

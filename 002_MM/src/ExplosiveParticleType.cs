@@ -13,5 +13,6 @@ public enum ExplosiveParticleType
 	/// <summary>
 	/// Other is -1, outside the 0 to 9 range of the named kinds.
 	/// </summary>
-	Other = -1
+	Other = -1,
+	None = Other
 }

@@ -7,5 +7,10 @@ public enum InventoryState
 	Inventory,
 	Store,
 	Equipment,
-	Progression
+	Progression,
+	DeployMenu,
+	LandingPage,
+	Character,
+	Required,
+	Vehicle
 }

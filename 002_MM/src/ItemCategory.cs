@@ -21,8 +21,11 @@ public enum ItemCategory
 	RedCharacter,
 	AntiAir,
 	Artillery,
+	ARENA_KOTH,
+	ARENA_BAS,
+	Weapons,
 	/// <summary>
-	/// Promotions is pinned at 255, well above the 0 to 20 run before it.
+	/// Promotions is pinned at 255, well above the 0 to 23 run before it.
 	/// </summary>
 	Promotions = 255
 }

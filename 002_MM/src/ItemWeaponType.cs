@@ -10,5 +10,7 @@ public enum ItemWeaponType
 	SMG,
 	Shotgun,
 	Handgun,
-	Melee
+	Melee,
+	Mine,
+	NONE = -1
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// None is last at 5, so default(PromoTags) is Collectable, not None.
+/// None is 5, so default(PromoTags) is Collectable, not None.
 /// </summary>
 public enum PromoTags
 {
@@ -8,5 +8,7 @@ public enum PromoTags
 	New,
 	Premium,
 	Special,
-	None
+	None,
+	BestValue,
+	Price
 }

@@ -1,0 +1,9 @@
+/// <summary>
+/// What an ammo dump refills: infantry weapons, vehicle weapons, or both.
+/// </summary>
+public enum RefillType
+{
+	Infantry,
+	Vehicle,
+	All
+}
