@@ -606,14 +606,13 @@ public class GameNetwork : MonoBehaviour
 
 		BinaryStream b = new BinaryStream();
 		b.WriteInt16((short)user.id);
-		b.WriteInt32(networkVersion);
+		b.WriteInt32(currentNetworkVersion);
 		b.WriteFloat(sendRate);
 		b.WriteFloat(GetNetworkTime());
 		socket.SendCommand(MSG_WELCOME, b);
-		RPC(GameNetworkCommand.SetNetworkVersion, user, networkVersion);
-
 		if (onUserConnected != null)
 			onUserConnected(user);
+		RPC(GameNetworkCommand.SetNetworkVersion, user, currentNetworkVersion);
 	}
 
 	private void OnClientDisconnected(SocketConnection socket, NetworkUser user)

@@ -322,7 +322,7 @@ public class GameSession : MonoBehaviour
 	}
 	
 	public bool isEliminated() {
-		if ( !(this.respawnLimit == -1) && this.isTimeExpired() == false && this.teamCount != 0 && this.isEnoughPlayersInMatch() == true ) {
+		if ( !(this.respawnLimit == -1) && this.isTimeExpired() == false && this.isEnoughPlayersInMatch() == true ) {
 			if ( this.teamCount > 1 ) {
 				if ( this.getRemainingTeams() <= 1 && this.teamCounter[0] > 0 && this.teamCounter[1] > 0 ) { return true; }
 			}

@@ -1026,7 +1026,7 @@ public class MatchGUI : INavigable
 				else
 				{
 					NavMenuViewController.OnStore();
-					InventoryViewController.instance.view.NavigateTo(ItemType.Consumable);
+					InventoryViewController.instance.view.NavigateTo(ItemType.Consumable, (ItemWeaponType)(-1), -1);
 				}
 			}
 			// Moves every rect one slot width plus the 2 px gap to the left.
@@ -1098,7 +1098,7 @@ public class MatchGUI : INavigable
 			if (flag && GUI.Button(rect, this.emptyString, GUIStyle.none))
 			{
 				NavMenuViewController.OnStore();
-				InventoryViewController.instance.view.NavigateTo(ItemType.Weapon);
+				InventoryViewController.instance.view.NavigateTo(ItemType.Weapon, (ItemWeaponType)(-1), -1);
 			}
 			rect2.x -= rect2.width + (float)num2;
 			rect3.x -= rect2.width + (float)num2;
@@ -1210,7 +1210,7 @@ public class MatchGUI : INavigable
 				else
 				{
 					NavMenuViewController.OnStore();
-					InventoryViewController.instance.view.NavigateTo(ItemType.Weapon);
+					InventoryViewController.instance.view.NavigateTo(ItemType.Weapon, (ItemWeaponType)(-1), -1);
 				}
 			}
 			rect2.x -= rect2.width + (float)num2;

@@ -275,10 +275,7 @@ public class PlayerController : MonoBehaviour
 		{
 			updateLOD();
 		}
-		if ((bool)HUDController.instance && (bool)HUDController.instance.hud)
-		{
-			HUDController.instance.hud.SetPlayerInvincibleState(networkPlayerScript.playerID, isInvincible());
-		}
+		HUDController.SetPlayerInvincible(networkPlayerScript.playerID, isInvincible());
 	}
 
 	/// <summary>
@@ -520,10 +517,11 @@ public class PlayerController : MonoBehaviour
 		}
 		if (NetworkFunctions.network.isServer)
 		{
-			Player victim = (receiverID < ServerScript.players.Length) ? ServerScript.players[receiverID] : null;
-			if (victim != null && victim.sessionID >= 0)
+			// On the server the player object sits under its game session.
+			GameSession session = (bool)transform.parent ? (GameSession)transform.parent.GetComponent(typeof(GameSession)) : null;
+			if ((bool)session)
 			{
-				ClientScript.theInstance.applyPlayerDamage2(dmg, victim.sessionID, receiverID, attackerID, method, Time.time);
+				ClientScript.theInstance.applyPlayerDamage2(dmg, session.id, receiverID, attackerID, method, Time.time);
 			}
 			return;
 		}
@@ -851,7 +849,9 @@ public class PlayerController : MonoBehaviour
 			position = targetPoint;
 		}
 		nextUseItemTime = Time.time + 1f;
-		NetworkFunctions.network.RPC(GameNetworkCommand.Server_useItem, RPCMode.Server, new object[] { ClientScript.serverID, slot, -1, position, rotation, deployable.controllerScriptName, string.Empty, deployable.createInstanceOnServer, -1 });
+		// A consumable's behaviour also runs on the server, made there from its class name.
+		string consumeScript = (bool)deployable.consumableBehavior ? deployable.consumableBehavior.GetType().Name : string.Empty;
+		NetworkFunctions.network.RPC(GameNetworkCommand.Server_useItem, RPCMode.Server, new object[] { ClientScript.serverID, slot, -1, position, rotation, deployable.controllerScriptName, consumeScript, deployable.createInstanceOnServer, -1 });
 	}
 
 	/// <summary>
@@ -1066,9 +1066,9 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	public virtual void showChat(string message)
 	{
-		if ((bool)HUDController.instance && (bool)HUDController.instance.hud && (bool)networkPlayerScript)
+		if ((bool)networkPlayerScript)
 		{
-			HUDController.instance.hud.ShowPlayerChat(networkPlayerScript.playerID, message);
+			HUDController.ShowPlayerChat(networkPlayerScript.playerID, message);
 		}
 	}
 
@@ -1089,9 +1089,9 @@ public class PlayerController : MonoBehaviour
 
 	public virtual void OnDestroy()
 	{
-		if (NetworkFunctions.network != null && NetworkFunctions.network.isClient && (bool)HUDController.instance && (bool)HUDController.instance.hud && (bool)networkPlayerScript && networkPlayerScript.playerID >= 0)
+		if (NetworkFunctions.network != null && NetworkFunctions.network.isClient && (bool)networkPlayerScript)
 		{
-			HUDController.instance.hud.UpdatePlayerVisibility(networkPlayerScript.playerID, 0);
+			HUDController.HidePlayer(networkPlayerScript.playerID);
 		}
 		if (GameControllerScript.thePlayerController == this)
 		{

@@ -1,6 +1,6 @@
 /// <summary>
-/// A player's stats blocks, one per PlayerStatsClass. Wire: Byte n, then n blocks as PlayerStats
-/// reads them, block i being class i (the first, All, sums every class).
+/// A player's stats blocks, one per PlayerStatsClass (All sums every class). Wire: Byte n, then n
+/// blocks as PlayerStats reads them, each carrying its class.
 /// </summary>
 public class PlayerStatsGroup
 {
@@ -23,9 +23,9 @@ public class PlayerStatsGroup
 	/// </summary>
 	public PlayerStats getStats(PlayerStatsClass statsClass)
 	{
-		int i = (int)statsClass;
-		if (i < stats.Length && stats[i] != null)
-			return stats[i];
-		return new PlayerStats();
+		for (int i = 0; i < stats.Length; i++)
+			if (stats[i].statsClass == (int)statsClass)
+				return stats[i];
+		return new PlayerStats((int)statsClass);
 	}
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// One achievement or mission box of the achievements screen. A click selects it by listIndex:
@@ -7,7 +8,7 @@ using UnityEngine.UI;
 /// (-4, -3, -2).
 /// </summary>
 [System.Serializable]
-public class UIAchievement : MonoBehaviour {
+public class UIAchievement : MonoBehaviour, IPointerClickHandler {
 	/// <summary>
 	/// One objective line of the expanded detail box.
 	/// </summary>
@@ -48,14 +49,7 @@ public class UIAchievement : MonoBehaviour {
 	public GameObject completedTitle;
 	public ObjectiveRow[] objectives;
 
-	public virtual void Awake() {
-		UnityEngine.UI.Button button = GetComponent<UnityEngine.UI.Button>();
-		if (button) {
-			button.onClick.AddListener(OnClick);
-		}
-	}
-
-	public virtual void OnClick() {
+	public virtual void OnPointerClick(PointerEventData eventData) {
 		AchievementViewController.OnSelectItem(listIndex);
 	}
 

@@ -1,13 +1,13 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
-/// Relays its Button's clicks to one listener chosen by paramType; intValue is a value the
-/// listener reads back.
+/// Relays a click on its object's Button to one listener chosen by paramType; intValue is a value
+/// the listener reads back.
 /// </summary>
 [Serializable]
-public class UIButtonEvent : MonoBehaviour
+public class UIButtonEvent : MonoBehaviour, IPointerClickHandler
 {
     public int intValue;
     public ButtonParamType paramType;
@@ -15,16 +15,7 @@ public class UIButtonEvent : MonoBehaviour
     [NonSerialized] public Action<UnityEngine.UI.Button> buttonListener;
     [NonSerialized] public Action<GameObject> gameObjectListener;
 
-    UnityEngine.UI.Button button;
-
-    public virtual void Awake()
-    {
-        button = GetComponent<UnityEngine.UI.Button>();
-        if (button)
-            button.onClick.AddListener(OnClick);
-    }
-
-    public virtual void OnClick()
+    public virtual void OnPointerClick(PointerEventData eventData)
     {
         if (paramType == ButtonParamType.GameObject)
         {
@@ -32,6 +23,6 @@ public class UIButtonEvent : MonoBehaviour
                 gameObjectListener(gameObject);
         }
         else if (buttonListener != null)
-            buttonListener(button);
+            buttonListener(GetComponent<UnityEngine.UI.Button>());
     }
 }

@@ -300,7 +300,7 @@ public class VehicleSpawnGUI : INavigable
 		spawnButton.SetAction(OnSpawnButton);
 		closeButton.SetAction((GUIControl.GUIAction)OnCloseButton);
 
-		statsCustom.drawCall = inventory.DrawVehicleInfo;
+		statsCustom.drawCall = new WindowManager.Callable((System.Action)inventory.DrawVehicleInfo);
 
 
         // With the extra vehicles on, tabs 5 and 6 are added after the five built-in tabs; Show
@@ -328,8 +328,8 @@ public class VehicleSpawnGUI : INavigable
 		noItems.text = Language.getText("HUD", "No items to display").ToUpper();
 
 		// Trigger enter and exit events send their notices to this menu.
-		SpawnTrigger.TriggerEnterEvent = OnPlayerEnteredSpawn;
-		SpawnTrigger.TriggerExitEvent = OnPlayerLeftSpawn;
+		SpawnTrigger.TriggerEnterEvent = new WindowManager.Callable((System.Action)OnPlayerEnteredSpawn);
+		SpawnTrigger.TriggerExitEvent = new WindowManager.Callable((System.Action)OnPlayerLeftSpawn);
 
 		noItems.activeSelf = false;
 		cooldown.activeSelf = false;

@@ -94,6 +94,11 @@ public class WeaponScript : MonoBehaviour
 
 	public Texture2D scopeTexture;
 
+	/// <summary>
+	/// The scope shows the distance to the aim point (FPSCounter).
+	/// </summary>
+	public bool rangeFinder;
+
 	public Transform ironSight;
 
 	public Transform ironSightTip;

@@ -81,7 +81,7 @@ public class SimulatedConnection : SocketConnection
 	/// </summary>
 	protected override void CloseTransport()
 	{
-		if (listener != null)
+		if (listener != null && closing)
 			Enqueue(EVENT_CLOSED, generation, 0, null);
 		if (counted) {
 			counted = false;

@@ -275,14 +275,13 @@ public class SocketConnection
 		}
 		else
 		{
-			bool wasOpen = connected || opening;
+			if (!connected && !opening)
+				return;
 			generation++;
 			connected = false;
 			opening = false;
 			closing = false;
 			CloseTransport();
-			if (!wasOpen)
-				return;
 			if (listener != null)
 				listener.RaiseClientDisconnected(this);
 			else if (onDisconnect != null)
@@ -454,7 +453,7 @@ public class SocketConnection
 					}
 					stream = t.GetStream();
 					IPEndPoint remote = (IPEndPoint)t.Client.RemoteEndPoint;
-					remoteAddress = remote.Address.ToString();
+					remoteAddress = AddressText(remote.Address);
 					remotePort = remote.Port;
 				}
 				return t;
@@ -466,6 +465,11 @@ public class SocketConnection
 			}
 		}
 		throw last != null ? last : new IOException("no address for " + h);
+	}
+
+	private static string AddressText(IPAddress address)
+	{
+		return (address.IsIPv4MappedToIPv6 ? address.MapToIPv4() : address).ToString();
 	}
 
 	private static bool ReadFully(Stream s, byte[] buffer)
@@ -573,7 +577,7 @@ public class SocketConnection
 			t.NoDelay = true;
 			t.SendTimeout = 5000;
 			IPEndPoint remote = (IPEndPoint)t.Client.RemoteEndPoint;
-			client.remoteAddress = remote.Address.ToString();
+			client.remoteAddress = AddressText(remote.Address);
 			client.remotePort = remote.Port;
 			client.host = client.remoteAddress;
 			client.port = remote.Port;

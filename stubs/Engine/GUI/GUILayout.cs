@@ -91,7 +91,7 @@ namespace UnityEngine
             return style.padding;
         }
 
-        static Group Top
+        internal static Group Top
         {
             get
             {
@@ -351,6 +351,11 @@ namespace UnityEngine
 
         public static void BeginVertical(params GUILayoutOption[] options) { LayoutEngine.BeginGroup(true, null, options); }
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { LayoutEngine.BeginGroup(true, style, options); }
+        public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options)
+        {
+            LayoutEngine.BeginGroup(true, style, options);
+            GUIDriver.Record("box", new Rect(LayoutEngine.Top.X, LayoutEngine.Top.Y, LayoutEngine.Top.Width, 0f), text);
+        }
         public static void EndVertical() { LayoutEngine.EndGroup(); }
 
         public static void BeginArea(Rect screenRect) { BeginArea(screenRect, null); }
