@@ -1068,7 +1068,7 @@ public class GameSession : MonoBehaviour
 		int i;
 		isGameReady = false;
 		
-		submitTimePlayed(players);
+		submitTimePlayed(new UnityScript.Lang.Array(players));
 		
 		// stop battle timers
 		for ( i=0; i<players.Length; i++ ) {

@@ -476,6 +476,15 @@ public class InputMapper
 		list.Add(Keys("Primary Fire", KeyCode.Mouse0, pad ? KeyCode.JoystickButton5 : KeyCode.None));
 		list.Add(Keys("Reload", KeyCode.R, pad ? KeyCode.JoystickButton2 : KeyCode.None));
 		list.Add(Keys("Perform Action", KeyCode.E, pad ? KeyCode.JoystickButton3 : KeyCode.None));
+		list.Add(Keys("Aim", KeyCode.Mouse1, pad ? KeyCode.JoystickButton9 : KeyCode.None));
+		list.Add(Keys("Secondary Fire", KeyCode.Mouse2, KeyCode.None));
+		list.Add(Keys("Weapon 1", KeyCode.Alpha1, KeyCode.None));
+		list.Add(Keys("Weapon 2", KeyCode.Alpha2, KeyCode.None));
+		list.Add(Keys("Weapon 3", KeyCode.Alpha3, KeyCode.None));
+		list.Add(Keys("Item 1", KeyCode.G, KeyCode.None));
+		list.Add(Keys("Item 2", KeyCode.Alpha4, KeyCode.None));
+		list.Add(Keys("Item 3", KeyCode.Alpha5, KeyCode.None));
+		list.Add(Keys("Item 4", KeyCode.Alpha6, KeyCode.None));
 		list.Add(Axis("AimH", 1, true));
 		list.Add(Axis("AimV", 2, true));
 		list.Add(Axis("Change Camera", 3, false));

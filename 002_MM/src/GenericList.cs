@@ -12,7 +12,7 @@ public class GenericList<T> where T : class
 	int[] freeSlots;
 	int lastIndex;
 	
-	private GenericList()
+	public GenericList()
 		:this(255)
 	{}
 	
@@ -20,7 +20,7 @@ public class GenericList<T> where T : class
 	/// freeSlots works as a stack whose top is lastIndex. With size 255 it holds slots 1..254, so
 	/// 254 adds fit before a remove is needed.
 	/// </summary>
-	private GenericList(int size)
+	public GenericList(int size)
 	{
 		items = new T[size];
 		freeSlots = new int[size-1];

@@ -298,6 +298,7 @@ namespace Headless
                 }
             }
             Component c = (Component)Activator.CreateInstance(type, true);
+            SerializedDefaults.Fill(c);
             c.owner = go;
             go.components.Add(c);
             RegisterComponent(c);

@@ -74,6 +74,11 @@ namespace UnityEngine
 
     public class Terrain : Behaviour
     {
+        public float heightmapPixelError = 5f;
+        public float detailObjectDistance = 80f;
+        public float treeDistance = 5000f;
+        public bool castShadows = true;
+
         // The first enabled terrain on an active object.
         public static Terrain activeTerrain
         {
