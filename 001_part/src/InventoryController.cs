@@ -236,7 +236,7 @@ public class InventoryController : MonoBehaviour
     public void setObjectQuality(GameObject gobj)
     {
          
-        if(GameSettingsController.qualitySetting != GameSettingsController.QualitySetting.POOR) return;
+        if(GameSettingsController.qualitySetting != 0) return;
         Component[] renderers = gobj.GetComponentsInChildren(typeof(Renderer), true);
         Material mat = null;
         Renderer renderer____ = null;
@@ -1103,7 +1103,7 @@ public class InventoryController : MonoBehaviour
             else if(item.itemType == ItemType.Spawnable || item.isOperable() || item.itemType == ItemType.AddOn || item.itemType == ItemType.Grenade || item.itemType == ItemType.Class)
             {
                 if(path == string.Empty) path = item.objectName + ".spn";
-                if(theInstance.allowLowSpawnables && (GameSettingsController.qualitySetting == GameSettingsController.QualitySetting.POOR || Application.platform == RuntimePlatform.WebGLPlayer))
+                if(theInstance.allowLowSpawnables && (GameSettingsController.qualitySetting == 0 || Application.platform == RuntimePlatform.WebGLPlayer))
                 {
                     path = "spawnables_low/" + path.Replace(".spn", "_low.spn");
                 }

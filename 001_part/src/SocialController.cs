@@ -587,7 +587,7 @@ public class SocialController : MonoBehaviour
 		showPlayerSearchWindow = true;
 	}
 	
-	public static object isDialogVisible()
+	public static bool isDialogVisible()
 	{
 		return 	StoreManager.askPaymentWindowVisible ||
 				ClanController.showDonateWindow ||

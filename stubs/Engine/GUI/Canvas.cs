@@ -74,6 +74,9 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect textureRect { get; private set; }
 
+        // A sprite made by Create is never packed into an atlas.
+        public bool packed { get { return false; } }
+
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             Sprite s = new Sprite();
