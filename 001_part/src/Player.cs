@@ -171,8 +171,8 @@ public class Player
     /// </summary>
     public Dictionary<int, float> itemCoolDowns;
 
-    // Achievements and missions, by achievement id
-    public PlayerAchievement[] playerAchievements = new PlayerAchievement[1000];
+    // Achievements and missions, by achievement id (made at the first progress)
+    public PlayerAchievement[] playerAchievements;
     public PlayerAchievement[] playerMissions = new PlayerAchievement[AchievementController.maxActiveMissions];
 
     private static bool[] newReadySlots() {
@@ -618,6 +618,8 @@ public class Player
     /// (and it is then active).
     /// </summary>
     public virtual PlayerAchievement GetOrAddPlayerAchievement(int achievementID, bool addMission) {
+        if (playerAchievements == null)
+            playerAchievements = new PlayerAchievement[1000];
         if (achievementID < 0 || achievementID >= playerAchievements.Length)
             return null;
         PlayerAchievement pa = playerAchievements[achievementID];
@@ -651,7 +653,7 @@ public class Player
     /// Drops the progress that lasts one match only.
     /// </summary>
     public virtual void cleanUpAchievements() {
-        for (int i = 0; i < playerAchievements.Length; i++) {
+        for (int i = 0; playerAchievements != null && i < playerAchievements.Length; i++) {
             PlayerAchievement pa = playerAchievements[i];
             if (pa != null && pa.achievement.lifetime == AchievementLifetime.Match && Array.IndexOf(playerMissions, pa) < 0)
                 playerAchievements[i] = null;
@@ -671,6 +673,8 @@ public class Player
         e.userID = userID;
         e.playerClass = infantryClass >= 0 && infantryClass <= 3 ? (ItemWeaponType)infantryClass : ItemWeaponType.NONE;
         e.playerKillStreak = streak;
+        if (playerAchievements == null)
+            playerAchievements = new PlayerAchievement[1000];
         e.playerAchievements = playerAchievements;
         describeForEvent(this, out e.playerItemID, out e.playerWeaponType, out e.playerOperableItemID, out e.playerOperableType, out e.playerSeatType);
         if (other != null) {
