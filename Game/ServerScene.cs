@@ -13,11 +13,12 @@ public static class ServerScene
 		MSConnectionServerSide master = Scenes.Add<MSConnectionServerSide> ("MasterServer");
 		master.masterServerIP = Scenes.MasterHost;
 		master.masterServerPort = Scenes.MasterPort;
-		Scenes.Add<GameNetwork> ("GameNetwork");
-		Scenes.Add<NetworkFunctions> ("NetworkFunctions");
-		ServerScript server = Scenes.Add<ServerScript> ("ServerScript");
+		// NetworkFunctions, ServerScript and ClientScript find GameNetwork on their own object.
+		GameObject network = Scenes.Add<GameNetwork> ("Network").gameObject;
+		network.AddComponent<NetworkFunctions> ();
+		ServerScript server = network.AddComponent<ServerScript> ();
 		server.isServerScene = true;
-		Scenes.Add<ClientScript> ("ClientScript");
+		network.AddComponent<ClientScript> ();
 		Scenes.Add<InventoryController> ("InventoryController");
 		Scenes.Add<SpawnableDataManager> ("SpawnableDataManager");
 		Scenes.Add<DynamicObjectPooler> ("Pooler");
