@@ -72,13 +72,18 @@ public static class Scenes
 
 		GameControllerScript game = Add<GameControllerScript> ("GameController");
 		game.m_rcskin = skin;
+		game.audioListener = Add<AudioListener> ("AudioListener").transform;
 		game.gameCameraPrefab = new GameObject ("GameCamera");
 		game.gameCameraPrefab.AddComponent<Camera> ();
 		game.gameCameraPrefab.SetActive (false);
 		game.gameCameraPrefab.transform.parent = root.transform;
 		game.hudController = Add<HUDController> ("HUD");
 
-		foreach (Type t in new[] { typeof (GameNetwork), typeof (NetworkFunctions), typeof (ClientScript), typeof (DynamicAssetController),
+		// NetworkFunctions finds GameNetwork on its own object.
+		Add<GameNetwork> ("Network").gameObject.AddComponent<NetworkFunctions> ();
+		DynamicAssetController assets = Add<DynamicAssetController> ("DynamicAssetController");
+		assets.baseURL = "http://127.0.0.1/";
+		foreach (Type t in new[] { typeof (ClientScript),
 			typeof (DynamicAssets), typeof (AnalyticsManager), typeof (GameSettingsController), typeof (SocialController), typeof (ClanController),
 			typeof (StoreManager), typeof (InventoryController), typeof (NetworkChatScript), typeof (MysteryBoxManager), typeof (SpawnableDataManager),
 			typeof (SpawnableProgressionManager), typeof (RewardGUI), typeof (AchievementController), typeof (MenuController), typeof (CharacterGUI),
@@ -111,6 +116,19 @@ public static class Scenes
 			typeof (AchievementViewController) })
 			Add<Transform> (t.Name).gameObject.AddComponent (t);
 		((HomePageGUI)nav.homePage).news = nav.newsPage;
+		PromoArea promos = ((LandingPageGUI)nav.landingPage).promoArea;
+		promos.itemsPerPage = promos.itemsPerRow = 3;
+		promos.promoItems = new[] { new PromoItem (), new PromoItem (), new PromoItem () };
+		Item3DPreview preview = Add<Item3DPreview> ("ItemPreview");
+		Fill (preview, preview.transform, 1);
+
+		// The achievements page is drawn with engine UI objects: its widgets, rows and row prefabs.
+		AchievementViewController achievements = (AchievementViewController)root.GetComponentInChildren (typeof (AchievementViewController), true);
+		achievements.UISubcategoryPrefab = Prefab ("Subcategory", typeof (UnityEngine.UI.Image), typeof (UnityEngine.UI.Button), typeof (UIButtonEvent));
+		new GameObject ("Label").AddComponent<UnityEngine.UI.Text> ().transform.parent = achievements.UISubcategoryPrefab.transform;
+		achievements.UIAchievementPrefab = Prefab ("Achievement", typeof (UIAchievement));
+		achievements.UIMissionPrefab = Prefab ("Mission", typeof (UIAchievement));
+		Fill (achievements, achievements.transform, 6, typeof (UIAchievement), typeof (UIDropdown));
 		SettingsGUI settings = (SettingsGUI)nav.settingsPage;
 		settings.sToggle.toggle = settings.mToggle.toggle = true;
 
@@ -144,6 +162,103 @@ public static class Scenes
 				}
 			}
 		}
+	}
+
+	static Transform prefabs;
+
+	// A prefab: an object kept under an inactive holder (so it never wakes), copied with Instantiate.
+	internal static GameObject Prefab (string name, params Type[] components)
+	{
+		if (prefabs == null)
+		{
+			prefabs = new GameObject ("Prefabs").transform;
+			prefabs.parent = root.transform;
+			prefabs.gameObject.SetActive (false);
+		}
+		GameObject go = new GameObject (name);
+		go.transform.parent = prefabs;
+		go.AddComponent<RectTransform> ();
+		foreach (Type t in components)
+		{
+			Component c = go.AddComponent (t);
+			if (t.Assembly == typeof (Scenes).Assembly)
+				Fill (c, go.transform, 3);
+		}
+		return go;
+	}
+
+	// The inspector references of a page built from engine UI objects: every unset engine object it
+	// names gets an object of its own under the component's, an empty array gets `count` entries, and the
+	// project's serializable parts (and the project components listed in `parts`) are filled alike.
+	internal static void Fill (object target, Transform parent, int count, params Type[] parts)
+	{
+		Fill (target, parent, count, parts, 0);
+	}
+
+	static void Fill (object target, Transform parent, int count, Type[] parts, int depth)
+	{
+		foreach (FieldInfo f in target.GetType ().GetFields (BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral)
+				continue;
+			Type t = f.FieldType;
+			object v = f.GetValue (target);
+			if (t.IsArray)
+			{
+				Type e = t.GetElementType ();
+				if ((v as Array)?.Length > 0 || !Fillable (e, parts))
+					continue;
+				Array a = Array.CreateInstance (e, count);
+				for (int i = 0; i < count; i++)
+					a.SetValue (Make (e, parent, f.Name + i, count, parts, depth), i);
+				f.SetValue (target, a);
+			}
+			else if (typeof (UnityEngine.Object).IsAssignableFrom (t) ? (UnityEngine.Object)v == null && Fillable (t, parts) : false)
+				f.SetValue (target, Make (t, parent, f.Name, count, parts, depth));
+			else if (v != null && depth < 3 && IsPart (t))
+				Fill (v, parent, count, parts, depth + 1);
+		}
+	}
+
+	static bool IsPart (Type t)
+	{
+		return t.IsClass && t.IsSerializable && t.Assembly == typeof (Scenes).Assembly && !typeof (UnityEngine.Object).IsAssignableFrom (t);
+	}
+
+	static bool Fillable (Type t, Type[] parts)
+	{
+		if (t == typeof (GameObject) || t == typeof (Sprite) || t == typeof (Texture) || t == typeof (Texture2D) || t == typeof (Color) || IsPart (t))
+			return true;
+		if (!typeof (Component).IsAssignableFrom (t))
+			return false;
+		return t.Assembly != typeof (Scenes).Assembly || Array.IndexOf (parts, t) >= 0;
+	}
+
+	static object Make (Type t, Transform parent, string name, int count, Type[] parts, int depth)
+	{
+		if (t == typeof (Color))
+			return Color.white;
+		if (t == typeof (Texture) || t == typeof (Texture2D))
+			return new Texture2D (1, 1);
+		if (t == typeof (Sprite))
+			return Sprite.Create (new Texture2D (1, 1), new Rect (0, 0, 1, 1), Vector2.zero);
+		if (IsPart (t))
+		{
+			object part = Activator.CreateInstance (t);
+			Fill (part, parent, count, parts, depth + 1);
+			return part;
+		}
+		GameObject go = new GameObject (name);
+		go.transform.parent = parent;
+		RectTransform rect = go.AddComponent<RectTransform> ();
+		if (t == typeof (GameObject))
+			return go;
+		if (typeof (Transform).IsAssignableFrom (t))
+			return rect;
+		Component c = go.AddComponent (t == typeof (Renderer) ? typeof (MeshRenderer) : t);
+		if (t.Assembly == typeof (Scenes).Assembly && depth < 3)
+			Fill (c, go.transform, count, parts, depth + 1);
+		return c;
 	}
 
 	// Positions are editor data: every widget of the menu pages gets a cell of its own, in field order,
