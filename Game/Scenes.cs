@@ -20,11 +20,12 @@ public static class Scenes
 		return string.IsNullOrEmpty (value) ? fallback : value;
 	}
 
-	// Build index 0 is the client scene; the dedicated server's scene follows it.
+	// Build index 0 is the client scene, the arenas follow it (arena id + 1), then the dedicated server's scene.
 	public static void Register ()
 	{
 		BuildTargetController.init ();
 		EngineLoop.RegisterScene (BuildTargetController.theInstance.clientSceneName, BuildLobby);
+		ArenaScene.Register ();
 		EngineLoop.RegisterScene (Server, ServerScene.Build);
 	}
 
@@ -65,10 +66,9 @@ public static class Scenes
 		Add<LocalizationController> ("Localization");
 
 		MSConnectionClientSide master = Add<MSConnectionClientSide> ("MasterServer");
-		master.masterServerIP = MasterHost;
+		// The account server's name; the master's address comes from the server list, fetched at start.
+		master.accountServerName = MasterHost;
 		master.masterServerPort = MasterPort;
-		master.useServerList = false;
-		master.forceLoginIP = true;
 
 		GameControllerScript game = Add<GameControllerScript> ("GameController");
 		game.m_rcskin = skin;
@@ -86,11 +86,18 @@ public static class Scenes
 		foreach (Type t in new[] { typeof (ClientScript),
 			typeof (DynamicAssets), typeof (AnalyticsManager), typeof (GameSettingsController), typeof (SocialController), typeof (ClanController),
 			typeof (StoreManager), typeof (InventoryController), typeof (NetworkChatScript), typeof (MysteryBoxManager), typeof (SpawnableDataManager),
-			typeof (SpawnableProgressionManager), typeof (RewardGUI), typeof (AchievementController), typeof (MenuController), typeof (CharacterGUI),
+			typeof (SpawnableProgressionManager), typeof (RewardGUI), typeof (AchievementController), typeof (MenuController),
 			typeof (UnityEngine.EventSystems.EventSystem) })
 			Add<Transform> (t.Name).gameObject.AddComponent (t);
 
+		// The character preview renders with a camera of its own, turning the model under its anchor.
+		Camera previewCamera = Add<Camera> ("CharacterGUI");
+		previewCamera.gameObject.AddComponent<CharacterGUI> ().characterRef = new GameObject ("CharacterRef").transform;
+		previewCamera.GetComponent<CharacterGUI> ().characterRef.parent = previewCamera.transform;
+
 		LobbyController lobby = Add<LobbyController> ("LobbyController");
+		// The social network's controller sits beside the lobby, which sends it the platform's messages.
+		lobby.gameObject.AddComponent<FBController> ();
 		NavMenuViewController nav = Add<NavMenuViewController> ("NavMenu");
 		nav.menuCanvas = new GameObject ("MenuCanvas");
 		nav.menuCanvas.AddComponent<Canvas> ();
@@ -115,10 +122,34 @@ public static class Scenes
 			typeof (HelpdeskController), typeof (InventoryViewController), typeof (VehicleSpawnViewController), typeof (VotekickController),
 			typeof (AchievementViewController) })
 			Add<Transform> (t.Name).gameObject.AddComponent (t);
-		((HomePageGUI)nav.homePage).news = nav.newsPage;
+		HomePageGUI home = (HomePageGUI)nav.homePage;
+		home.news = nav.newsPage;
+		home.guest.text = "PLAY AS GUEST";
+		home.fbLogin.text = "SOCIAL LOGIN";
+		home.achievementsButton.text = "ACHIEVEMENTS";
+		home.missionsButton.text = "MISSIONS";
 		PromoArea promos = ((LandingPageGUI)nav.landingPage).promoArea;
 		promos.itemsPerPage = promos.itemsPerRow = 3;
 		promos.promoItems = new[] { new PromoItem (), new PromoItem (), new PromoItem () };
+		WindowManager windows = (WindowManager)root.GetComponentInChildren (typeof (WindowManager), true);
+		windows.options = new[] { new CoinOption (), new CoinOption (), new CoinOption (), new CoinOption (), new CoinOption (), new CoinOption () };
+		windows.providerIcons = new Texture2D[10];
+		for (int i = 0; i < windows.providerIcons.Length; i++)
+			windows.providerIcons [i] = new Texture2D (1, 1);
+		foreach (TabbedArea tabs in new[] { windows.method, windows.providers, windows.flags })
+			tabs.tabs = new List<Tab> { new Tab () };
+		MatchGUI match = (MatchGUI)nav.matchGUI;
+		match.teamButtons = new[] { new Button (), new Button (), new Button (), new Button () };
+		match.classIcons = new[] { new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1) };
+		match.menuTints = new[] { Color.white };
+		match.teamColors2 = match.playerHighlights = new[] { Color.white, Color.red, Color.blue, Color.green };
+		VehicleSpawnGUI vehicles = (VehicleSpawnGUI)nav.vehicleGUI;
+		vehicles.types.tabs = new List<Tab> { new Tab (), new Tab (), new Tab (), new Tab (), new Tab () };
+		vehicles.extendedVehicleImages = new[] { new Texture2D (1, 1), new Texture2D (1, 1) };
+		InventoryGUI inventory = (InventoryGUI)nav.inventoryPage;
+		inventory.classSelect.tabs = new List<Tab> { new Tab (), new Tab (), new Tab (), new Tab () };
+		inventory.loadoutSelect.values = new string[8];
+		inventory.characterPreview = Add<LocalCharacter> ("CharacterPreview");
 		Item3DPreview preview = Add<Item3DPreview> ("ItemPreview");
 		Fill (preview, preview.transform, 1);
 
@@ -128,10 +159,16 @@ public static class Scenes
 		new GameObject ("Label").AddComponent<UnityEngine.UI.Text> ().transform.parent = achievements.UISubcategoryPrefab.transform;
 		achievements.UIAchievementPrefab = Prefab ("Achievement", typeof (UIAchievement));
 		achievements.UIMissionPrefab = Prefab ("Mission", typeof (UIAchievement));
-		Fill (achievements, achievements.transform, 6, typeof (UIAchievement), typeof (UIDropdown));
+		achievements.canvasObject = new GameObject ("Canvas");
+		achievements.canvasObject.AddComponent<Canvas> ().transform.parent = achievements.transform;
+		achievements.canvasObject.SetActive (false);
+		Fill (achievements, achievements.canvasObject.transform, 6, typeof (UIAchievement), typeof (UIDropdown));
 		SettingsGUI settings = (SettingsGUI)nav.settingsPage;
 		settings.sToggle.toggle = settings.mToggle.toggle = true;
 
+		InventoryScene.Setup (root);
+		SocialScene.Setup (root);
+		MatchPrefabs.AddToLobby (root);
 		Wire (root);
 		Layout (root);
 		root.SetActive (true);
@@ -199,7 +236,7 @@ public static class Scenes
 	{
 		foreach (FieldInfo f in target.GetType ().GetFields (BindingFlags.Instance | BindingFlags.Public))
 		{
-			if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral)
+			if (f.IsDefined (typeof (NonSerializedAttribute)) || f.IsInitOnly || f.IsLiteral)
 				continue;
 			Type t = f.FieldType;
 			object v = f.GetValue (target);
@@ -222,7 +259,7 @@ public static class Scenes
 
 	static bool IsPart (Type t)
 	{
-		return t.IsClass && t.IsSerializable && t.Assembly == typeof (Scenes).Assembly && !typeof (UnityEngine.Object).IsAssignableFrom (t);
+		return t.IsClass && t.IsDefined (typeof (SerializableAttribute), false) && t.Assembly == typeof (Scenes).Assembly && !typeof (UnityEngine.Object).IsAssignableFrom (t);
 	}
 
 	static bool Fillable (Type t, Type[] parts)
@@ -255,22 +292,45 @@ public static class Scenes
 			return go;
 		if (typeof (Transform).IsAssignableFrom (t))
 			return rect;
+		if (typeof (UnityEngine.UI.Selectable).IsAssignableFrom (t))
+			go.AddComponent<UnityEngine.UI.Image> ();
 		Component c = go.AddComponent (t == typeof (Renderer) ? typeof (MeshRenderer) : t);
 		if (t.Assembly == typeof (Scenes).Assembly && depth < 3)
 			Fill (c, go.transform, count, parts, depth + 1);
 		return c;
 	}
 
-	// Positions are editor data: every widget of the menu pages gets a cell of its own, in field order,
-	// so that no two controls overlap.
+	// Positions are editor data: every widget of a menu page gets a cell of its own on the screen, in
+	// field order, so that no two controls of a page overlap. The pages drawn over the others (the
+	// navigation bar, the pop-up windows, the news and the help desk) keep cells of their own; the
+	// other pages, shown one at a time, share the cells after those.
+	static readonly Type[] overlays = { typeof (NewNavMenu), typeof (WindowManager), typeof (NewsPage), typeof (HelpdeskWindow) };
+
 	static void Layout (GameObject scene)
 	{
 		int cell = 0;
 		var seen = new HashSet<object> ();
+		var pages = new List<MonoBehaviour> ();
+		foreach (Type t in overlays)
+			pages.Add ((MonoBehaviour)scene.GetComponentInChildren (t, true));
 		foreach (MonoBehaviour page in scene.GetComponentsInChildren<MonoBehaviour> (true))
-			if (page.GetType ().Assembly == typeof (Scenes).Assembly)
-				foreach (FieldInfo f in page.GetType ().GetFields (BindingFlags.Instance | BindingFlags.Public))
-					LayoutValue (f.GetValue (page), ref cell, seen);
+			if (page.GetType ().Assembly == typeof (Scenes).Assembly && Array.IndexOf (overlays, page.GetType ()) < 0)
+				pages.Add (page);
+		int shared = 0;
+		foreach (MonoBehaviour page in pages)
+		{
+			if (Array.IndexOf (overlays, page.GetType ()) < 0)
+				cell = shared;
+			foreach (FieldInfo f in page.GetType ().GetFields (BindingFlags.Instance | BindingFlags.Public))
+			{
+				// A text field is named after its inspector field, for keyboard focus.
+				if (f.GetValue (page) is TextField field && string.IsNullOrEmpty (field.controlName))
+					field.controlName = f.Name;
+				LayoutValue (f.GetValue (page), ref cell, seen);
+			}
+			if (Array.IndexOf (overlays, page.GetType ()) >= 0)
+				shared = cell;
+		}
 	}
 
 	static void LayoutValue (object value, ref int cell, HashSet<object> seen)
@@ -284,11 +344,19 @@ public static class Scenes
 		if (control is ControlGroup || control is Window)
 		{
 			control.screenAnchor = new Rect (0, 0, 1, 1);
+			// A window's title bar and message are its own parts.
+			if (control is Window window)
+			{
+				LayoutValue (window.title, ref cell, seen);
+				LayoutValue (window.contentArea, ref cell, seen);
+			}
 			return;
 		}
 		control.relativeTo = ControlSpace.Screen;
 		control.maintain = ControlSizing.Size;
-		control.position = new Rect (cell % 8 * 160, cell / 8 * 30, 150, 26);
+		control.position = new Rect (cell % 16 * 80, cell / 16 * 18, 76, 16);
+		if (cell >= 16 * 40)
+			Debug.LogWarning ("Scenes: no screen cell left for a " + control.GetType ().Name);
 		cell++;
 	}
 }

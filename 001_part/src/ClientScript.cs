@@ -2649,6 +2649,7 @@ public class ClientScript : MonoBehaviour
     {
         if (!NetworkFunctions.network.isClient || !stream.isReading)
             return false;
+        lastNetworkUpdate = Time.time;
         if (GameNetwork.networkVersion == 0)
         {
             OnSerializeNetwork_Old(stream, info);

@@ -1070,6 +1070,8 @@ public class HomePageGUI : INavigable
                 // second, so the value is ready before it is used.
                 this.StartCoroutine(this.ShowDaily());
                 this.boxID = this.controller.GetDailyBoxID();
+                // The server rolls the box now; its winnings (FillWinnings) decide the card revealed.
+                this.controller.PerformDailyRoll(this.boxID);
             }
             else
             {

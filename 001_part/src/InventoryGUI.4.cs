@@ -99,12 +99,12 @@ public partial class InventoryGUI : INavigable
 			eqItems = array.ToArray();
 		break;
 		default:
-			// Weapon and addon share one panel, and addons only join it when simple characters are
-			// enabled.
-			if(type == EquipmentType.kWeapon || type == EquipmentType.kAddon) {
-				array.AddRange(controller.GetEquippedItems(EquipmentType.kWeapon));
+			// Weapons and the characters (the add-ons) share one panel, and the characters only join
+			// it when simple characters are enabled.
+			if(type == EquipmentType.Weapons || type == EquipmentType.kAddon) {
+				array.AddRange(controller.GetEquippedItems(EquipmentType.Weapons));
 				if(FeatureManager.simpleCharacters)
-					array.AddRange(controller.GetEquippedItems(EquipmentType.kAddon));
+					array.AddRange(controller.GetEquippedItems(EquipmentType.Characters));
 				eqItems = array.ToArray();
 			}
 			else
@@ -160,10 +160,10 @@ public partial class InventoryGUI : INavigable
 
 
     	if(c.id == equipButton.id) {
-    		// On the Items tab, trophies go to the selected quickbar slot, while quickbar items
+    		// On the Items tab, consumables go to the selected quickbar slot, while quickbar items
     		// use the controller's default slot. Other item types do nothing.
     		if(currentTab == CategoryTabs.Items) {
-    			if(t == ItemType.kTrophy)
+    			if(t == ItemType.Consumable)
     				controller.EquipItem(id, quickbarSelected);
     			else if(t == ItemType.kQuickbar)
     				controller.EquipItem(id);
@@ -301,7 +301,7 @@ public partial class InventoryGUI : INavigable
 		}
 		else {
 			//we are in the case of listing packages , bundles or simple emotes
-			if(itemToBuy.itemID == -1 || itemToBuy.type == ItemType.kUnknown) {
+			if(itemToBuy.itemID == -1 || itemToBuy.type == ItemType.Package) {
 			  var itemCategory  = self.GetCurrentCategory();
 
 			  controller.BuyItem(itemToBuy.objectName, itemCategory,useCoins, itemToBuy.promoID);

@@ -1207,7 +1207,8 @@ public class InventoryViewController : MonoBehaviour
 		ItemScript item = InventoryController.theInstance.masterItemList[itemID];
 		if(!item) return;
 		
-		if(item.itemType == ItemType.Grenade
+		if(item.itemType == ItemType.Consumable
+		|| item.itemType == ItemType.Grenade
 		|| item.itemType == ItemType.Mine
 		|| item.itemType == ItemType.Medkit
 		|| item.itemType == ItemType.Ammo
@@ -1256,7 +1257,7 @@ public class InventoryViewController : MonoBehaviour
 		if(InventoryController.equipedItems == null)
 			return -1;
 		switch(type){
-		case ItemType.AddOn: case ItemType.Equippable:
+		case ItemType.AddOn: case ItemType.Consumable:
 			int startingIndex = 0;
 			if(type == ItemType.AddOn){
 				startingIndex = 19;

@@ -23,9 +23,11 @@ public class PlayerStatsGroup
 	/// </summary>
 	public PlayerStats getStats(PlayerStatsClass statsClass)
 	{
+		// All is the block of every class, marked PlayerStats.allClasses on the wire.
+		int c = statsClass == PlayerStatsClass.All ? PlayerStats.allClasses : (int)statsClass;
 		for (int i = 0; i < stats.Length; i++)
-			if (stats[i].statsClass == (int)statsClass)
+			if (stats[i].statsClass == c)
 				return stats[i];
-		return new PlayerStats((int)statsClass);
+		return new PlayerStats(c);
 	}
 }

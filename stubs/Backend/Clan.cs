@@ -274,7 +274,8 @@ namespace Backend
 			a.Coins -= coins; clan.Coins += coins; st.Dirty = true;
 			srv.Master.SendCredits(c);
 			Broadcast(clan, 9, new Writer().I32(clan.Coins));
-			AddNotice(clan, a, "Donation", a.Name + " donated " + coins + " coins.");
+			// The clan screen lists "Donation" notices with the message read as the coin amount.
+			AddNotice(clan, a, "Donation", coins.ToString());
 		}
 	}
 }

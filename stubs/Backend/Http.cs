@@ -189,7 +189,9 @@ namespace Backend
 				if (q.Get("action") != "get") return new Reply("error: action");
 				if (!email.Contains('@') || !email.Contains('.')) return new Reply("Invalid Email");
 				string code = RandomNumberGenerator.GetInt32(100000, 999999).ToString();
+				srv.VerificationCodes[email] = code;
 				st.Event("verification code " + code + " to " + email + " game=" + q.Get("game"));
+				Log.Line("verification code " + code + " mailed to " + email);
 				return new Reply("0");
 			}
 			if (name == "helpdesk.php")

@@ -12,7 +12,7 @@ namespace Backend
 	// must follow them):
 	//   43 progress:      Byte n, n x {Byte progressionType, Byte progress}   (type 8 = arenas unlocked)
 	//   44 arenas:        Byte n, n x {Int16 id, Str name, Byte level (255 hidden), Str thumbFile, Str screenFile, Byte version, Byte m, m x Byte gameMode}
-	//   45/16 progression: Int16 n, n x Int32 xp needed for level i; Byte t, t x {Byte type, Byte k, k x Int16 itemID}
+	//   45/16 progression: Int16 n, n x Int32 xp needed for level i; Byte t, t x {Byte type, Byte k, k x {Int16 itemID, Byte level}}
 	//   46/15 rewards:    Int16 n, n x {Str name, Float value}   (names = RewardController fields)
 	//   53/17 settings:   Int16 n, n x {Str name, Str value}
 	//   47 promotions:    Byte n, n x {Int32 promoID, Str tag, Float discount, Float secondsLeft (-1 none), item record}
@@ -21,7 +21,9 @@ namespace Backend
 	//                     DamageDone, XP, Honors, Captures, VehiclePointsEarned, HeadKills, KnifeKills, VehicleKills,
 	//                     AircraftKills, PassengerKills, Assists, Suicides, KillStreak, HeadStreak, KnifeStreak)
 	//   stats group:      Byte n, n x stats block
-	//   player achievement: Int16 id, Bool active, Bool failed, Byte n, n x Int32 objective progress (68 = Int16 id + that record)
+	//   player achievement (the game's PlayerAchievement reader): Int16 id, Byte rank, Bool completed, Bool failed,
+	//                     Int32 date achieved (Unix s, 0 none), Int32 mission seconds left (-1 no timer), Byte n,
+	//                     n x Int32 objective progress (68 = Int16 id + that record)
 	//   7 message types:  0 system, 1 friends/auto, 2 private
 	//   65 key:           hex SHA-256 of "secret|userID|role|version|displayName|xp|clan" (secret = master cmd 21 to game servers)
 	// Item records use the short form: Int16 id, Int16 count, Int32 honors, Int16 format 16 (rest from the catalogue).
@@ -103,9 +105,12 @@ namespace Backend
 				int region = r.Byte();
 				string user = r.Str().Trim(), pass = r.Str(), name = r.Str().Trim(), email = r.Str().Trim();
 				bool emailAsLogin = r.Bool();
-				if (emailAsLogin) user = email;
+				// With the e-mail as the login, the fourth field is the code that accountops.php mailed to it.
+				string code = null;
+				if (emailAsLogin) { code = email; email = user; }
 				string error = user.Length < 3 ? "Login ID is too short." : pass.Length < 6 ? "Password is too short." : name.Length < 3 ? "Display name is too short."
-					: !email.Contains('@') || !email.Contains('.') ? "Invalid Email" : st.ByLogin(user) != null ? "Login ID already exists." : st.ByName(name) != null ? "Display name already exists." : null;
+					: !email.Contains('@') || !email.Contains('.') ? "Invalid Email"
+					: code != null && (!srv.VerificationCodes.TryGetValue(email, out var sent) || sent != code.Trim()) ? "Invalid verification code." : st.ByLogin(user) != null ? "Login ID already exists." : st.ByName(name) != null ? "Display name already exists." : null;
 				if (error != null) { p.Send(0, new Writer().Byte(1).Str(error)); return; }
 				st.NewAccount(user, pass, name, email, region, "");
 				Log.Line("account created: " + user);
@@ -262,7 +267,7 @@ namespace Backend
 			{
 				var items = t["items"].AsArray();
 				w.Byte((int)t["type"]).Byte(items.Count);
-				foreach (var i in items) w.I16((int)i);
+				for (int i = 0; i < items.Count; i++) w.I16((int)items[i]).Byte(UnlockLevel(t, i));
 			}
 			return w;
 		}
@@ -437,17 +442,25 @@ namespace Backend
 			return pa;
 		}
 
-		static Writer AchRecord(Writer w, PlayerAch pa)
+		// rank = the rank being worked on (the last one once all are reached); a mission's timer runs
+		// from its activation.
+		Writer AchRecord(Writer w, PlayerAch pa)
 		{
-			w.I16(pa.Id).Bool(pa.Active).Bool(pa.Failed).Byte(pa.Progress.Length);
+			var d = data.Achievements[pa.Id];
+			int ranks = d["ranks"].AsArray().Count, reached = Rank(pa), timer = GameData.I(d, "timer");
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			int left = pa.Active && timer > 0 ? (int)Math.Max(0, timer * 60 - (now - pa.Started)) : -1;
+			w.I16(pa.Id).Byte(Math.Min(reached, Math.Max(0, ranks - 1))).Bool(reached >= ranks).Bool(pa.Failed).I32((int)pa.Achieved).I32(left).Byte(pa.Progress.Length);
 			foreach (int v in pa.Progress) w.I32(v);
 			return w;
 		}
 
+		// The game counts every unfinished mission it is sent as active, so a stopped one is left out.
 		Writer AchievementList(Account a)
 		{
-			var w = new Writer().Byte(0).I16(a.Achievements.Count);
-			foreach (var pa in a.Achievements) AchRecord(w, pa);
+			var list = a.Achievements.Where(pa => pa.Active || pa.Failed || (int)data.Achievements[pa.Id]["type"] != 1 || Rank(pa) >= data.Achievements[pa.Id]["ranks"].AsArray().Count).ToList();
+			var w = new Writer().Byte(0).I16(list.Count);
+			foreach (var pa in list) AchRecord(w, pa);
 			return w;
 		}
 
@@ -484,6 +497,7 @@ namespace Backend
 			var d = data.Achievements[achID];
 			if (after > before)
 			{
+				pa.Achieved = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 				a.Honors += GameData.I(d, "rwHP"); a.Coins += GameData.I(d, "rwCoins");
 				AddXp(a, GameData.I(d, "rwXP"));
 				int item = GameData.I(d, "rwItemID", -1);
@@ -587,7 +601,8 @@ namespace Backend
 				}
 				case 9:
 				{
-					var m = st.Db.Mail.FirstOrDefault(x => x.Id == r.I32() && x.To == a.Id);
+					int id = r.I32();   // read once: the lookup's predicate runs for each mail
+					var m = st.Db.Mail.FirstOrDefault(x => x.Id == id && x.To == a.Id);
 					if (m == null) break;
 					m.Read = true; st.Dirty = true;
 					c.Peer.Send(9, new Writer().I32(m.Id).Str(m.Text));
@@ -600,7 +615,7 @@ namespace Backend
 					Deliver(st.AddMail(to, a, 0, 0, text));
 					break;
 				}
-				case 11: st.Db.Mail.RemoveAll(m => m.Id == r.I32() && m.To == a.Id); st.Dirty = true; break;
+				case 11: { int id = r.I32(); st.Db.Mail.RemoveAll(m => m.Id == id && m.To == a.Id); st.Dirty = true; break; }
 				case 12:
 				{
 					int to = r.I32();
@@ -749,9 +764,12 @@ namespace Backend
 					if (pa == null) break;
 					int max = int.Parse((string)data.Game["settings"]["maxActiveMissions"]);
 					if (on && !pa.Active && a.Achievements.Count(x => x.Active) >= max) { Say(c, "Too many active missions."); on = false; }
+					// A finished mission started again (repeat or retry) starts from nothing.
+					if (on && !pa.Active && (pa.Failed || Rank(pa) >= data.Achievements[id]["ranks"].AsArray().Count)) { pa.Progress = new int[pa.Progress.Length]; pa.Achieved = 0; }
+					if (on && !pa.Active) pa.Started = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 					pa.Active = on; if (on) pa.Failed = false;
 					st.Dirty = true;
-					c.Peer.Send(68, AchRecord(new Writer().I16(id), pa));
+					if (on) c.Peer.Send(68, AchRecord(new Writer().I16(id), pa));
 					break;
 				}
 				case 70: a.PlayerProgress = Math.Max(a.PlayerProgress, r.I16()); st.Dirty = true; break;
@@ -851,13 +869,15 @@ namespace Backend
 			if (kind == 0)
 			{
 				if (value <= 0 || !Charge(c, true, value)) return;
-				Deliver(st.AddMail(to, a, 2, -value, a.Name + " sent you " + value + " coins."));
+				// The mail screen shows "<sender> sent you <text>!" and reads a coin amount as "N coins".
+				Deliver(st.AddMail(to, a, 2, -value, value + " coins"));
 			}
 			else
 			{
 				if (!data.Items.TryGetValue(value, out var d)) return;
 				if (!Charge(c, true, GameData.I(d, "coins"))) return;
-				Deliver(st.AddMail(to, a, 3, value, a.Name + " sent you " + (string)d["title"] + "."));
+				// A gift mail (type 2) carries an item id (>= 0) or a coin amount (< 0); its text is what was sent.
+				Deliver(st.AddMail(to, a, 2, value, (string)d["title"]));
 			}
 			SendCredits(c);
 		}
@@ -947,7 +967,8 @@ namespace Backend
 			var o = a.Find(id);
 			if (o == null) { Say(c, "You do not own this item."); return; }
 			if (o.Level >= data.Price("maxUpgradeLevel")) { Say(c, "This item is at its highest level."); return; }
-			int price = (int)data.Reward(coins ? "upgradeWeaponCoins" : "upgradeWeaponHonors") * (o.Level + 1);
+			// One step's price, as the game's upgrade window shows it.
+			int price = (int)data.Reward(coins ? "upgradeWeaponCoins" : "upgradeWeaponHonors");
 			if (!Charge(c, coins, price)) return;
 			o.Level++;
 			SendCredits(c);
@@ -961,6 +982,8 @@ namespace Backend
 			var table = data.Arr("progression").FirstOrDefault(t => (int)t["type"] == type);
 			a.Progression.TryGetValue(type, out int cur);
 			if (table == null || index != cur || index >= table["items"].AsArray().Count) { Say(c, "This cannot be unlocked yet."); return; }
+			int level = type == 8 ? GameData.I(data.Arr("arenas")[index], "level") : UnlockLevel(table, index);
+			if (PlayerLevel(a) < level) { Say(c, "Reach level " + level + " to unlock this."); return; }
 			string k = type == 8 ? "unlockArena" : "unlockWeapon";
 			if (!Charge(c, coins, (int)data.Reward(k + (coins ? "Coins" : "Honors")))) return;
 			a.Progression[type] = cur + 1;
@@ -968,6 +991,16 @@ namespace Backend
 			SendCredits(c);
 			c.Peer.Send(43, Progress(a));
 		}
+
+		// The level an unlock table's entry opens at (the table's "levels", else 1).
+		static int UnlockLevel(JsonNode table, int index)
+		{
+			var levels = table["levels"]?.AsArray();
+			return levels != null && index < levels.Count ? (int)levels[index] : 1;
+		}
+
+		// The player's level as the game counts it: 1 below the second xp threshold.
+		int PlayerLevel(Account a) { return data.Level(a.Xp) + 1; }
 
 		// Consecutive days with a daily reward, counting today's.
 		static int Streak(Account a) { return a.LastDaily == DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd") ? a.LoginStreak + 1 : 1; }
@@ -1003,7 +1036,7 @@ namespace Backend
 			if (daily) { count = 1; a.LoginStreak = Streak(a); a.LastDaily = today; }
 			else { count = Math.Max(1, count); own.Count -= count; if (own.Count <= 0) RemoveItem(a, own); }
 			int coins = 0, honors = 0, xp = 0;
-			var won = new List<int>();
+			var won = new List<KeyValuePair<int, int>>();   // item id, quantity won
 			var cont = box["contents"].AsArray().ToList();
 			double total = cont.Sum(x => (double)x["chance"]);
 			for (int n = 0; n < count * Math.Max(1, GameData.I(box, "rolls", 1)); n++)
@@ -1014,7 +1047,7 @@ namespace Backend
 				int q = (int)pick["quantity"];
 				switch ((int)pick["type"])
 				{
-					case 0: if (data.Items.ContainsKey((int)pick["id"])) { Grant(a, (int)pick["id"], q, -1); won.Add((int)pick["id"]); } break;
+					case 0: if (data.Items.ContainsKey((int)pick["id"])) { Grant(a, (int)pick["id"], q, -1); won.Add(new KeyValuePair<int, int>((int)pick["id"], q)); } break;
 					case 2: coins += q; break;
 					case 3: honors += q; break;
 					case 4: xp += q; break;
@@ -1023,11 +1056,12 @@ namespace Backend
 			a.Coins += coins; a.Honors += honors; AddXp(a, xp);
 			st.Dirty = true;
 			var w = new Writer().I32(id).I32(coins).I32(honors).I32(xp).I16(won.Count);
-			foreach (int i in won) { var o = a.Find(i); Record(w, i, o.Count, Honors(i)).F32(SecondsLeft(o)).Byte(o.Level).Str(o.Variation); }
+			// Each record counts what was won (as the box's contents count it), not what is owned now.
+			foreach (var x in won) { var o = a.Find(x.Key); Record(w, x.Key, x.Value, Honors(x.Key)).F32(SecondsLeft(o)).Byte(o.Level).Str(o.Variation); }
 			c.Peer.Send(daily ? 61 : 58, w);
 			SendCredits(c);
 			c.Peer.Send(24, new Writer().I32(a.Xp));
-			if (won.Count > 0) { var nw = new Writer().I16(won.Count); foreach (int i in won) nw.I32(i); c.Peer.Send(64, nw); }
+			if (won.Count > 0) { var nw = new Writer().I16(won.Count); foreach (var x in won) nw.I32(x.Key); c.Peer.Send(64, nw); }
 			RefreshItem(c, id);
 		}
 

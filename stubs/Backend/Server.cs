@@ -58,6 +58,7 @@ namespace Backend
 		internal readonly List<GameServer> GameServers = new List<GameServer>();
 		internal readonly Dictionary<int, Peer> ClanLinks = new Dictionary<int, Peer>();
 		internal readonly Dictionary<string, string[]> SocialCodes = new Dictionary<string, string[]>();   // code -> {socialID, name, token} (null until approved)
+		internal readonly Dictionary<string, string> VerificationCodes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);   // e-mail -> code from accountops.php
 		internal readonly Dictionary<string, string> SocialTokens = new Dictionary<string, string>();      // token -> socialID|name
 		internal int nextGamePort;
 

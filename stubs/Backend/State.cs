@@ -22,6 +22,7 @@ namespace Backend
 		public int Id;
 		public bool Active, Failed;
 		public int[] Progress = new int[0];
+		public long Achieved, Started;   // Unix seconds: last rank reached; mission activated
 	}
 
 	public class Account

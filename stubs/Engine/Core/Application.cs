@@ -93,10 +93,29 @@ namespace UnityEngine
             Debug.Log("Application.ExternalEval: " + script);
         }
 
+        // The page opens in the machine's browser: here a plain visit of the web address (on this
+        // machine, as WWW maps it), whose answer is logged.
         public static void OpenURL(string url)
         {
             Debug.Log("Application.OpenURL: " + url);
+            if (string.IsNullOrEmpty(url) || !(url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
+                return;
+            string target = Headless.HttpUrl.Map(url);
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                try
+                {
+                    using (var reply = await browser.GetAsync(target))
+                        Console.Error.WriteLine("Application.OpenURL: " + url + " -> " + (int)reply.StatusCode + " " + reply.ReasonPhrase);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("Application.OpenURL: " + url + " -> " + e.Message);
+                }
+            });
         }
+
+        static readonly System.Net.Http.HttpClient browser = new System.Net.Http.HttpClient();
 
         // Sends OnApplicationQuit (at the end of the current frame) and ends the loop.
         public static void Quit()

@@ -111,13 +111,13 @@ namespace UnityEngine
         {
             string text = GUIContent.Describe(content);
             GUIDriver.Record("button", position, text, false, content == null ? null : content.tooltip, GUIDriver.TakeName());
-            return GUIDriver.Clicked(text);
+            return GUIDriver.Clicked(text) || GUIDriver.ClickedAt(position);
         }
 
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style)
         {
             GUIDriver.Record("toggle", position, text, value, null, GUIDriver.TakeName());
-            return GUIDriver.Clicked(text) ? !value : value;
+            return GUIDriver.Clicked(text) || GUIDriver.ClickedAt(position) ? !value : value;
         }
 
         // ---------------- TextField ----------------
@@ -234,8 +234,12 @@ namespace UnityEngine
 
         // Contents are drawn in viewRect's coordinates, shifted by the scroll position, which is returned
         // unchanged.
+        // As the engine does, the scroll position stays within the content: 0 up to the part of the
+        // view rect that does not fit in position.
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar)
         {
+            scrollPosition.x = Mathf.Clamp(scrollPosition.x, 0f, Mathf.Max(0f, viewRect.width - position.width));
+            scrollPosition.y = Mathf.Clamp(scrollPosition.y, 0f, Mathf.Max(0f, viewRect.height - position.height));
             GUIDriver.PushOffset(position.x - viewRect.x - scrollPosition.x, position.y - viewRect.y - scrollPosition.y);
             return scrollPosition;
         }

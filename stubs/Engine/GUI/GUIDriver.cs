@@ -45,6 +45,8 @@ namespace Headless
         internal static string ClickText;
         internal static bool ClickDirect;
         internal static bool ClickDone;
+        // A click at the mouse position (click @X,Y): the IMGUI button or toggle under it answers.
+        internal static bool ClickPoint;
 
         // Text being typed this frame (set by InputDriver): into the field named TypeTarget, else the next one.
         internal static string TypeText;
@@ -243,6 +245,19 @@ namespace Headless
             if (!s_InPass || s_PassType != EventType.MouseUp || ClickText == null || !ClickDirect || ClickDone)
                 return false;
             if (!GUI.enabled || text == null || text.IndexOf(ClickText, StringComparison.Ordinal) < 0)
+                return false;
+            ClickDone = true;
+            return true;
+        }
+
+        // True once, in the MouseUp pass of a click at a point, for the first enabled button or toggle
+        // whose rect holds the mouse.
+        internal static bool ClickedAt(Rect local)
+        {
+            if (!s_InPass || s_PassType != EventType.MouseUp || !ClickPoint || ClickDone || !GUI.enabled)
+                return false;
+            Vector2 o = CurrentOffset;
+            if (!new Rect(local.x + o.x, local.y + o.y, local.width, local.height).Contains(MouseScreen))
                 return false;
             ClickDone = true;
             return true;

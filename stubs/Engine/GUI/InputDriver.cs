@@ -12,6 +12,7 @@ namespace Headless
     // Commands, taken in order:
     //   click TEXT          click the first clickable control whose text contains TEXT, or the text field
     //                       named TEXT (waits for one, up to 10 s)
+    //   click @X,Y          click at screen point X,Y (GUI coordinates, origin top left)
     //   type TEXT           set the text of the focused text field, else of the next one drawn (waits likewise)
     //   key KEYCODE         press and release a key this frame (a name that is no KeyCode is a virtual button)
     //   hold KEYCODE SECS   keep a key (or virtual button) down for SECS of game time
@@ -118,6 +119,7 @@ namespace Headless
             GUIDriver.ClickText = null;
             GUIDriver.ClickDirect = false;
             GUIDriver.ClickDone = false;
+            GUIDriver.ClickPoint = false;
             GUIDriver.TypeText = null;
             GUIDriver.TypeTarget = null;
             GUIDriver.TypeDone = false;
@@ -353,6 +355,20 @@ namespace Headless
             }
             Rect r;
             bool direct;
+            Vector2 point;
+            if (TryParsePoint(text, out point))
+            {
+                GUIDriver.MouseScreen = point;
+                GUIDriver.ClickPoint = true;
+                GUIDriver.ClickDone = false;
+                s_KeyDown.Add(KeyCode.Mouse0);
+                s_KeyTapped.Add(KeyCode.Mouse0);
+                s_KeyUp.Add(KeyCode.Mouse0);
+                AddKeyEvent(true, KeyCode.Mouse0);
+                AddKeyEvent(false, KeyCode.Mouse0);
+                s_ClickArmed = true;
+                return false;
+            }
             if (GUIDriver.FindClickTarget(text, out r, out direct))
             {
                 GUIDriver.MouseScreen = new Vector2(r.x + r.width / 2f, r.y + r.height / 2f);
@@ -375,14 +391,42 @@ namespace Headless
             return false;
         }
 
+        static bool TakesClicks(GameObject go)
+        {
+            foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>())
+                if (mb is UnityEngine.EventSystems.IPointerClickHandler && mb.gameObject == go && mb.enabled)
+                    return true;
+            return false;
+        }
+
+        // "@X,Y" -> the point (X, Y)
+        static bool TryParsePoint(string text, out Vector2 point)
+        {
+            point = new Vector2(0f, 0f);
+            string[] xy = text.StartsWith("@") ? text.Substring(1).Split(',') : new string[0];
+            float x, y;
+            if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+                return false;
+            point = new Vector2(x, y);
+            return true;
+        }
+
+        // Buttons first; then, as the engine's raycast would, any other object that takes pointer
+        // clicks itself (a list item with an IPointerClickHandler).
         static bool ClickUIButton(string text)
+        {
+            return ClickUIButton(text, true) || ClickUIButton(text, false);
+        }
+
+        static bool ClickUIButton(string text, bool buttons)
         {
             foreach (GameObject go in new List<GameObject>(EngineLoop.AllGameObjects))
             {
                 if (go == null || !go.activeInHierarchy)
                     continue;
                 UnityEngine.UI.Button b = go.GetComponent<UnityEngine.UI.Button>();
-                if (b == null || !b.enabled || !b.interactable)
+                if (buttons ? b == null || !b.enabled || !b.interactable : b != null || !TakesClicks(go))
                     continue;
                 foreach (UnityEngine.UI.Text t in go.GetComponentsInChildren<UnityEngine.UI.Text>())
                 {

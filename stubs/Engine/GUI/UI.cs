@@ -72,6 +72,13 @@ namespace UnityEngine.UI
             get { return targetGraphic as Image; }
             set { targetGraphic = value; }
         }
+
+        // Like the engine's, a selectable with no target graphic takes the graphic on its object.
+        protected virtual void Awake()
+        {
+            if (targetGraphic == null)
+                targetGraphic = (Graphic)GetComponent(typeof(Graphic));
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler
