@@ -47,6 +47,9 @@ public static class SocialScene
 		subfilterRow.AddComponent<RectTransform> ();
 		subfilterRow.transform.SetParent (achievements.transform);
 		achievements.missionFilter2.transform.SetParent (subfilterRow.transform);
+		// A row of the lists is clicked like a button (its UIAchievement takes the click).
+		achievements.UIAchievementPrefab.AddComponent<UnityEngine.UI.Button> ();
+		achievements.UIMissionPrefab.AddComponent<UnityEngine.UI.Button> ();
 		string[] categories = { "SUMMARY", "ARENAS", "GAME MODES", "CLASSES", "VEHICLES", "MISC" };
 		for (int i = 0; i < achievements.categoryButtons.Length; i++)
 			Button (achievements.categoryButtons [i], categories [Mathf.Min (i, categories.Length - 1)], achievements.OnCategoryButton);

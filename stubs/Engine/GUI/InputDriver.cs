@@ -391,14 +391,6 @@ namespace Headless
             return false;
         }
 
-        static bool TakesClicks(GameObject go)
-        {
-            foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>())
-                if (mb is UnityEngine.EventSystems.IPointerClickHandler && mb.gameObject == go && mb.enabled)
-                    return true;
-            return false;
-        }
-
         // "@X,Y" -> the point (X, Y)
         static bool TryParsePoint(string text, out Vector2 point)
         {
@@ -412,21 +404,14 @@ namespace Headless
             return true;
         }
 
-        // Buttons first; then, as the engine's raycast would, any other object that takes pointer
-        // clicks itself (a list item with an IPointerClickHandler).
         static bool ClickUIButton(string text)
-        {
-            return ClickUIButton(text, true) || ClickUIButton(text, false);
-        }
-
-        static bool ClickUIButton(string text, bool buttons)
         {
             foreach (GameObject go in new List<GameObject>(EngineLoop.AllGameObjects))
             {
                 if (go == null || !go.activeInHierarchy)
                     continue;
                 UnityEngine.UI.Button b = go.GetComponent<UnityEngine.UI.Button>();
-                if (buttons ? b == null || !b.enabled || !b.interactable : b != null || !TakesClicks(go))
+                if (b == null || !b.enabled || !b.interactable)
                     continue;
                 foreach (UnityEngine.UI.Text t in go.GetComponentsInChildren<UnityEngine.UI.Text>())
                 {
