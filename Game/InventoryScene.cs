@@ -34,6 +34,10 @@ public static class InventoryScene
 			inventory.placeHolderWeapons [i] = MatchPrefabs.Weapon ("PlaceHolderWeapon" + i, (WeaponType)i);
 		inventory.testObjects = new ItemScript[0];
 
+		// The shared sounds: the vehicle and the infantry reload sound (an ammo dump plays one).
+		if (SharedAssetManager.audioClips.Length < 2)
+			SharedAssetManager.audioClips = new[] { new AudioClip { name = "VehicleReload" }, new AudioClip { name = "InfantryReload" } };
+
 		// The inventory page's widgets, icons and tables; the landing page's item icons that it
 		// draws the equipped slots with.
 		InventoryGUI page = Find<InventoryGUI> (root);

@@ -243,20 +243,19 @@ public static class MatchPrefabs
 		go.AddComponent<UnityEngine.UI.GraphicRaycaster> ();
 		HUDCtrl hud = go.AddComponent<HUDCtrl> ();
 		hud.teamColors = new[] { new Color (0.3f, 0.55f, 1f, 1f), new Color (1f, 0.3f, 0.25f, 1f) };
-		Scenes.Fill (hud, go.transform, 12, typeof (HUDObjectiveObject), typeof (HUDItemObject), typeof (HUDKillFeedLine), typeof (HUDMissionObject),
-			typeof (HUDHealthBar), typeof (HUDPlayerList), typeof (HUDPlayerListItem), typeof (HUDPlayerInfo));
-		// As the editor does, each button and field draws with the graphic on its object.
-		foreach (UnityEngine.UI.Selectable selectable in go.GetComponentsInChildren<UnityEngine.UI.Selectable> (true))
-			if (selectable.targetGraphic == null)
-				selectable.targetGraphic = (UnityEngine.UI.Graphic)selectable.GetComponent (typeof (UnityEngine.UI.Graphic));
 		// A chat line: the sender's text, sized to the name, and the message's.
-		Object.Destroy (hud.chatLinePrefab);
 		hud.chatLinePrefab = Prefab ("ChatLine");
 		hud.chatLinePrefab.AddComponent<RectTransform> ();
 		GameObject sender = Child (hud.chatLinePrefab, "Sender");
 		sender.AddComponent<UnityEngine.UI.Text> ();
 		sender.AddComponent<UnityEngine.UI.LayoutElement> ();
 		Child (hud.chatLinePrefab, "Message").AddComponent<UnityEngine.UI.Text> ();
+		Scenes.Fill (hud, go.transform, 12, typeof (HUDObjectiveObject), typeof (HUDItemObject), typeof (HUDKillFeedLine), typeof (HUDMissionObject),
+			typeof (HUDHealthBar), typeof (HUDPlayerList), typeof (HUDPlayerListItem), typeof (HUDPlayerInfo));
+		// As the editor does, each button and field draws with the graphic on its object.
+		foreach (UnityEngine.UI.Selectable selectable in go.GetComponentsInChildren<UnityEngine.UI.Selectable> (true))
+			if (selectable.targetGraphic == null)
+				selectable.targetGraphic = (UnityEngine.UI.Graphic)selectable.GetComponent (typeof (UnityEngine.UI.Graphic));
 		GameObject placeholder = Child (hud.chatInput.gameObject, "Placeholder");
 		hud.chatInput.placeholder = placeholder.AddComponent<UnityEngine.UI.Text> ();
 		go.SetActive (true);
@@ -265,8 +264,8 @@ public static class MatchPrefabs
 
 	// The match's part of the client scene (see Scenes.BuildLobby), before the scene wakes:
 	// ClientScript's player prefab and state view, the object pools, the HUD canvas under the HUD
-	// controller, the decals, the match camera, and the list of arenas (LobbyController.maps), one built-in
-	// arena per id.
+	// controller, the decals, the match camera, and the list of arenas (LobbyController.maps), one
+	// built-in arena per id.
 	public static void AddToLobby (GameObject root)
 	{
 		ClientScript client = (ClientScript)root.GetComponentInChildren (typeof (ClientScript), true);

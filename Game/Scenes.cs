@@ -128,6 +128,7 @@ public static class Scenes
 		home.fbLogin.text = "SOCIAL LOGIN";
 		home.achievementsButton.text = "ACHIEVEMENTS";
 		home.missionsButton.text = "MISSIONS";
+		// Lists and arrays of the sizes the pages index, and the pages' own objects.
 		PromoArea promos = ((LandingPageGUI)nav.landingPage).promoArea;
 		promos.itemsPerPage = promos.itemsPerRow = 3;
 		promos.promoItems = new[] { new PromoItem (), new PromoItem (), new PromoItem () };

@@ -4,7 +4,8 @@ using UnityEngine;
 // The dedicated game server's scene, made in code (see Scenes).
 public static class ServerScene
 {
-	// Item ids the server knows: the catalogue's and the default weapons' (InventoryController.getWeaponSlot).
+	// Item ids the server knows: the catalogue's and the default weapons'
+	// (InventoryController.getWeaponSlot).
 	public const int ItemSlots = 64;
 	// Weapon kinds a placeholder gun exists for (ItemScript.weaponType, getWeaponSlot uses 0..7).
 	public const int WeaponKinds = 9;
@@ -18,8 +19,9 @@ public static class ServerScene
 		MSConnectionServerSide master = Scenes.Add<MSConnectionServerSide> ("MasterServer");
 		master.masterServerIP = Scenes.MasterHost;
 		master.masterServerPort = Scenes.MasterPort;
-		// NetworkFunctions, ServerScript and ClientScript find GameNetwork on their own object. GameNetwork
-		// comes last, so that at quit ClientScript still sees a server (a client's quit ends the process).
+		// NetworkFunctions, ServerScript and ClientScript find GameNetwork on their own object.
+		// GameNetwork comes last, so that at quit ClientScript still sees a server (a client's quit
+		// ends the process).
 		GameObject network = Scenes.Add<NetworkFunctions> ("Network").gameObject;
 		ServerScript server = network.AddComponent<ServerScript> ();
 		server.isServerScene = true;
@@ -36,6 +38,7 @@ public static class ServerScene
 		InventoryController inventory = Scenes.Add<InventoryController> ("InventoryController");
 		inventory.genericItem = MatchPrefabs.Item ("GenericItem");
 		inventory.genericSpawnable = MatchPrefabs.Spawnable ();
+		inventory.genericObjective = ObjectivePrefabs.Objective ();
 		inventory.masterItemList = new ItemScript[ItemSlots];
 		inventory.placeHolderWeapons = new ItemScript[WeaponKinds];
 		for (int i = 0; i < WeaponKinds; i++)
@@ -43,6 +46,9 @@ public static class ServerScene
 		Scenes.Add<SpawnableDataManager> ("SpawnableDataManager");
 		Scenes.Add<AchievementController> ("AchievementController");
 		Scenes.Add<DynamicObjectPooler> ("Pooler");
+		// The chat's relay: a player's message goes on to the others of the session
+		// (NetworkChatScript.sendChat on the server).
+		Scenes.Add<NetworkChatScript> ("Chat");
 		Scenes.Wire (Scenes.root);
 		Scenes.root.SetActive (true);
 	}
