@@ -166,12 +166,43 @@ public static class Scenes
 		Fill (achievements, achievements.canvasObject.transform, 6, typeof (UIAchievement), typeof (UIDropdown));
 		SettingsGUI settings = (SettingsGUI)nav.settingsPage;
 		settings.sToggle.toggle = settings.mToggle.toggle = true;
+		// The match maker: an icon for each game mode id and for each match type (friendly, clan,
+		// versus, team, clan vs clan), row colours and backgrounds, and the texts the code leaves to
+		// the inspector.
+		MatchMakerGUI matchMaker = (MatchMakerGUI)nav.matchMakerGUI;
+		matchMaker.gameModeIcons = new Texture2D[10];
+		for (int i = 0; i < matchMaker.gameModeIcons.Length; i++)
+			matchMaker.gameModeIcons [i] = new Texture2D (1, 1);
+		matchMaker.typeIcons = new[] { new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1) };
+		matchMaker.background = matchMaker.overlay = matchMaker.fill = matchMaker.bgImage = new Texture2D (1, 1);
+		matchMaker.goodColor = Color.green;
+		matchMaker.badColor = Color.red;
+		matchMaker.fillColor = new Color (0.2f, 0.2f, 0.2f, 0.5f);
+		matchMaker.fillColor2 = new Color (0.3f, 0.3f, 0.3f, 0.5f);
+		matchMaker.selectedColor = Color.white;
+		matchMaker.darkenColor = new Color (0, 0, 0, 0.5f);
+		matchMaker.createTitle.text = "CREATE";
+		matchMaker.matchTypeLabel.text = "MATCH TYPE";
+		matchMaker.typeSort.text = "TYPE";
+		matchMaker.arenaSort.text = "ARENA";
+		matchMaker.timeSort.text = "TIME";
+		matchMaker.modeSort.text = "MODE";
+		matchMaker.playersSort.text = "PLAYERS";
+		matchMaker.pingSort.text = "PING";
+		matchMaker.clanFind.text = "FIND";
+		matchMaker.closeMatchButton.text = "CLOSE MATCH";
+		foreach (Label background in new[] { matchMaker.mapImage, matchMaker.mapTypeImage, matchMaker.modeImage, matchMaker.infoMapBG,
+			matchMaker.infoModeBG, matchMaker.optionsBG, matchMaker.sortBackground, matchMaker.listArea, matchMaker.serverStringLabel })
+			background.text = "";
+		matchMaker.invisiButton.text = "";
 
 		InventoryScene.Setup (root);
 		SocialScene.Setup (root);
 		MatchPrefabs.AddToLobby (root);
 		Wire (root);
 		Layout (root);
+		// The match list is a region of rows, not a cell: the lower part of the screen.
+		matchMaker.listArea.position = new Rect (0, 400, 1280, 300);
 		root.SetActive (true);
 	}
 
