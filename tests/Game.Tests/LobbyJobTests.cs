@@ -11,7 +11,7 @@ using Headless;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs L1, L2, L3 and L5: the client started as Program starts it, driven by scripted input against
+// Jobs L1 to L6: the client started as Program starts it, driven by scripted input against
 // the backend stand-in, which runs in this process on free ports.
 public class LobbyJobTests
 {
@@ -118,6 +118,198 @@ public class LobbyJobTests
 			Assert.True (client.Run ("click DEFAULT\nclick OK\nwait 0.5\nclick APPLY\n", () => !GameSettingsController.inverseLook));
 			Assert.Matches ("\"INVERT MOUSE\"\ndraw \\[[^]]*\\] \"ON\"\ndraw \\[[^]]*\\] \"OFF\" on", client.Screen);
 		}
+	}
+
+	// Jobs L4 and L6: the home page (news, tips, promotions) and the match maker; a stand-in game
+	// server on the master's side hosts the matches that the browser lists.
+	// Alice, a returning player (today's daily reward taken), logged in on the home menu.
+	static void HomeMenu (LobbyClient client)
+	{
+		Assert.True (client.Run (CreateAlice, () => client.Server.State.ByLogin ("alice") != null));
+		lock (client.Server.Sync) client.Server.State.ByLogin ("alice").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
+		Assert.True (client.Run ("click LOGIN\n", () => LobbyController.isLoggedIn && client.Screen.Contains ("\"BROWSE\"")));
+	}
+
+	[Fact]
+	public void L4_TheHomePageShowsTheNewsPagedByKeyTheTipsAndThePromotions ()
+	{
+		using (var client = new LobbyClient ())
+		{
+			HomeMenu (client);
+			NewsPage news = (NewsPage)UnityEngine.Object.FindObjectsOfType (typeof (NewsPage)) [0];
+			// news_eng.txt: the two active items, each with its own image; the inactive one is left out.
+			FieldInfo infos = typeof (NewsPage).GetField ("newsInfo", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.True (client.Until (() => infos.GetValue (news) is NewsInfo[] items && items.Length == 2 && items.All (i => i.image != null && i.image.width == 64)));
+			Assert.Equal (2, news.newsArea.pageCount);
+			Assert.Contains ("\"NEWS\"", client.Screen);
+
+			// The Right key turns the page and stops the automatic cycling.
+			int page = news.newsArea.curPage;
+			string next = ((NewsInfo[])infos.GetValue (news)) [1 - page].title;
+			Assert.True (client.Run ("key RightArrow\nwait 8\n", () => true));
+			Assert.Equal (1 - page, news.newsArea.curPage);
+			Assert.Contains ("\"" + next + "\"", client.Screen);
+			Assert.DoesNotContain ("Old news", client.Screen);
+
+			// The loading tips, fetched after the log-in.
+			Assert.Contains ("Hold the aim key to steady your shots.", NavMenuViewController.gameTips);
+
+			// Master command 47: the featured tiles and the paged promotions of the landing page.
+			Assert.True (client.Run ("click CHARACTER\n", () => client.Screen.Contains ("\"BEST VALUE PACKAGE\"") && client.Screen.Contains ("\"STARTER PACK\"")));
+			Assert.Equal (4, PromoController.items.Length);
+			Assert.Contains ("\"BATTLE RIFLE\"", client.Screen);
+			Assert.Contains ("\"-25%\"", client.Screen);
+		}
+	}
+
+	[Fact]
+	public void L6_TheMatchMakerListsSortsRefreshesAndJoinsAMatch ()
+	{
+		using (var client = new LobbyClient ())
+		using (var server = new MasterSideGameServer (client.Server))
+		{
+			server.Host ("Harbor DM", 1, 0);
+			server.Host ("Harbor TDM", 1, 1);
+			HomeMenu (client);
+
+			// Master command 48, answered with 3: both matches, in the order they came.
+			Assert.True (client.Run ("click BROWSE\n", () => Rows (client).Length == 2));
+			// The mode header sorts, and a second click reverses the order.
+			Assert.True (client.Run ("click MODE\n", () => Rows (client).SequenceEqual (new[] { "Deathmatch", "Team Deathmatch" })));
+			Assert.True (client.Run ("click MODE\n", () => Rows (client).SequenceEqual (new[] { "Team Deathmatch", "Deathmatch" })));
+
+			// Refresh asks the master again and shows a match opened since.
+			server.Host ("Harbor CTF", 1, 2);
+			Assert.True (client.Run ("click REFRESH\n", () => Rows (client).Length == 3));
+
+			// A row selected and joined: the client connects to the game server the master named.
+			Assert.True (client.Run ("click @300,410\nclick JOIN\n", () => ClientScript.serverPort == server.Port));
+			Assert.Equal ("127.0.0.1", ClientScript.serverAddress);
+			// The top row, Team Deathmatch (the order stays reversed), is the game server's session 1.
+			Assert.Equal (1, ClientScript.sessionID);
+		}
+	}
+
+	[Fact]
+	public void L6_CreateAndQuickMatchHaveTheMasterOpenASessionToConnectTo ()
+	{
+		using (var client = new LobbyClient ())
+		using (var server = new MasterSideGameServer (client.Server))
+		{
+			HomeMenu (client);
+			// Master command 3: the match as the create page sets it; the master opens it on the game
+			// server and answers with command 4, the session to join.
+			Assert.True (client.Run ("click BROWSE\nwait 1\nclick CREATE\nwait 1\nclick CREATE\n", () => server.Opened.Count == 1 && ClientScript.serverPort == server.Port));
+			Assert.Equal ("Alice's match", server.Opened [0]);
+			// The loading screen, with a tip.
+			Assert.True (client.Until (() => NavMenuViewController.gameTips.Any (t => client.Screen.Contains ("\"" + t + "\""))));
+		}
+		using (var client = new LobbyClient ())
+		using (var server = new MasterSideGameServer (client.Server))
+		{
+			server.Host ("Harbor DM", 1, 0);
+			HomeMenu (client);
+			// Master command 6: the quick match joins the open match.
+			Assert.True (client.Run ("click PLAY\n", () => ClientScript.serverPort == server.Port && ClientScript.sessionID == 0));
+			Assert.Empty (server.Opened);
+		}
+	}
+
+	[Fact]
+	public void L6_AModeFilterHidesTheMatchesOfOtherModes ()
+	{
+		using (var client = new LobbyClient ())
+		using (var server = new MasterSideGameServer (client.Server))
+		{
+			server.Host ("Harbor DM", 1, 0);
+			server.Host ("Harbor TDM", 1, 1);
+			HomeMenu (client);
+			Assert.True (client.Run ("click BROWSE\n", () => Rows (client).Length == 2));
+			// The mode dropdown (the second "ALL"), then Team Deathmatch.
+			MatchMakerGUI browser = (MatchMakerGUI)UnityEngine.Object.FindObjectsOfType (typeof (MatchMakerGUI)) [0];
+			UnityEngine.Rect mode = browser.modeDropdown.GetAlignedPos ();
+			Assert.True (client.Run ("click @" + (int)mode.center.x + "," + (int)mode.center.y + "\nclick TEAM DEATHMATCH\n", () => Rows (client).Length == 1));
+			Assert.Equal (new[] { "Team Deathmatch" }, Rows (client));
+		}
+	}
+
+	// The mode column of the match list's rows, top to bottom.
+	static string[] Rows (LobbyClient client)
+	{
+		return client.Screen.Split ('\n').Where (l => l.StartsWith ("label [") && (l.EndsWith ("\"Deathmatch\"") || l.EndsWith ("\"Team Deathmatch\"") || l.EndsWith ("\"Capture the Flag\"")))
+			.Select (l => l.Substring (l.IndexOf ('"') + 1).TrimEnd ('"')).ToArray ();
+	}
+}
+
+// A game server as the master sees it: its link to the master (log-in, then a session record for each
+// match it hosts, command 7), and the sessions the master asks it to open (command 0). Its game port
+// takes connections and says nothing, so a client that joins gets as far as connecting.
+sealed class MasterSideGameServer : IDisposable
+{
+	readonly System.Net.Sockets.TcpClient tcp;
+	readonly Backend.Peer peer;
+	System.Net.Sockets.TcpListener game;
+	readonly List<System.Net.Sockets.TcpClient> players = new List<System.Net.Sockets.TcpClient> ();
+	public int Port;
+	public readonly List<string> Opened = new List<string> ();
+
+	// Logs in, asks for its port (command 12; the master answers with 13, a free port here), listens
+	// there and reports itself running (16).
+	public MasterSideGameServer (Backend.Server backend)
+	{
+		backend.GameServerPortBase = 0;
+		ManualResetEventSlim listening = new ManualResetEventSlim ();
+		tcp = new System.Net.Sockets.TcpClient ("127.0.0.1", backend.Ports.Master);
+		peer = new Backend.Peer (tcp);
+		new Thread (() => peer.Run ((p, command, payload) =>
+		{
+			if (command == 13)
+			{
+				Port = BitConverter.ToInt32 (payload, 0);
+				game = new System.Net.Sockets.TcpListener (System.Net.IPAddress.Loopback, Port);
+				game.Start ();
+				new Thread (Accept) { IsBackground = true }.Start ();
+				listening.Set ();
+			}
+			else if (command == 0)
+				lock (Opened) Opened.Add (new BinaryStream (payload.Skip (2).ToArray ()).ReadString ());
+		}, p => { })) { IsBackground = true }.Start ();
+		peer.Send (0, new Backend.Writer ().Str ("AUTH_TOKEN_PLACEHOLDER").I32 (0));
+		peer.Send (12, new Backend.Writer ());
+		Assert.True (listening.Wait (10000));
+		peer.Send (16, new Backend.Writer ());
+	}
+
+	void Accept ()
+	{
+		try
+		{
+			while (true)
+			{
+				System.Net.Sockets.TcpClient player = game.AcceptTcpClient ();
+				lock (players) players.Add (player);
+			}
+		}
+		catch (Exception)
+		{
+		}
+	}
+
+	// A match with the mode's usual limits: 12 players, 10 minutes, 25 points, radar on.
+	public void Host (string name, int map, int mode)
+	{
+		peer.Send (7, new Backend.Writer ().I32 (Port).Str (name).Byte (map).Byte (mode).Byte (mode == 0 ? 0 : 2).I16 (12).I16 (-1).I32 (600).I16 (25)
+			.Bool (true).Bool (false).Byte (0));
+		Thread.Sleep (100);
+	}
+
+	public void Dispose ()
+	{
+		peer.Close ();
+		game?.Stop ();
+		lock (players)
+			foreach (System.Net.Sockets.TcpClient player in players)
+				player.Close ();
 	}
 }
 
