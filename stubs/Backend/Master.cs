@@ -1115,7 +1115,7 @@ namespace Backend
 			var g = srv.GameServers.Where(x => x.Running && x.Sessions.Any(s => s == null)).OrderBy(x => x.Sessions.Count(s => s != null)).FirstOrDefault();
 			if (g == null) { Say(c, "No game server is available."); return null; }
 			int slot = Array.IndexOf(g.Sessions, null);
-			var se = new Session { Server = g, Id = slot, Name = name, Map = map, Type = type, Teams = teams, PlayerLimit = limit, Respawn = respawn, Time = time, SecondsLeft = time, Score = score, Radar = radar, InfantryOnly = infantry, RankPool = data.Level(c.Acc.Xp) / 5, Opp1 = opp1, Opp2 = opp2 };
+			var se = new Session { Server = g, Id = slot, Name = name, Map = map, Type = type, Teams = teams, PlayerLimit = limit, Respawn = respawn, Time = time, SecondsLeft = time * 60, Score = score, Radar = radar, InfantryOnly = infantry, RankPool = data.Level(c.Acc.Xp) / 5, Opp1 = opp1, Opp2 = opp2 };
 			g.Sessions[slot] = se;
 			g.Peer.Send(0, new Writer().I16(se.Id).Str(se.Name).Byte(se.Map).Byte(se.Type).Byte(se.Teams).I16(se.PlayerLimit).I16(se.Respawn)
 				.I32(se.Time).I16(se.Score).Bool(se.Radar).Bool(se.InfantryOnly).Byte(se.RankPool).Str(se.Opp1).Str(se.Opp2));
@@ -1220,7 +1220,7 @@ namespace Backend
 					int slot = Array.IndexOf(g.Sessions, null);
 					if (slot < 0) break;
 					g.Sessions[slot] = new Session { Server = g, Id = slot, Name = r.Str(), Map = r.Byte(), Type = r.Byte(), Teams = r.Byte(), PlayerLimit = r.I16(), Respawn = r.I16(), Time = r.I32(), Score = r.I16(), Radar = r.Bool(), InfantryOnly = r.Bool(), RankPool = r.Byte() };
-					g.Sessions[slot].SecondsLeft = g.Sessions[slot].Time;
+					g.Sessions[slot].SecondsLeft = g.Sessions[slot].Time * 60;
 					break;
 				}
 				case 8:
