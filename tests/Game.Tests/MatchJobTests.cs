@@ -149,6 +149,67 @@ public class MatchJobTests
 	}
 
 	[Fact]
+	public void M9_TheMatchEndsAtItsScoreLimitTheMasterCreditsXpAndHonorsAndTheClientShowsTheResults ()
+	{
+		using (LobbyClient client = Match.ClientAskingForAI (2))
+		{
+			// A short match: the quick match's Team Deathmatch ends at two points.
+			lock (client.Server.Sync)
+				foreach (System.Text.Json.Nodes.JsonNode mode in client.Server.State.Data.Arr ("modes"))
+					if ((int)mode ["id"] == 1)
+						mode ["defaultScore"] = 2;
+			using (GameServerProcess server = new GameServerProcess (client.Server, true))
+			{
+				Player me = Match.Join (client, server, 0);
+				int xp, honors;
+				lock (client.Server.Sync)
+				{
+					xp = client.Server.State.ByLogin ("tester").Xp;
+					honors = client.Server.State.ByLogin ("tester").Honors;
+				}
+				Assert.Equal (2, ClientScript.scoreLimit);
+
+				// Two headshots (what a bullet on the head collider reports) end it by the score limit.
+				for (int kill = 1; kill <= 2; kill++)
+				{
+					Player enemy = null;
+					int health = me.networkPlayerController.thePlayerController.maxHealth;
+					Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null && enemy.damage == health, 20), "a living enemy");
+					int deaths = enemy.deaths;
+					// A soldier just back is invincible for a while: shoot again until it falls.
+					Assert.True (Frames.Until (() =>
+					{
+						if (Frames.Every (1) && enemy.networkPlayerController != null)
+							enemy.networkPlayerController.thePlayerController.applyPlayerDamage (30, "Collision_9", ClientScript.playerID, 5);
+						return enemy.deaths > deaths;
+					}, 20));
+				}
+
+				// The client shows the game's results, then hears of the xp and honors the master credited.
+				Assert.True (Frames.Until (() => MatchGUI.drawGameResults, 20), "the results screen");
+				int newXp = 0, newHonors = 0;
+				Assert.True (Frames.Until (() =>
+				{
+					lock (client.Server.Sync)
+					{
+						newXp = client.Server.State.ByLogin ("tester").Xp;
+						newHonors = client.Server.State.ByLogin ("tester").Honors;
+					}
+					return newXp > xp && newHonors > honors;
+				}, 20), "the master credits xp and honors");
+				Assert.True (Frames.Until (() => ClientScript.xp == newXp && InventoryController.honorPoints == newHonors, 10));
+				// The match counts among the account's matches, with its time played (commands 1 and 15).
+				lock (client.Server.Sync)
+				{
+					float[] all = client.Server.State.ByLogin ("tester").Stats [255];
+					Assert.Equal (1f, all [1]);
+					Assert.True (all [0] > 0f && all [0] < 600f);
+				}
+			}
+		}
+	}
+
+	[Fact]
 	public void HitZones_TwoBodyHitsLeaveASoldierStandingWhereAHeadshotKills ()
 	{
 		using (LobbyClient client = Match.ClientAskingForAI (2))
