@@ -18,6 +18,17 @@ public static class SocialScene
 		page.AddComponent<MySpaceController> ();
 		page.AddComponent<BigpointController> ();
 		page.AddComponent<ChinaController> ();
+		// The EVA portals (GAME_PLATFORM=EVA): the page's proxy to the social network, then the
+		// integration that logs in with its profile once the page has passed the network's vars.
+		if (BuildTargetController.theInstance.platform == LoginMode.EVA)
+		{
+			LobbyController lobbyController = (LobbyController)root.GetComponentInChildren (typeof (LobbyController), true);
+			lobbyController.defaultLoginMode = LoginMode.EVA;
+			IntegationProxy proxy = page.AddComponent<IntegationProxy> ();
+			EvaIntegration eva = page.AddComponent<EvaIntegration> ();
+			eva.proxy = proxy;
+			eva.lobby = lobbyController;
+		}
 
 		// The friends list draws a status icon for each row and a mute icon for a muted friend.
 		SocialController social = (SocialController)root.GetComponentInChildren (typeof (SocialController), true);

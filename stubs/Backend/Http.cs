@@ -253,6 +253,22 @@ namespace Backend
 					list.Add(new JsonObject { ["name"] = f.Name, ["id"] = f.Portal.Substring(3) });
 				return new Reply(Encoding.UTF8.GetBytes(new JsonObject { ["data"] = list }.ToJsonString()), "application/json");
 			}
+			if (name == "fb.do")
+			{
+				// The OK network's REST API stand-in (EVA log-in): a profile for each uid asked for, named
+				// after the account signed in with it, and no friends.
+				string ns = "<ns2:" + q.Get("method").Replace('.', '_') + "_response xmlns:ns2=\"http://api.forticom.com/1.0/\">";
+				var sb = new StringBuilder(ns);
+				if (q.Get("method") == "users.getInfo")
+					foreach (string uid in q.Get("uids").Split(',', StringSplitOptions.RemoveEmptyEntries))
+					{
+						string pic = "http://" + q.LocalAddress + ":" + srv.Ports.Http + "/ok/" + uid + ".jpg";
+						sb.Append("<user><uid>" + uid + "</uid><first_name>" + System.Security.SecurityElement.Escape(st.ByPortal("portal10-1:" + uid)?.Name ?? "OK" + uid) + "</first_name><last_name></last_name><pic_1>" + pic + "</pic_1><pic_2>" + pic + "</pic_2><pic_3>" + pic + "</pic_3><url_profile></url_profile></user>");
+					}
+				// An empty answer is the network's self-closed element.
+				if (sb.Length == ns.Length) return new Reply(ns.Replace("\">", "\"/>"));
+				return new Reply(sb.Append("</ns2:" + q.Get("method").Replace('.', '_') + "_response>").ToString());
+			}
 			if (name == "user_info.json") return new Reply(Encoding.UTF8.GetBytes("[{\"uid\":\"" + q.Get("user_id") + "\",\"user_vars\":{\"avatar_url\":\"\"}}]"), "application/json");
 			if (ext == ".png" || ext == ".jpg" || name == "picture")
 			{

@@ -529,6 +529,23 @@ public class SocialJobTests : IDisposable
 		Assert.Equal (ClientScript.playerName, Db (s => s.ByPortal (account).Name));
 	}
 
+	// The EVA portals: the page passes the OK network's vars to the proxy; the profile comes from the
+	// network's API and the log-in reaches the master with EVA's code and OK's portal.
+	[Fact]
+	public void L18_EVALogInThroughTheProxyReachesTheMaster ()
+	{
+		Environment.SetEnvironmentVariable ("GAME_PLATFORM", "EVA");
+		try
+		{
+			Start ();
+			Page ("LoadUrlVars", "api_server=http%3A%2F%2Fapi.odnoklassniki.ru%2F&application_key=KEY&session_key=S&session_secret_key=SS&auth_sig=A&logged_user_id=4242");
+			Assert.True (Until (() => LobbyController.isLoggedIn, 20), "EVA log-in");
+		}
+		finally { Environment.SetEnvironmentVariable ("GAME_PLATFORM", null); }
+		Assert.Equal (LoginMode.EVA, LobbyController.loginMode);
+		Assert.Equal (ClientScript.playerName, Db (s => s.ByPortal ("portal10-1:4242").Name));
+	}
+
 	// ---------------------------------------------------------------- L19 analytics
 
 	[Fact]
