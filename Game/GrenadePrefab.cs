@@ -29,6 +29,7 @@ public static class GrenadePrefab
 		grenade.hitSound = new AudioClip { name = "hitSound" };
 		grenade.impactType = ExplosiveParticleType.None;
 		GameObject splash = MatchPrefabs.Child (go, "SplashDamage");
+		splash.AddComponent<Rigidbody> ().isKinematic = true;
 		SphereCollider area = splash.AddComponent<SphereCollider> ();
 		area.isTrigger = true;
 		area.radius = 6f;

@@ -111,6 +111,53 @@ public class MatchJobTests
 	}
 
 	[Fact]
+	public void M3_AGrenadeThrownWithGExplodesNearTheAIAndItsSplashHurtsIt ()
+	{
+		using (LobbyClient client = Match.ClientAskingForAI (2))
+		using (GameServerProcess server = new GameServerProcess (client.Server, true))
+		{
+			// The new player starts with three grenades (item 11) in item slot 3, the "Item 1" key.
+			lock (client.Server.Sync)
+				client.Server.State.Data.Arr ("starterItems").Add (System.Text.Json.Nodes.JsonNode.Parse ("{\"id\": 11, \"count\": 3, \"slot\": 3}"));
+			Player me = Match.Join (client, server, 0);
+			Player enemy = null;
+			int health = me.networkPlayerController.thePlayerController.maxHealth;
+			Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null && enemy.damage == health, 20));
+			// The grenade's asset arrives as its bundle would give it.
+			Assert.Equal (11, InventoryController.equipedItems [3].id);
+			Assert.True (InventoryController.getItemCount (11) > 0);
+			InventoryController.theInstance.loadSpawnable (InventoryController.itemList [11], GrenadePrefab.Build ());
+
+			// Aim above the enemy (a lob that lands by it) and press G once.
+			bool thrown = false;
+			bool hurt = Frames.Until (() =>
+			{
+				if (enemy.networkPlayerController == null)
+					return enemy.deaths > 0;
+				Transform cam = CameraControllerScript.theInstance.transform;
+				Vector3 to = enemy.networkPlayerController.theCharacterTransform.position - cam.position;
+				float range = new Vector2 (to.x, to.z).magnitude;
+				float lob = 0.5f * (float)Math.Asin (Mathf.Clamp (range * 0.9f * 9.81f / 625f, 0f, 1f)) * Mathf.Rad2Deg;
+				float yaw = Mathf.DeltaAngle (Mathf.Atan2 (cam.forward.x, cam.forward.z) * Mathf.Rad2Deg, Mathf.Atan2 (to.x, to.z) * Mathf.Rad2Deg);
+				float pitch = lob - (float)Math.Asin (Mathf.Clamp (cam.forward.y, -1f, 1f)) * Mathf.Rad2Deg;
+				string script = "axis Mouse X " + (yaw * 0.1f).ToString (CultureInfo.InvariantCulture) + "\naxis Mouse Y " + (pitch * 0.1f).ToString (CultureInfo.InvariantCulture) + "\n";
+				if (!thrown && Mathf.Abs (yaw) < 0.5f && Mathf.Abs (pitch) < 0.5f)
+				{
+					script += "key G\n";
+					thrown = true;
+				}
+				InputDriver.Load (new StringReader (script));
+				return enemy.damage < health || enemy.deaths > 0;
+			}, 30);
+			Assert.True (hurt, hurt ? "" : Match.State () + " thrown " + thrown);
+			InputDriver.Load (new StringReader (""));
+			// The splash, not a shot, hurt it; the server applied the damage.
+			Assert.Equal (0, ClientScript.matchStats.shotsFired);
+			Assert.True (server.WaitFor ("applyPlayerDamage", 5));
+		}
+	}
+
+	[Fact]
 	public void M7_PublicChatReachesTheOtherPlayerWhereTeamChatStaysWithTheTeam ()
 	{
 		using (LobbyClient client = new LobbyClient ())
