@@ -36,20 +36,7 @@ public class Button : GUIControl
 		if(styleName == null || styleName == emptyString)
 			styleName = "Button";
 
-		style = new GUIStyle(TheSkin.FindStyle(styleName));
-
-		if(font != null)
-			style.font = font;
-
-		style.fontSize = fontSize;
-		style.alignment = alignment;
-		style.wordWrap = wordWrap;
-		style.richText = richText;
-		style.fontStyle = fontStyle;
-		style.clipping = clipping;
-
-		if(overridePadding)
-			style.padding = padding;
+		style = StyleFromSkin(styleName);
 	}
 
 	public override void Draw()

@@ -497,6 +497,25 @@ using System.Collections.Generic;
             return GoodButton(_pos, new GUIContent(caption, ""), defButtonStyle);
         }
 
+        /// <summary>
+        /// A copy of the skin's named style with this control's font, text and padding settings.
+        /// </summary>
+        protected GUIStyle StyleFromSkin(string name)
+        {
+            GUIStyle s = new GUIStyle(TheSkin.FindStyle(name));
+            if (font != null)
+                s.font = font;
+            s.fontSize = fontSize;
+            s.alignment = alignment;
+            s.wordWrap = wordWrap;
+            s.richText = richText;
+            s.fontStyle = fontStyle;
+            s.clipping = clipping;
+            if (overridePadding)
+                s.padding = padding;
+            return s;
+        }
+
         public virtual bool GoodButton(Rect _pos, string caption, GUIStyle style)
         {
             return GoodButton(_pos, new GUIContent(caption, ""), style);

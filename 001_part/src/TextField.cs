@@ -31,20 +31,7 @@ public class TextField : GUIControl
 		if(controlName == null || controlName == emptyString)
 			controlName = "TextField" + id;
 
-		style = new GUIStyle(TheSkin.FindStyle(styleName));
-
-		if(font != null)
-			style.font = font;
-
-		style.fontSize = fontSize;
-		style.alignment = alignment;
-		style.wordWrap = wordWrap;
-		style.richText = richText;
-		style.fontStyle = fontStyle;
-		style.clipping = clipping;
-
-		if(overridePadding)
-			style.padding = padding;
+		style = StyleFromSkin(styleName);
 
 		// The caption is drawn over the empty field in the field's own font, without a background.
 		descStyle = new GUIStyle(style);
