@@ -37,10 +37,26 @@ public static class ArenaScene
 
 		// One area of spawn points for each side; the sphere is the area they are spread over.
 		SpawnArea (root, TeamType.None, new Vector3 (0f, 0f, 30f));
+		// The base camp (14) spawns everyone in one area (SpawnPoint) and holds the camp's grounds.
+		if (id == 14)
+		{
+			BaseCampScene.Build (root);
+			root.SetActive (true);
+			return;
+		}
 		SpawnArea (root, TeamType.Blue, new Vector3 (-30f, 0f, 0f));
 		SpawnArea (root, TeamType.Red, new Vector3 (30f, 0f, 0f));
 		SpawnArea (root, TeamType.Attacker, new Vector3 (0f, 0f, -30f));
 		SpawnArea (root, TeamType.Defender, new Vector3 (0f, 0f, 50f));
+		// A vehicle spawn zone beside each side's spawn area.
+		VehiclePrefabs.SpawnZone (root, new Vector3 (-30f, 0f, -20f));
+		VehiclePrefabs.SpawnZone (root, new Vector3 (30f, 0f, -20f));
+		// An ammo dump beside each side's spawn area.
+		ItemPrefabs.AmmoDump (root, 9001, new Vector3 (-30f, 0f, 12f), RefillType.All);
+		ItemPrefabs.AmmoDump (root, 9002, new Vector3 (30f, 0f, 12f), RefillType.All);
+		// Each side's flag behind its spawn area (in Capture the flag only).
+		ObjectivePrefabs.Flag (root, 9101, TeamType.Blue, new Vector3 (-40f, 0f, 0f));
+		ObjectivePrefabs.Flag (root, 9102, TeamType.Red, new Vector3 (40f, 0f, 0f));
 		root.SetActive (true);
 	}
 

@@ -9,12 +9,13 @@ public static class GrenadePrefab
 	{
 		GameObject go = new GameObject ("CO_Grenade");
 		go.transform.parent = MatchPrefabs.Holder ();
-		go.AddComponent<ItemScript> ();
+		ItemScript item = go.AddComponent<ItemScript> ();
 		Rigidbody body = go.AddComponent<Rigidbody> ();
 		body.isKinematic = true;
 		go.AddComponent<SphereCollider> ().radius = 0.05f;
 		go.AddComponent<AudioSource> ();
 		DeployableObject deployable = go.AddComponent<DeployableObject> ();
+		item.spawnable = deployable;
 		deployable.deployAnimation = new AnimationClip { name = "deploy", length = 0.5f };
 		deployable.deployOtherAnimation = new AnimationClip { name = "deployOther", length = 0.5f };
 		deployable.allowWhileFalling = true;

@@ -12,13 +12,13 @@ public static class InventoryScene
 
 		// The game assets' list, made known by GameAssetScript: the character that the dressing room
 		// shows (no character bundle is at hand, so it stays unloaded and the pages show no dressing
-		// room), and the operables' prefab list, which holds no vehicle prefab here.
+		// room), and the operables' prefab list (the vehicles, VehiclePrefabs).
 		DynamicAssets gameAssets = Find<DynamicAssets> (root);
 		if (gameAssets.dynamicAssets == null || gameAssets.dynamicAssets.Length == 0)
 		{
 			GameObject operables = new GameObject ("Operables");
 			operables.transform.parent = MatchPrefabs.Holder ();
-			operables.AddComponent<DynamicObjects> ().prefabs = new OperableController[0];
+			operables.AddComponent<DynamicObjects> ().prefabs = VehiclePrefabs.Operables ();
 			gameAssets.dynamicAssets = new[] {
 				new DynamicAsset { name = "player", objectName = "Player", path = "", version = 1 },
 				new DynamicAsset { name = "operables", objectName = "Operables", path = "", version = 1, gameObject = operables } };
@@ -28,6 +28,7 @@ public static class InventoryScene
 		InventoryController inventory = Find<InventoryController> (root);
 		inventory.genericItem = MatchPrefabs.Item ("GenericItem");
 		inventory.genericSpawnable = MatchPrefabs.Spawnable ();
+		inventory.genericObjective = ObjectivePrefabs.Objective ();
 		inventory.masterItemList = new ItemScript[ServerScene.ItemSlots];
 		inventory.placeHolderWeapons = new ItemScript[ServerScene.WeaponKinds];
 		for (int i = 0; i < ServerScene.WeaponKinds; i++)

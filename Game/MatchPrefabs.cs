@@ -258,6 +258,18 @@ public static class MatchPrefabs
 				selectable.targetGraphic = (UnityEngine.UI.Graphic)selectable.GetComponent (typeof (UnityEngine.UI.Graphic));
 		GameObject placeholder = Child (hud.chatInput.gameObject, "Placeholder");
 		hud.chatInput.placeholder = placeholder.AddComponent<UnityEngine.UI.Text> ();
+		hud.chatInput.onEndEdit.AddListener (hud.OnEndChatEdit);
+		// A vehicle's passenger names sit in a panel of their own, which the HUD shows and hides.
+		GameObject passengers = Child (go, "VehiclePassengers");
+		foreach (UnityEngine.UI.Text name in hud.vehiclePassengers)
+			name.transform.parent = passengers.transform;
+		// The minimap's objective markers, which the HUD hands out to an arena's objectives.
+		for (int i = 0; i < 12; i++)
+		{
+			HUDObjectiveObject marker = Object.Instantiate (hud.hudObjectivePrefab);
+			marker.transform.parent = hud.minimapParent;
+			hud.minimapObjectives.Add (marker);
+		}
 		go.SetActive (true);
 		return hud;
 	}

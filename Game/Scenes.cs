@@ -27,6 +27,10 @@ public static class Scenes
 		EngineLoop.RegisterScene (BuildTargetController.theInstance.clientSceneName, BuildLobby);
 		ArenaScene.Register ();
 		EngineLoop.RegisterScene (Server, ServerScene.Build);
+		ExplosivePrefabs.Register ();
+		ItemPrefabs.Register ();
+		// The project's input settings: the UI's submit button, which the HUD's chat sends with.
+		InputDriver.BindButton ("UIS", KeyCode.Return, KeyCode.KeypadEnter);
 	}
 
 	public static GUISkin Skin ()
@@ -78,6 +82,8 @@ public static class Scenes
 		game.gameCameraPrefab.SetActive (false);
 		game.gameCameraPrefab.transform.parent = root.transform;
 		game.hudController = Add<HUDController> ("HUD");
+		// Shots and splashes pass the engine's "Ignore Raycast" layer (2), where trigger volumes sit.
+		game.projectileIgnoreMask = game.projectileIgnoreMaskIncludeSelf = 1 << 2;
 
 		// NetworkFunctions finds GameNetwork on its own object.
 		Add<GameNetwork> ("Network").gameObject.AddComponent<NetworkFunctions> ();
@@ -96,6 +102,8 @@ public static class Scenes
 		previewCamera.GetComponent<CharacterGUI> ().characterRef.parent = previewCamera.transform;
 
 		LobbyController lobby = Add<LobbyController> ("LobbyController");
+		// GAME_BASE_CAMP=1: the build with the base camp (new players are sent to basic training).
+		lobby.baseCamp = Setting ("GAME_BASE_CAMP", "") == "1";
 		// The social network's controller sits beside the lobby, which sends it the platform's messages.
 		lobby.gameObject.AddComponent<FBController> ();
 		NavMenuViewController nav = Add<NavMenuViewController> ("NavMenu");

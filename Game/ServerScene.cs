@@ -5,8 +5,8 @@ using UnityEngine;
 public static class ServerScene
 {
 	// Item ids the server knows: the catalogue's and the default weapons'
-	// (InventoryController.getWeaponSlot).
-	public const int ItemSlots = 64;
+	// (InventoryController.getWeaponSlot), up to the ids the code names (Survivor's life pickup, 651).
+	public const int ItemSlots = 700;
 	// Weapon kinds a placeholder gun exists for (ItemScript.weaponType, getWeaponSlot uses 0..7).
 	public const int WeaponKinds = 9;
 
@@ -37,7 +37,7 @@ public static class ServerScene
 		camera.gameObject.tag = "MainCamera";
 		InventoryController inventory = Scenes.Add<InventoryController> ("InventoryController");
 		inventory.genericItem = MatchPrefabs.Item ("GenericItem");
-		inventory.genericSpawnable = MatchPrefabs.Spawnable ();
+		inventory.genericSpawnable = VehiclePrefabs.ServerSpawnable ();
 		inventory.genericObjective = ObjectivePrefabs.Objective ();
 		inventory.masterItemList = new ItemScript[ItemSlots];
 		inventory.placeHolderWeapons = new ItemScript[WeaponKinds];

@@ -532,9 +532,16 @@ public class HUDController : MonoBehaviour
 		chatTyping = typing;
 		if ((bool)hud)
 		{
+			// The field sends in the chat's mode (the setting, team chat by default).
+			if (typing)
+			{
+				hud.SetChatMode(NetworkChatScript.chatMode, chatModeNames[NetworkChatScript.chatMode]);
+			}
 			hud.SetChatTyping(typing);
 		}
 	}
+
+	private static readonly string[] chatModeNames = new string[] { "Chat", "Team Chat", "Friend Chat", "Private Message", "Clan Chat" };
 
 	private void OnChatEntered(int mode, string text)
 	{
@@ -583,7 +590,8 @@ public class HUDController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The item bar shows the items in the local player's item slots (3 to 6).
+	/// The item bar shows the items in the local player's first four quickbar slots (26 to 29), where
+	/// the lobby equips consumables.
 	/// </summary>
 	public virtual void OnEquippedItemsLoaded()
 	{
@@ -596,7 +604,7 @@ public class HUDController : MonoBehaviour
 		float[] cooldowns = new float[4];
 		for (int i = 0; i < 4; i++)
 		{
-			InventoryItem item = (3 + i < InventoryController.equipedItems.Length) ? InventoryController.equipedItems[3 + i] : null;
+			InventoryItem item = (26 + i < InventoryController.equipedItems.Length) ? InventoryController.equipedItems[26 + i] : null;
 			if (item != null)
 			{
 				items[i] = InventoryViewController.instance.GetItemReference(item.id, InventoryState.Required);
@@ -632,8 +640,8 @@ public class HUDController : MonoBehaviour
 
 	public virtual void UpdateConsumableCount(int slot, int count)
 	{
-		// The bar holds item slots 3 to 6.
-		int barSlot = slot >= 3 ? slot - 3 : slot;
+		// The bar holds quickbar slots 26 to 29.
+		int barSlot = slot >= 26 ? slot - 26 : slot;
 		if ((bool)hud && barSlot >= 0 && barSlot < hud.itemObjects.Length)
 		{
 			hud.UpdateConsumableCount(barSlot, count);

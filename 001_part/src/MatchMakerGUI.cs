@@ -433,7 +433,7 @@ public class MatchMakerGUI : INavigable
 	                //mode
 	                r2.x = modeSort.GetAlignedPos().x;
 	                r2.width = modeSort.GetAlignedPos().width;
-		            GUI.Label( r2, GameModeManager.items[info.gameType].name, s );
+		            GUI.Label( r2, GameModeManager.getItem(info.gameType).name, s );
             		
 	                //players
 	                r2.x = playersSort.GetAlignedPos().x;
@@ -1195,9 +1195,9 @@ public class MatchMakerGUI : INavigable
 						if ( l.Count == 0 ) l.Add(i);
 						else {
 							placedItem = false;
-							modeA = GameModeManager.items[activeMatches[i].gameType].name;
+							modeA = GameModeManager.getItem(activeMatches[i].gameType).name;
 							for ( j = 0; j < l.Count; j++ ) {
-								modeB = GameModeManager.items[activeMatches[l[j]].gameType].name;
+								modeB = GameModeManager.getItem(activeMatches[l[j]].gameType).name;
 								if ( String.Compare(modeA, modeB) == -1 ) {
 									l.Insert(j, i);
 									placedItem = true;

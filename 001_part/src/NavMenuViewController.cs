@@ -996,7 +996,7 @@ public class NavMenuViewController : MonoBehaviour {
 						// attempt to join friend.
 						if(p.isOnline && p.activeGame != null && p.activeGame.map == index) {
 							b = true;
-							LobbyController.joinSession(p.activeGame.address, p.activeGame.port, p.activeGame.id, p.activeGame.map, p.activeGame.gameType, false);
+							LobbyController.joinSession(p.activeGame.address, p.activeGame.port, p.activeGame.sessionID, p.activeGame.map, p.activeGame.gameType, false);
 						}
 					}
 				}

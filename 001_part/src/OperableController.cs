@@ -302,6 +302,8 @@ public class OperableController : MonoBehaviour {
 		teamID = p.networkPlayerScript.teamID;
 
 		if (NetworkFunctions.network.isClient) {
+			// A seat inside puts the character away until the player gets out (PlayerController.OnExit).
+			if (!seat.characterVisible && p.theCharacter) p.theCharacter.gameObject.SetActive(false);
 			initialize();
 			if (isInitialized) {
 				if (seat.type == SeatType.Driver) operable.OnActivate(this);

@@ -265,6 +265,11 @@ public class PlayerController : MonoBehaviour
 				isFiringPrimary = false;
 				isFiringSecondary = false;
 			}
+			// In an operable, the action key gets out.
+			if ((bool)operable && GameControllerScript.allowKeyInput && !NavMenuViewController.IsVisible() && InputMapper.GetKeyDown("Perform Action"))
+			{
+				attemptExit();
+			}
 			if (!operable)
 			{
 				lookPoint = targetPoint;
@@ -421,7 +426,7 @@ public class PlayerController : MonoBehaviour
 		{
 			if (InputMapper.GetKeyDown("Item " + (i + 1)))
 			{
-				useItem(3 + i, false);
+				useItem(26 + i, false);
 			}
 		}
 		if (InputMapper.GetKeyDown("Perform Action"))
@@ -848,9 +853,22 @@ public class PlayerController : MonoBehaviour
 		{
 			position = targetPoint;
 		}
+		// A consumable's own rules say whether it may be used now (an empty answer allows); the
+		// target is its user.
+		if ((bool)deployable.consumableBehavior)
+		{
+			int me = networkPlayerScript.playerID;
+			string refusal = deployable.consumableBehavior.allowConsume(ClientScript.players[me], ClientScript.players[deployable.consumableBehavior.getTargetPlayer(me, -1)]);
+			if (refusal != string.Empty)
+			{
+				GameControllerScript.printMessage(refusal, Color.yellow);
+				return;
+			}
+		}
 		nextUseItemTime = Time.time + 1f;
-		// A consumable's behaviour also runs on the server, made there from its class name.
-		string consumeScript = (bool)deployable.consumableBehavior ? deployable.consumableBehavior.GetType().Name : string.Empty;
+		// A consumable's behaviour also runs on the server, made there from the class name the
+		// deployable names, else from its own behaviour's.
+		string consumeScript = deployable.consumableScriptName != string.Empty ? deployable.consumableScriptName : (bool)deployable.consumableBehavior ? deployable.consumableBehavior.GetType().Name : string.Empty;
 		NetworkFunctions.network.RPC(GameNetworkCommand.Server_useItem, RPCMode.Server, new object[] { ClientScript.serverID, slot, -1, position, rotation, deployable.controllerScriptName, consumeScript, deployable.createInstanceOnServer, -1 });
 	}
 

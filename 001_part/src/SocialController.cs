@@ -251,7 +251,7 @@ public class SocialController : MonoBehaviour
 					(ClientScript.clanName!=string.Empty && (p.activeGame.opponent1 == ClientScript.clanName || p.activeGame.opponent2 == ClientScript.clanName)) ||
 					LobbyController.role>0 || friendlvl>=lvl ||  Mathf.Abs(friendlvl-lvl)<=4  || ProgressionController.getPool(lvl)==ProgressionController.getPool(friendlvl) ) 
 				{
-					LobbyController.joinSession(p.activeGame.address, p.activeGame.port, p.activeGame.id, p.activeGame.map, p.activeGame.gameType,false);	
+					LobbyController.joinSession(p.activeGame.address, p.activeGame.port, p.activeGame.sessionID, p.activeGame.map, p.activeGame.gameType,false);	
 					NavMenuViewController.OnMatchOpened();		
 				}
 				else if (lvl>friendlvl)

@@ -124,6 +124,17 @@ public class WeaponsController : MonoBehaviour
 		nextSecondaryFireTime = Time.time + 0.5f;
 	}
 
+	// The refill was written to the guns (NetworkPlayerScript.refillWeaponClips): the gun in hand's
+	// spare rounds are taken back before its counters are stored again.
+	private void loadTotals()
+	{
+		if ((bool)currentGun)
+		{
+			primaryTotalAmmoCounter = currentGun.primaryTotalAmmoCounter;
+			secondaryTotalAmmoCounter = currentGun.secondaryTotalAmmoCounter;
+		}
+	}
+
 	private void storeCounters()
 	{
 		if ((bool)currentGun)
@@ -376,6 +387,7 @@ public class WeaponsController : MonoBehaviour
 	/// </summary>
 	public virtual void reloadClips()
 	{
+		loadTotals();
 		primaryReloadEndTime = 0f;
 		secondaryReloadEndTime = 0f;
 		waitForReload = false;
@@ -389,6 +401,7 @@ public class WeaponsController : MonoBehaviour
 	/// </summary>
 	public virtual void refillClips()
 	{
+		loadTotals();
 		primaryReloadEndTime = 0f;
 		secondaryReloadEndTime = 0f;
 		waitForReload = false;

@@ -269,6 +269,23 @@ namespace Backend
 				if (sb.Length == ns.Length) return new Reply(ns.Replace("\">", "\"/>"));
 				return new Reply(sb.Append("</ns2:" + q.Get("method").Replace('.', '_') + "_response>").ToString());
 			}
+			if ((name == "api.php" && q.Get("api_id") != "") || (path == "/platform/api" && q.Get("app_id") != ""))
+			{
+				// The VK and My World networks' APIs (EVA log-in), as the OK one above: profiles and no friends.
+				bool vk = name == "api.php";
+				string root = vk ? "response" : "response_" + q.Get("method").Replace('.', '_');
+				var sb = new StringBuilder("<" + root + ">");
+				if (q.Get("method") == (vk ? "getProfiles" : "users.getInfo"))
+					foreach (string uid in q.Get("uids").Split(',', StringSplitOptions.RemoveEmptyEntries))
+					{
+						string pic = "http://" + q.LocalAddress + ":" + srv.Ports.Http + (vk ? "/vk/" : "/mm/") + uid + ".jpg";
+						string first = System.Security.SecurityElement.Escape(st.ByPortal("portal10-" + (vk ? 0 : 2) + ":" + uid)?.Name ?? (vk ? "VK" : "MM") + uid);
+						sb.Append("<user><uid>" + uid + "</uid><first_name>" + first + "</first_name><last_name></last_name>" + (vk
+							? "<photo>" + pic + "</photo><photo_medium>" + pic + "</photo_medium><photo_big>" + pic + "</photo_big>"
+							: "<pic_small>" + pic + "</pic_small><pic>" + pic + "</pic><pic_big>" + pic + "</pic_big><link></link>") + "</user>");
+					}
+				return new Reply(sb.Append("</" + root + ">").ToString());
+			}
 			if (name == "user_info.json") return new Reply(Encoding.UTF8.GetBytes("[{\"uid\":\"" + q.Get("user_id") + "\",\"user_vars\":{\"avatar_url\":\"\"}}]"), "application/json");
 			if (ext == ".png" || ext == ".jpg" || name == "picture")
 			{

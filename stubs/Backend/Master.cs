@@ -218,6 +218,7 @@ namespace Backend
 				p.Send(60, BoxContent(data.Int("dailyBox"), Streak(a)));
 			}
 			foreach (var f in a.Friends) if (srv.Clients.TryGetValue(f, out var fc)) { fc.Peer.Send(26, new Writer().I32(a.Id).Str(a.Name)); fc.Peer.Send(14, new Writer().I32(a.Id).Bool(true)); }
+			foreach (var f in a.Friends) if (srv.Clients.TryGetValue(f, out var fc) && fc.ActiveAddr != "") p.Send(41, ActiveGame(fc));
 			a.LastLogin = DateTime.UtcNow.ToString("o");
 			st.Dirty = true;
 			Log.Line("logged in: " + a.Name + " (" + a.Id + ")");
@@ -1108,6 +1109,9 @@ namespace Backend
 		void JoinReply(Client c, Session s)
 		{
 			c.Peer.Send(4, new Writer().I16(s.Id).Str(s.Server.Address).I32(s.Server.Port).Byte(s.Map).Byte(s.Type));
+			// The client reports no game it was sent to (an auto-join): its friends hear of it from here.
+			c.ActiveAddr = s.Server.Address; c.ActivePort = s.Server.Port; c.ActiveSession = s.Id; c.ActiveMap = s.Map; c.ActiveType = s.Type;
+			foreach (var f in c.Acc.Friends) Push(f, 41, ActiveGame(c));
 		}
 
 		Session Open(Client c, string name, int map, int type, int teams, int limit, int respawn, int time, int score, bool radar, bool infantry, string opp1, string opp2)
@@ -1239,7 +1243,7 @@ namespace Backend
 					if (o.Count > 0 && data.Items.TryGetValue(id, out var d) && GameData.B(d, "consumable")) o.Count--;
 					st.Dirty = true;
 					g.Peer.Send(7, new Writer().I32(serverID).I16(id).Byte(slot).I16(o.Count));
-					Push(userID, 54, new Writer().I16(id).I16(o.Count));
+					Push(userID, 54, new Writer().I16(slot).I16(o.Count));
 					break;
 				}
 				case 12:

@@ -297,7 +297,7 @@ sealed class ModeServer : IDisposable
 {
 	public const int LastManStanding = 20, TeamElimination = 21, Survivor = 22, AttackAndDefend = 23, SearchAndDestroy = 24, Territories = 25;
 
-	readonly Backend.Server backend;
+	public readonly Backend.Server backend;
 	readonly Stopwatch clock = Stopwatch.StartNew ();
 	int users, objects;
 	public GameSession Session;

@@ -116,17 +116,13 @@ public class MatchJobTests
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			// The new player starts with three grenades (item 11) in item slot 3, the "Item 1" key.
-			lock (client.Server.Sync)
-				client.Server.State.Data.Arr ("starterItems").Add (System.Text.Json.Nodes.JsonNode.Parse ("{\"id\": 11, \"count\": 3, \"slot\": 3}"));
-			Player me = Match.Join (client, server, 0);
+			// Three grenades (item 11) bought in the lobby and put in the first quickbar slot, the
+			// "Item 1" key; the grenade itself comes in its asset bundle.
+			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 11, 3));
 			Player enemy = null;
 			int health = me.networkPlayerController.thePlayerController.maxHealth;
 			Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null && enemy.damage == health, 20));
-			// The grenade's asset arrives as its bundle would give it.
-			Assert.Equal (11, InventoryController.equipedItems [3].id);
-			Assert.True (InventoryController.getItemCount (11) > 0);
-			InventoryController.theInstance.loadSpawnable (InventoryController.itemList [11], GrenadePrefab.Build ());
+			Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [11].spawnable is DeployableObject, 20), "the grenade's bundle");
 
 			// Aim above the enemy (a lob that lands by it) and press G once.
 			bool thrown = false;
@@ -158,14 +154,14 @@ public class MatchJobTests
 	}
 
 	[Fact]
-	public void M7_PublicChatReachesTheOtherPlayerWhereTeamChatStaysWithTheTeam ()
+	public void M7_ChatTypedIntoTheHUDReachesTheOtherPlayer_TeamChatATeammate ()
 	{
 		using (LobbyClient client = new LobbyClient ())
-		using (GameServerProcess server = new GameServerProcess (client.Server, false))
+		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
 			Match.Join (client, server, 0);
-			// A second player, a client program of its own: logs in and plays the quick match, which
-			// is the first player's session.
+			// A second player, a client program of its own: logs in, plays the quick match, which
+			// is the first player's session, and joins the first player's team.
 			lock (client.Server.Sync)
 			{
 				client.Server.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
@@ -173,26 +169,40 @@ public class MatchJobTests
 			}
 			using (GameProcess second = new GameProcess (client.Server, "--seconds 300"))
 			{
-				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\nwait 3\nclick PLAY\n");
-				Assert.True (second.WaitFor ("Game State Loaded", 60), "the second player joins the session");
+				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\nwait 3\nclick PLAY\nwait 3\nclick TEAM 1\n");
+				Assert.True (Frames.Until (() => ClientScript.players != null && Array.Exists (ClientScript.players, p => p != null && p.playerName == "Second" && p.teamID == 0), 60),
+					"the second player joins the team");
 
-				// What the HUD's chat field sends: public chat (mode 0) and team chat (mode 1).
-				NetworkChatScript.theInstance.SendChat (1, "for my team");
-				NetworkChatScript.theInstance.SendChat (0, "hello everyone");
+				// Typed into the HUD's chat field: in the chat's mode, team chat by default, then
+				// public chat (the mode the deploy screen's chat switches to with the arrow keys).
+				Assert.True (Type ("for my team"));
+				Assert.Equal ("Team Chat", HUDController.instance.hud.chatModeLabel.text);
+				NetworkChatScript.chatMode = 0;
+				Assert.True (Type ("hello everyone"));
 				// The second player's screen, looked at every two seconds.
 				Assert.True (Frames.Until (() =>
 				{
-					if (second.Count ("hello everyone") > 0)
+					if (second.Count ("hello everyone") > 0 && second.Count ("for my team") > 0)
 						return true;
 					if (Frames.Every (2))
 						second.Input ("screen\n");
 					return false;
 				}, 30));
-				Assert.Contains ("\"Tester:\"", second.Log);
-				// The second player is on no team yet: the team's chat does not reach it.
-				Assert.DoesNotContain ("for my team", second.Log);
+				// The sender's name in the second player's HUD chat.
+				Assert.Contains ("\"Tester: \" (Sender)", second.Log);
 			}
 		}
+	}
+
+	// Return opens the HUD's chat field, the text goes in, Return sends it and closes the field.
+	static bool Type (string text)
+	{
+		UnityEngine.UI.InputField field = HUDController.instance.hud.chatInput;
+		InputDriver.Load (new StringReader ("key Return\n"));
+		if (!Frames.Until (() => field.isFocused, 5))
+			return false;
+		InputDriver.Load (new StringReader ("type " + text + "\nkey Return\n"));
+		return Frames.Until (() => !field.isFocused && field.text == string.Empty, 5);
 	}
 
 	[Fact]
@@ -352,7 +362,9 @@ static class Match
 		}
 	}
 
-	public static Player Join (LobbyClient client, GameServerProcess server, int team)
+	// inLobby runs once logged in, before the quick match (of the mode given, Team Deathmatch by
+	// default).
+	public static Player Join (LobbyClient client, GameServerProcess server, int team, Action inLobby = null, int mode = 1)
 	{
 		Assert.True (server.Ready.Wait (30000), "the game server is ready");
 		// The spawn points of an arena this process loaded before are gone, as in a new process
@@ -364,7 +376,8 @@ static class Match
 			client.Server.State.ByLogin ("tester").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
 		}
 		Assert.True (client.Run ("click idField\ntype tester\nclick pwField\ntype secret1\nclick LOGIN\n", () => LobbyController.isLoggedIn));
-		MSConnectionClientSide.findQuickMatch (1, 1);
+		inLobby?.Invoke ();
+		MSConnectionClientSide.findQuickMatch (mode, 1);
 		Assert.True (Frames.Until (() => NavMenuViewController.menuState == MenuState.MatchDeploy && ClientScript.playerID != -1, 40), "the deploy screen");
 		MatchViewController.instance.OnDeploy (team);
 		Assert.True (Frames.Until (() => ClientScript.player != null && ClientScript.player.networkPlayerController != null, 20), "the spawn");
@@ -405,6 +418,13 @@ static class Match
 	// is on it, until done.
 	public static bool ShootAt (Player target, Func<bool> done, double seconds)
 	{
+		return AimAt (() => target.networkPlayerController != null ? target.networkPlayerController.theCharacterTransform.position + Vector3.up * 1.3f : (Vector3?)null, true, done, seconds);
+	}
+
+	// Turns the view with the mouse onto a point (while there is one) and, with fire, clicks the fire
+	// button while the aim is on it, until done.
+	public static bool AimAt (Func<Vector3?> point, bool fire, Func<bool> done, double seconds)
+	{
 		Stopwatch waited = Stopwatch.StartNew ();
 		int frame = 0;
 		while (!done ())
@@ -412,15 +432,16 @@ static class Match
 			if (waited.Elapsed.TotalSeconds > seconds)
 				return false;
 			StringBuilder script = new StringBuilder ();
-			if (target.networkPlayerController != null)
+			Vector3? at = point ();
+			if (at != null)
 			{
 				Transform cam = CameraControllerScript.theInstance.transform;
-				Vector3 to = target.networkPlayerController.theCharacterTransform.position + Vector3.up * 1.3f - cam.position;
+				Vector3 to = at.Value - cam.position;
 				float yaw = Mathf.DeltaAngle (Mathf.Atan2 (cam.forward.x, cam.forward.z) * Mathf.Rad2Deg, Mathf.Atan2 (to.x, to.z) * Mathf.Rad2Deg);
 				float pitch = Mathf.Atan2 (to.y, new Vector2 (to.x, to.z).magnitude) * Mathf.Rad2Deg - (float)Math.Asin (Mathf.Clamp (cam.forward.y, -1f, 1f)) * Mathf.Rad2Deg;
 				script.Append ("axis Mouse X ").Append ((yaw * 0.1f).ToString (CultureInfo.InvariantCulture)).Append ('\n');
 				script.Append ("axis Mouse Y ").Append ((pitch * 0.1f).ToString (CultureInfo.InvariantCulture)).Append ('\n');
-				if (Mathf.Abs (yaw) < 0.5f && Mathf.Abs (pitch) < 0.5f && frame % 5 == 0)
+				if (fire && Mathf.Abs (yaw) < 0.5f && Mathf.Abs (pitch) < 0.5f && frame % 5 == 0)
 					script.Append ("key Mouse0\n");
 			}
 			InputDriver.Load (new StringReader (script.ToString ()));
@@ -558,6 +579,15 @@ sealed class MasterPlayer
 	public BinaryStream QuickMatch (int type, int map)
 	{
 		peer.Send (6, new Backend.Writer ().Byte (type + 1).Byte (map));
+		byte[] reply = Await (4);
+		return reply == null ? null : new BinaryStream (reply);
+	}
+
+	// Master command 3 (a new match: name, arena, mode, teams, players, respawns, minutes, score,
+	// radar, infantry only, pool, clan); the answer is command 4 (the session to join).
+	public BinaryStream NewMatch (int map, int type, int players)
+	{
+		peer.Send (3, new Backend.Writer ().Str ("").Byte (map).Byte (type).Byte (0).I16 (players).I16 (-1).I32 (30).I16 (10).Bool (true).Bool (false).Byte (0).Str (""));
 		byte[] reply = Await (4);
 		return reply == null ? null : new BinaryStream (reply);
 	}

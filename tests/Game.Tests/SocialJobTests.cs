@@ -234,6 +234,41 @@ public class SocialJobTests : IDisposable
 		Assert.Null (SocialController.getFriend (bob.Id));
 	}
 
+	// Bob plays a quick match on the game server (a client program of his own); the master tells Alice
+	// of his game and she joins it from her friends list ("Join Game").
+	[Fact]
+	public void L11_JoinAFriendsGameOnTheServer ()
+	{
+		using (GameServerProcess server = new GameServerProcess (backend, false))
+		{
+			LogIn (s =>
+			{
+				alice.Friends.Add (bob.Id);
+				bob.Friends.Add (alice.Id);
+				s.NewAccount ("host", "secret3", "Host", "host@example.org", 0, "").Role = 1;
+			});
+			Assert.True (Frames.Until (() => server.Ready.IsSet, 30), "the game server is ready");
+			// Someone's match on an arena Bob has not reached opens first: Bob's is session 1.
+			MasterPlayer host = new MasterPlayer (ports.MasterLogin, "host", "secret3");
+			Assert.Equal (0, host.QuickMatch (1, 3).ReadInt16 ());
+			using (GameProcess bobby = new GameProcess (backend, "--seconds 300"))
+			{
+				bobby.Input ("wait 2\nclick idField\ntype bobby\nclick pwField\ntype secret2\nclick LOGIN\nwait 3\nclick PLAY\n");
+				Assert.True (bobby.WaitFor ("Game State Loaded", 60), "Bob in his match");
+				Player friend = SocialController.getFriend (bob.Id);
+				Assert.Equal (1, friend.activeGame.sessionID);
+				Assert.Equal (1, friend.activeGame.map);
+
+				SpawnPoint.cleanUp ();
+				SocialController.theInstance.friendMenuCallBack (friend, "Join Game");
+				Assert.True (Frames.Until (() => NavMenuViewController.menuState == MenuState.MatchDeploy && ClientScript.playerID != -1, 40), "Alice in Bob's match");
+				Assert.Equal (1, ClientScript.sessionID);
+				Assert.Contains ("Joining session: 1 ", bobby.Log);
+			}
+			host.Close ();
+		}
+	}
+
 	// ---------------------------------------------------------------- L12 mail
 
 	[Fact]
@@ -529,21 +564,24 @@ public class SocialJobTests : IDisposable
 		Assert.Equal (ClientScript.playerName, Db (s => s.ByPortal (account).Name));
 	}
 
-	// The EVA portals: the page passes the OK network's vars to the proxy; the profile comes from the
-	// network's API and the log-in reaches the master with EVA's code and OK's portal.
-	[Fact]
-	public void L18_EVALogInThroughTheProxyReachesTheMaster ()
+	// The EVA portals: the page passes the network's vars to the proxy; the profile comes from that
+	// network's API and the log-in reaches the master with EVA's code and the network's portal.
+	[Theory]
+	[InlineData ("api_url=http%3A%2F%2Fapi.vk.com%2Fapi.php&api_id=7&viewer_id=4242&auth_key=A&sid=S&secret=SS", "portal10-0:4242")]
+	[InlineData ("api_server=http%3A%2F%2Fapi.odnoklassniki.ru%2F&application_key=KEY&session_key=S&session_secret_key=SS&auth_sig=A&logged_user_id=4242", "portal10-1:4242")]
+	[InlineData ("app_id=7&vid=4242&session_key=S&authentication_key=A", "portal10-2:4242")]
+	public void L18_EVALogInThroughTheProxyReachesTheMaster (string vars, string account)
 	{
 		Environment.SetEnvironmentVariable ("GAME_PLATFORM", "EVA");
 		try
 		{
 			Start ();
-			Page ("LoadUrlVars", "api_server=http%3A%2F%2Fapi.odnoklassniki.ru%2F&application_key=KEY&session_key=S&session_secret_key=SS&auth_sig=A&logged_user_id=4242");
+			Page ("LoadUrlVars", vars);
 			Assert.True (Until (() => LobbyController.isLoggedIn, 20), "EVA log-in");
 		}
 		finally { Environment.SetEnvironmentVariable ("GAME_PLATFORM", null); }
 		Assert.Equal (LoginMode.EVA, LobbyController.loginMode);
-		Assert.Equal (ClientScript.playerName, Db (s => s.ByPortal ("portal10-1:4242").Name));
+		Assert.Equal (ClientScript.playerName, Db (s => s.ByPortal (account).Name));
 	}
 
 	// ---------------------------------------------------------------- L19 analytics

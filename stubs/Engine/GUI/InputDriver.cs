@@ -477,9 +477,23 @@ namespace Headless
         internal static bool KeyDown(KeyCode k) { return !s_Reset && s_KeyDown.Contains(k); }
         internal static bool KeyUp(KeyCode k) { return !s_Reset && s_KeyUp.Contains(k); }
 
-        internal static bool ButtonHeld(string b) { return !s_Reset && b != null && (s_ButtonHeld.ContainsKey(b) || s_ButtonTapped.Contains(b)); }
-        internal static bool ButtonDown(string b) { return !s_Reset && b != null && s_ButtonDown.Contains(b); }
-        internal static bool ButtonUp(string b) { return !s_Reset && b != null && s_ButtonUp.Contains(b); }
+        internal static bool ButtonHeld(string b) { return !s_Reset && b != null && (s_ButtonHeld.ContainsKey(b) || s_ButtonTapped.Contains(b) || BoundKey(b, KeyHeld)); }
+        internal static bool ButtonDown(string b) { return !s_Reset && b != null && (s_ButtonDown.Contains(b) || BoundKey(b, KeyDown)); }
+        internal static bool ButtonUp(string b) { return !s_Reset && b != null && (s_ButtonUp.Contains(b) || BoundKey(b, KeyUp)); }
+
+        // The project's input settings (the engine's input manager): the keys a virtual button answers for.
+        static readonly Dictionary<string, KeyCode[]> s_ButtonKeys = new Dictionary<string, KeyCode[]>();
+
+        public static void BindButton(string name, params KeyCode[] keys)
+        {
+            s_ButtonKeys[name] = keys;
+        }
+
+        static bool BoundKey(string b, Func<KeyCode, bool> state)
+        {
+            KeyCode[] keys;
+            return s_ButtonKeys.TryGetValue(b, out keys) && Array.Exists(keys, k => state(k));
+        }
 
         internal static float Axis(string name)
         {

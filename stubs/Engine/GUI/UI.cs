@@ -126,24 +126,68 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        public class SubmitEvent
+        {
+            readonly List<Action<string>> m_Listeners = new List<Action<string>>();
+
+            public void AddListener(Action<string> call)
+            {
+                if (call != null)
+                    m_Listeners.Add(call);
+            }
+
+            public void Invoke(string text)
+            {
+                foreach (Action<string> a in m_Listeners.ToArray())
+                    a(text);
+            }
+        }
+
         bool m_Focused;
 
         public string text { get; set; } = string.Empty;
         public Graphic placeholder { get; set; }
+
+        // Wired in the editor: what runs when editing ends.
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+
+        // As a single-line field does, Return or Enter while focused ends the editing.
+        void Update()
+        {
+            if (m_Focused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
+            {
+                m_Focused = false;
+                onEndEdit.Invoke(text);
+            }
+        }
 
         public bool isFocused
         {
             get { return m_Focused; }
         }
 
+        bool m_ActivateNextUpdate;
+
+        // As in the engine, the field takes the focus at the end of the frame, so the key that
+        // opened it does not also end it.
         public void ActivateInputField()
         {
-            m_Focused = true;
+            m_ActivateNextUpdate = true;
         }
 
         public void DeactivateInputField()
         {
+            m_ActivateNextUpdate = false;
             m_Focused = false;
+        }
+
+        void LateUpdate()
+        {
+            if (m_ActivateNextUpdate)
+            {
+                m_ActivateNextUpdate = false;
+                m_Focused = true;
+            }
         }
 
         public void MoveTextEnd(bool shift)

@@ -6,7 +6,9 @@ using System.Reflection;
 namespace UnityEngine
 {
     // A downloaded bundle holds no real assets here: each asset asked for is a blank placeholder of the
-    // requested type (a GameObject, a 1x1 Texture2D, ...), named after the bundle or the requested name.
+    // requested type (a GameObject, a 1x1 Texture2D, ...), named after the bundle or the requested name,
+    // unless the host registered the bundle's contents (Headless.BundleContents): then its GameObject,
+    // or a component of it, is the prefab built once for this bundle.
     // Like assets, placeholder GameObjects outlive scene loads; Unload(true) destroys them.
     public sealed class AssetBundle : Object
     {
@@ -78,12 +80,30 @@ namespace UnityEngine
             {
                 return asset;
             }
+            Func<GameObject> build = Headless.BundleContents.Find(name);
+            if (build != null && assetName == name && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+            {
+                GameObject prefab = Contents(build);
+                return type == typeof(Object) || type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+            }
             asset = MakePlaceholder(assetName, type);
             if (asset != null)
             {
                 loaded[key] = asset;
             }
             return asset;
+        }
+
+        private GameObject Contents(Func<GameObject> build)
+        {
+            Object prefab;
+            if (!loaded.TryGetValue("|contents", out prefab) || prefab == null)
+            {
+                GameObject built = build();
+                DontDestroyOnLoad(built.transform.root.gameObject);
+                loaded["|contents"] = prefab = built;
+            }
+            return (GameObject)prefab;
         }
 
         private static Object MakePlaceholder(string assetName, Type type)
