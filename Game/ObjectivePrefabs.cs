@@ -24,10 +24,42 @@ public static class ObjectivePrefabs
 		arenaObject.tagName = "Flag";
 		arenaObject.supportedGameModes = new[] { 2 };
 		arenaObject.localObject = MatchPrefabs.Child (marker, "Flag").AddComponent<ObjectiveObject> ();
-		// Its marker on the HUD and the minimap.
-		HUDObject hud = MatchPrefabs.Child (arenaObject.localObject.gameObject, "HUDObject").AddComponent<HUDObject> ();
+		Hud (arenaObject.localObject);
+		return arenaObject;
+	}
+
+	// The master's mode id of Territories (Territories_GameMode), which the capture points are in.
+	public const int Territories = 25;
+
+	// A capture point of an arena for Territories: its trigger area, where a player of the side
+	// that stands in it alone captures it (ControlPoint; the server adds the same script by name).
+	public static ArenaObject CapturePoint (GameObject root, int networkID, Vector3 position)
+	{
+		GameObject marker = MatchPrefabs.Child (root, "CapturePoint");
+		marker.transform.position = position;
+		ArenaObject arenaObject = marker.AddComponent<ArenaObject> ();
+		arenaObject.networkID = networkID;
+		arenaObject.tagName = "CapturePoint";
+		arenaObject.supportedGameModes = new[] { Territories };
+		GameObject area = MatchPrefabs.Child (marker, "CapturePoint");
+		SphereCollider trigger = area.AddComponent<SphereCollider> ();
+		trigger.radius = 4f;
+		trigger.isTrigger = true;
+		ControlPoint point = area.AddComponent<ControlPoint> ();
+		point.controllerScriptName = "ControlPoint";
+		point.teamIndicators = new Renderer[0];
+		point.resupplyPoints = new ArenaObject[0];
+		point.hudObject = Hud (point);
+		arenaObject.localObject = point;
+		return arenaObject;
+	}
+
+	// An objective's marker on the HUD and the minimap.
+	static HUDObject Hud (SpawnableObject objective)
+	{
+		HUDObject hud = MatchPrefabs.Child (objective.gameObject, "HUDObject").AddComponent<HUDObject> ();
 		hud.mapObject = MatchPrefabs.Child (hud.gameObject, "MapObject").AddComponent<MeshRenderer> ();
 		hud.minimapTransform = hud.mapObject.transform;
-		return arenaObject;
+		return hud;
 	}
 }

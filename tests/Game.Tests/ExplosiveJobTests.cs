@@ -49,11 +49,7 @@ public class ExplosiveJobTests
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			// A deathmatch (mode 0): no teams, one spawn area, every other player an enemy.
-			Player me = Match.Join (client, server, -1, () => Explosives.BuyAndEquip (client, 21, 1), 0);
-			Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [21].spawnable is DeployableObject, 20), "the mine's bundle");
-			// The enemy, a client program of its own: the quick match (this session) and the
-			// deploy screen's join button.
+			// The enemy, a client program of its own, logs in meanwhile.
 			lock (client.Server.Sync)
 			{
 				client.Server.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
@@ -61,10 +57,15 @@ public class ExplosiveJobTests
 			}
 			using (GameProcess second = new GameProcess (client.Server, "--seconds 300"))
 			{
-				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\nwait 3\nclick PLAY\nwait 3\nclick JOIN\n");
+				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n");
+				// A deathmatch (mode 0): no teams, one spawn area, every other player an enemy.
+				Player me = Match.Join (client, server, -1, () => Explosives.BuyAndEquip (client, 21, 1), 0);
+				Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [21].spawnable is DeployableObject, 20), "the mine's bundle");
+				// The enemy's quick match (this session) and the deploy screen's join button.
+				second.Input ("click PLAY\nwait 3\nclick JOIN\n");
 				Player enemy = null;
 				int health = me.networkPlayerController.thePlayerController.maxHealth;
-				Assert.True (Frames.Until (() => (enemy = Array.Find (ClientScript.players, p => p != null && p.playerName == "Second" && p.networkPlayerController != null)) != null, 60), "the enemy spawns");
+				Assert.True (Frames.Until (() => (enemy = Array.Find (ClientScript.players, p => p != null && p.playerName == "Second" && p.networkPlayerController != null)) != null, 40), "the enemy spawns");
 
 				// It stands facing -z: walk onto its line a few steps ahead of it, from farther
 				// ahead, and lay the mine there facing it.
@@ -112,7 +113,9 @@ static class Explosives
 		Assert.True (client.Until (() => InventoryController.equipedItems [26]?.id == id && InventoryController.getItemCount (id) == count), "bought and equipped");
 	}
 
-	// Turns the view with the mouse toward a point; once on it, adds the script's keys. True then.
+	// Turns the view with the mouse toward a point; once on it (within a tenth of a degree, as a
+	// strike called across the arena lands where a low aim meets the ground), adds the script's
+	// keys. True then.
 	public static bool Aim (Vector3 point, string keys)
 	{
 		Transform cam = CameraControllerScript.theInstance.transform;
@@ -120,7 +123,7 @@ static class Explosives
 		float yaw = Mathf.DeltaAngle (Mathf.Atan2 (cam.forward.x, cam.forward.z) * Mathf.Rad2Deg, Mathf.Atan2 (to.x, to.z) * Mathf.Rad2Deg);
 		float pitch = Mathf.Atan2 (to.y, new Vector2 (to.x, to.z).magnitude) * Mathf.Rad2Deg - (float)Math.Asin (Mathf.Clamp (cam.forward.y, -1f, 1f)) * Mathf.Rad2Deg;
 		string script = "axis Mouse X " + (yaw * 0.1f).ToString (CultureInfo.InvariantCulture) + "\naxis Mouse Y " + (pitch * 0.1f).ToString (CultureInfo.InvariantCulture) + "\n";
-		bool on = Mathf.Abs (yaw) < 0.5f && Mathf.Abs (pitch) < 0.5f;
+		bool on = Mathf.Abs (yaw) < 0.1f && Mathf.Abs (pitch) < 0.1f;
 		InputDriver.Load (new StringReader (on ? script + keys : script));
 		return on;
 	}
