@@ -57,8 +57,8 @@ public static class ArenaScene
 		// Each side's flag behind its spawn area (in Capture the flag only).
 		ObjectivePrefabs.Flag (root, 9101, TeamType.Blue, new Vector3 (-40f, 0f, 0f));
 		ObjectivePrefabs.Flag (root, 9102, TeamType.Red, new Vector3 (40f, 0f, 0f));
-		// A capture point between the sides (in Territories only).
-		ObjectivePrefabs.CapturePoint (root, 9201, new Vector3 (-15f, 0f, 0f));
+		// A capture point beside the blue spawn area (in Territories only).
+		ObjectivePrefabs.CapturePoint (root, 9201, new Vector3 (-40f, 0f, -10f));
 		root.SetActive (true);
 	}
 

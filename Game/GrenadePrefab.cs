@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The frag grenade's prefab (item 11, "CO_Grenade"), as its asset bundle holds it: the item, the
+// The frag grenade's prefab (item 26, "CO_Grenade"), as its asset bundle holds it: the item, the
 // deployable the thrower holds through the deploy animation, the Grenades script with its blue and
 // red models, and the splash that damages what is near where it explodes.
 public static class GrenadePrefab

@@ -43,6 +43,8 @@ public static class InventoryScene
 		// draws the equipped slots with.
 		InventoryGUI page = Find<InventoryGUI> (root);
 		Scenes.Fill (page, page.transform, 10);
+		// The arena page's mode icons go by game mode id (the master's run to 25).
+		page.gameModeIcons = Textures (26);
 		page.sellButton.text = "SELL";
 		page.upgradeButton.text = "UPGRADE";
 		page.openBoxButton.text = "OPEN";

@@ -174,11 +174,11 @@ public static class Scenes
 		Fill (achievements, achievements.canvasObject.transform, 6, typeof (UIAchievement), typeof (UIDropdown));
 		SettingsGUI settings = (SettingsGUI)nav.settingsPage;
 		settings.sToggle.toggle = settings.mToggle.toggle = true;
-		// The match maker: an icon for each game mode id and for each match type (friendly, clan,
-		// versus, team, clan vs clan), row colours and backgrounds, and the texts the code leaves to
-		// the inspector.
+		// The match maker: an icon for each game mode id (the master's run to 25) and for each match
+		// type (friendly, clan, versus, team, clan vs clan), row colours and backgrounds, and the
+		// texts the code leaves to the inspector.
 		MatchMakerGUI matchMaker = (MatchMakerGUI)nav.matchMakerGUI;
-		matchMaker.gameModeIcons = new Texture2D[10];
+		matchMaker.gameModeIcons = new Texture2D[26];
 		for (int i = 0; i < matchMaker.gameModeIcons.Length; i++)
 			matchMaker.gameModeIcons [i] = new Texture2D (1, 1);
 		matchMaker.typeIcons = new[] { new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1) };

@@ -467,7 +467,7 @@ public partial class InventoryGUI : INavigable
 		if(arenaProg.gameModes != null && arenaProg.gameModes.Length > 0) {
 			supportedModes = new int[arenaProg.gameModes.Length];
 			for(int i = 0; i < arenaProg.gameModes.Length; i++) {
-				curGameMode = GameModeManager.items[arenaProg.gameModes[i]];
+				curGameMode = GameModeManager.getItem(arenaProg.gameModes[i]);
 				supportedModes[i] = curGameMode.id;
 			}
 		}

@@ -49,7 +49,7 @@ public partial class InventoryGUI : INavigable
 			if(DrawBox.Contains(Event.current.mousePosition))
 			{
 				itemDetailMapModes.containsMouse = true;
-				itemDetailMapModes.tooltip = GameModeManager.items[supportedModes[i]].name;
+				itemDetailMapModes.tooltip = GameModeManager.getItem(supportedModes[i]).name;
 			}
 
 			DrawBox.x += (DrawBox.width + gap);

@@ -118,6 +118,11 @@ public class GravityCharacterMotor : MonoBehaviour
 		speedBoost = scalar;
 	}
 	
+	// The character's scripts send setSprint when the Sprint key is pressed and released.
+	public void setSprint(bool sprint){
+		isSprinting = sprint;
+	}
+	
 	public Vector3 desiredMovementDirection {
 		get {
 			return m_desiredMovementDirection;

@@ -16,11 +16,11 @@ public class ExplosiveJobTests
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 22, 1));
+			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 28, 1));
 			Player enemy = null;
 			int health = me.networkPlayerController.thePlayerController.maxHealth;
 			Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null && enemy.damage == health, 20));
-			Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [22].spawnable is DeployableObject, 20), "the strike's bundle");
+			Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [28].spawnable is DeployableObject, 20), "the strike's bundle");
 
 			// Aim at the enemy across the arena and press G once: the phone call, then the bombs
 			// falling on the point aimed at.
@@ -37,7 +37,7 @@ public class ExplosiveJobTests
 			}, 30);
 			Assert.True (hurt, hurt ? "" : Match.State () + " called " + called);
 			InputDriver.Load (new StringReader (""));
-			Assert.Equal (0, InventoryController.getItemCount (22));
+			Assert.Equal (0, InventoryController.getItemCount (28));
 			Assert.Equal (0, ClientScript.matchStats.shotsFired);
 			Assert.True (server.WaitFor ("applyPlayerDamage", 5));
 		}
@@ -59,8 +59,8 @@ public class ExplosiveJobTests
 			{
 				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n");
 				// A deathmatch (mode 0): no teams, one spawn area, every other player an enemy.
-				Player me = Match.Join (client, server, -1, () => Explosives.BuyAndEquip (client, 21, 1), 0);
-				Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [21].spawnable is DeployableObject, 20), "the mine's bundle");
+				Player me = Match.Join (client, server, -1, () => Explosives.BuyAndEquip (client, 27, 1), 0);
+				Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [27].spawnable is DeployableObject, 20), "the mine's bundle");
 				// The enemy's quick match (this session) and the deploy screen's join button.
 				second.Input ("click PLAY\nwait 3\nclick JOIN\n");
 				Player enemy = null;

@@ -93,19 +93,19 @@ public class GameModeTests
 		}
 		using (ModeServer server = new ModeServer ())
 		{
-			// Survivor: a second of the match costs a point; a death costs the seconds left and
-			// drops a life; the last survivor wins.
-			GameSession s = server.Open (ModeServer.Survivor, 0, 0, 10, 0);
-			// The life the mode spawns (item 651) is missing from the stand-in's catalogue.
-			server.AddItem (651, "Life Pickup");
+			// Survivor: each starts with the score limit (the mode scores inversely) and a second of
+			// the match costs a point; a death costs the seconds left and drops a life; the last
+			// survivor wins.
+			GameSession s = server.Open (ModeServer.Survivor, 0, 0, 10, 100);
 			server.ArenaObject ("ItemSpawn1", "ItemSpawn", new Vector3 (0f, 0f, 10f), false, string.Empty);
 			server.ArenaObject ("ItemSpawn2", "ItemSpawn", new Vector3 (10f, 0f, 0f), false, string.Empty);
 			server.ArenaObject ("ItemSpawn3", "ItemSpawn", new Vector3 (-10f, 0f, 0f), false, string.Empty);
 			Player a = server.Join ("Alpha", -1), b = server.Join ("Bravo", -1);
 			server.Begin ();
-			a.score = b.score = 100;
+			int start = a.score;
+			Assert.InRange (start, 98, 100);
 			server.Run (3f);
-			Assert.InRange (a.score, 96, 98);
+			Assert.InRange (a.score, start - 4, start - 2);
 			server.Kill (b, a);
 			server.Run (1f);
 			Assert.True (b.score < 0);
@@ -291,10 +291,11 @@ public class GameModeTests
 	}
 }
 
-// The dedicated game server's scene in this process, registered with a backend stand-in of its own,
-// with the game modes the tests play added to those the master sent.
+// The dedicated game server's scene in this process, registered with a backend stand-in of its own;
+// its game modes are those the master sends (the stand-in's game.json "modes").
 sealed class ModeServer : IDisposable
 {
+	// The master's ids of the modes beyond deathmatch, team deathmatch and capture the flag.
 	public const int LastManStanding = 20, TeamElimination = 21, Survivor = 22, AttackAndDefend = 23, SearchAndDestroy = 24, Territories = 25;
 
 	public readonly Backend.Server backend;
@@ -327,28 +328,6 @@ sealed class ModeServer : IDisposable
 		// The server's own idle rule (a session without players closes the process) is not what
 		// these tests look at.
 		ServerScript.theInstance.autoDisconnect = false;
-		GameMode[] modes = new GameMode[GameModeManager.items.Length + 6];
-		Array.Copy (GameModeManager.items, modes, GameModeManager.items.Length);
-		int n = GameModeManager.items.Length;
-		modes [n] = Mode (LastManStanding, "Last Man Standing", "Deathmatch_GameMode", 0, 0, 0);
-		modes [n + 1] = Mode (TeamElimination, "Team Elimination", "Deathmatch_GameMode", 0, 2, 0);
-		modes [n + 2] = Mode (Survivor, "Survivor", "Survivor_GameMode", 0, 0, 0);
-		modes [n + 3] = Mode (AttackAndDefend, "Attack & Defend", "AttackAndDefend_GameMode", 0, 2, 5);
-		modes [n + 4] = Mode (SearchAndDestroy, "Search & Destroy", "SearchAndDestroy_GameMode", -1, 2, 5);
-		modes [n + 5] = Mode (Territories, "Territories", "Territories_GameMode", -1, 2, 0);
-		for (int i = 0; i < modes.Length; i++)
-			modes [i].index = i;
-		GameModeManager.items = modes;
-	}
-
-	static GameMode Mode (int id, string name, string objectName, int respawns, int teams, int rounds)
-	{
-		return new GameMode
-		{
-			id = id, name = name, objectName = objectName, maxPlayers = 16, minPlayers = 2, maxTime = 1800, minTime = 60,
-			respawns = respawns, teams = teams, rounds = rounds, radar = true, pointsPerKill = 1, maxScore = 100, minScore = 1,
-			xpReward = 50, honorReward = 100, lateJoining = true, defaultPlayers = 12, defaultTime = 600, defaultScore = 25, losingPenaltyRatio = 0.5f
-		};
 	}
 
 	// The session the master opens on this server (master command 0: ServerScript.addGameSession),
@@ -410,13 +389,6 @@ sealed class ModeServer : IDisposable
 		Session.setPlayerInfo (p.id, name, string.Empty, 0, 0, team, 1);
 		Assert.NotNull (p.networkPlayerController);
 		return p;
-	}
-
-	public void AddItem (int id, string name)
-	{
-		if (InventoryController.itemList.Length <= id)
-			Array.Resize (ref InventoryController.itemList, id + 1);
-		InventoryController.itemList [id] = new InventoryItem (id) { objectName = name };
 	}
 
 	public void Respawn (Player p)

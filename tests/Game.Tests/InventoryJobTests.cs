@@ -165,7 +165,7 @@ public class InventoryJobTests : IDisposable
 	[Fact]
 	public void L7_InventoryBrowseSortEquipUnequipAndLoadout ()
 	{
-		LogIn (a => { a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 16 }); });
+		LogIn (a => { a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 32 }); });
 		Tap ("CHARACTER");
 		Tap ("INVENTORY");
 		Expect (() => Listed.Length == 3, string.Join (",", Listed));
@@ -221,7 +221,7 @@ public class InventoryJobTests : IDisposable
 		Tap ("1,300");
 		Tap ("BUY");
 		Expect (() => InventoryController.honorPoints == 3700, "honors after buying: " + InventoryController.honorPoints);
-		Assert.NotNull (Backend (a => a.Find (16)));
+		Assert.NotNull (Backend (a => a.Find (32)));
 
 		Tap ("WEAPONS", true);
 		Tap ("SUPPORT");
@@ -246,7 +246,7 @@ public class InventoryJobTests : IDisposable
 	[Fact]
 	public void L8_InventorySellAndUpgrade ()
 	{
-		LogIn (a => { a.Xp = 50; a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 16 }); });
+		LogIn (a => { a.Xp = 50; a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 32 }); });
 		Tap ("CHARACTER");
 		Tap ("INVENTORY");
 		Tap ("BATTLE RIFLE");
@@ -258,8 +258,8 @@ public class InventoryJobTests : IDisposable
 		Tap ("COMPACT RIFLE");
 		Tap ("UPGRADE");
 		Tap ("UPGRADE");
-		Expect (() => InventoryController.getItemData (16)?.level == 1, "tier on the client");
-		Assert.Equal (1, Backend (a => a.Find (16).Level));
+		Expect (() => InventoryController.getItemData (32)?.level == 1, "tier on the client");
+		Assert.Equal (1, Backend (a => a.Find (32).Level));
 		// One step's price, in either currency.
 		Assert.True (Backend (a => a.Coins == 470 && a.Honors == 5900 || a.Coins == 500 && a.Honors == 4900), Holdings ());
 	}
@@ -328,11 +328,11 @@ public class InventoryJobTests : IDisposable
 	[Fact]
 	public void L10_DailyRewardAndMysteryBox ()
 	{
-		LogIn (a => a.Items.Add (new Backend.Owned { Id = 13, Count = 2 }), true);
+		LogIn (a => a.Items.Add (new Backend.Owned { Id = 29, Count = 2 }), true);
 		Assert.True (Until (() => Shows ("DAILY REWARD") && Screen ().Count (c => c.Item1 == "button" && c.Item3 == "" && c.Item2.height > 100) == 5, 10), "five cards");
 		Assert.Equal (DateTime.UtcNow.ToString ("yyyy-MM-dd"), Backend (a => a.LastDaily));
 		Assert.Equal (1, Backend (a => a.LoginStreak));
-		Assert.NotEqual ("500/5000/0/1x1,5x1,7x1,10x3,13x2", Holdings ());
+		Assert.NotEqual ("500/5000/0/1x1,5x1,7x1,10x3,29x2", Holdings ());
 		TapAt (Screen ().First (c => c.Item1 == "button" && c.Item3 == "" && c.Item2.height > 100).Item2);
 		Tap ("CONTINUE");
 		Expect (() => Shows ("CHARACTER"), "home page after the daily reward");
@@ -345,8 +345,8 @@ public class InventoryJobTests : IDisposable
 		Tap ("BRONZE BOX");
 		Tap ("OPEN");
 		Tap ("OPEN");
-		Expect (() => Backend (a => a.Find (13).Count) == 1, "one box opened");
-		Assert.NotEqual (before.Replace ("13x2", "13x1"), Holdings ());
+		Expect (() => Backend (a => a.Find (29).Count) == 1, "one box opened");
+		Assert.NotEqual (before.Replace ("29x2", "29x1"), Holdings ());
 	}
 
 	// ---------------------------------------------------------------- the rules
@@ -411,9 +411,14 @@ public class InventoryJobTests : IDisposable
 		Assert.True (items [8].isGear () && items [8].gear != null && items [9].isGear ());
 		Assert.Equal ("gear/he_basic.png", items [8].gear.texturePath);
 		Assert.True (items [10].consumable && items [10].itemType == ItemType.Consumable);
-		Assert.True (items [12].isOperable ());
-		Assert.Equal (ItemType.MysteryBox, items [13].itemType);
-		Assert.True (items [15].itemType == ItemType.Package && items [15].bundle);
+		Assert.True (items [25].isOperable ());
+		Assert.Equal (ItemType.MysteryBox, items [29].itemType);
+		Assert.True (items [31].itemType == ItemType.Package && items [31].bundle);
 		Assert.Equal (ItemType.SecondaryItem, InventoryController.theInstance.masterItemList [5].itemType);
+		// The defaults the game falls back on per class and team (getWeaponSlot) are catalogue weapons of
+		// the class's type, a handgun and a knife.
+		for (int c = 0; c < 4; c++)
+			for (int team = 0; team < 2; team++)
+				Assert.Equal (new[] { c, 6, 7 }, new[] { 0, 1, 2 }.Select (s => items [InventoryController.getWeaponSlot (team, c, s)]).Select (i => i.receivedInfo ? i.weaponType : -1));
 	}
 }

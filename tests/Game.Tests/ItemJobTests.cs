@@ -130,7 +130,8 @@ public class ItemJobTests
 	{
 		using (ModeServer server = new ModeServer ())
 		{
-			server.Open (ModeServer.Survivor, 0, -1, 10, 100);
+			// A score limit of 0: Survivor scores inversely, so both start at 0 points.
+			server.Open (ModeServer.Survivor, 0, -1, 10, 0);
 			for (int i = 0; i < 3; i++)
 				server.ArenaObject ("ItemSpawn" + i, "ItemSpawn", new Vector3 (i * 5f, 0f, 20f), false, string.Empty);
 			Player a = server.Join ("Alpha", -1), b = server.Join ("Bravo", -1);

@@ -116,13 +116,13 @@ public class MatchJobTests
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			// Three grenades (item 11) bought in the lobby and put in the first quickbar slot, the
+			// Three grenades (item 26) bought in the lobby and put in the first quickbar slot, the
 			// "Item 1" key; the grenade itself comes in its asset bundle.
-			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 11, 3));
+			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 26, 3));
 			Player enemy = null;
 			int health = me.networkPlayerController.thePlayerController.maxHealth;
 			Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null && enemy.damage == health, 20));
-			Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [11].spawnable is DeployableObject, 20), "the grenade's bundle");
+			Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [26].spawnable is DeployableObject, 20), "the grenade's bundle");
 
 			// Aim above the enemy (a lob that lands by it) and press G once.
 			bool thrown = false;

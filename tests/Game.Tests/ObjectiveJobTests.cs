@@ -1,9 +1,11 @@
-using System.Text.Json.Nodes;
+using System.IO;
+using Headless;
 using UnityEngine;
 using Xunit;
 
 // Job M4 on a joined client: a player of an objective mode on the real `--server` process does the
-// objective with its own input (the rules themselves run in GameModeTests).
+// objective with its own input (the rules themselves run in GameModeTests). Capture the flag has
+// no such test: no script of the project takes or carries a flag on a client.
 public class ObjectiveJobTests
 {
 	[Fact]
@@ -11,17 +13,8 @@ public class ObjectiveJobTests
 	{
 		using (LobbyClient client = new LobbyClient ())
 		{
-			// Territories, with a score limit no capture reaches, on the quick match's arena.
-			lock (client.Server.Sync)
-			{
-				client.Server.State.Data.Arr ("modes").Add (JsonNode.Parse ("{\"id\": " + ObjectivePrefabs.Territories + ", \"name\": \"Territories\", \"objectName\": \"Territories_GameMode\", \"infantryOnly\": false, "
-					+ "\"maxPlayers\": 16, \"minPlayers\": 2, \"maxTime\": 30.0, \"minTime\": 5.0, \"respawns\": -1, \"teams\": 2, \"rounds\": 0, \"radar\": true, \"pointsPerKill\": 0, "
-					+ "\"pointsPerDeath\": 0, \"maxScore\": 500, \"minScore\": 10, \"xpReward\": 80, \"honorReward\": 150, \"lateJoining\": true, \"minScoreDifference\": 0, "
-					+ "\"defaultPlayers\": 12, \"defaultTime\": 10.0, \"defaultScore\": 500, \"inverseScoring\": false, \"losingPenaltyRatio\": 0.5}"));
-				foreach (JsonNode arena in client.Server.State.Data.Arr ("arenas"))
-					if ((int)arena ["id"] == 1)
-						arena ["modes"].AsArray ().Add (ObjectivePrefabs.Territories);
-			}
+			// Territories on the quick match's arena, as the master serves it: its default score
+			// limit (500) is far above what the capture and a few seconds of holding earn.
 			using (GameServerProcess server = new GameServerProcess (client.Server, true))
 			{
 				Player me = Match.Join (client, server, 0, null, ObjectivePrefabs.Territories);
@@ -35,11 +28,11 @@ public class ObjectiveJobTests
 					Explosives.Aim (new Vector3 (at.x, CameraControllerScript.theInstance.transform.position.y, at.z), "hold W 0.1\n");
 					return point.playerEntered;
 				}, 15), "in the zone " + me.networkPlayerController.theCharacterTransform.position);
-				Explosives.Aim (point.transform.position, "");
+				InputDriver.Load (new StringReader (""));
 				Assert.True (Frames.Until (() => point.hudObject.team1Count == 1, 5), "registered by the server");
 
-				// Ten seconds in it capture it for blue: the team's 10 points, the player's own 10 and
-				// the capture, and the point held by blue on the client.
+				// Ten seconds in it capture it for blue: the point is blue's on the client, the team
+				// has its 10 points (and then a point a second for holding it), the player its own 10.
 				Assert.True (Frames.Until (() => point.state == (int)ObjectiveObject.State.Team1, 20), "captured " + point.blueProgress);
 				Assert.Equal (ControllingTeam.Team1, point.getControllingTeam ());
 				Assert.True (Frames.Until (() => ClientScript.teamScore [0] >= 10 && me.score >= 10, 5), "the score " + ClientScript.teamScore [0] + " " + me.score);

@@ -15,9 +15,9 @@ public class VehicleJobTests
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			// The new player owns the catalogue's tank (item 12).
+			// The new player owns the catalogue's tank (item 25).
 			lock (client.Server.Sync)
-				client.Server.State.Data.Arr ("starterItems").Add (JsonNode.Parse ("{\"id\": 12}"));
+				client.Server.State.Data.Arr ("starterItems").Add (JsonNode.Parse ("{\"id\": 25}"));
 			Player me = Match.Join (client, server, 0);
 			PlayerController controller = me.networkPlayerController.thePlayerController;
 			// A second player, a client program of its own, plays the quick match (the same session)
@@ -68,7 +68,7 @@ public class VehicleJobTests
 
 			// The second player's program has the tank too (its prefab made ready when the server
 			// sent it).
-			Assert.True (second.WaitFor ("VehiclePool initialized: 12", 60), "the second player sees the tank");
+			Assert.True (second.WaitFor ("VehiclePool initialized: 25", 60), "the second player sees the tank");
 		}
 	}
 
@@ -197,14 +197,14 @@ public class VehicleJobTests
 		}
 	}
 
-	// The tank (item 12) the master grants the player's request for (master command 20, answered to
+	// The tank (item 25) the master grants the player's request for (master command 20, answered to
 	// ServerScript.createOperable), its owner seated at the wheel.
 	static OperableController Spawn (Player owner)
 	{
 		Assert.True (InventoryController.itemDataLoaded);
 		BinaryStream b = new BinaryStream ();
 		b.WriteInt32 (owner.serverID);
-		b.WriteInt32 (12);
+		b.WriteInt32 (25);
 		b.WriteByte ((byte)owner.teamID);
 		b.WriteString ("VehicleController");
 		b.WriteVector3 (new Vector3 (-30f, 0f, -20f));
