@@ -47,7 +47,7 @@ public static class ArenaScene
 		SpawnArea (root, TeamType.Blue, new Vector3 (-30f, 0f, 0f));
 		SpawnArea (root, TeamType.Red, new Vector3 (30f, 0f, 0f));
 		SpawnArea (root, TeamType.Attacker, new Vector3 (0f, 0f, -30f));
-		SpawnArea (root, TeamType.Defender, new Vector3 (0f, 0f, 50f));
+		SpawnArea (root, TeamType.Defender, new Vector3 (0f, 0f, 5f));
 		// A vehicle spawn zone beside each side's spawn area.
 		VehiclePrefabs.SpawnZone (root, new Vector3 (-30f, 0f, -20f));
 		VehiclePrefabs.SpawnZone (root, new Vector3 (30f, 0f, -20f));
@@ -59,6 +59,11 @@ public static class ArenaScene
 		ObjectivePrefabs.Flag (root, 9102, TeamType.Red, new Vector3 (40f, 0f, 0f));
 		// A capture point beside the blue spawn area (in Territories only).
 		ObjectivePrefabs.CapturePoint (root, 9201, new Vector3 (-40f, 0f, -10f));
+		// A bomb site between the attacker and defender spawn areas, a short walk from each (in each
+		// bomb mode), and the bomb before it (in Search & Destroy only).
+		ObjectivePrefabs.BombSite (root, 9301, ObjectivePrefabs.AttackAndDefend, new Vector3 (0f, 0f, -10f));
+		ObjectivePrefabs.BombSite (root, 9302, ObjectivePrefabs.SearchAndDestroy, new Vector3 (0f, 0f, -10f));
+		ObjectivePrefabs.Bomb (root, 9303, new Vector3 (0f, 0f, -20f));
 		root.SetActive (true);
 	}
 

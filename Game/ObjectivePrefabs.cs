@@ -54,6 +54,52 @@ public static class ObjectivePrefabs
 		return arenaObject;
 	}
 
+	// The master's mode ids of Attack & Defend and Search & Destroy, which the bomb sites are in (the
+	// bomb in Search & Destroy only).
+	public const int AttackAndDefend = 23, SearchAndDestroy = 24;
+
+	// A bomb site of a mode: its trigger area, where an attacker holds the action key to plant the
+	// bomb and a defender to defuse it (DetonationSiteScript; the server adds the same script by
+	// name). In Search & Destroy only the bomb's carrier plants.
+	public static void BombSite (GameObject root, int networkID, int mode, Vector3 position)
+	{
+		ObjectiveObject site = Placed (root, networkID, "PrimaryObjective", mode, position, "DetonationSiteScript");
+		BoxCollider trigger = site.gameObject.AddComponent<BoxCollider> ();
+		trigger.size = new Vector3 (12f, 6f, 8f);
+		trigger.isTrigger = true;
+		DetonationSiteScript script = site.gameObject.AddComponent<DetonationSiteScript> ();
+		script.needBombCarrier = mode == SearchAndDestroy;
+		script.explosionEffects = MatchPrefabs.Child (site.gameObject, "ExplosionEffects");
+		script.detonationSite = MatchPrefabs.Child (site.gameObject, "DetonationSite");
+		script.plantingSite = MatchPrefabs.Child (site.gameObject, "PlantingSite");
+	}
+
+	// The bomb of Search & Destroy: an attacker who walks into it takes it, a defender sends it back
+	// (SpawnableBombScript; the server adds the same script by name).
+	public static void Bomb (GameObject root, int networkID, Vector3 position)
+	{
+		ObjectiveObject bomb = Placed (root, networkID, "Bomb", SearchAndDestroy, position, "SpawnableBombScript");
+		SphereCollider trigger = bomb.gameObject.AddComponent<SphereCollider> ();
+		trigger.radius = 1.5f;
+		trigger.isTrigger = true;
+		bomb.gameObject.AddComponent<SpawnableBombScript> ();
+	}
+
+	// An arena object of one mode and its objective, which the server makes with the script named.
+	static ObjectiveObject Placed (GameObject root, int networkID, string tag, int mode, Vector3 position, string script)
+	{
+		GameObject marker = MatchPrefabs.Child (root, tag);
+		marker.transform.position = position;
+		ArenaObject arenaObject = marker.AddComponent<ArenaObject> ();
+		arenaObject.networkID = networkID;
+		arenaObject.tagName = tag;
+		arenaObject.supportedGameModes = new[] { mode };
+		ObjectiveObject objective = MatchPrefabs.Child (marker, tag).AddComponent<ObjectiveObject> ();
+		objective.controllerScriptName = script;
+		arenaObject.localObject = objective;
+		return objective;
+	}
+
 	// An objective's marker on the HUD and the minimap.
 	static HUDObject Hud (SpawnableObject objective)
 	{

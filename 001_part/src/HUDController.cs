@@ -707,7 +707,7 @@ public class HUDController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A match was joined: the HUD starts clean, laid out for the mode.
+	/// A match was joined: the HUD starts clean.
 	/// </summary>
 	public static void OnMatchOpened()
 	{
@@ -718,9 +718,6 @@ public class HUDController : MonoBehaviour
 		}
 		HUDCtrl.OnMatchOpened();
 		matchOpened = true;
-		GameMode mode = GameModeManager.getItem(ClientScript.gameType);
-		int rounds = mode != null ? mode.rounds : 0;
-		instance.hud.SetGameMode(ClientScript.teamCount, rounds, rounds > 0 ? Language.getText("HUD", "Round") + " " + (GameModeController.round + 1) : string.Empty);
 		instance.SetChatTyping(false);
 		instance.OnSaveSettings();
 		instance.OnEquippedItemsLoaded();
@@ -752,8 +749,8 @@ public class HUDController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The local player spawned: the HUD shows its name and class, and name tags colour by its
-	/// team.
+	/// The local player spawned: the HUD shows its name and class, is laid out for the mode (its
+	/// teams and round, known by now), and name tags colour by its team.
 	/// </summary>
 	public static void OnSpawnedPlayer(int id, int team, int playerClass, string playerName)
 	{
@@ -762,6 +759,9 @@ public class HUDController : MonoBehaviour
 			return;
 		}
 		instance.hud.SetPlayerNameAndClass(playerName, playerClass, team);
+		GameMode mode = GameModeManager.getItem(ClientScript.gameType);
+		int rounds = mode != null ? mode.rounds : 0;
+		instance.hud.SetGameMode(ClientScript.teamCount, rounds, rounds > 0 ? Language.getText("HUD", "Round") + " " + (GameModeController.round + 1) : string.Empty);
 		if (matchOpened)
 		{
 			instance.hud.UpdatePlayerNamesByTeam(ClientScript.teamCount > 0 ? team : -1);

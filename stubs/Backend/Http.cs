@@ -240,7 +240,7 @@ namespace Backend
 			if (stem.StartsWith("faq")) return new Reply(data.Text("faq.txt"));
 			if (stem == "tos" || stem.StartsWith("terms")) return new Reply(data.Text("tos.txt"));
 			if (stem.StartsWith("arenas_")) return new Reply(string.Concat(data.Arr("arenas").Where(a => (int)a["level"] != 255).Select(a => (int)a["id"] + ";" + (string)a["name"] + "\n")));
-			if (stem.StartsWith("modes_")) return new Reply(string.Concat(data.Arr("modes").Select(m => (int)m["id"] + ";" + (string)m["name"] + "\n")));
+			if (stem.StartsWith("modes_")) return new Reply(data.Text("modes.txt"));
 			if (name == "serverstatus.txt") return new Reply(srv.Ports != null ? "" : "The servers are down for maintenance.");
 			if (name == "processlistlin.txt" || name == "applistlin.txt") return new Reply(data.Has("blocked.txt") ? data.Text("blocked.txt") : "");
 			if (name == "friends" && path.Split('/').Length >= 3)

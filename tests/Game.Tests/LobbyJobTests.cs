@@ -199,7 +199,9 @@ public class LobbyJobTests
 			HomeMenu (client);
 			// Master command 3: the match as the create page sets it; the master opens it on the game
 			// server and answers with command 4, the session to join.
-			Assert.True (client.Run ("click BROWSE\nwait 1\nclick CREATE\nwait 1\nclick CREATE\n", () => server.Opened.Count == 1 && ClientScript.serverPort == server.Port));
+			// The create page describes the mode picked (Deathmatch, the first) from the web API's mode texts.
+			Assert.True (client.Run ("click BROWSE\nwait 1\nclick CREATE\n", () => client.Screen.Contains ("\"Every player for themselves: the most kills wins.\"")));
+			Assert.True (client.Run ("wait 1\nclick CREATE\n", () => server.Opened.Count == 1 && ClientScript.serverPort == server.Port));
 			Assert.Equal ("Alice's match", server.Opened [0]);
 			// The loading screen, with a tip.
 			Assert.True (client.Until (() => NavMenuViewController.gameTips.Any (t => client.Screen.Contains ("\"" + t + "\""))));

@@ -21,10 +21,13 @@ public class MatchGuiJobTests
 			Player enemy = Kill ();
 			Player mate = Mate ();
 
-			InputDriver.Load (new StringReader ("key Tab\n"));
+			InputDriver.Load (new StringReader ("hold Tab 5\n"));
 			Assert.True (Frames.Until (() => Scoreboard ("Blue Team: 1").Count == 2, 5), GUIDriver.DumpScreen ());
 			Assert.Equal (new[] { "Tester 1 0 1", mate.playerName + " 0 0 0" }, Scoreboard ("Blue Team: 1"));
 			Assert.Equal (new[] { enemy.playerName + " 0 1 0" }, Scoreboard ("Red Team: 0"));
+			// While the key is held the HUD's own list shows them too, a team a column.
+			HUDCtrl hud = HUDController.instance.hud;
+			Assert.True (Frames.Until (() => hud.Team1List.players.Concat (hud.Team2List.players).Where (row => row.gameObject.activeInHierarchy).Select (row => row.nameText.text).SequenceEqual (new[] { "Tester", mate.playerName, enemy.playerName }), 2));
 		}
 	}
 

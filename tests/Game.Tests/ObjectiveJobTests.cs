@@ -1,11 +1,13 @@
+using System;
 using System.IO;
 using Headless;
 using UnityEngine;
 using Xunit;
 
 // Job M4 on a joined client: a player of an objective mode on the real `--server` process does the
-// objective with its own input (the rules themselves run in GameModeTests). Capture the flag has
-// no such test: no script of the project takes or carries a flag on a client.
+// objective with its own input, and a player of the other side, a client program of its own, undoes
+// it (the rules themselves run in GameModeTests). Capture the flag has no such test: no script of the
+// project takes or carries a flag on a client.
 public class ObjectiveJobTests
 {
 	[Fact]
@@ -40,5 +42,79 @@ public class ObjectiveJobTests
 				Assert.True (server.WaitFor ("Blue Activate on Server", 1));
 			}
 		}
+	}
+
+	[Fact]
+	public void M4_AnAttackerTakesTheBombAndPlantsItAtTheSite_ADefenderOfItsOwnProgramDefusesIt ()
+	{
+		using (LobbyClient client = new LobbyClient ())
+		using (GameServerProcess server = new GameServerProcess (client.Server, true))
+		{
+			lock (client.Server.Sync)
+			{
+				client.Server.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
+				client.Server.State.ByLogin ("second").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
+			}
+			using (GameProcess second = new GameProcess (client.Server, "--seconds 300"))
+			{
+				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n");
+				// Search & Destroy: a test server has blue (0) defend first, so this player, red, attacks;
+				// the defender, a client program of its own, joins blue.
+				Player me = Match.Join (client, server, 1, null, ObjectivePrefabs.SearchAndDestroy);
+				second.Input ("click PLAY\nwait 3\nclick TEAM 1\n");
+				Player defender = null;
+				ObjectiveObject bomb = null, site = null;
+				Assert.True (Frames.Until (() => (bomb = Objective ("Bomb")) != null && (site = Objective ("PrimaryObjective")) != null, 10), "the bomb and the site");
+
+				// The attacker walks into the bomb and carries it, then into the site, and holds E there
+				// (the defender joins meanwhile).
+				Assert.True (Walk (bomb.transform.position, () => SearchAndDestroy_GameMode.bombCarrier == me.id, 15), "the bomb taken");
+				Assert.True (Walk (site.transform.position, () => Inside (site, me), 15), "at the site " + site.transform.position + " " + me.networkPlayerController.theCharacterTransform.position);
+				InputDriver.Load (new StringReader ("hold E 3\n"));
+				Assert.True (Frames.Until (() => site.objectiveState == ObjectiveState.Activated, 6), "planted " + site.state);
+				Assert.Equal (-1, SearchAndDestroy_GameMode.bombCarrier);
+				Assert.True (ObjectiveBased_GameMode.bombExplodingTime > Time.time);
+				Assert.True (server.WaitFor ("Search & Destroy Activate Object PrimaryObjective", 5));
+				Assert.True (Frames.Until (() => (defender = Array.Find (ClientScript.players, p => p != null && p.playerName == "Second" && p.teamID == 0 && p.networkPlayerController != null)) != null, 30), "the defender spawns");
+
+				// The defender walks ahead (-z) into the site and holds E there: the round is blue's.
+				Assert.True (Frames.Until (() =>
+				{
+					bool inside = Inside (site, defender);
+					bool far = defender.networkPlayerController.theCharacterTransform.position.z > site.transform.position.z + 6f;
+					if (Frames.Every (inside ? 4 : far ? 1 : 0.4))
+						second.Input (inside ? "hold E 3\n" : far ? "hold W 1\n" : "hold W 0.2\n");
+					return site.objectiveState == ObjectiveState.Failed;
+				}, 25), "defused " + site.state + " " + defender.networkPlayerController?.theCharacterTransform.position);
+				Assert.True (server.WaitFor ("OnObjectiveFailed", 5));
+				Assert.True (Frames.Until (() => ClientScript.teamScore [0] == 1, 5), "the round to blue");
+			}
+		}
+	}
+
+	static ObjectiveObject Objective (string tag)
+	{
+		return Array.Find (GameModeController.objectives ?? new ObjectiveObject[0], o => o && o.tagName == tag);
+	}
+
+	// A player stands well in a site (its trigger reaches 6 m to either side, 4 m ahead and behind).
+	static bool Inside (ObjectiveObject site, Player player)
+	{
+		Vector3 d = player.networkPlayerController.theCharacterTransform.position - site.transform.position;
+		return Mathf.Abs (d.x) < 5.5f && Mathf.Abs (d.z) < 3f;
+	}
+
+	// Runs toward a point until done, then stops.
+	static bool Walk (Vector3 to, Func<bool> done, double seconds)
+	{
+		bool there = Frames.Until (() =>
+		{
+			if (done ())
+				return true;
+			Explosives.Aim (new Vector3 (to.x, CameraControllerScript.theInstance.transform.position.y, to.z), "hold W 0.1\n");
+			return false;
+		}, seconds);
+		InputDriver.Load (new StringReader (""));
+		return there;
 	}
 }
