@@ -50,14 +50,8 @@ public class ExplosiveJobTests
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
 			// The enemy, a client program of its own, logs in meanwhile.
-			lock (client.Server.Sync)
+			using (GameProcess second = GameProcess.SecondPlayer (client.Server, ""))
 			{
-				client.Server.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
-				client.Server.State.ByLogin ("second").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
-			}
-			using (GameProcess second = new GameProcess (client.Server, "--seconds 300"))
-			{
-				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n");
 				// A deathmatch (mode 0): no teams, one spawn area, every other player an enemy.
 				Player me = Match.Join (client, server, -1, () => Explosives.BuyAndEquip (client, 27, 1), 0);
 				Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [27].spawnable is DeployableObject, 20), "the mine's bundle");

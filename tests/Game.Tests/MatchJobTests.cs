@@ -162,14 +162,8 @@ public class MatchJobTests
 			Match.Join (client, server, 0);
 			// A second player, a client program of its own: logs in, plays the quick match, which
 			// is the first player's session, and joins the first player's team.
-			lock (client.Server.Sync)
+			using (GameProcess second = GameProcess.SecondPlayer (client.Server, "wait 3\nclick PLAY\nwait 3\nclick TEAM 1\n"))
 			{
-				client.Server.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
-				client.Server.State.ByLogin ("second").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
-			}
-			using (GameProcess second = new GameProcess (client.Server, "--seconds 300"))
-			{
-				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\nwait 3\nclick PLAY\nwait 3\nclick TEAM 1\n");
 				Assert.True (Frames.Until (() => ClientScript.players != null && Array.Exists (ClientScript.players, p => p != null && p.playerName == "Second" && p.teamID == 0), 60),
 					"the second player joins the team");
 
@@ -515,6 +509,20 @@ class GameProcess : IDisposable
 	{
 		process.StandardInput.Write (lines);
 		process.StandardInput.Flush ();
+	}
+
+	// A second player, a client program of its own: a new account that has had its daily reward
+	// logs in, then the program follows the input given.
+	public static GameProcess SecondPlayer (Backend.Server backend, string then)
+	{
+		lock (backend.Sync)
+		{
+			backend.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
+			backend.State.ByLogin ("second").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
+		}
+		GameProcess second = new GameProcess (backend, "--seconds 300");
+		second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n" + then);
+		return second;
 	}
 
 	public void Dispose ()

@@ -50,14 +50,8 @@ public class ObjectiveJobTests
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			lock (client.Server.Sync)
+			using (GameProcess second = GameProcess.SecondPlayer (client.Server, ""))
 			{
-				client.Server.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
-				client.Server.State.ByLogin ("second").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
-			}
-			using (GameProcess second = new GameProcess (client.Server, "--seconds 300"))
-			{
-				second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n");
 				// Search & Destroy: a test server has blue (0) defend first, so this player, red, attacks;
 				// the defender, a client program of its own, joins blue.
 				Player me = Match.Join (client, server, 1, null, ObjectivePrefabs.SearchAndDestroy);

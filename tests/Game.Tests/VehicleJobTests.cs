@@ -22,13 +22,7 @@ public class VehicleJobTests
 			PlayerController controller = me.networkPlayerController.thePlayerController;
 			// A second player, a client program of its own, plays the quick match (the same session)
 			// meanwhile; the server hands it the match's vehicles.
-			lock (client.Server.Sync)
-			{
-				client.Server.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
-				client.Server.State.ByLogin ("second").LastDaily = System.DateTime.UtcNow.ToString ("yyyy-MM-dd");
-			}
-			using GameProcess second = new GameProcess (client.Server, "--seconds 300");
-			second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\nwait 3\nclick PLAY\n");
+			using GameProcess second = GameProcess.SecondPlayer (client.Server, "wait 3\nclick PLAY\n");
 
 			// The blue side's vehicle zone is to its right: walked into, the action key opens the
 			// vehicle menu, which lists the tank; its spawn button asks the server, which seats the
