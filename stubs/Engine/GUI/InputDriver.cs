@@ -339,6 +339,17 @@ namespace Headless
                 s_Events.Add(new UnityEngine.Event(down ? EventType.KeyDown : EventType.KeyUp, k, 0));
         }
 
+        // A left click at the mouse's place: the button goes down and up within the frame.
+        private static void TapMouse()
+        {
+            s_KeyDown.Add(KeyCode.Mouse0);
+            s_KeyTapped.Add(KeyCode.Mouse0);
+            s_KeyUp.Add(KeyCode.Mouse0);
+            AddKeyEvent(true, KeyCode.Mouse0);
+            AddKeyEvent(false, KeyCode.Mouse0);
+            s_ClickArmed = true;
+        }
+
         // Clicks an IMGUI control drawn last frame (the mouse goes to its centre, button 0 goes down and
         // up, and the IMGUI button answers in the MouseUp pass), else a UnityEngine.UI.Button at once.
         // True when the click is over (done or dropped), false while it waits for this or a later frame.
@@ -361,12 +372,7 @@ namespace Headless
                 GUIDriver.MouseScreen = point;
                 GUIDriver.ClickPoint = true;
                 GUIDriver.ClickDone = false;
-                s_KeyDown.Add(KeyCode.Mouse0);
-                s_KeyTapped.Add(KeyCode.Mouse0);
-                s_KeyUp.Add(KeyCode.Mouse0);
-                AddKeyEvent(true, KeyCode.Mouse0);
-                AddKeyEvent(false, KeyCode.Mouse0);
-                s_ClickArmed = true;
+                TapMouse();
                 return false;
             }
             if (GUIDriver.FindClickTarget(text, out r, out direct))
@@ -375,12 +381,7 @@ namespace Headless
                 GUIDriver.ClickText = text;
                 GUIDriver.ClickDirect = direct;
                 GUIDriver.ClickDone = false;
-                s_KeyDown.Add(KeyCode.Mouse0);
-                s_KeyTapped.Add(KeyCode.Mouse0);
-                s_KeyUp.Add(KeyCode.Mouse0);
-                AddKeyEvent(true, KeyCode.Mouse0);
-                AddKeyEvent(false, KeyCode.Mouse0);
-                s_ClickArmed = true;
+                TapMouse();
                 return false;
             }
             if (ClickUIButton(text))
