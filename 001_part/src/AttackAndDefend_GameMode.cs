@@ -70,9 +70,9 @@ public class AttackAndDefend_GameMode : ObjectiveBased_GameMode
                 }
 
             // objectivesRequired is capped at the number of objectives, so a map with fewer
-            // objectives than required can still be won. A map without objectives is decided by
-            // time and elimination below, as in search and destroy.
-            if (gameMode.teams > 0 && GameModeController.objectives.Length > 0 && GameModeController.objectivesCompleted == Mathf.Min(objectivesRequired, GameModeController.objectives.Length))
+            // objectives than required can still be won. When objectives.Length is 0 the cap is 0,
+            // so this branch is taken whenever objectivesCompleted is 0.
+            if (gameMode.teams > 0 && GameModeController.objectivesCompleted == Mathf.Min(objectivesRequired, GameModeController.objectives.Length))
             {
                 // completedTime is set 5 seconds after completion, so the attackers' win waits
                 // until the explosion has played out.
@@ -82,7 +82,7 @@ public class AttackAndDefend_GameMode : ObjectiveBased_GameMode
                     return;
                 }
             }
-            else if (gameMode.teams > 0 && GameModeController.objectives.Length > 0 && GameModeController.objectivesFailed == Mathf.Min(objectivesRequired, GameModeController.objectives.Length))
+            else if (gameMode.teams > 0 && GameModeController.objectivesFailed == Mathf.Min(objectivesRequired, GameModeController.objectives.Length))
             {
                 declareRoundWinner(getDefendingTeam());
                 return;

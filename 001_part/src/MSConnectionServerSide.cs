@@ -237,7 +237,7 @@ public class MSConnectionServerSide : MonoBehaviour
 	{
 		// Slot 25 of the first stats block feeds a bonus. Example: 2000 gives 2000 / 1000 * 6 = 12
 		// added to both XP and honors.
-		int num = p.stats != null ? ( int )p.stats[ 0 ].getStat( ( PlayerStatType )25 ) : 0;
+		int num = p.stats != null ? ( int )p.stats[ 0 ].values[ 25 ] : 0;
 		int num2 = ( int )( ( float )earnedXP + ( float )num / 1000f * 6f );
 		int num3 = ( int )( ( float )earnedHonors + ( float )num / 1000f * 6f );
 		BinaryStream binaryStream = new BinaryStream();

@@ -1,14 +1,17 @@
 using System;
 
 /// <summary>
-/// One block of a player's statistics: the class it counts for (255 for all classes) and a value
-/// for each PlayerStatType. Wire: Byte class, Byte count, count x Float; values the reader does
-/// not know are skipped, missing ones read as 0.
+/// One block of a player's statistics: the class it counts for (255 for all classes) and the values
+/// the wire carries: one for each PlayerStatType, then slot 25, which feeds the results' bonus
+/// (MSConnectionServerSide.submitProfileStats). Wire: Byte class, Byte count, count x Float; missing
+/// values read as 0.
 /// </summary>
 [Serializable]
 public class PlayerStats
 {
 	public const int allClasses = 255;
+
+	public const int valueCount = 26;
 
 	public int statsClass;
 
@@ -17,7 +20,7 @@ public class PlayerStats
 	public PlayerStats()
 	{
 		statsClass = allClasses;
-		values = new float[Enum.GetValues(typeof(PlayerStatType)).Length];
+		values = new float[valueCount];
 	}
 
 	public PlayerStats(int statsClass) : this()
@@ -29,13 +32,13 @@ public class PlayerStats
 	{
 		statsClass = b.ReadByte();
 		int count = b.ReadByte();
+		if (count > values.Length)
+		{
+			values = new float[count];
+		}
 		for (int i = 0; i < count; i++)
 		{
-			float value = b.ReadFloat();
-			if (i < values.Length)
-			{
-				values[i] = value;
-			}
+			values[i] = b.ReadFloat();
 		}
 	}
 

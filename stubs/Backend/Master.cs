@@ -19,7 +19,8 @@ namespace Backend
 	//   stats block:      Byte class (255 = all classes), Byte m, m x Float (PlayerStatType order: BattleTime,
 	//                     Matches, Wins, TeamWins, Losses, TeamLosses, Kills, Deaths, BulletsFired, BulletsHit,
 	//                     DamageDone, XP, Honors, Captures, VehiclePointsEarned, HeadKills, KnifeKills, VehicleKills,
-	//                     AircraftKills, PassengerKills, Assists, Suicides, KillStreak, HeadStreak, KnifeStreak)
+	//                     AircraftKills, PassengerKills, Assists, Suicides, KillStreak, HeadStreak, KnifeStreak, then
+	//                     slot 25, the results' bonus)
 	//   stats group:      Byte n, n x stats block
 	//   player achievement (the game's PlayerAchievement reader): Int16 id, Byte rank, Bool completed, Bool failed,
 	//                     Int32 date achieved (Unix s, 0 none), Int32 mission seconds left (-1 no timer), Byte n,
@@ -557,7 +558,7 @@ namespace Backend
 
 		float[] Stats(Account a, int cls)
 		{
-			if (!a.Stats.TryGetValue(cls, out var v)) a.Stats[cls] = v = new float[25];
+			if (!a.Stats.TryGetValue(cls, out var v)) a.Stats[cls] = v = new float[26];
 			return v;
 		}
 
@@ -1178,7 +1179,7 @@ namespace Backend
 						{
 							float f = r.F32();
 							if (j >= v.Length) continue;
-							if (j >= 22) { v[j] = Math.Max(v[j], f); if (all != null) all[j] = Math.Max(all[j], f); }
+							if (j >= 22 && j < 25) { v[j] = Math.Max(v[j], f); if (all != null) all[j] = Math.Max(all[j], f); }
 							else { v[j] += f; if (all != null) all[j] += f; }
 						}
 					}

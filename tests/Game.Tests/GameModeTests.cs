@@ -59,6 +59,42 @@ public class GameModeTests
 		}
 	}
 
+	// A ranked match's results as the master credits them: slot 25 of a player's first stats block
+	// adds its thousands times 6 to the xp and honors reported.
+	[Fact]
+	public void Results_SlotTwentyFiveOfTheStatsAddsABonusToTheReportedXpAndHonors ()
+	{
+		int[] xp = new int[2], honors = new int[2];
+		for (int run = 0; run < 2; run++)
+		{
+			using (ModeServer server = new ModeServer ())
+			{
+				GameSession s = server.Open (0, 0, -1, 10, 2, "");
+				Player a = server.Join ("Alpha", -1), b = server.Join ("Bravo", -1);
+				server.Begin ();
+				server.Kill (b, a);
+				server.Respawn (b);
+				b.stats [0].values [25] = run * 2000f;
+				server.Kill (b, a);
+				server.Run (1f);
+				Assert.False (s.gameStarted);
+				Stopwatch waited = Stopwatch.StartNew ();
+				while (xp [run] == 0 && waited.Elapsed.TotalSeconds < 10)
+				{
+					Thread.Sleep (20);
+					lock (server.backend.Sync)
+					{
+						xp [run] = server.backend.State.ById (b.userID).Xp;
+						honors [run] = server.backend.State.ById (b.userID).Honors;
+					}
+				}
+			}
+		}
+		Assert.True (xp [0] > 0, "the results reached the master");
+		Assert.Equal (xp [0] + 12, xp [1]);
+		Assert.Equal (honors [0] + 12, honors [1]);
+	}
+
 	[Fact]
 	public void Elimination_TheLastPlayerOrTeamStandingWins_AndSurvivorEndsByElimination ()
 	{
@@ -116,17 +152,18 @@ public class GameModeTests
 	}
 
 	[Fact]
-	public void AttackAndDefend_AMapWithoutObjectivesIsPlayedOut_AndTheDefendersWinByElimination ()
+	public void AttackAndDefend_TheRoundGoesOnWhileTheSiteStands_AndTheDefendersWinByElimination ()
 	{
 		using (ModeServer server = new ModeServer ())
 		{
 			GameSession s = server.Open (ModeServer.AttackAndDefend, 2, 0, 10, 5);
+			server.ArenaObject ("SiteA", "PrimaryObjective", new Vector3 (0f, 0f, 40f), true, "DetonationSiteScript");
 			Player blue = server.Join ("Blue", 0), red = server.Join ("Red", 1);
 			server.Begin ();
 			int attackers = s.getAttackingTeam (), defenders = s.getDefendingTeam ();
 			Player attacker = blue.teamID == attackers ? blue : red, defender = attacker == blue ? red : blue;
 
-			// No objectives: the round goes on; nobody has won it.
+			// The site is neither destroyed nor defended yet: the round goes on; nobody has won it.
 			server.Run (5f);
 			Assert.True (s.gameStarted);
 			Assert.Equal (0, s.roundsPlayed);
@@ -331,8 +368,8 @@ sealed class ModeServer : IDisposable
 	}
 
 	// The session the master opens on this server (master command 0: ServerScript.addGameSession),
-	// on arena 1, between players (not clans).
-	public GameSession Open (int gameType, int teams, int respawnLimit, int minutes, int scoreLimit)
+	// on arena 1, between players (not clans): private ("_P", unranked) unless the opponents are "".
+	public GameSession Open (int gameType, int teams, int respawnLimit, int minutes, int scoreLimit, string opponents = "_P")
 	{
 		BinaryStream b = new BinaryStream ();
 		b.WriteInt16 (0);
@@ -347,8 +384,8 @@ sealed class ModeServer : IDisposable
 		b.WriteBoolean (true);
 		b.WriteBoolean (false);
 		b.WriteByte (0);
-		b.WriteString ("_P");
-		b.WriteString ("_P");
+		b.WriteString (opponents);
+		b.WriteString (opponents);
 		ServerScript.addGameSession (new BinaryStream (b.GetBytes ()));
 		Session = ServerScript.gameSessions [0];
 		Assert.NotNull (Session);

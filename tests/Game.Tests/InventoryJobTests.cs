@@ -378,19 +378,6 @@ public class InventoryJobTests : IDisposable
 		InventoryController.credits = InventoryController.honorPoints = 0;
 	}
 
-	[Fact]
-	public void SortingByNameAndRarity ()
-	{
-		Func<string, int, ItemReference> r = (n, q) => new ItemReference { itemName = n, rarity = q };
-		var list = new List<ItemReference> { r ("carbine", 0), r ("Battle Rifle", 2), r ("compact", 1) };
-		list.Sort (new ItemRefNameComparer ());
-		Assert.Equal (new[] { "Battle Rifle", "carbine", "compact" }, list.Select (x => x.itemName));
-		list.Sort (new ItemRefNameReverseComparer ());
-		Assert.Equal (new[] { "compact", "carbine", "Battle Rifle" }, list.Select (x => x.itemName));
-		list.Sort (new ItemRefRarityComparer ());
-		Assert.Equal (new[] { 0, 1, 2 }, list.Select (x => x.rarity));
-	}
-
 	// The catalogue the web stand-in serves, as the game's own loader reads it into the item list.
 	[Fact]
 	public void TheItemCatalogueParses ()

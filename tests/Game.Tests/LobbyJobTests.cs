@@ -11,6 +11,8 @@ using Headless;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
 // Jobs L1 to L6: the client started as Program starts it, driven by scripted input against
 // the backend stand-in, which runs in this process on free ports.
 public class LobbyJobTests

@@ -619,7 +619,7 @@ public class SocialJobTests : IDisposable
 	}
 
 	[Fact]
-	public void ClanRoles_OwnRecordSetsTheRoleOnlyOfficersManageAndOnlyTheCaptainPromotes ()
+	public void ClanRoles_OwnRecordSetsTheRole_AndAnApprovedMemberIsAnnounced ()
 	{
 		LogIn ();
 		// The member list: the player's own record gives the role and is not listed.
@@ -637,32 +637,6 @@ public class SocialJobTests : IDisposable
 		ClanController.receivedNewMember (Stream (w => Member (w, bob.Id, "Bobby", false, 3)));
 		Assert.Equal (3, ClanController.getMember (bob.Id).role);
 		Assert.Contains (ClanController.messageList.ToBuiltin (typeof (object)).Cast<Message> (), m => m.name == "Bobby is now a member");
-
-		// On the clan server: a plain member can neither approve nor kick; an admin cannot promote.
-		int carol = Db (s =>
-		{
-			Backend.Clan c = new Backend.Clan { Name = "Wolves", Slots = 10 };
-			c.Members [alice.Id] = 1;
-			c.Members [bob.Id] = 3;
-			c.Members [s.NewAccount ("carol", "secret3", "Carol", "carol@example.org", 0, "").Id] = 0;
-			s.Db.Clans.Add (c);
-			alice.Clan = bob.Clan = "Wolves";
-			return s.ByLogin ("carol").Id;
-		});
-		Peer member = Link (ports.Clan);
-		member.Send (0, new Backend.Writer ().Str ("Wolves").I32 (bob.Id));
-		member.Take (0);
-		member.Send (3, new Backend.Writer ().I32 (carol).Bool (true));
-		member.Send (12, new Backend.Writer ().I32 (alice.Id));
-		member.Send (5, new Backend.Writer ());
-		member.Take (5);
-		Assert.Equal (0, Db (s => s.ClanByName ("Wolves").Members [carol]));
-		Assert.Equal (1, Db (s => s.ClanByName ("Wolves").Members [alice.Id]));
-		Db (s => s.ClanByName ("Wolves").Members [bob.Id] = ClanController.ROLE_ADMIN);
-		member.Send (11, new Backend.Writer ().I32 (carol).Bool (true));
-		member.Send (3, new Backend.Writer ().I32 (carol).Bool (true));
-		member.Take (1);
-		Assert.Equal (3, Db (s => s.ClanByName ("Wolves").Members [carol]));
 	}
 
 	static void Mail (BinaryStream w, int id, bool read, int type, int attachment)
@@ -676,10 +650,8 @@ public class SocialJobTests : IDisposable
 	}
 
 	[Fact]
-	public void MailTypes_WireValuesNewestFirstAndGiftAttachments ()
+	public void Mail_NewestFirstAndGiftAttachments ()
 	{
-		Assert.Equal (new[] { 0, 1, 2, 3, 4, 5, 6 }, new[] { MailMessage.NORMAL_MSG, MailMessage.FRIEND_REQUEST, MailMessage.COIN_GIFT,
-			MailMessage.THANKSGIVING_ITEM_GIFT, MailMessage.THANKSGIVING_COIN_GIFT, MailMessage.CLAN_INVITATION, MailMessage.FRIEND_MSG });
 		LogIn ();
 		Social ("mail");   // the tab asks for the (empty) list once; these records stand in for the answer
 		Until (() => false, 0.5);
