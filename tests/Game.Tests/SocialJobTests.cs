@@ -493,15 +493,23 @@ public class SocialJobTests : IDisposable
 		Assert.False (marksman.IsCompleted);
 		Assert.Equal (10, marksman.GetTotalPointsAchieved ());
 
-		// The profile's achievements page, its missions view: start and stop "Victor".
+		// The profile's achievements page lists them under their category (MISC), with the progress.
 		Social ("profile");
-		Input ("click Achievements; wait 0.5; click MISSIONS; wait 0.5; click Victor; wait 0.3; click START MISSION; wait 1");
+		Input ("click Achievements; wait 0.5; click MISC; wait 0.5");
+		Assert.True (OnScreen ("First Blood") && OnScreen ("Part 2/2"), "listed under MISC");
+		Input ("click Marksman; wait 0.3");
+		Assert.True (OnScreen ("Kills (12/50)"), "progress of the selected one");
+
+		// Its missions view: start "Victor" and "Survivor", then stop Victor from its active slot.
+		Input ("click MISSIONS; wait 0.5; click Victor; wait 0.3; click START MISSION; wait 1");
 		Assert.Equal (3, AchievementViewController.instance.selectedMissionID);
 		Assert.True (Until (() => AchievementController.activeMissions.Count == 1 && AchievementController.activeMissions [0].achievement.id == 3), "mission active");
 		Assert.True (Db (s => s.ById (alice.Id).Achievements.Single (a => a.Id == 3).Active));
-		Input ("click STOP MISSION; wait 1");
+		Input ("click Survivor; wait 0.3; click START MISSION; wait 1");
+		Assert.True (Until (() => AchievementController.activeMissions.Count == 2), "two missions active");
+		Input ("click Victor; wait 0.3; click STOP MISSION; wait 1");
 		Assert.True (Until (() => Db (s => !s.ById (alice.Id).Achievements.Single (a => a.Id == 3).Active)), "mission stopped");
-		Assert.Empty (AchievementController.activeMissions);
+		Assert.Equal (4, AchievementController.activeMissions.Single ().achievement.id);
 	}
 
 	// ---------------------------------------------------------------- L17 helpdesk
