@@ -17,8 +17,9 @@ public class ClanController : UnityEngine.MonoBehaviour
 	[System.NonSerialized]
 	public static System.Int32 role;
 	
-	// Values of role: 0 waits for approval, 1 captain, 2 admin, 3 member.
-	public const System.Int32 ROLE_UNAPPROVED = 0;
+	// Values of role: 1 captain, 2 admin, 3 member, 4 waits for approval; 0 is a record with no role
+	// yet (raised to 3 when the member comes online).
+	public const System.Int32 ROLE_UNAPPROVED = 4;
 	public const System.Int32 ROLE_CAPTAIN = 1;
 	public const System.Int32 ROLE_ADMIN = 2;
 	

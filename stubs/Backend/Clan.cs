@@ -45,7 +45,7 @@ namespace Backend
 			string name = r.Str(); int userID = r.I32();
 			var a = st.ById(userID);
 			var clan = st.ClanByName(name);
-			if (a == null || clan == null || !clan.Members.TryGetValue(userID, out int role) || role == 0) { p.Send(254, new Writer()); p.Close(); return; }
+			if (a == null || clan == null || !clan.Members.TryGetValue(userID, out int role) || role == Clan.Pending) { p.Send(254, new Writer()); p.Close(); return; }
 			if (srv.ClanLinks.TryGetValue(userID, out var old)) { old.Tag = null; old.Close(); }
 			p.Tag = new Link { Acc = a, Clan = clan };
 			srv.ClanLinks[userID] = p;
@@ -98,7 +98,7 @@ namespace Backend
 
 		static bool Officer(Clan c, int id) { return c.Members.TryGetValue(id, out int r) && (r == 1 || r == 2); }
 
-		int Active(Clan c) { return c.Members.Count(m => m.Value != 0); }
+		int Active(Clan c) { return c.Members.Count(m => m.Value != Clan.Pending); }
 
 		void Say(Peer p, string text) { p.Send(6, new Writer().Byte(0).Str(text)); }
 
@@ -125,7 +125,7 @@ namespace Backend
 				case 3:
 				{
 					int id = r.I32(); bool ok = r.Bool();
-					if (!Officer(clan, a.Id) || !clan.Members.TryGetValue(id, out int role) || role != 0) break;
+					if (!Officer(clan, a.Id) || !clan.Members.TryGetValue(id, out int role) || role != Clan.Pending) break;
 					var t = st.ById(id);
 					if (ok && Active(clan) >= clan.Slots) { p.Send(7, new Writer().I32(clan.Slots)); break; }
 					if (ok && t != null && st.ClanByName(t.Clan) == null)
@@ -194,7 +194,7 @@ namespace Backend
 				case 11:
 				{
 					int id = r.I32(); bool admin = r.Bool();
-					if (clan.Members.GetValueOrDefault(a.Id) != 1 || !clan.Members.TryGetValue(id, out int role) || role == 0 || role == 1) break;
+					if (clan.Members.GetValueOrDefault(a.Id) != 1 || !clan.Members.TryGetValue(id, out int role) || role == Clan.Pending || role == 1) break;
 					clan.Members[id] = admin ? 2 : 3; st.Dirty = true;
 					Broadcast(clan, 1, Member(new Writer(), id, clan.Members[id]));
 					break;
@@ -227,7 +227,7 @@ namespace Backend
 			Broadcast(clan, 3, new Writer().I32(id));
 			if (!clan.Members.ContainsValue(1))
 			{
-				var next = clan.Members.Where(m => m.Value != 0).OrderBy(m => m.Value).Select(m => m.Key).FirstOrDefault(-1);
+				var next = clan.Members.Where(m => m.Value != Clan.Pending).OrderBy(m => m.Value).Select(m => m.Key).FirstOrDefault(-1);
 				if (next < 0) st.Db.Clans.Remove(clan);
 				else { clan.Members[next] = 1; Broadcast(clan, 1, Member(new Writer(), next, 1)); }
 			}
@@ -241,8 +241,8 @@ namespace Backend
 			var clan = st.ClanByName(name);
 			var a = c.Acc;
 			if (clan == null || a.Guest || st.ClanByName(a.Clan) != null || clan.Members.ContainsKey(a.Id)) { c.Peer.Send(7, new Writer().Byte(0).Str("You cannot join this clan.")); return; }
-			clan.Members[a.Id] = 0; st.Dirty = true;
-			Broadcast(clan, 1, Member(new Writer(), a.Id, 0));
+			clan.Members[a.Id] = Clan.Pending; st.Dirty = true;
+			Broadcast(clan, 1, Member(new Writer(), a.Id, Clan.Pending));
 			c.Peer.Send(7, new Writer().Byte(0).Str("Your request to join " + clan.Name + " was sent."));
 		}
 

@@ -211,7 +211,7 @@ namespace Backend
 			p.Send(67, AchievementList(a));
 			p.Send(65, Signed(a));
 			var clan = st.ClanByName(a.Clan);
-			if (clan != null && clan.Members.TryGetValue(a.Id, out int role) && role != 0) SendClanAssignment(c, clan);
+			if (clan != null && clan.Members.TryGetValue(a.Id, out int role) && role != Clan.Pending) SendClanAssignment(c, clan);
 			string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
 			if (a.LastDaily != today && data.Boxes.ContainsKey(data.Int("dailyBox")))
 			{
@@ -647,7 +647,7 @@ namespace Backend
 					}
 					break;
 				}
-				case 16: { int f = r.I32(); if (!a.Muted.Contains(f)) a.Muted.Add(f); st.Dirty = true; c.Peer.Send(16, new Writer().I32(f)); break; }
+				case 16: { int f = r.I32(); if (!a.Muted.Contains(f)) a.Muted.Add(f); st.Dirty = true; Push(f, 16, new Writer().I32(a.Id)); break; }
 				case 17:
 				{
 					string q = r.Str().Trim();

@@ -65,7 +65,8 @@ namespace Backend
 	{
 		public string Name = "";
 		public int Faction, Coins, Slots;
-		public Dictionary<int, int> Members = new Dictionary<int, int>();   // userID -> role: 0 pending, 1 captain, 2 admin, 3 member
+		public const int Pending = 4;
+		public Dictionary<int, int> Members = new Dictionary<int, int>();   // userID -> role: 1 captain, 2 admin, 3 member, Pending
 		public List<ClanPost> Posts = new List<ClanPost>();
 		public List<ClanNotice> Notices = new List<ClanNotice>();
 	}
