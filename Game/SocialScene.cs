@@ -18,14 +18,15 @@ public static class SocialScene
 		page.AddComponent<MySpaceController> ();
 		page.AddComponent<BigpointController> ();
 		page.AddComponent<ChinaController> ();
-		// The EVA portals (GAME_PLATFORM=EVA): the page's proxy to the social network, then the
-		// integration that logs in with its profile once the page has passed the network's vars.
+		// The EVA portals (GAME_PLATFORM=EVA): the integration that logs in with the network's profile,
+		// then the page's proxy to the social network, whose Start reports it ready (with the page's
+		// vars, or its own outside a web page) once the integration has subscribed in its Start.
 		if (BuildTargetController.theInstance.platform == LoginMode.EVA)
 		{
 			LobbyController lobbyController = (LobbyController)root.GetComponentInChildren (typeof (LobbyController), true);
 			lobbyController.defaultLoginMode = LoginMode.EVA;
-			IntegationProxy proxy = page.AddComponent<IntegationProxy> ();
 			EvaIntegration eva = page.AddComponent<EvaIntegration> ();
+			IntegationProxy proxy = page.AddComponent<IntegationProxy> ();
 			eva.proxy = proxy;
 			eva.lobby = lobbyController;
 		}
@@ -58,9 +59,6 @@ public static class SocialScene
 		subfilterRow.AddComponent<RectTransform> ();
 		subfilterRow.transform.SetParent (achievements.transform);
 		achievements.missionFilter2.transform.SetParent (subfilterRow.transform);
-		// A row of the lists is clicked like a button (its UIAchievement takes the click).
-		achievements.UIAchievementPrefab.AddComponent<UnityEngine.UI.Button> ();
-		achievements.UIMissionPrefab.AddComponent<UnityEngine.UI.Button> ();
 		string[] categories = { "SUMMARY", "ARENAS", "GAME MODES", "CLASSES", "VEHICLES", "MISC" };
 		for (int i = 0; i < achievements.categoryButtons.Length; i++)
 			Button (achievements.categoryButtons [i], categories [Mathf.Min (i, categories.Length - 1)], achievements.OnCategoryButton);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -110,6 +111,31 @@ public class SocialJobTests : IDisposable
 		return GUIDriver.LastFrameTexts.Any (t => t.Contains (text));
 	}
 
+	// The last control drawn with exactly this text (its line of the screen dump).
+	static string Control (string text)
+	{
+		return GUIDriver.DumpScreen ().Split ('\n').LastOrDefault (l => l.EndsWith ("] \"" + text + "\""));
+	}
+
+	// The centre of that control, as "X,Y".
+	static string At (string text)
+	{
+		string line = Control (text);
+		Assert.True (line != null, "no " + text + "\n" + GUIDriver.DumpScreen ());
+		float[] r = line.Substring (line.IndexOf ('[') + 1, line.IndexOf (']') - line.IndexOf ('[') - 1).Split (',').Select (v => float.Parse (v, CultureInfo.InvariantCulture)).ToArray ();
+		return (r [0] + r [2] / 2).ToString (CultureInfo.InvariantCulture) + "," + (r [1] + r [3] / 2).ToString (CultureInfo.InvariantCulture);
+	}
+
+	// A friend's or member's pop-up menu as a player opens it: a click on the row, the right button
+	// where that opens none, then a click on the entry.
+	static void Menu (string row, string entry)
+	{
+		Input ("click @" + At (row) + "; wait 0.3");
+		if (!OnScreen (entry))
+			Input ("key Mouse1; wait 0.3");
+		Input ("click @" + At (entry) + "; wait 0.5");
+	}
+
 	// A message of the game's alert window.
 	static bool Alert (string text)
 	{
@@ -206,7 +232,7 @@ public class SocialJobTests : IDisposable
 		Social ("friends");
 		Input ("click +Add; wait 0.3; type 100-0002; click Find; wait 1");
 		Assert.True (OnScreen ("Bobby") && OnScreen ("100-0002"), "Bob's profile from the search");
-		Input ("click Add as Friend; wait 0.5");
+		Input ("click Add as Friend; wait 0.5; click OK; wait 0.3");
 		Backend.Mail request = Db (s => s.Db.Mail.Single (m => m.Type == 1));
 		Assert.Equal (alice.Id, request.From);
 		b.Send (13, new Backend.Writer ().I32 (request.Id).I32 (alice.Id));
@@ -215,8 +241,10 @@ public class SocialJobTests : IDisposable
 		Assert.True (friend.isOnline);
 		Assert.Contains (bob.Id, Db (s => s.ById (alice.Id).Friends));
 
+		Social ("friends");
 		b.Dispose ();
 		Assert.True (Until (() => !friend.isOnline), "Bob went offline");
+		Assert.True (Until (() => Control ("Bobby") != null), "listed offline");
 		b = Bob ();
 		Assert.True (Until (() => friend.isOnline), "Bob came online");
 		// The game Bob plays in shows on his row (what "Join Game" joins).
@@ -225,11 +253,14 @@ public class SocialJobTests : IDisposable
 		Assert.Equal (25000, friend.activeGame.port);
 		Assert.Equal (1, friend.activeGame.map);
 
-		SocialController.theInstance.friendMenuCallBack (friend, "Mute");
+		// The row's pop-up menu: mute (Bob stays listed, online; his client hears it), then remove.
+		Menu ("Bobby", "Mute");
 		Assert.False (friend.enabled);
 		Assert.True (Until (() => Db (s => s.ById (alice.Id).Muted.Contains (bob.Id))), "mute reached the server");
+		Assert.Equal (alice.Id, b.Take (16).I32 ());
+		Assert.True (friend.isOnline && Control ("Bobby") != null, "a muted friend stays listed");
 
-		SocialController.theInstance.friendMenuCallBack (friend, "Remove Friend");
+		Menu ("Bobby", "Remove Friend");
 		Assert.True (Until (() => Db (s => !s.ById (bob.Id).Friends.Contains (alice.Id))), "friendship removed");
 		Assert.Null (SocialController.getFriend (bob.Id));
 	}
@@ -394,14 +425,25 @@ public class SocialJobTests : IDisposable
 	[Fact]
 	public void L14_CreateApprovePromotePostCommentDonateBuySlotsKickInviteLeave ()
 	{
-		LogIn (s => alice.Honors = 5000);
+		LogIn (s =>
+		{
+			alice.Honors = 5000;
+			alice.Friends.Add (bob.Id);
+			bob.Friends.Add (alice.Id);
+		});
 		Social ("clan");
 		Input ("click Create Clan; wait 0.3; type Wolves; click Create; wait 0.5; click Honor Points; click Buy; wait 1; click OK; wait 0.3");
 		Assert.True (Until (() => ClanController.isConnected () && ClanController.role == ClanController.ROLE_CAPTAIN), "clan created and joined");
 		Assert.Equal ("Wolves", ClientScript.clanName);
 		Assert.Equal (3000, Db (s => s.ById (alice.Id).Honors));
 
+		// A captain sees a friend (online) once, not again as an applicant.
 		Peer b = Bob ();
+		Social ("friends");
+		Assert.True (Until (() => SocialController.getFriend (bob.Id).isOnline), "Bob online");
+		Assert.Single (GUIDriver.DumpScreen ().Split ('\n'), l => l.EndsWith ("] \"Bobby\""));
+
+		Social ("clan");
 		b.Send (43, new Backend.Writer ().Str ("wol"));
 		Backend.Reader found = b.Take (40);
 		Assert.Equal (1, found.Byte ());
@@ -410,9 +452,10 @@ public class SocialJobTests : IDisposable
 		Assert.True (Until (() => ClanController.getMember (bob.Id) != null), "join request");
 		Assert.Equal (ClanController.ROLE_UNAPPROVED, ClanController.getMember (bob.Id).role);
 
-		SocialController.theInstance.friendMenuCallBack (ClanController.getMember (bob.Id), "Approve");
+		// The members' pop-up menus: the applicant's Approve, then Promote to Admin.
+		Menu ("Bobby", "Approve");
 		Assert.True (Until (() => ClanController.getMember (bob.Id).role == 3), "approved");
-		SocialController.theInstance.friendMenuCallBack (ClanController.getMember (bob.Id), "Promote to Admin");
+		Menu ("Bobby", "Promote to Admin");
 		Assert.True (Until (() => ClanController.getMember (bob.Id).role == ClanController.ROLE_ADMIN), "promoted");
 		Assert.Equal (ClanController.ROLE_ADMIN, Db (s => s.ClanByName ("Wolves").Members [bob.Id]));
 
@@ -432,7 +475,8 @@ public class SocialJobTests : IDisposable
 		Assert.True (Until (() => ClanController.coins == 150), "slots bought");
 		Assert.Equal (slots + 4, Db (s => s.ClanByName ("Wolves").Slots));
 
-		SocialController.theInstance.friendMenuCallBack (ClanController.getMember (bob.Id), "Kick from Clan");
+		Input ("click Members; wait 0.3");
+		Menu ("Bobby", "Kick from Clan");
 		Assert.True (Until (() => ClanController.getMember (bob.Id) == null), "kicked");
 		LobbyController.showProfile (bob.Id);
 		Input ("wait 1; click Invite to Clan; wait 1; click OK; wait 0.3");
@@ -532,10 +576,11 @@ public class SocialJobTests : IDisposable
 
 	// ---------------------------------------------------------------- L18 platform log-ins
 
-	// The hosting page's part: what its script does with GetUnity().SendMessage('NetworkController', ...).
+	// The hosting page's part: what its script does with GetUnity().SendMessage('NetworkController', ...),
+	// by the scripted input's command for it.
 	static void Page (string method, string value)
 	{
-		GameObject.Find ("NetworkController").SendMessage (method, value);
+		Input ("sendmessage NetworkController " + method + " " + value);
 	}
 
 	[Theory]
@@ -572,11 +617,12 @@ public class SocialJobTests : IDisposable
 		Assert.Equal (ClientScript.playerName, Db (s => s.ByPortal (account).Name));
 	}
 
-	// The EVA portals: the page passes the network's vars to the proxy; the profile comes from that
-	// network's API and the log-in reaches the master with EVA's code and the network's portal.
+	// The EVA portals: the proxy has the network's vars (outside a web page its own, the OK network's,
+	// at the start; then the page's); the profile comes from that network's API and the log-in reaches
+	// the master with EVA's code and the network's portal.
 	[Theory]
+	[InlineData ("", "portal10-1:1234567890")]
 	[InlineData ("api_url=http%3A%2F%2Fapi.vk.com%2Fapi.php&api_id=7&viewer_id=4242&auth_key=A&sid=S&secret=SS", "portal10-0:4242")]
-	[InlineData ("api_server=http%3A%2F%2Fapi.odnoklassniki.ru%2F&application_key=KEY&session_key=S&session_secret_key=SS&auth_sig=A&logged_user_id=4242", "portal10-1:4242")]
 	[InlineData ("app_id=7&vid=4242&session_key=S&authentication_key=A", "portal10-2:4242")]
 	public void L18_EVALogInThroughTheProxyReachesTheMaster (string vars, string account)
 	{
@@ -584,8 +630,10 @@ public class SocialJobTests : IDisposable
 		try
 		{
 			Start ();
-			Page ("LoadUrlVars", vars);
-			Assert.True (Until (() => LobbyController.isLoggedIn, 20), "EVA log-in");
+			Assert.True (Until (() => LobbyController.isLoggedIn, 20), "EVA log-in at the start");
+			if (vars != "")
+				Page ("LoadUrlVars", vars);
+			Assert.True (Until (() => ClientScript.playerName == Db (s => s.ByPortal (account)?.Name), 20), "EVA log-in");
 		}
 		finally { Environment.SetEnvironmentVariable ("GAME_PLATFORM", null); }
 		Assert.Equal (LoginMode.EVA, LobbyController.loginMode);

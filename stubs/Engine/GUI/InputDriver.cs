@@ -19,6 +19,9 @@ namespace Headless
     //   axis NAME VALUE     Input.GetAxis/GetAxisRaw(NAME) answer VALUE until changed
     //   wait SECS           run SECS of game time before the next command
     //   screen              print GUIDriver.DumpScreen() to standard output
+    //   sendmessage OBJECT METHOD ARG
+    //                       what a hosting web page does: SendMessage(METHOD, ARG) on the GameObject named
+    //                       OBJECT (ARG: the rest of the line, one string)
     //   quit                Application.Quit()
     // Empty lines and lines starting with '#' are skipped.
     public static class InputDriver
@@ -37,6 +40,7 @@ namespace Headless
         {
             public string Text;
             public float Deadline;
+            public bool Moved;
         }
 
         static Source s_Source;
@@ -276,6 +280,13 @@ namespace Headless
                 case "quit":
                     Application.Quit();
                     return false;
+                case "sendmessage":
+                    string[] part = rest.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                    GameObject target = part.Length == 3 ? GameObject.Find(part[0]) : null;
+                    if (target == null)
+                        break;
+                    target.SendMessage(part[1], part[2]);
+                    return true;
             }
             Console.Error.WriteLine("input: cannot run \"" + text + "\"");
             return true;
@@ -351,7 +362,8 @@ namespace Headless
         }
 
         // Clicks an IMGUI control drawn last frame (the mouse goes to its centre, button 0 goes down and
-        // up, and the IMGUI button answers in the MouseUp pass), else a UnityEngine.UI.Button at once.
+        // up, and the IMGUI button answers in the MouseUp pass), else an engine UI object that takes
+        // pointer clicks (a UnityEngine.UI.Button or any IPointerClickHandler) at once.
         // True when the click is over (done or dropped), false while it waits for this or a later frame.
         static bool ArmClick(float now)
         {
@@ -369,7 +381,8 @@ namespace Headless
             Vector2 point;
             if (TryParsePoint(text, out point))
             {
-                GUIDriver.MouseScreen = point;
+                if (MoveMouse(point))
+                    return false;
                 GUIDriver.ClickPoint = true;
                 GUIDriver.ClickDone = false;
                 TapMouse();
@@ -377,7 +390,8 @@ namespace Headless
             }
             if (GUIDriver.FindClickTarget(text, out r, out direct))
             {
-                GUIDriver.MouseScreen = new Vector2(r.x + r.width / 2f, r.y + r.height / 2f);
+                if (MoveMouse(new Vector2(r.x + r.width / 2f, r.y + r.height / 2f)))
+                    return false;
                 GUIDriver.ClickText = text;
                 GUIDriver.ClickDirect = direct;
                 GUIDriver.ClickDone = false;
@@ -390,6 +404,16 @@ namespace Headless
                 return true;
             }
             return false;
+        }
+
+        // As the engine's mouse, the pointer first stands a frame at the click's point (hover and
+        // pop-up menus see it there), then the button goes down. True while it moves there.
+        static bool MoveMouse(Vector2 point)
+        {
+            bool move = !s_Click.Moved && (GUIDriver.MouseScreen.x != point.x || GUIDriver.MouseScreen.y != point.y);
+            s_Click.Moved = true;
+            GUIDriver.MouseScreen = point;
+            return move;
         }
 
         // "@X,Y" -> the point (X, Y)
@@ -412,7 +436,7 @@ namespace Headless
                 if (go == null || !go.activeInHierarchy)
                     continue;
                 UnityEngine.UI.Button b = go.GetComponent<UnityEngine.UI.Button>();
-                if (b == null || !b.enabled || !b.interactable)
+                if (b != null ? !b.enabled || !b.interactable : go.GetComponent<UnityEngine.EventSystems.IPointerClickHandler>() == null)
                     continue;
                 foreach (UnityEngine.UI.Text t in go.GetComponentsInChildren<UnityEngine.UI.Text>())
                 {
