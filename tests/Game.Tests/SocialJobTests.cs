@@ -291,7 +291,8 @@ public class SocialJobTests : IDisposable
 				Assert.Equal (1, friend.activeGame.map);
 
 				SpawnPoint.cleanUp ();
-				SocialController.theInstance.friendMenuCallBack (friend, "Join Game");
+				Social ("friends");
+				Menu ("Bobby", "Join Game");
 				Assert.True (Frames.Until (() => NavMenuViewController.menuState == MenuState.MatchDeploy && ClientScript.playerID != -1, 40), "Alice in Bob's match");
 				Assert.Equal (1, ClientScript.sessionID);
 				Assert.Contains ("Joining session: 1 ", bobby.Log);
@@ -390,7 +391,7 @@ public class SocialJobTests : IDisposable
 		Assert.True (Until (() => SocialController.messageList.ToBuiltin (typeof (object)).Cast<Message> ().Any (m => m.name == "Bobby" && m.text == "Hello all")), "friends chat");
 
 		Player friend = SocialController.getFriend (bob.Id);
-		SocialController.theInstance.friendMenuCallBack (friend, "Private Message");
+		Menu ("Bobby", "Private Message");
 		Input ("click friendChatEntry; type Just you; click Send; wait 0.5");
 		r = b.Take (7);
 		Assert.Equal (MSLogicProtocol.MSG_PRIVATE, r.Byte ());
@@ -406,7 +407,7 @@ public class SocialJobTests : IDisposable
 		clan.Take (0);
 		Social ("clan");
 		Input ("click Join Clan; wait 0.3; type Wol; click Find; wait 1; click Wolves; wait 0.3; click Join; wait 0.5; click OK; wait 0.3");
-		Assert.True (Until (() => Db (s => s.ClanByName ("Wolves").Members.GetValueOrDefault (alice.Id, -1) == 0)), "join request pending");
+		Assert.True (Until (() => Db (s => s.ClanByName ("Wolves").Members.GetValueOrDefault (alice.Id, -1) == ClanController.ROLE_UNAPPROVED)), "join request pending");
 		clan.Send (3, new Backend.Writer ().I32 (alice.Id).Bool (true));
 		Assert.True (Until (() => ClanController.getMember (bob.Id) != null && ClanController.getMember (bob.Id).isOnline), "clan joined");
 
