@@ -126,14 +126,13 @@ public class SocialJobTests : IDisposable
 		return (r [0] + r [2] / 2).ToString (CultureInfo.InvariantCulture) + "," + (r [1] + r [3] / 2).ToString (CultureInfo.InvariantCulture);
 	}
 
-	// A friend's or member's pop-up menu as a player opens it: a click on the row, the right button
-	// where that opens none, then a click on the entry.
+	// A friend's or member's pop-up menu as a player opens it: the mouse on the row, the right button,
+	// then the mouse on the entry and a click there.
 	static void Menu (string row, string entry)
 	{
-		Input ("click @" + At (row) + "; wait 0.3");
-		if (!OnScreen (entry))
-			Input ("key Mouse1; wait 0.3");
-		Input ("click @" + At (entry) + "; wait 0.5");
+		Input ("move @" + At (row) + "; key Mouse1; wait 0.3");
+		string at = At (entry);
+		Input ("move @" + at + "; click @" + at + "; wait 0.5");
 	}
 
 	// A message of the game's alert window.

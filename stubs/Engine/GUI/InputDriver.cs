@@ -13,6 +13,7 @@ namespace Headless
     //   click TEXT          click the first clickable control whose text contains TEXT, or the text field
     //                       named TEXT (waits for one, up to 10 s)
     //   click @X,Y          click at screen point X,Y (GUI coordinates, origin top left)
+    //   move @X,Y           the mouse goes to X,Y and stands there this frame (no button)
     //   type TEXT           set the text of the focused text field, else of the next one drawn (waits likewise)
     //   key KEYCODE         press and release a key this frame (a name that is no KeyCode is a virtual button)
     //   hold KEYCODE SECS   keep a key (or virtual button) down for SECS of game time
@@ -40,7 +41,6 @@ namespace Headless
         {
             public string Text;
             public float Deadline;
-            public bool Moved;
         }
 
         static Source s_Source;
@@ -280,6 +280,12 @@ namespace Headless
                 case "quit":
                     Application.Quit();
                     return false;
+                case "move":
+                    Vector2 to;
+                    if (!TryParsePoint(rest, out to))
+                        break;
+                    GUIDriver.MouseScreen = to;
+                    return false;
                 case "sendmessage":
                     string[] part = rest.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
                     GameObject target = part.Length == 3 ? GameObject.Find(part[0]) : null;
@@ -381,8 +387,7 @@ namespace Headless
             Vector2 point;
             if (TryParsePoint(text, out point))
             {
-                if (MoveMouse(point))
-                    return false;
+                GUIDriver.MouseScreen = point;
                 GUIDriver.ClickPoint = true;
                 GUIDriver.ClickDone = false;
                 TapMouse();
@@ -390,8 +395,7 @@ namespace Headless
             }
             if (GUIDriver.FindClickTarget(text, out r, out direct))
             {
-                if (MoveMouse(new Vector2(r.x + r.width / 2f, r.y + r.height / 2f)))
-                    return false;
+                GUIDriver.MouseScreen = new Vector2(r.x + r.width / 2f, r.y + r.height / 2f);
                 GUIDriver.ClickText = text;
                 GUIDriver.ClickDirect = direct;
                 GUIDriver.ClickDone = false;
@@ -404,16 +408,6 @@ namespace Headless
                 return true;
             }
             return false;
-        }
-
-        // As the engine's mouse, the pointer first stands a frame at the click's point (hover and
-        // pop-up menus see it there), then the button goes down. True while it moves there.
-        static bool MoveMouse(Vector2 point)
-        {
-            bool move = !s_Click.Moved && (GUIDriver.MouseScreen.x != point.x || GUIDriver.MouseScreen.y != point.y);
-            s_Click.Moved = true;
-            GUIDriver.MouseScreen = point;
-            return move;
         }
 
         // "@X,Y" -> the point (X, Y)
