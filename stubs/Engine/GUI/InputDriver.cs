@@ -13,12 +13,16 @@ namespace Headless
     //   click TEXT          click the first clickable control whose text contains TEXT, or the text field
     //                       named TEXT (waits for one, up to 10 s)
     //   click @X,Y          click at screen point X,Y (GUI coordinates, origin top left)
+    //   move @X,Y           the mouse goes to X,Y and stands there this frame (no button)
     //   type TEXT           set the text of the focused text field, else of the next one drawn (waits likewise)
     //   key KEYCODE         press and release a key this frame (a name that is no KeyCode is a virtual button)
     //   hold KEYCODE SECS   keep a key (or virtual button) down for SECS of game time
     //   axis NAME VALUE     Input.GetAxis/GetAxisRaw(NAME) answer VALUE until changed
     //   wait SECS           run SECS of game time before the next command
     //   screen              print GUIDriver.DumpScreen() to standard output
+    //   sendmessage OBJECT METHOD ARG
+    //                       what a hosting web page does: SendMessage(METHOD, ARG) on the GameObject named
+    //                       OBJECT (ARG: the rest of the line, one string)
     //   quit                Application.Quit()
     // Empty lines and lines starting with '#' are skipped.
     public static class InputDriver
@@ -276,6 +280,19 @@ namespace Headless
                 case "quit":
                     Application.Quit();
                     return false;
+                case "move":
+                    Vector2 to;
+                    if (!TryParsePoint(rest, out to))
+                        break;
+                    GUIDriver.MouseScreen = to;
+                    return false;
+                case "sendmessage":
+                    string[] part = rest.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                    GameObject target = part.Length == 3 ? GameObject.Find(part[0]) : null;
+                    if (target == null)
+                        break;
+                    target.SendMessage(part[1], part[2]);
+                    return true;
             }
             Console.Error.WriteLine("input: cannot run \"" + text + "\"");
             return true;
@@ -351,7 +368,8 @@ namespace Headless
         }
 
         // Clicks an IMGUI control drawn last frame (the mouse goes to its centre, button 0 goes down and
-        // up, and the IMGUI button answers in the MouseUp pass), else a UnityEngine.UI.Button at once.
+        // up, and the IMGUI button answers in the MouseUp pass), else an engine UI object that takes
+        // pointer clicks (a UnityEngine.UI.Button or any IPointerClickHandler) at once.
         // True when the click is over (done or dropped), false while it waits for this or a later frame.
         static bool ArmClick(float now)
         {
@@ -412,7 +430,7 @@ namespace Headless
                 if (go == null || !go.activeInHierarchy)
                     continue;
                 UnityEngine.UI.Button b = go.GetComponent<UnityEngine.UI.Button>();
-                if (b == null || !b.enabled || !b.interactable)
+                if (b != null ? !b.enabled || !b.interactable : go.GetComponent<UnityEngine.EventSystems.IPointerClickHandler>() == null)
                     continue;
                 foreach (UnityEngine.UI.Text t in go.GetComponentsInChildren<UnityEngine.UI.Text>())
                 {
