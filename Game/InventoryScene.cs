@@ -53,9 +53,6 @@ public static class InventoryScene
 		page.unlockButton.text = "UNLOCK";
 		page.resetPreviewButton.text = "RESET";
 		page.showArmorButton.text = "ARMOR";
-		// The list's sort control is drawn only when the scene places it (a position and an anchor):
-		// near the bottom of the screen, below the pages' cells.
-		page.listSortButton.screenAnchor = new Rect (0, 0.9f, 0, 0);
 		LandingPageGUI landing = Find<LandingPageGUI> (root);
 		if (landing.weaponTextures == null || landing.weaponTextures.Length == 0)
 			landing.weaponTextures = Textures (10);
@@ -95,6 +92,23 @@ public static class InventoryScene
 		home.coins = home.coins ?? new Texture2D (1, 1);
 		home.honors = home.honors ?? new Texture2D (1, 1);
 		home.xp = home.xp ?? new Texture2D (1, 1);
+	}
+
+	// The page's strips and regions, placed after the scene's cells (which end above y 252), clear of
+	// the equipped slots' column at the left (x < 80) and of the item details (x 160-620 from y 306).
+	public static void Place (InventoryGUI page)
+	{
+		// The category tabs: the code makes the strip a share of the screen's width (0.9; the store's,
+		// with five tabs, 1.2); less 366 pixels, the store's tabs fit the 1280 pixels. The type list
+		// pops out under the tab.
+		page.categories.position = new Rect (100, 252, -366, 24);
+		page.currentDropdown.position.y = 276;
+		// The unlock list's rows are a fifth of its height each.
+		page.unlockList.position = new Rect (920, 290, 300, 300);
+		// The list's sort control is drawn only when the scene places it (a position and an anchor):
+		// near the bottom of the screen; its options open under it.
+		page.listSortButton.screenAnchor = new Rect (0, 0.85f, 0, 0);
+		page.listSortButton.position = new Rect (1160, 0, 76, 16);
 	}
 
 	static Texture2D[] Textures (int count)

@@ -209,6 +209,7 @@ public static class Scenes
 		MatchPrefabs.AddToLobby (root);
 		Wire (root);
 		Layout (root);
+		InventoryScene.Place (inventory);
 		// The match list is a region of rows, not a cell: the lower part of the screen.
 		matchMaker.listArea.position = new Rect (0, 400, 1280, 300);
 		root.SetActive (true);

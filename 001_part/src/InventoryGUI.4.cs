@@ -19,7 +19,7 @@ public partial class InventoryGUI : INavigable
 		for(i = 0; i < qbCount; i++) {
 			// Empty slots show the add-item texture and a "Slot N" label, where N is one-based.
 			// For example, i = 2 gives "Slot 3".
-			if(qbItems[i] != null) {
+			if(i < qbItems.Length && qbItems[i] != null) {
 				quickbarTextures[i] = qbItems[i].thumbnail;
 				// A missing thumbnail, or the generic placeholder image, triggers a download of
 				// the real thumbnail.

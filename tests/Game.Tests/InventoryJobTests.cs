@@ -148,6 +148,16 @@ public class InventoryJobTests : IDisposable
 		Input (string.Format (CultureInfo.InvariantCulture, "click @{0},{1}", r.x + r.width / 2, r.y + r.height / 2));
 	}
 
+	// Controls drawn whole on the 1280x720 screen.
+	static void OnScreen (IEnumerable<Rect> rects)
+	{
+		foreach (Rect r in rects)
+			Assert.True (r.xMin >= 0 && r.yMin >= 0 && r.xMax <= 1280 && r.yMax <= 720 && r.width > 0 && r.height > 0, "off the screen: " + r + "\n" + GUIDriver.DumpScreen ());
+	}
+
+	// The page's category tabs as drawn.
+	static IEnumerable<Rect> Tabs { get { return Screen ().Where (c => c.Item1 == "draw" && c.Item2.y == Inventory.categories.GetAlignedPos ().y).Select (c => c.Item2); } }
+
 	static bool Shows (string text) { return Screen ().Any (c => c.Item3 == text); }
 
 	// Snapshot of what the account holds: coins, honors, xp and item counts.
@@ -160,16 +170,17 @@ public class InventoryJobTests : IDisposable
 
 	// ---------------------------------------------------------------- the jobs
 
-	// L7: browse the owned weapons by category, sort them by name, equip one, unassign a consumable
-	// from the quickbar, and switch to another loadout.
+	// L7: browse the owned weapons by category, sort them by name, equip one, list the owned tank,
+	// unassign a consumable from the quickbar, and switch to another loadout.
 	[Fact]
 	public void L7_InventoryBrowseSortEquipUnequipAndLoadout ()
 	{
-		LogIn (a => { a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 32 }); });
+		LogIn (a => { a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 32 }); a.Items.Add (new Backend.Owned { Id = 25 }); });
 		Tap ("CHARACTER");
 		Tap ("INVENTORY");
 		Expect (() => Listed.Length == 3, string.Join (",", Listed));
 
+		OnScreen (Tabs.Append (Inventory.listSortButton.GetAlignedPos ()));
 		Tap ("WEAPONS");
 		Tap ("SECONDARY");
 		Expect (() => Listed.SequenceEqual (new[] { "SERVICE PISTOL" }), string.Join (",", Listed));
@@ -186,6 +197,9 @@ public class InventoryJobTests : IDisposable
 		Tap ("EQUIP");
 		Expect (() => InventoryController.equipedItems [0]?.id == 2, "equipped on the client");
 		Assert.Equal (2, Backend (a => a.Loadouts [0][0]));
+
+		Tap ("VEHICLES");
+		Expect (() => Listed.SequenceEqual (new[] { "BATTLE TANK" }), string.Join (",", Listed));
 
 		Tap ("ITEMS");
 		Tap ("MED KIT");
@@ -208,6 +222,8 @@ public class InventoryJobTests : IDisposable
 		LogIn ();
 		Tap ("CHARACTER");
 		Tap ("STORE");
+		Assert.Equal (5, Tabs.Count ());
+		OnScreen (Tabs);
 		Tap ("WEAPONS", true);
 		Tap ("BATTLE RIFLE");
 		Tap ("BUY");
@@ -242,17 +258,36 @@ public class InventoryJobTests : IDisposable
 		Assert.True (Backend (a => a.Find (6) != null && a.Find (9) != null));
 	}
 
-	// L8: sell an item for honors and upgrade another one tier.
+	// L8: sell an item for honors, after buying a handgun (a new item, marked on the weapons' type
+	// list), with no exception in the log; upgrade another one tier.
 	[Fact]
 	public void L8_InventorySellAndUpgrade ()
 	{
 		LogIn (a => { a.Xp = 50; a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 32 }); });
-		Tap ("CHARACTER");
-		Tap ("INVENTORY");
-		Tap ("BATTLE RIFLE");
-		Tap ("SELL");
-		Tap ("SELL");
-		Expect (() => InventoryController.honorPoints == 5900 && !Listed.Contains ("BATTLE RIFLE"), "honors after selling: " + InventoryController.honorPoints);
+		var log = new StringWriter ();
+		TextWriter err = Console.Error;
+		Console.SetError (TextWriter.Synchronized (log));
+		try
+		{
+			Tap ("CHARACTER");
+			Tap ("STORE");
+			Tap ("WEAPONS", true);
+			Tap ("SECONDARY");
+			Tap ("MAGNUM");
+			Tap ("BUY");
+			Tap ("90");
+			Tap ("BUY");
+			Expect (() => InventoryController.credits == 410, "coins after buying: " + InventoryController.credits);
+			Tap ("INVENTORY");
+			Tap ("WEAPONS");
+			Tap ("ASSAULT");
+			Tap ("BATTLE RIFLE");
+			Tap ("SELL");
+			Tap ("SELL");
+			Expect (() => InventoryController.honorPoints == 5900 && !Listed.Contains ("BATTLE RIFLE"), "honors after selling: " + InventoryController.honorPoints);
+		}
+		finally { Console.SetError (err); }
+		Assert.DoesNotContain ("Exception", log.ToString ());
 		Assert.Null (Backend (a => a.Find (2)));
 
 		Tap ("COMPACT RIFLE");
@@ -261,7 +296,7 @@ public class InventoryJobTests : IDisposable
 		Expect (() => InventoryController.getItemData (32)?.level == 1, "tier on the client");
 		Assert.Equal (1, Backend (a => a.Find (32).Level));
 		// One step's price, in either currency.
-		Assert.True (Backend (a => a.Coins == 470 && a.Honors == 5900 || a.Coins == 500 && a.Honors == 4900), Holdings ());
+		Assert.True (Backend (a => a.Coins == 380 && a.Honors == 5900 || a.Coins == 410 && a.Honors == 4900), Holdings ());
 	}
 
 	// L8: too few coins: the store refuses (and so does the server when asked anyway); buying coins
@@ -306,6 +341,12 @@ public class InventoryJobTests : IDisposable
 		Tap ("UNLOCK");
 		Tap ("WEAPONS", true);
 		Expect (() => Inventory.unlockList.itemStates?.SequenceEqual (new[] { 0, 1, 2 }) == true, "assault unlocks");
+		// Each row is picked at its own place, and no other control answers the click.
+		OnScreen (Tabs.Concat (Screen ().Where (c => c.Item1 == "label" && c.Item3.EndsWith ("RIFLE")).Select (c => c.Item2)));
+		TapAt (Screen ().First (c => c.Item3 == "BATTLE RIFLE").Item2);
+		Expect (() => Inventory.unlockList.selected == 2 && !Inventory.buyButton.activeSelf && !Inventory.currentDropdown.open, "the locked rifle picked");
+		TapAt (Screen ().First (c => c.Item3 == "COMPACT RIFLE").Item2);
+		Expect (() => Inventory.unlockList.selected == 1 && Inventory.buyButton.activeSelf && !Inventory.currentDropdown.open, "the next rifle picked");
 		Tap ("UNLOCK", true);
 		Tap ("50");
 		Tap ("UNLOCK");
