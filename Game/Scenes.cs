@@ -212,6 +212,9 @@ public static class Scenes
 		InventoryScene.Place (inventory);
 		// The match list is a region of rows, not a cell: the lower part of the screen.
 		matchMaker.listArea.position = new Rect (0, 400, 1280, 300);
+		// The settings' scroll area is the options panel it scrolls, the page's screen: it clips its
+		// options to itself, and they keep their cells within it.
+		settings.scrollArea.position = new Rect (0, 0, 1280, 720);
 		root.SetActive (true);
 	}
 

@@ -110,15 +110,27 @@ public class LobbyJobTests
 			Assert.True (client.Run (CreateAlice, () => client.Server.State.ByLogin ("alice") != null));
 			lock (client.Server.Sync) client.Server.State.ByLogin ("alice").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
 			const string settings = "click LOGIN\nwait 2\nclick SETTINGS\nwait 1\nclick GAMEPLAY\nwait 0.5\n";
-			Assert.True (client.Run (settings + "click ON\nclick SAVE\n", () => GameSettingsController.inverseLook && !client.Screen.Contains ("\"SAVE\"")));
+			// The graphics tab: the quality's next level (HIGH) and depth of field on.
+			Assert.True (client.Run ("click LOGIN\nwait 2\nclick SETTINGS\nwait 1\n", () => client.Screen.Contains ("\"GRAPHICS\" on")));
+			SettingsGUI page = (SettingsGUI)UnityEngine.Object.FindObjectsOfType (typeof (SettingsGUI)) [0];
+			UnityEngine.Rect quality = page.quality.GetAlignedPos (), dof = page.depthOfFieldOn.GetAlignedPos ();
+			Assert.True (client.Run ("click @" + (int)(quality.xMax - 2) + "," + (int)quality.center.y + "\nwait 0.5\nclick @" + (int)dof.center.x + "," + (int)dof.center.y
+				+ "\nwait 0.5\n" + "click GAMEPLAY\nwait 0.5\nclick ON\nclick SAVE\n",
+				() => GameSettingsController.inverseLook && !client.Screen.Contains ("\"SAVE\"")));
+			Assert.Equal (2, UnityEngine.QualitySettings.GetQualityLevel ());
+			Assert.True (GameSettingsController.depthOfField);
 
 			client.Start ();
 			Assert.False (GameSettingsController.inverseLook);
 			Assert.True (client.Run ("click pwField\ntype secret1\n" + settings, () => client.Screen.Contains ("\"GAMEPLAY\" on")));
 			Assert.True (GameSettingsController.inverseLook);
+			Assert.Equal (2, GameSettingsController.qualitySetting);
+			Assert.True (GameSettingsController.depthOfField);
 			Assert.Matches ("\"INVERT MOUSE\"\ndraw \\[[^]]*\\] \"ON\" on", client.Screen);
 			Assert.True (client.Run ("click DEFAULT\nclick OK\nwait 0.5\nclick APPLY\n", () => !GameSettingsController.inverseLook));
 			Assert.Matches ("\"INVERT MOUSE\"\ndraw \\[[^]]*\\] \"ON\"\ndraw \\[[^]]*\\] \"OFF\" on", client.Screen);
+			Assert.True (client.Run ("click GRAPHICS\nwait 0.5\nclick DEFAULT\nclick OK\nwait 0.5\nclick APPLY\n", () => !GameSettingsController.depthOfField));
+			Assert.Equal (1, UnityEngine.QualitySettings.GetQualityLevel ());
 		}
 	}
 
