@@ -172,6 +172,8 @@ public static class Scenes
 		achievements.canvasObject.AddComponent<Canvas> ().transform.parent = achievements.transform;
 		achievements.canvasObject.SetActive (false);
 		Fill (achievements, achievements.canvasObject.transform, 6, typeof (UIAchievement), typeof (UIDropdown));
+		// The help desk's LOGIN ID field has a name of its own, apart from the login form's idField.
+		((HelpdeskWindow)nav.helpdeskWindow).idField.controlName = "helpdeskIdField";
 		SettingsGUI settings = (SettingsGUI)nav.settingsPage;
 		settings.sToggle.toggle = settings.mToggle.toggle = true;
 		// The match maker: an icon for each game mode id (the master's run to 25) and for each match

@@ -561,17 +561,23 @@ public class SocialJobTests : IDisposable
 	[Fact]
 	public void L17_FaqAndARequest ()
 	{
-		LogIn ();
-		NavMenuViewController.ShowHelpdesk ();
-		Input ("wait 0.5; click FAQ; wait 1");
+		// Signed out, from the home page: the FAQ, then a request by login ID.
+		Start ();
+		Input ("wait 1; click HELP DESK; wait 0.5; click FAQ; wait 1");
 		Assert.True (OnScreen ("How do I join a clan?"), "FAQ text");
-		Input ("key Escape; wait 1; click FEEDBACK; wait 0.3; click BUG REPORT; wait 0.3; click scrollableOutline; "
-			+ "type The match list stays empty after I press refresh in the lobby.; click SEND; wait 1.5");
+		const string request = "click FEEDBACK; wait 0.3; click BUG REPORT; wait 0.3; click scrollableOutline; "
+			+ "type The match list stays empty after I press refresh in the lobby.; click SEND; wait 1.5";
+		Input ("key Escape; wait 1; click helpdeskIdField; type alice; click email; type alice@example.org; " + request);
 		Backend.Ticket t = Db (s => s.Db.Tickets.Single ());
-		Assert.Equal ("Bug Report", t.Subject);
-		Assert.Equal (alice.Id.ToString (), t.GamerId);
-		Assert.Equal ("alice@example.org", t.Email);
+		Assert.Equal (("alice", "", "Bug Report"), (t.LoginId, t.GamerId, t.Subject));
 		Assert.True (Alert ("Message Sent."), "sent");
+
+		// Signed in: the account gives the gamer ID and the email.
+		MSConnectionClientSide.theInstance.doLogin ("alice", "secret1");
+		Assert.True (Until (() => LobbyController.isLoggedIn), "log-in");
+		Input ("wait 0.5; click OK; wait 0.5; click HELP DESK; wait 0.5; " + request);
+		t = Db (s => s.Db.Tickets.Last ());
+		Assert.Equal ((alice.Id.ToString (), "alice@example.org"), (t.GamerId, t.Email));
 	}
 
 	// ---------------------------------------------------------------- L18 platform log-ins
