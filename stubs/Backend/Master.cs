@@ -562,6 +562,15 @@ namespace Backend
 			return v;
 		}
 
+		// The month's statistics, begun anew in a new month.
+		float[] MonthStats(Account a, int cls)
+		{
+			string month = DateTime.UtcNow.ToString("yyyy-MM");
+			if (a.StatsMonth != month) { a.MonthStats.Clear(); a.StatsMonth = month; }
+			if (!a.MonthStats.TryGetValue(cls, out var v)) a.MonthStats[cls] = v = new float[26];
+			return v;
+		}
+
 		// ---------------------------------------------------------------- client commands
 		void ClientCommand(Client c, int cmd, Reader r)
 		{
@@ -818,7 +827,9 @@ namespace Backend
 			Stats(a, 255)[11] = a.Xp;
 			w.Byte(a.Stats.Count);
 			foreach (var kv in a.Stats) { w.Byte(kv.Key).Byte(kv.Value.Length); foreach (var v in kv.Value) w.F32(v); }
-			w.Byte(0);
+			MonthStats(a, 255);
+			w.Byte(a.MonthStats.Count);
+			foreach (var kv in a.MonthStats) { w.Byte(kv.Key).Byte(kv.Value.Length); foreach (var v in kv.Value) w.F32(v); }
 			srv.Clients.TryGetValue(a.Id, out var ac);
 			bool active = ac != null && ac.ActiveAddr != "";
 			w.Bool(active);
@@ -1174,16 +1185,15 @@ namespace Backend
 					for (int i = 0; i < n; i++)
 					{
 						int cls = r.Byte(), m = r.Byte();
-						var v = Stats(a, cls); var all = cls == 255 ? null : Stats(a, 255);
+						// The lifetime's and the month's, of the class and of all classes.
+						var kept = cls == 255 ? new[] { Stats(a, cls), MonthStats(a, cls) } : new[] { Stats(a, cls), Stats(a, 255), MonthStats(a, cls), MonthStats(a, 255) };
 						for (int j = 0; j < m; j++)
 						{
 							float f = r.F32();
-							if (j >= v.Length) continue;
-							if (j >= 22 && j < 25) { v[j] = Math.Max(v[j], f); if (all != null) all[j] = Math.Max(all[j], f); }
-							else { v[j] += f; if (all != null) all[j] += f; }
+							foreach (var v in kept) if (j < v.Length) v[j] = j >= 22 && j < 25 ? Math.Max(v[j], f) : v[j] + f;
 						}
 					}
-					Stats(a, 255)[1] += 1;
+					Stats(a, 255)[1] += 1; MonthStats(a, 255)[1] += 1;
 					a.Honors += Math.Max(0, honors);
 					AddXp(a, Math.Max(0, xp));
 					if (srv.Clients.TryGetValue(userID, out var c)) { SendCredits(c); c.Peer.Send(24, new Writer().I32(a.Xp)); c.Peer.Send(65, Signed(a)); }
@@ -1202,8 +1212,8 @@ namespace Backend
 					int userID = r.I32(), kills = r.Byte(); r.Byte(); r.Byte(); r.Byte(); int head = r.Byte(), knife = r.Byte();
 					var a = st.ById(userID);
 					if (a == null) break;
-					var all = Stats(a, 255);
-					all[22] = Math.Max(all[22], kills); all[23] = Math.Max(all[23], head); all[24] = Math.Max(all[24], knife);
+					foreach (var all in new[] { Stats(a, 255), MonthStats(a, 255) })
+					{ all[22] = Math.Max(all[22], kills); all[23] = Math.Max(all[23], head); all[24] = Math.Max(all[24], knife); }
 					st.Dirty = true;
 					if (kills >= 3) Push(userID, 19, new Writer().Byte(kills));
 					break;
@@ -1266,7 +1276,7 @@ namespace Backend
 					break;
 				}
 				case 14: { var a = st.ById(r.I32()); int p = r.I16(); if (a != null) { a.PlayerProgress = Math.Max(a.PlayerProgress, p); st.Dirty = true; } break; }
-				case 15: { var a = st.ById(r.I32()); float sec = r.F32(); if (a != null) { Stats(a, 255)[0] += sec; st.Dirty = true; } break; }
+				case 15: { var a = st.ById(r.I32()); float sec = r.F32(); if (a != null) { Stats(a, 255)[0] += sec; MonthStats(a, 255)[0] += sec; st.Dirty = true; } break; }
 				case 16: g.Running = true; Log.Line("game server running on " + g.Address + ":" + g.Port); break;
 				case 18: st.Event("game server " + g.Port + " closed a session for " + r.I32()); break;
 				case 20:

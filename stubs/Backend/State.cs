@@ -36,6 +36,8 @@ namespace Backend
 		public List<PlayerAch> Achievements = new List<PlayerAch>();
 		public Dictionary<int, int> Progression = new Dictionary<int, int>();
 		public Dictionary<int, float[]> Stats = new Dictionary<int, float[]>();   // class -> values by stat index; 255 = all classes
+		public Dictionary<int, float[]> MonthStats = new Dictionary<int, float[]>();   // the same for the month StatsMonth (yyyy-MM)
+		public string StatsMonth = "";
 		public int CoinGift = -1;
 		public string TrackingCode = "";
 		public List<string> Flags = new List<string>();

@@ -508,11 +508,25 @@ public class SocialJobTests : IDisposable
 		Assert.True (Array.IndexOf (texts, "Alice") < Array.IndexOf (texts, "Bobby"), "ranked by xp");
 		Assert.True (OnScreen ("Friend Ranking"));
 
+		// A game server sends the results of a match this month: 5 kills (master command 1).
+		Peer server = Link (ports.Master);
+		server.Send (0, new Backend.Writer ().Str ("gameserver").I32 (0));
+		server.Take (21);
+		Backend.Writer result = new Backend.Writer ().Byte ((int)PlayerRankingResult.WinFFA).I32 (alice.Id).I16 (0).I16 (0).I16 (1).I16 (0).Byte (1).Byte (255).Byte (26);
+		for (int i = 0; i < 26; i++)
+			result.F32 (i == (int)PlayerStatType.Kills ? 5 : 0);
+		server.Send (1, result);
+		Assert.True (Until (() => Db (s => alice.Stats [255] [(int)PlayerStatType.Matches] == 1)), "results");
+
 		Social ("profile");
 		Assert.True (Until (() => OnScreen ("100-0001") && OnScreen ("Kills")), "own profile");
 		Assert.Equal (1500, LobbyController.profileXP);
 		string[] shown = GUIDriver.LastFrameTexts.ToArray ();
-		Assert.Equal ("42", shown [Array.IndexOf (shown, "Kills") + 1]);
+		Assert.Equal ("47", shown [Array.IndexOf (shown, "Kills") + 1]);
+		// The Recent tab: the month's statistics.
+		Input ("click Recent; wait 0.5");
+		shown = GUIDriver.LastFrameTexts.ToArray ();
+		Assert.Equal ("5", shown [Array.IndexOf (shown, "Kills") + 1]);
 	}
 
 	// ---------------------------------------------------------------- L16 achievements
