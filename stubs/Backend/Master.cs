@@ -1142,15 +1142,17 @@ namespace Backend
 		void NewSession(Client c, Reader r)
 		{
 			string name = r.Str(); int map = r.Byte(), type = r.Byte(), teams = r.Byte(), limit = r.I16(), respawn = r.I16(), time = r.I32(), score = r.I16();
-			bool radar = r.Bool(), infantry = r.Bool(); r.Byte(); string clan = r.Str();
+			bool radar = r.Bool(), infantry = r.Bool(); int pool = r.Byte(); string clan = r.Str();
 			var arena = OpenArenas(c.Acc).FirstOrDefault(x => (int)x["id"] == map);
 			var mode = Mode(type);
 			if (arena == null || mode == null || !arena["modes"].AsArray().Any(m => (int)m == type)) { Say(c, "This arena or mode is not available."); return; }
 			limit = Math.Clamp(limit, (int)mode["minPlayers"], (int)mode["maxPlayers"]);
 			time = (int)Math.Clamp(time, (float)mode["minTime"], (float)mode["maxTime"]);
 			if (string.IsNullOrWhiteSpace(name)) name = c.Acc.Name + "'s match";
-			bool clanMatch = clan != "" && c.Acc.Clan != "";
-			var s = Open(c, Cut(name, 40), map, type, teams, limit, respawn, time, score, radar, infantry, clanMatch ? c.Acc.Clan : "", clanMatch ? clan : "");
+			// The pool type: 1 private (both opponents "_P"), 2 the player's clan against all, 3 against the clan named.
+			bool clanMatch = pool >= 2 && c.Acc.Clan != "";
+			string opp1 = pool == 1 ? "_P" : clanMatch ? c.Acc.Clan : "", opp2 = pool == 1 ? "_P" : clanMatch && pool == 3 ? clan : "";
+			var s = Open(c, Cut(name, 40), map, type, teams, limit, respawn, time, score, radar, infantry, opp1, opp2);
 			if (s != null) JoinReply(c, s);
 		}
 

@@ -215,8 +215,9 @@ public class LobbyJobTests
 			// server and answers with command 4, the session to join.
 			// The create page describes the mode picked (Deathmatch, the first) from the web API's mode texts.
 			Assert.True (client.Run ("click BROWSE\nwait 1\nclick CREATE\n", () => client.Screen.Contains ("\"Every player for themselves: the most kills wins.\"")));
-			Assert.True (client.Run ("wait 1\nclick CREATE\n", () => server.Opened.Count == 1 && ClientScript.serverPort == server.Port));
-			Assert.Equal ("Alice's match", server.Opened [0]);
+			// A private match: the game server hears of both opponents as "_P" (private, unranked).
+			Assert.True (client.Run ("wait 1\nclick PUBLIC\nwait 0.5\nclick PRIVATE\nwait 0.5\nclick CREATE\n", () => server.Opened.Count == 1 && ClientScript.serverPort == server.Port));
+			Assert.Equal ("Alice's match (_P vs _P)", server.Opened [0]);
 			// The loading screen, with a tip.
 			Assert.True (client.Until (() => NavMenuViewController.gameTips.Any (t => client.Screen.Contains ("\"" + t + "\""))));
 		}
@@ -288,7 +289,14 @@ sealed class MasterSideGameServer : IDisposable
 				listening.Set ();
 			}
 			else if (command == 0)
-				lock (Opened) Opened.Add (new BinaryStream (payload.Skip (2).ToArray ()).ReadString ());
+			{
+				// The match's name and its opponents, past the settings between them.
+				BinaryStream b = new BinaryStream (payload.Skip (2).ToArray ());
+				string name = b.ReadString ();
+				for (int i = 0; i < 16; i++)
+					b.ReadByte ();
+				lock (Opened) Opened.Add (name + " (" + b.ReadString () + " vs " + b.ReadString () + ")");
+			}
 		}, p => { })) { IsBackground = true }.Start ();
 		peer.Send (0, new Backend.Writer ().Str ("AUTH_TOKEN_PLACEHOLDER").I32 (0));
 		peer.Send (12, new Backend.Writer ());
