@@ -6,9 +6,9 @@ using UnityEngine;
 /// A player the game server plays itself, for testing (ClientScript.testWithAIPlayer: a client's
 /// spawn points ask the server for up to spawnLimitAIPlayer of them, named "AI n", through
 /// ADD_PLAYER with this script's name; ServerScript.spawnAIPlayer makes one directly). It joins
-/// the game session as a player of its team when the game begins (spawnPlayers), spawns at the
-/// team's spawn points like any player, can be shot and killed, and comes back respawnTime
-/// seconds after each death.
+/// the game session as a player of its team (none in free-for-all modes) when the game begins
+/// (spawnPlayers), spawns at the team's spawn points like any player, can be shot and killed,
+/// and comes back respawnTime seconds after each death.
 /// </summary>
 [Serializable]
 public class AIPlayer : MonoBehaviour
@@ -106,7 +106,8 @@ public class AIPlayer : MonoBehaviour
 			return;
 		}
 		respawnTimer = -1f;
-		session.setPlayerInfo(player.id, playerName, string.Empty, 0, 0, teamID, 1);
+		// With no teams (free-for-all modes) it joins on none, as a client's player does.
+		session.setPlayerInfo(player.id, playerName, string.Empty, 0, 0, session.teamCount > 0 ? teamID : -1, 1);
 	}
 
 	/// <summary>

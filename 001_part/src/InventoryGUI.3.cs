@@ -626,12 +626,12 @@ public partial class InventoryGUI : INavigable
 				SetCurItem(0);
 			}
 			InventoryItem inventoryItem = null;
+			itemList.extraText = new string[names.Length];
 			if (state == InventoryState.Inventory)
 			{
 				itemList.items = names;
 				itemList.selected = curItem;
 				itemList.colors = new int[names.Length];
-				itemList.extraText = new string[names.Length];
 				itemList.highlight = new bool[names.Length];
 				itemList.equippedStates = equippedStates;
 				index = 0;

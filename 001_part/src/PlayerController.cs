@@ -911,6 +911,12 @@ public class PlayerController : MonoBehaviour
 		theCharacter.grenade = deployable.transform;
 		deployable.gameObject.SetActive(true);
 		deployable.SendMessage("OnNetworkAwake", false, SendMessageOptions.DontRequireReceiver);
+		// The item's consumable behaviour runs on every client as on the server (a med kit heals
+		// the client's own copy of the player).
+		if ((bool)deployable.consumableBehavior)
+		{
+			deployable.consumableBehavior.OnConsume(networkID, ClientScript.players[networkPlayerScript.playerID], targetPlayerID != -1 ? ClientScript.players[targetPlayerID] : null);
+		}
 		if (firstPerson)
 		{
 			deployable.setFPSmode(true);
