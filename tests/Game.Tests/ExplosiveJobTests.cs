@@ -16,7 +16,7 @@ public class ExplosiveJobTests
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 28, 1));
+			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 28));
 			Player enemy = null;
 			int health = me.networkPlayerController.thePlayerController.maxHealth;
 			Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null && enemy.damage == health, 20));
@@ -53,7 +53,7 @@ public class ExplosiveJobTests
 			using (GameProcess second = GameProcess.SecondPlayer (client.Server, ""))
 			{
 				// A deathmatch (mode 0): no teams, one spawn area, every other player an enemy.
-				Player me = Match.Join (client, server, -1, () => Explosives.BuyAndEquip (client, 27, 1), 0);
+				Player me = Match.Join (client, server, -1, () => Explosives.BuyAndEquip (client, 27), 0);
 				Assert.True (Frames.Until (() => InventoryController.theInstance.masterItemList [27].spawnable is DeployableObject, 20), "the mine's bundle");
 				// The enemy's quick match (this session) and the deploy screen's join button.
 				second.Input ("click PLAY\nwait 3\nclick JOIN\n");
@@ -96,15 +96,68 @@ public class ExplosiveJobTests
 	}
 }
 
-// The lobby's store and inventory, through the code behind their buttons.
+// The lobby's store and inventory, through their pages as a player clicks them.
 static class Explosives
 {
-	// Buys count of an item with honors and puts it in the first quickbar slot (26, the "Item 1" key).
-	public static void BuyAndEquip (LobbyClient client, int id, int count)
+	// Buys an item with honors in the store (CHARACTER, STORE, its tab and type, the item, BUY, the
+	// honors price, BUY) and puts it on in the inventory: a consumable in the first quickbar slot
+	// (26, the "Item 1" key), a boost activated.
+	public static void BuyAndEquip (LobbyClient client, int id)
 	{
-		InventoryViewController.instance.BuyItem (id, count, false);
-		InventoryViewController.instance.EquipItem (id, 0);
-		Assert.True (client.Until (() => InventoryController.equipedItems [26]?.id == id && InventoryController.getItemCount (id) == count), "bought and equipped");
+		InventoryItem item = InventoryController.itemList [id];
+		bool boost = item.itemType == ItemType.AddOn;
+		string title = item.title.ToUpper ();
+		if (Find (client.Screen, "STORE", true) == null)
+			Tap (client, "CHARACTER");
+		Tap (client, "STORE");
+		Tap (client, "ITEMS", true);
+		Tap (client, boost ? "BOOSTS" : "CONSUMABLES");
+		Tap (client, title);
+		Tap (client, "BUY");
+		Tap (client, item.honors.ToString ("N0", CultureInfo.InvariantCulture));
+		Tap (client, "BUY");
+		Assert.True (client.Until (() => InventoryController.getItemData (id) != null && !client.Screen.Contains ("\"TOTAL:\"")), "bought " + title + "\n" + client.Screen);
+		Tap (client, "INVENTORY");
+		Tap (client, "ITEMS", true);
+		Tap (client, boost ? "BOOSTS" : "CONSUMABLES");
+		Tap (client, title);
+		Tap (client, boost ? "ACTIVATE" : "ASSIGN");
+		Assert.True (client.Until (() => boost ? InventoryController.theInstance.isEquipped (id) : InventoryController.equipedItems [26]?.id == id), "put on " + title + "\n" + client.Screen);
+	}
+
+	// A click at the middle of the control showing exactly this text (the last drawn, a dialog's
+	// button over the page's, or the first).
+	static void Tap (LobbyClient client, string text, bool first = false)
+	{
+		// Where it stands still (a page slides in).
+		string at = null, last = null;
+		Assert.True (client.Until (() =>
+		{
+			last = at;
+			at = Find (client.Screen, text, first);
+			Frames.Step (3);
+			return at != null && at == last;
+		}, 10), "no control " + text + "\n" + client.Screen);
+		InputDriver.Load (new StringReader ("click @" + at + "\n"));
+		Assert.True (client.Until (() => InputDriver.Finished, 5));
+		Frames.Step (10);
+
+	}
+
+	static string Find (string screen, string text, bool first)
+	{
+		string found = null;
+		foreach (string line in screen.Split ('\n'))
+		{
+			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match (line, "^(draw|button|toggle) \\[([-0-9.]+),([-0-9.]+),([-0-9.]+),([-0-9.]+)\\] \"(.*)\"");
+			if (!m.Success || m.Groups [6].Value != text)
+				continue;
+			Func<int, float> f = i => float.Parse (m.Groups [i].Value, CultureInfo.InvariantCulture);
+			found = (f (2) + f (4) / 2).ToString (CultureInfo.InvariantCulture) + "," + (f (3) + f (5) / 2).ToString (CultureInfo.InvariantCulture);
+			if (first)
+				break;
+		}
+		return found;
 	}
 
 	// Turns the view with the mouse toward a point; once on it (within a tenth of a degree, as a

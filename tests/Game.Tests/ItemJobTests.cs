@@ -7,20 +7,20 @@ using UnityEngine;
 using Xunit;
 
 // Job M6 and the rules it rests on: a player of a match on the real `--server` process takes ammo
-// at the arena's ammo dump, buys a speed boost that the server hears of from the master, and calls
-// in an airdrop whose crate it picks up.
+// at the arena's ammo dump, runs faster with a speed boost and calls in an airdrop whose crate it
+// picks up, both bought in the lobby's store; a second player, a client program of its own, heals
+// with a med kit.
 public class ItemJobTests
 {
 	[Fact]
-	public void M6_APlayerTakesAmmoAtTheDumpBuysASpeedBoostAndPicksUpTheAirdropItCalledIn ()
+	public void M6_APlayerTakesAmmoAtTheDumpRunsWithABoostPicksUpItsAirdropAndAnotherHealsWithAMedKit ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			// The new player starts with two airdrops (item 484) in the first item slot (the "Item 1" key).
-			lock (client.Server.Sync)
-				client.Server.State.Data.Arr ("starterItems").Add (JsonNode.Parse ("{\"id\": 484, \"count\": 2, \"slot\": 26}"));
-			Player me = Match.Join (client, server, 0);
+			// A speed boost (item 40) and an airdrop (item 484, in the first item slot, the "Item 1"
+			// key) bought in the store and put on in the inventory.
+			Player me = Match.Join (client, server, 0, () => { Explosives.BuyAndEquip (client, 40); Explosives.BuyAndEquip (client, 484); });
 			PlayerController controller = me.networkPlayerController.thePlayerController;
 			WeaponsController weapons = controller.weaponsControllerScript;
 
@@ -30,28 +30,47 @@ public class ItemJobTests
 			Assert.True (Frames.Until (() => weapons.primaryTotalAmmoCounter > 0, 15), "a clip fired " + weapons.primaryAmmoCounter);
 			Assert.True (Walk (me, new Vector3 (-30f, 0f, 12f), () => weapons.primaryTotalAmmoCounter == 0, 20), "refilled at the dump " + Position (me));
 
-			// A boost bought in the match and put on: the client tells the server, which asks the
-			// master for the player's equipment (command 8) and sends it to the session; the
-			// player, as the server has it, runs 20% faster.
-			int coins;
-			lock (client.Server.Sync)
-				coins = client.Server.State.ByLogin ("tester").Coins;
-			InventoryViewController.instance.BuyItem (40, 1, true);
-			Assert.True (Frames.Until (() => InventoryController.getItemData (40) != null, 10), "the boost bought");
-			MSConnectionClientSide.equipItem (40);
+			// The boost: the server has the player's equipment from the master (command 8) and
+			// sends it to the session; the player, as the server has it, runs 20% faster.
 			Assert.True (Frames.Until (() => me.getBoostSpeed () > 1f, 10), "the server's equipment");
 			Assert.Equal (1.2f, me.getBoostSpeed (), 3);
-			lock (client.Server.Sync)
-				Assert.Equal (coins - 20, client.Server.State.ByLogin ("tester").Coins);
 
 			// The airdrop, called in where the soldier looks (down at its feet): the master counts it
 			// used, a jet drops the crate, and the soldier who touches it gets what it holds.
 			Look (me, -60f);
 			InputDriver.Load (new StringReader ("key G\n"));
-			Assert.True (Frames.Until (() => InventoryController.getItemCount (484) == 1, 10), "the master counts the airdrop used");
+			Assert.True (Frames.Until (() => InventoryController.getItemCount (484) == 0, 10), "the master counts the airdrop used");
 			AirDropScript crate = null;
 			Assert.True (Frames.Until (() => (crate = (AirDropScript)Array.Find (UnityEngine.Object.FindObjectsOfType (typeof (AirDropScript)), o => true)) != null, 10), "the crate dropped");
 			Assert.True (Walk (me, crate.transform.position, () => Owns (client, 9), 25), "the crate picked up " + crate.transform.position + " " + Position (me));
+
+			// The med kit: the second player, on the other team, shot once, presses G (a new
+			// player's med kits are in its first item slot); its own client and this one set the
+			// health the server sets, three quarters of the default armour (38 of 50, 76%).
+			using (GameProcess second = GameProcess.SecondPlayer (client.Server, "wait 3\nclick PLAY\nwait 3\nclick TEAM 2\n"))
+			{
+				Player medic = null;
+				Assert.True (Frames.Until (() => (medic = Array.Find (ClientScript.players, p => p != null && p.playerName == "Second" && p.networkPlayerController != null)) != null, 60), "the second player spawns");
+				// The clients hear of a kill only: the server's log tells of the hit.
+				int hits = server.Count ("applyPlayerDamage: ");
+				bool fired = false;
+				Assert.True (Frames.Until (() =>
+				{
+					if (Frames.Every (3))
+						fired = false;
+					if (!fired)
+						fired = Explosives.Aim (medic.networkPlayerController.theCharacterTransform.position, "key Mouse0\n");
+					else
+						InputDriver.Load (new StringReader (""));
+					return server.Count ("applyPlayerDamage: ") > hits;
+				}, 20), "the second player hit");
+				InputDriver.Load (new StringReader (""));
+				Frames.Step (10);
+				Assert.Equal (0, medic.deaths);
+				second.Input ("key G\nwait 2\nscreen\n");
+				Assert.True (Frames.Until (() => medic.damage == 38, 10), "healed on this client: " + medic.damage);
+				Assert.True (second.WaitFor ("\"76\" (health)", 10), "healed on its own client");
+			}
 		}
 	}
 

@@ -116,9 +116,9 @@ public class MatchJobTests
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			// Three grenades (item 26) bought in the lobby and put in the first quickbar slot, the
+			// A grenade (item 26) bought in the lobby's store and put in the first quickbar slot, the
 			// "Item 1" key; the grenade itself comes in its asset bundle.
-			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 26, 3));
+			Player me = Match.Join (client, server, 0, () => Explosives.BuyAndEquip (client, 26));
 			Player enemy = null;
 			int health = me.networkPlayerController.thePlayerController.maxHealth;
 			Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null && enemy.damage == health, 20));
