@@ -1187,8 +1187,8 @@ namespace Backend
 					for (int i = 0; i < n; i++)
 					{
 						int cls = r.Byte(), m = r.Byte();
-						// The lifetime's and the month's, of the class and of all classes.
-						var kept = cls == 255 ? new[] { Stats(a, cls), MonthStats(a, cls) } : new[] { Stats(a, cls), Stats(a, 255), MonthStats(a, cls), MonthStats(a, 255) };
+						// The lifetime's and the month's of the block's class (255, all classes, comes as its own block).
+						var kept = new[] { Stats(a, cls), MonthStats(a, cls) };
 						for (int j = 0; j < m; j++)
 						{
 							float f = r.F32();
@@ -1278,7 +1278,8 @@ namespace Backend
 					break;
 				}
 				case 14: { var a = st.ById(r.I32()); int p = r.I16(); if (a != null) { a.PlayerProgress = Math.Max(a.PlayerProgress, p); st.Dirty = true; } break; }
-				case 15: { var a = st.ById(r.I32()); float sec = r.F32(); if (a != null) { Stats(a, 255)[0] += sec; MonthStats(a, 255)[0] += sec; st.Dirty = true; } break; }
+				// Time played: the battle time is already in the results' stats (slot 0), so it is not added again.
+				case 15: r.I32(); r.F32(); break;
 				case 16: g.Running = true; Log.Line("game server running on " + g.Address + ":" + g.Port); break;
 				case 18: st.Event("game server " + g.Port + " closed a session for " + r.I32()); break;
 				case 20:

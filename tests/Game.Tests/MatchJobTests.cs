@@ -249,7 +249,7 @@ public class MatchJobTests
 					return newXp > xp && newHonors > honors;
 				}, 20), "the master credits xp and honors");
 				Assert.True (Frames.Until (() => ClientScript.xp == newXp && InventoryController.honorPoints == newHonors, 10));
-				// The match counts among the account's matches, with its time played (commands 1 and 15).
+				// The match counts among the account's matches, with its battle time, in the results (command 1).
 				lock (client.Server.Sync)
 				{
 					float[] all = client.Server.State.ByLogin ("tester").Stats [255];
