@@ -92,7 +92,8 @@ public class MatchJobTests
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
 		{
-			Player me = Match.Join (client, server, 0);
+			// A deathmatch (mode 0): the AI joins on no team, as a client's player does.
+			Player me = Match.Join (client, server, -1, null, 0);
 			Player enemy = null;
 			Assert.True (Frames.Until (() => (enemy = Match.Enemy ()) != null, 20));
 			int health = enemy.damage;
@@ -393,7 +394,7 @@ static class Match
 		if (ClientScript.players == null || ClientScript.player == null)
 			return null;
 		foreach (Player p in ClientScript.players)
-			if (p != null && p != ClientScript.player && p.networkPlayerController != null && p.teamID != ClientScript.player.teamID)
+			if (p != null && p != ClientScript.player && p.networkPlayerController != null && (p.teamID != ClientScript.player.teamID || p.teamID == -1))
 				return p;
 		return null;
 	}
