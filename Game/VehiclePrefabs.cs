@@ -42,6 +42,9 @@ public static class VehiclePrefabs
 	public static OperableController Helicopter (string objectName)
 	{
 		GameObject go = Body (objectName, 2000f, new Vector3 (3f, 2f, 10f));
+		// Its origin at the bottom of its body, which stands on the ground when landed (a pilot
+		// getting out counts as bailing out with no ground under the origin, PlayerController).
+		go.GetComponent<BoxCollider> ().center = Vector3.up;
 		HelicopterController helicopter = go.AddComponent<HelicopterController> ();
 		helicopter.type = HelicopterController.helicopterType.AH64;
 		helicopter.heloBody = Part (go, "Body", Vector3.zero).transform;
@@ -109,12 +112,15 @@ public static class VehiclePrefabs
 	}
 
 	// A side's wheel group: axles WheelL1_Axle.. each holding its WheelJoint and the wheel mesh.
+	// The axles face rearward, as the tank's drive expects (VehicleController turns its wheels at
+	// -motorSpeed, the wheel rolling along its axle's forward).
 	static void Side (GameObject go, string side, float x)
 	{
 		GameObject group = Part (go, "Wheels" + (side == "L" ? "Left" : "Right"), new Vector3 (x, 0.1f, 0f));
 		for (int i = 1; i <= 2; i++)
 		{
 			GameObject axle = Part (group, "Wheel" + side + i + "_Axle", new Vector3 (0f, 0f, i == 1 ? 1.4f : -1.4f));
+			axle.transform.localRotation = Quaternion.Euler (0f, 180f, 0f);
 			axle.AddComponent<TrackedWheelController> ();
 			Part (Part (axle, "WheelJoint", Vector3.zero), "Wheel" + side + i, Vector3.zero);
 		}
