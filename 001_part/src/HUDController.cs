@@ -795,6 +795,33 @@ public class HUDController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A seat of a vehicle the local player is in, or has just left, changed (OperableController):
+	/// while in it the HUD shows the vehicle and who rides in it.
+	/// </summary>
+	public static void OnVehicleSeatsChanged(OperableController o)
+	{
+		if (!hasHUD())
+		{
+			return;
+		}
+		if (!o.getLocalPlayer())
+		{
+			instance.hud.OnExitVehicle();
+			return;
+		}
+		List<string> passengers = new List<string>();
+		foreach (OperableSeat seat in o.seats)
+		{
+			if ((bool)seat && (bool)seat.playerController)
+			{
+				passengers.Add(seat.playerController.playerName);
+			}
+		}
+		instance.hud.OnEnterVehicle(o.operableBehavior is StationaryController);
+		instance.hud.OnVehiclePassengerChanged(passengers.ToArray());
+	}
+
+	/// <summary>
 	/// Shows the capture progress of an objective the local player stands at.
 	/// </summary>
 	public static void ShowProgress(HUDObject o)

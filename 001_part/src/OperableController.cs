@@ -311,6 +311,7 @@ public class OperableController : MonoBehaviour {
 			}
 			// a vehicle driven from here starts from where it stands, not from old network state
 			if (isMine) resetNetworkState();
+			if (getLocalPlayer()) HUDController.OnVehicleSeatsChanged(this);
 		}
 	}
 
@@ -340,6 +341,7 @@ public class OperableController : MonoBehaviour {
 		bool abandoned = bail && seatsTaken == 0;
 		if (seatsTaken == 0) teamID = -1;
 		if (isInitialized) operable.OnExit(seat, p.networkPlayerScript.isMine(), abandoned && seat.type == SeatType.Driver);
+		if (NetworkFunctions.network.isClient && (p.networkPlayerScript.isMine() || getLocalPlayer())) HUDController.OnVehicleSeatsChanged(this);
 		return abandoned;
 	}
 
