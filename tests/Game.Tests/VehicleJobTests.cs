@@ -37,11 +37,13 @@ public class VehicleJobTests
 			Assert.Equal ("VH_Tank", InventoryController.itemList [tank.spawnable.itemID].objectName);
 			Assert.Same (tank.driverSeat, tank.getPlayerSeat (controller));
 			Assert.True (Frames.Until (() => !VehicleSpawnGUI.theInstance.IsOpen (), 5), "the menu closes");
+			// The HUD shows the vehicle: who rides in it.
+			Assert.True (client.Until (() => client.Screen.Contains (Riding), 5), "the vehicle HUD");
 
-			// Forward: the tank rolls out of the zone.
+			// Forward (W): the tank rolls ahead out of the zone.
 			Vector3 start = tank.transform.position;
 			InputDriver.Load (new StringReader ("hold W 10\n"));
-			Assert.True (Frames.Until (() => Vector3.Distance (tank.transform.position, start) > 14f, 15), "driven " + (tank.transform.position - start) + Drive (tank));
+			Assert.True (Frames.Until (() => Vector3.Dot (tank.transform.position - start, tank.transform.forward) > 14f, 15), "driven " + (tank.transform.position - start) + Drive (tank));
 			InputDriver.Load (new StringReader (""));
 			Frames.Step (50);
 
@@ -53,12 +55,14 @@ public class VehicleJobTests
 			Assert.True (controller.theCharacter.gameObject.activeSelf);
 			Assert.Equal (0, tank.seatsTaken);
 			Assert.True (Vector3.Distance (me.networkPlayerController.theCharacterTransform.position, parked) < 6f);
+			Assert.DoesNotContain (Riding, client.Screen);
 
 			// Beside it, the action key gets the owner back in, at the wheel.
 			Frames.Step (20);
 			InputDriver.Load (new StringReader ("key E\n"));
 			Assert.True (Frames.Until (() => controller.operable == tank, 10), "back in the tank");
 			Assert.Same (tank.driverSeat, tank.getPlayerSeat (controller));
+			Assert.True (client.Until (() => client.Screen.Contains (Riding), 5), "the vehicle HUD again");
 
 			// The second player's program has the tank too (its prefab made ready when the server
 			// sent it).
@@ -66,11 +70,15 @@ public class VehicleJobTests
 		}
 	}
 
+	// The vehicle HUD's passenger line: the player's name in the first passenger label.
+	const string Riding = "\"Tester\" (vehiclePassengers0)";
+
 	// The same for an attack helicopter (item 23): the vehicle menu's third tab (Strafe Right twice)
 	// lists it; seated at its controls, Jump lifts it off, Move flies it ahead, Crouch sets it down,
-	// and the action key gets the pilot out on the ground, the helicopter staying.
+	// and the action key gets the pilot out on the ground, the helicopter staying (no bail-out), and
+	// back in beside it.
 	[Fact]
-	public void M5_APlayerSpawnsAHelicopterLiftsOffFliesLandsAndGetsOut ()
+	public void M5_APlayerSpawnsAHelicopterLiftsOffFliesLandsGetsOutAndBackIn ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -97,13 +105,18 @@ public class VehicleJobTests
 			Assert.True (Frames.Until (() => Vector3.Distance (Flat (helicopter.transform.position), Flat (start)) > 10f, 10), "flown " + (helicopter.transform.position - start));
 			InputDriver.Load (new StringReader ("hold C 20\n"));
 			Assert.True (Frames.Until (() => helicopter.transform.position.y < start.y + 0.5f, 20), "landed " + (helicopter.transform.position - start));
+			// It settles on the ground.
+			Frames.Step (90);
 			InputDriver.Load (new StringReader (""));
 			Frames.Step (20);
 
 			InputDriver.Load (new StringReader ("key E\n"));
 			Assert.True (Frames.Until (() => controller.operable == null, 10), "out of the helicopter");
-			Assert.True (helicopter != null, "the helicopter stays");
 			Assert.True (controller.theCharacter.gameObject.activeSelf);
+			Frames.Step (60);
+			Assert.True (helicopter != null, "the helicopter stays");
+			InputDriver.Load (new StringReader ("key E\n"));
+			Assert.True (Frames.Until (() => controller.operable != null && controller.operable == helicopter, 10), "back in the helicopter");
 		}
 	}
 
