@@ -26,13 +26,13 @@ using System.Reflection;
 [Serializable]
 public class GameNetwork : MonoBehaviour
 {
-	private const byte MSG_RPC = 1;
-	private const byte MSG_RPC_NAME = 2;
+	internal const byte MSG_RPC = 1;
+	internal const byte MSG_RPC_NAME = 2;
 	private const byte MSG_STATE = 3;
 	private const byte MSG_USER_STATE = 4;
-	private const byte MSG_TIME_REQUEST = 5;
-	private const byte MSG_TIME_REPLY = 6;
-	private const byte MSG_WELCOME = 7;
+	internal const byte MSG_TIME_REQUEST = 5;
+	internal const byte MSG_TIME_REPLY = 6;
+	internal const byte MSG_WELCOME = 7;
 	private const byte MSG_CLOSE = 8;
 
 	private const byte ARG_NULL = 0;
@@ -433,7 +433,7 @@ public class GameNetwork : MonoBehaviour
 			WriteArgument(b, a);
 	}
 
-	private static void WriteArgument(BinaryStream b, object a)
+	internal static void WriteArgument(BinaryStream b, object a)
 	{
 		if (a == null) {
 			b.WriteByte(ARG_NULL);
@@ -482,7 +482,7 @@ public class GameNetwork : MonoBehaviour
 		}
 	}
 
-	private static object ReadArgument(BinaryStream b)
+	internal static object ReadArgument(BinaryStream b)
 	{
 		byte tag = b.ReadByte();
 		switch (tag) {
@@ -746,7 +746,8 @@ public class GameNetwork : MonoBehaviour
 	/// Connects to the server at host and port. onConnected follows once the server has welcomed
 	/// this client; onDisconnected when the link ends or cannot be made. onState reads the session
 	/// state, onUserState a user's state (and writes this client's own). simulated asks for a link
-	/// inside this process, taken when a server here listens on port.
+	/// inside this process (SimulatedConnection): to a server here listening on port, else to the
+	/// boot camp's game server that the link plays itself.
 	/// </summary>
 	public virtual void Connect(string host, int port, GameNetworkEventListener onConnected, GameNetworkDisconnectedEventLister onDisconnected, GameNetworkStateUpdateEventListener onState, GameNetworkStateUpdateEventListener onUserState, bool simulated)
 	{
@@ -768,7 +769,7 @@ public class GameNetwork : MonoBehaviour
 		lastUserStateTime.Clear();
 		pingSamples.Clear();
 
-		SocketConnectionType kind = simulated && SocketConnection.GetLocalListener(port) != null ? SocketConnectionType.Simulated : connectionType;
+		SocketConnectionType kind = simulated ? SocketConnectionType.Simulated : connectionType;
 		SocketConnection l = ConnectionManager.Create(kind);
 		l.type = kind;
 		l.extendedFormatSend = true;

@@ -2,10 +2,12 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// A link whose two ends are in this process, as for the boot camp and the server's test AI: the
-/// client end finds the socket listening on its port here (SocketConnection.GetLocalListener), and
-/// each command is handed to the other end's queue without an operating-system socket. Events are
-/// raised from Update like those of any socket.
+/// A link whose two ends are in this process: the client end finds the socket listening on its port
+/// here (SocketConnection.GetLocalListener), and each command is handed to the other end's queue
+/// without an operating-system socket. Where no server of this process listens, the link itself
+/// answers as the game server does for the boot camp (arena 14, mode 6 Training, this one player,
+/// who spawns with the equipment handed over by SetEquipment): it welcomes the client, lets it join and spawn, and answers its pings,
+/// weapon and reload calls. Events are raised from Update like those of any socket.
 /// </summary>
 public class SimulatedConnection : SocketConnection
 {
@@ -18,6 +20,9 @@ public class SimulatedConnection : SocketConnection
 
 	private SimulatedConnection peer;
 	private bool counted;
+	private bool camp;
+	private int userID;
+	private int spawns;
 
 	/// <summary>
 	/// True while a simulated link is up.
@@ -36,13 +41,29 @@ public class SimulatedConnection : SocketConnection
 	protected override void OpenTransport(int gen)
 	{
 		SocketConnection local = GetLocalListener(port);
+		camp = local == null;
+		if (camp) {
+			// The server's welcome to its only user (user, server and player id 0).
+			remoteAddress = "127.0.0.1";
+			spawns = 0;
+			Enqueue(EVENT_CONNECTED, gen, 0, null);
+			BinaryStream b = new BinaryStream();
+			b.WriteInt16(0);
+			b.WriteInt32(GameNetwork.currentNetworkVersion);
+			b.WriteFloat(GameNetwork.sendRate);
+			b.WriteFloat(Time.time);
+			Enqueue(EVENT_DATA, gen, GameNetwork.MSG_WELCOME, b.GetBytes());
+			Answer(GameNetworkCommand.SERVERID, 0);
+			Answer(GameNetworkCommand.SetNetworkVersion, GameNetwork.currentNetworkVersion);
+			return;
+		}
 		SimulatedConnection far = new SimulatedConnection();
 		far.extendedFormatSend = extendedFormatReceive;
 		far.extendedFormatReceive = extendedFormatSend;
 		far.remoteAddress = "127.0.0.1";
 		far.host = far.remoteAddress;
-		if (local == null || !local.AcceptLocal(far)) {
-			LogMgr.LogWarning("No game server listens on port " + port + " in this process");
+		if (!local.AcceptLocal(far)) {
+			LogMgr.LogWarning("The game server on port " + port + " in this process takes no more links");
 			Enqueue(EVENT_CLOSED, gen, 0, null);
 			return;
 		}
@@ -54,6 +75,11 @@ public class SimulatedConnection : SocketConnection
 
 	public override void SendCommand(byte command, byte[] data, int length)
 	{
+		if (camp) {
+			if (IsConnected)
+				AnswerCamp(command, new BinaryStream(data));
+			return;
+		}
 		SimulatedConnection far = peer;
 		if (!IsConnected || far == null)
 			return;
@@ -93,5 +119,96 @@ public class SimulatedConnection : SocketConnection
 			far.peer = null;
 			far.Enqueue(EVENT_CLOSED, far.generation, 0, null);
 		}
+	}
+
+	/// <summary>
+	/// What the game server answers its only player in the boot camp: the session's info on joining,
+	/// the player's character and equipment on JOIN, and its calls that come back to it.
+	/// State streams find nobody to pass them on to.
+	/// </summary>
+	private void AnswerCamp(byte command, BinaryStream b)
+	{
+		if (command == GameNetwork.MSG_TIME_REQUEST) {
+			BinaryStream reply = new BinaryStream();
+			reply.WriteFloat(b.ReadFloat());
+			reply.WriteFloat(Time.time);
+			Enqueue(EVENT_DATA, generation, GameNetwork.MSG_TIME_REPLY, reply.GetBytes());
+			return;
+		}
+		GameNetworkCommand call;
+		if (command == GameNetwork.MSG_RPC)
+			call = (GameNetworkCommand)b.ReadByte();
+		else if (command != GameNetwork.MSG_RPC_NAME || !Enum.TryParse(b.ReadString(), true, out call))
+			return;
+		b.ReadFloat();
+		object[] args = new object[b.ReadByte()];
+		for (int i = 0; i < args.Length; i++)
+			args[i] = GameNetwork.ReadArgument(b);
+		switch (call) {
+		case GameNetworkCommand.PingServer:
+		case GameNetworkCommand.SetCompression:
+		case GameNetworkCommand.SetPlayerWeapon:
+		case GameNetworkCommand.ExitSpawnProtection:
+		case GameNetworkCommand.ReloadPrimaryWeapon:
+		case GameNetworkCommand.ReloadSecondaryWeapon:
+		case GameNetworkCommand.ReloadWeapons:
+			// Sent back to the player with its player id, the same as its server id here.
+			Answer(call, args);
+			break;
+		case GameNetworkCommand.JoinGameSession:
+			// Session 0: Training on arena 14, no teams, 16 players, endless respawns, score 10, radar.
+			userID = (int)args[2];
+			Answer(GameNetworkCommand.ClientInitGameInfo, 0, 6, 0, 16, -1, 10, true, 14, false, "", "");
+			Answer(GameNetworkCommand.ClientInitGameOpponents, "", "", 0);
+			Answer(GameNetworkCommand.ClientInitCameras, false, false);
+			break;
+		case GameNetworkCommand.joinGame:
+			// serverID, name, clan, typeID, infantryClass, teamID, level, xp, key
+			Answer(GameNetworkCommand.ClientInitNewPlayerInfo, 0, args[1], args[2], args[5], userID, args[6]);
+			int health = ((PlayerController)ClientScript.theInstance.playerPrefab.GetComponent(typeof(PlayerController))).maxHealth;
+			Answer(GameNetworkCommand.InstantiateNewCharacter, 0, 0, spawns++, args[1], args[2], args[3], args[4], args[5], health, false);
+			Answer(GameNetworkCommand.UpdatePlayerEquipedItems, 0, Equipment());
+			break;
+		case GameNetworkCommand.EquipmentExpired:
+			Answer(GameNetworkCommand.UpdatePlayerEquipedItems, 0, Equipment());
+			break;
+		case GameNetworkCommand.CompleteBootCamp:
+			// The dedicated server passes the progress on to the master; here the client tells it.
+			MSConnectionClientSide.setPlayerProgress((int)args[1]);
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Queues a command of the server to this end, as GameNetwork writes it.
+	/// </summary>
+	private void Answer(GameNetworkCommand call, params object[] args)
+	{
+		BinaryStream b = new BinaryStream();
+		b.WriteByte((byte)call);
+		b.WriteFloat(Time.time);
+		b.WriteByte((byte)args.Length);
+		foreach (object a in args)
+			GameNetwork.WriteArgument(b, a);
+		Enqueue(EVENT_DATA, generation, GameNetwork.MSG_RPC, b.GetBytes());
+	}
+
+	/// <summary>
+	/// The player's equipment as the master sends it to the game server (level 0, no variation, one
+	/// of each), base 64, as UpdatePlayerEquipedItems carries it.
+	/// </summary>
+	private static string Equipment()
+	{
+		BinaryStream b = new BinaryStream();
+		b.WriteByte((byte)equipment.Length);
+		foreach (int id in equipment) {
+			b.WriteInt16((short)id);
+			if (id == -1)
+				continue;
+			b.WriteByte(0);
+			b.WriteString(string.Empty);
+			b.WriteInt16(1);
+		}
+		return Convert.ToBase64String(b.GetBytes());
 	}
 }

@@ -6,18 +6,16 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // Job M10: the boot camp (arena 14, mode 6), there and back, from the client scene of the build with the base camp
-// (GAME_BASE_CAMP=1). The lobby's boot camp joins the game server at localhost:25000, session 0, and
-// asks for a link inside this process (GameNetwork.Connect, simulated); no code starts a game server
-// in a client's process, so the link is TCP to the dedicated server (--server) on the backend's
-// first game port, where the master opened the camp. Then the rules the camp rests on: the firing
-// range's scoring and the simulated link.
+// (GAME_BASE_CAMP=1). The lobby's boot camp asks for a link inside this process (GameNetwork.Connect,
+// simulated); with no game server here the link itself answers as the game server does for the
+// camp, so nothing runs beside the client and the backend. Then the rules the camp rests on: the
+// firing range's scoring and the simulated link.
 public class BootCampJobTests
 {
 	[Fact]
 	public void M10_ANewPlayerJoinsTheBootCampTrainsAndScoresOnTheFiringRange ()
 	{
 		using (LobbyClient client = BootCamp.Client ())
-		using (GameProcess server = BootCamp.Server (client))
 		{
 			BootCamp.Join (client);
 			Player me = ClientScript.player;
@@ -29,8 +27,6 @@ public class BootCampJobTests
 			Assert.True (Frames.Until (() => client.Screen.Contains ("Continue with Basic Training?"), 10), client.Screen);
 			InputDriver.Load (new StringReader ("click OK\n"));
 			Assert.True (Frames.Until (() => !client.Screen.Contains ("Continue with Basic Training?"), 5));
-			// The camp has told the server the recruit's weapon.
-			Assert.True (server.WaitFor ("setPlayerWeapon: 11", 5));
 			TrainingArea training = (TrainingArea)UnityEngine.Object.FindObjectsOfType (typeof (TrainingArea)) [0];
 			// After the intro: look at the target, shoot it, aim down the sights, reload.
 			Assert.True (Frames.Until (() => client.Screen.Contains ("Look at the target."), 10), client.Screen);
@@ -144,10 +140,12 @@ public class BootCampJobTests
 			Assert.False (SimulatedConnection.IsActive);
 			Assert.False (client.isClient);
 
-			// A simulated link asked for where no server of this process listens is plain TCP.
+			// A simulated link asked for where no server of this process listens plays the camp's server.
 			server.Disconnect ();
-			client.Connect ("127.0.0.1", port, () => { }, r => { }, (s, i, id) => false, (s, i, id) => false, true);
-			Assert.Equal (typeof (SocketConnection), client.ConnectionType);
+			connected = false;
+			client.Connect ("127.0.0.1", port, () => connected = true, r => { }, (s, i, id) => false, (s, i, id) => false, true);
+			Assert.Equal (typeof (SimulatedConnection), client.ConnectionType);
+			Assert.True (Frames.Until (() => connected, 5));
 		}
 		finally
 		{
@@ -181,8 +179,7 @@ public class BootCampJobTests
 	}
 }
 
-// The boot camp as a new player reaches it: the client scene of the build with the base camp, the
-// game server on the port the lobby's boot camp joins, the camp opened there by the master.
+// The boot camp as a new player reaches it: the client scene of the build with the base camp.
 static class BootCamp
 {
 	public static LobbyClient Client ()
@@ -196,27 +193,6 @@ static class BootCamp
 		{
 			Environment.SetEnvironmentVariable ("GAME_BASE_CAMP", null);
 		}
-	}
-
-	// The backend's first game port is 25000, the port the lobby's boot camp joins.
-	public static GameProcess Server (LobbyClient client)
-	{
-		GameProcess server = new GameProcess (client.Server, "--server --seconds 300");
-		Assert.True (server.WaitFor ("Server initialized and ready", 30), "the game server is ready");
-		lock (client.Server.Sync)
-		{
-			client.Server.State.NewAccount ("sergeant", "secret1", "Sergeant", "sergeant@mail.example", 0, "");
-			client.Server.State.ByLogin ("sergeant").Role = 1;
-		}
-		// A moderator opens the base camp on the game server (the master's first session there).
-		MasterPlayer sergeant = new MasterPlayer (client.Server.Ports.MasterLogin, "sergeant", "secret1");
-		BinaryStream camp = sergeant.NewMatch (14, 6, 16);
-		Assert.NotNull (camp);
-		Assert.Equal (0, camp.ReadInt16 ());
-		camp.ReadString ();
-		Assert.Equal (25000, camp.ReadInt32 ());
-		sergeant.Close ();
-		return server;
 	}
 
 	// A new account logs in; its first PLAY sends it to basic training (NavMenuViewController,
