@@ -339,8 +339,8 @@ static class SceneObjects
 	}
 }
 
-// A player of the match: an account logged in through the client scene, a quick match (the code
-// behind the match maker's button), a team picked on the deploy screen, the spawn.
+// A player of the match: an account logged in through the client scene, a match from the home page's
+// PLAY or the match browser's create page, a team picked on the deploy screen, the spawn.
 static class Match
 {
 	public static LobbyClient ClientAskingForAI (int count)
@@ -356,7 +356,7 @@ static class Match
 		}
 	}
 
-	// inLobby runs once logged in, before the quick match (of the mode given, Team Deathmatch by
+	// inLobby runs once logged in, before the match (of the mode given, Team Deathmatch by
 	// default).
 	public static Player Join (LobbyClient client, GameServerProcess server, int team, Action inLobby = null, int mode = 1)
 	{
@@ -371,10 +371,29 @@ static class Match
 		}
 		Assert.True (client.Run ("click idField\ntype tester\nclick pwField\ntype secret1\nclick LOGIN\n", () => LobbyController.isLoggedIn));
 		inLobby?.Invoke ();
-		MSConnectionClientSide.findQuickMatch (mode, 1);
+		if (mode == 0)
+		{
+			// The home page's PLAY (MENU goes back to it from the lobby's pages): with no match open,
+			// the master opens the first arena's first mode.
+			if (!client.Screen.Contains ("\"PLAY\""))
+				Assert.True (client.Run ("click MENU\n", () => client.Screen.Contains ("\"PLAY\"")));
+			Assert.True (client.Run ("click PLAY\n", () => true));
+		}
+		else
+		{
+			// The match browser's create page (the first arena), the mode picked with its right arrow.
+			Assert.True (client.Run ("click BROWSE\nwait 1\nclick CREATE\n", () => client.Screen.Contains ("\"Every player for themselves: the most kills wins.\"")));
+			Setting modes = ((MatchMakerGUI)UnityEngine.Object.FindObjectsOfType (typeof (MatchMakerGUI)) [0]).modeOption;
+			Rect arrow = modes.GetAlignedPos ();
+			for (int i = 0; i < modes.values.Length && modes.values [modes.selected] != GameModeManager.getItem (mode).name.ToUpper (); i++)
+				Assert.True (client.Run ("wait 0.5\nclick @" + (int)(arrow.xMax - 2) + "," + (int)arrow.center.y + "\n", () => true));
+			Assert.True (client.Run ("wait 0.5\nclick CREATE\n", () => true));
+		}
 		Assert.True (Frames.Until (() => NavMenuViewController.menuState == MenuState.MatchDeploy && ClientScript.playerID != -1, 40), "the deploy screen");
-		MatchViewController.instance.OnDeploy (team);
-		Assert.True (Frames.Until (() => ClientScript.player != null && ClientScript.player.networkPlayerController != null, 20), "the spawn");
+		// The deploy screen's team button (TEAM 1 is team 0), or JOIN where there are no teams.
+		string button = team < 0 ? "JOIN" : "TEAM " + (team + 1);
+		Assert.True (client.Until (() => client.Screen.Contains ("\"" + button + "\"")), "no " + button + "\n" + client.Screen);
+		Assert.True (client.Run ("click " + button + "\n", () => ClientScript.player != null && ClientScript.player.networkPlayerController != null, 20), "the spawn");
 		if (!server.Test)
 			return ClientScript.player;
 		// A test server begins the match at once; once it runs, the menu key closes the deploy screen.
