@@ -182,7 +182,9 @@ public class WeaponsController : MonoBehaviour
 		if (playerController.networkPlayerScript.isMine())
 		{
 			ClientScript.matchStats.shotsFired++;
-			// Recoil kicks the view up and to a random side; updateCamera eases it back.
+			// Recoil kicks the view up and to a random side. updateCamera eases it (halves it each frame)
+			// only on scoped guns; otherwise it stays an offset on the view, and an upward kick past 5
+			// is folded into the aim and cleared.
 			playerController.recoilV += currentGun.recoilSensitivity * 0.1f;
 			playerController.recoilH += UnityEngine.Random.Range(-0.5f, 0.5f) * currentGun.recoilSensitivity * 0.05f;
 		}
