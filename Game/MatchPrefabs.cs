@@ -210,7 +210,8 @@ public static class MatchPrefabs
 
 	// The match camera (GameControllerScript.gameCameraPrefab), made at the arena's camera
 	// reference: CameraControllerScript with the main and first-person cameras, the camera
-	// animator, the weather effects and the screen overlay.
+	// animator, the weather effects and the screen overlay; the first-person camera's Blur and
+	// Fisheye (CameraControllerScript reads them; OnDeath turns the Fisheye off).
 	public static GameObject GameCamera ()
 	{
 		GameObject go = Prefab ("GameCamera");
@@ -224,6 +225,7 @@ public static class MatchPrefabs
 		GameObject firstPerson = Child (go, "FirstPersonCamera");
 		controller.firstPersonCamera = firstPerson.AddComponent<Camera> ();
 		firstPerson.AddComponent<UnityStandardAssets.ImageEffects.Blur> ();
+		firstPerson.AddComponent<UnityStandardAssets.ImageEffects.Fisheye> ();
 		controller.rainEffect = Child (go, "Rain").transform;
 		controller.snowEffect = Child (go, "Snow").transform;
 		controller.overlay = go.AddComponent<CameraOverlay> ();

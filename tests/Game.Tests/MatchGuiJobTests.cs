@@ -40,6 +40,7 @@ public class MatchGuiJobTests
 			Player me = Match.Join (client, server, 0);
 			Player mate = null;
 			Assert.True (Frames.Until (() => (mate = Mate ()) != null && Match.Enemy () != null, 20));
+			NetworkPlayerScript mine = me.networkPlayerController;
 			// What a kill zone of the arena reports: the player dies by its own hand.
 			Assert.True (Frames.Until (() =>
 			{
@@ -48,6 +49,8 @@ public class MatchGuiJobTests
 				return me.deaths > 0;
 			}, 20), "the death");
 			Assert.Null (GameControllerScript.thePlayerController);
+			// The death scene runs to its end: the dead soldier's object goes, its type is cleared.
+			Assert.True (Frames.Until (() => mine == null && ClientScript.theTypeID == -1, 5));
 
 			// The spectate key (Space; the first press may only end the death scene) puts the view
 			// on the teammate; the camera follows it.
