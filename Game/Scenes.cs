@@ -152,6 +152,8 @@ public static class Scenes
 		match.classIcons = new[] { new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1), new Texture2D (1, 1) };
 		match.menuTints = new[] { Color.white };
 		match.teamColors2 = match.playerHighlights = new[] { Color.white, Color.red, Color.blue, Color.green };
+		// The deploy screen's vote kick button (shown while the account has votes left).
+		match.voteKickEnabled = true;
 		VehicleSpawnGUI vehicles = (VehicleSpawnGUI)nav.vehicleGUI;
 		vehicles.types.tabs = new List<Tab> { new Tab (), new Tab (), new Tab (), new Tab (), new Tab () };
 		vehicles.extendedVehicleImages = new[] { new Texture2D (1, 1), new Texture2D (1, 1) };

@@ -1282,8 +1282,8 @@ namespace Backend
 					int initiator = r.I32(), target = r.I32(), serverID = r.I32();
 					var a = st.ById(initiator);
 					if (a == null || VotesLeft(a) <= 0) break;
+					// The client counts its own vote down when the vote begins (ClientScript.beginVoteKick).
 					a.Votes--; st.Dirty = true;
-					Push(initiator, 66, new Writer().I16(a.Votes));
 					g.Peer.Send(22, new Writer().I32(serverID).I32(target));
 					break;
 				}
