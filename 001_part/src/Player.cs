@@ -407,7 +407,12 @@ public class Player
         int xp = mode != null ? Mathf.RoundToInt(mode.xpReward * share) : 0;
         int honors = mode != null ? Mathf.RoundToInt(mode.honorReward * share) : 0;
         string rewardName = placement == 3 ? Language.getText("HUD", "Victory!") : Language.getText("HUD", "Winner!");
+        int xpBefore = xpEarned, honorsBefore = honorsEarned;
         addReward(rewardName, xp, honors, GameControllerScript.nullPosition);
+        // The local player's match result (a special stat, "_" in its name): the results' stats
+        // add what it paid after the subtotal.
+        if (id == ClientScript.playerID && ClientScript.matchStats != null)
+            ClientScript.matchStats.logStat("_" + rewardName, xpEarned - xpBefore, honorsEarned - honorsBefore);
         if (placement == 0)
             addStats(PlayerStatType.Wins, 1f);
         else if (placement == 3)

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -249,6 +251,12 @@ public class MatchJobTests
 					return newXp > xp && newHonors > honors;
 				}, 20), "the master credits xp and honors");
 				Assert.True (Frames.Until (() => ClientScript.xp == newXp && InventoryController.honorPoints == newHonors, 10));
+				// The results' STATS tab totals the same: the kills and, after the subtotal, the win.
+				InputDriver.Load (new StringReader ("click STATS\n"));
+				List<string> texts = null;
+				Assert.True (Frames.Until (() => (texts = GUIDriver.LastFrameTexts.ToList ()).Contains ("TOTAL"), 5), "the stats tab");
+				int total = texts.IndexOf ("TOTAL");
+				Assert.Equal (new[] { (newHonors - honors).ToString (), (newXp - xp).ToString () }, texts.Skip (total + 1).Take (2));
 				// The match counts among the account's matches, with its time played (commands 1 and 15).
 				lock (client.Server.Sync)
 				{
