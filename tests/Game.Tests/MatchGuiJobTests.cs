@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Headless;
 using UnityEngine;
 using Xunit;
 
-// Job M8 (the scoreboard and spectating; the vote kick runs in GameModeTests), the scoreboard's
-// order, and the objectives of an objective mode on a joined client: a client through the client
-// scene Program builds, joined to the dedicated game server (--server) and its test AI players.
+// Job M8 (the scoreboard, spectating and the vote kick; the vote's rules run in GameModeTests), the
+// scoreboard's order, and the objectives of an objective mode on a joined client: a client through
+// the client scene Program builds, joined to the dedicated game server (--server), its test AI
+// players and other clients.
 public class MatchGuiJobTests
 {
 	[Fact]
@@ -71,6 +73,87 @@ public class MatchGuiJobTests
 			Frames.Step (5);
 			Assert.Null (GameControllerScript.thePlayerController);
 		}
+	}
+
+	[Fact]
+	public void M8_APlayerOpensAVoteKickOnTheDeployScreen_TheOthersVoteAndTheServerKicks ()
+	{
+		using (LobbyClient client = new LobbyClient ())
+		{
+			// The master's share of the voters that carries a kick: all here, so the four voters
+			// (the fewest the server holds a vote for) carry it.
+			lock (client.Server.Sync)
+				client.Server.State.Data.Game ["voteKickLimit"] = 1f;
+			using (GameServerProcess server = new GameServerProcess (client.Server, true))
+			{
+				Match.Join (client, server, 0);
+				// The player to kick joins this player's team, four others the other team.
+				List<GameProcess> others = new List<GameProcess> ();
+				try
+				{
+					string[] names = { "Kickme", "Amy", "Ben", "Cat", "Dan" };
+					foreach (string name in names)
+						others.Add (GameProcess.SecondPlayer (client.Server, "wait 3\nclick PLAY\n", name.ToLower ()));
+					// Each picks a team on its deploy screen (again while its pick has not landed).
+					Assert.True (Frames.Until (() =>
+					{
+						bool all = true, again = Frames.Every (8);
+						for (int i = 0; i < names.Length; i++)
+							if (!ClientScript.players.Any (p => p != null && p.playerName == names [i] && p.teamID == (i == 0 ? 0 : 1)))
+							{
+								all = false;
+								if (again)
+									others [i].Input ("click TEAM " + (i == 0 ? 1 : 2) + "\n");
+							}
+						return all;
+					}, 120), "the others join");
+
+					// The menu key opens the deploy screen; its vote kick button shows the votes
+					// left and turns on a kick button by each other player of the teams.
+					InputDriver.Load (new StringReader ("key Escape\n"));
+					Assert.True (Frames.Until (() => At (" 3") != null, 5), GUIDriver.DumpScreen ());
+					InputDriver.Load (new StringReader ("click " + At (" 3") + "\n"));
+					Assert.True (Frames.Until (() => GUIDriver.LastFrameTexts.Contains ("X"), 5));
+					InputDriver.Load (new StringReader ("click X\n"));
+					Assert.True (Frames.Until (() => GUIDriver.LastFrameTexts.Contains ("Hacking"), 5));
+					// The reason, once the menu has slid open (a press outside it closes it).
+					InputDriver.Load (new StringReader ("wait 0.5\nclick Hacking\n"));
+					Assert.True (server.WaitFor ("Starting VoteKick...", 10));
+					// The button shows one vote fewer.
+					Assert.True (Frames.Until (() => At (" 2") != null, 5));
+
+					// The voters' kick key.
+					foreach (GameProcess voter in others.Skip (1))
+						voter.Input ("wait 1\nkey F1\n");
+					Assert.True (server.WaitFor ("VoteKick Ended: True (Y:4/4 N:0)", 20), server.Log);
+					Assert.True (Frames.Until (() => GUIDriver.LastFrameTexts.Contains ("Kickme has been kicked from the match."), 10));
+					Assert.True (Frames.Until (() => !ClientScript.players.Any (p => p != null && p.playerName == "Kickme"), 15));
+					Assert.True (others [0].WaitFor ("Connection Lost to game server", 5));
+				}
+				finally
+				{
+					foreach (GameProcess other in others)
+						other.Dispose ();
+				}
+			}
+		}
+	}
+
+	// "@X,Y", the middle of the control of the last frame with that text, or null.
+	static string At (string text)
+	{
+		foreach (string line in GUIDriver.DumpScreen ().Split ('\n'))
+		{
+			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match (line, @"^\w+ \[([\d.-]+),([\d.-]+),([\d.]+),([\d.]+)\] ""(.*)""");
+			if (m.Success && m.Groups [5].Value == text)
+				return "@" + (int)(Number (m, 1) + Number (m, 3) / 2) + "," + (int)(Number (m, 2) + Number (m, 4) / 2);
+		}
+		return null;
+	}
+
+	static float Number (System.Text.RegularExpressions.Match m, int group)
+	{
+		return float.Parse (m.Groups [group].Value, CultureInfo.InvariantCulture);
 	}
 
 	[Fact]

@@ -519,17 +519,18 @@ class GameProcess : IDisposable
 		process.StandardInput.Flush ();
 	}
 
-	// A second player, a client program of its own: a new account that has had its daily reward
-	// logs in, then the program follows the input given.
-	public static GameProcess SecondPlayer (Backend.Server backend, string then)
+	// A second player, a client program of its own: a new account (login "second" unless given,
+	// its name capitalized) that has had its daily reward logs in, then the program follows the
+	// input given.
+	public static GameProcess SecondPlayer (Backend.Server backend, string then, string login = "second")
 	{
 		lock (backend.Sync)
 		{
-			backend.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
-			backend.State.ByLogin ("second").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
+			backend.State.NewAccount (login, "secret1", char.ToUpper (login [0]) + login.Substring (1), login + "@mail.example", 0, "");
+			backend.State.ByLogin (login).LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
 		}
 		GameProcess second = new GameProcess (backend, "--seconds 300");
-		second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n" + then);
+		second.Input ("wait 2\nclick idField\ntype " + login + "\nclick pwField\ntype secret1\nclick LOGIN\n" + then);
 		return second;
 	}
 
