@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -250,6 +252,12 @@ public class MatchJobTests
 					return newXp > xp && newHonors > honors;
 				}, 20), "the master credits xp and honors");
 				Assert.True (Frames.Until (() => ClientScript.xp == newXp && InventoryController.honorPoints == newHonors, 10));
+				// The results' STATS tab totals the same: the kills and, after the subtotal, the win.
+				InputDriver.Load (new StringReader ("click STATS\n"));
+				List<string> texts = null;
+				Assert.True (Frames.Until (() => (texts = GUIDriver.LastFrameTexts.ToList ()).Contains ("TOTAL"), 5), "the stats tab");
+				int total = texts.IndexOf ("TOTAL");
+				Assert.Equal (new[] { (newHonors - honors).ToString (), (newXp - xp).ToString () }, texts.Skip (total + 1).Take (2));
 				// The match counts among the account's matches, with its battle time, in the results (command 1).
 				lock (client.Server.Sync)
 				{
@@ -531,17 +539,18 @@ class GameProcess : IDisposable
 		process.StandardInput.Flush ();
 	}
 
-	// A second player, a client program of its own: a new account that has had its daily reward
-	// logs in, then the program follows the input given.
-	public static GameProcess SecondPlayer (Backend.Server backend, string then)
+	// A second player, a client program of its own: a new account (login "second" unless given,
+	// its name capitalized) that has had its daily reward logs in, then the program follows the
+	// input given.
+	public static GameProcess SecondPlayer (Backend.Server backend, string then, string login = "second")
 	{
 		lock (backend.Sync)
 		{
-			backend.State.NewAccount ("second", "secret1", "Second", "second@mail.example", 0, "");
-			backend.State.ByLogin ("second").LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
+			backend.State.NewAccount (login, "secret1", char.ToUpper (login [0]) + login.Substring (1), login + "@mail.example", 0, "");
+			backend.State.ByLogin (login).LastDaily = DateTime.UtcNow.ToString ("yyyy-MM-dd");
 		}
 		GameProcess second = new GameProcess (backend, "--seconds 300");
-		second.Input ("wait 2\nclick idField\ntype second\nclick pwField\ntype secret1\nclick LOGIN\n" + then);
+		second.Input ("wait 2\nclick idField\ntype " + login + "\nclick pwField\ntype secret1\nclick LOGIN\n" + then);
 		return second;
 	}
 
