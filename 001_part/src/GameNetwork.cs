@@ -427,13 +427,22 @@ public class GameNetwork : MonoBehaviour
 
 	private void WriteCall(BinaryStream b, object[] args)
 	{
-		b.WriteFloat(GetNetworkTime());
+		WriteCall(b, GetNetworkTime(), args);
+	}
+
+	/// <summary>
+	/// A call's time and arguments, after its command or name (also the boot camp's answers that
+	/// SimulatedConnection writes).
+	/// </summary>
+	internal static void WriteCall(BinaryStream b, float timestamp, object[] args)
+	{
+		b.WriteFloat(timestamp);
 		b.WriteByte((byte)args.Length);
 		foreach (object a in args)
 			WriteArgument(b, a);
 	}
 
-	internal static void WriteArgument(BinaryStream b, object a)
+	private static void WriteArgument(BinaryStream b, object a)
 	{
 		if (a == null) {
 			b.WriteByte(ARG_NULL);
@@ -482,7 +491,7 @@ public class GameNetwork : MonoBehaviour
 		}
 	}
 
-	internal static object ReadArgument(BinaryStream b)
+	private static object ReadArgument(BinaryStream b)
 	{
 		byte tag = b.ReadByte();
 		switch (tag) {
@@ -528,13 +537,24 @@ public class GameNetwork : MonoBehaviour
 
 	private void ReceiveCall(BinaryStream b, bool byName, NetworkUser sender)
 	{
-		string name = byName ? b.ReadString() : CommandName((GameNetworkCommand)b.ReadByte());
-		float timestamp = b.ReadFloat();
+		string name;
+		float timestamp;
+		object[] args = ReadCall(b, byName, out name, out timestamp);
+		Dispatch(name, byName, args, new GameNetworkMessageInfo(timestamp, sender, 0f));
+	}
+
+	/// <summary>
+	/// A call as WriteCall wrote it: its name (sent as a command or as a name), time and arguments.
+	/// </summary>
+	internal static object[] ReadCall(BinaryStream b, bool byName, out string name, out float timestamp)
+	{
+		name = byName ? b.ReadString() : CommandName((GameNetworkCommand)b.ReadByte());
+		timestamp = b.ReadFloat();
 		int count = b.ReadByte();
 		object[] args = new object[count];
 		for (int i = 0; i < count; i++)
 			args[i] = ReadArgument(b);
-		Dispatch(name, byName, args, new GameNetworkMessageInfo(timestamp, sender, 0f));
+		return args;
 	}
 
 	// =============================================================================================

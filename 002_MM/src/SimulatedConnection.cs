@@ -135,15 +135,14 @@ public class SimulatedConnection : SocketConnection
 			Enqueue(EVENT_DATA, generation, GameNetwork.MSG_TIME_REPLY, reply.GetBytes());
 			return;
 		}
-		GameNetworkCommand call;
-		if (command == GameNetwork.MSG_RPC)
-			call = (GameNetworkCommand)b.ReadByte();
-		else if (command != GameNetwork.MSG_RPC_NAME || !Enum.TryParse(b.ReadString(), true, out call))
+		if (command != GameNetwork.MSG_RPC && command != GameNetwork.MSG_RPC_NAME)
 			return;
-		b.ReadFloat();
-		object[] args = new object[b.ReadByte()];
-		for (int i = 0; i < args.Length; i++)
-			args[i] = GameNetwork.ReadArgument(b);
+		string name;
+		float timestamp;
+		object[] args = GameNetwork.ReadCall(b, command == GameNetwork.MSG_RPC_NAME, out name, out timestamp);
+		GameNetworkCommand call;
+		if (name == null || !Enum.TryParse(name, true, out call))
+			return;
 		switch (call) {
 		case GameNetworkCommand.PingServer:
 		case GameNetworkCommand.SetCompression:
@@ -186,10 +185,7 @@ public class SimulatedConnection : SocketConnection
 	{
 		BinaryStream b = new BinaryStream();
 		b.WriteByte((byte)call);
-		b.WriteFloat(Time.time);
-		b.WriteByte((byte)args.Length);
-		foreach (object a in args)
-			GameNetwork.WriteArgument(b, a);
+		GameNetwork.WriteCall(b, Time.time, args);
 		Enqueue(EVENT_DATA, generation, GameNetwork.MSG_RPC, b.GetBytes());
 	}
 

@@ -571,6 +571,9 @@ namespace Backend
 			return v;
 		}
 
+		// The lifetime's and the month's statistics of a class, which a match adds to alike.
+		float[][] Kept(Account a, int cls) { return new[] { Stats(a, cls), MonthStats(a, cls) }; }
+
 		// ---------------------------------------------------------------- client commands
 		void ClientCommand(Client c, int cmd, Reader r)
 		{
@@ -825,11 +828,13 @@ namespace Backend
 			if (a == null) { Say(c, "Player not found."); return; }
 			var w = new Writer().I32(a.Id).Byte(0).Str(a.Name);
 			Stats(a, 255)[11] = a.Xp;
-			w.Byte(a.Stats.Count);
-			foreach (var kv in a.Stats) { w.Byte(kv.Key).Byte(kv.Value.Length); foreach (var v in kv.Value) w.F32(v); }
+			// a new month starts from an empty group (with its all-classes block)
 			MonthStats(a, 255);
-			w.Byte(a.MonthStats.Count);
-			foreach (var kv in a.MonthStats) { w.Byte(kv.Key).Byte(kv.Value.Length); foreach (var v in kv.Value) w.F32(v); }
+			foreach (var group in new[] { a.Stats, a.MonthStats })
+			{
+				w.Byte(group.Count);
+				foreach (var kv in group) { w.Byte(kv.Key).Byte(kv.Value.Length); foreach (var v in kv.Value) w.F32(v); }
+			}
 			srv.Clients.TryGetValue(a.Id, out var ac);
 			bool active = ac != null && ac.ActiveAddr != "";
 			w.Bool(active);
@@ -1187,15 +1192,15 @@ namespace Backend
 					for (int i = 0; i < n; i++)
 					{
 						int cls = r.Byte(), m = r.Byte();
-						// The lifetime's and the month's of the block's class (255, all classes, comes as its own block).
-						var kept = new[] { Stats(a, cls), MonthStats(a, cls) };
+						// The block's class (255, all classes, comes as its own block).
+						var kept = Kept(a, cls);
 						for (int j = 0; j < m; j++)
 						{
 							float f = r.F32();
 							foreach (var v in kept) if (j < v.Length) v[j] = j >= 22 && j < 25 ? Math.Max(v[j], f) : v[j] + f;
 						}
 					}
-					Stats(a, 255)[1] += 1; MonthStats(a, 255)[1] += 1;
+					foreach (var all in Kept(a, 255)) all[1] += 1;
 					a.Honors += Math.Max(0, honors);
 					AddXp(a, Math.Max(0, xp));
 					if (srv.Clients.TryGetValue(userID, out var c)) { SendCredits(c); c.Peer.Send(24, new Writer().I32(a.Xp)); c.Peer.Send(65, Signed(a)); }
@@ -1214,7 +1219,7 @@ namespace Backend
 					int userID = r.I32(), kills = r.Byte(); r.Byte(); r.Byte(); r.Byte(); int head = r.Byte(), knife = r.Byte();
 					var a = st.ById(userID);
 					if (a == null) break;
-					foreach (var all in new[] { Stats(a, 255), MonthStats(a, 255) })
+					foreach (var all in Kept(a, 255))
 					{ all[22] = Math.Max(all[22], kills); all[23] = Math.Max(all[23], head); all[24] = Math.Max(all[24], knife); }
 					st.Dirty = true;
 					if (kills >= 3) Push(userID, 19, new Writer().Byte(kills));
