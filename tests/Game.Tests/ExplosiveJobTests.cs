@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Headless;
 using UnityEngine;
 using Xunit;
@@ -107,7 +109,7 @@ static class Explosives
 		InventoryItem item = InventoryController.itemList [id];
 		bool boost = item.itemType == ItemType.AddOn;
 		string title = item.title.ToUpper ();
-		if (Find (client.Screen, "STORE", true) == null)
+		if (Find ("STORE", true) == null)
 			Tap (client, "CHARACTER");
 		Tap (client, "STORE");
 		Tap (client, "ITEMS", true);
@@ -134,7 +136,7 @@ static class Explosives
 		Assert.True (client.Until (() =>
 		{
 			last = at;
-			at = Find (client.Screen, text, first);
+			at = Find (text, first);
 			Frames.Step (3);
 			return at != null && at == last;
 		}, 10), "no control " + text + "\n" + client.Screen);
@@ -144,20 +146,12 @@ static class Explosives
 
 	}
 
-	static string Find (string screen, string text, bool first)
+	static string Find (string text, bool first)
 	{
-		string found = null;
-		foreach (string line in screen.Split ('\n'))
-		{
-			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match (line, "^(draw|button|toggle) \\[([-0-9.]+),([-0-9.]+),([-0-9.]+),([-0-9.]+)\\] \"(.*)\"");
-			if (!m.Success || m.Groups [6].Value != text)
-				continue;
-			Func<int, float> f = i => float.Parse (m.Groups [i].Value, CultureInfo.InvariantCulture);
-			found = (f (2) + f (4) / 2).ToString (CultureInfo.InvariantCulture) + "," + (f (3) + f (5) / 2).ToString (CultureInfo.InvariantCulture);
-			if (first)
-				break;
-		}
-		return found;
+		Func<Tuple<string, Rect, string>, bool> match = c => c.Item3 == text && (c.Item1 == "draw" || c.Item1 == "button" || c.Item1 == "toggle");
+		List<Tuple<string, Rect, string>> controls = LobbyClient.Controls ();
+		Tuple<string, Rect, string> hit = first ? controls.FirstOrDefault (match) : controls.LastOrDefault (match);
+		return hit == null ? null : hit.Item2.center.x.ToString (CultureInfo.InvariantCulture) + "," + hit.Item2.center.y.ToString (CultureInfo.InvariantCulture);
 	}
 
 	// Turns the view with the mouse toward a point; once on it (within a tenth of a degree, as a

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Headless;
 using UnityEngine;
@@ -116,30 +115,13 @@ public class InventoryJobTests : IDisposable
 		Frames (10);
 	}
 
-	static readonly Regex Line = new Regex ("^(\\w+) \\[([-0-9.]+),([-0-9.]+),([-0-9.]+),([-0-9.]+)\\] \"(.*)\"( name=\\S*)?( on)?( disabled)?$");
-
-	// The controls of the last frame: kind, rect, text.
-	static List<Tuple<string, Rect, string>> Screen ()
-	{
-		var list = new List<Tuple<string, Rect, string>> ();
-		foreach (string l in GUIDriver.DumpScreen ().Split ('\n'))
-		{
-			System.Text.RegularExpressions.Match m = Line.Match (l);
-			if (!m.Success)
-				continue;
-			Func<int, float> f = i => float.Parse (m.Groups [i].Value, CultureInfo.InvariantCulture);
-			list.Add (Tuple.Create (m.Groups [1].Value, new Rect (f (2), f (3), f (4), f (5)), m.Groups [6].Value));
-		}
-		return list;
-	}
-
 	// A click on the control showing exactly this text (the one drawn last, so a window's button wins
 	// over the page under it), as a person would aim at it: scripted input clicks at its centre.
 	static void Tap (string text, bool first = false)
 	{
 		Tuple<string, Rect, string> hit = null;
 		Func<Tuple<string, Rect, string>, bool> match = c => c.Item3 == text && c.Item1 != "label" && c.Item1 != "texture";
-		Assert.True (Until (() => (hit = first ? Screen ().FirstOrDefault (match) : Screen ().LastOrDefault (match)) != null, 10), "no control " + text + "\n" + GUIDriver.DumpScreen ());
+		Assert.True (Until (() => (hit = first ? LobbyClient.Controls ().FirstOrDefault (match) : LobbyClient.Controls ().LastOrDefault (match)) != null, 10), "no control " + text + "\n" + GUIDriver.DumpScreen ());
 		TapAt (hit.Item2);
 	}
 
@@ -156,9 +138,9 @@ public class InventoryJobTests : IDisposable
 	}
 
 	// The page's category tabs as drawn.
-	static IEnumerable<Rect> Tabs { get { return Screen ().Where (c => c.Item1 == "draw" && c.Item2.y == Inventory.categories.GetAlignedPos ().y).Select (c => c.Item2); } }
+	static IEnumerable<Rect> Tabs { get { return LobbyClient.Controls ().Where (c => c.Item1 == "draw" && c.Item2.y == Inventory.categories.GetAlignedPos ().y).Select (c => c.Item2); } }
 
-	static bool Shows (string text) { return Screen ().Any (c => c.Item3 == text); }
+	static bool Shows (string text) { return LobbyClient.Controls ().Any (c => c.Item3 == text); }
 
 	// Snapshot of what the account holds: coins, honors, xp and item counts.
 	string Holdings ()
@@ -342,10 +324,10 @@ public class InventoryJobTests : IDisposable
 		Tap ("WEAPONS", true);
 		Expect (() => Inventory.unlockList.itemStates?.SequenceEqual (new[] { 0, 1, 2 }) == true, "assault unlocks");
 		// Each row is picked at its own place, and no other control answers the click.
-		OnScreen (Tabs.Concat (Screen ().Where (c => c.Item1 == "label" && c.Item3.EndsWith ("RIFLE")).Select (c => c.Item2)));
-		TapAt (Screen ().First (c => c.Item3 == "BATTLE RIFLE").Item2);
+		OnScreen (Tabs.Concat (LobbyClient.Controls ().Where (c => c.Item1 == "label" && c.Item3.EndsWith ("RIFLE")).Select (c => c.Item2)));
+		TapAt (LobbyClient.Controls ().First (c => c.Item3 == "BATTLE RIFLE").Item2);
 		Expect (() => Inventory.unlockList.selected == 2 && !Inventory.buyButton.activeSelf && !Inventory.currentDropdown.open, "the locked rifle picked");
-		TapAt (Screen ().First (c => c.Item3 == "COMPACT RIFLE").Item2);
+		TapAt (LobbyClient.Controls ().First (c => c.Item3 == "COMPACT RIFLE").Item2);
 		Expect (() => Inventory.unlockList.selected == 1 && Inventory.buyButton.activeSelf && !Inventory.currentDropdown.open, "the next rifle picked");
 		Tap ("UNLOCK", true);
 		Tap ("50");
@@ -370,11 +352,11 @@ public class InventoryJobTests : IDisposable
 	public void L10_DailyRewardAndMysteryBox ()
 	{
 		LogIn (a => a.Items.Add (new Backend.Owned { Id = 29, Count = 2 }), true);
-		Assert.True (Until (() => Shows ("DAILY REWARD") && Screen ().Count (c => c.Item1 == "button" && c.Item3 == "" && c.Item2.height > 100) == 5, 10), "five cards");
+		Assert.True (Until (() => Shows ("DAILY REWARD") && LobbyClient.Controls ().Count (c => c.Item1 == "button" && c.Item3 == "" && c.Item2.height > 100) == 5, 10), "five cards");
 		Assert.Equal (DateTime.UtcNow.ToString ("yyyy-MM-dd"), Backend (a => a.LastDaily));
 		Assert.Equal (1, Backend (a => a.LoginStreak));
 		Assert.NotEqual ("500/5000/0/1x1,5x1,7x1,10x3,29x2", Holdings ());
-		TapAt (Screen ().First (c => c.Item1 == "button" && c.Item3 == "" && c.Item2.height > 100).Item2);
+		TapAt (LobbyClient.Controls ().First (c => c.Item1 == "button" && c.Item3 == "" && c.Item2.height > 100).Item2);
 		Tap ("CONTINUE");
 		Expect (() => Shows ("CHARACTER"), "home page after the daily reward");
 

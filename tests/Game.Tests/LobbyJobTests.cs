@@ -359,6 +359,23 @@ sealed class LobbyClient : IDisposable
 
 	public string Screen { get { return GUIDriver.DumpScreen (); } }
 
+	static readonly System.Text.RegularExpressions.Regex ControlLine = new System.Text.RegularExpressions.Regex ("^(\\w+) \\[([-0-9.]+),([-0-9.]+),([-0-9.]+),([-0-9.]+)\\] \"(.*)\"( name=\\S*)?( on)?( disabled)?$");
+
+	// The controls of the last frame: kind, rect, text.
+	public static List<Tuple<string, UnityEngine.Rect, string>> Controls ()
+	{
+		var list = new List<Tuple<string, UnityEngine.Rect, string>> ();
+		foreach (string l in GUIDriver.DumpScreen ().Split ('\n'))
+		{
+			System.Text.RegularExpressions.Match m = ControlLine.Match (l);
+			if (!m.Success)
+				continue;
+			Func<int, float> f = i => float.Parse (m.Groups [i].Value, System.Globalization.CultureInfo.InvariantCulture);
+			list.Add (Tuple.Create (m.Groups [1].Value, new UnityEngine.Rect (f (2), f (3), f (4), f (5)), m.Groups [6].Value));
+		}
+		return list;
+	}
+
 	// A start of the program: what the last one left in memory is gone, what it saved is kept.
 	public void Start ()
 	{

@@ -142,18 +142,8 @@ public class MatchGuiJobTests
 	// "@X,Y", the middle of the control of the last frame with that text, or null.
 	static string At (string text)
 	{
-		foreach (string line in GUIDriver.DumpScreen ().Split ('\n'))
-		{
-			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match (line, @"^\w+ \[([\d.-]+),([\d.-]+),([\d.]+),([\d.]+)\] ""(.*)""");
-			if (m.Success && m.Groups [5].Value == text)
-				return "@" + (int)(Number (m, 1) + Number (m, 3) / 2) + "," + (int)(Number (m, 2) + Number (m, 4) / 2);
-		}
-		return null;
-	}
-
-	static float Number (System.Text.RegularExpressions.Match m, int group)
-	{
-		return float.Parse (m.Groups [group].Value, CultureInfo.InvariantCulture);
+		Tuple<string, Rect, string> hit = LobbyClient.Controls ().FirstOrDefault (c => c.Item3 == text);
+		return hit == null ? null : "@" + (int)hit.Item2.center.x + "," + (int)hit.Item2.center.y;
 	}
 
 	[Fact]
