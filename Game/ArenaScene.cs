@@ -54,9 +54,9 @@ public static class ArenaScene
 		// An ammo dump beside each side's spawn area.
 		ItemPrefabs.AmmoDump (root, 9001, new Vector3 (-30f, 0f, 12f), RefillType.All);
 		ItemPrefabs.AmmoDump (root, 9002, new Vector3 (30f, 0f, 12f), RefillType.All);
-		// Each side's flag behind its spawn area (in Capture the flag only).
-		ObjectivePrefabs.Flag (root, 9101, TeamType.Blue, new Vector3 (-40f, 0f, 0f));
-		ObjectivePrefabs.Flag (root, 9102, TeamType.Red, new Vector3 (40f, 0f, 0f));
+		// Each side's flag on its half, either side of the middle (in Capture the flag only).
+		ObjectivePrefabs.Flag (root, 9101, TeamType.Blue, new Vector3 (-5f, 0f, 0f));
+		ObjectivePrefabs.Flag (root, 9102, TeamType.Red, new Vector3 (5f, 0f, 0f));
 		// A capture point beside the blue spawn area (in Territories only).
 		ObjectivePrefabs.CapturePoint (root, 9201, new Vector3 (-40f, 0f, -10f));
 		// A bomb site between the attacker and defender spawn areas, a short walk from each (in each

@@ -13,7 +13,9 @@ public static class ObjectivePrefabs
 	}
 
 	// A team's flag of an arena for Capture the flag (the master's mode 2): the arena object that
-	// the first client reports to the server, with its objective as the arena holds it.
+	// the first client reports to the server, with its objective as the arena holds it, where a
+	// player of the other team takes it and one of its own team brings the other flag to
+	// (FlagScript).
 	public static ArenaObject Flag (GameObject root, int networkID, TeamType team, Vector3 position)
 	{
 		GameObject marker = MatchPrefabs.Child (root, team + "Flag");
@@ -24,6 +26,10 @@ public static class ObjectivePrefabs
 		arenaObject.tagName = "Flag";
 		arenaObject.supportedGameModes = new[] { 2 };
 		arenaObject.localObject = MatchPrefabs.Child (marker, "Flag").AddComponent<ObjectiveObject> ();
+		SphereCollider trigger = arenaObject.localObject.gameObject.AddComponent<SphereCollider> ();
+		trigger.radius = 1.5f;
+		trigger.isTrigger = true;
+		arenaObject.localObject.gameObject.AddComponent<FlagScript> ();
 		Hud (arenaObject.localObject);
 		return arenaObject;
 	}

@@ -176,7 +176,7 @@ public class MatchGuiJobTests
 			// The flags the arena holds, reported to the server and made by it for the session.
 			Assert.True (Frames.Until (() => GameModeController.objectives != null && GameModeController.objectives.Length == 2, 10));
 			Assert.All (GameModeController.objectives, flag => Assert.Equal ("Flag", flag.tagName));
-			Assert.Equal (new[] { -40f, 40f }, GameModeController.objectives.Select (flag => flag.transform.position.x).OrderBy (x => x));
+			Assert.Equal (new[] { -5f, 5f }, GameModeController.objectives.Select (flag => flag.transform.position.x).OrderBy (x => x));
 			// Each has its marker on the minimap.
 			foreach (ObjectiveObject flag in GameModeController.objectives)
 				Assert.Contains (HUDController.instance.hud.minimapObjectives, m => m.gameObject.activeSelf && m.hudObject != null && m.hudObject.transform.parent == flag.transform);

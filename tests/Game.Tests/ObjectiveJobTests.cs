@@ -6,10 +6,42 @@ using Xunit;
 
 // Job M4 on a joined client: a player of an objective mode on the real `--server` process does the
 // objective with its own input, and a player of the other side, a client program of its own, undoes
-// it (the rules themselves run in GameModeTests). Capture the flag has no such test: no script of the
-// project takes or carries a flag on a client.
+// it (the rules themselves run in GameModeTests).
 public class ObjectiveJobTests
 {
+	[Fact]
+	public void M4_APlayerTakesTheEnemyFlagCarriesItHomeAndScoresACapture ()
+	{
+		using (LobbyClient client = new LobbyClient ())
+		using (GameServerProcess server = new GameServerProcess (client.Server, true))
+		{
+			Player me = Match.Join (client, server, 0, null, 2);
+			ObjectiveObject red = null, blue = null;
+			Assert.True (Frames.Until (() => (red = Array.Find (GameModeController.objectives ?? new ObjectiveObject[0], o => o.teamID == 1)) != null
+				&& (blue = Array.Find (GameModeController.objectives, o => o.teamID == 0)) != null, 10), "the flags");
+
+			// Blue's soldier runs into red's flag and takes it: the flag rides with him.
+			Vector3 redHome = red.transform.position;
+			Assert.True (Frames.Until (() =>
+			{
+				Explosives.Aim (new Vector3 (redHome.x, CameraControllerScript.theInstance.transform.position.y, redHome.z), "hold W 0.1\n");
+				return red.state == me.id + 1;
+			}, 40), "taken " + me.networkPlayerController.theCharacterTransform.position);
+			Assert.Equal (0, ClientScript.teamScore [0]);
+
+			// Back at his own flag, he scores the capture: 100 for blue, and red's flag goes home.
+			Assert.True (Frames.Until (() =>
+			{
+				Explosives.Aim (new Vector3 (blue.transform.position.x, CameraControllerScript.theInstance.transform.position.y, blue.transform.position.z), "hold W 0.1\n");
+				return ClientScript.teamScore [0] == 100;
+			}, 20), "captured " + me.networkPlayerController.theCharacterTransform.position);
+			InputDriver.Load (new StringReader (""));
+			Assert.True (server.WaitFor ("Flag Captured", 5));
+			Assert.True (Frames.Until (() => red.state == 0 && red.transform.position == redHome, 5), "red's flag at home");
+			Assert.Equal (ObjectiveState.Inactive, red.objectiveState);
+		}
+	}
+
 	[Fact]
 	public void M4_APlayerWalksIntoTheCapturePointAndHoldsItUntilItIsCapturedForItsTeam ()
 	{

@@ -1,0 +1,71 @@
+using UnityEngine;
+
+/// <summary>
+/// A team's flag of capture the flag, on the objective tagged "Flag". A player of the other team
+/// who touches it takes it (the objective's state becomes his playerID + 1, 0 is at home) and it
+/// rides on his back; when he touches his own team's flag he activates the one he carries, which
+/// CTF_GameMode scores as a capture. When its carrier dies it goes back home.
+/// </summary>
+[System.Serializable]
+public class FlagScript : MonoBehaviour
+{
+	// where the flag sits relative to the carrier's character
+	public Vector3 carryOffset = new Vector3(0, 1.5f, -0.4f);
+
+	private ObjectiveObject objective;
+	private Vector3 homePosition;
+	private Quaternion homeRotation;
+
+	public virtual void Start()
+	{
+		objective = (ObjectiveObject)GetComponent(typeof(ObjectiveObject));
+		homePosition = transform.position;
+		homeRotation = transform.rotation;
+	}
+
+	public virtual void OnTriggerEnter(Collider other)
+	{
+		PlayerController player = RCUtils.findPlayerControllerParent(other.transform);
+		if (!objective || !player || !player.networkPlayerScript.isMine() || player.operable) return;
+		if (ClientScript.teamID != objective.teamID)
+		{
+			if (objective.state == 0 && objective.objectiveState == ObjectiveState.Inactive)
+				objective.setState(ClientScript.playerID + 1);
+			return;
+		}
+		foreach (ObjectiveObject o in GameModeController.objectives)
+		{
+			if (o && o.tagName == "Flag" && o.state == ClientScript.playerID + 1)
+			{
+				o.activateObjective();
+				o.setState(0);
+			}
+		}
+	}
+
+	public virtual void Update()
+	{
+		if (!objective || NetworkFunctions.network.isServer) return;
+		Transform carrier = getCarrier();
+		if (carrier)
+		{
+			transform.position = carrier.TransformPoint(carryOffset);
+			transform.rotation = carrier.rotation;
+			return;
+		}
+		transform.position = homePosition;
+		transform.rotation = homeRotation;
+		// its carrier's own client sends it home once he is gone
+		if (objective.state == ClientScript.playerID + 1)
+			objective.setState(0);
+	}
+
+	private Transform getCarrier()
+	{
+		int carrierID = objective.state - 1;
+		if (carrierID < 0 || ClientScript.players == null || carrierID >= ClientScript.players.Length) return null;
+		Player player = ClientScript.players[carrierID];
+		if (player == null || !player.networkPlayerController) return null;
+		return player.networkPlayerController.theCharacterTransform;
+	}
+}
