@@ -571,6 +571,9 @@ namespace Headless
             loadedScene = index;
             Action build = scenes[index].build;
             if (build != null) Guard(build);
+            // What the scene's Awakes destroyed (a second copy of a kept object) is gone before a
+            // frame starts or updates it.
+            ProcessDestroys();
         }
     }
 }
