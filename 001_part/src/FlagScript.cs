@@ -46,26 +46,19 @@ public class FlagScript : MonoBehaviour
 	public virtual void Update()
 	{
 		if (!objective || NetworkFunctions.network.isServer) return;
-		Transform carrier = getCarrier();
-		if (carrier)
+		int carrierID = objective.state - 1;
+		Player carrier = carrierID >= 0 && ClientScript.players != null && carrierID < ClientScript.players.Length ? ClientScript.players[carrierID] : null;
+		if (carrier != null && carrier.networkPlayerController)
 		{
-			transform.position = carrier.TransformPoint(carryOffset);
-			transform.rotation = carrier.rotation;
+			Transform character = carrier.networkPlayerController.theCharacterTransform;
+			transform.position = character.TransformPoint(carryOffset);
+			transform.rotation = character.rotation;
 			return;
 		}
 		transform.position = homePosition;
 		transform.rotation = homeRotation;
-		// its carrier's own client sends it home once he is gone
-		if (objective.state == ClientScript.playerID + 1)
+		// its carrier died (his own client sends it home) or left the match
+		if (carrierID >= 0 && (carrier == null || carrierID == ClientScript.playerID))
 			objective.setState(0);
-	}
-
-	private Transform getCarrier()
-	{
-		int carrierID = objective.state - 1;
-		if (carrierID < 0 || ClientScript.players == null || carrierID >= ClientScript.players.Length) return null;
-		Player player = ClientScript.players[carrierID];
-		if (player == null || !player.networkPlayerController) return null;
-		return player.networkPlayerController.theCharacterTransform;
 	}
 }

@@ -10,7 +10,7 @@ using Xunit;
 public class ObjectiveJobTests
 {
 	[Fact]
-	public void M4_APlayerTakesTheEnemyFlagCarriesItHomeAndScoresACapture ()
+	public void M4_APlayerTakesTheEnemyFlagCarriesItHomeAndScoresACapture_ItGoesHomeWhenHeDies ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -19,17 +19,31 @@ public class ObjectiveJobTests
 			ObjectiveObject red = null, blue = null;
 			Assert.True (Frames.Until (() => (red = Array.Find (GameModeController.objectives ?? new ObjectiveObject[0], o => o.teamID == 1)) != null
 				&& (blue = Array.Find (GameModeController.objectives, o => o.teamID == 0)) != null, 10), "the flags");
-
-			// Blue's soldier runs into red's flag and takes it: the flag rides with him.
 			Vector3 redHome = red.transform.position;
+
+			// Blue's soldier runs into red's flag and takes it: the flag rides with him, until he
+			// dies (as a kill zone of the arena reports it), when it goes home.
+			Take (me, red);
+			Assert.True (Frames.Until (() => red.transform.position != redHome, 2));
 			Assert.True (Frames.Until (() =>
 			{
-				Explosives.Aim (new Vector3 (redHome.x, CameraControllerScript.theInstance.transform.position.y, redHome.z), "hold W 0.1\n");
-				return red.state == me.id + 1;
-			}, 40), "taken " + me.networkPlayerController.theCharacterTransform.position);
-			Assert.Equal (0, ClientScript.teamScore [0]);
+				if (Frames.Every (1) && me.networkPlayerController != null)
+					me.networkPlayerController.thePlayerController.applyPlayerDamage (200, "KillZone", ClientScript.playerID, -2);
+				return me.deaths > 0 && red.state == 0;
+			}, 10), "home after the death");
+			Assert.Equal (redHome, red.transform.position);
 
-			// Back at his own flag, he scores the capture: 100 for blue, and red's flag goes home.
+			// Back in through the deploy screen (the fire button opens it, JOIN), he takes it again
+			// and, at his own flag, scores the capture: 100 for blue, and red's flag goes home.
+			Assert.True (Frames.Until (() =>
+			{
+				if (Frames.Every (1))
+					InputDriver.Load (new StringReader ("key Mouse0\n"));
+				return client.Screen.Contains ("\"JOIN\"");
+			}, 20), "the deploy screen\n" + client.Screen);
+			Assert.True (client.Run ("click JOIN\n", () => me.networkPlayerController != null && !NavMenuViewController.IsVisible ()), "back in\n" + client.Screen);
+			Take (me, red);
+			Assert.Equal (0, ClientScript.teamScore [0]);
 			Assert.True (Frames.Until (() =>
 			{
 				Explosives.Aim (new Vector3 (blue.transform.position.x, CameraControllerScript.theInstance.transform.position.y, blue.transform.position.z), "hold W 0.1\n");
@@ -40,6 +54,18 @@ public class ObjectiveJobTests
 			Assert.True (Frames.Until (() => red.state == 0 && red.transform.position == redHome, 5), "red's flag at home");
 			Assert.Equal (ObjectiveState.Inactive, red.objectiveState);
 		}
+	}
+
+	// Runs into the flag until the player holds it.
+	static void Take (Player me, ObjectiveObject flag)
+	{
+		Vector3 at = flag.transform.position;
+		Assert.True (Frames.Until (() =>
+		{
+			Explosives.Aim (new Vector3 (at.x, CameraControllerScript.theInstance.transform.position.y, at.z), "hold W 0.1\n");
+			return flag.state == me.id + 1;
+		}, 40), "taken " + me.networkPlayerController.theCharacterTransform.position);
+		InputDriver.Load (new StringReader (""));
 	}
 
 	[Fact]
