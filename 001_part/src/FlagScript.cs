@@ -4,7 +4,7 @@ using UnityEngine;
 /// A team's flag of capture the flag, on the objective tagged "Flag". A player of the other team
 /// who touches it takes it (the objective's state becomes his playerID + 1, 0 is at home) and it
 /// rides on his back; when he touches his own team's flag he activates the one he carries, which
-/// CTF_GameMode scores as a capture. When its carrier dies it goes back home.
+/// CTF_GameMode scores as a capture. When its carrier dies or leaves the match it goes back home.
 /// </summary>
 [System.Serializable]
 public class FlagScript : MonoBehaviour
