@@ -15,6 +15,8 @@ public class FlagScript : MonoBehaviour
 	private ObjectiveObject objective;
 	private Vector3 homePosition;
 	private Quaternion homeRotation;
+	// the carrier state this client has asked the server to send home (0 for none)
+	private int sentHome;
 
 	public virtual void Start()
 	{
@@ -53,12 +55,17 @@ public class FlagScript : MonoBehaviour
 			Transform character = carrier.networkPlayerController.theCharacterTransform;
 			transform.position = character.TransformPoint(carryOffset);
 			transform.rotation = character.rotation;
+			sentHome = 0;
 			return;
 		}
 		transform.position = homePosition;
 		transform.rotation = homeRotation;
-		// its carrier died (his own client sends it home) or left the match
-		if (carrierID >= 0 && (carrier == null || carrierID == ClientScript.playerID))
+		// its carrier died (his own client sends it home) or left the match; asked once, as the
+		// server's answer takes a round trip
+		if (carrierID >= 0 && objective.state != sentHome && (carrier == null || carrierID == ClientScript.playerID))
+		{
+			sentHome = objective.state;
 			objective.setState(0);
+		}
 	}
 }

@@ -6,8 +6,9 @@ using System;
 /// here (SocketConnection.GetLocalListener), and each command is handed to the other end's queue
 /// without an operating-system socket. Where no server of this process listens, the link itself
 /// answers as the game server does for the boot camp (arena 14, mode 6 Training, this one player,
-/// who spawns with the equipment handed over by SetEquipment): it welcomes the client, lets it join and spawn, and answers its pings,
-/// weapon and reload calls. Events are raised from Update like those of any socket.
+/// who spawns with the equipment handed over by SetEquipment): it welcomes the client, lets it join
+/// and spawn, and answers its pings, weapon and reload calls. Events are raised from Update like
+/// those of any socket.
 /// </summary>
 public class SimulatedConnection : SocketConnection
 {
