@@ -23,7 +23,7 @@ public class ObjectiveJobTests
 
 			// Blue's soldier runs into red's flag and takes it: the flag rides with him, until he
 			// dies (as a kill zone of the arena reports it), when it goes home.
-			Take (me, red);
+			Assert.True (Walk (redHome, () => red.state == me.id + 1, 40), "taken " + me.networkPlayerController.theCharacterTransform.position);
 			Assert.True (Frames.Until (() => red.transform.position != redHome, 2));
 			Assert.True (Frames.Until (() =>
 			{
@@ -42,30 +42,13 @@ public class ObjectiveJobTests
 				return client.Screen.Contains ("\"JOIN\"");
 			}, 20), "the deploy screen\n" + client.Screen);
 			Assert.True (client.Run ("click JOIN\n", () => me.networkPlayerController != null && !NavMenuViewController.IsVisible ()), "back in\n" + client.Screen);
-			Take (me, red);
+			Assert.True (Walk (redHome, () => red.state == me.id + 1, 40), "taken again " + me.networkPlayerController.theCharacterTransform.position);
 			Assert.Equal (0, ClientScript.teamScore [0]);
-			Assert.True (Frames.Until (() =>
-			{
-				Explosives.Aim (new Vector3 (blue.transform.position.x, CameraControllerScript.theInstance.transform.position.y, blue.transform.position.z), "hold W 0.1\n");
-				return ClientScript.teamScore [0] == 100;
-			}, 20), "captured " + me.networkPlayerController.theCharacterTransform.position);
-			InputDriver.Load (new StringReader (""));
+			Assert.True (Walk (blue.transform.position, () => ClientScript.teamScore [0] == 100, 20), "captured " + me.networkPlayerController.theCharacterTransform.position);
 			Assert.True (server.WaitFor ("Flag Captured", 5));
 			Assert.True (Frames.Until (() => red.state == 0 && red.transform.position == redHome, 5), "red's flag at home");
 			Assert.Equal (ObjectiveState.Inactive, red.objectiveState);
 		}
-	}
-
-	// Runs into the flag until the player holds it.
-	static void Take (Player me, ObjectiveObject flag)
-	{
-		Vector3 at = flag.transform.position;
-		Assert.True (Frames.Until (() =>
-		{
-			Explosives.Aim (new Vector3 (at.x, CameraControllerScript.theInstance.transform.position.y, at.z), "hold W 0.1\n");
-			return flag.state == me.id + 1;
-		}, 40), "taken " + me.networkPlayerController.theCharacterTransform.position);
-		InputDriver.Load (new StringReader (""));
 	}
 
 	[Fact]
@@ -82,13 +65,7 @@ public class ObjectiveJobTests
 				Assert.True (Frames.Until (() => (point = (ControlPoint)System.Array.Find (GameModeController.objectives ?? new ObjectiveObject[0], o => o is ControlPoint)) != null, 10), "the capture point");
 
 				// The soldier runs into the point: it enters the zone, and the server counts it there.
-				Assert.True (Frames.Until (() =>
-				{
-					Vector3 at = point.transform.position;
-					Explosives.Aim (new Vector3 (at.x, CameraControllerScript.theInstance.transform.position.y, at.z), "hold W 0.1\n");
-					return point.playerEntered;
-				}, 15), "in the zone " + me.networkPlayerController.theCharacterTransform.position);
-				InputDriver.Load (new StringReader (""));
+				Assert.True (Walk (point.transform.position, () => point.playerEntered, 15), "in the zone " + me.networkPlayerController.theCharacterTransform.position);
 				Assert.True (Frames.Until (() => point.hudObject.team1Count == 1, 5), "registered by the server");
 
 				// Ten seconds in it capture it for blue: the point is blue's on the client, the team
