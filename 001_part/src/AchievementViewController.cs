@@ -317,11 +317,11 @@ public class AchievementViewController : INavigable {
 			NavMenuViewController.setMenuState(MenuState.Achievements);
 		}
 		
-		if (_state == string.Empty) {
+		if (string.IsNullOrEmpty(_state)) {
 			_state = "achievements";
 		}
 
-		if (state == string.Empty) {
+		if (string.IsNullOrEmpty(state)) {
 			state = _state;
 		}
 		_state = state;
@@ -1212,7 +1212,7 @@ public class AchievementViewController : INavigable {
 				if (achv.filterCategory == AchievementFilterCategory.Arena) {
 					filterInt = ProgressionController.getArenaIndex(achv.filterSubcategory);
 				} else if (achv.filterCategory == AchievementFilterCategory.GameMode) {
-					filterInt = achv.filterSubcategory;
+					filterInt = System.Array.IndexOf(gameModeIDs, achv.filterSubcategory);
 				} else {
 					filterInt = achv.filterSubcategory;
 				}
@@ -2094,11 +2094,17 @@ public class AchievementViewController : INavigable {
 		} else {
 			if (a.achievement.type == AchievementType.General) {
 				playerAchievements.Remove(a);
+				for (int i = 0; i < playerAchievements.Count; i++) {
+					byID[playerAchievements[i].achievement.id] = i;
+				}
 			} else if (a.achievement.type == AchievementType.Mission) {
 				playerMissions.Remove(a);
+				for (int i = 0; i < playerMissions.Count; i++) {
+					byID[playerMissions[i].achievement.id] = i;
+				}
 			}
 			
-			// The id is cleared after removal; positions of later entries are not renumbered.
+			// The id is cleared after removal; remaining entries are renumbered to their new positions.
 			byID[a.achievement.id] = 0;
 		}
 		
