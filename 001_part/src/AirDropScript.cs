@@ -8,6 +8,7 @@ public class AirDropScript : MonoBehaviour {
     public GameObject[] crateTypes;
     CharacterController controller;
     Vector3 targetPoint;
+    bool hasTarget;
     bool isPickedup;
  
     public virtual void Awake() {
@@ -29,7 +30,7 @@ public class AirDropScript : MonoBehaviour {
     
     public virtual void Update() {
 		Vector3 moveLocation = new Vector3();
-		if(targetPoint != null) {
+		if(hasTarget) {
 		    // Each frame closes about 2*deltaTime of the remaining horizontal gap; at 60 fps that
 		    // is roughly 3.3% of the distance, so the approach slows as the crate nears the
 		    // target.
@@ -95,6 +96,7 @@ public class AirDropScript : MonoBehaviour {
 	public virtual void setTarget(Vector3 v, int packageID, int itemID) {
 	    id = packageID;
 		targetPoint = v;
+		hasTarget = true;
 		
 		// Item 7 selects the second crate model and any other value selects the first.
 		if(itemID==7)
