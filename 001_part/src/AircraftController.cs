@@ -320,10 +320,11 @@ public class AircraftController : MonoBehaviour, IOperable{
 		rotateX = 0f;
 		rotateY = 0f;
 		
-		if(intake!=null)
+		if(intake!=null){
 		initialEngineAngle = engine.localRotation.x;
 		
 		initialIntakeAngle = intake.localRotation.x;
+		}
 			
 	}
 	public virtual void ejectPlayer (){
@@ -344,12 +345,12 @@ public class AircraftController : MonoBehaviour, IOperable{
 			
 			// Stick input builds up in rotateX and rotateY and decays toward zero. Reversing
 			// direction drops the stored amount so the aircraft answers at once.
+			if(GameSettingsController.inverseFlight)
+				inputObject = inputObject * -1;
 			rotateX = Mathf.Lerp(rotateX, 0, Time.deltaTime*0.5f);
 			if((rotateX < 0 && inputObject > 0) || (inputObject < 0 && rotateX > 0))
 				rotateX = 0;
 			rotateX += inputObject;
-			if(GameSettingsController.inverseFlight)
-				rotateX = rotateX * 1;
 				
 			rotateY = Mathf.Lerp(rotateY, 0, Time.deltaTime*0.5f);
 			if((rotateY < 0 && inputController > 0) || (inputController < 0 && rotateY > 0))
@@ -487,7 +488,7 @@ public class AircraftController : MonoBehaviour, IOperable{
 				// degrees nose up and 30 degrees nose down in Euler x.
 				if(inVTOL){
 					Vector3 rotation = flyTowards.eulerAngles;
-					flyTowards = Quaternion.Euler(Mathf.Clamp(rotation.x, -45, 30), rotation.y, rotation.z);
+					flyTowards = Quaternion.Euler(Mathf.Clamp(Mathf.DeltaAngle(0, rotation.x), -45, 30), rotation.y, rotation.z);
 				}
 			}
 			
@@ -963,6 +964,8 @@ public class AircraftController : MonoBehaviour, IOperable{
 	}
 	
 	public virtual void playEngineFX (bool play){
+		if(engineFXArray == null)
+			return;
 		if(play){
 			foreach(ParticleSystem system in engineFXArray)
 				system.Play(true);
