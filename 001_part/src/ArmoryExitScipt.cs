@@ -22,8 +22,8 @@ public class ArmoryExitScipt : MonoBehaviour
   {
     HelicopterController copter = ((HelicopterController)(other.transform.root).GetComponent(typeof(HelicopterController)));
     Player p = null;
-    // Assumes other has a parent. A collider at the hierarchy root makes this throw.
-    PlayerController pl = ((PlayerController)(other.transform.parent)
+    // A collider at the hierarchy root has no parent and yields no player.
+    PlayerController pl = (other.transform.parent == null) ? null : ((PlayerController)(other.transform.parent)
     .GetComponent(typeof(PlayerController)));
     if ((copter))
     {
@@ -43,8 +43,8 @@ public class ArmoryExitScipt : MonoBehaviour
       {
         // Exit is sent only when a slot the server knows holds a different item id. A server slot
         // that is null does not trigger it.
-        if (((p.equipedItems[(int)(0)]) != null && (p.equipedItems[(int)(0)].id)
-        != (InventoryController.equipedItems[(int)(0)].id)) || (((p.equipedItems[(int)(1)]) != null) && (p.equipedItems[(int)(1)].id) != (InventoryController.equipedItems[(int)(1)].id)))
+        if (((p.equipedItems[(int)(0)]) != null && ((InventoryController.equipedItems[(int)(0)]) == null || (p.equipedItems[(int)(0)].id)
+        != (InventoryController.equipedItems[(int)(0)].id))) || (((p.equipedItems[(int)(1)]) != null) && ((InventoryController.equipedItems[(int)(1)]) == null || (p.equipedItems[(int)(1)].id) != (InventoryController.equipedItems[(int)(1)].id))))
         {
           NetworkFunctions.network.RPC(GameNetworkCommand.SET_EXIT_ARMORY, RPCMode.Server, ClientScript.serverID);
         }
