@@ -95,9 +95,9 @@ public class ArtilleryAutoRockets : ProjectileBehavior {
     {
         Vector3 dir = (targetPoint - theTransform.position);
         dir.Normalize();
-        // Steering only begins once the nose is 60 degrees or more off the target direction (dot
-        // at most 0.5); it turns at 90 degrees per second for the first half second, then at 40.
-        if(Vector3.Dot(theTransform.forward, dir) <= 0.5f)
+        // Steering happens while the nose is within 60 degrees of the target direction (dot
+        // at least 0.5); it turns at 90 degrees per second for the first half second, then at 40.
+        if(Vector3.Dot(theTransform.forward, dir) >= 0.5f)
             theTransform.rotation = Quaternion.RotateTowards(theTransform.rotation, Quaternion.LookRotation(dir), ((Time.time - startTime <= 0.5f) ? 90f : 40f) * Time.deltaTime);
         theTransform.Translate(0, 0, 200 * Time.deltaTime);
 
