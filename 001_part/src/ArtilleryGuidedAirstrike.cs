@@ -137,7 +137,10 @@ public class ArtilleryGuidedAirstrike : ProjectileBehavior {
             // On other clients, hitting the vehicle the owner is operating shows no explosion and
             // leaves the shot alive.
             if(operable && ClientScript.players[playerID].networkPlayerController && operable == ClientScript.players[playerID].networkPlayerController.thePlayerController.operable)
+            {
+                isExploded = false;
                 return;
+            }
         }
 
         if(QualitySettings.GetQualityLevel() != 0)
