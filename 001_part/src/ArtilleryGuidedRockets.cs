@@ -58,6 +58,7 @@ public class ArtilleryGuidedRockets : ProjectileBehavior {
         startTime = Time.time;
         previousPosition = theTransform.position;
         isExploded = false;
+        hitTransform = null;
 
         smoke.SetEmissionRate(smokeEmissionRate * GameSettingsController.emissionRate);
 
@@ -173,7 +174,7 @@ public class ArtilleryGuidedRockets : ProjectileBehavior {
                 else if(spawnableObject)
                     spawnableObject.applyDamage((int)damage, 0);
 
-                TargetScript targetScript = (TargetScript)hit.transform.GetComponent(typeof(TargetScript));
+                TargetScript targetScript = (TargetScript)(hitTransform ? hitTransform : hit.transform).GetComponent(typeof(TargetScript));
                 if(targetScript) { targetScript.ApplyDamage((int)damage, 1); targetScript.ApplyScore(); }
             }
             if(startTime + armDelay < Time.time && splashDamage)
@@ -183,7 +184,10 @@ public class ArtilleryGuidedRockets : ProjectileBehavior {
         {
             OperableController operable = (OperableController)hitTarget.GetComponent(typeof(OperableController));
             if(operable && playerControllerScript && operable == playerControllerScript.operable)
+            {
+                isExploded = false;
                 return;
+            }
         }
 
 		if(startTime + armDelay < Time.time)
