@@ -206,15 +206,19 @@ public class ArtilleryRifleGrenades : ProjectileBehavior
                 else
                     ImpactParticlePooler.CreateExplosionParticle(impactType, false, theTransform.position, theTransform.rotation);
             }
-            // This branch does not set isExploded. It keeps firing every frame until stopParticles
-            // disables the component, and the pooled object stays active after the 5 second wait.
+            // This branch sets isExploded, so the pooled object is deactivated after the 5 second
+            // wait in stopParticles.
+            isExploded = true;
             StartCoroutine(stopParticles());
         }
         else if (distFromStart.sqrMagnitude > (5 * 5) && tracerObject != null && !tracerObject.activeSelf && !isExploded)
             tracerObject.SetActive(true);
 
         if (startTime + lifetime < Time.time)
+        {
+            isExploded = true;
             StartCoroutine(stopParticles());
+        }
     }
 
     public override IEnumerator stopParticles()
@@ -317,6 +321,7 @@ public class ArtilleryRifleGrenades : ProjectileBehavior
             // and no stop.
             if (ocTScript && playerControllerScript && ocTScript == playerControllerScript.operable)
             {
+                isExploded = false;
                 return;
             }
         }
