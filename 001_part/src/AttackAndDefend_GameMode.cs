@@ -81,6 +81,7 @@ public class AttackAndDefend_GameMode : ObjectiveBased_GameMode
                     declareRoundWinner(getAttackingTeam());
                     return;
                 }
+                return;
             }
             else if (gameMode.teams > 0 && GameModeController.objectivesFailed == Mathf.Min(objectivesRequired, GameModeController.objectives.Length))
             {
