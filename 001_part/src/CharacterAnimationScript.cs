@@ -1189,7 +1189,10 @@ public class CharacterAnimationScript : MonoBehaviour
 		// keeping the timing the same.
 		if (this.character.lodState > 1)
 		{
-			yield return new WaitForSeconds(clip.length);
+			if ((bool)clip)
+			{
+				yield return new WaitForSeconds(clip.length);
+			}
 			this.deployObjectEvent();
 			if ((bool)deployable)
 			{
