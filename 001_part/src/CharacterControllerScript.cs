@@ -2228,12 +2228,12 @@ public class CharacterControllerScript : IRecyclable
 		{
 			return;
 		}
-		// A bad index is only logged when it is -1. Indices past the end return before indexing.
+		// Index -1 and indices past the end are logged and return before indexing.
 		if (gear.itemIndex == -1 || gear.itemIndex >= Extensions.get_length(category.items))
 		{
 			LogMgr.LogWarning(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Category ", gear.categoryIndex), " does not have item "), gear.itemIndex));
 		}
-		if (gear.itemIndex >= Extensions.get_length(category.items))
+		if (gear.itemIndex == -1 || gear.itemIndex >= Extensions.get_length(category.items))
 		{
 			return;
 		}
