@@ -453,7 +453,7 @@ public class ClanController : UnityEngine.MonoBehaviour
 		
 		foreach (Player p in ClanController.memberList)
 		{
-			if (p.enabled && p.isOnline)
+			if (p != null && p.enabled && p.isOnline && !SocialController.isFriends(p.userID))
 			{
 				onlineMembers++;
 			}
@@ -473,13 +473,13 @@ public class ClanController : UnityEngine.MonoBehaviour
 		}
 		
 		data.WriteString(text);
-		// This count comes from the enabled-and-online filter, but the loop below writes IDs for
-		// non-null members who are not friends. The two numbers can differ.
+		// This count and the loop below use the same filter: enabled, online members who are not
+		// friends. The two numbers match.
 		data.WriteInt16(((System.Int16)(onlineMembers)));
 		
 		foreach (Player p in ClanController.memberList)
 		{
-			if (p != null && !SocialController.isFriends(p.userID))
+			if (p != null && p.enabled && p.isOnline && !SocialController.isFriends(p.userID))
 			{
 				data.WriteInt32(p.userID);
 			}
