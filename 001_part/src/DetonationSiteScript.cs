@@ -60,6 +60,7 @@ public class DetonationSiteScript : MonoBehaviour
 							// with plantDelay 2 completes once Time.time passes 12.
 							plantStart = Time.time + plantDelay;
 							isPlanting = true;
+							isPlanted = false;
 							
 							objective.setState (1);
 						}
@@ -96,6 +97,7 @@ public class DetonationSiteScript : MonoBehaviour
 						{
 							plantStart = Time.time + plantDelay;
 							isPlanting = true;
+							isPlanted = false;
 							
 							objective.setState (1);
 						}
@@ -111,7 +113,7 @@ public class DetonationSiteScript : MonoBehaviour
 								GameControllerScript.printMessage(Language.getText("Game Mode", "Planting...^0").Replace ("^0", Mathf.Ceil(plantStart - Time.time).ToString ()), Color.red);
 							}
 						}
-						else if (!isPlanted && objective.state != 0 && !sendStateOnce) {
+						else if (isPlanting && !isPlanted && objective.state != 0 && !sendStateOnce) {
 							sendStateOnce = true;
 							
 							isPlanting = false;
@@ -155,6 +157,7 @@ public class DetonationSiteScript : MonoBehaviour
 	{
 		canPlant = false;
 		playerID = -1;
+		isPlanted = false;
 	}
 	
 	/// <summary>
