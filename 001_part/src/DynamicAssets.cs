@@ -167,12 +167,11 @@ public partial class DynamicAssets : MonoBehaviour
 
             if (asset.progress > 0 || (bool)(asset.asset))
             {
-                // A second request for an asset still in flight only adds another entry to the
-                // shared list and returns. The running coroutine removes just one entry, so the
-                // extra entry stays.
+                // A second request for an asset still in flight adds an entry to the shared list
+                // only if none is there yet, and returns. The running coroutine removes that entry.
                 if (!(asset.progress >= 1f))
                 {
-                    DynamicAssets.loadingAsset.Add(asset);
+                    if (!DynamicAssets.loadingAsset.Contains(asset)) DynamicAssets.loadingAsset.Add(asset);
                     LogMgr.LogWarning(LogCategory.All, "Asset already downloading: " + asset.name + " (" + Mathf.Floor(asset.progress * 100) + ")");
                     yield break;
                 }
@@ -217,7 +216,7 @@ public partial class DynamicAssets : MonoBehaviour
             }
 
             www.threadPriority = UnityEngine.ThreadPriority.Normal;
-            DynamicAssets.loadingAsset.Add(asset);
+            if (!DynamicAssets.loadingAsset.Contains(asset)) DynamicAssets.loadingAsset.Add(asset);
             float progress = 0f;
             float wait = Time.time;
             // Polled every 0.25 s. A cancel shows up as progress -1, set by cancelAllDownloads.
@@ -252,7 +251,7 @@ public partial class DynamicAssets : MonoBehaviour
                     wait = Time.time;
                 }
 
-                asset.progress = progress;
+                if (asset.progress != -1) asset.progress = progress;
                 // Logs a stall warning at most once every 20 seconds while progress stays
                 // unchanged and below 0.92.
                 if (time != -1 && lastProgress == progress)
