@@ -62,6 +62,10 @@ public class FiringAnimationScript : MonoBehaviour
 		}
 		else
 		{
+			if (!firingState)
+			{
+				return;
+			}
 			// PlayNow restarts the clip immediately, even mid-shot.
 			fireAnimation.CrossFadeQueued(firingState.name, 0f, QueueMode.PlayNow);
 			firingState.enabled = true;
