@@ -549,7 +549,7 @@ public class StoreView : GUIControl{
 	}
 
 	public virtual void ScrollToCurrent(){
-		scrollPos.y = selected * itemRect.height;
+		scrollPos.y = (Mathf.Max(selected, 0) / xCount) * (itemRect.height + spacing);
 	}
 }
 
