@@ -574,12 +574,18 @@ public class GameModeController : MonoBehaviour
         if ( dynamicObject != null && (bool)dynamicObject.spawnable && typeof(ObjectiveObject).IsAssignableFrom(dynamicObject.spawnable.GetType()) )
         {
             objectiveObject = (ObjectiveObject)dynamicObject.spawnable;
-            // Unlike completeObjective there is no repeat guard and no state check here, so
-            // objectivesActive drops by one on every call, whatever the prior state, and
-            // objectivesFailed rises each time.
+            // As in completeObjective, failing twice returns here, and objectivesActive drops
+            // only when the objective leaves the Activated state.
+            if (objectiveObject.objectiveState == ObjectiveState.Failed)
+            {
+                return;
+            }
+            if (objectiveObject.objectiveState == ObjectiveState.Activated)
+            {
+                GameModeController.objectivesActive--;
+            }
             objectiveObject.objectiveState = ObjectiveState.Failed;
             GameModeController.objectivesFailed++;
-            GameModeController.objectivesActive--;
             this.OnObjectiveFailed(objectiveObject);
         }
     }
