@@ -56,7 +56,7 @@ public class GameObjectiveClass : MonoBehaviour
 	/// </summary>
 	public static void destroyAll ()
 	{
-		foreach (GameObjective objective in objectives)	Destroy (objective.gameObject.transform.root.gameObject);
+		foreach (GameObjective objective in objectives)	if (objective.gameObject) Destroy (objective.gameObject.transform.root.gameObject);
 
 		objectives = new Array();
 	}
