@@ -192,6 +192,7 @@ public class Grenades : MonoBehaviour
 		if(collision.gameObject.CompareTag("Projectile"))
 		{
 			handleDetonation();
+			Destroy(gameObject);
 		}
 		else
 		{
