@@ -502,7 +502,7 @@ public class HelicopterController : MonoBehaviour, IOperable
             // are cut to a quarter, so tilt drifts the craft only gently.
             if ((!((theRigidbody.position.y >= maxYPosition)))) 
             {
-                var newVector = theTransform.TransformPoint(0, (max_Rotor_Force * rotor_Velocity), 0);
+                var newVector = theTransform.TransformDirection(0, (max_Rotor_Force * rotor_Velocity), 0);
                 theRigidbody.AddForce(newVector.x * 0.25f, newVector.y, newVector.z * 0.25f);
             }
             
@@ -516,9 +516,9 @@ public class HelicopterController : MonoBehaviour, IOperable
                 {
                     curElevation = info.distance;
                     maxYPosition = info.point.y + maxElevation;
-                    // Ground was found below while the gear is up, so the gear is lowered over one
-                    // second. Its parts are shown first so they are visible during the animation.
-                    if ((!(gearBusy) && ((gearClosed && (type == helicopterType.Hind))))) 
+                    // Ground was found within 2 units below while the gear is up, so the gear is
+                    // lowered over one second. Its parts are shown first so they are visible during the animation.
+                    if ((!(gearBusy) && ((gearClosed && (type == helicopterType.Hind)))) && (curElevation <= 2)) 
                     {
                         gearTimer = (Time.time + 1.0f);
                         gearBusy = true;
