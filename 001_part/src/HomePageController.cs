@@ -29,8 +29,9 @@ public class HomePageController : MonoBehaviour {
 	/// lower case.
 	/// </summary>
 	public virtual bool CheckEmailDomain(string email) {
-        // An address with no @ makes eSplit[1] throw.
+        // An address with no @ has no domain to match against the list.
         string[] eSplit = email.Split("@"[0]);
+        if (eSplit.Length < 2) { return true; }
         string domain = eSplit[1].ToLower();
 
         for (int i = 0; i < blockedDomainList.Length; i++) {
