@@ -1356,10 +1356,11 @@ public class HomePageGUI : INavigable
     public override void OnDailyBoxLoaded(int itemID, int[] coins, int[] honors, int[] xp, ItemReference[] items)
     {
         featuredItems.CalcRows();
-        UnityEngine.Debug.Log("Got a box with: " + coins.Length + " coin options, " + honors.Length + " honor options, " + xp.Length + " xp options, and " + items.Length + " items.");
+        UnityEngine.Debug.Log("Got a box with: " + (coins != null ? coins.Length : 0) + " coin options, " + (honors != null ? honors.Length : 0) + " honor options, " + (xp != null ? xp.Length : 0) + " xp options, and " + (items != null ? items.Length : 0) + " items.");
         System.Collections.Generic.List<ItemReference> gotItems = new System.Collections.Generic.List<ItemReference>(5);
         ItemReference itemRef = null;
-        gotItems.AddRange(items);
+        if(items != null)
+            gotItems.AddRange(items);
         int i;
         for(i = 0; i < gotItems.Count; i++)
         {
@@ -1404,6 +1405,8 @@ public class HomePageGUI : INavigable
     
     public override void FillWinnings(int coins, int honors, int xp, ItemReference[] items)
     {
+        if(items == null)
+            items = new ItemReference[0];
         if(items == null || items.Length == 0)
         {
             if(coins == 0 && honors == 0 && xp == 0)
@@ -1414,8 +1417,8 @@ public class HomePageGUI : INavigable
                 return;
             }
         }
-        // When items is null and some currency is non-zero, the code past the empty check reads
-        // items.Length.
+        // A null items array is replaced by an empty one above, so the code past the empty check
+        // can read items.Length.
         UnityEngine.Debug.Log("<color=blue>Won "+items.Length+" items, "+coins+" coins, "+honors+" honor, "+xp+" xp</color>");
         System.Collections.Generic.List<ItemReference> prizes = new System.Collections.Generic.List<ItemReference>(items.Length+3);
         int i;
