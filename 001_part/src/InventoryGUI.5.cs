@@ -267,7 +267,7 @@ public partial class InventoryGUI : INavigable
                             itemStatValues[4] = Mathf.InverseLerp(minimums[4], maximums[4], inventoryItem.stats_range);
 
                         // Sniper fire rate is multiplied by 10 before scaling to suit the sniper
-                        // tables. The comparison delta for slot 5 below does not apply this
+                        // tables. The comparison delta for slot 5 below applies the same
                         // factor.
                         if (inventoryItem.weaponType == (int)ItemWeaponType.Sniper)
                             itemStatValues[5] = Mathf.InverseLerp(minimums[5], maximums[5], inventoryItem.stats_fireRate * 10);
@@ -308,7 +308,7 @@ public partial class InventoryGUI : INavigable
                                 itemStatDeltas[4] = itemStatValues[4] - Mathf.InverseLerp(minimums[4], maximums[4], compInventoryItem.stats_effectiveRange);
                             else
                                 itemStatDeltas[4] = itemStatValues[4] - Mathf.InverseLerp(minimums[4], maximums[4], compInventoryItem.stats_range);
-                            itemStatDeltas[5] = itemStatValues[5] - Mathf.InverseLerp(minimums[5], maximums[5], compInventoryItem.stats_fireRate);
+                            itemStatDeltas[5] = itemStatValues[5] - Mathf.InverseLerp(minimums[5], maximums[5], compInventoryItem.stats_fireRate * (inventoryItem.weaponType == (int)ItemWeaponType.Sniper ? 10 : 1));
                             itemStatDeltas[6] = -(1f - Mathf.InverseLerp(minimums[6], maximums[6], compInventoryItem.stats_reload) - itemStatValues[6]);
                             itemStatDeltas[7] = itemStatValues[7] - Mathf.InverseLerp(minimums[7], maximums[7], compInventoryItem.stats_capacity);
 
