@@ -156,6 +156,8 @@ public partial class InventoryGUI : INavigable
 			GUI.color = new Color(1, 1, 1, itemInfoCustom.alpha);
 			GUI.Label(r_03, "EXPIRES", statStyle1);
 			GUI.Label(r_03, tmp_str, statStyle2);
+
+			r_03.y += r_03.height;
 		}
 			
         // With no stat values, or a negative item id, the method returns here. The stat bars and
