@@ -681,7 +681,7 @@ public partial class InventoryGUI : INavigable
 		for (int i = 0; i < gearTypeNames.Length; i++)
 			gearTypeNames[i] = Language.getText("GUI", gearTypeNames[i]).ToUpper();
 		
-		if (FeatureManager.antiAirAndArtilleryVehicles)
+		if (!FeatureManager.antiAirAndArtilleryVehicles)
 		{
 			for (int i = 0; i < vehicleTypeNames.Length; i++)
 				vehicleTypeNames[i] = Language.getText("Character", vehicleTypeNames[i]).ToUpper();
