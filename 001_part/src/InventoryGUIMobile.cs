@@ -639,16 +639,15 @@ public partial class InventoryGUI : INavigable
 			
 			
 			// The shared skin's button font and alignment are changed for the dropdown and set
-			// back after the loop. A click returns early and skips that reset and EndGroup.
+			// back after the loop. A click sets them back and ends the group before returning.
 			int oldSize = GUIControl.TheSkin.button.fontSize;
 			GUIControl.TheSkin.button.fontSize = (int)(10* GUIControl.screenRatio.y);
 			
 			GUIControl.TheSkin.button.alignment = TextAnchor.MiddleLeft;
 			
-			// Only the first availablePassengerSeats entries are listed, and passenger seats among
-			// them are skipped. lineIndex follows the seat index, so the stripe colour is based on
-			// position in seatInfo, not on rows shown.
-			for(int i = 0; i < availablePassengerSeats; ++i)
+			// All seats are walked and passenger seats are skipped. lineIndex follows the seat
+			// index, so the stripe colour is based on position in seatInfo, not on rows shown.
+			for(int i = 0; i < curVehicleData.seatInfo.Length; ++i)
 			{	
 				if(curVehicleData.seatInfo[i].type == SeatType.Passenger)
 					continue;
@@ -671,6 +670,9 @@ public partial class InventoryGUI : INavigable
 						curVehicleWeapon = -1;
 					
 					vehicleDropdownOpen = false;
+					GUIControl.TheSkin.button.fontSize = oldSize;
+					GUIControl.TheSkin.button.alignment = TextAnchor.MiddleCenter;
+					GUI.EndGroup();
 					return;
 				}
 				crumbButton.y += crumbButton.height + 2;
