@@ -115,7 +115,7 @@ public class ItemListing : GUIControl {
 			itemRect = new Rect(0,0, itemSize, itemSize);
 			scrollRect = new Rect(0, 0, alignedPos.width, alignedPos.height - offset);
 			
-			if(count > xCount * yCount) scrollRect.width = Mathf.Ceil(1.0f * count / yCount) * itemSize;
+			if(count > xCount * yCount) scrollRect.width = Mathf.Ceil(1.0f * count / yCount) * (itemSize + spacing) - spacing;
 			
 			// Background is shrunk to the used rows so the tooltip area does not cover empty
 			// space.
@@ -126,7 +126,7 @@ public class ItemListing : GUIControl {
 			itemRect = new Rect(0,0, itemSize, itemSize);
 			scrollRect = new Rect(0, 0, alignedPos.width - offset, alignedPos.height);
 			
-			if(count > xCount * yCount) scrollRect.height = Mathf.Ceil(1.0f * count / xCount) * itemSize;
+			if(count > xCount * yCount) scrollRect.height = Mathf.Ceil(1.0f * count / xCount) * (itemSize + spacing) - spacing;
 			
 			
 			r.height = Mathf.Min(alignedPos.height, (rows * itemSize) + (rows -1) * spacing);//needed for proper tooltip display
