@@ -187,6 +187,8 @@ public class LandingPageGUI : INavigable
 				int offset = 0;
 				for (int i = 0; i < curPromos.Length; i++)
 				{
+					if (curPromos[i] == null)
+						continue;
 					if (curPromos[i].image)
 					{
 						promoArea.promoItems[i + offset].bgTex = (Texture2D)curPromos[i].image;
@@ -553,18 +555,14 @@ public class LandingPageGUI : INavigable
 	private void GetFeaturedItems()
 	{
 		curFPromo = controller.GetFeaturedPromo();
-		// A missing featured promotion hides its tile; nothing in this method shows it again once
-		// it returns.
-		if (curFPromo == null)
-			featuredPromo.activeSelf = false;
+		// A missing featured promotion hides its tile; the tile is shown again once it returns.
+		featuredPromo.activeSelf = curFPromo != null;
 		
 		curFBox = controller.GetFeaturedBox();
-		if (curFBox == null)
-			featuredBox.activeSelf = false;
+		featuredBox.activeSelf = curFBox != null;
 		
 		curFBox2 = controller.GetFeaturedBox2();
-		if (curFBox2 == null)
-			featuredBox2.activeSelf = false;
+		featuredBox2.activeSelf = curFBox2 != null;
 		
 		if (curFPromo != null)
 		{
@@ -707,7 +705,7 @@ public class LandingPageGUI : INavigable
 			// page.
 			for (int p = 0; p < curPromos.Length; p++)
 			{
-				if (curPromos[p].id == button.promoID)
+				if (curPromos[p] != null && curPromos[p].id == button.promoID)
 				{
 					LogMgr.LogWarning(LogCategory.GUI, "promo item id " + curPromos[p].id);
 					promotion = curPromos[p];
@@ -719,6 +717,7 @@ public class LandingPageGUI : INavigable
 		if (promotion == null)
 		{
 			LogMgr.Log(LogCategory.GUI, "??");
+			return;
 		}
 		
 		if (promotion.item == null)
