@@ -57,7 +57,7 @@ public class LandingPageViewController : MonoBehaviour
 	
 	public String GetXPString() 
 	{ 
-		return ClientScript.reportedxp + " (" +  GetXPPercent().ToString("%") + "%)"; 
+		return ClientScript.reportedxp + " (" +  GetXPPercent().ToString("0%") + ")"; 
 	}
 	
 	public static float GetXPPercent()
