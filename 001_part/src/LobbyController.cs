@@ -2257,7 +2257,7 @@ public class LobbyController : MonoBehaviour {
 		while(ClientScript.isConnecting || 
 					  (playerPrefabIsNull && !gameAssets.dynamicAssets[0].asset) || 
 					  (gameAssets.dynamicAssets.Length >= 2 && operablePrefabIsNull && !gameAssets.dynamicAssets[1].asset) || 
-					  ((LobbyController.theMapAssetID==14 && ClientScript.hasCompletedBootCamp()) || (maps.dynamicAssets[LobbyController.theMapAssetID].progress < 2 && !maps.dynamicAssets[LobbyController.theMapAssetID].asset))) {
+					  (maps.dynamicAssets[LobbyController.theMapAssetID].progress < 2 && !maps.dynamicAssets[LobbyController.theMapAssetID].asset)) {
 			yield return new WaitForSeconds(0.1f);
 
 			// On web and low-scene builds the path is needed for scene naming. The path is retried
