@@ -304,6 +304,7 @@ public class LocalCharacter : MonoBehaviour
 		// A saved phase is restored directly without a crossfade, and is used only once.
 		if (lastTime >= 0)
 		{
+			theAnimation.Play("animationClip" + i);
 			if (theAnimationState) theAnimationState.normalizedTime = lastTime;
 			lastTime = -1;
 		}
