@@ -238,14 +238,14 @@ public class MSConnectionClientSide : MonoBehaviour
 		yield return ipWWW;
 		
 		// The reply is comma-separated: IP, fallback IP, region code, verification code. The third
-		// and fourth fields are optional. With only one field, indexing split[1] would throw when
-		// the first field is blank.
+		// and fourth fields are optional. With only one field, and that one blank, the IP stays as it
+		// was.
 		if (string.IsNullOrEmpty(ipWWW.error))
 		{
 			string[] split = ipWWW.text.Split(',');
 			if (split[0].Trim() != string.Empty)
 				ipAddress = split[0];
-			else
+			else if (split.Length > 1)
 				ipAddress = split[1];
 			
 			if (split.Length >= 3)
@@ -3043,7 +3043,7 @@ public class MSConnectionClientSide : MonoBehaviour
 			
 			// When the current host is not in the list, a random entry is chosen, skipping the
 			// loopback entry. If every entry is that value, this loop never ends.
-			if (!found || masterServerIP == string.Empty || c == serverList.Length)
+			if (serverList.Length > 0 && (!found || masterServerIP == string.Empty || c == serverList.Length))
 			{
 				//avoid the default loopback.
 				while(true)
