@@ -148,6 +148,7 @@ public class MSConnectionServerSide : MonoBehaviour
 	public void OnSocketConnected(SocketConnection socket)
 	{
 		LogMgr.Log( LogCategory.Networking, "Connected to Account Server." );
+		connectionAttempts = 0;
 
 		//send authorization
 		BinaryStream binaryStream = new BinaryStream();
@@ -471,7 +472,7 @@ public class MSConnectionServerSide : MonoBehaviour
 			return;
 		}
 		// While down, tries every 10 seconds; a fourth failed interval quits the process, and the
-		// attempt count is never reset.
+		// attempt count is reset on each successful connect.
 		if (connection == null || !connection.IsConnected)
 		{
 			if (Time.time - keepConnectionAliveTimer > 10f)
