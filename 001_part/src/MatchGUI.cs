@@ -833,8 +833,8 @@ public class MatchGUI : INavigable
 
 	/// <summary>
 	/// Draws one pip per point of the score limit on each side of the round banner. The first and
-	/// second ranked teams' pips are dimmed to 40 % above their score. Needs finalTeamListSorted to
-	/// hold at least two entries.
+	/// second ranked teams' pips are dimmed to 40 % above their score. With a single entry in
+	/// finalTeamListSorted the second side counts as a score of 0.
 	/// </summary>
 	private void DrawEndRound(int y)
 	{
@@ -867,7 +867,7 @@ public class MatchGUI : INavigable
 				GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
 				position2.x = (float)Mathf.CeilToInt(position.xMax + vector.x + 20f + (float)num2);
 				GUI.color = this.teamColors[1];
-				num3 = this.finalTeamList[this.finalTeamListSorted[1]].score;
+				num3 = (this.finalTeamListSorted.Length > 1) ? this.finalTeamList[this.finalTeamListSorted[1]].score : 0;
 				if (num3 <= i)
 				{
 					float num6 = 0.4f;
@@ -922,9 +922,12 @@ public class MatchGUI : INavigable
 			if (this.consumables != null && this.consumables.Length > i)
 			{
 				// Consumables fill the slots from the end of the array, so the last equipped item
-				// is rightmost. Slots past the array keep the previous iteration's item, because
-				// itemReference is not reset each pass.
+				// is rightmost. Slots past the array are left empty, so they show the assign slot.
 				itemReference = this.consumables[this.consumables.Length - 1 - i];
+			}
+			else
+			{
+				itemReference = null;
 			}
 			if (this.isRepaintEvent)
 			{
@@ -3538,7 +3541,7 @@ public class MatchGUI : INavigable
 
 	/// <summary>
 	/// Results table. One team is a single list. Two teams are stacked lists capped at 9 visible
-	/// rows each. Three or more use a double-width 2×2 grid, which reads sorted indices 0-3.
+	/// rows each. Three or more use a double-width 2×2 grid, which reads sorted indices 0-3 where present.
 	/// </summary>
 	private void DrawFinalScores(Rect pos)
 	{
@@ -3562,7 +3565,7 @@ public class MatchGUI : INavigable
 		else
 		{
 			position.width = pos.width * 2f;
-			position.height = (float)(num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, this.finalTeamList[this.finalTeamListSorted[1]].players.Length), 9) + num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[2]].players.Length, this.finalTeamList[this.finalTeamListSorted[3]] == null ? 0 : this.finalTeamList[this.finalTeamListSorted[3]].players.Length), 9) + num);
+			position.height = (float)(num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, this.finalTeamList[this.finalTeamListSorted[1]].players.Length), 9) + num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[2]].players.Length, this.finalTeamListSorted.Length < 4 || this.finalTeamList[this.finalTeamListSorted[3]] == null ? 0 : this.finalTeamList[this.finalTeamListSorted[3]].players.Length), 9) + num);
 		}
 		position.x = ((float)Screen.width - position.width) / 2f;
 		position.y = pos.y;
@@ -3911,7 +3914,7 @@ public class MatchGUI : INavigable
 			position2.height += (float)num3;
 			num7 = (int)(pos.height / 2f - position2.height - (float)(num * 2));
 			num8 = num7 / num3;
-			num8 = Mathf.Min(num8, Mathf.Max(this.finalTeamList[this.finalTeamListSorted[num10 * 2]].players.Length, this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].players.Length));
+			num8 = Mathf.Min(num8, Mathf.Max(this.finalTeamList[this.finalTeamListSorted[num10 * 2]].players.Length, (num10 * 2 + 1 < this.finalTeamListSorted.Length) ? this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].players.Length : 0));
 			num7 = num8 * num3;
 			rect.height = (float)num7;
 			GUI.backgroundColor = Color.white;
@@ -3922,8 +3925,11 @@ public class MatchGUI : INavigable
 			GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10 * 2]];
 			GUI.Box(position5, this.finalTeamList[this.finalTeamListSorted[num10 * 2]].name + ": " + this.finalTeamList[this.finalTeamListSorted[num10 * 2]].score, GUIControl.TheSkin.customStyles[33]);
 			position5.x = pos.xMax - (float)num5;
-			GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10 * 2 + 1]];
-			GUI.Box(position5, this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].name + ": " + this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].score, GUIControl.TheSkin.customStyles[33]);
+			if (num10 * 2 + 1 < this.finalTeamListSorted.Length)
+			{
+				GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10 * 2 + 1]];
+				GUI.Box(position5, this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].name + ": " + this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].score, GUIControl.TheSkin.customStyles[33]);
+			}
 			GUI.backgroundColor = Color.white;
 			GUI.color = new Color(1f, 1f, 1f, 0.7f);
 			GUI.Box(new Rect(pos.x + 1f, position2.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
@@ -4017,7 +4023,7 @@ public class MatchGUI : INavigable
 			{
 				GUI.backgroundColor = array[num9 % 2];
 				GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
-				for (int i = 0; i < 2; i++)
+				for (int i = 0; i < 2 && num10 * 2 + i < this.finalTeamListSorted.Length; i++)
 				{
 					teamInfo = this.finalTeamList[this.finalTeamListSorted[num10 * 2 + i]];
 					// The second column is offset by one column width plus two margins.
