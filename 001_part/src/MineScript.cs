@@ -49,7 +49,7 @@ public class MineScript : MonoBehaviour
 			isRunOver = true;
 			this.splashDamage.splash( this.owner.id, null, 4, false );
 		}
-		if ( triggerDetection != TriggerDetection.infantry && ( oc ) )
+		if ( !isRunOver && triggerDetection != TriggerDetection.infantry && ( oc ) )
 		{
 			pc = oc.getDriver();
 			if ( ( pc ) && pc.networkPlayerScript.isMine() && isEnemy() )
