@@ -195,6 +195,8 @@ public class MysteryBoxGUI : MonoBehaviour {
 			selectedBox = -1;
 			state = "showboxes";
 			canSpin = false;
+			isSpinning = hasSpun = showArrow = windUp = windDown = false;
+			extraAngle = needleAngle = 0;
 			
 		} else {
 		
