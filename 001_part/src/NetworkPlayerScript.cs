@@ -114,6 +114,8 @@ public class NetworkPlayerScript : MonoBehaviour
 
 	private bool isInitialized;
 
+	private int sessionIndex;
+
 	private float latencyTime = 0.15f;
 
 	private float interpolationTime = 0.15f;
@@ -531,6 +533,7 @@ public class NetworkPlayerScript : MonoBehaviour
 			base.gameObject.SetActive(false);
 			base.gameObject.name = playerName;
 			base.transform.parent = ServerScript.gameSessions[sessionID].transform;
+			sessionIndex = sessionID;
 			num = theTypeID;
 			if (num == -1)
 			{
@@ -658,9 +661,8 @@ public class NetworkPlayerScript : MonoBehaviour
 	{
 		if (NetworkFunctions.network.isServer)
 		{
-			// On a server the player is always removed from session 0, whatever session it was
-			// parented to.
-			ServerScript.gameSessions[0].gameModeController.destroyPlayer(playerID, playerLeft);
+			// On a server the player is removed from the session it was initialized in.
+			ServerScript.gameSessions[sessionIndex].gameModeController.destroyPlayer(playerID, playerLeft);
 		}
 		else if (GameControllerScript.gameModeController != null && ClientScript.players[playerID] != null)
 		{
@@ -1053,7 +1055,7 @@ public class NetworkPlayerScript : MonoBehaviour
 		}
 		// Velocity is estimated from the gap between the old target and the new sample over the
 		// message interval, smoothed at 0.3 and capped at 15 units/s (squared 225).
-		playerVelocity = Vector3.Lerp(playerVelocity, (targetPosition - v) / info.interpolationTime, 0.3f);
+		playerVelocity = Vector3.Lerp(playerVelocity, (v - targetPosition) / info.interpolationTime, 0.3f);
 		if (playerVelocity.sqrMagnitude > 225f)
 		{
 			playerVelocity = playerVelocity.normalized * 15f;
