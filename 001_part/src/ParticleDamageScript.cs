@@ -81,9 +81,9 @@ public class ParticleDamageScript : MonoBehaviour
 		{
 			LogMgr.Log("Particle Hit " + other);
 			GameObject spawned = null;
-			// Every loop turn uses event 0, so each leavings copy spawns at the first hit point.
-			Vector3 position = collisionEvents[0].intersection;
-			Quaternion rotation = Quaternion.FromToRotation(Vector3.up, collisionEvents[0].normal);
+			// Each loop turn uses its own event, so each leavings copy spawns at its own hit point.
+			Vector3 position = collisionEvents[i].intersection;
+			Quaternion rotation = Quaternion.FromToRotation(Vector3.up, collisionEvents[i].normal);
 			if (leavings)
 			{
 				spawned = UnityEngine.Object.Instantiate<GameObject>(leavings, position, rotation);
