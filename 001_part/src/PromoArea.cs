@@ -198,9 +198,9 @@ public class PromoArea : PagingArea
 			// Wraps backward from the first page to the last.
 			if (curPage < 0) curPage = pageCount-1;
 
-			// The scroll offset is curPage times the content area fraction, not a pixel width.
-			if(horizontal)	scrollPos.x = curPage*contentArea.width;
-			else			scrollPos.y = curPage*contentArea.height;
+			// The scroll offset is curPage times the pixel size of the visible content area.
+			if(horizontal)	scrollPos.x = curPage*(contentArea.width-contentArea.x)*alignedPos.width;
+			else			scrollPos.y = curPage*(contentArea.height-contentArea.y)*alignedPos.height;
 					
 			lastAction = "pageup";
 			if(pageAction!=null) pageAction.Call(new object[]{this});
@@ -210,8 +210,8 @@ public class PromoArea : PagingArea
     	{	
     		// Wraps forward; pageCount must be nonzero or the modulo throws.
     		curPage = (curPage+1) % pageCount;	
-			if(horizontal)	scrollPos.x = curPage*contentArea.width;
-			else			scrollPos.y = curPage*contentArea.height;
+			if(horizontal)	scrollPos.x = curPage*(contentArea.width-contentArea.x)*alignedPos.width;
+			else			scrollPos.y = curPage*(contentArea.height-contentArea.y)*alignedPos.height;
 							
 			lastAction = "pagedown"; 
 			if(pageAction!=null) pageAction.Call(new object[]{this});
