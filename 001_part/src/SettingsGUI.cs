@@ -395,6 +395,7 @@ public class SettingsGUI:INavigable
 			quality.selected = 4;
 		}
 		
+		tempKeyBindings = string.Empty;
 		//Highlight the correct tab based on last settings
 		if (curTab == 0)
 			OnTabButton (graphicsTab);
@@ -1108,7 +1109,7 @@ public class SettingsGUI:INavigable
 		}
 		else if (id == backButton.id)
 		{
-			if(tempKeyBindings != string.Empty)
+			if(!string.IsNullOrEmpty(tempKeyBindings))
 			{
 				// Reloads the snapshot taken when the keys tab opened, so edits that were never
 				// applied are dropped.
@@ -1448,7 +1449,10 @@ public class SettingsGUI:INavigable
 							GUI.color = GUI.color.ColorWithAlpha(alpha);
 						}
 						if (GUI.Button(dropDown, string.Empty, GUIControl.TheSkin.customStyles[32]))
+						{
 							keyBinding.secondaryKey = KeyCode.None;
+							keyBinding.changed = true;
+						}
 						if(GUI.enabled)
 						{
 							if (checkBox.Contains (mousePos) || (selectedRow == VisibleCounter && selectedColumn == 1))
