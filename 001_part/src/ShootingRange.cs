@@ -122,9 +122,8 @@ public class ShootingRange : MonoBehaviour {
 
             areaComplete = true;
 
-            // This name check compares against "_ObsticalCourse", while ExitRange checks
-            // "_ObstacleCourse"; a single object name cannot match both.
-            if (transform.name == "_ObsticalCourse" && InventoryController.getItemCount(9) < 1) StartCoroutine( LevelUp() );
+            // This name check compares against "_ObstacleCourse", the same name ExitRange checks.
+            if (transform.name == "_ObstacleCourse" && InventoryController.getItemCount(9) < 1) StartCoroutine( LevelUp() );
 
 
         }
