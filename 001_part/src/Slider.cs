@@ -67,9 +67,9 @@ public class Slider : GUIControl {
 			expanded.yMin -= buffer;
 			expanded.yMax += buffer;
 			if(ContainsMouse(expanded)) containsMouse = true;
-			// Vertical percent grows downward from the top edge, while the fill below grows from
-			// the bottom.
-			if(IsHot()) percent = Mathf.InverseLerp(alignedPos.yMin, alignedPos.yMax, mousePos.y);
+			// Vertical percent grows upward from the bottom edge, matching the fill below, which
+			// grows from the bottom.
+			if(IsHot()) percent = Mathf.InverseLerp(alignedPos.yMax, alignedPos.yMin, mousePos.y);
 		}
 		else{
 			expanded.xMin -= buffer;
