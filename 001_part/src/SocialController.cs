@@ -1146,10 +1146,13 @@ public class SocialController : MonoBehaviour
 				                // Check if it is already owned
 				                item = InventoryController.getItem(mailMsg.attachment);
 				                if (item != null && !item.consumable)
+								{
 				                    GameControllerScript.displayMessageDialog(Language.getText("Mail", "You already have that item equipped!"));
+									isAvail = true;
+								}
 				            }
-			                // In this branch isAvail is never set to true, so the gift is accepted
-			                // even after the already-owned message is shown.
+			                // An already-owned non-consumable sets isAvail, so the gift is not
+			                // accepted after the already-owned message is shown.
 			                if (!isAvail)
 			                {
 			                    MSConnectionClientSide.acceptGiftRequest(mailMsg.id);
