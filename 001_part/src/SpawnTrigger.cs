@@ -101,7 +101,8 @@ public class SpawnTrigger : MonoBehaviour {
 				TriggerExitEvent.Call( new object[0] );
 			
 			// cleanup, since they jumped off the bike
-			SpawnTrigger.ActiveTrigger = null;
+			if( SpawnTrigger.ActiveTrigger == this )
+				SpawnTrigger.ActiveTrigger = null;
 			playerCollider = null;
 		}
 	}
