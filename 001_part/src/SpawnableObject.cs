@@ -184,6 +184,7 @@ public class SpawnableObject : SpawnableBase, IUpdateable, IActor {
 		}
 		
 		sp2.id = sp1.id;
+		sp2.itemID = sp1.itemID;
 		sp2.state = sp1.state;
 		sp2.values = sp1.values;
 		sp2.timeAlive = sp1.timeAlive;
@@ -396,8 +397,8 @@ public class SpawnableObject : SpawnableBase, IUpdateable, IActor {
 
     public override void registerPlayer(int playerID, bool onlyRegisterIfAlive) {
 
-        // A player already in the list is only logged and not sent again.
-        if(registrationList.ContainsKey(playerID)) LogMgr.LogWarning("Player already registered: " + playerID);
+        // A player already in the list is only logged and not sent again, unless a delayed unregister is pending for it.
+        if(registrationList.ContainsKey(playerID) && (NetworkFunctions.network.isServer || Time.time >= delayedUnregisterTime || playerID != delayedUnregisterPlayerID)) LogMgr.LogWarning("Player already registered: " + playerID);
         else if(NetworkFunctions.network.isServer) NetworkFunctions.theInstance.registerPlayer(this.id, playerID, onlyRegisterIfAlive);
         else if ((Time.time >= delayedUnregisterTime) || playerID != delayedUnregisterPlayerID) {
             NetworkFunctions.network.RPC(GameNetworkCommand.registerPlayer, RPCMode.Server, id, playerID, onlyRegisterIfAlive);
