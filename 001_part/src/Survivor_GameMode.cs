@@ -148,9 +148,8 @@ public class Survivor_GameMode : GameModeController {
 						
 						if(lastIndex == index)
 						{
-							// Repeating the last index ends the whole update early, so
-							// nextSpawnTime is not pushed and another spawn is tried next frame.
-							return;
+							// Repeating the last index moves the spawn on to the next location.
+							index = (index + 1) % spawnLocations.Length;
 						}
 				
 						s = spawnLocations[index].transform;
