@@ -87,7 +87,14 @@ public class TDR_GameMode : ObjectiveBased_GameMode {
 			}
 			else if(isTimeExpired() == true)
 			{
-				declareWinner(getTopScoringTeam());
+				if(gameMode.teams == 0)
+				{
+					declareWinner(getPlayerIDByScore(0), getPlayerIDByScore(1), getPlayerIDByScore(2));
+				}
+				else
+				{
+					declareWinner(getTopScoringTeam());
+				}
 			}
 		}
 	}
@@ -203,7 +210,7 @@ public class TDR_GameMode : ObjectiveBased_GameMode {
 						{
 							theControlPoint.playerDied(findPlayer(p).networkPlayerController.thePlayerController);
 						}
-						else if ( NetworkFunctions.network.isServer == true)
+						if ( NetworkFunctions.network.isServer == true)
 						{
 							theControlPoint.unregisterPlayer(p);
 						}
