@@ -23,7 +23,7 @@ public class TargetAnimationScript : MonoBehaviour {
         
         // This counts itself into the parent area at Start. TargetArea compares that count against
         // hitTargets to decide when all enemy targets are cleared.
-        if(friendly)
+        if(friendly && parentArea)
             parentArea.friendlyTargets = parentArea.friendlyTargets + 1;
 
         animObject = GetComponent<Animation>();
