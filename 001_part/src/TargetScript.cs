@@ -38,7 +38,7 @@ public class TargetScript : MonoBehaviour {
         if (shootingRange && shootingRange.curPoints == shootingRange.pointsToWin) healthPoints = maxHealth;
         // Scores on release of Primary Fire while holding weapon index 2; it needs a local player
         // inside this trigger.
-        if (player != null && player.weaponIndex == 2 && InputMapper.GetKeyUp("Primary Fire")) ApplyKnifeScore();
+        if (player != null && _collider.enabled && player.weaponIndex == 2 && InputMapper.GetKeyUp("Primary Fire")) ApplyKnifeScore();
     }
 
     public virtual void OnTriggerEnter(Collider other) {
