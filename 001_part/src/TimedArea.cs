@@ -90,6 +90,7 @@ public class TimedArea : MonoBehaviour {
                     clipPlayTime = Time.time + voiceClips[clipNum].length;
                     clipNum += 1;
                 }
+                else clipNum += 1;
                 // After the last clip playback stops and the index wraps, so clips play only once
                 // per entry.
                 if (clipNum >= voiceClips.Length) {
