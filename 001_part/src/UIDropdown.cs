@@ -69,6 +69,7 @@ public class UIDropdown : MonoBehaviour
         // A pick halts any slide and snaps the panel shut at once.
         StopAllCoroutines();
         openPercent = 0;
+        open = false;
 		Vector2 min = theTransform.offsetMin;
 		min.y = 0;
 		theTransform.offsetMin = min;
@@ -148,7 +149,7 @@ public class UIDropdown : MonoBehaviour
 		
 		for(int i = 0; i < names.Length; ++i)
 		{
-			if (!items[i]) items[i] = Instantiate(itemPrefab) as UIDropdownItem;
+			if (!items[i]) items[i] = Instantiate(itemPrefab, content, false) as UIDropdownItem;
 			items[i].text.text = names[i];
 			// With startingValue 10, the third name carries 12.
 			items[i].buttonHandler.intValue = startingValue + i;

@@ -113,6 +113,14 @@ namespace UnityEngine
             return (T)Headless.Cloner.Instantiate(original, true, position, rotation);
         }
 
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
+        {
+            T copy = Instantiate(original);
+            Transform copyTransform = copy is GameObject gameObject ? gameObject.transform : ((Component)(Object)copy).transform;
+            copyTransform.SetParent(parent, instantiateInWorldSpace);
+            return copy;
+        }
+
         // Destroyed at the end of the frame (or after t seconds of game time).
         public static void Destroy(Object obj)
         {
