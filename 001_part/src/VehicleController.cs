@@ -530,7 +530,7 @@ public class VehicleController : MonoBehaviour, IOperable
           }
           return;
         }
-        if (dirtPS[0] != null && dirtPS[0].emission.enabled) {
+        if (dirtPS[0] != null && dirtPS[0].emission.enabled && this.groundMaterial != MaterialType.Dirt) {
           foreach (ParticleSystem dirtPSComp in dirtPS) {
               if (dirtPSComp) ParticleSystemExtension.EnableEmission(dirtPSComp, false);
           }
@@ -1092,7 +1092,7 @@ public virtual void updateVehicleWheels() {
         steeringAngle = Mathf.Lerp(steeringAngle, maxSteeringAngle, Time.deltaTime);
         
         if (motorInput == 0) {
-            motorSpeed *= motorSpeed*Time.deltaTime*0.2f;
+            motorSpeed -= motorSpeed*Time.deltaTime*0.2f;
         }
         else {
             motorSpeed += motorInput * motorAccel / motorMass * Time.deltaTime;
