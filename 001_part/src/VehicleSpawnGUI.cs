@@ -118,19 +118,21 @@ public class VehicleSpawnGUI : INavigable
 		if (InputMapper.GetKeyDown("Strafe Left"))
 		{
 			// Step left with wraparound, skipping disabled tabs; adding Count before the modulo
-			// keeps the index from going negative. Loops forever if no tab is enabled.
+			// keeps the index from going negative. Stops after one full cycle if no tab is enabled.
+			int tries = 0;
 			do
 			{
 				types.selectedTab = (types.selectedTab + types.tabs.Count - 1) % types.tabs.Count;
-			} while (!types.tabs[types.selectedTab].enabled);
+			} while (!types.tabs[types.selectedTab].enabled && ++tries < types.tabs.Count);
 			OnType(null);
 		}
 		if (InputMapper.GetKeyDown("Strafe Right"))
 		{
+			int tries = 0;
 			do
 			{
 				types.selectedTab = (types.selectedTab + 1) % types.tabs.Count;
-			} while (!types.tabs[types.selectedTab].enabled);
+			} while (!types.tabs[types.selectedTab].enabled && ++tries < types.tabs.Count);
 			OnType(null);
 		}
 
@@ -144,7 +146,7 @@ public class VehicleSpawnGUI : INavigable
 
 		if (InputMapper.GetKeyDown("Run Backward"))
 		{
-			list.selected = Mathf.Min(list.selected + 1, list.items.Length - 1);
+			list.selected = Mathf.Min(list.selected + 1, (list.items == null ? 0 : list.items.Length) - 1);
 			OnList(null);
 		}
 
