@@ -1778,9 +1778,9 @@ public class WindowManager : MonoBehaviour
 		alpha = 0;
 		SetFadeOut(false);
 		
-		// A message window with an empty second button label shows only the center button,
+		// A message window with an empty first button label shows only the center button,
 		// labelled with button2; otherwise the left and right buttons show.
-		centerButton.activeSelf = d.button2 == "";
+		centerButton.activeSelf = d.button1 == "";
 		
 		leftButton.activeSelf = rightButton.activeSelf = !centerButton.activeSelf;
 	
