@@ -708,8 +708,8 @@ public class RequireVehicle : AchievementCondition
 
 			// No player operable item in use
 		} else if (comparison == ComparisonType.NotEqual && vehicleType == ItemType.Undefined) {
-			// NotEqual with Undefined is the "player has no vehicle" case of RequireVehicle.
-			return true;
+			// NotEqual with Undefined is the "player has any vehicle" check, so it fails here.
+			return false;
 		}
 
 		return false;
