@@ -216,7 +216,7 @@ public class AchievementController : MonoBehaviour
 		if (instance.eventDispatchers.ContainsKey(eventType))
 			instance.eventDispatchers[eventType] += observer;
 		else
-			instance.eventDispatchers.Add(eventType, observer.Invoke);
+			instance.eventDispatchers.Add(eventType, observer);
 	}
 
 	public static void RegisterCustomEventObserver(int customID, PlayerEventObserver observer, ObjectiveControl owner)
@@ -382,7 +382,7 @@ public class AchievementController : MonoBehaviour
 			Achievement a = AchievementController.GetAchievement(id);
 			// Missions are only created on request, so normal progress never starts a mission the
 			// player has not activated.
-			if (a.type == AchievementType.Mission && !addMission)
+			if (a == null || a.type == AchievementType.Mission && !addMission)
 				return null;
 
 			pa = new PlayerAchievement(a);
@@ -526,8 +526,8 @@ public class AchievementController : MonoBehaviour
 
 		isRankIncreased = pa.Rank > oldRank;
 
-		// Throws if the streamed entry has no achievement, since the check below dereferences it.
-		if (pa.achievement.type == AchievementType.Mission)
+		// A streamed entry with no achievement skips the mission state check below.
+		if (pa.achievement != null && pa.achievement.type == AchievementType.Mission)
 		{
 			if (pa.IsCompleted || pa.IsFailed)
 			{
