@@ -46,6 +46,8 @@ public class AchievementObjective
 	}
 
 	private PlayerEventType playerEventType;
+
+	private PlayerEventType regularEventType = PlayerEventType.None;
 		
 	/// <summary>
 	/// Populate class with data from Dictionary. See <code>AchievementController</code> for reference
@@ -221,6 +223,7 @@ public class AchievementObjective
 		
 		// Remembered so UnregisterObjective removes the same observer it added.
 		playerEventType = type;
+		regularEventType = type;
 		
 		// Are there any custom observers this objective relies upon? If so register them here
 		for(int i=0; i < conditions.Count; i++)
@@ -232,7 +235,7 @@ public class AchievementObjective
 				// progress updates without waiting for the next regular event.
 				cond.trigger = OnPlayerEvent;
 				// Any custom condition switches the stored type to Custom, so unregistering then
-				// removes only the custom observers and not the regular event observer added
+				// removes the custom observers as well as the regular event observer added
 				// above.
 				playerEventType = PlayerEventType.Custom;
 			}
@@ -251,6 +254,9 @@ public class AchievementObjective
 					CustomCondition cond = (CustomCondition)conditions[i];
 					AchievementController.UnregisterCustomEventObserver(cond.conditionID, cond.OnCustomEvent, owner);
 				}
+			}
+			if (regularEventType != PlayerEventType.None) {
+				AchievementController.UnregisterEventObserver(regularEventType, OnPlayerEvent, owner);
 			}
 		} else {
 			AchievementController.UnregisterEventObserver(playerEventType, OnPlayerEvent, owner);		
@@ -307,28 +313,32 @@ public class AchievementObjective
 
 	/// <summary>
 	/// Equal is treated like GreaterEqual, so overshooting still completes. Less rules count as
-	/// complete while below the target, e.g. progress 2 against 3; NotEqual or other rules never
-	/// complete.
+	/// complete while below the target, e.g. progress 2 against 3, and LessEqual also at the
+	/// target; NotEqual or other rules never complete.
 	/// </summary>
 	public bool IsCompleted(int progress, int targetValue)
 	{
 		if (activationRule == ComparisonType.Equal || activationRule == ComparisonType.GreaterEqual) {
 			return (progress >= targetValue);
-		} else if (activationRule == ComparisonType.LessThan || activationRule == ComparisonType.LessEqual) {
+		} else if (activationRule == ComparisonType.LessThan) {
 			return (progress < targetValue);
+		} else if (activationRule == ComparisonType.LessEqual) {
+			return (progress <= targetValue);
 		} else {
 			return false;
 		}
 	}
 
 	/// <summary>
-	/// Only the Less rules can fail, once progress reaches the target, e.g. 3 deaths against a
-	/// limit of 3.
+	/// Only the Less rules can fail, once progress reaches the target (LessThan) or passes it
+	/// (LessEqual), e.g. 3 deaths against a LessThan limit of 3.
 	/// </summary>
 	public bool IsFailed(int progress, int targetValue)
 	{
-		if (activationRule == ComparisonType.LessThan || activationRule == ComparisonType.LessEqual) {
+		if (activationRule == ComparisonType.LessThan) {
 			return (progress >= targetValue);
+		} else if (activationRule == ComparisonType.LessEqual) {
+			return (progress > targetValue);
 		} else {
 			return false;
 		}
