@@ -236,6 +236,11 @@ public class BitSerializer : BinaryStream {
 		if (isDeltaCompressed) {
 			//isWriting: is syncing? Sync every syncTime s
 			if (write) {
+				if (lastWrite == null) {
+					lastWriteTime = new float[50];
+					lastWrite = new float[50];
+					lastWrite_v = new Vector3[30];
+				}
 				_isSyncing = false;
 				if (Time.time > nextSyncTime) {
 					nextSyncTime = Time.time + syncTime;
@@ -412,7 +417,7 @@ public class BitSerializer : BinaryStream {
 			}
 		} else if (_isWriting) {
 			
-			if (requiresReading && Time.time - lastReadTime[id] > 1.5f) {
+			if (requiresReading && _isDeltaCompressed && id != -1 && Time.time - lastReadTime[id] > 1.5f) {
 				return false;
 			}
 			
@@ -489,7 +494,7 @@ public class BitSerializer : BinaryStream {
 				lastReadTime[id] = Time.time;
 			}
 		} else if (_isWriting) {
-			if (requiresReading && Time.time - lastReadTime[id] > 1.5f) {
+			if (requiresReading && _isDeltaCompressed && id != -1 && Time.time - lastReadTime[id] > 1.5f) {
 				return false;
 			}
 			
@@ -557,7 +562,7 @@ public class BitSerializer : BinaryStream {
 				lastReadTime[id] = Time.time;
 			}
 		} else if (_isWriting) {
-			if (requiresReading && Time.time - lastReadTime[id] > 1.5f) {
+			if (requiresReading && _isDeltaCompressed && id != -1 && Time.time - lastReadTime[id] > 1.5f) {
 				return false;
 			}
 			
@@ -604,6 +609,9 @@ public class BitSerializer : BinaryStream {
 		}
 		
 		if (bitStream != null) {
+			short s = (short)sh;
+			bitStream.Serialize(ref s);
+			sh = (ushort)s;
 		} else if (_isReading) {
 			/* read uncompressed new if
 			 * !delta compressed
@@ -623,7 +631,7 @@ public class BitSerializer : BinaryStream {
 				lastReadTime[id] = Time.time;
 			}
 		} else if (_isWriting) {
-			if (requiresReading && Time.time - lastReadTime[id] > 1.5f) {
+			if (requiresReading && _isDeltaCompressed && id != -1 && Time.time - lastReadTime[id] > 1.5f) {
 				return false;
 			}
 			
@@ -733,7 +741,7 @@ public class BitSerializer : BinaryStream {
 				lastReadTime[id] = Time.time;
 			}
 		} else if (_isWriting) {
-			if (requiresReading && Time.time - lastReadTime[id] > 1.5f) {
+			if (requiresReading && _isDeltaCompressed && id != -1 && Time.time - lastReadTime[id] > 1.5f) {
 				return false;
 			}
 			
@@ -810,6 +818,7 @@ public class BitSerializer : BinaryStream {
 		if (bitStream != null) {
 			char c = (char)b;
 			bitStream.Serialize(ref c);
+			b = (byte)c;
 		} else if (_isReading) {
 			b = ReadByte();
 		} else if (_isWriting) {
