@@ -43,6 +43,7 @@ public class DataPool {
 			}
 		}
 		
+		item.expiration = Time.time + 10;
 		allocatedItems.AddLast(item);
 		return item.data;
 	}
