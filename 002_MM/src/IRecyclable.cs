@@ -162,7 +162,8 @@ public abstract class IRecyclable : MonoBehaviour
 	public void PurgeInactive (Transform t, int depth = 0)
 	{
 
-		foreach (Transform child in t) {
+		for (int i = t.childCount - 1; i >= 0; i--) {
+			Transform child = t.GetChild (i);
 
 			if (!child.gameObject.activeSelf) {
 				// The two stacks are pushed together and must stay the same length for
