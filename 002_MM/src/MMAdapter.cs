@@ -172,7 +172,7 @@ public class MMAdapter : ISocialAdapter
 	public IEnumerator PostToWall (string msg, string pictureUrl, string link)
 	{
                 const string PostTemplate = @"{{""title"": ""{4}"",""text"": ""{0}"",""img_url"": ""{1}"",""action_links"": [{{""text"": "" "", ""href"": ""{2}""}}]}}";
-                string json = string.Format(PostTemplate, msg, pictureUrl, "", "", " ");
+                string json = string.Format(PostTemplate, msg, pictureUrl, link, "", POST_TITLE);
                 Debug.Log(json);
 		Application.ExternalCall("MailPostWall",json);
 		yield break;
@@ -181,7 +181,7 @@ public class MMAdapter : ISocialAdapter
         public IEnumerator PostToWall(string msg, string link)
         {
                 const string PostTemplate = @"{{""title"": ""{3}"",""text"": ""{0}"",""action_links"": [{{""text"": "" "", ""href"": ""{1}""}}]}}";
-                string json = string.Format(PostTemplate, msg, "", " ", " ");
+                string json = string.Format(PostTemplate, msg, link, " ", POST_TITLE);
                 Application.ExternalCall("MailPostWall", json);
                 yield break;
         }
