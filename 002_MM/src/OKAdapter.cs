@@ -108,7 +108,7 @@ public class OKAdapter : ISocialAdapter
 		var www = InitRequest("friends.getAppUsers", null);
 		yield return www;
 		
-		var forParse = www.text.Replace("<ns2:friends_getAppUsers_response xmlns:ns2=\"http://api.forticom.com/1.0/\"/>", "<users>");
+		var forParse = www.text.Replace("<ns2:friends_getAppUsers_response xmlns:ns2=\"http://api.forticom.com/1.0/\">", "<users>");
 		forParse = forParse.Replace("</ns2:friends_getAppUsers_response>", "</users>");
 		var ms = new MemoryStream(Encoding.UTF8.GetBytes(forParse));
 
@@ -198,7 +198,7 @@ public class OKAdapter : ISocialAdapter
                 params_s = params_s + currentParams["session_secret_key"];
                 var md5 = CalcMD5(params_s);
                 param.Add("sig", md5);
-                var url = currentParams["api_server"] + "fb.do?" + param.Select(x => x.Key + "=" + x.Value).Aggregate((x, y) => x + "&" + y);
+                var url = currentParams["api_server"] + "fb.do?" + param.Select(x => x.Key + "=" + Uri.EscapeDataString(x.Value)).Aggregate((x, y) => x + "&" + y);
                 var www = new WWW(url);
                 return www;
         }
