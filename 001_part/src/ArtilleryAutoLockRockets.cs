@@ -203,6 +203,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		// Lifetime is capped at 8 seconds even when maxRange is not reached.
 		if (!(startTime + 8f >= Time.time))
 		{
+			isExploded = true;
 			StartCoroutine(stopParticles());
 		}
 	}
@@ -291,6 +292,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 			OperableController operableController = (OperableController)((Component)transform).GetComponent(typeof(OperableController));
 			if ((bool)operableController && (bool)playerControllerScript && operableController == playerControllerScript.operable)
 			{
+				isExploded = false;
 				return;
 			}
 		}

@@ -147,7 +147,10 @@ public class ArtilleryAutoRockets : ProjectileBehavior {
         // An 8 second lifetime limit; it can start stopParticles again on later frames if the
         // rocket is still enabled.
         if(startTime + 8.0f < Time.time)
+        {
+            isExploded = true;
             StartCoroutine("stopParticles");
+        }
     }
  
     public override IEnumerator stopParticles() 
@@ -227,7 +230,11 @@ public class ArtilleryAutoRockets : ProjectileBehavior {
             OperableController operable = (OperableController)hitTarget.GetComponent(typeof(OperableController));
             // On other clients, a rocket hitting the vehicle the shooter is operating shows no
             // explosion.
-            if(operable && playerControllerScript && operable == playerControllerScript.operable) return;
+            if(operable && playerControllerScript && operable == playerControllerScript.operable)
+            {
+                isExploded = false;
+                return;
+            }
         }
 
         if(QualitySettings.GetQualityLevel() != 0)

@@ -173,7 +173,10 @@ public class ArtilleryRocketTrucks : ProjectileBehavior
         // This triggers again each frame while the component stays enabled. stopParticles disables
         // it on its first call.
         if (startTime + 8 < Time.time)
+        {
+            isExploded = true;
             StartCoroutine(stopParticles());
+        }
     }
 
     public override IEnumerator stopParticles()
@@ -256,6 +259,7 @@ public class ArtilleryRocketTrucks : ProjectileBehavior
             OperableController ocTScript = (OperableController)ot.GetComponent(typeof(OperableController));
             if (ocTScript && playerControllerScript && ocTScript == playerControllerScript.operable)
             {
+                isExploded = false;
                 return;
             }
         }

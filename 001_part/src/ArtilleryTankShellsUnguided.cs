@@ -191,10 +191,11 @@ public class ArtilleryTankShellsUnguided : ProjectileBehavior
     else
     {
       hitOperable = ((OperableController)(hitRoot).GetComponent(typeof(OperableController)));
-      // On remote clients, a hit on the shooter's own vehicle is ignored with no effect.
-      // isExploded is still set and the shell stays active until range or timeout.
+      // On remote clients, a hit on the shooter's own vehicle is ignored with no effect and
+      // the shell flies on.
       if ((hitOperable && playerControllerScript) && hitOperable == playerControllerScript.operable)
       {
+        isExploded = false;
         return;
       }
     }

@@ -157,9 +157,10 @@ public class ArtilleryUnguidedRockets : ProjectileBehavior
       enabled = false;
       StartCoroutine(stopParticles());
     }
-    // After 8 s the trail fades, but hiding still depends on isExploded after the wait.
+    // After 8 s the rocket is marked exploded too, so it is hidden after the wait.
     if ((startTime + 8f) < Time.time)
     {
+      isExploded = true;
       StartCoroutine(stopParticles());
     }
     return;
@@ -229,6 +230,7 @@ public class ArtilleryUnguidedRockets : ProjectileBehavior
       OperableController hitOperable = ((OperableController)(hitRoot).GetComponent(typeof(OperableController)));
       if ((hitOperable && playerControllerScript) && hitOperable == playerControllerScript.operable)
       {
+        isExploded = false;
         return;
       }
     }
