@@ -53,8 +53,8 @@ public class DisplayMessage : UnityEngine.MonoBehaviour
     public virtual void OnTriggerEnter(UnityEngine.Collider other)
     {
         // The parent is searched here, not the root, so the collider must be a direct child of the
-        // player.
-        var playerController = ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
+        // player; a collider at the hierarchy root yields none.
+        var playerController = (other.transform.parent == null) ? null : ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
         if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()))
         {
             startTime = (int)((UnityEngine.Time.time) + (displayTime));

@@ -62,7 +62,7 @@ public class DoorScript : UnityEngine.MonoBehaviour
     }
     public virtual void OnTriggerExit(UnityEngine.Collider other)
     {
-        var playerController = ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
+        var playerController = (other.transform.parent == null) ? null : ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
         // Runs only once: passedThrough stops a later exit from closing the gate again or
         // re-sending the range message.
         if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()) && !(passedThrough))

@@ -11,7 +11,7 @@ public class DoorTrigger : UnityEngine.MonoBehaviour
     /// </summary>
     public virtual void OnTriggerEnter(UnityEngine.Collider other)
     {
-        var playerController = ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
+        var playerController = (other.transform.parent == null) ? null : ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
         if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()))
         {
             door.OpenDoor();

@@ -85,9 +85,9 @@ public class TargetArea : MonoBehaviour {
 
     public void OnTriggerEnter(Collider other)
     {
-        // The hit collider must have a parent transform; the PlayerController or
-        // OperableController is looked up there.
-        PlayerController isInfantry = other.transform.parent.GetComponent<PlayerController>();
+        // The PlayerController or OperableController is looked up on the hit collider's parent;
+        // a collider at the hierarchy root yields neither.
+        PlayerController isInfantry = (other.transform.parent == null) ? null : other.transform.parent.GetComponent<PlayerController>();
 
         if (isInfantry)
         {
@@ -109,7 +109,7 @@ public class TargetArea : MonoBehaviour {
             }
         }
 
-        OperableController vehicleHit = other.transform.parent.GetComponent<OperableController>();
+        OperableController vehicleHit = (other.transform.parent == null) ? null : other.transform.parent.GetComponent<OperableController>();
 
          if (vehicleHit)
          {

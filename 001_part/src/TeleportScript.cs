@@ -13,8 +13,8 @@ public class TeleportScript : MonoBehaviour {
     }
 
     public virtual void OnTriggerEnter(Collider other) {
-        // Expects the entering collider to sit directly under the player object.
-        PlayerController player = (PlayerController)other.transform.parent.GetComponent(typeof(PlayerController));
+        // The player is the entering collider's parent; a collider at the hierarchy root yields none.
+        PlayerController player = (other.transform.parent == null) ? null : (PlayerController)other.transform.parent.GetComponent(typeof(PlayerController));
         if (player && player.networkPlayerScript.isMine()) teleportPlayer(player);
     }
 

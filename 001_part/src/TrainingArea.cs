@@ -151,8 +151,8 @@ public class TrainingArea : MonoBehaviour {
     }
 
     public virtual void OnTriggerExit(Collider other) {
-        // Expects the leaving collider to sit directly under the player object.
-        PlayerController player = (PlayerController)other.transform.parent.GetComponent(typeof(PlayerController));
+        // The player is the leaving collider's parent; a collider at the hierarchy root yields none.
+        PlayerController player = (other.transform.parent == null) ? null : (PlayerController)other.transform.parent.GetComponent(typeof(PlayerController));
         if(player && player.networkPlayerScript.isMine()) {
             startTraining = false;
             hasEntered = false;

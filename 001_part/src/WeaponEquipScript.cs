@@ -72,9 +72,8 @@ public class WeaponEquipScript : MonoBehaviour
 	//set the timestamp to the current time + the delay (ie in 3 secs or whatever), and set the flag canEquip = true
 	public virtual void OnTriggerEnter(Collider other)
 	{
-		// Assumes the collider sits on a child of the player object; a collider with no parent
-		// throws here.
-		var player = other.transform.parent.GetComponent<PlayerController>();
+		// The player is the collider's parent; a collider with no parent yields none.
+		var player = (other.transform.parent == null) ? null : other.transform.parent.GetComponent<PlayerController>();
 		// Only the local player's own character starts the countdown, so other players passing
 		// through never trigger an equip for this client.
 		if(player && player.networkPlayerScript.isMine())
@@ -94,7 +93,7 @@ public class WeaponEquipScript : MonoBehaviour
 	//set the canEquip flag to false, so the player can't accidentally equip the item
 	public virtual void OnTriggerExit(Collider other)
 	{
-		var player = other.transform.parent.GetComponent<PlayerController>();
+		var player = (other.transform.parent == null) ? null : other.transform.parent.GetComponent<PlayerController>();
 		if(player && player.networkPlayerScript.isMine())
 		{
 			//set the canEquip flag to false, so the player can't accidentally equip the item
