@@ -3052,6 +3052,8 @@ public class ClientScript : MonoBehaviour
     {
         bool earned = false;
         PlayerAchievement playerAchievement = AchievementController.UpdateAchievement(b, out earned);
+        if (playerAchievement.achievement == null)
+            return;
         AchievementViewController.OnAchievementChanged(playerAchievement, earned);
         if (playerAchievement.achievement.type == AchievementType.Mission)
         {

@@ -187,8 +187,9 @@ public partial class DynamicAssets : MonoBehaviour
             if (DynamicAssetController.theInstance.reduceConcurrentDownloads)
             {
                 float startTime = Time.time;
-                // Waits at most 60 seconds for other downloads. After that it gives up and resets
-                // progress to 0 rather than start a concurrent download.
+                // Waits at most 60 seconds for other downloads. After that it gives up, drops the
+                // entry a second request may have added and resets progress to 0 rather than start
+                // a concurrent download.
                 while (DynamicAssetController.IsDownloading() && DynamicAssets.IsDownloading() && Time.time - startTime <= 60f)
                 {
                     yield return null;
@@ -196,6 +197,7 @@ public partial class DynamicAssets : MonoBehaviour
 
                 if (!(Time.time - startTime <= 60f))
                 {
+                    this.removeFromDownloads(asset);
                     asset.progress = 0;
                     yield break;
                 }

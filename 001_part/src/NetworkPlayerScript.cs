@@ -714,7 +714,7 @@ public class NetworkPlayerScript : MonoBehaviour
 	{
 		if (NetworkFunctions.network.isServer)
 		{
-			ServerScript.gameSessions[0].gameModeController.destroyPlayer(playerID, playerLeft);
+			ServerScript.gameSessions[sessionIndex].gameModeController.destroyPlayer(playerID, playerLeft);
 		}
 		else if (GameControllerScript.gameModeController != null)
 		{

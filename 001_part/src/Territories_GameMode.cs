@@ -369,7 +369,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 				        {
 				        	if(NetworkFunctions.network.isClient)
 				                cp.playerDied(findPlayer(p).networkPlayerController.thePlayerController);   
-				        else if( NetworkFunctions.network.isServer)
+				        if( NetworkFunctions.network.isServer)
 				        	cp.unregisterPlayer(p);
 		            
 						if(p == ClientScript.playerID)
