@@ -197,6 +197,7 @@ public class ImpactGrenades : MonoBehaviour
 		if (collision.gameObject.CompareTag("Projectile"))
 		{
 			handleDetonation();
+			UnityEngine.Object.Destroy((UnityEngine.Object)((Component)this).gameObject, 0.25f);
 		}
 		else
 		{

@@ -213,11 +213,11 @@ public class StickyGrenades : MonoBehaviour
 		if (delaySticking)
 			return;
 
-		// A projectile hit detonates the grenade without destroying it, so the object stays until
-		// the fuse or the 5 s limit removes it.
+		// A projectile hit detonates the grenade and destroys it.
 		if (collision.gameObject.CompareTag("Projectile"))
 		{
 			handleDetonation();
+			Destroy(gameObject);
 		}
 		else
 		{
