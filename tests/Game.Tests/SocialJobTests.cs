@@ -365,6 +365,14 @@ public class SocialJobTests : IDisposable
 		Assert.True (Until (() => ClanController.getMember (bob.Id) != null), "in Bob's clan");
 		Assert.Equal ("Wolves", ClientScript.clanName);
 		Assert.Equal (3, Db (s => s.ClanByName ("Wolves").Members [alice.Id]));
+
+		// A gift of an item she already has (her starter weapon, item 1) is not taken: the mail stays.
+		b.Send (19, new Backend.Writer ().I32 (alice.Id).Byte (1).I32 (1));
+		Assert.True (Until (() => SocialController.mailList.length == 1), "item gift");
+		Input ("click You received a gift; wait 0.5; click Accept; wait 0.5");
+		Assert.True (OnScreen ("You already have that item equipped!"));
+		Assert.Equal (1, SocialController.mailList.length);
+		Assert.Contains (Db (s => s.Db.Mail), m => m.To == alice.Id && m.Type == 2 && m.Attachment == 1);
 	}
 
 	// ---------------------------------------------------------------- L13 lobby chat
