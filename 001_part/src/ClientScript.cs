@@ -558,7 +558,7 @@ public class ClientScript : MonoBehaviour
             AnalyticsManager.logProgress(AnalyticsManager.GameProgress.SessionJoined);
         NavMenuViewController.downloadArenaScreen(mapID);
         StartCoroutine(LobbyController.theInstance.loadLevelAsset(mapID));
-        NetworkFunctions.network.Connect(address.Replace("_us", "_" + LobbyController.regionCode), port, new GameNetworkEventListener(OnConnected), new GameNetworkDisconnectedEventLister(OnDisconnected), new GameNetworkStateUpdateEventListener(OnSerializeNetwork), new GameNetworkStateUpdateEventListener(OnSerializeNetworkUser), mapID == 14);
+        NetworkFunctions.network.Connect(address.Replace("_us", "_" + LobbyController.regionCode), port, new GameNetworkEventListener(OnConnected), new GameNetworkDisconnectedEventListener(OnDisconnected), new GameNetworkStateUpdateEventListener(OnSerializeNetwork), new GameNetworkStateUpdateEventListener(OnSerializeNetworkUser), mapID == 14);
     }
 
     public static void ConnectToServer(

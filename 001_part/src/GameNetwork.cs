@@ -159,7 +159,7 @@ public class GameNetwork : MonoBehaviour
 	private SocketConnection link;
 	private NetworkUser serverUser;
 	private GameNetworkEventListener onConnected;
-	private GameNetworkDisconnectedEventLister onDisconnected;
+	private GameNetworkDisconnectedEventListener onDisconnected;
 	private GameNetworkStateUpdateEventListener onState;
 	private GameNetworkStateUpdateEventListener onUserState;
 	private bool closedByServer;
@@ -172,7 +172,7 @@ public class GameNetwork : MonoBehaviour
 	private BitSerializer uploadWriter;
 	private Dictionary<int, BitSerializer> userReaders = new Dictionary<int, BitSerializer>();
 	private Dictionary<int, float> lastUserStateTime = new Dictionary<int, float>();
-	private List<GameNetworkDisconnectedEventLister> pendingDisconnects = new List<GameNetworkDisconnectedEventLister>();
+	private List<GameNetworkDisconnectedEventListener> pendingDisconnects = new List<GameNetworkDisconnectedEventListener>();
 	private List<NetworkDisconnection> pendingDisconnectReasons = new List<NetworkDisconnection>();
 	private List<int> pingSamples = new List<int>();
 	private float nextPingSample;
@@ -769,7 +769,7 @@ public class GameNetwork : MonoBehaviour
 	/// inside this process (SimulatedConnection): to a server here listening on port, else to the
 	/// boot camp's game server that the link plays itself.
 	/// </summary>
-	public virtual void Connect(string host, int port, GameNetworkEventListener onConnected, GameNetworkDisconnectedEventLister onDisconnected, GameNetworkStateUpdateEventListener onState, GameNetworkStateUpdateEventListener onUserState, bool simulated)
+	public virtual void Connect(string host, int port, GameNetworkEventListener onConnected, GameNetworkDisconnectedEventListener onDisconnected, GameNetworkStateUpdateEventListener onState, GameNetworkStateUpdateEventListener onUserState, bool simulated)
 	{
 		if (state != NetworkPeerType.Disconnected)
 			Disconnect();
@@ -1008,7 +1008,7 @@ public class GameNetwork : MonoBehaviour
 				onServerReady();
 		}
 		while (pendingDisconnects.Count > 0) {
-			GameNetworkDisconnectedEventLister callback = pendingDisconnects[0];
+			GameNetworkDisconnectedEventListener callback = pendingDisconnects[0];
 			NetworkDisconnection reason = pendingDisconnectReasons[0];
 			pendingDisconnects.RemoveAt(0);
 			pendingDisconnectReasons.RemoveAt(0);

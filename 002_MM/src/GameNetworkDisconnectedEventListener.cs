@@ -3,4 +3,4 @@ using UnityEngine;
 /// <summary>
 /// Receives the UnityEngine NetworkDisconnection value describing how the link ended.
 /// </summary>
-public delegate void GameNetworkDisconnectedEventLister(NetworkDisconnection info);
+public delegate void GameNetworkDisconnectedEventListener(NetworkDisconnection info);
