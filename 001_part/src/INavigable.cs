@@ -279,7 +279,7 @@ public abstract class INavigable : MonoBehaviour
 	public virtual void OnCloseButton() { }
 
 	// vote-kick
-	public virtual void InitVotekick(string kpn, string ipn, int reason, int neededToKick) { }
+	public virtual void InitVotekick(string kickedPlayer, string initiatingPlayer, int reason, int neededToKick) { }
 	public virtual void voteKick(bool kick) { }
 	public virtual void OnButtonClick(Button b) { }
 	public virtual void DrawVoteCount() { }

@@ -141,7 +141,7 @@ public class SplashDamageScript : MonoBehaviour
 		// Non-player targets are damaged only on the thrower's client.
 		if (target && playerID == ClientScript.playerID)
 		{
-			bool blocked = false;
+			bool damageApplies = false;
 			
 			theirPosition = target.position + new Vector3(0, 0.5f, 0);
 			
@@ -153,15 +153,14 @@ public class SplashDamageScript : MonoBehaviour
 				if (Physics.Linecast(theirPosition, myPosition, out rayHit, GameControllerScript.theInstance.projectileIgnoreMaskIncludeSelf.value))
 				{
 					// A hit within 0.2 units of the target (a squared distance of 0.04), a hit on
-					// the target itself, or no hit at all lets damage through. Despite its name,
-					// blocked being true means damage applies.
+					// the target itself, or no hit at all lets damage through.
 					if ((rayHit.point - theirPosition).sqrMagnitude < 0.04f || rayHit.transform.root == target)
-						blocked = true;
+						damageApplies = true;
 				}
 				else
-					blocked = true;
+					damageApplies = true;
 				
-				if (blocked)
+				if (damageApplies)
 				{
 					if (operable)
 						operable.applyDamage((int)splashDamage, string.Empty, ClientScript.serverID, type, operable.theTransform.position + new Vector3(0, 1.8f, 0));

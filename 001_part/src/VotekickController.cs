@@ -326,7 +326,7 @@ public class VotekickController : INavigable
 		});
 	}
 
-	public override void InitVotekick(string kpn, string ipn, int reason, int neededToKick)
+	public override void InitVotekick(string kickedPlayer, string initiatingPlayer, int reason, int neededToKick)
 	{
 		// An out-of-range reason falls back to reason 0, so the text lookup cannot go past the
 		// array.
@@ -334,11 +334,11 @@ public class VotekickController : INavigable
 		{
 			reason = 0;
 		}
-		kickText.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Votekick: <color=yellow>", kpn), "</color>\nReason: <color=yellow>"), MatchGUI.kickReasons[reason]), "</color>\nInitiated by: "), ipn);
+		kickText.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Votekick: <color=yellow>", kickedPlayer), "</color>\nReason: <color=yellow>"), MatchGUI.kickReasons[reason]), "</color>\nInitiated by: "), initiatingPlayer);
 		timerText.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(timerString, "<color=yellow>"), voteTime), "s</color>");
 		kickTimer = 0;
 		displayTimer = voteTime;
-		kickedPlayerName = kpn;
+		kickedPlayerName = kickedPlayer;
 		kickButton.active = (kickButton.disabled = false);
 		noKickButton.active = (noKickButton.disabled = false);
 		isVotekickActive = true;

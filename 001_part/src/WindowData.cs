@@ -14,16 +14,16 @@ public class WindowData
 
 	public int cancelValue;
 
-	private bool bnz;
+	private bool initialized;
 
 	public WindowData()
 	{
-		// bnz is false in every new instance, so cancelValue always starts at -1 unless a
+		// initialized is false in every new instance, so cancelValue always starts at -1 unless a
 		// constructor sets it.
-		if (!bnz)
+		if (!initialized)
 		{
 			cancelValue = -1;
-			bnz = true;
+			initialized = true;
 		}
 		// All four text fields start empty rather than null.
 		title = (message = (button1 = (button2 = string.Empty)));
@@ -31,10 +31,10 @@ public class WindowData
 
 	public WindowData(string ttl, string msg, string b1, string b2)
 	{
-		if (!bnz)
+		if (!initialized)
 		{
 			cancelValue = -1;
-			bnz = true;
+			initialized = true;
 		}
 		title = ttl;
 		message = msg;
@@ -44,10 +44,10 @@ public class WindowData
 
 	public WindowData(string ttl, string msg, string b1, string b2, int cv)
 	{
-		if (!bnz)
+		if (!initialized)
 		{
 			cancelValue = -1;
-			bnz = true;
+			initialized = true;
 		}
 		title = ttl;
 		message = msg;
@@ -58,10 +58,10 @@ public class WindowData
 
 	public WindowData(WindowData wd)
 	{
-		if (!bnz)
+		if (!initialized)
 		{
 			cancelValue = -1;
-			bnz = true;
+			initialized = true;
 		}
 		title = wd.title;
 		message = wd.message;
