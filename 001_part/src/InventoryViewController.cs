@@ -794,8 +794,7 @@ public class InventoryViewController : MonoBehaviour
 		if(null==item){
 			// An unknown promotion still returns the five-entry layout, with an un-uppercased
 			// "Buy" and no prices.
-			string[] foo = {Language.getText("Store", "Buy"), string.Empty, string.Empty, string.Empty, string.Empty};
-			return foo;
+			return new string[] {Language.getText("Store", "Buy"), string.Empty, string.Empty, string.Empty, string.Empty};
 		}
 		return m_GetPreviewPrices(item);
 	}

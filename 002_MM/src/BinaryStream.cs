@@ -767,8 +767,7 @@ public class BinaryStream
     }
 
     public string StringValue(int start, int size) {
-		string s = Encoding.UTF8.GetString(bytes,start,size);
-		return s;
+		return Encoding.UTF8.GetString(bytes,start,size);
     }
 
     // Check for End of File

@@ -209,8 +209,7 @@ public class MMAdapter : ISocialAdapter
                 param.Add("sig", md5);
 
                 var url = string.Format("{0}?{1}", API_URL, param.Select(x => x.Key + "=" + x.Value).Aggregate((x, y) => x + "&" + y));
-                var www = new WWW(url);
-                return www;
+                return new WWW(url);
         }
 	
 	private string CalcMD5(string input)

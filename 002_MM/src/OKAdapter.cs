@@ -199,8 +199,7 @@ public class OKAdapter : ISocialAdapter
                 var md5 = CalcMD5(params_s);
                 param.Add("sig", md5);
                 var url = currentParams["api_server"] + "fb.do?" + param.Select(x => x.Key + "=" + Uri.EscapeDataString(x.Value)).Aggregate((x, y) => x + "&" + y);
-                var www = new WWW(url);
-                return www;
+                return new WWW(url);
         }
 
 	private string CalcMD5(string input)
