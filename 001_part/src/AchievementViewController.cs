@@ -1044,7 +1044,7 @@ public class AchievementViewController : INavigable {
 		if (pa != null && pa.IsFailed && !a.retryOnFail) {
 			return 5;
 		}
-		if (AchievementController.activeMissions.Count >= 3) {
+		if (AchievementController.activeMissions.Count >= AchievementController.maxActiveMissions) {
 			return 6;
 		}
 		

@@ -245,14 +245,14 @@ public class ArtilleryAutoRockets : ProjectileBehavior {
 			{
 				// An impactType cast to -1, or overrideParticles, uses the prefabs on this
 				// component instead of the pooled typed effect.
-				if((int)impactType == -1 || overrideParticles)
+				if(impactType == ExplosiveParticleType.None || overrideParticles)
 					ImpactParticlePooler.CreateCustomParticle (explosionPrefabHigh, hit.point, rotation);
 				else
 					ImpactParticlePooler.CreateExplosionParticle(impactType, true, hit.point, rotation);
 			}
             else if((hit.point - CameraControllerScript.theInstance.transform.position).sqrMagnitude < 202500)
 			{
-                if ((int)impactType == -1 || overrideParticles)
+                if (impactType == ExplosiveParticleType.None || overrideParticles)
                     ImpactParticlePooler.CreateCustomParticle(explosionPrefab, hit.point, rotation);
                 else
 					ImpactParticlePooler.CreateExplosionParticle(impactType, false, hit.point, rotation);

@@ -149,14 +149,14 @@ public class ArtilleryGuidedAirstrike : ProjectileBehavior {
             // units) for normal detail.
             if((hit.point - CameraControllerScript.theInstance.transform.position).sqrMagnitude < 90000)
 			{
-                if ((int)impactType == -1 || overrideParticles)
+                if (impactType == ExplosiveParticleType.None || overrideParticles)
                     ImpactParticlePooler.CreateCustomParticle(explosionPrefabHigh, hit.point, rotation);
                 else
 					ImpactParticlePooler.CreateExplosionParticle(impactType, true, hit.point, rotation);
 			}
             else if((hit.point - CameraControllerScript.theInstance.transform.position).sqrMagnitude < 1000000)
 			{
-				if((int)impactType == -1 || overrideParticles)
+				if(impactType == ExplosiveParticleType.None || overrideParticles)
 			        ImpactParticlePooler.CreateCustomParticle(explosionPrefab, hit.point, rotation);
 				else
 					ImpactParticlePooler.CreateExplosionParticle(impactType, false, hit.point, rotation);

@@ -196,14 +196,14 @@ public class ArtilleryGuidedRockets : ProjectileBehavior {
 	        {
 	            if((hit.point - CameraControllerScript.theInstance.transform.position).sqrMagnitude < 14400)
 				{
-					if((int)impactType == -1 || overrideParticles)
+					if(impactType == ExplosiveParticleType.None || overrideParticles)
 						ImpactParticlePooler.CreateCustomParticle (explosionPrefabHigh, hit.point, rotation);
 					else
 						ImpactParticlePooler.CreateExplosionParticle(impactType, true, hit.point, rotation);
 				}
 	            else if ((hit.point - CameraControllerScript.theInstance.transform.position).sqrMagnitude < 202500)
 				{
-					if((int)impactType == -1 || overrideParticles)
+					if(impactType == ExplosiveParticleType.None || overrideParticles)
 			           ImpactParticlePooler.CreateCustomParticle (explosionPrefab, hit.point, rotation);
 					else
 						ImpactParticlePooler.CreateExplosionParticle(impactType, false, hit.point, rotation);

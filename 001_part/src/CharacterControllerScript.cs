@@ -2043,7 +2043,7 @@ public class CharacterControllerScript : IRecyclable
 		// ragdoll gets the larger value of 20 instead of 5.
 		if (((Component)this).gameObject.activeInHierarchy && (lodState < 4 || playerControllerScript.networkPlayerScript.isMine()))
 		{
-			if (decapitate && (int)FeatureManager.violenceLevel > 1 && GameSettingsController.bloodlust)
+			if (decapitate && FeatureManager.violenceLevel > ViolenceLevel.Medium && GameSettingsController.bloodlust)
 			{
 				LogMgr.Log("Decapitate Player");
 				Decapitate();
@@ -2059,7 +2059,7 @@ public class CharacterControllerScript : IRecyclable
 			// The ragdoll copies the live pose and active parts, so it shows the same gear.
 			CopyTransformsRecurse(myTransform, ((Component)ragdoll).transform, velocity);
 			ragdoll.DestroyInactive();
-			if (decapitate && (int)FeatureManager.violenceLevel > 1)
+			if (decapitate && FeatureManager.violenceLevel > ViolenceLevel.Medium)
 			{
 				Transform head = null;
 				head = ragdoll.head;

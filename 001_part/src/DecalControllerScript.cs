@@ -83,7 +83,7 @@ public class DecalControllerScript : MonoBehaviour {
 		if(!GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(CameraControllerScript.theInstance.mainCamera), new Bounds(pos, Vector3.zero)))return;
 		
 		// Each instanceID may hold at most two blood decals at a time.
-		if(instanceID!=-1 && hitMaterial == "Blood" && (int)FeatureManager.violenceLevel>1){
+		if(instanceID!=-1 && hitMaterial == "Blood" && FeatureManager.violenceLevel>ViolenceLevel.Medium){
 			int bloodInstanceCount = 0;
 			foreach(int owner in bloodDecalOwner){
 				if(instanceID==owner){
@@ -117,7 +117,7 @@ public class DecalControllerScript : MonoBehaviour {
 		}	
 		
 		if(useBloodDecal){
-			if((int)FeatureManager.violenceLevel<=1)return;
+			if(FeatureManager.violenceLevel<=ViolenceLevel.Medium)return;
 			// Calls in the same frame as the last accepted one pass, so one shot can leave several
 			// marks.
 			if(!(Time.time>=bloodTimer) && lastBloodUpdateTime!=Time.time)return;

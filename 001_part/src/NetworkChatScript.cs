@@ -175,7 +175,7 @@ public class NetworkChatScript : MonoBehaviour {
 						SocialController.theInstance.printPrivateChat(Language.getText("Friends", "You"), messageText);
 						if (!privateUser.enabled)
 							privateUser.enabled = true;
-						MSConnectionClientSide.sendMessageToPlayer(privateUser.userID, 2, messageText);
+						MSConnectionClientSide.sendMessageToPlayer(privateUser.userID, MSLogicProtocol.MSG_PRIVATE, messageText);
 					}
 					else
 						chatMode = 4;
@@ -204,7 +204,7 @@ public class NetworkChatScript : MonoBehaviour {
 		}
 		if (!updateFocus && NavMenuViewController.menuState == MenuState.MatchDeploy && !isChatInput)
 			if (Event.current.isKey && Event.current.type == EventType.KeyDown)
-				if (Event.current.keyCode == KeyCode.Return || (int)Event.current.keyCode == 271) {
+				if (Event.current.keyCode == KeyCode.Return || Event.current.keyCode == KeyCode.KeypadEnter) {
 					setChatFocus(!isChatInput);
 					chatKeyPressed = true;
 					updateFocus = true;
@@ -233,7 +233,7 @@ public class NetworkChatScript : MonoBehaviour {
 		bool canScroll = isChatInput || (NavMenuViewController.menuState == MenuState.MatchDeploy && !(ClientScript.getDeployState() == DeployState.InProgress && ClientScript.playerIsInGame()));
 		if (NavMenuViewController.menuState == MenuState.MatchDeploy || allowChatInput) {
 			if (Event.current.isKey && Event.current.type == EventType.KeyDown) {
-				if (Event.current.keyCode == KeyCode.Return || (int)Event.current.keyCode == 271) {
+				if (Event.current.keyCode == KeyCode.Return || Event.current.keyCode == KeyCode.KeypadEnter) {
 					setChatFocus(!isChatInput);
 					chatKeyPressed = true;
 					updateFocus = true;
@@ -242,19 +242,19 @@ public class NetworkChatScript : MonoBehaviour {
 					GUIControl.UseCurrentEvent();
 				}
 				if (isChatInput || canScroll) {
-					if ((int)Event.current.keyCode == 273)
+					if (Event.current.keyCode == KeyCode.UpArrow)
 						chatScroll.y -= 45 * LobbyController.scaleRatio;
-					else if ((int)Event.current.keyCode == 274)
+					else if (Event.current.keyCode == KeyCode.DownArrow)
 						chatScroll.y += 45 * LobbyController.scaleRatio;
 					bool reset = false;
 					if (messageText == string.Empty) {
-						if ((int)Event.current.keyCode == 276){
+						if (Event.current.keyCode == KeyCode.LeftArrow){
 							reset = true;
 							chatMode--;
 							if (chatMode == 1 && ClientScript.teamCount == 0)
 								chatMode = 0;
 						}
-						else if ((int)Event.current.keyCode == 275){
+						else if (Event.current.keyCode == KeyCode.RightArrow){
 							reset = true;
 							chatMode++;
 						}
@@ -612,7 +612,7 @@ public class NetworkChatScript : MonoBehaviour {
 					SocialController.theInstance.printPrivateChat(Language.getText("Friends", "You"), chat);
 					if (!privateUser.enabled)
 						privateUser.enabled = true;
-					MSConnectionClientSide.sendMessageToPlayer(privateUser.userID, 2, chat);
+					MSConnectionClientSide.sendMessageToPlayer(privateUser.userID, MSLogicProtocol.MSG_PRIVATE, chat);
 				}
 				else
 					mode = 4;

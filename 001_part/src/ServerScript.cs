@@ -748,15 +748,15 @@ public class ServerScript : MonoBehaviour
 		int id = 0;
 		TeamType tt = (TeamType)team;
 
-		if (team == 4) {
+		if (tt == TeamType.None) {
 			id = -1;
-		} else if (team == 0) {
+		} else if (tt == TeamType.Blue) {
 			id = 0;
-		} else if (team == 1) {
+		} else if (tt == TeamType.Red) {
 			id = 1;
-		} else if (team == 2) {
+		} else if (tt == TeamType.Attacker) {
 			id = gameSessions [0].getAttackingTeam ();
-		} else if (team == 3) {
+		} else if (tt == TeamType.Defender) {
 			id = gameSessions [0].getDefendingTeam ();
 		}
 

@@ -248,7 +248,7 @@ public class StickyGrenades : MonoBehaviour
 		// overrideParticles, selects the custom prefab.
 		if (QualitySettings.GetQualityLevel() != 0)
 		{
-			if ((int)impactType == -1 || overrideParticles)
+			if (impactType == ExplosiveParticleType.None || overrideParticles)
 				ImpactParticlePooler.CreateCustomParticle(explosionPrefabHigh, transform.position, Quaternion.identity);
 
 			else
@@ -256,7 +256,7 @@ public class StickyGrenades : MonoBehaviour
 		}
 		else
 		{
-			if ((int)impactType == -1 || overrideParticles)
+			if (impactType == ExplosiveParticleType.None || overrideParticles)
 				ImpactParticlePooler.CreateCustomParticle(explosionPrefab, transform.position, Quaternion.identity);
 			else
 				ImpactParticlePooler.CreateExplosionParticle(impactType, false, transform.position, Quaternion.identity);
