@@ -88,7 +88,7 @@ public class AIPlayer : MonoBehaviour
 		}
 		if (player == null || player.id == -1)
 		{
-			player = new Player((NetworkUser)null);
+			player = new Player(null);
 			player.isAI = true;
 			// No account and no connection: master-server answers about it match no player.
 			player.userID = -1;

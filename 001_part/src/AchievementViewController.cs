@@ -271,7 +271,7 @@ public class AchievementViewController : INavigable {
 				continue;
 			}
 
-			sub = Instantiate(UISubcategoryPrefab) as GameObject;
+			sub = Instantiate(UISubcategoryPrefab);
 			sub.transform.SetParent(subcategories[1].transform);
 			sub.transform.localScale = Vector3.one;
 			sub.GetComponent<Image>().color = plateColors[Mathf.Min(plateColors.Length-1, FeatureManager.appID)];
@@ -289,7 +289,7 @@ public class AchievementViewController : INavigable {
 				continue;
 			}
 			
-			sub = Instantiate(UISubcategoryPrefab) as GameObject;
+			sub = Instantiate(UISubcategoryPrefab);
 			sub.transform.SetParent(subcategories[2].transform);
 			sub.transform.localScale = Vector3.one;
 			sub.GetComponent<Image>().color = plateColors[Mathf.Min(plateColors.Length-1, FeatureManager.appID)];
@@ -822,38 +822,38 @@ public class AchievementViewController : INavigable {
 		completed = viewRemotePlayer ? AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.Misc, LobbyController.profileAchievements) : AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.Misc);
 		achievementCount += count;
 		completedCount += completed;
-		progressBars[1].bar.fillAmount = (1f * completed / (float)count);
+		progressBars[1].bar.fillAmount = (1f * completed / count);
 		progressBars[1].text.text = "General: " + completed + "/" + count;
 		
 		count = AchievementController.GetAchievementCount(AchievementType.General, AchievementFilterCategory.Arena);
 		completed = viewRemotePlayer ? AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.Arena, LobbyController.profileAchievements) : AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.Arena);
 		achievementCount += count;
 		completedCount += completed;
-		progressBars[2].bar.fillAmount = (1f * completed / (float)count);
+		progressBars[2].bar.fillAmount = (1f * completed / count);
 		progressBars[2].text.text = "Arena: " + completed + "/" + count;
 		
 		count = AchievementController.GetAchievementCount(AchievementType.General, AchievementFilterCategory.GameMode);
 		completed = viewRemotePlayer ? AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.GameMode, LobbyController.profileAchievements) : AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.GameMode);
 		achievementCount += count;
 		completedCount += completed;
-		progressBars[3].bar.fillAmount = (1f * completed / (float)count);
+		progressBars[3].bar.fillAmount = (1f * completed / count);
 		progressBars[3].text.text = "Game Mode: " + completed + "/" + count;
 		
 		count = AchievementController.GetAchievementCount(AchievementType.General, AchievementFilterCategory.ClassInfantry);
 		completed = viewRemotePlayer ? AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.ClassInfantry, LobbyController.profileAchievements) : AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.ClassInfantry);
 		achievementCount += count;
 		completedCount += completed;
-		progressBars[4].bar.fillAmount = (1f * completed / (float)count);
+		progressBars[4].bar.fillAmount = (1f * completed / count);
 		progressBars[4].text.text = "Infantry Class: " + completed + "/" + count;
 		
 		count = AchievementController.GetAchievementCount(AchievementType.General, AchievementFilterCategory.Vehicle);
 		completed = viewRemotePlayer ? AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.Vehicle, LobbyController.profileAchievements) : AchievementController.GetCompletedAchievementCount(AchievementType.General, AchievementFilterCategory.Vehicle);
 		achievementCount += count;
 		completedCount += completed;
-		progressBars[5].bar.fillAmount = (1f * completed / (float)count);
+		progressBars[5].bar.fillAmount = (1f * completed / count);
 		progressBars[5].text.text = "Vehicles: " + completed + "/" + count;
 		
-		progressBars[0].bar.fillAmount = (1f * completedCount / (float)achievementCount);
+		progressBars[0].bar.fillAmount = (1f * completedCount / achievementCount);
 		progressBars[0].text.text = "Achievements Completed: " + completedCount + "/" + achievementCount;
 	}
 	

@@ -69,7 +69,7 @@ public class AirDropJetScript : MonoBehaviour {
         yield return new WaitForSeconds(3.5f);
         
         // The crate spawns 25 units below the jet so it clears the plane's model.
-        drop = Instantiate(airDrop, transform.position + new Vector3(0,-25,0), Quaternion.identity) as AirDropScript;
+        drop = Instantiate(airDrop, transform.position + new Vector3(0,-25,0), Quaternion.identity);
         drop.setTarget(v, packageID, itemType);
         GameSettingsController.updateObjectQuality(drop.gameObject);
         
@@ -101,7 +101,7 @@ public class AirDropJetScript : MonoBehaviour {
      *****************************************************************************************/
     public virtual void OnNetworkAwake(bool deployed) {    //tell clients to create these when they spawn in
         if(!deployed) {
-            drop = Instantiate(airDrop, deployable.targetPosition, Quaternion.identity) as AirDropScript;
+            drop = Instantiate(airDrop, deployable.targetPosition, Quaternion.identity);
             drop.createPickup(deployable.id, 9);
             deactivate();
         }

@@ -39,7 +39,7 @@ public class AirstrikeScript : MonoBehaviour {
         yield return new WaitForSeconds(3);
         
         for(int i=0; i<3; i++) {
-            ArtilleryGuidedAirstrike proj = Instantiate(projectile, root.position + new Vector3(0,-10,0), root.rotation) as ArtilleryGuidedAirstrike;
+            ArtilleryGuidedAirstrike proj = Instantiate(projectile, root.position + new Vector3(0,-10,0), root.rotation);
 			// The missiles land in a 4-unit pattern around the target, 0.15 s apart.
 			if(i==0)
 				proj.setTarget(v + new Vector3(4, 0, 4), playerID);

@@ -89,10 +89,10 @@ public class ArenaObject : MonoBehaviour
 		// is made from it (or the template itself when static).
 		if ((bool)localObject)
 		{
-			GameSettingsController.updateObjectQuality(((Component)localObject).gameObject);
+			GameSettingsController.updateObjectQuality(localObject.gameObject);
 			originalObject = localObject;
 			originalObject.maxHealth = health;
-			((Component)originalObject).gameObject.SetActive(false);
+            originalObject.gameObject.SetActive(false);
 			localObject = null;
 			setLocalObject();
 		}
@@ -101,7 +101,7 @@ public class ArenaObject : MonoBehaviour
 		// ID.
 		if (networkIDs.ContainsKey(networkID))
 		{
-			Debug.LogWarning("Duplicate networkID found for arena object: " + ((UnityEngine.Object)this).name + " (" + networkID + ")");
+			Debug.LogWarning("Duplicate networkID found for arena object: " + this.name + " (" + networkID + ")");
 		}
 		else
 		{
@@ -148,10 +148,10 @@ public class ArenaObject : MonoBehaviour
 				{
 					if ((bool)localObject)
 					{
-						Destroy(((Component)localObject).gameObject);
+						Destroy(localObject.gameObject);
 					}
 					SpawnableObject spawnableObject = null;
-					spawnableObject = Instantiate(theItem.spawnable, ((Component)this).transform.position, ((Component)this).transform.rotation);
+					spawnableObject = Instantiate(theItem.spawnable, this.transform.position, this.transform.rotation);
 					if (theItem.spawnable == InventoryController.theInstance.genericSpawnable || theItem.spawnable == InventoryController.theInstance.genericObjective)
 					{
 						SpawnableObject.addSpawnable(spawnableObject);
@@ -182,7 +182,7 @@ public class ArenaObject : MonoBehaviour
 			}
 			else
 			{
-				LogMgr.LogWarning("ArenaObject not setup properly: " + ((UnityEngine.Object)((Component)this).gameObject).name + " (" + networkID + ")");
+				LogMgr.LogWarning("ArenaObject not setup properly: " + gameObject.name + " (" + networkID + ")");
 			}
 		}
 	}
@@ -199,10 +199,10 @@ public class ArenaObject : MonoBehaviour
 			}
 			if ((bool)localObject)
 			{
-				Destroy(((Component)localObject).gameObject);
+				Destroy(localObject.gameObject);
 			}
-			gameObject = Instantiate(((Component)originalObject).gameObject, ((Component)originalObject).transform.position, ((Component)originalObject).transform.rotation);
-			gameObject.transform.parent = ((Component)originalObject).transform.parent;
+			gameObject = Instantiate(originalObject.gameObject, originalObject.transform.position, originalObject.transform.rotation);
+			gameObject.transform.parent = originalObject.transform.parent;
 			localObject = (SpawnableObject)gameObject.GetComponent(typeof(SpawnableObject));
 		}
 	}
@@ -224,7 +224,7 @@ public class ArenaObject : MonoBehaviour
 			bool isObjective = false;
 			if ((bool)originalObject)
 			{
-				isObjective = typeof(ObjectiveObject).IsAssignableFrom(((object)originalObject).GetType());
+				isObjective = typeof(ObjectiveObject).IsAssignableFrom(originalObject.GetType());
 				if (tagName == string.Empty)
 				{
 					tagName = originalObject.tagName;
@@ -232,12 +232,12 @@ public class ArenaObject : MonoBehaviour
 			}
 			int num = (int)team;
 			// Argument order must match the server's spawnObject handler.
-			NetworkFunctions.network.RPC(GameNetworkCommand.spawnObject, RPCMode.Server, ((UnityEngine.Object)this).name, networkID, spawnItemID, tagName, respawnTime, autoDestructTime, health, num, defaultState, tier, level, ((Component)this).transform.position, ((Component)this).transform.rotation, controllerScriptName, true, isObjective);
+			NetworkFunctions.network.RPC(GameNetworkCommand.spawnObject, RPCMode.Server, this.name, networkID, spawnItemID, tagName, respawnTime, autoDestructTime, health, num, defaultState, tier, level, this.transform.position, this.transform.rotation, controllerScriptName, true, isObjective);
 			// Objects without a template have nothing left to show after the server takes over, so
 			// this marker removes itself.
 			if (!originalObject)
 			{
-				LogMgr.LogWarning("Initialized: " + ((UnityEngine.Object)this).name);
+				LogMgr.LogWarning("Initialized: " + this.name);
 				destroy();
 			}
 		}
@@ -253,7 +253,7 @@ public class ArenaObject : MonoBehaviour
 			if (arenaObject == this)
 			{
 				list.RemoveAt(num);
-				Destroy(((Component)this).gameObject);
+				Destroy(this.gameObject);
 			}
 		}
 	}

@@ -39,18 +39,18 @@ public class ArmoryExitScipt : MonoBehaviour
     {
       p = ClientScript.players[(ClientScript.playerID)];
       // Slot 0 is the weapon and slot 1 the accessory, matching the UNWIELD calls below.
-      if (((InventoryController.equipedItems[(int)(0)]) != null) || ((InventoryController.equipedItems[(int)(1)]) != null))
+      if (((InventoryController.equipedItems[0]) != null) || ((InventoryController.equipedItems[1]) != null))
       {
         // Exit is sent only when a slot the server knows holds a different item id. A server slot
         // that is null does not trigger it.
-        if (((p.equipedItems[(int)(0)]) != null && ((InventoryController.equipedItems[(int)(0)]) == null || (p.equipedItems[(int)(0)].id)
-        != (InventoryController.equipedItems[(int)(0)].id))) || (((p.equipedItems[(int)(1)]) != null) && ((InventoryController.equipedItems[(int)(1)]) == null || (p.equipedItems[(int)(1)].id) != (InventoryController.equipedItems[(int)(1)].id))))
+        if (((p.equipedItems[0]) != null && ((InventoryController.equipedItems[0]) == null || (p.equipedItems[0].id)
+        != (InventoryController.equipedItems[0].id))) || (((p.equipedItems[1]) != null) && ((InventoryController.equipedItems[1]) == null || (p.equipedItems[1].id) != (InventoryController.equipedItems[1].id))))
         {
           NetworkFunctions.network.RPC(GameNetworkCommand.SET_EXIT_ARMORY, RPCMode.Server, ClientScript.serverID);
         }
         else
         {
-          if (((InventoryController.equipedItems[(int)(0)]) == null) && ((InventoryController.equipedItems[(int)(1)]) == null))
+          if (((InventoryController.equipedItems[0]) == null) && ((InventoryController.equipedItems[1]) == null))
           {
             NetworkFunctions.network.RPC(GameNetworkCommand.UNWIELD, RPCMode.Server, ClientScript.serverID, (int)(InventorySlot.WEAPON));
             NetworkFunctions.network.RPC(GameNetworkCommand.UNWIELD, RPCMode.Server, ClientScript.serverID, (int)(InventorySlot.ACCESSORY));

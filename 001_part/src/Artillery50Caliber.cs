@@ -62,12 +62,12 @@ public class Artillery50Caliber : ProjectileBehavior
 	/// </summary>
 	public override void Awake()
 	{
-		theTransform = ((Component)this).transform;
+		theTransform = this.transform;
 		length = 5f;
 		if ((bool)tracer)
 		{
-			((Component)tracer).transform.localPosition = Vector3.zero;
-			((Component)tracer).transform.localScale = new Vector3(0.2f, 0.2f, 0.3f);
+            tracer.transform.localPosition = Vector3.zero;
+            tracer.transform.localScale = new Vector3(0.2f, 0.2f, 0.3f);
 		}
 		stopParticles();
 		if ((bool)splashDamage)
@@ -76,7 +76,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		}
 		if ((bool)splashDamage)
 		{
-			((Component)splashDamage).transform.parent = null;
+            splashDamage.transform.parent = null;
 		}
 	}
 
@@ -94,10 +94,10 @@ public class Artillery50Caliber : ProjectileBehavior
 		{
 			splashDamage.init();
 		}
-		((Component)this).gameObject.SetActive(true);
-		((Behaviour)this).enabled = true;
+        this.gameObject.SetActive(true);
+        this.enabled = true;
 		// Either a tracer object or a tracer renderer must be assigned; with neither, this throws.
-		if ((UnityEngine.Object)tracerObject != (UnityEngine.Object)null)
+		if (tracerObject != null)
 		{
 			tracerObject.SetActive(false);
 		}
@@ -123,11 +123,11 @@ public class Artillery50Caliber : ProjectileBehavior
 			{
 				// Covering the gap in about half a second, e.g. 300 units away gives 600 units/s,
 				// never below half the bullet speed for the owner or below 60 for others.
-				tracerSpeed = Mathf.Max(bulletSpeed * 0.5f, (((Component)tracer).transform.position - theHit.point).magnitude * 2f);
+				tracerSpeed = Mathf.Max(bulletSpeed * 0.5f, (tracer.transform.position - theHit.point).magnitude * 2f);
 			}
 			else
 			{
-				tracerSpeed = Mathf.Max(60f, (((Component)tracer).transform.position - theHit.point).magnitude * 2f);
+				tracerSpeed = Mathf.Max(60f, (tracer.transform.position - theHit.point).magnitude * 2f);
 			}
 		}
 		else
@@ -150,7 +150,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		// Simulated flight distance that decides when the recorded hit lands, independent of the
 		// drawn tracer.
 		distanceTraveled += bulletSpeed * Time.deltaTime;
-		if ((UnityEngine.Object)tracerObject != (UnityEngine.Object)null)
+		if (tracerObject != null)
 		{
 			// The tracer stays hidden until it has moved past its length, 5 units, so it does not
 			// appear inside the muzzle.
@@ -173,7 +173,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		{
 			if ((bool)splashDamage)
 			{
-				((Component)splashDamage).transform.position = hit.point;
+                splashDamage.transform.position = hit.point;
 			}
 			// Past effectiveRange, the hit deals minDamagePoints instead of damagePoints.
 			handleRayCastCollision((!(distanceTraveled <= effectiveRange)) ? minDamagePoints : damagePoints);
@@ -188,13 +188,13 @@ public class Artillery50Caliber : ProjectileBehavior
 		{
 			return;
 		}
-		((Behaviour)this).enabled = false;
+        this.enabled = false;
 		stopParticles();
 	}
 
 	public new void stopParticles()
 	{
-		((Component)this).gameObject.SetActive(false);
+        this.gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -210,7 +210,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		string mat = null;
 		Quaternion q = Quaternion.FromToRotation(Vector3.up, hit.normal);
 		Quaternion q2 = Quaternion.FromToRotation(Vector3.forward, hit.normal);
-		string text = ((UnityEngine.Object)hit.collider).name;
+		string text = hit.collider.name;
 		bool flag = default(bool);
 		// Collider names are cut to their last 11 characters to form the hit-zone name; names
 		// ending in "Collision_10" keep 12 and use damage type 11.
@@ -229,7 +229,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		PlayerController playerController = RCUtils.findPlayerControllerParent(hit.transform);
 		if ((bool)playerController)
 		{
-			transform2 = ((Component)playerController).transform;
+			transform2 = playerController.transform;
 			if (playerID == ClientScript.playerID)
 			{
 				if ((bool)splashDamage && directHitSplash)
@@ -252,8 +252,8 @@ public class Artillery50Caliber : ProjectileBehavior
 		}
 		else if (playerID == ClientScript.playerID)
 		{
-			SpawnableObject spawnableObject = (SpawnableObject)((Component)transform2).GetComponent(typeof(SpawnableObject));
-			operableController = (OperableController)((Component)transform2).GetComponent(typeof(OperableController));
+			SpawnableObject spawnableObject = (SpawnableObject)transform2.GetComponent(typeof(SpawnableObject));
+			operableController = (OperableController)transform2.GetComponent(typeof(OperableController));
 			if ((bool)operableController)
 			{
 				if (isArmorPiercing)
@@ -276,7 +276,7 @@ public class Artillery50Caliber : ProjectileBehavior
 					spawnableObject.applyDamage((int)damage, 5);
 				}
 			}
-			TargetScript targetScript = (TargetScript)((Component)hit.transform).GetComponent(typeof(TargetScript));
+			TargetScript targetScript = (TargetScript)hit.transform.GetComponent(typeof(TargetScript));
 			if ((bool)targetScript)
 			{
 				targetScript.ApplyDamage((int)damage, 1);
@@ -286,7 +286,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		else
 		{
 			// Remote shots skip all effects when they hit the shooter's own vehicle.
-			operableController = (OperableController)((Component)transform2).GetComponent(typeof(OperableController));
+			operableController = (OperableController)transform2.GetComponent(typeof(OperableController));
 			if ((bool)operableController && (bool)playerControllerScript && operableController == playerControllerScript.operable)
 			{
 				return;
@@ -300,11 +300,11 @@ public class Artillery50Caliber : ProjectileBehavior
 		}
 		if ((bool)playerController)
 		{
-			playerController.theCharacter.OnBulletHit(new RayAndHit(new Ray(startPosition, hit.point - startPosition), hit, ((Component)this).transform.forward));
+			playerController.theCharacter.OnBulletHit(new RayAndHit(new Ray(startPosition, hit.point - startPosition), hit, this.transform.forward));
 		}
 		else if ((bool)hit.transform)
 		{
-			((Component)hit.transform).SendMessage("OnBulletHit", new RayAndHit(new Ray(startPosition, hit.point - startPosition), hit, ((Component)this).transform.forward), SendMessageOptions.DontRequireReceiver);
+            hit.transform.SendMessage("OnBulletHit", new RayAndHit(new Ray(startPosition, hit.point - startPosition), hit, this.transform.forward), SendMessageOptions.DontRequireReceiver);
 		}
 		int collisionMaterial = RaycastHandler.GetCollisionMaterial(new Ray(startPosition, hit.point - startPosition), ref hit);
 		if (collisionMaterial != -1)
@@ -312,7 +312,7 @@ public class Artillery50Caliber : ProjectileBehavior
 			mat = RaycastHandler.GetMaterialName(collisionMaterial);
 		}
 		bool flag2 = true;
-		if (flag2 && (bool)transform && !((Component)transform).CompareTag("Ignore Decals") && !((Component)transform).CompareTag("Ignore Rat Trap") && !playerController && (!transform2 || (!((Component)transform2).CompareTag("Ignore Decals") && !((Component)transform2).CompareTag("Ignore Rat Trap"))))
+		if (flag2 && (bool)transform && !transform.CompareTag("Ignore Decals") && !transform.CompareTag("Ignore Rat Trap") && !playerController && (!transform2 || (!transform2.CompareTag("Ignore Decals") && !transform2.CompareTag("Ignore Rat Trap"))))
 		{
 			// The decal is lifted 0.001 along the normal so it does not z-fight the surface.
 			DecalControllerScript.addBulletDecal(transform, hit.point + hit.normal * 0.001f, q, mat);
@@ -327,7 +327,7 @@ public class Artillery50Caliber : ProjectileBehavior
 			{
 				if (LobbyController.theInstance.childFriendly)
 				{
-					if (overrideParticles && (UnityEngine.Object)greenParticle != (UnityEngine.Object)null)
+					if (overrideParticles && greenParticle != null)
 					{
 						ImpactParticlePooler.CreateCustomParticle(greenParticle, hit.point, q2);
 					}
@@ -338,7 +338,7 @@ public class Artillery50Caliber : ProjectileBehavior
 				}
 				else
 				{
-					if (overrideParticles && (UnityEngine.Object)bloodParticle != (UnityEngine.Object)null)
+					if (overrideParticles && bloodParticle != null)
 					{
 						ImpactParticlePooler.CreateCustomParticle(bloodParticle, hit.point, q2);
 					}
@@ -351,21 +351,21 @@ public class Artillery50Caliber : ProjectileBehavior
 						RaycastHit hitInfo = default(RaycastHit);
 						// Looks for a surface within 3 units, slightly below the bullet's
 						// direction, on layer mask 1, to place a blood decal.
-						if (Physics.Raycast(hit.point, Quaternion.Euler(10f, 0f, 0f) * ((Component)this).transform.forward, out hitInfo, 3f, 1))
+						if (Physics.Raycast(hit.point, Quaternion.Euler(10f, 0f, 0f) * this.transform.forward, out hitInfo, 3f, 1))
 						{
 							Transform transform3 = transform.root;
 							if (!transform3)
 							{
 								transform3 = transform;
 							}
-							DecalControllerScript.addBulletDecal(transform, hitInfo.point - hitInfo.normal * 0.001f, Quaternion.FromToRotation(Vector3.up, hitInfo.normal), "Blood", ((UnityEngine.Object)transform3).GetInstanceID());
+							DecalControllerScript.addBulletDecal(transform, hitInfo.point - hitInfo.normal * 0.001f, Quaternion.FromToRotation(Vector3.up, hitInfo.normal), "Blood", transform3.GetInstanceID());
 						}
 					}
 				}
 			}
 			else if (text3 == "Metal (Instance)")
 			{
-				if (overrideParticles && (UnityEngine.Object)sparkParticle != (UnityEngine.Object)null)
+				if (overrideParticles && sparkParticle != null)
 				{
 					ImpactParticlePooler.CreateCustomParticle(sparkParticle, hit.point, q2);
 				}
@@ -376,7 +376,7 @@ public class Artillery50Caliber : ProjectileBehavior
 			}
 			else if (text3 == "Wood (Instance)")
 			{
-				if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+				if (overrideParticles && dirtParticle != null)
 				{
 					ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
 				}
@@ -387,7 +387,7 @@ public class Artillery50Caliber : ProjectileBehavior
 			}
 			else if (text3 == "Concrete (Instance)")
 			{
-				if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+				if (overrideParticles && dirtParticle != null)
 				{
 					ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
 				}
@@ -398,7 +398,7 @@ public class Artillery50Caliber : ProjectileBehavior
 			}
 			else if (text3 == "Glass (Instance)")
 			{
-				if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+				if (overrideParticles && dirtParticle != null)
 				{
 					ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
 				}
@@ -407,11 +407,11 @@ public class Artillery50Caliber : ProjectileBehavior
 					ImpactParticlePooler.CreateParticle(BulletParticleType.Glass, hit.point, q2);
 				}
 			}
-			else if (overrideParticles && (UnityEngine.Object)dirtParticle != (UnityEngine.Object)null)
+			else if (overrideParticles && dirtParticle != null)
 			{
 				ImpactParticlePooler.CreateCustomParticle(dirtParticle, hit.point, q2);
 			}
-			else if ((UnityEngine.Object)splashDamage != (UnityEngine.Object)null)
+			else if (splashDamage != null)
 			{
 				ImpactParticlePooler.CreateParticle(BulletParticleType.sand, hit.point, q2);
 			}

@@ -72,7 +72,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 
 	public override void Awake()
 	{
-		theTransform = ((Component)this).transform;
+		theTransform = this.transform;
 		minimumExtent = 1f;
 		// Backoff distance on impact: 1 × (1 − 0.5) = 0.5 units before the hit point.
 		partialExtent = minimumExtent * (1f - skinWidth);
@@ -104,7 +104,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		{
 			relativeHitPoint = hitInfo.point - hitInfo.transform.position;
 			hitTransform = hitInfo.transform;
-			LogMgr.Log("Lock on to " + ((UnityEngine.Object)hitInfo.collider).name);
+			LogMgr.Log("Lock on to " + hitInfo.collider.name);
 		}
 		if (hitTransform == null)
 		{
@@ -123,11 +123,11 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		{
 			mesh.SetActive(false);
 		}
-		((Component)this).gameObject.SetActive(true);
+        this.gameObject.SetActive(true);
 		// splashDamage and mylight must be assigned; they are used without a null check.
 		splashDamage.init();
-		((Behaviour)this).enabled = true;
-		((Behaviour)mylight).enabled = true;
+        this.enabled = true;
+        mylight.enabled = true;
 		if (emitParticle)
 		{
 			if ((bool)flame)
@@ -187,7 +187,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 				// compared against effectiveRange.
 				handleRayCastCollision((!(200f * (Time.time - startTime) <= effectiveRange)) ? minDamagePoints : damagePoints);
 			}
-			else if (isLocalPlayer && Physics.Raycast(previousPosition + vector3, -vector3, out hit, magnitude, layerMask) && !((Component)hit.transform).CompareTag("Ignore Rat Trap"))
+			else if (isLocalPlayer && Physics.Raycast(previousPosition + vector3, -vector3, out hit, magnitude, layerMask) && !hit.transform.CompareTag("Ignore Rat Trap"))
 			{
 				theTransform.position = hit.point - vector3 / magnitude * partialExtent;
 				handleRayCastCollision((!(200f * (Time.time - startTime) <= effectiveRange)) ? minDamagePoints : damagePoints);
@@ -197,7 +197,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		if (!(200f * (Time.time - startTime) <= maxRange))
 		{
 			isExploded = true;
-			((Behaviour)this).enabled = false;
+            this.enabled = false;
 			StartCoroutine(stopParticles());
 		}
 		// Lifetime is capped at 8 seconds even when maxRange is not reached.
@@ -212,7 +212,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 	{
 		try
 		{
-			if (CameraControllerScript.rocketCamTarget == ((Component)this).transform)
+			if (CameraControllerScript.rocketCamTarget == this.transform)
 			{
 				CameraControllerScript.clearRocketCam();
 			}
@@ -221,8 +221,8 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		{
 			CameraControllerScript.clearRocketCam();
 		}
-		((Behaviour)this).enabled = false;
-		((Behaviour)mylight).enabled = false;
+        this.enabled = false;
+        mylight.enabled = false;
 		if ((bool)smoke)
 		{
 			ParticleSystemExtension.EnableEmission(smoke, false);
@@ -231,14 +231,14 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		// hidden.
 		if (!isVisible)
 		{
-			((Component)this).gameObject.SetActive(false);
+            this.gameObject.SetActive(false);
 		}
 		else
 		{
 			yield return new WaitForSeconds(5f);
 			if (isExploded)
 			{
-				((Component)this).gameObject.SetActive(false);
+                this.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -254,7 +254,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		Transform transform = hit.transform.root;
 		if (playerID == ClientScript.playerID)
 		{
-			string text = ((UnityEngine.Object)hit.collider).name;
+			string text = hit.collider.name;
 			if (text.Length > 11)
 			{
 				text = text.Substring(text.Length - 11);
@@ -263,13 +263,13 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 			PlayerController playerController = RCUtils.findPlayerControllerParent(hit.transform);
 			if ((bool)playerController)
 			{
-				transform = ((Component)playerController).transform;
+				transform = playerController.transform;
 				playerController.applyPlayerDamage((int)damage, text, playerID, 0);
 			}
 			else if (playerID == ClientScript.playerID)
 			{
-				SpawnableObject spawnableObject = (SpawnableObject)((Component)transform).GetComponent(typeof(SpawnableObject));
-				operableController = (OperableController)((Component)transform).GetComponent(typeof(OperableController));
+				SpawnableObject spawnableObject = (SpawnableObject)transform.GetComponent(typeof(SpawnableObject));
+				operableController = (OperableController)transform.GetComponent(typeof(OperableController));
 				if ((bool)operableController)
 				{
 					operableController.applyDamage((int)damage, text, ClientScript.serverID, 0, hit.point);
@@ -278,7 +278,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 				{
 					spawnableObject.applyDamage((int)damage, 0);
 				}
-				TargetScript targetScript = (TargetScript)((Component)hit.transform).GetComponent(typeof(TargetScript));
+				TargetScript targetScript = (TargetScript)hit.transform.GetComponent(typeof(TargetScript));
 				if ((bool)targetScript)
 				{
 					targetScript.ApplyDamage((int)damage, 1);
@@ -289,7 +289,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		}
 		else
 		{
-			OperableController operableController = (OperableController)((Component)transform).GetComponent(typeof(OperableController));
+			OperableController operableController = (OperableController)transform.GetComponent(typeof(OperableController));
 			if ((bool)operableController && (bool)playerControllerScript && operableController == playerControllerScript.operable)
 			{
 				isExploded = false;
@@ -298,7 +298,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		}
 		// Within 120 units (14400 squared) and above the lowest quality level, the high explosion
 		// is used; within 450 units (202500 squared), the normal one; beyond that, none.
-		if (QualitySettings.GetQualityLevel() != 0 && (hit.point - ((Component)CameraControllerScript.theInstance).transform.position).sqrMagnitude < 14400f)
+		if (QualitySettings.GetQualityLevel() != 0 && (hit.point - CameraControllerScript.theInstance.transform.position).sqrMagnitude < 14400f)
 		{
 			if (overrideParticles)
 			{
@@ -309,7 +309,7 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 				ImpactParticlePooler.CreateExplosionParticle(impactType, true, hit.point, q);
 			}
 		}
-		else if ((hit.point - ((Component)CameraControllerScript.theInstance).transform.position).sqrMagnitude < 202500f)
+		else if ((hit.point - CameraControllerScript.theInstance.transform.position).sqrMagnitude < 202500f)
 		{
 			if (overrideParticles)
 			{
@@ -332,13 +332,13 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		playerControllerScript = aScript;
 		playerID = thePlayerID;
 		targetPoint = playerControllerScript.targetPoint;
-		playerCamera = ((Component)playerControllerScript.getPlayerCamera()).transform;
+		playerCamera = playerControllerScript.getPlayerCamera().transform;
 		if (playerControllerScript == GameControllerScript.thePlayerController)
 		{
 			isLocalPlayer = GameControllerScript.thePlayerController.networkPlayerScript.isMine();
-			if ((bool)GameControllerScript.thePlayerController.networkPlayerScript.rocketCamera)
+			if (GameControllerScript.thePlayerController.networkPlayerScript.rocketCamera)
 			{
-				CameraControllerScript.setRocketCam(((Component)this).transform);
+				CameraControllerScript.setRocketCam(this.transform);
 			}
 		}
 		// doStart runs before isVisible and ranges are set, so it sees the values from the

@@ -34,22 +34,22 @@ public class ArtilleryStrikeScript : MonoBehaviour
     yield return new WaitForSeconds(0.3f);
     m_audio.PlayOneShot(m_audio.clip);
     //bomb 3
-    yield return new WaitForSeconds((float)2);
+    yield return new WaitForSeconds(2);
     int i = 0;
     ArtilleryGuidedAirstrike proj;
     // Each pass spawns one bomb and waits 0.15 s, so a wave of two takes 0.3 s.
     while (i<2)
     {
-      proj = ((ArtilleryGuidedAirstrike)Object.Instantiate(projectile, origin+new Vector3((float)0, (float)(-10), (float)0), Quaternion.identity));
+      proj = Object.Instantiate(projectile, origin + new Vector3(0, -10, 0), Quaternion.identity);
       if (i == 0)
       {
-        proj.setTarget(v+new Vector3((float)0, (float)0, (float)0), playerID);
+        proj.setTarget(v+new Vector3(0, 0, 0), playerID);
       }
       else
       {
         if (i == 1)
         {
-          proj.setTarget(v+new Vector3((float)0, (float)0, (float)8), playerID);
+          proj.setTarget(v+new Vector3(0, 0, 8), playerID);
         }
       }
       yield return new WaitForSeconds(0.15f);
@@ -60,16 +60,16 @@ public class ArtilleryStrikeScript : MonoBehaviour
     i = 0;
     while (i<2)
     {
-      proj = ((ArtilleryGuidedAirstrike)Object.Instantiate(projectile, origin+new Vector3((float)0, (float)(-10), (float)0), Quaternion.identity));
+      proj = Object.Instantiate(projectile, origin + new Vector3(0, -10, 0), Quaternion.identity);
       if (i == 0)
       {
-        proj.setTarget(v+new Vector3((float)0, (float)0, (float)(-8)), playerID);
+        proj.setTarget(v+new Vector3(0, 0, -8), playerID);
       }
       else
       {
         if (i == 1)
         {
-          proj.setTarget(v+new Vector3((float)8, (float)0, (float)0), playerID);
+          proj.setTarget(v+new Vector3(8, 0, 0), playerID);
         }
       }
       yield return new WaitForSeconds(0.15f);
@@ -80,23 +80,23 @@ public class ArtilleryStrikeScript : MonoBehaviour
     i = 0;
     while (i<2)
     {
-      proj = ((ArtilleryGuidedAirstrike)Object.Instantiate(projectile, origin+new Vector3((float)0, (float)(-10), (float)0), Quaternion.identity));
+      proj = Object.Instantiate(projectile, origin + new Vector3(0, -10, 0), Quaternion.identity);
       if (i == 0)
       {
-        proj.setTarget(v+new Vector3((float)(-8), (float)0, (float)0), playerID);
+        proj.setTarget(v+new Vector3(-8, 0, 0), playerID);
       }
       else
       {
         if (i == 1)
         {
-          proj.setTarget(v+new Vector3((float)0, (float)0, (float)12), playerID);
+          proj.setTarget(v+new Vector3(0, 0, 12), playerID);
         }
       }
       yield return new WaitForSeconds(0.15f);
       i++;
     }
     //bomb 3
-    yield return new WaitForSeconds((float)5);
+    yield return new WaitForSeconds(5);
     //delay before destroying the attacker
     Destroy(gameObject);
   }
@@ -107,7 +107,7 @@ public class ArtilleryStrikeScript : MonoBehaviour
   /// </summary>
   public virtual void OnNetworkAwake ( bool deployed  )
   {
-    Destroy(gameObject, (float)10);
+    Destroy(gameObject, 10);
     return;
   }
 

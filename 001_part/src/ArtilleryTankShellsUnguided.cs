@@ -143,7 +143,7 @@ public class ArtilleryTankShellsUnguided : ProjectileBehavior
     if (playerID == ClientScript.playerID)
     {
       // Only the last 11 characters of the collider name are passed as the hit location.
-      string hitName = ((string)(hit.collider).name);
+      string hitName = (hit.collider).name;
       if (hitName.Length > 11)
       {
         hitName = hitName.Substring(hitName.Length - 11);

@@ -177,7 +177,7 @@ public class ArtilleryUnguidedRockets : ProjectileBehavior
     Transform hitRoot = hit.transform.root;
     if (playerID == ClientScript.playerID)
     {
-      string hitName = ((string)(hit.collider).name);
+      string hitName = (hit.collider).name;
       if (hitName.Length > 11)
       {
         hitName = hitName.Substring(hitName.Length - 11);

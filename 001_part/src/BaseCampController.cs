@@ -26,8 +26,8 @@ public class BaseCampController : UnityEngine.MonoBehaviour
     {
         // The previous instance's whole game object is destroyed, not just this component, so
         // nothing else should live on that object.
-        if (((bool)(UnityEngine.Object)theInstance))
-            UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)theInstance).gameObject);
+        if (((bool)theInstance))
+            UnityEngine.Object.Destroy(theInstance.gameObject);
         theInstance = this;
     }
     public virtual System.Collections.IEnumerator Start()
@@ -36,17 +36,17 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         timePassed = UnityEngine.Time.time;
         // The two-second wait gives the connection time to settle before the weapon RPC is sent to
         // the server.
-        yield return (object)new UnityEngine.WaitForSeconds((float)2);
+        yield return new UnityEngine.WaitForSeconds(2);
         NetworkFunctions.network.RPC("setPlayerWeapon", UnityEngine.RPCMode.Server, new object[]
         {
             ClientScript.serverID,
-            (object)11
+            11
         });
         InventoryController.theInstance.downloadItem(InventoryController.itemList[145]);
     }
     public virtual System.Collections.IEnumerator preloadArena()
     {
-        yield return (object)new UnityEngine.WaitForSeconds((float)5);
+        yield return new UnityEngine.WaitForSeconds(5);
         LogMgr.Log("Preloading Kiev...");
         // Map index 1 is the map the log line names.
         int preloadMap = 1;
@@ -81,7 +81,7 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         UnityEngine.GUI.skin = GameControllerScript.rcskin;
         var flag = GameControllerScript.isDialogVisible();
         // Input to these dialogs is disabled while any game or social dialog is open.
-        UnityEngine.GUI.enabled = !(Boo.Lang.Runtime.RuntimeServices.ToBool((!(((bool)flag))) ? SocialController.isDialogVisible() : flag));
+        UnityEngine.GUI.enabled = !(Boo.Lang.Runtime.RuntimeServices.ToBool((!flag) ? SocialController.isDialogVisible() : flag));
         LobbyController.updateGUISize(1440);
         // The flag is cleared right after the coroutine starts, so endBasicTraining is started
         // only once per request even though OnGUI runs many times a frame.
@@ -108,7 +108,7 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         int height = 200;
         // The dialog is centred horizontally and drawn 80 px above the vertical centre. For
         // example, on a 1920x1080 screen the 400x200 box is placed at (760, 360).
-        UnityEngine.Rect rect1 = new UnityEngine.Rect((float)(UnityEngine.Screen.width / 2 - width / 2), (float)(UnityEngine.Screen.height / 2 - height / 2 - 80), (float)width, (float)height);
+        UnityEngine.Rect rect1 = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
         UnityEngine.GUILayout.BeginArea(rect1);
         UnityEngine.GUILayout.BeginVertical(Language.getText("Friends", "Join Clan"), GameControllerScript.theHudController.backgroundFrame);
         // Forces the GUI colour's alpha back to 1 so the dialog is fully opaque.
@@ -116,7 +116,7 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         var item1 = UnityEngine.GUI.color;
         var item2 = item1.a = float1;
         var color1 = UnityEngine.GUI.color = item1;
-        UnityEngine.GUILayout.Space((float)40);
+        UnityEngine.GUILayout.Space(40);
         UnityEngine.GUILayout.BeginHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.Label(Language.getText("Shooting Range", "Apply for ^0?").Replace("^0", ClientScript.opponent1));
@@ -124,7 +124,7 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         UnityEngine.GUILayout.EndHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.BeginHorizontal();
-        UnityEngine.GUILayout.Space((float)20);
+        UnityEngine.GUILayout.Space(20);
         if (UnityEngine.GUILayout.Button(Language.getText("Cancel"), "BorderedButton"))
             joinClanVisible = false;
         UnityEngine.GUILayout.FlexibleSpace();
@@ -143,9 +143,9 @@ public class BaseCampController : UnityEngine.MonoBehaviour
                 GameControllerScript.displayMessageDialog(Language.getText("Friends", "Your membership is now pending approval.\nYou must wait for a clan captain or admin to approve you."));
             }
         }
-        UnityEngine.GUILayout.Space((float)20);
+        UnityEngine.GUILayout.Space(20);
         UnityEngine.GUILayout.EndHorizontal();
-        UnityEngine.GUILayout.Space((float)15);
+        UnityEngine.GUILayout.Space(15);
         UnityEngine.GUILayout.EndVertical();
         UnityEngine.GUILayout.EndArea();
     }
@@ -153,14 +153,14 @@ public class BaseCampController : UnityEngine.MonoBehaviour
     {
         var width = 450;
         var height = 200;
-        UnityEngine.Rect rect1 = new UnityEngine.Rect((float)(UnityEngine.Screen.width / 2 - width / 2), (float)(UnityEngine.Screen.height / 2 - height / 2 - 80), (float)width, (float)height);
-        UnityEngine.GUI.color = new UnityEngine.Color((float)0.1f, (float)0.1f, (float)0.1f, (float)1);
+        UnityEngine.Rect rect1 = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
+        UnityEngine.GUI.color = new UnityEngine.Color((float)0.1f, (float)0.1f, (float)0.1f, 1);
         UnityEngine.GUILayout.BeginArea(rect1, UnityEngine.GUI.skin.customStyles[14]);
         UnityEngine.GUI.color = UnityEngine.Color.white;
-        UnityEngine.GUI.backgroundColor = new UnityEngine.Color((float)0.7f, (float)0.7f, (float)0.7f, (float)1);
+        UnityEngine.GUI.backgroundColor = new UnityEngine.Color((float)0.7f, (float)0.7f, (float)0.7f, 1);
         UnityEngine.GUILayout.BeginHorizontal("TitleBar");
         UnityEngine.GUI.backgroundColor = UnityEngine.Color.white;
-        UnityEngine.GUILayout.Space((float)10);
+        UnityEngine.GUILayout.Space(10);
         // The font size is raised by 2 for the title only and must be lowered again, because the
         // change is made on the shared skin.
         UnityEngine.GUI.skin.label.fontSize = UnityEngine.GUI.skin.label.fontSize + 2;
@@ -168,11 +168,11 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         UnityEngine.GUI.skin.label.fontSize = UnityEngine.GUI.skin.label.fontSize - 2;
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.EndHorizontal();
-        UnityEngine.GUILayout.Space((float)5);
+        UnityEngine.GUILayout.Space(5);
         UnityEngine.GUI.color = new UnityEngine.Color((float)0.1f, (float)0.1f, (float)0.1f, (float)0.5f);
         UnityEngine.GUILayout.BeginVertical("Box");
         UnityEngine.GUI.color = UnityEngine.Color.white;
-        UnityEngine.GUILayout.Space((float)2);
+        UnityEngine.GUILayout.Space(2);
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.BeginHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
@@ -181,13 +181,13 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         UnityEngine.GUILayout.EndHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.BeginHorizontal();
-        UnityEngine.GUILayout.Space((float)20);
+        UnityEngine.GUILayout.Space(20);
         if (UnityEngine.GUILayout.Button(Language.getText("Shooting Range", "Skip"), "BorderedButton"))
         {
             // Skipping marks the run so endBasicTraining logs a different progress step (5 instead
             // of 9).
             skipped = true;
-            ((UnityEngine.Component)theInstance).SendMessage("showCompleteBasicTraining", null, UnityEngine.SendMessageOptions.DontRequireReceiver);
+            theInstance.SendMessage("showCompleteBasicTraining", null, UnityEngine.SendMessageOptions.DontRequireReceiver);
             completeBasicTrainingVisible = true;
             skipBasicTrainingVisible = false;
         }
@@ -199,9 +199,9 @@ public class BaseCampController : UnityEngine.MonoBehaviour
             skipBasicTrainingVisible = false;
             timePassed = UnityEngine.Time.time;
         }
-        UnityEngine.GUILayout.Space((float)20);
+        UnityEngine.GUILayout.Space(20);
         UnityEngine.GUILayout.EndHorizontal();
-        UnityEngine.GUILayout.Space((float)15);
+        UnityEngine.GUILayout.Space(15);
         UnityEngine.GUILayout.EndVertical();
         UnityEngine.GUILayout.EndArea();
     }
@@ -215,55 +215,55 @@ public class BaseCampController : UnityEngine.MonoBehaviour
             height = 225;
         // Each button is half the panel width less 45 px: (520 * 0.5) - 45 = 215.
         int buttonWidth = (int)(width * 0.5f - 45);
-        UnityEngine.Rect rect1 = new UnityEngine.Rect((float)(UnityEngine.Screen.width / 2 - width / 2), (float)(UnityEngine.Screen.height / 2 - height / 2 - 80), (float)width, (float)height);
+        UnityEngine.Rect rect1 = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
         UnityEngine.GUILayout.BeginArea(rect1);
         UnityEngine.GUILayout.BeginHorizontal(GameControllerScript.theHudController.backgroundFrame);
         var float1 = 1f;
         var item1 = UnityEngine.GUI.color;
         var item2 = item1.a = float1;
         var color1 = UnityEngine.GUI.color = item1;
-        UnityEngine.GUILayout.Space((float)10);
+        UnityEngine.GUILayout.Space(10);
         UnityEngine.GUILayout.BeginVertical();
         UnityEngine.GUILayout.BeginHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.Label(Language.getText("Friends", "Base Camp"));
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.EndHorizontal();
-        UnityEngine.GUILayout.Space((float)20);
+        UnityEngine.GUILayout.Space(20);
         if (!(ClientScript.hasCompletedBootCamp()))
         {
-            if (UnityEngine.GUILayout.Button(Language.getText("Friends", "Basic Training"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+            if (UnityEngine.GUILayout.Button(Language.getText("Friends", "Basic Training"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
             {
                 TrainingArea.isReady = true;
                 completeBasicTrainingVisible = false;
                 timePassed = UnityEngine.Time.time;
             }
-            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Tank Training"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Tank Training"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
                 StartCoroutine(enterBaseCamp(1));
-            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Obstacle Course"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Obstacle Course"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
                 StartCoroutine(enterBaseCamp(2));
-            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Armory"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Armory"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
                 StartCoroutine(enterBaseCamp(3));
         }
         else
         {
             // Finished players see the same three areas in reverse order, with Armory first.
-            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Armory"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Armory"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
                 StartCoroutine(enterBaseCamp(3));
-            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Obstacle Course"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Obstacle Course"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
                 StartCoroutine(enterBaseCamp(2));
-            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Tank Training"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+            if (UnityEngine.GUILayout.Button(Language.getText("Instructions", "Tank Training"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
                 StartCoroutine(enterBaseCamp(1));
         }
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.EndVertical();
-        UnityEngine.GUILayout.Space((float)10);
+        UnityEngine.GUILayout.Space(10);
         UnityEngine.GUILayout.BeginVertical();
-        UnityEngine.GUILayout.Space((float)10);
+        UnityEngine.GUILayout.Space(10);
         // Draws a 1 px vertical divider between the two columns, 50 px shorter than the panel.
-        UnityEngine.GUILayout.Box(string.Empty, UnityEngine.GUILayout.Width((float)(1)), UnityEngine.GUILayout.Height((float)(height - 50)));
+        UnityEngine.GUILayout.Box(string.Empty, UnityEngine.GUILayout.Width(1), UnityEngine.GUILayout.Height(height - 50));
         UnityEngine.GUILayout.EndHorizontal();
-        UnityEngine.GUILayout.Space((float)10);
+        UnityEngine.GUILayout.Space(10);
         UnityEngine.GUILayout.BeginVertical();
         UnityEngine.GUILayout.BeginHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
@@ -271,13 +271,13 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         UnityEngine.GUILayout.FlexibleSpace();
         UnityEngine.GUILayout.EndHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
-        if (UnityEngine.GUILayout.Button(Language.getText("Shooting Range", "Deploy to Battle!"), "BorderedButton", UnityEngine.GUILayout.Width((float)buttonWidth)))
+        if (UnityEngine.GUILayout.Button(Language.getText("Shooting Range", "Deploy to Battle!"), "BorderedButton", UnityEngine.GUILayout.Width(buttonWidth)))
             StartCoroutine(deploy());
         UnityEngine.GUILayout.FlexibleSpace();
-        UnityEngine.GUILayout.Space((float)40);
+        UnityEngine.GUILayout.Space(40);
         UnityEngine.GUILayout.EndVertical();
         UnityEngine.GUILayout.EndHorizontal();
-        UnityEngine.GUILayout.Space((float)15);
+        UnityEngine.GUILayout.Space(15);
         UnityEngine.GUILayout.EndArea();
     }
     public virtual System.Collections.IEnumerator endBasicTraining()
@@ -295,14 +295,14 @@ public class BaseCampController : UnityEngine.MonoBehaviour
             NetworkFunctions.network.RPC(GameNetworkCommand.CompleteBootCamp, UnityEngine.RPCMode.Server, new object[]
             {
                 ClientScript.serverID,
-                (object)0
+                0
             });
             NetworkFunctions.network.RPC(GameNetworkCommand.CompleteBootCamp, UnityEngine.RPCMode.Server, new object[]
             {
                 ClientScript.serverID,
-                (object)1
+                1
             });
-            yield return (object)new UnityEngine.WaitForSeconds((float)5);
+            yield return new UnityEngine.WaitForSeconds(5);
         }
         NetworkFunctions.network.Disconnect();
     }
@@ -314,14 +314,14 @@ public class BaseCampController : UnityEngine.MonoBehaviour
             NetworkFunctions.network.RPC(GameNetworkCommand.CompleteBootCamp, UnityEngine.RPCMode.Server, new object[]
             {
                 ClientScript.serverID,
-                (object)0
+                0
             });
             NetworkFunctions.network.RPC(GameNetworkCommand.CompleteBootCamp, UnityEngine.RPCMode.Server, new object[]
             {
                 ClientScript.serverID,
-                (object)1
+                1
             });
-            yield return (object)new UnityEngine.WaitForSeconds((float)5);
+            yield return new UnityEngine.WaitForSeconds(5);
         }
         // Deploy skips the disconnect that the other two paths perform and goes to a quick match
         // instead.
@@ -336,23 +336,23 @@ public class BaseCampController : UnityEngine.MonoBehaviour
             NetworkFunctions.network.RPC(GameNetworkCommand.CompleteBootCamp, UnityEngine.RPCMode.Server, new object[]
             {
                 ClientScript.serverID,
-                (object)0
+                0
             });
             NetworkFunctions.network.RPC(GameNetworkCommand.CompleteBootCamp, UnityEngine.RPCMode.Server, new object[]
             {
                 ClientScript.serverID,
-                (object)1
+                1
             });
-            yield return (object)new UnityEngine.WaitForSeconds((float)5);
+            yield return new UnityEngine.WaitForSeconds(5);
         }
         NetworkFunctions.network.Disconnect();
         // spawnOption is set only after the disconnect call, so whatever reads it on reconnect
         // sees the chosen area.
         spawnOption = option;
         GameControllerScript.setGameMenuVisible(false);
-        if (((bool)(UnityEngine.Object)LobbyController.theInstance.mainThemeMusic))
+        if (((bool)LobbyController.theInstance.mainThemeMusic))
             LobbyController.theInstance.mainThemeMusic.Stop();
-        if (((bool)(UnityEngine.Object)LobbyController.theInstance.loadingMusic))
+        if (((bool)LobbyController.theInstance.loadingMusic))
             LobbyController.theInstance.loadingMusic.Play();
     }
     public virtual void stopPlayerMovement()

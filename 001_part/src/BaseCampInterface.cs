@@ -14,9 +14,9 @@ public class BaseCampInterface : UnityEngine.MonoBehaviour
     {
         // The root of the touching collider is searched, so the PlayerController may sit anywhere
         // up the hierarchy.
-        var playerController = ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.root).GetComponent(typeof(PlayerController)));
-        if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()))
-            ((UnityEngine.Component)BaseCampController.theInstance).SendMessage(functionName, (object)functionParameter, UnityEngine.SendMessageOptions.DontRequireReceiver);
+        var playerController = ((PlayerController)other.transform.root.GetComponent(typeof(PlayerController)));
+        if (((bool)playerController) && (playerController.networkPlayerScript.isMine()))
+            BaseCampController.theInstance.SendMessage(functionName, functionParameter, UnityEngine.SendMessageOptions.DontRequireReceiver);
     }
     public virtual void Main()
     {

@@ -16,17 +16,17 @@ public class BillboardScript : UnityEngine.MonoBehaviour
     {
         // The camera is looked up again each frame until one exists, which handles the case where
         // it is created after Start.
-        if (!(((bool)(UnityEngine.Object)targetCamera)))
+        if (!(((bool)targetCamera)))
         {
             targetCamera = UnityEngine.Camera.main;
         }
         else
         {
-            var target = ((UnityEngine.Component)targetCamera).transform.position - ((UnityEngine.Component)this).transform.position;
+            var target = targetCamera.transform.position - this.transform.position;
             // Zeroing x and z leaves only the height offset, so the look target keeps this
             // object's height and the sign never tilts.
             target.x = target.z = 0;
-            ((UnityEngine.Component)this).transform.LookAt(((UnityEngine.Component)targetCamera).transform.position - target);
+            this.transform.LookAt(targetCamera.transform.position - target);
         }
     }
     public virtual void Main()

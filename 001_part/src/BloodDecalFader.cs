@@ -36,7 +36,7 @@ public class BloodDecalFader : MonoBehaviour
 			updateTransparency();
 			yield return null;
 		}
-		UnityEngine.Object.Destroy((UnityEngine.Object)gameObject);
+		UnityEngine.Object.Destroy(gameObject);
 		DecalControllerScript.removeBloodDecals();
 	}
 

@@ -17,7 +17,7 @@ public class BootcampAudioController : UnityEngine.MonoBehaviour
     }
     public static UnityEngine.AudioClip getAudioClip(int index)
     {
-        LogMgr.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition((object)index, string.Empty));
+        LogMgr.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition(index, string.Empty));
         // There is no range check here: an index outside the array throws.
         return audioIndex[index];
     }

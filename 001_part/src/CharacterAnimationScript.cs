@@ -374,14 +374,14 @@ public class CharacterAnimationScript : MonoBehaviour
 
 	public virtual void initWeapon(WeaponScript gun)
 	{
-		if ((UnityEngine.Object)gun == (UnityEngine.Object)null)
+		if (gun == null)
 		{
 			return;
 		}
 		this.resetReload();
 		// Previous weapon's clips are removed by state name before new ones are added under the
 		// same names.
-		if (this.gunSprintState != (TrackedReference)null)
+		if (this.gunSprintState != null)
 		{
 			this.myAnimation.RemoveClip(this.gunSprintState.name);
 		}
@@ -418,7 +418,7 @@ public class CharacterAnimationScript : MonoBehaviour
 		{
 			this.gunSprintState = this.setupAnimation(gun.sprintPose, "SprintPose", 7);
 		}
-		if (this.gunSprintState != (TrackedReference)null)
+		if (this.gunSprintState != null)
 		{
 			this.gunSprintState.AddMixingTransform(this.upperbody);
 			this.gunSprintState.enabled = true;
@@ -438,12 +438,12 @@ public class CharacterAnimationScript : MonoBehaviour
 		}
 		this.gunFireShakeState.weight = gun.shakeAnimation;
 		this.currentFireRecoilState.weight = gun.recoilAnimation;
-		if (this.attackState != (TrackedReference)null)
+		if (this.attackState != null)
 		{
 			this.myAnimation.RemoveClip(this.attackState.name);
 		}
 		this.attackState = this.setupAnimation(gun.attackAnimation, "Attack", 8);
-		if (this.attackState != (TrackedReference)null)
+		if (this.attackState != null)
 		{
 			this.attackState.AddMixingTransform(this.lowerSpine);
 			// Attack is sped up only when the clip is longer than the fire interval. Example: a
@@ -455,12 +455,12 @@ public class CharacterAnimationScript : MonoBehaviour
 		}
 		// Only a weapon-specific reload clip is removed; the shared generic reload state is kept
 		// for reuse.
-		if ((bool)this.gunReloadState && this.gunReloadState != (TrackedReference)this.gunReloadGenericState)
+		if ((bool)this.gunReloadState && this.gunReloadState != gunReloadGenericState)
 		{
 			this.myAnimation.RemoveClip(this.gunReloadState.name);
 		}
 		this.gunReloadState = this.setupAnimation(gun.reloadAnimation, "WeaponReload", 6);
-		if (this.gunReloadState == (TrackedReference)null)
+		if (this.gunReloadState == null)
 		{
 			this.gunReloadState = this.gunReloadGenericState;
 		}
@@ -486,7 +486,7 @@ public class CharacterAnimationScript : MonoBehaviour
 		this.gunReloadState.wrapMode = WrapMode.ClampForever;
 		this.myAnimation.Play(this.gunReloadState.name);
 		this.gunReload = gun.gunAnimation;
-		if ((UnityEngine.Object)this.gunReload != (UnityEngine.Object)null)
+		if (gunReload != null)
 		{
 			if ((bool)this.gunReload.clip)
 			{
@@ -513,12 +513,12 @@ public class CharacterAnimationScript : MonoBehaviour
 	/// </summary>
 	public virtual void setOperatorPose(AnimationClip operatorAnimation)
 	{
-		if (this.operatorState != (TrackedReference)null)
+		if (this.operatorState != null)
 		{
 			this.myAnimation.RemoveClip(this.operatorState.name);
 		}
 		this.operatorState = null;
-		if (operatorAnimation != (UnityEngine.Object)null)
+		if (operatorAnimation != null)
 		{
 			this.operatorState = this.setupAnimation(operatorAnimation, "OperatorPose", 8);
 			this.operatorState.wrapMode = WrapMode.Loop;
@@ -714,7 +714,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			// targetState may be the idle state from the airborne override, which then wins over
 			// the movement choice above.
 			this.currentMoveState = targetState;
-			if (this.currentMoveState == (TrackedReference)this.idleState)
+			if (this.currentMoveState == idleState)
 			{
 				this.walkState.speed = 0f;
 				this.idleState.weight = Mathf.Lerp(this.idleState.weight, 1f, Time.deltaTime * 5f);
@@ -728,13 +728,13 @@ public class CharacterAnimationScript : MonoBehaviour
 			else
 			{
 				this.idleState.weight = Mathf.Lerp(this.idleState.weight, 0f, Time.deltaTime * 8f);
-				if (this.currentMoveState == (TrackedReference)this.walkState)
+				if (this.currentMoveState == walkState)
 				{
 					this.sprintState.weight = Mathf.Lerp(this.sprintState.weight, 0f, Time.deltaTime * 5f);
 					this.runState.weight = Mathf.Lerp(this.runState.weight, 0f, Time.deltaTime * 5f);
 					this.walkState.weight = Mathf.Lerp(this.walkState.weight, 1f, Time.deltaTime * 5f);
 				}
-				else if (this.currentMoveState == (TrackedReference)this.sprintState)
+				else if (this.currentMoveState == sprintState)
 				{
 					float minVelocity = 1f;
 					float maxVelocity = 6f;
@@ -780,9 +780,9 @@ public class CharacterAnimationScript : MonoBehaviour
 			// Sprint pose only blends in when nothing else owns the upper body: no reload running,
 			// no attack, deploy or operator pose playing. Otherwise the reload state is faded back
 			// to full weight, since at speed 0 it holds the rest pose.
-			if (!(this.character.isReloading || ((bool)this.gunReloadState && this.gunReloadState.speed > 0f) || ((bool)this.attackState && this.attackState.enabled) || (this.deployState != (TrackedReference)null && this.deployState.enabled) || ((bool)this.operatorState && this.operatorState.enabled)))
+			if (!(this.character.isReloading || ((bool)this.gunReloadState && this.gunReloadState.speed > 0f) || ((bool)this.attackState && this.attackState.enabled) || (this.deployState != null && this.deployState.enabled) || ((bool)this.operatorState && this.operatorState.enabled)))
 			{
-				if (this.currentMoveState == (TrackedReference)this.runState || this.currentMoveState == (TrackedReference)this.sprintState)
+				if (this.currentMoveState == runState || this.currentMoveState == sprintState)
 				{
 					if (this.motor.isSprinting && (bool)this.gunSprintState)
 					{
@@ -864,7 +864,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			{
 				this.crouchState.weight = Mathf.Lerp(this.crouchState.weight, 0f, Time.deltaTime * 8f);
 			}
-			if (this.motor.isCrouch && this.currentMoveState == (TrackedReference)this.idleState)
+			if (this.motor.isCrouch && this.currentMoveState == idleState)
 			{
 				this.crouchIdleState.weight = Mathf.Lerp(this.crouchIdleState.weight, 0.75f, Time.deltaTime * 4f);
 			}
@@ -872,7 +872,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			{
 				this.crouchIdleState.weight = Mathf.Lerp(this.crouchIdleState.weight, 0f, Time.deltaTime * 4f);
 			}
-			if (this.currentMoveState == (TrackedReference)this.idleState)
+			if (this.currentMoveState == idleState)
 			{
 				stepPhase = 0f;
 			}
@@ -1205,7 +1205,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			{
 				yield break;
 			}
-			if (this.deployState != (TrackedReference)null)
+			if (this.deployState != null)
 			{
 				this.deployState.enabled = false;
 				this.deployState.normalizedTime = 0f;
@@ -1255,7 +1255,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			this.StartCoroutine(FirstPersonScript.theInstance.playCustomAnimation(playerControllerScript, a, animationName, hideWeapon));
 			yield break;
 		}
-		if (this.customState != (TrackedReference)null)
+		if (this.customState != null)
 		{
 			this.customState.enabled = false;
 			this.customState.normalizedTime = 0f;
@@ -1345,7 +1345,7 @@ public class CharacterAnimationScript : MonoBehaviour
 		}
 		else
 		{
-			result = this.deployState != (TrackedReference)null;
+			result = this.deployState != null;
 			if (result)
 			{
 				result = this.deployState.enabled;
@@ -1374,7 +1374,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			}
 			if (!value)
 			{
-				value = this.deployState != (TrackedReference)null;
+				value = this.deployState != null;
 				if (value)
 				{
 					value = this.deployState.enabled;
@@ -1392,7 +1392,7 @@ public class CharacterAnimationScript : MonoBehaviour
 				AnimationState animationState;
 				if ((bool)(animationState = this.gunReloadState))
 				{
-					obj = (object)(this.gunReloadState.speed > 0f);
+					obj = this.gunReloadState.speed > 0f;
 				}
 				else
 				{
@@ -1424,7 +1424,7 @@ public class CharacterAnimationScript : MonoBehaviour
 			bool value = this.motor.isFreeFalling();
 			if (!value)
 			{
-				value = this.deployState != (TrackedReference)null;
+				value = this.deployState != null;
 				if (value)
 				{
 					value = this.deployState.enabled;
@@ -1441,7 +1441,7 @@ public class CharacterAnimationScript : MonoBehaviour
 				AnimationState animationState;
 				if ((bool)(animationState = this.gunReloadState))
 				{
-					obj = (object)(this.gunReloadState.speed > 0f);
+					obj = this.gunReloadState.speed > 0f;
 				}
 				else
 				{

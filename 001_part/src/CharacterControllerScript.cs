@@ -220,9 +220,9 @@ public class CharacterControllerScript : IRecyclable
 
 	public virtual void Reset()
 	{
-		controller = (CharacterController)((Component)this).GetComponent(typeof(CharacterController));
-		motor = (GravityCharacterMotor)((Component)this).GetComponent(typeof(GravityCharacterMotor));
-		theAnimationController = (CharacterAnimationScript)((Component)this).GetComponent(typeof(CharacterAnimationScript));
+		controller = (CharacterController)this.GetComponent(typeof(CharacterController));
+		motor = (GravityCharacterMotor)this.GetComponent(typeof(GravityCharacterMotor));
+		theAnimationController = (CharacterAnimationScript)this.GetComponent(typeof(CharacterAnimationScript));
 	}
 
 	public override IEnumerator Init()
@@ -233,12 +233,12 @@ public class CharacterControllerScript : IRecyclable
 
 	public override void InitImmediate()
 	{
-		myTransform = ((Component)this).transform;
-		theGameObject = ((Component)this).gameObject;
-		motor = (GravityCharacterMotor)((Component)this).GetComponent(typeof(GravityCharacterMotor));
-		weaponsControllerScript = (WeaponsController)((Component)this).GetComponent(typeof(WeaponsController));
-		controller = (CharacterController)((Component)this).GetComponent(typeof(CharacterController));
-		lod = (LODGroup)((Component)this).GetComponent(typeof(LODGroup));
+		myTransform = this.transform;
+		theGameObject = this.gameObject;
+		motor = (GravityCharacterMotor)this.GetComponent(typeof(GravityCharacterMotor));
+		weaponsControllerScript = (WeaponsController)this.GetComponent(typeof(WeaponsController));
+		controller = (CharacterController)this.GetComponent(typeof(CharacterController));
+		lod = (LODGroup)this.GetComponent(typeof(LODGroup));
 		if (motor == null)
 		{
 			LogMgr.Log("Motor is null!!");
@@ -254,15 +254,15 @@ public class CharacterControllerScript : IRecyclable
 		if (!NetworkFunctions.network.isServer)
 		{
 			theAnimationController.myAnimation.cullingType = AnimationCullingType.BasedOnRenderers;
-			SkinnedMeshRenderer[] componentsInChildren = ((Component)this).GetComponentsInChildren<SkinnedMeshRenderer>(true);
+			SkinnedMeshRenderer[] componentsInChildren = this.GetComponentsInChildren<SkinnedMeshRenderer>(true);
 			int i = 0;
-			int count = ((Array)componentsInChildren).Length;
+			int count = componentsInChildren.Length;
 			for (; i < count; i++)
 			{
 				componentsInChildren[i].updateWhenOffscreen = false;
 			}
-			cullingComponent = ((Component)this).GetComponent<CharacterCulling>();
-			if ((UnityEngine.Object)cullingComponent != null)
+			cullingComponent = this.GetComponent<CharacterCulling>();
+			if (cullingComponent != null)
 			{
 				cullingComponent.SetVisible(true, true);
 			}
@@ -276,8 +276,8 @@ public class CharacterControllerScript : IRecyclable
 		wasFiring = false;
 		wasFreeFalling = false;
 		lockAppearance = false;
-		((Component)this).SendMessage("setSprint", false);
-		((Component)this).SendMessage("setRunning", true, SendMessageOptions.DontRequireReceiver);
+        this.SendMessage("setSprint", false);
+        this.SendMessage("setRunning", true, SendMessageOptions.DontRequireReceiver);
 		if (!NetworkFunctions.network.isServer)
 		{
 			simpleAppearanceController.updateAppearance();
@@ -285,12 +285,12 @@ public class CharacterControllerScript : IRecyclable
 			// recycling.
 			if (RuntimeServices.op_Equality(renderers, null))
 			{
-				Renderer[] componentsInChildren = ((Component)this).GetComponentsInChildren<Renderer>(true);
+				Renderer[] componentsInChildren = this.GetComponentsInChildren<Renderer>(true);
 				renderers = new GameObject[Extensions.get_length(componentsInChildren)];
 				int i = default(int);
 				for (; i < Extensions.get_length(componentsInChildren); i++)
 				{
-					renderers[i] = ((Component)componentsInChildren[i]).gameObject;
+					renderers[i] = componentsInChildren[i].gameObject;
 				}
 			}
 		}
@@ -303,7 +303,7 @@ public class CharacterControllerScript : IRecyclable
 		}
 		if (playerCamera && CameraControllerScript.theInstance)
 		{
-			cam = ((Component)CameraControllerScript.theInstance).transform;
+			cam = CameraControllerScript.theInstance.transform;
 		}
 		if (knifeCollider)
 		{
@@ -314,7 +314,7 @@ public class CharacterControllerScript : IRecyclable
 		{
 			theAnimationController.OnSpawn();
 		}
-		if ((UnityEngine.Object)cullingComponent != null)
+		if (cullingComponent != null)
 		{
 			cullingComponent.SetCamera(playerCamera);
 		}
@@ -322,12 +322,12 @@ public class CharacterControllerScript : IRecyclable
 
 	public override void OnDespawn()
 	{
-		((Behaviour)this).enabled = false;
+        this.enabled = false;
 		if (!NetworkFunctions.network.isServer)
 		{
-			if ((UnityEngine.Object)antiWallHackingTrigger != null)
+			if (antiWallHackingTrigger != null)
 			{
-				UnityEngine.Object.Destroy((UnityEngine.Object)((Component)antiWallHackingTrigger).gameObject);
+				UnityEngine.Object.Destroy(antiWallHackingTrigger.gameObject);
 			}
 			theAnimationController.OnDespawn();
 		}
@@ -338,7 +338,7 @@ public class CharacterControllerScript : IRecyclable
 		motor.isSprinting = false;
 		motor.isRunning = true;
 		motor.isCrouch = false;
-		((Behaviour)motor).enabled = false;
+        motor.enabled = false;
 		isReloading = false;
 		isReloading = false;
 		pendingDeploy = false;
@@ -348,41 +348,41 @@ public class CharacterControllerScript : IRecyclable
 		weaponsControllerScript.primaryTotalAmmoCounter = 0;
 		weaponsControllerScript.secondaryAmmoCounter = 0;
 		weaponsControllerScript.secondaryTotalAmmoCounter = 0;
-		if ((UnityEngine.Object)parachute != null)
+		if (parachute != null)
 		{
-			UnityEngine.Object.Destroy((UnityEngine.Object)((Component)parachute).gameObject);
+			UnityEngine.Object.Destroy(parachute.gameObject);
 		}
-		if ((UnityEngine.Object)grenade != null)
+		if (grenade != null)
 		{
-			UnityEngine.Object.Destroy((UnityEngine.Object)((Component)grenade).gameObject);
+			UnityEngine.Object.Destroy(grenade.gameObject);
 		}
 	}
 
 	public virtual void OnEnable()
 	{
 		// Servers and uninitialized characters skip appearance and physics setup on enable.
-		if (NetworkFunctions.network.isServer || (UnityEngine.Object)playerControllerScript == null)
+		if (NetworkFunctions.network.isServer || playerControllerScript == null)
 		{
 			return;
 		}
 		simpleAppearanceController.updateAppearance();
 		knifeCollider.SetActive(false);
-		if ((UnityEngine.Object)playerControllerScript == null)
+		if (playerControllerScript == null)
 		{
 			return;
 		}
-		((Collider)controller).enabled = true;
+        controller.enabled = true;
 		// Only the owner gets the motor, run-over collider and wall-hack trigger. Remote copies
 		// are moved by the network.
 		if (playerControllerScript.networkPlayerScript.isMine())
 		{
-			((Behaviour)motor).enabled = true;
-			if (((Component)headCollider).gameObject.activeInHierarchy && ((Component)controller).gameObject.activeInHierarchy && ((Collider)headCollider).enabled && ((Collider)controller).enabled)
+            motor.enabled = true;
+			if (headCollider.gameObject.activeInHierarchy && controller.gameObject.activeInHierarchy && headCollider.enabled && controller.enabled)
 			{
-				Physics.IgnoreCollision((Collider)headCollider, (Collider)controller);
+				Physics.IgnoreCollision(headCollider, controller);
 			}
-			((Component)runOverCollider).gameObject.SetActive(true);
-			((Component)antiWallHackingTrigger).gameObject.SetActive(true);
+            runOverCollider.gameObject.SetActive(true);
+            antiWallHackingTrigger.gameObject.SetActive(true);
 			lastPosition = myTransform.position + controller.center;
 			fallDistance = -1000f;
 			updateControllerHeight(motor.isCrouch, true);
@@ -392,15 +392,15 @@ public class CharacterControllerScript : IRecyclable
 		}
 		else
 		{
-			((Behaviour)motor).enabled = false;
-			((Component)runOverCollider).gameObject.SetActive(false);
+            motor.enabled = false;
+            runOverCollider.gameObject.SetActive(false);
 			updateControllerHeight(motor.isCrouch, false);
 		}
-		if ((UnityEngine.Object)playerControllerScript.operable != null)
+		if (playerControllerScript.operable != null)
 		{
 			OperableSeat playerSeat = playerControllerScript.operable.getPlayerSeat(playerControllerScript);
 			// Seats that hide the character deactivate the whole object.
-			if ((UnityEngine.Object)playerSeat != null && !playerSeat.characterVisible)
+			if (playerSeat != null && !playerSeat.characterVisible)
 			{
 				theGameObject.SetActive(false);
 			}
@@ -412,7 +412,7 @@ public class CharacterControllerScript : IRecyclable
 		if (!NetworkFunctions.network.isServer)
 		{
 			removeView();
-			if ((UnityEngine.Object)playerControllerScript != null && playerControllerScript.getCameraPrimaryPosition())
+			if (playerControllerScript != null && playerControllerScript.getCameraPrimaryPosition())
 			{
 				theAnimationController.setFirstPersonView(true);
 				FirstPersonScript.gunOwner = this;
@@ -423,17 +423,17 @@ public class CharacterControllerScript : IRecyclable
 					yield return new WaitForSeconds(0.5f);
 				}
 				FirstPersonScript.theInstance.setGun(playerControllerScript.weaponIndex, weaponsControllerScript.currentGun, playerControllerScript.currentTypeID);
-				RCUtils.SetChildrenActive(((Component)this).transform, false);
+				RCUtils.SetChildrenActive(this.transform, false);
 				if (playerControllerScript.networkPlayerScript.isMine())
 				{
-					((Component)runOverCollider).gameObject.SetActive(true);
-					((Component)antiWallHackingTrigger).gameObject.SetActive(true);
+                    runOverCollider.gameObject.SetActive(true);
+                    antiWallHackingTrigger.gameObject.SetActive(true);
 				}
-				((Component)headCollider).gameObject.SetActive(false);
-				((Component)playerControllerScript.hudObject).gameObject.SetActive(playerControllerScript.operable == null);
+                headCollider.gameObject.SetActive(false);
+                playerControllerScript.hudObject.gameObject.SetActive(playerControllerScript.operable == null);
 				// A scoped zoom hides the first-person model entirely, so that the scope overlay
 				// shows alone.
-				if (playerControllerScript.zooming && (UnityEngine.Object)playerControllerScript.weaponsControllerScript.scopeTexture != null)
+				if (playerControllerScript.zooming && playerControllerScript.weaponsControllerScript.scopeTexture != null)
 				{
 					FirstPersonScript.theInstance.setVisible(false);
 					playerControllerScript.setCurrentWeaponVisible(false);
@@ -444,9 +444,9 @@ public class CharacterControllerScript : IRecyclable
 					playerControllerScript.setCurrentWeaponVisible(true, true);
 				}
 				updateGunSightPosition();
-				if ((UnityEngine.Object)weaponsControllerScript.currentGun.scopeCamera != null)
+				if (weaponsControllerScript.currentGun.scopeCamera != null)
 				{
-					((Behaviour)weaponsControllerScript.currentGun.scopeCamera).enabled = true;
+                    weaponsControllerScript.currentGun.scopeCamera.enabled = true;
 					playerControllerScript.updateZoom();
 				}
 			}
@@ -464,7 +464,7 @@ public class CharacterControllerScript : IRecyclable
 					targetViewVector = new Vector3(0.2f, 1.6f, -0.5f);
 				}
 			}
-			playerControllerScript.zoomCam((float)60);
+			playerControllerScript.zoomCam(60);
 		}
 	}
 
@@ -474,7 +474,7 @@ public class CharacterControllerScript : IRecyclable
 		{
 			return;
 		}
-		CameraControllerScript.theInstance.updateMoveAnimation(false, (float)0);
+		CameraControllerScript.theInstance.updateMoveAnimation(false, 0);
 		CameraControllerScript.setAlarmActive(false);
 		theAnimationController.setFirstPersonView(false);
 		Transform gun = null;
@@ -482,44 +482,44 @@ public class CharacterControllerScript : IRecyclable
 		// The first-person gun belongs to gunOwner. It is returned to that owner's right hand and
 		// the owner's third-person body is re-enabled. An orphaned gun with no owner is destroyed
 		// instead.
-		if ((UnityEngine.Object)gun != null)
+		if (gun != null)
 		{
-			if ((UnityEngine.Object)FirstPersonScript.gunOwner != null)
+			if (FirstPersonScript.gunOwner != null)
 			{
 				FirstPersonScript.gunOwner.theAnimationController.setFirstPersonView(false);
-				if ((UnityEngine.Object)FirstPersonScript.gunOwner.playerControllerScript != null && !(bool)(UnityEngine.Object)FirstPersonScript.gunOwner.playerControllerScript.operable)
+				if (FirstPersonScript.gunOwner.playerControllerScript != null && !(bool)FirstPersonScript.gunOwner.playerControllerScript.operable)
 				{
-					RCUtils.SetChildrenActive(((Component)FirstPersonScript.gunOwner).transform, true);
+					RCUtils.SetChildrenActive(FirstPersonScript.gunOwner.transform, true);
 				}
 				knifeCollider.SetActive(false);
-				WeaponScript weaponScript = (WeaponScript)((Component)gun).GetComponent(typeof(WeaponScript));
-				if ((UnityEngine.Object)weaponScript != null)
+				WeaponScript weaponScript = (WeaponScript)gun.GetComponent(typeof(WeaponScript));
+				if (weaponScript != null)
 				{
 					weaponScript.hideMuzzleFlash();
 					weaponScript.setFPSmode(false);
-					if ((UnityEngine.Object)weaponScript.scopeCamera != null)
+					if (weaponScript.scopeCamera != null)
 					{
-						((Behaviour)weaponScript.scopeCamera).enabled = false;
+                        weaponScript.scopeCamera.enabled = false;
 					}
 				}
 				FirstPersonScript.setFPSshader(gun, false);
-				if ((UnityEngine.Object)FirstPersonScript.gunOwner.playerControllerScript != null)
+				if (FirstPersonScript.gunOwner.playerControllerScript != null)
 				{
 					if (FirstPersonScript.gunOwner.playerControllerScript.networkPlayerScript.isMine())
 					{
-						((Component)FirstPersonScript.gunOwner.headCollider).gameObject.SetActive(true);
+                        FirstPersonScript.gunOwner.headCollider.gameObject.SetActive(true);
 						// Head and controller collisions are ignored only if both are active and
 						// enabled, since IgnoreCollision needs live colliders.
-						if (((Component)headCollider).gameObject.activeInHierarchy && ((Component)controller).gameObject.activeInHierarchy && ((Collider)headCollider).enabled && ((Collider)controller).enabled)
+						if (headCollider.gameObject.activeInHierarchy && controller.gameObject.activeInHierarchy && headCollider.enabled && controller.enabled)
 						{
-							Physics.IgnoreCollision((Collider)headCollider, (Collider)controller);
+							Physics.IgnoreCollision(headCollider, controller);
 						}
 					}
 				}
 				gun.parent = FirstPersonScript.gunOwner.rightGun;
 				gun.localPosition = Vector3.zero;
 				gun.localRotation = Quaternion.identity;
-				if ((UnityEngine.Object)FirstPersonScript.gunOwner.playerControllerScript != null && (UnityEngine.Object)FirstPersonScript.gunOwner.playerControllerScript != null)
+				if (FirstPersonScript.gunOwner.playerControllerScript != null && FirstPersonScript.gunOwner.playerControllerScript != null)
 				{
 					FirstPersonScript.gunOwner.playerControllerScript.setCurrentWeaponVisible(true);
 				}
@@ -528,14 +528,14 @@ public class CharacterControllerScript : IRecyclable
 			}
 			else
 			{
-				UnityEngine.Object.Destroy(((Component)gun).gameObject);
+				UnityEngine.Object.Destroy(gun.gameObject);
 			}
 		}
 	}
 
 	public virtual void OnSpectate()
 	{
-		if ((UnityEngine.Object)cullingComponent != null)
+		if (cullingComponent != null)
 		{
 			if (playerControllerScript.operable != null)
 			{
@@ -561,7 +561,7 @@ public class CharacterControllerScript : IRecyclable
 
 	public virtual void OnDeSpectate()
 	{
-		if ((UnityEngine.Object)cullingComponent != null)
+		if (cullingComponent != null)
 		{
 			if (playerControllerScript.operable != null)
 			{
@@ -614,7 +614,7 @@ public class CharacterControllerScript : IRecyclable
 			myTransform.rotation = Quaternion.Lerp(myTransform.rotation, lookRotation, Time.deltaTime * 10f);
 		}
 		motor.desiredFacingDirection = myTransform.forward;
-		if ((bool)(UnityEngine.Object)playerControllerScript)
+		if ((bool)playerControllerScript)
 		{
 			if (!playerControllerScript.isNotControllable && GameControllerScript.allowKeyInput && !NavMenuViewController.IsVisible())
 			{
@@ -626,7 +626,7 @@ public class CharacterControllerScript : IRecyclable
 			// centre that crosses the suicide mask means the body passed through geometry, and the
 			// player is killed. Hits on the mobile spawn point's own hierarchy are exempt so
 			// spawning inside it does not kill.
-			if (lastPosition != Vector3.zero && (lastPosition - center).sqrMagnitude > 0 && Physics.Linecast(lastPosition, center, out hitInfo, GameControllerScript.theInstance.wallGlitchSuicideMask) && (!(bool)(UnityEngine.Object)MobileSpawnPoint.currentSpawn || (UnityEngine.Object)hitInfo.transform.root != (UnityEngine.Object)((Component)MobileSpawnPoint.currentSpawn).transform.root))
+			if (lastPosition != Vector3.zero && (lastPosition - center).sqrMagnitude > 0 && Physics.Linecast(lastPosition, center, out hitInfo, GameControllerScript.theInstance.wallGlitchSuicideMask) && (!(bool)MobileSpawnPoint.currentSpawn || hitInfo.transform.root != MobileSpawnPoint.currentSpawn.transform.root))
 			{
 				playerControllerScript.applyPlayerDamage(100000, "KillZone", ClientScript.playerID, 0);
 			}
@@ -658,10 +658,10 @@ public class CharacterControllerScript : IRecyclable
 				// This is reset on every grounded frame, so the next fall is measured from the
 				// current ground height.
 				fallDistance = lastPosition.y;
-				if (motor.parachuteDeployed && (UnityEngine.Object)parachute != null)
+				if (motor.parachuteDeployed && parachute != null)
 				{
 					motor.parachuteDeployed = false;
-					((SpawnableObject)parachute.deployableObject).destroyObject();
+                    parachute.deployableObject.destroyObject();
 					parachute = null;
 				}
 			}
@@ -688,23 +688,23 @@ public class CharacterControllerScript : IRecyclable
 		}
 		// Only the owning client drives velocity, and it is skipped while paused, since a zero
 		// deltaTime would stall the motor integration.
-		if (Time.deltaTime != 0f && Time.timeScale != 0f && (bool)((UnityEngine.Object)motor) && (bool)((UnityEngine.Object)playerControllerScript) && playerControllerScript.networkPlayerScript.isMine())
+		if (Time.deltaTime != 0f && Time.timeScale != 0f && (bool)motor && (bool)playerControllerScript && playerControllerScript.networkPlayerScript.isMine())
 		{
 			motor.UpdateVelocity();
 		}
 		// The parachute flag is derived from the parachute reference every frame. Clearing
 		// parachute elsewhere is therefore enough to end the deployed state.
-		motor.parachuteDeployed = ((UnityEngine.Object)parachute != null);
+		motor.parachuteDeployed = (parachute != null);
 		if (destroyUnusedObjectsOnEnabled)
 		{
 			destroyUnusedObjectsOnEnabled = false;
-			((MonoBehaviour)this).StartCoroutine(m_destroyUnusedObjects());
+            this.StartCoroutine(m_destroyUnusedObjects());
 		}
 	}
 
 	public virtual void OnControllerColliderHit(ControllerColliderHit hit)
 	{
-		if (!(bool)(UnityEngine.Object)playerControllerScript || !playerControllerScript.networkPlayerScript.isMine())
+		if (!(bool)playerControllerScript || !playerControllerScript.networkPlayerScript.isMine())
 		{
 			return;
 		}
@@ -712,11 +712,11 @@ public class CharacterControllerScript : IRecyclable
 		// feet, so wall hits do not change footstep material.
 		if (hit.point.y < myTransform.position.y + controller.center.y - controller.height * 0.5f + controller.stepOffset)
 		{
-			if ((bool)(UnityEngine.Object)hit.collider)
+			if ((bool)hit.collider)
 			{
 				// Terrain has no physics material to read, so its surface follows the level
 				// weather instead.
-				if (RuntimeServices.EqualityOperator(((object)hit.collider).GetType(), typeof(TerrainCollider)))
+				if (RuntimeServices.EqualityOperator(hit.collider.GetType(), typeof(TerrainCollider)))
 				{
 					if (LevelSettingsScript.theInstance.weather == Weather.Snowing)
 					{
@@ -731,9 +731,9 @@ public class CharacterControllerScript : IRecyclable
 						groundMaterial = MaterialType.Dirt;
 					}
 				}
-				else if ((bool)(UnityEngine.Object)hit.collider.material)
+				else if ((bool)hit.collider.material)
 				{
-					string name = ((UnityEngine.Object)hit.collider.material).name;
+					string name = hit.collider.material.name;
 					// Unity appends " (Instance)" to material names once they are instantiated on
 					// a collider, so these names must keep that suffix. Unknown names fall back to
 					// Concrete.
@@ -775,7 +775,7 @@ public class CharacterControllerScript : IRecyclable
 		Rigidbody attachedRigidbody = hit.collider.attachedRigidbody;
 		// Only non-kinematic bodies are pushed, and never when moving steeply down onto them (y
 		// below -0.3), so standing on a crate does not launch it.
-		if (!((UnityEngine.Object)attachedRigidbody == null) && !attachedRigidbody.isKinematic && !(hit.moveDirection.y < -0.3f))
+		if (!(attachedRigidbody == null) && !attachedRigidbody.isKinematic && !(hit.moveDirection.y < -0.3f))
 		{
 			float x = hit.moveDirection.x;
 			Vector3 moveDirection = hit.moveDirection;
@@ -796,7 +796,7 @@ public class CharacterControllerScript : IRecyclable
 		setDefaultAppearance();
 		if (playerControllerScript.networkPlayerScript.isMine())
 		{
-			((Behaviour)motor).enabled = true;
+            motor.enabled = true;
 			// The owner's trigger sphere is 0.12 m smaller than the capsule, kinematic and on
 			// layer 9, and it follows the controller centre on height changes.
 			GameObject triggerObject = new GameObject("antiWallHackingTrigger");
@@ -805,15 +805,15 @@ public class CharacterControllerScript : IRecyclable
 			antiWallHackingTrigger.parent = myTransform;
 			antiWallHackingTrigger.localPosition = controller.center;
 			SphereCollider sphere = (SphereCollider)(object)triggerObject.AddComponent(typeof(SphereCollider));
-			((Collider)sphere).isTrigger = true;
+            sphere.isTrigger = true;
 			sphere.radius = controller.radius - 0.12f;
 			Rigidbody body = (Rigidbody)(object)triggerObject.AddComponent(typeof(Rigidbody));
 			body.isKinematic = true;
 			WallHackingColliderScript wallHackingCollider = (WallHackingColliderScript)(object)triggerObject.AddComponent(typeof(WallHackingColliderScript));
 			wallHackingCollider.playerController = thePlayerController;
 			setPosition(myTransform.position);
-			((Behaviour)this).enabled = true;
-			if ((UnityEngine.Object)cullingComponent != null)
+            this.enabled = true;
+			if (cullingComponent != null)
 			{
 				cullingComponent.IgnoreCulling(true);
 				cullingComponent.SetVisible(true, true);
@@ -821,9 +821,9 @@ public class CharacterControllerScript : IRecyclable
 		}
 		else
 		{
-			((Behaviour)motor).enabled = false;
-			((Behaviour)this).enabled = false;
-			if ((UnityEngine.Object)cullingComponent != null)
+            motor.enabled = false;
+            this.enabled = false;
+			if (cullingComponent != null)
 			{
 				cullingComponent.IgnoreCulling(false);
 				// Remote players start culled normally, while the owner is always forced visible.
@@ -843,17 +843,17 @@ public class CharacterControllerScript : IRecyclable
 		{
 			AppearanceItem[] categories = simpleAppearanceController.categories;
 			int i = 0;
-			int count = ((Array)categories).Length;
+			int count = categories.Length;
 			for (; i < count; i++)
 			{
-				if ((bool)(UnityEngine.Object)categories[i])
+				if ((bool)categories[i])
 				{
 					categories[i].setActive(false);
 				}
 			}
 			setDefaultAppearance();
 			InventoryItem item = null;
-			if ((bool)(UnityEngine.Object)appearanceController)
+			if ((bool)appearanceController)
 			{
 				item = equipedItems[InventoryController.getItemSlot(ItemType.Skin)];
 				if (item != null && item.gear != null)
@@ -969,7 +969,7 @@ public class CharacterControllerScript : IRecyclable
 			{
 				AppearanceItem teamCharacter = null;
 				int itemIndex = 0;
-				if (teamID == 1 && (bool)(UnityEngine.Object)simpleAppearanceController.redCharacter)
+				if (teamID == 1 && (bool)simpleAppearanceController.redCharacter)
 				{
 					simpleAppearanceController.blueCharacter.disableItems();
 					teamCharacter = simpleAppearanceController.redCharacter;
@@ -982,13 +982,13 @@ public class CharacterControllerScript : IRecyclable
 						// the final updateAppearance.
 						return;
 					}
-					if ((bool)(UnityEngine.Object)teamCharacter)
+					if ((bool)teamCharacter)
 					{
 						teamCharacter.setDefault();
 						teamCharacter.setGameObjectActive(0, true);
 					}
 				}
-				else if ((bool)(UnityEngine.Object)simpleAppearanceController.blueCharacter)
+				else if ((bool)simpleAppearanceController.blueCharacter)
 				{
 					simpleAppearanceController.redCharacter.disableItems();
 					teamCharacter = simpleAppearanceController.blueCharacter;
@@ -999,13 +999,13 @@ public class CharacterControllerScript : IRecyclable
 						loadGear(item.gear, teamID);
 						return;
 					}
-					if ((bool)(UnityEngine.Object)teamCharacter)
+					if ((bool)teamCharacter)
 					{
 						teamCharacter.setDefault();
 						teamCharacter.setGameObjectActive(0, true);
 					}
 				}
-				if ((bool)(UnityEngine.Object)teamCharacter)
+				if ((bool)teamCharacter)
 				{
 					teamCharacter.setActive(itemIndex, true);
 					teamCharacter.setGameObjectActive(itemIndex, true);
@@ -1026,7 +1026,7 @@ public class CharacterControllerScript : IRecyclable
 		{
 			weapon = w;
 			weaponLOD = w.lod;
-			if ((bool)(UnityEngine.Object)weapon.primaryMuzzleFlash)
+			if ((bool)weapon.primaryMuzzleFlash)
 			{
 				muzzleFlash = (MuzzleFlashScript)weapon.primaryMuzzleFlash.GetComponent(typeof(MuzzleFlashScript));
 			}
@@ -1034,26 +1034,26 @@ public class CharacterControllerScript : IRecyclable
 			{
 				muzzleFlash = null;
 			}
-			if ((bool)(UnityEngine.Object)weapon.gunAnimation)
+			if ((bool)weapon.gunAnimation)
 			{
-				((Component)weapon.gunAnimation).SendMessage("setCharacter", this, SendMessageOptions.DontRequireReceiver);
+                weapon.gunAnimation.SendMessage("setCharacter", this, SendMessageOptions.DontRequireReceiver);
 			}
 			theAnimationController.initWeapon(w);
 			weaponsControllerScript.initWeapon(w);
 			knifeCollider.SetActive(false);
 			if (weaponsControllerScript.primaryAmmoCounter >= weaponsControllerScript.primaryAmmoCount)
 			{
-				((Component)w).SendMessage("playAmmoOutAnimation", SendMessageOptions.DontRequireReceiver);
+                w.SendMessage("playAmmoOutAnimation", SendMessageOptions.DontRequireReceiver);
 			}
 			if (w.type == WeaponType.Knife)
 			{
 				((KnifeColliderScript)knifeCollider.GetComponent(typeof(KnifeColliderScript))).setRange(w.primaryRange);
 			}
-			if ((bool)(UnityEngine.Object)playerControllerScript)
+			if ((bool)playerControllerScript)
 			{
 				playerControllerScript.setCurrentWeaponVisible(true);
 			}
-			GameSettingsController.updateObjectQuality(((Component)w).gameObject);
+			GameSettingsController.updateObjectQuality(w.gameObject);
 		}
 	}
 
@@ -1078,7 +1078,7 @@ public class CharacterControllerScript : IRecyclable
 
 	public virtual bool isMine()
 	{
-		bool flag = (UnityEngine.Object)playerControllerScript != null;
+		bool flag = playerControllerScript != null;
 		if (flag)
 		{
 			flag = playerControllerScript.networkPlayerScript.isMine();
@@ -1112,7 +1112,7 @@ public class CharacterControllerScript : IRecyclable
 		movement = Quaternion.Inverse(myTransform.rotation) * movement;
 		if (InputMapper.GetKeyDown("Jump"))
 		{
-			((Component)this).SendMessage("doJump");
+            this.SendMessage("doJump");
 		}
 		// Progress is logged on strong forward input except on map 14.
 		if (ClientScript.mapID != 14 && !(Mathf.Abs(InputMapper.GetAxis("Move")) <= 0.9f))
@@ -1127,9 +1127,9 @@ public class CharacterControllerScript : IRecyclable
 			}
 			if (playerControllerScript.isIronSight())
 			{
-				((MonoBehaviour)this).StartCoroutine(playerControllerScript.toggleZoom());
+                this.StartCoroutine(playerControllerScript.toggleZoom());
 			}
-			((Component)this).SendMessage("setSprint", true);
+            this.SendMessage("setSprint", true);
 			if (ClientScript.mapID != 14)
 			{
 				AnalyticsManager.logProgress(17);
@@ -1137,13 +1137,13 @@ public class CharacterControllerScript : IRecyclable
 		}
 		if (!playerControllerScript.isIronSight() && InputMapper.GetKeyUp("Sprint"))
 		{
-			((Component)this).SendMessage("setSprint", false);
+            this.SendMessage("setSprint", false);
 		}
 		// stopMovement is a one-shot static flag. It zeroes one frame of input for this character
 		// and then clears itself.
 		if (stopMovement)
 		{
-			((Component)this).SendMessage("setSprint", false);
+            this.SendMessage("setSprint", false);
 			movement = Vector3.zero;
 			stopMovement = false;
 		}
@@ -1155,7 +1155,7 @@ public class CharacterControllerScript : IRecyclable
 			}
 			else
 			{
-				((Component)this).SendMessage("setSprint", false);
+                this.SendMessage("setSprint", false);
 				// Crouching cancels sprint, and pressing Sprint while crouched stands up first.
 				setCrouchState(!motor.isCrouch, playerControllerScript.networkPlayerScript.isMine());
 			}
@@ -1184,15 +1184,15 @@ public class CharacterControllerScript : IRecyclable
 		Vector3 top = bottom + Vector3.up * (controller.height - headroom);
 		// The capsule cast spans the body minus 0.35 of headroom and sweeps 0.86 m up, so standing
 		// needs clear space above the crouched body.
-		return !Physics.CapsuleCast(bottom, top, controller.radius, Vector3.up, out hitInfo, 0.51f + headroom, (int)mask.value);
+		return !Physics.CapsuleCast(bottom, top, controller.radius, Vector3.up, out hitInfo, 0.51f + headroom, mask.value);
 	}
 
 	public virtual void updateCamera()
 	{
-		if (!(Time.deltaTime == (float)0) && !(Time.timeScale == (float)0) && !((UnityEngine.Object)player == null) && !((UnityEngine.Object)playerControllerScript == null))
+		if (!(Time.deltaTime == 0) && !(Time.timeScale == 0) && !(player == null) && !(playerControllerScript == null))
 		{
 			WeaponScript currentGun = playerControllerScript.weaponsControllerScript.currentGun;
-			if ((bool)(UnityEngine.Object)currentGun)
+			if ((bool)currentGun)
 			{
 				cam.position = myTransform.position;
 				float blend = default(float);
@@ -1240,7 +1240,7 @@ public class CharacterControllerScript : IRecyclable
 					cam.position = camPosition;
 				}
 				bool ironSight = playerControllerScript.isIronSight() && !weaponsControllerScript.isReloadingPrimary() && !isDeployingObject();
-				Transform sightCam = (!ironSight) ? cam : ((Component)CameraControllerScript.theInstance.mainCamera).transform;
+				Transform sightCam = (!ironSight) ? cam : CameraControllerScript.theInstance.mainCamera.transform;
 				// Focus is sent only when iron-sight state flips. A scope uses 0 and a plain sight
 				// focuses at the sight tip's depth. -1 clears it.
 				if (last_isIronSight != ironSight)
@@ -1249,18 +1249,18 @@ public class CharacterControllerScript : IRecyclable
 					zoomTime = Time.time;
 					if (ironSight)
 					{
-						if ((bool)(UnityEngine.Object)weaponsControllerScript.currentGun.scopeCamera)
+						if ((bool)weaponsControllerScript.currentGun.scopeCamera)
 						{
-							((Component)cam).SendMessage("setIronSightFocus", (float)0);
+                            cam.SendMessage("setIronSightFocus", 0);
 						}
 						else
 						{
-							((Component)cam).SendMessage("setIronSightFocus", relativeIronSightTipPosition.z);
+                            cam.SendMessage("setIronSightFocus", relativeIronSightTipPosition.z);
 						}
 					}
 					else
 					{
-						((Component)cam).SendMessage("setIronSightFocus", -1);
+                        cam.SendMessage("setIronSightFocus", -1);
 					}
 				}
 				if (!playerControllerScript.networkPlayerScript.isMine())
@@ -1289,7 +1289,7 @@ public class CharacterControllerScript : IRecyclable
 							// regardless of mouse speed. The sign is restored after clamping the
 							// absolute value.
 							absDeltaH = Mathf.Min(absDeltaH, 80f * Time.deltaTime);
-							if (!(deltaH >= (float)0))
+							if (!(deltaH >= 0))
 							{
 								deltaH = 0f - absDeltaH;
 							}
@@ -1305,7 +1305,7 @@ public class CharacterControllerScript : IRecyclable
 						// Smoothing depends on frame rate. At 10 fps or below the factor is 1,
 						// which means no smoothing. At 60 fps or above it is 0.4. At 35 fps it is
 						// 1 - 0.6*(25/50) = 0.7.
-						float smoothing = 1f - 0.6f * (Mathf.Clamp(1f / Time.deltaTime - 10f, (float)0, 50f) / 50f);
+						float smoothing = 1f - 0.6f * (Mathf.Clamp(1f / Time.deltaTime - 10f, 0, 50f) / 50f);
 						smoothDeltaX = Mathf.Lerp(smoothDeltaX, deltaH, smoothing);
 						angleH += smoothDeltaX;
 						float deltaV = InputMapper.GetAxis("AimV") * (3f * (playerControllerScript.fieldOfView / 60f)) * GameSettingsController.mouseSensitivity;
@@ -1336,7 +1336,7 @@ public class CharacterControllerScript : IRecyclable
 					}
 					// On scoped weapons, recoil decays by half each frame and is baked permanently
 					// into the aim angles, so the scope does not spring back.
-					if ((bool)(UnityEngine.Object)weaponsControllerScript.scopeTexture)
+					if ((bool)weaponsControllerScript.scopeTexture)
 					{
 						playerControllerScript.recoilV *= 0.5f;
 						playerControllerScript.recoilH *= 0.5f;
@@ -1350,7 +1350,7 @@ public class CharacterControllerScript : IRecyclable
 					float yaw = angleH + playerControllerScript.recoilH * playerControllerScript.fieldOfView / 60f;
 					if (playerControllerScript.recoilV > 5f)
 					{
-						playerControllerScript.recoilV = (float)0;
+						playerControllerScript.recoilV = 0;
 						angleV = pitch;
 					}
 					else if (ironSight && !playerControllerScript.isFiringPrimary && !playerControllerScript.isFiringSecondary && wasFiring)
@@ -1393,14 +1393,14 @@ public class CharacterControllerScript : IRecyclable
 					// tilt is 0 when looking straight down and 1 when at or above the horizon. The
 					// height offset shifts from local Y to world up as the view turns down, which
 					// keeps the third-person camera above the head.
-					float tilt = Mathf.Clamp(Vector3.Angle(-Vector3.up, cam.forward) / 90f, (float)0, 1f);
+					float tilt = Mathf.Clamp(Vector3.Angle(-Vector3.up, cam.forward) / 90f, 0, 1f);
 					offset.y = offset.y * tilt;
 					offset += cam.InverseTransformDirection(Vector3.up) * ((1f - tilt) * offsetHeight);
 					// At or above the horizon, a second pass adds height again as the view tilts
 					// up toward vertical.
 					if (tilt >= 0.99f)
 					{
-						tilt = Mathf.Clamp(Vector3.Angle(Vector3.up, cam.forward) / 90f, (float)0, 1f);
+						tilt = Mathf.Clamp(Vector3.Angle(Vector3.up, cam.forward) / 90f, 0, 1f);
 						offset += cam.InverseTransformDirection(Vector3.up) * ((1f - tilt) * offsetHeight);
 					}
 					// The shoulder offset is shrunk when a wall on that side sits closer than half
@@ -1409,17 +1409,17 @@ public class CharacterControllerScript : IRecyclable
 					if (!(Mathf.Abs(offset.x) <= 0.05f))
 					{
 						Vector3 sideDirection = Vector3.right;
-						if (!(offset.x >= (float)0))
+						if (!(offset.x >= 0))
 						{
 							sideDirection.x = sideDirection.x * -1f;
 						}
-						rayOrigin = cam.position + cam.rotation * new Vector3((float)0, offset.y, offset.z + 0.1f);
+						rayOrigin = cam.position + cam.rotation * new Vector3(0, offset.y, offset.z + 0.1f);
 						if (Physics.Raycast(rayOrigin, cam.rotation * sideDirection, out hitInfo, Mathf.Max(Mathf.Abs(offset.x), 1.2f), GameControllerScript.theInstance.cameraIgnoreMask.value))
 						{
 							Vector3 localHit = cam.InverseTransformPoint(hitInfo.point);
-							if ((offset.x < (float)0 && localHit.x < (0f - offset.x) * 0.5f) || (offset.x > (float)0 && localHit.x > offset.x * 0.5f))
+							if ((offset.x < 0 && localHit.x < (0f - offset.x) * 0.5f) || (offset.x > 0 && localHit.x > offset.x * 0.5f))
 							{
-								offset.x = offset.x * Mathf.Clamp((hitInfo.point - rayOrigin).sqrMagnitude / Mathf.Pow(1.5f, 2f), (float)0, 1f);
+								offset.x = offset.x * Mathf.Clamp((hitInfo.point - rayOrigin).sqrMagnitude / Mathf.Pow(1.5f, 2f), 0, 1f);
 							}
 						}
 					}
@@ -1434,9 +1434,9 @@ public class CharacterControllerScript : IRecyclable
 					{
 						Vector3 hitOffset = hitInfo.point - rayOrigin;
 						Vector3 adjustedOffset = cam.InverseTransformPoint(hitInfo.point - camDirection.normalized * 0.3f + hitInfo.normal * 0.2f);
-						adjustedOffset.y = (cam.rotation * new Vector3((float)0, offset.y, (float)0)).y;
+						adjustedOffset.y = (cam.rotation * new Vector3(0, offset.y, 0)).y;
 						hitOffset.y = 0f;
-						float closeness = 1f - Mathf.Clamp(hitOffset.sqrMagnitude / Mathf.Pow(1.3f, 2f), (float)0, 1f);
+						float closeness = 1f - Mathf.Clamp(hitOffset.sqrMagnitude / Mathf.Pow(1.3f, 2f), 0, 1f);
 						adjustedOffset += cam.InverseTransformDirection(Vector3.up) * (closeness * 0.7f);
 						// Past half closeness, the lifted position is re-tested so that raising
 						// the camera cannot push it into a ceiling.
@@ -1460,13 +1460,13 @@ public class CharacterControllerScript : IRecyclable
 					targetViewVector = Vector3.Lerp(targetViewVector, offset, Time.deltaTime * (3.5f * camTransitionSpeed));
 					cam.Translate(targetViewVector);
 					targetViewRotation = cam.rotation;
-					if (motor.grounded && (bool)(UnityEngine.Object)FirstPersonScript.theInstance)
+					if (motor.grounded && (bool)FirstPersonScript.theInstance)
 					{
 						CameraControllerScript.theInstance.updateMoveAnimation(motor.isSprinting, getVelocity().magnitude * 1.25f);
 					}
 					else
 					{
-						CameraControllerScript.theInstance.updateMoveAnimation(motor.isSprinting, (float)0);
+						CameraControllerScript.theInstance.updateMoveAnimation(motor.isSprinting, 0);
 					}
 				}
 				else
@@ -1479,7 +1479,7 @@ public class CharacterControllerScript : IRecyclable
 					{
 						targetViewVector = new Vector3(0.2f, 1.6f, -0.5f);
 					}
-					if ((bool)(UnityEngine.Object)currentGun && (bool)(UnityEngine.Object)currentGun.ironSight && (ironSight || Time.time - zoomTime < 0.25f))
+					if ((bool)currentGun && (bool)currentGun.ironSight && (ironSight || Time.time - zoomTime < 0.25f))
 					{
 						if (ironSight)
 						{
@@ -1489,9 +1489,9 @@ public class CharacterControllerScript : IRecyclable
 						{
 							blend = (0.25f - (Time.time - zoomTime)) * 4f;
 						}
-						if (blend < (float)0)
+						if (blend < 0)
 						{
-							blend = (float)0;
+							blend = 0;
 						}
 						if (blend > 1f)
 						{
@@ -1511,7 +1511,7 @@ public class CharacterControllerScript : IRecyclable
 						{
 							sightCam.rotation = sightCam.rotation * Quaternion.Euler(0f, 5f * sightBlend, 0f);
 						}
-						FirstPersonScript.theInstance.updateAnimation(((Component)this).transform, sightCam);
+						FirstPersonScript.theInstance.updateAnimation(this.transform, sightCam);
 						ironSightDelayRotation -= RCUtils.getAngleDifference(sightCam.rotation.eulerAngles.y, ironSightLastCamRotation.eulerAngles.y);
 						Vector3 startPosition = FirstPersonScript.theTransform.position;
 						Quaternion startRotation = FirstPersonScript.theTransform.rotation;
@@ -1544,7 +1544,7 @@ public class CharacterControllerScript : IRecyclable
 					}
 					else
 					{
-						FirstPersonScript.theInstance.updateAnimation(((Component)this).transform, cam);
+						FirstPersonScript.theInstance.updateAnimation(this.transform, cam);
 						ironSightDelayRotation -= RCUtils.getAngleDifference(cam.rotation.eulerAngles.y, ironSightLastCamRotation.eulerAngles.y);
 						if (ironSightDelayRotation > 20f)
 						{
@@ -1571,7 +1571,7 @@ public class CharacterControllerScript : IRecyclable
 
 	public virtual void updateGunSightPosition()
 	{
-		if ((bool)(UnityEngine.Object)weaponsControllerScript.currentGun && (bool)(UnityEngine.Object)weaponsControllerScript.currentGun.ironSight)
+		if ((bool)weaponsControllerScript.currentGun && (bool)weaponsControllerScript.currentGun.ironSight)
 		{
 			relativeIronSightPosition = FirstPersonScript.theTransform.InverseTransformPoint(weaponsControllerScript.currentGun.ironSight.position);
 			relativeIronSightTipPosition = FirstPersonScript.theTransform.InverseTransformPoint(weaponsControllerScript.currentGun.ironSightTip.position);
@@ -1627,7 +1627,7 @@ public class CharacterControllerScript : IRecyclable
 			{
 				lod.enabled = false;
 			}
-			if ((bool)(UnityEngine.Object)weaponLOD)
+			if ((bool)weaponLOD)
 			{
 				if (playerControllerScript == GameControllerScript.thePlayerController)
 				{
@@ -1676,14 +1676,14 @@ public class CharacterControllerScript : IRecyclable
 			updateControllerHeight(value, isMine);
 			if (isMine)
 			{
-				((Component)this).SendMessage("setCrouchSpeed", value);
+                this.SendMessage("setCrouchSpeed", value);
 			}
 		}
 	}
 
 	public virtual void updateControllerHeight(bool value, bool isMine)
 	{
-		if ((this.isMine() || GameControllerScript.thePlayerController == playerControllerScript) && !(bool)(UnityEngine.Object)playerControllerScript.operable)
+		if ((this.isMine() || GameControllerScript.thePlayerController == playerControllerScript) && !(bool)playerControllerScript.operable)
 		{
 			float height = controller.height;
 			if (value)
@@ -1710,8 +1710,8 @@ public class CharacterControllerScript : IRecyclable
 				Vector3 position = myTransform.position;
 				position.y = myTransform.position.y + 0.4f;
 				myTransform.position = position;
-				controller.Move(new Vector3((float)0, -0.4f, (float)0));
-				if ((UnityEngine.Object)antiWallHackingTrigger != null)
+				controller.Move(new Vector3(0, -0.4f, 0));
+				if (antiWallHackingTrigger != null)
 				{
 					antiWallHackingTrigger.localPosition = controller.center;
 				}
@@ -1720,10 +1720,10 @@ public class CharacterControllerScript : IRecyclable
 		}
 		else
 		{
-			if ((bool)(UnityEngine.Object)playerControllerScript.operable && playerControllerScript.getCameraPrimaryPosition())
+			if ((bool)playerControllerScript.operable && playerControllerScript.getCameraPrimaryPosition())
 			{
 				OperableSeat playerSeat = playerControllerScript.operable.getPlayerSeat(playerControllerScript);
-				if ((bool)(UnityEngine.Object)playerSeat.primaryPosition)
+				if ((bool)playerSeat.primaryPosition)
 				{
 					controller.height = playerSeat.primaryPosition.position.y - myTransform.position.y;
 				}
@@ -1732,7 +1732,7 @@ public class CharacterControllerScript : IRecyclable
 					controller.height = playerHeightCrouched;
 				}
 			}
-			else if ((UnityEngine.Object)cullingComponent != null && !cullingComponent.IsVisible())
+			else if (cullingComponent != null && !cullingComponent.IsVisible())
 			{
 				// For culled remote players, a fixed height avoids reading a head transform whose
 				// animation may not be updated.
@@ -1740,7 +1740,7 @@ public class CharacterControllerScript : IRecyclable
 			}
 			else
 			{
-				controller.height = ((Component)headCollider).transform.position.y - myTransform.position.y;
+				controller.height = headCollider.transform.position.y - myTransform.position.y;
 			}
 			Vector3 center2 = controller.center;
 			center2.y = controller.height * 0.5f;
@@ -1748,21 +1748,21 @@ public class CharacterControllerScript : IRecyclable
 		}
 		// The chest collider is placed 0.285 m below the capsule top, allowing for the collider's
 		// own bounds offset from its transform.
-		float chestHeight = controller.center.y + controller.height * 0.5f - (chestCollider.bounds.center.y - ((Component)chestCollider).transform.position.y) - 0.285f;
-		Vector3 localPosition = ((Component)chestCollider).transform.localPosition;
+		float chestHeight = controller.center.y + controller.height * 0.5f - (chestCollider.bounds.center.y - chestCollider.transform.position.y) - 0.285f;
+		Vector3 localPosition = chestCollider.transform.localPosition;
 		localPosition.y = chestHeight;
-		((Component)chestCollider).transform.localPosition = localPosition;
+        chestCollider.transform.localPosition = localPosition;
 	}
 
 	public virtual void attachWeaponSlot(WeaponScript weapon, int slot)
 	{
 		WeaponScript oldWeapon = playerControllerScript.weaponSlot[slot];
-		if (!((UnityEngine.Object)oldWeapon == (UnityEngine.Object)weapon))
+		if (!(oldWeapon == weapon))
 		{
 			ItemScript itemScript = null;
-			if ((bool)(UnityEngine.Object)oldWeapon)
+			if ((bool)oldWeapon)
 			{
-				itemScript = (ItemScript)((Component)oldWeapon).GetComponent(typeof(ItemScript));
+				itemScript = (ItemScript)oldWeapon.GetComponent(typeof(ItemScript));
 			}
 			int itemId = -1;
 			if (isMine() && !RuntimeServices.EqualityOperator(InventoryController.equipedItems[slot], null))
@@ -1780,7 +1780,7 @@ public class CharacterControllerScript : IRecyclable
 			if (NetworkFunctions.network.isServer)
 			{
 				// The server only tracks slot assignments and never instantiates weapons.
-				if (itemId != -1 && (bool)(UnityEngine.Object)itemScript && itemId == itemId)
+				if (itemId != -1 && (bool)itemScript && itemId == itemId)
 				{
 					return;
 				}
@@ -1790,15 +1790,15 @@ public class CharacterControllerScript : IRecyclable
 			{
 				// The client keeps the existing weapon only when it is the same item and its
 				// download finished. Otherwise the HD version replaces it once ready.
-				if (itemId != -1 && (bool)(UnityEngine.Object)itemScript && itemId == itemScript.id && itemScript.getInventoryItem().downloadItemCompleted)
+				if (itemId != -1 && (bool)itemScript && itemId == itemScript.id && itemScript.getInventoryItem().downloadItemCompleted)
 				{
 					return;
 				}
-				if ((bool)(UnityEngine.Object)oldWeapon)
+				if ((bool)oldWeapon)
 				{
 					// Destruction is delayed half a second, presumably so that the same-frame ammo
 					// copy below can still read the old weapon.
-					UnityEngine.Object.Destroy(((Component)oldWeapon).gameObject, 0.5f);
+					UnityEngine.Object.Destroy(oldWeapon.gameObject, 0.5f);
 				}
 				WeaponScript weaponScript = null;
 				if (isMine())
@@ -1806,31 +1806,31 @@ public class CharacterControllerScript : IRecyclable
 					// The owner prefers an HD model. A miss starts a download and the plain prefab
 					// is used meanwhile.
 					weaponScript = FirstPersonScript.GetWeaponHD(slot, itemId);
-					if ((UnityEngine.Object)weaponScript == (UnityEngine.Object)null)
+					if (weaponScript == null)
 					{
 						InventoryController.theInstance.downloadWeaponHD(itemId);
 					}
 				}
-				if ((UnityEngine.Object)weaponScript == (UnityEngine.Object)null)
+				if (weaponScript == null)
 				{
 					weaponScript = weapon;
 				}
 				weaponScript = UnityEngine.Object.Instantiate(weaponScript, rightGun.position, rightGun.rotation);
 				// Ammo carries over only when the same item is re-attached, so swapping models
 				// does not refill or empty it.
-				if ((bool)(UnityEngine.Object)itemScript && itemId == itemScript.id)
+				if ((bool)itemScript && itemId == itemScript.id)
 				{
 					weaponScript.primaryAmmoCounter = oldWeapon.primaryAmmoCounter;
 					weaponScript.primaryTotalAmmoCounter = oldWeapon.primaryTotalAmmoCounter;
 					weaponScript.secondaryAmmoCounter = oldWeapon.secondaryAmmoCounter;
 					weaponScript.secondaryTotalAmmoCounter = oldWeapon.secondaryTotalAmmoCounter;
 				}
-				itemScript = (ItemScript)((Component)weaponScript).GetComponent(typeof(ItemScript));
+				itemScript = (ItemScript)weaponScript.GetComponent(typeof(ItemScript));
 				if (itemId != -1)
 				{
 					itemScript.copy(InventoryController.itemList[itemId]);
 				}
-				Transform weaponTransform = ((Component)weaponScript).transform;
+				Transform weaponTransform = weaponScript.transform;
 				weaponTransform.parent = rightGun;
 				weaponTransform.localPosition = Vector3.zero;
 				weaponTransform.localRotation = Quaternion.identity;
@@ -1839,7 +1839,7 @@ public class CharacterControllerScript : IRecyclable
 					// Own weapons go on layer 9 and remote ones on layer 8 to keep one's own gun
 					// out of hit raycasts.
 					RCUtils.setLayerRecursivelyNotRaycast(weaponTransform, 9);
-					((Component)runOverCollider).gameObject.layer = 0;
+                    runOverCollider.gameObject.layer = 0;
 				}
 				else
 				{
@@ -1849,12 +1849,12 @@ public class CharacterControllerScript : IRecyclable
 				playerControllerScript.weaponSlot[slot] = weaponScript;
 				if (slot == 0)
 				{
-					((Component)this).SendMessage("setMaxSpeedMultiplier", weaponScript.moveSpeed, SendMessageOptions.DontRequireReceiver);
+                    this.SendMessage("setMaxSpeedMultiplier", weaponScript.moveSpeed, SendMessageOptions.DontRequireReceiver);
 				}
 				if (Extensions.get_length(weaponScript.renderers) == 0)
 				{
-					weaponScript.renderers = ((Component)weaponScript).GetComponentsInChildren<Renderer>(true);
-					weaponScript.lights = ((Component)weaponScript).GetComponentsInChildren<Light>(true);
+					weaponScript.renderers = weaponScript.GetComponentsInChildren<Renderer>(true);
+					weaponScript.lights = weaponScript.GetComponentsInChildren<Light>(true);
 				}
 				weaponScript.disableGunCollider();
 				if (lodState >= 4)
@@ -1873,21 +1873,21 @@ public class CharacterControllerScript : IRecyclable
 	{
 		// The thrown copy gets a 6.5 impulse toward the target, a 0.7 lift and 70 % of the
 		// player's velocity. It is destroyed after 2 s.
-		Transform gunRigidbodyTransform = ((Component)weapon.gunRigidbody).transform;
-		Rigidbody r = (Rigidbody)((Component)UnityEngine.Object.Instantiate(gunRigidbodyTransform, gunRigidbodyTransform.position, gunRigidbodyTransform.rotation)).GetComponent(typeof(Rigidbody));
-		if ((bool)(UnityEngine.Object)r)
+		Transform gunRigidbodyTransform = weapon.gunRigidbody.transform;
+		Rigidbody r = (Rigidbody)UnityEngine.Object.Instantiate(gunRigidbodyTransform, gunRigidbodyTransform.position, gunRigidbodyTransform.rotation).GetComponent(typeof(Rigidbody));
+		if ((bool)r)
 		{
 			r.isKinematic = false;
-			Vector3 vector = playerControllerScript.targetPoint - ((Component)this).transform.position;
+			Vector3 vector = playerControllerScript.targetPoint - this.transform.position;
 			vector.y = 0f;
-			r.AddForce(vector.normalized * 6.5f + new Vector3((float)0, 0.7f, (float)0) + getVelocity() * 0.7f, ForceMode.Impulse);
+			r.AddForce(vector.normalized * 6.5f + new Vector3(0, 0.7f, 0) + getVelocity() * 0.7f, ForceMode.Impulse);
 		}
 		playerControllerScript.setCurrentWeaponVisible(false, true);
-		UnityEngine.Object.Destroy(((Component)r).gameObject, 2f);
+		UnityEngine.Object.Destroy(r.gameObject, 2f);
 		yield return new WaitForSeconds(0.5f);
-		if ((bool)(UnityEngine.Object)r)
+		if ((bool)r)
 		{
-			FirstPersonScript.setFPSshader(((Component)r).transform, false);
+			FirstPersonScript.setFPSshader(r.transform, false);
 		}
 	}
 
@@ -1902,7 +1902,7 @@ public class CharacterControllerScript : IRecyclable
 		{
 			soundEffectController.playFire(weapon, theAnimationController.isCurrentView);
 		}
-		((MonoBehaviour)this).StartCoroutine(theAnimationController.playFireAnimation());
+        this.StartCoroutine(theAnimationController.playFireAnimation());
 		// Remote, non-viewed players fire effects at most every 0.2 s to limit cost. The local and
 		// viewed player always fire.
 		if (theAnimationController.isCurrentView || playerControllerScript == GameControllerScript.thePlayerController || !(Time.time <= nextFireTime))
@@ -1912,16 +1912,16 @@ public class CharacterControllerScript : IRecyclable
 		}
 		if (theAnimationController.isCurrentView)
 		{
-			if (!playerControllerScript.zooming || !(bool)(UnityEngine.Object)playerControllerScript.weaponsControllerScript.scopeTexture)
+			if (!playerControllerScript.zooming || !(bool)playerControllerScript.weaponsControllerScript.scopeTexture)
 			{
-				((MonoBehaviour)this).StartCoroutine(FirstPersonScript.theInstance.playFireAnimation());
+                this.StartCoroutine(FirstPersonScript.theInstance.playFireAnimation());
 				int i = 0;
 				ParticleSystem[] ejection = weapon.ejection;
-				int count = ((Array)ejection).Length;
+				int count = ejection.Length;
 				for (; i < count; i++)
 				{
 					ParticleSystem particles = ejection[i];
-					if ((bool)(UnityEngine.Object)particles)
+					if ((bool)particles)
 					{
 						particles.Play(true);
 					}
@@ -1930,10 +1930,10 @@ public class CharacterControllerScript : IRecyclable
 		}
 		else if (lodState < 2 || playerControllerScript == GameControllerScript.thePlayerController)
 		{
-			((Component)weaponsControllerScript.currentGun).SendMessage("playFireAnimation", SendMessageOptions.DontRequireReceiver);
+            weaponsControllerScript.currentGun.SendMessage("playFireAnimation", SendMessageOptions.DontRequireReceiver);
 		}
 		// The muzzle flash is skipped at the coarsest LOD except for the local player.
-		if ((bool)(UnityEngine.Object)weapon.primaryMuzzleFlash && (lodState < 4 || playerControllerScript == GameControllerScript.thePlayerController))
+		if ((bool)weapon.primaryMuzzleFlash && (lodState < 4 || playerControllerScript == GameControllerScript.thePlayerController))
 		{
 			ShowMuzzleFlash();
 		}
@@ -1953,7 +1953,7 @@ public class CharacterControllerScript : IRecyclable
 	{
 		if (playerControllerScript.isZooming())
 		{
-			((MonoBehaviour)this).StartCoroutine(playerControllerScript.toggleZoom());
+            this.StartCoroutine(playerControllerScript.toggleZoom());
 		}
 		yield return null;
 		theAnimationController.OnReload();
@@ -1961,19 +1961,19 @@ public class CharacterControllerScript : IRecyclable
 
 	public virtual void loadRound()
 	{
-		((Component)weaponsControllerScript.currentGun).SendMessage("loadRound", SendMessageOptions.DontRequireReceiver);
+        weaponsControllerScript.currentGun.SendMessage("loadRound", SendMessageOptions.DontRequireReceiver);
 		if (theAnimationController.isCurrentView)
 		{
-			FirstPersonScript.setFPSshader(((Component)weaponsControllerScript.currentGun).transform, true);
+			FirstPersonScript.setFPSshader(weaponsControllerScript.currentGun.transform, true);
 		}
 	}
 
 	public virtual void ShowMuzzleFlash()
 	{
-		if ((bool)(UnityEngine.Object)weapon.primaryMuzzleFlash && (bool)(UnityEngine.Object)muzzleFlash && weapon.primaryMuzzleFlash.activeInHierarchy)
+		if ((bool)weapon.primaryMuzzleFlash && (bool)muzzleFlash && weapon.primaryMuzzleFlash.activeInHierarchy)
 		{
 			// The flash is rolled randomly each shot so repeated flashes look different.
-			muzzleFlash.theTransform.localRotation = muzzleFlash.theTransform.localRotation * Quaternion.Euler((float)0, (float)0, UnityEngine.Random.Range(-360, 360));
+			muzzleFlash.theTransform.localRotation = muzzleFlash.theTransform.localRotation * Quaternion.Euler(0, 0, UnityEngine.Random.Range(-360, 360));
 			muzzleFlash.doFlash(weapon);
 		}
 	}
@@ -1996,7 +1996,7 @@ public class CharacterControllerScript : IRecyclable
 				ImpactParticlePooler.CreateParticle(BulletParticleType.Generic, rayAndHit.hit.point, Quaternion.LookRotation(-rayAndHit.ray.direction));
 			}
 		}
-		if ((bool)(UnityEngine.Object)hitSound)
+		if ((bool)hitSound)
 		{
 			AudioSource.PlayClipAtPoint(hitSound, rayAndHit.hit.point, 0.6f);
 		}
@@ -2004,9 +2004,9 @@ public class CharacterControllerScript : IRecyclable
 		{
 			RaycastHit hitInfo = default(RaycastHit);
 			// Blood is cast 30 degrees downward from the hit, up to 4 m, on layer mask 1.
-			if (Physics.Raycast(rayAndHit.hit.point, Quaternion.Euler(30f, (float)0, (float)0) * rayAndHit.forward, out hitInfo, 4f, 1))
+			if (Physics.Raycast(rayAndHit.hit.point, Quaternion.Euler(30f, 0, 0) * rayAndHit.forward, out hitInfo, 4f, 1))
 			{
-				DecalControllerScript.addBulletDecal(hitInfo.transform, hitInfo.point - hitInfo.normal * 0.001f, Quaternion.FromToRotation(Vector3.up, hitInfo.normal), "Blood", ((UnityEngine.Object)((Component)this).gameObject).GetInstanceID());
+				DecalControllerScript.addBulletDecal(hitInfo.transform, hitInfo.point - hitInfo.normal * 0.001f, Quaternion.FromToRotation(Vector3.up, hitInfo.normal), "Blood", gameObject.GetInstanceID());
 			}
 		}
 	}
@@ -2014,13 +2014,13 @@ public class CharacterControllerScript : IRecyclable
 	public virtual void OnBurnPlayer()
 	{
 		LogMgr.Log("<color=red>Burning Player</color>");
-		if ((bool)(UnityEngine.Object)burningParticles)
+		if ((bool)burningParticles)
 		{
 			burningParticles.Play();
 		}
-		if (((Array)soundEffectController.burningSounds).Length > 0)
+		if (soundEffectController.burningSounds.Length > 0)
 		{
-			soundEffectController.audioSource.PlayOneShot(soundEffectController.burningSounds[UnityEngine.Random.Range(0, ((Array)soundEffectController.burningSounds).Length)]);
+			soundEffectController.audioSource.PlayOneShot(soundEffectController.burningSounds[UnityEngine.Random.Range(0, soundEffectController.burningSounds.Length)]);
 		}
 	}
 
@@ -2029,19 +2029,19 @@ public class CharacterControllerScript : IRecyclable
 		LogMgr.Log(RuntimeServices.op_Addition("<color=yellow> Player killed with method: </color>", method));
 		if (playerControllerScript.networkPlayerScript.isMine())
 		{
-			((Behaviour)CameraControllerScript.fisheye).enabled = false;
+            CameraControllerScript.fisheye.enabled = false;
 		}
 		Player deadPlayer = ClientScript.players[playerControllerScript.networkPlayerScript.playerID];
 		Vector3 velocity = deadPlayer.velocity;
 		DeadReplacement ragdoll = null;
-		if ((UnityEngine.Object)cullingComponent != null)
+		if (cullingComponent != null)
 		{
 			cullingComponent.IgnoreCulling(true);
 			cullingComponent.SetVisible(true, true);
 		}
 		// A ragdoll is spawned only for visible, nearer-LOD players or the owner. The owner's
 		// ragdoll gets the larger value of 20 instead of 5.
-		if (((Component)this).gameObject.activeInHierarchy && (lodState < 4 || playerControllerScript.networkPlayerScript.isMine()))
+		if (this.gameObject.activeInHierarchy && (lodState < 4 || playerControllerScript.networkPlayerScript.isMine()))
 		{
 			if (decapitate && FeatureManager.violenceLevel > ViolenceLevel.Medium && GameSettingsController.bloodlust)
 			{
@@ -2055,9 +2055,9 @@ public class CharacterControllerScript : IRecyclable
 			}
 			ragdoll = DynamicObjectPooler.SpawnPlayerRagdoll(myTransform.position, myTransform.rotation, maxValue);
 			Rigidbody rb = ragdoll.rb;
-			rb.centerOfMass = new Vector3((float)0, 0.8f, (float)0);
+			rb.centerOfMass = new Vector3(0, 0.8f, 0);
 			// The ragdoll copies the live pose and active parts, so it shows the same gear.
-			CopyTransformsRecurse(myTransform, ((Component)ragdoll).transform, velocity);
+			CopyTransformsRecurse(myTransform, ragdoll.transform, velocity);
 			ragdoll.DestroyInactive();
 			if (decapitate && FeatureManager.violenceLevel > ViolenceLevel.Medium)
 			{
@@ -2065,7 +2065,7 @@ public class CharacterControllerScript : IRecyclable
 				head = ragdoll.head;
 				GameObject spray = null;
 				spray = headShotSpray;
-				if ((bool)(UnityEngine.Object)spray && lodState < 3)
+				if ((bool)spray && lodState < 3)
 				{
 					GameObject sprayInstance = UnityEngine.Object.Instantiate(spray, head.position, head.rotation);
 					sprayInstance.transform.parent = head;
@@ -2073,27 +2073,27 @@ public class CharacterControllerScript : IRecyclable
 			}
 			// The ragdoll moves to layer 15 and is re-placed at the body, since the recursive copy
 			// moves child bones.
-			RCUtils.setLayerRecursivelyNotRaycast(((Component)ragdoll).transform, 15);
-			((Component)ragdoll).transform.position = myTransform.position;
-			((Component)ragdoll).transform.rotation = myTransform.rotation;
+			RCUtils.setLayerRecursivelyNotRaycast(ragdoll.transform, 15);
+            ragdoll.transform.position = myTransform.position;
+            ragdoll.transform.rotation = myTransform.rotation;
 		}
-		if ((UnityEngine.Object)ragdoll == null)
+		if (ragdoll == null)
 		{
 			deadReplacement = null;
 		}
 		else
 		{
-			deadReplacement = ((Component)ragdoll).gameObject;
+			deadReplacement = ragdoll.gameObject;
 		}
-		((Component)this).SendMessage("Die", SendMessageOptions.DontRequireReceiver);
+        this.SendMessage("Die", SendMessageOptions.DontRequireReceiver);
 		int i = 0;
 		WeaponScript[] weaponSlots = playerControllerScript.weaponSlot;
-		int count = ((Array)weaponSlots).Length;
+		int count = weaponSlots.Length;
 		for (; i < count; i++)
 		{
-			if ((UnityEngine.Object)weaponSlots[i] != (UnityEngine.Object)null)
+			if (weaponSlots[i] != null)
 			{
-				UnityEngine.Object.Destroy(((Component)weaponSlots[i]).gameObject);
+				UnityEngine.Object.Destroy(weaponSlots[i].gameObject);
 			}
 		}
 		Despawn();
@@ -2103,30 +2103,30 @@ public class CharacterControllerScript : IRecyclable
 	{
 		dst.position = src.position;
 		dst.rotation = src.rotation;
-		Renderer renderer = (Renderer)((Component)src).GetComponent(typeof(Renderer));
-		Renderer renderer2 = (Renderer)((Component)dst).GetComponent(typeof(Renderer));
+		Renderer renderer = (Renderer)src.GetComponent(typeof(Renderer));
+		Renderer renderer2 = (Renderer)dst.GetComponent(typeof(Renderer));
 		// The material is copied only if the source part is active. This keeps the ragdoll from
 		// showing hidden gear.
-		if ((bool)(UnityEngine.Object)renderer2 && ((Component)src).gameObject.activeSelf)
+		if ((bool)renderer2 && src.gameObject.activeSelf)
 		{
-			((Component)dst).gameObject.SetActive(true);
-			if ((bool)(UnityEngine.Object)renderer2)
+            dst.gameObject.SetActive(true);
+			if ((bool)renderer2)
 			{
 				renderer2.material = renderer.sharedMaterial;
 			}
-			SkinnedMeshRenderer srcSkin = (SkinnedMeshRenderer)((Component)src).GetComponent(typeof(SkinnedMeshRenderer));
-			if ((bool)(UnityEngine.Object)srcSkin)
+			SkinnedMeshRenderer srcSkin = (SkinnedMeshRenderer)src.GetComponent(typeof(SkinnedMeshRenderer));
+			if ((bool)srcSkin)
 			{
-				SkinnedMeshRenderer dstSkin = (SkinnedMeshRenderer)((Component)dst).GetComponent(typeof(SkinnedMeshRenderer));
-				if ((bool)(UnityEngine.Object)dstSkin)
+				SkinnedMeshRenderer dstSkin = (SkinnedMeshRenderer)dst.GetComponent(typeof(SkinnedMeshRenderer));
+				if ((bool)dstSkin)
 				{
 					dstSkin.quality = srcSkin.quality;
 				}
 			}
 		}
 		Rigidbody body = null;
-		body = (Rigidbody)((Component)dst).GetComponent(typeof(Rigidbody));
-		if ((UnityEngine.Object)body != null)
+		body = (Rigidbody)dst.GetComponent(typeof(Rigidbody));
+		if (body != null)
 		{
 			body.isKinematic = false;
 			body.Sleep();
@@ -2143,21 +2143,21 @@ public class CharacterControllerScript : IRecyclable
 			dstChild = dst.GetChild(i);
 			// Children are matched by name. A missing or inactive source part hides the ragdoll
 			// part.
-			srcChild = src.Find(((UnityEngine.Object)dstChild).name);
-			if ((bool)(UnityEngine.Object)srcChild)
+			srcChild = src.Find(dstChild.name);
+			if ((bool)srcChild)
 			{
-				if (((Component)srcChild).gameObject.activeSelf)
+				if (srcChild.gameObject.activeSelf)
 				{
 					CopyTransformsRecurse(srcChild, dstChild, velocity);
 				}
 				else
 				{
-					((Component)dstChild).gameObject.SetActive(false);
+                    dstChild.gameObject.SetActive(false);
 				}
 			}
 			else
 			{
-				((Component)dstChild).gameObject.SetActive(false);
+                dstChild.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -2208,7 +2208,7 @@ public class CharacterControllerScript : IRecyclable
 		bool ironSight = playerControllerScript.isIronSight() && !weaponsControllerScript.isReloadingPrimary() && !isDeployingObject();
 		WeaponScript currentGun = playerControllerScript.weaponsControllerScript.currentGun;
 		// The sight counts as ready only 0.25 s after zoom began, once the blend-in has finished.
-		return (bool)(UnityEngine.Object)currentGun && (bool)(UnityEngine.Object)currentGun.ironSight && ironSight && !(Time.time - zoomTime <= 0.25f);
+		return (bool)currentGun && (bool)currentGun.ironSight && ironSight && !(Time.time - zoomTime <= 0.25f);
 	}
 
 	public virtual void updateTextures(Transform theTransform)
@@ -2239,11 +2239,11 @@ public class CharacterControllerScript : IRecyclable
 		}
 		item = category.items[gear.itemIndex];
 		// An item with its own material is activated only if the gear supplies a material.
-		if (!(bool)(UnityEngine.Object)item.material || (bool)(UnityEngine.Object)gear.material)
+		if (!(bool)item.material || (bool)gear.material)
 		{
 			category.setActive(gear.itemIndex, true);
 		}
-		if ((UnityEngine.Object)item.material != (UnityEngine.Object)gear.material)
+		if (item.material != gear.material)
 		{
 			item.setMaterial(gear.material);
 		}
@@ -2266,18 +2266,18 @@ public class CharacterControllerScript : IRecyclable
 				if (optionIndex < Extensions.get_length(item.options))
 				{
 					optionItem = item.options[optionIndex];
-					if ((bool)(UnityEngine.Object)option.material)
+					if ((bool)option.material)
 					{
 						optionItem.setActive(true);
 					}
-					if ((UnityEngine.Object)optionItem.material != (UnityEngine.Object)option.material)
+					if (optionItem.material != option.material)
 					{
 						optionItem.setMaterial(option.material);
 					}
 				}
 			}
 		}
-		if (!(bool)(UnityEngine.Object)appearanceController)
+		if (!(bool)appearanceController)
 		{
 			category.setActive(gear.itemIndex, true);
 			category.setGameObjectActive(gear.itemIndex, true);
@@ -2288,9 +2288,9 @@ public class CharacterControllerScript : IRecyclable
 	{
 		// The flag makes Update run the cleanup if the object is inactive now.
 		destroyUnusedObjectsOnEnabled = true;
-		if (((Component)this).gameObject.activeInHierarchy)
+		if (this.gameObject.activeInHierarchy)
 		{
-			((MonoBehaviour)this).StartCoroutine(m_destroyUnusedObjects());
+            this.StartCoroutine(m_destroyUnusedObjects());
 		}
 	}
 
@@ -2303,10 +2303,10 @@ public class CharacterControllerScript : IRecyclable
 		Transform lastParent = null;
 		lastParent = rightGun.parent;
 		// The gun mount is unparented during the sweep so inactive weapon parts under it survive.
-		rightGun.SetParent((Transform)null);
-		Component[] components = ((Component)this).GetComponentsInChildren(typeof(Renderer), true);
+		rightGun.SetParent(null);
+		Component[] components = this.GetComponentsInChildren(typeof(Renderer), true);
 		int i = 0;
-		int count = ((Array)components).Length;
+		int count = components.Length;
 		for (; i < count; i++)
 		{
 			if (!components[i].gameObject.activeSelf)
@@ -2319,7 +2319,7 @@ public class CharacterControllerScript : IRecyclable
 
 	public virtual void IgnoreCulling(bool b)
 	{
-		if ((UnityEngine.Object)cullingComponent != null)
+		if (cullingComponent != null)
 		{
 			cullingComponent.IgnoreCulling(b);
 		}
@@ -2332,7 +2332,7 @@ public class CharacterControllerScript : IRecyclable
 
 	public virtual void SetCullingVisible(bool b, bool force)
 	{
-		if ((UnityEngine.Object)cullingComponent != null)
+		if (cullingComponent != null)
 		{
 			cullingComponent.SetVisible(b, force);
 		}

@@ -11,16 +11,16 @@ public class CheckPointScript : UnityEngine.MonoBehaviour
     }
     public virtual void Start()
     {
-        vehiclePath = ((VehiclePathScript)((UnityEngine.Component)((UnityEngine.Component)this).transform.root).GetComponent(typeof(VehiclePathScript)));
+        vehiclePath = ((VehiclePathScript)transform.root.GetComponent(typeof(VehiclePathScript)));
     }
     public virtual void OnTriggerExit(UnityEngine.Collider other)
     {
         // Only the local driver's exit counts, so passengers and remote vehicles do not advance
         // checkpoints.
-        if (((bool)(UnityEngine.Object)vehiclePath.isVehicle))
+        if (((bool)vehiclePath.isVehicle))
         {
             var playerController = vehiclePath.isVehicle.getDriver();
-            if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()))
+            if (((bool)playerController) && (playerController.networkPlayerScript.isMine()))
                 vehiclePath.CheckpointPassed(checkPointNum, plusTime);
         }
     }

@@ -655,7 +655,7 @@ public class ClanController : UnityEngine.MonoBehaviour
 				
 				if (title != string.Empty)
 				{
-					p.activeGame = new GameSessionInfo(title, b.ReadInt32(), ((System.Int32)(b.ReadInt16())), ((System.Int32)(b.ReadInt16())), ((System.Int32)(b.ReadInt16())));
+					p.activeGame = new GameSessionInfo(title, b.ReadInt32(), b.ReadInt16(), b.ReadInt16(), b.ReadInt16());
 					
 					// The opponent names are optional at the end of the frame. They are read only
 					// when bytes remain.
@@ -731,7 +731,7 @@ public class ClanController : UnityEngine.MonoBehaviour
 		post.subject = b.ReadString();
 		post.body = b.ReadString();
 		post.time = System.DateTime.Parse(b.ReadString());
-		post.likes = ((System.Int32)(b.ReadInt16()));
+		post.likes = b.ReadInt16();
 		ClanController.postings.Add(post);
 		return post;
 	}
@@ -1093,11 +1093,11 @@ public class ClanController : UnityEngine.MonoBehaviour
 	public static void buySlotsWindow()
 	{
 		UnityEngine.GUI.color = UnityEngine.Color.white;
-		UnityEngine.Rect windowBounds = new UnityEngine.Rect(((System.Single)(UnityEngine.Screen.width / 2 - 150)), (UnityEngine.Screen.height) * 0.3f - 75f, ((System.Single)(350)), ((System.Single)(230)));
-		UnityEngine.GUI.color = new UnityEngine.Color(0.1f, 0.1f, 0.1f, ((System.Single)(1)));
+		UnityEngine.Rect windowBounds = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 150, (UnityEngine.Screen.height) * 0.3f - 75f, 350, 230);
+		UnityEngine.GUI.color = new UnityEngine.Color(0.1f, 0.1f, 0.1f, 1);
 		UnityEngine.GUILayout.BeginArea(windowBounds, UnityEngine.GUI.skin.customStyles[14]);
 		UnityEngine.GUI.color = UnityEngine.Color.white;
-		UnityEngine.GUI.backgroundColor = new UnityEngine.Color(0.7f, 0.7f, 0.7f, ((System.Single)(1)));
+		UnityEngine.GUI.backgroundColor = new UnityEngine.Color(0.7f, 0.7f, 0.7f, 1);
 		UnityEngine.GUILayout.BeginHorizontal("TitleBar");
 		UnityEngine.GUI.backgroundColor = UnityEngine.Color.white;
 		UnityEngine.GUILayout.Space(10f);
@@ -1199,11 +1199,11 @@ public class ClanController : UnityEngine.MonoBehaviour
 	public static void donateWindow()
 	{
 		GameControllerScript.cursorVisible = true;
-		UnityEngine.Rect windowBounds = new UnityEngine.Rect(((System.Single)(UnityEngine.Screen.width / 2 - 150)), (UnityEngine.Screen.height) * 0.3f - 51f, ((System.Single)(350)), ((System.Single)(170)));
-		UnityEngine.GUI.color = new UnityEngine.Color(0.1f, 0.1f, 0.1f, ((System.Single)(1)));
+		UnityEngine.Rect windowBounds = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 150, (UnityEngine.Screen.height) * 0.3f - 51f, 350, 170);
+		UnityEngine.GUI.color = new UnityEngine.Color(0.1f, 0.1f, 0.1f, 1);
 		UnityEngine.GUILayout.BeginArea(windowBounds, UnityEngine.GUI.skin.customStyles[14]);
 		UnityEngine.GUI.color = UnityEngine.Color.white;
-		UnityEngine.GUI.backgroundColor = new UnityEngine.Color(0.7f, 0.7f, 0.7f, ((System.Single)(1)));
+		UnityEngine.GUI.backgroundColor = new UnityEngine.Color(0.7f, 0.7f, 0.7f, 1);
 		UnityEngine.GUILayout.BeginHorizontal("TitleBar");
 		UnityEngine.GUI.backgroundColor = UnityEngine.Color.white;
 		UnityEngine.GUILayout.Space(10f);

@@ -14,13 +14,13 @@ public class ClanRecruiterScript : UnityEngine.MonoBehaviour
         {
             // With no clan to recruit for, the sign is removed, along with its parent when there
             // is one.
-            if (((bool)(UnityEngine.Object)((UnityEngine.Component)this).transform.parent))
-                UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)((UnityEngine.Component)this).transform.parent).gameObject);
-            else UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)this).gameObject);
+            if (((bool)transform.parent))
+                UnityEngine.Object.Destroy(transform.parent.gameObject);
+            else UnityEngine.Object.Destroy(gameObject);
             yield break;
         }
-        var display = ((UnityEngine.TextMesh)((UnityEngine.Component)this).GetComponentInChildren(typeof(UnityEngine.TextMesh)));
-        if (((bool)(UnityEngine.Object)display))
+        var display = ((UnityEngine.TextMesh)this.GetComponentInChildren(typeof(UnityEngine.TextMesh)));
+        if (((bool)display))
             display.text = display.text.Replace("^0", ClientScript.opponent1);
     }
     public virtual void Main()

@@ -230,7 +230,7 @@ public class ClientScript : MonoBehaviour
         string[] blockedApps = new string[1] { "mod" };
         int counter = 0;
         System.IO.FileInfo[] files = info.GetFiles();
-        string appName = (string)null;
+        string appName = null;
         foreach (System.IO.FileInfo fileInfo in files)
         {
             appName = fileInfo.Name;
@@ -260,7 +260,7 @@ public class ClientScript : MonoBehaviour
 
     private IEnumerator exilePlayer(string tool, bool isTemporary)
     {
-        string str = !((int)MSConnectionClientSide.theInstance.interfaceServerPort == 80) ? "http://" + MSConnectionClientSide.theInstance.interfaceServerName + ":" + (object)MSConnectionClientSide.theInstance.interfaceServerPort + "/callback" : "http://" + MSConnectionClientSide.theInstance.interfaceServerName + "/callback";
+        string str = !(MSConnectionClientSide.theInstance.interfaceServerPort == 80) ? "http://" + MSConnectionClientSide.theInstance.interfaceServerName + ":" + MSConnectionClientSide.theInstance.interfaceServerPort + "/callback" : "http://" + MSConnectionClientSide.theInstance.interfaceServerName + "/callback";
         WWWForm wwwForm = new WWWForm();
         wwwForm.AddField("method", "antiHack");
         wwwForm.AddField("userid", userID);
@@ -329,7 +329,7 @@ public class ClientScript : MonoBehaviour
         {
             MSConnectionClientSide.theInstance.kickAntiHack(DataPointType.antiHackValue6);
         }
-        else if (playerIsInGame() && !SimulatedConnection.IsActive && (double) Time.time - (double) lastNetworkUpdate > 10.0)
+        else if (playerIsInGame() && !SimulatedConnection.IsActive && (double) Time.time - lastNetworkUpdate > 10.0)
         {
             NetworkFunctions.network.Disconnect();
         }
@@ -359,7 +359,7 @@ public class ClientScript : MonoBehaviour
             if (NetworkFunctions.network.isClient && NetworkFunctions.network.localThrottleMode == NetworkThrottleMode.MobileDataConnection)
             {
                 throttleTime += Time.deltaTime;
-                if ((double) throttleTime > 25.0)
+                if (throttleTime > 25.0)
                 {
                     throttleTime = 0;
                     NetworkFunctions.network.localThrottleMode = NetworkThrottleMode.NoThrottling;
@@ -369,10 +369,10 @@ public class ClientScript : MonoBehaviour
             }
             else
                 throttleTime = 0;
-            if (serverID != -1 && sessionID != -1 && NetworkFunctions.network.isClient && (double) Time.time > (double) pingServerTime)
+            if (serverID != -1 && sessionID != -1 && NetworkFunctions.network.isClient && (double) Time.time > pingServerTime)
             {
                 pingServerTime = NetworkFunctions.network.localThrottleMode != NetworkThrottleMode.MobileDataConnection ? Time.time + 6f : Time.time + 1f;
-                if (RuntimeServices.EqualityOperator((object) NetworkFunctions.network.ConnectionType, (object) typeof(LegacyNetworkConnection)))
+                if (RuntimeServices.EqualityOperator(NetworkFunctions.network.ConnectionType, typeof(LegacyNetworkConnection)))
                     pingServerTime = Time.time + 10f;
                 NetworkFunctions.network.RPC(GameNetworkCommand.pingServer, RPCMode.Server , new object[2]
                 {
@@ -380,7 +380,7 @@ public class ClientScript : MonoBehaviour
           Time.time
                 });
             }
-            if (serverID != -1 && sessionID != -1 && (double) Time.time - (double) slowUpdateTimer >= 4.0)
+            if (serverID != -1 && sessionID != -1 && (double) Time.time - slowUpdateTimer >= 4.0)
             {
                 slowUpdateTimer = Time.time;
                 if (!validateAntiHack())
@@ -391,7 +391,7 @@ public class ClientScript : MonoBehaviour
                         teamCounter[index] = 0;
                     foreach (Player listedPlayer in players)
                     {
-                        if (!RuntimeServices.EqualityOperator((object) listedPlayer, (object) null))
+                        if (!RuntimeServices.EqualityOperator(listedPlayer, null))
                         {
                             if (listedPlayer.teamID == 0)
                                 ++teamCounter[0];
@@ -404,21 +404,21 @@ public class ClientScript : MonoBehaviour
                     InventoryController.theInstance.checkEquipmentExpiration();
             }
             float networkTime = NetworkFunctions.network.GetNetworkTime();
-            if ((double) lastNetworkTime <= 0.0)
+            if (lastNetworkTime <= 0.0)
                 timeRemaining += networkTime;
             lastNetworkTime = networkTime;
-            int secondsLeft = (int) ((double) timeRemaining - (double) networkTime);
+            int secondsLeft = (int) (timeRemaining - (double) networkTime);
             if (
                 GameControllerScript.gameModeController && GameControllerScript.gameModeController.allowUpdate
                 && (secondsLeft >= 0 && !gameEnded && (double) GameControllerScript.gameModeController.getCurrentGameTime() >= 0.0)
             ) GameControllerScript.gameModeController.OnUpdate();
             if (currentxp < xp)
             {
-                currentxp = (int)((double)currentxp + (double)Mathf.Max(1f, 20f * Time.deltaTime));
+                currentxp = (int)(currentxp + (double)Mathf.Max(1f, 20f * Time.deltaTime));
                 if (currentxp > xp)
                     currentxp = xp;
             }
-            if (gameEnded && (double) Time.time >= (double) endGameTimer + 5.0)
+            if (gameEnded && (double) Time.time >= endGameTimer + 5.0)
                 gameEnded = false;
         }
     }
@@ -544,7 +544,7 @@ public class ClientScript : MonoBehaviour
       int gameSession,
       int theMapID)
     {
-        while ((double) Time.time < (double) timeSinceDisconnect + 7.0)
+        while ((double) Time.time < timeSinceDisconnect + 7.0)
             yield return new WaitForSeconds(
               timeSinceDisconnect + 7f - Time.time);
         LobbyController.gameScreen = 0;
@@ -584,17 +584,17 @@ public class ClientScript : MonoBehaviour
         int seconds = theTime - theTime / 60 * 60;
         string secondsText;
         if (seconds < 10)
-            secondsText = "0" + (object)seconds;
+            secondsText = "0" + seconds;
         else
-            secondsText = string.Empty + (object)seconds;
-        return (object)Mathf.Floor((float)(theTime / 60)) + ":" + secondsText;
+            secondsText = string.Empty + seconds;
+        return Mathf.Floor(theTime / 60) + ":" + secondsText;
     }
 
     public static bool getGameStarted()
     {
         if (sessionID == -1 || !theInstance.matchStarted)
             return false;
-        int secondsLeft = (int)((double)timeRemaining - (double)NetworkFunctions.network.GetNetworkTime());
+        int secondsLeft = (int)(timeRemaining - (double)NetworkFunctions.network.GetNetworkTime());
         return !gameEnded && mapID != 14 && (secondsLeft >= 0 || ObjectiveBased_GameMode.bombExplodingTime > 0);
     }
 
@@ -704,14 +704,14 @@ public class ClientScript : MonoBehaviour
     [RPC]
     public virtual void pickupPackage_Client(int packageID)
     {
-        DynamicObject dynamicObject = (DynamicObject)null;
+        DynamicObject dynamicObject = null;
         DynamicObject[] dynamicObjects = ClientScript.dynamicObjects;
         if (packageID < 0 || packageID >= dynamicObjects.Length)
             return;
         dynamicObject = dynamicObjects[packageID];
         if (dynamicObject == null)
             return;
-        ClientScript.dynamicObjects[packageID] = (DynamicObject)null;
+        ClientScript.dynamicObjects[packageID] = null;
         dynamicObject.spawnable.SendMessage("pickedup");
     }
 
@@ -737,7 +737,7 @@ public class ClientScript : MonoBehaviour
             return;
         Vector3 spawnPosition = position;
         RaycastHit hitInfo = new RaycastHit();
-        if (itemID != -1 && Physics.Raycast(position + new Vector3(0.0f, 0.5f, 0.0f), new Vector3(0.0f, -1f, 0.0f), out hitInfo, 1.5f, (int)GameControllerScript.theInstance.exitVehicleIgnoreMask.value))
+        if (itemID != -1 && Physics.Raycast(position + new Vector3(0.0f, 0.5f, 0.0f), new Vector3(0.0f, -1f, 0.0f), out hitInfo, 1.5f, GameControllerScript.theInstance.exitVehicleIgnoreMask.value))
             spawnPosition = hitInfo.point;
         ArenaObject arenaObject = null;
         if (networkID != -1)
@@ -781,8 +781,8 @@ public class ClientScript : MonoBehaviour
         else
         {
             if (itemID == -1)
-                spawnableObject = isObjective ? (SpawnableObject)UnityEngine.Object.Instantiate<ObjectiveObject>(InventoryController.theInstance.genericObjective, spawnPosition, rotation) : UnityEngine.Object.Instantiate<SpawnableObject>(InventoryController.theInstance.genericSpawnable, spawnPosition, rotation);
-            else if ((UnityEngine.Object)arenaObject == (UnityEngine.Object)null || !(bool)arenaObject.localObject)
+                spawnableObject = isObjective ? UnityEngine.Object.Instantiate<ObjectiveObject>(InventoryController.theInstance.genericObjective, spawnPosition, rotation) : UnityEngine.Object.Instantiate<SpawnableObject>(InventoryController.theInstance.genericSpawnable, spawnPosition, rotation);
+            else if (arenaObject == null || !(bool)arenaObject.localObject)
             {
                 itemScript = InventoryController.theInstance.masterItemList[itemID];
                 if (isObjective && !typeof(ObjectiveObject).IsAssignableFrom(itemScript.spawnable.GetType()))
@@ -831,13 +831,13 @@ public class ClientScript : MonoBehaviour
 
     public static void removeDynamicObjects()
     {
-        PlayerController thePlayerController = (PlayerController)null;
-        OperableSeat operableSeat = (OperableSeat)null;
-        OperableController operableController = (OperableController)null;
-        Transform transform = (Transform)null;
+        PlayerController thePlayerController = null;
+        OperableSeat operableSeat = null;
+        OperableController operableController = null;
+        Transform transform = null;
         foreach (DynamicObject dynamicObject in dynamicObjects)
         {
-            if (dynamicObject != null && (UnityEngine.Object)dynamicObject.spawnable != (UnityEngine.Object)null)
+            if (dynamicObject != null && dynamicObject.spawnable != null)
             {
                 operableController = (OperableController)dynamicObject.spawnable.GetComponent(typeof(OperableController));
                 if ((bool)operableController)
@@ -857,14 +857,14 @@ public class ClientScript : MonoBehaviour
                 if ((bool)dynamicObject.spawnable.arenaObject)
                     dynamicObject.spawnable.arenaObject.isInstantiated = false;
                 else
-                    UnityEngine.Object.Destroy((UnityEngine.Object)dynamicObject.spawnable.gameObject);
+                    UnityEngine.Object.Destroy(dynamicObject.spawnable.gameObject);
             }
         }
         dynamicObjects = new DynamicObject[2000];
         GameModeController.clearObjectives();
     }
 
-    public virtual float getDefendingTeam() => (float)defendingTeam;
+    public virtual float getDefendingTeam() => defendingTeam;
 
     public virtual float getAttackingTeam() => defendingTeam != 0 ? 0.0f : 1f;
 
@@ -878,11 +878,11 @@ public class ClientScript : MonoBehaviour
                 player.sortOrder = player.score;
                 if (teamCount > 0 && player.teamID < 0)
                     player.sortOrder = player.sortOrder - 20000;
-                array.Add((object)player);
+                array.Add(player);
             }
         }
         Player[] sortArray = (Player[])array.ToBuiltin(typeof(Player));
-        Array.Sort((Array)sortArray, (IComparer)new PlayerScoreSorter());
+        Array.Sort(sortArray, new PlayerScoreSorter());
         return index >= sortArray.Length ? -1 : sortArray[index].id;
     }
 
@@ -995,7 +995,7 @@ public class ClientScript : MonoBehaviour
         {
             foreach (Player player in players)
             {
-                if (player != null && (double) player.score > (double) topScore)
+                if (player != null && player.score > (double) topScore)
                 {
                     if (player.score - topScore < minScoreDifference)
                         requiredScore = topScore + minScoreDifference;
@@ -1015,7 +1015,7 @@ public class ClientScript : MonoBehaviour
                 }
             }
         }
-        return Mathf.Max((int)requiredScore, scoreLimit, minScoreDifference);
+        return Mathf.Max(requiredScore, scoreLimit, minScoreDifference);
     }
 
     public virtual bool isScoreLimit(int minScoreDifference)
@@ -1026,7 +1026,7 @@ public class ClientScript : MonoBehaviour
         {
             foreach (Player player in players)
             {
-                if (player != null && (double) player.score > (double) topScore)
+                if (player != null && player.score > (double) topScore)
                 {
                     if (player.score - topScore < minScoreDifference)
                         requiredScore = topScore + minScoreDifference;
@@ -1046,7 +1046,7 @@ public class ClientScript : MonoBehaviour
                 }
             }
         }
-        return topScore >= (int)Mathf.Max((int)requiredScore, scoreLimit, minScoreDifference);
+        return topScore >= Mathf.Max(requiredScore, scoreLimit, minScoreDifference);
     }
 
     public static void connectToGameSession(BinaryStream b) => theInstance.m_connectToGameSession(b);
@@ -1054,14 +1054,14 @@ public class ClientScript : MonoBehaviour
     private void m_connectToGameSession(BinaryStream b)
     {
         sessionID = b.ReadInt16();
-        LogMgr.Log(LogCategory.NetworkAndGFX, "Auto joining session " + (object)sessionID);
+        LogMgr.Log(LogCategory.NetworkAndGFX, "Auto joining session " + sessionID);
         string address = b.ReadString();
         int port = b.ReadInt32();
-        int mapID = (int)b.ReadByte();
-        int gameType = (int)b.ReadByte();
+        int mapID = b.ReadByte();
+        int gameType = b.ReadByte();
         if (requestedMapID != mapID && requestedMapID == 14)
         {
-            LogMgr.LogWarning("Rejoining Base Camp. Wrong map: " + (object)mapID);
+            LogMgr.LogWarning("Rejoining Base Camp. Wrong map: " + mapID);
             StartCoroutine(LobbyController.theInstance.closeGame());
             disconnectFromServer();
             requestedMapID = -1;
@@ -1078,7 +1078,7 @@ public class ClientScript : MonoBehaviour
         xp = b.ReadInt32();
         theInstance.updateAntiHack();
         if (LobbyController.loginMode == LoginMode.Kongregate)
-            Application.ExternalEval("kongregate.stats.submit('XP', " + (object)xp + ");" + ("kongregate.stats.submit('Level', " + (object)ProgressionController.getLevel(xp)) + ");");
+            Application.ExternalEval("kongregate.stats.submit('XP', " + xp + ");" + ("kongregate.stats.submit('Level', " + ProgressionController.getLevel(xp)) + ");");
         reportedxp = xp;
         if (currentxp > xp)
             currentxp = xp;
@@ -1097,7 +1097,7 @@ public class ClientScript : MonoBehaviour
     [RPC]
     public virtual void setDefendingTeam(int theDefendingTeam)
     {
-        LogMgr.Log(LogCategory.NetworkAndGFX, "Defending: " + (object) theDefendingTeam);
+        LogMgr.Log(LogCategory.NetworkAndGFX, "Defending: " + theDefendingTeam);
         defendingTeam = theDefendingTeam;
     }
 
@@ -1105,7 +1105,7 @@ public class ClientScript : MonoBehaviour
     public virtual void voteKickFailed(int error)
     {
         VoteKickError voteKickError = (VoteKickError) error;
-        LogMgr.LogWarning("voteKickFailed: " + (object) voteKickError);
+        LogMgr.LogWarning("voteKickFailed: " + voteKickError);
         VotekickController.OnVoteKickFailed(voteKickError);
     }
 
@@ -1143,7 +1143,7 @@ public class ClientScript : MonoBehaviour
     public virtual void receivedVotes(int kick, int dontKick)
     {
         VotekickController.OnVoteProgress(kick, dontKick);
-        kickPercentile = (int)((double)Mathf.Round((float)(1 * (double)kick / (double)votesNeed * 10.0)) * 10.0);
+        kickPercentile = (int)((double)Mathf.Round((float)(1 * (double)kick / votesNeed * 10.0)) * 10.0);
     }
 
     [RPC]
@@ -1171,7 +1171,7 @@ public class ClientScript : MonoBehaviour
             ClientScript.opponent2 = string.Empty;
         AchievementController.isGameRanked = !(ClientScript.opponent1 == "_P") || !(ClientScript.opponent2 == "_P");
         GameModeController.round = round;
-        LogMgr.Log(LogCategory.NetworkAndGFX, "Round: " + (object) (round + 1));
+        LogMgr.Log(LogCategory.NetworkAndGFX, "Round: " + (round + 1));
         if ((ClientScript.opponent1 != string.Empty || ClientScript.opponent2 != string.Empty) && ClientScript.opponent1 != "_P")
             setClanGameTeam();
         if (enabled)
@@ -1191,7 +1191,7 @@ public class ClientScript : MonoBehaviour
         }
         else
             isLateJoiner = false;
-        LogMgr.Log(LogCategory.NetworkAndGFX, "Game State Loaded: Late=" + (object) lateJoiner + ", arenaObjectsInitialized=" + (object) arenaObjectsInitialized);
+        LogMgr.Log(LogCategory.NetworkAndGFX, "Game State Loaded: Late=" + lateJoiner + ", arenaObjectsInitialized=" + arenaObjectsInitialized);
         if (!NavMenuViewController.IsInMatch())
         {
             NetworkFunctions.network.Disconnect();
@@ -1216,7 +1216,7 @@ public class ClientScript : MonoBehaviour
                     {
                         if (dictionary.ContainsKey(arenaObject.networkID))
                         {
-                            LogMgr.LogError(LogCategory.NetworkAndGFX, "Duplicate networkID found for arena object: " + arenaObject.name + " (" + (object)arenaObject.networkID + ")");
+                            LogMgr.LogError(LogCategory.NetworkAndGFX, "Duplicate networkID found for arena object: " + arenaObject.name + " (" + arenaObject.networkID + ")");
                             for (int index2 = ArenaObject.list.Count - 1; index2 >= 0; --index2)
                             {
                                 ArenaObject duplicate = ArenaObject.list[index2];
@@ -1244,7 +1244,7 @@ public class ClientScript : MonoBehaviour
                 for (int index = ArenaObject.list.Count - 1; index >= 0; --index)
                 {
                     ArenaObject listed = ArenaObject.list[index];
-                    if (listed.originalObject == (UnityEngine.Object)null)
+                    if (listed.originalObject == null)
                         listed.destroy();
                 }
             }
@@ -1261,7 +1261,7 @@ public class ClientScript : MonoBehaviour
     public virtual void setServerInfo(int id)
     {
         serverID = id;
-        LogMgr.Log(LogCategory.NetworkAndGFX, "Player server id assigned: " + (object) id);
+        LogMgr.Log(LogCategory.NetworkAndGFX, "Player server id assigned: " + id);
         if (!NetworkFunctions.network.useDeltaCompression)
             return;
         NetworkFunctions.network.SetCompression(false);
@@ -1292,7 +1292,7 @@ public class ClientScript : MonoBehaviour
         else
         {
             playerID = thePlayerID;
-            LogMgr.Log(LogCategory.NetworkAndGFX, "Player ID assigned by server: " + (object) thePlayerID);
+            LogMgr.Log(LogCategory.NetworkAndGFX, "Player ID assigned by server: " + thePlayerID);
             GameControllerScript.setTeamCount(theTeamCount);
             playerLimit = thePlayerLimit;
             if (theGameType != -1)
@@ -1339,7 +1339,7 @@ public class ClientScript : MonoBehaviour
         else
         {
             playerID = thePlayerID;
-            LogMgr.Log(LogCategory.NetworkAndGFX, "Player ID assigned by server: " + (object) thePlayerID);
+            LogMgr.Log(LogCategory.NetworkAndGFX, "Player ID assigned by server: " + thePlayerID);
             GameControllerScript.setTeamCount(theTeamCount);
             playerLimit = thePlayerLimit;
             gameType = theGameType;
@@ -1394,7 +1394,7 @@ public class ClientScript : MonoBehaviour
         if (id < 0 || id >= players.Length)
             return;
         Player player = players[id];
-        if (RuntimeServices.EqualityOperator((object) player, (object) null))
+        if (RuntimeServices.EqualityOperator(player, null))
             return;
         player.adminRole = role;
     }
@@ -1413,9 +1413,9 @@ public class ClientScript : MonoBehaviour
       int level)
     {
         Player player = addPlayer(id, playerName, clan, teamID, score, kills, deaths, theUserID, level);
-        if (!RuntimeServices.EqualityOperator((object) player, (object) null))
+        if (!RuntimeServices.EqualityOperator(player, null))
         {
-            player.networkConnection.networkView1.observed = (UnityEngine.Component) player.networkConnection;
+            player.networkConnection.networkView1.observed = player.networkConnection;
             player.networkConnection.networkView1.stateSynchronization = NetworkStateSynchronization.ReliableDeltaCompressed;
             player.networkConnection.networkView1.viewID = viewID1;
         }
@@ -1447,7 +1447,7 @@ public class ClientScript : MonoBehaviour
       int level)
     {
         if (id < 0 || id >= players.Length)
-            return (Player)null;
+            return null;
         ++playerCount;
         Player newPlayer = new Player(id);
         newPlayer.playerName = RCUtils.CleanText(playerName.Replace("<", string.Empty));
@@ -1484,9 +1484,9 @@ public class ClientScript : MonoBehaviour
             return newPlayer;
         ++samePlayerCount;
         if (samePlayerCount <= 1)
-            return (Player)null;
+            return null;
         NetworkFunctions.network.Disconnect();
-        return (Player)null;
+        return null;
     }
 
     [RPC]
@@ -1505,26 +1505,26 @@ public class ClientScript : MonoBehaviour
         if (id < 0 || id >= players.Length)
             return;
         Player removedPlayer = players[id];
-        if (RuntimeServices.EqualityOperator((object) removedPlayer, (object) null))
+        if (RuntimeServices.EqualityOperator(removedPlayer, null))
             return;
         if ((bool)removedPlayer.networkConnection)
         {
-            removedPlayer.networkConnection.setPlayer((Player)null);
-            UnityEngine.Object.Destroy((UnityEngine.Object)removedPlayer.networkConnection.gameObject);
+            removedPlayer.networkConnection.setPlayer(null);
+            UnityEngine.Object.Destroy(removedPlayer.networkConnection.gameObject);
         }
         if ((bool)removedPlayer.networkPlayerController)
         {
             PlayerController thePlayerController = removedPlayer.networkPlayerController.thePlayerController;
             if ((bool)thePlayerController.operable && thePlayerController.operable.removePlayer(thePlayerController, true))
-                dynamicObjects[thePlayerController.operable.spawnable.id] = (DynamicObject)null;
+                dynamicObjects[thePlayerController.operable.spawnable.id] = null;
             removedPlayer.networkPlayerController.destructorImmediate(true, -2);
         }
         --playerCount;
-        players[id] = (Player)null;
+        players[id] = null;
         printChat(Language.getText("Messages", "^0 has left.").Replace("^0", removedPlayer.playerName), string.Empty);
         if (removedPlayer.teamID > -1 && removedPlayer.teamID < teamCounter.Length)
             --teamCounter[removedPlayer.teamID];
-        DynamicObject dynamicObject = (DynamicObject)null;
+        DynamicObject dynamicObject = null;
         for (int index = ClientScript.dynamicObjects.Length - 1; index >= 0; --index)
         {
             dynamicObject = ClientScript.dynamicObjects[index];
@@ -1609,15 +1609,15 @@ public class ClientScript : MonoBehaviour
             if (id < 0 || id >= players.Length)
                 return;
             player = players[id];
-            if (!RuntimeServices.EqualityOperator((object) player, (object) null))
+            if (!RuntimeServices.EqualityOperator(player, null))
             {
                 player.teamID = teamID;
                 player.damage = damage;
                 player.typeID = typeID;
                 player.infantryClass = infantryClass;
                 player.isDead = false;
-                if ((UnityEngine.Object)player.networkPlayerController != (UnityEngine.Object)null)
-                    UnityEngine.Object.Destroy((UnityEngine.Object)player.networkPlayerController.gameObject);
+                if (player.networkPlayerController != null)
+                    UnityEngine.Object.Destroy(player.networkPlayerController.gameObject);
             }
             if (mapID == 14 && playerID != id && xp < 10)
                 return;
@@ -1633,7 +1633,7 @@ public class ClientScript : MonoBehaviour
             return;
         Vector3 groundPosition = position;
         RaycastHit hitInfo = new RaycastHit();
-        if (Physics.Raycast(position + new Vector3(0.0f, 0.3f, 0.0f), new Vector3(0.0f, -1f, 0.0f), out hitInfo, 0.4f, (int)mineDropIgnoreMask.value))
+        if (Physics.Raycast(position + new Vector3(0.0f, 0.3f, 0.0f), new Vector3(0.0f, -1f, 0.0f), out hitInfo, 0.4f, mineDropIgnoreMask.value))
             groundPosition = hitInfo.point;
         NetworkPlayerScript networkPlayer = UnityEngine.Object.Instantiate<NetworkPlayerScript>(playerPrefab, groundPosition, rotation);
         networkPlayer.initializeNetworkPlayer(sessionID, id, RCUtils.CleanText(name), clan, typeID, infantryClass, teamID);
@@ -1656,7 +1656,7 @@ public class ClientScript : MonoBehaviour
         }
         if (NetworkFunctions.network.isClient)
         {
-            if (!RuntimeServices.EqualityOperator((object) player, (object) null))
+            if (!RuntimeServices.EqualityOperator(player, null))
             {
                 player.networkPlayerController = networkPlayer;
                 if (id == playerID)
@@ -1683,21 +1683,21 @@ public class ClientScript : MonoBehaviour
             }
             if (mapID == 14 && networkPlayer.isMine())
             {
-                GameObject gameObject = (GameObject)null;
+                GameObject gameObject = null;
                 if (BaseCampController.spawnOption == 1)
                     gameObject = GameObject.Find("TankTrainingTeleport");
                 else if (BaseCampController.spawnOption == 2)
                     gameObject = GameObject.Find("ObstacleCourseTeleport");
                 else if (BaseCampController.spawnOption == 3)
                     gameObject = GameObject.Find("ArmoryTeleport");
-                if ((UnityEngine.Object)gameObject != (UnityEngine.Object)null)
+                if (gameObject != null)
                 {
                     BaseCampController.spawnOption = 0;
                     ((TeleportScript)gameObject.GetComponent(typeof(TeleportScript))).teleportPlayer(networkPlayer.thePlayerController);
                 }
             }
             networkPlayer.thePlayerController.theCharacter.updatePosition();
-            if (GameControllerScript.gameModeController && !RuntimeServices.EqualityOperator((object) player, (object) null) && !player.joined)
+            if (GameControllerScript.gameModeController && !RuntimeServices.EqualityOperator(player, null) && !player.joined)
             {
                 player.joined = true;
                 GameControllerScript.gameModeController.OnPlayerJoined(player);
@@ -1706,10 +1706,10 @@ public class ClientScript : MonoBehaviour
         else
         {
             GameSession gameSession = ServerScript.gameSessions[sessionID];
-            if (!((UnityEngine.Object)gameSession != (UnityEngine.Object)null))
+            if (!(gameSession != null))
                 return;
             player = gameSession.players[id];
-            if (RuntimeServices.EqualityOperator((object) player, (object) null))
+            if (RuntimeServices.EqualityOperator(player, null))
                 return;
             if ((bool)player.networkPlayerController)
                 player.networkPlayerController.destructorImmediate(true, -2);
@@ -1729,7 +1729,7 @@ public class ClientScript : MonoBehaviour
       int progress)
     {
         PlayerAchievement playerAchievement = AchievementController.GetPlayerAchievement(achievementID);
-        if (RuntimeServices.EqualityOperator((object) playerAchievement, (object) null) || playerAchievement.IsFailed || playerAchievement.IsCompleted || playerAchievement.objectiveProgress[objectiveIndex] >= playerAchievement.achievement.ranks[playerAchievement.achievement.ranks.Length - 1].objectiveValues[objectiveIndex])
+        if (RuntimeServices.EqualityOperator(playerAchievement, null) || playerAchievement.IsFailed || playerAchievement.IsCompleted || playerAchievement.objectiveProgress[objectiveIndex] >= playerAchievement.achievement.ranks[playerAchievement.achievement.ranks.Length - 1].objectiveValues[objectiveIndex])
             return;
         if (playerAchievement.achievement.objectives[objectiveIndex].submissionRule == ObjectiveSubmissionRule.Session)
         {
@@ -1756,15 +1756,15 @@ public class ClientScript : MonoBehaviour
       NetworkMessageInfo info)
     {
         GameSession gameSession = ServerScript.gameSessions[sessionID];
-        if ((UnityEngine.Object)gameSession == (UnityEngine.Object)null)
+        if (gameSession == null)
             return;
         Player victim = gameSession.players[receiverID];
-        if (RuntimeServices.EqualityOperator((object) victim, (object) null))
+        if (RuntimeServices.EqualityOperator(victim, null))
             return;
         NetworkPlayerScript victimController = victim.networkPlayerController;
-        if ((UnityEngine.Object)victimController == (UnityEngine.Object)null)
+        if (victimController == null)
             return;
-        Player attacker = (Player)null;
+        Player attacker = null;
         if (attackerID >= 0 && attackerID < gameSession.players.Length)
             attacker = gameSession.players[attackerID];
         if (LegacyNetwork.GetNetworkPlayer(attacker.networkPlayer) != info.sender && LegacyNetwork.GetNetworkPlayer(victim.networkPlayer) != info.sender)
@@ -1782,18 +1782,18 @@ public class ClientScript : MonoBehaviour
       GameNetworkMessageInfo info)
     {
         GameSession gameSession = ServerScript.gameSessions[sessionID];
-        if ((UnityEngine.Object)gameSession == (UnityEngine.Object)null)
+        if (gameSession == null)
             return;
         Player victim = gameSession.players[receiverID];
-        if (RuntimeServices.EqualityOperator((object) victim, (object) null))
+        if (RuntimeServices.EqualityOperator(victim, null))
             return;
         NetworkPlayerScript victimController = victim.networkPlayerController;
-        if ((UnityEngine.Object)victimController == (UnityEngine.Object)null)
+        if (victimController == null)
             return;
-        Player attacker = (Player)null;
+        Player attacker = null;
         if (attackerID >= 0 && attackerID < gameSession.players.Length)
             attacker = gameSession.players[attackerID];
-        if (!RuntimeServices.EqualityOperator((object) attacker.networkPlayer, (object) info.sender) && !RuntimeServices.EqualityOperator((object) victim.networkPlayer, (object) info.sender))
+        if (!RuntimeServices.EqualityOperator(attacker.networkPlayer, info.sender) && !RuntimeServices.EqualityOperator(victim.networkPlayer, info.sender))
             NetworkFunctions.network.CloseConnection(info.sender, true);
         else
             applyPlayerDamage2(aDamage, sessionID, receiverID, attackerID, method, info.timestamp);
@@ -1808,18 +1808,18 @@ public class ClientScript : MonoBehaviour
       float networkTime)
     {
         GameSession gameSession = ServerScript.gameSessions[sessionID];
-        if ((UnityEngine.Object)gameSession == (UnityEngine.Object)null)
+        if (gameSession == null)
             return;
         Player victim = gameSession.players[receiverID];
-        if (RuntimeServices.EqualityOperator((object) victim, (object) null))
+        if (RuntimeServices.EqualityOperator(victim, null))
             return;
         NetworkPlayerScript victimController = victim.networkPlayerController;
-        if ((UnityEngine.Object)victimController == (UnityEngine.Object)null)
+        if (victimController == null)
             return;
-        Player attacker = (Player)null;
+        Player attacker = null;
         if (attackerID >= 0 && attackerID < gameSession.players.Length)
             attacker = gameSession.players[attackerID];
-        if (RuntimeServices.EqualityOperator((object) attacker, (object) null) || attacker.damage <= 0 && Time.time - attacker.deathTime > 0.8f && method != -2 && method != -1 && method != 1 && method != 2 && method != 3 && method != 4 && method != 9)
+        if (RuntimeServices.EqualityOperator(attacker, null) || attacker.damage <= 0 && Time.time - attacker.deathTime > 0.8f && method != -2 && method != -1 && method != 1 && method != 2 && method != 3 && method != 4 && method != 9)
             return;
         if (gameSession.teamCount != 0 && (attacker.teamID == -1 || attacker.teamID == -2))
             return;
@@ -1836,7 +1836,7 @@ public class ClientScript : MonoBehaviour
             {
                 int weaponSlot = attacker.networkPlayerController.weaponSlot;
                 InventoryItem equippedWeapon = attacker.equipedItems[weaponSlot];
-                InventoryItem weaponItem = (InventoryItem)null;
+                InventoryItem weaponItem = null;
                 int boostLevelReceiver = 0;
                 int boostLevelAttacker;
                 if (equippedWeapon == null)
@@ -1852,7 +1852,7 @@ public class ClientScript : MonoBehaviour
                 }
                 if (weaponItem != null && weaponItem.weaponType == 3)
                 {
-                    damage = (int)((float)damage / 50f * (float)victim.characterHealth);
+                    damage = (int)(damage / 50f * victim.characterHealth);
                 }
                 else
                 {
@@ -1865,7 +1865,7 @@ public class ClientScript : MonoBehaviour
                         boostLevelAttacker = boostLevelReceiver + 1;
                     if (boostLevelAttacker < boostLevelReceiver - 1)
                         boostLevelAttacker = boostLevelReceiver - 1;
-                    if ((bool)attacker.networkPlayerController && (bool)victim.networkPlayerController && (attacker.networkPlayerController.theCharacterTransform.position - victim.networkPlayerController.theCharacterTransform.position).sqrMagnitude > (double)weaponItem.stats_effectiveRange * (double)weaponItem.stats_effectiveRange)
+                    if ((bool)attacker.networkPlayerController && (bool)victim.networkPlayerController && (attacker.networkPlayerController.theCharacterTransform.position - victim.networkPlayerController.theCharacterTransform.position).sqrMagnitude > weaponItem.stats_effectiveRange * (double)weaponItem.stats_effectiveRange)
                         damage = weaponItem.getMinDamage(boostLevelAttacker);
                     else
                         damage = weaponItem.getDamage(boostLevelAttacker);
@@ -1882,19 +1882,19 @@ public class ClientScript : MonoBehaviour
                     }
                     else
                         armor = 50;
-                    damage = (int)((double)damage * (1.0 * (double)victim.characterHealth / (double)armor));
+                    damage = (int)(damage * (1.0 * victim.characterHealth / armor));
                 }
                 else if (method == 11)
                     damage *= 3;
             }
             else
-                damage = (int)((float)damage / 50f * (float)victim.characterHealth);
+                damage = (int)(damage / 50f * victim.characterHealth);
             damage = (int)((double)damage * attacker.getBoostPower());
-            LogMgr.Log(LogCategory.NetworkAndGFX, "applyPlayerDamage: " + (object) damage);
+            LogMgr.Log(LogCategory.NetworkAndGFX, "applyPlayerDamage: " + damage);
             victim.damage = victim.damage - damage;
             if (victim.damage > 0)
             {
-                if (!RuntimeServices.EqualityOperator((object) attacker, (object) null) && (gameSession.teamCount != 0 || victim.teamID != attacker.teamID) && attackerID != receiverID)
+                if (!RuntimeServices.EqualityOperator(attacker, null) && (gameSession.teamCount != 0 || victim.teamID != attacker.teamID) && attackerID != receiverID)
                 {
                     victim.addAttacker(attacker);
                     attacker.addDamageDone(damage, networkTime);
@@ -1909,9 +1909,9 @@ public class ClientScript : MonoBehaviour
             }
             else
             {
-                if (!RuntimeServices.EqualityOperator((object) attacker, (object) null))
+                if (!RuntimeServices.EqualityOperator(attacker, null))
                     attacker.deathTime = Time.time;
-                if (!RuntimeServices.EqualityOperator((object) attacker, (object) null) && (gameSession.teamCount != 0 || victim.teamID != attacker.teamID) && (UnityEngine.Object)attacker.networkPlayerController != (UnityEngine.Object)null)
+                if (!RuntimeServices.EqualityOperator(attacker, null) && (gameSession.teamCount != 0 || victim.teamID != attacker.teamID) && attacker.networkPlayerController != null)
                 {
                     if (gameSession.teamCount > 0)
                         victim.reward_AssistedKill(attacker, GameControllerScript.nullPosition);
@@ -1922,7 +1922,7 @@ public class ClientScript : MonoBehaviour
                 int index = 0;
                 for (int length = gameSession.players.Length; index < length; ++index)
                 {
-                    if (!RuntimeServices.EqualityOperator((object) gameSession.players[index], (object) null) && !gameSession.players[index].isAI)
+                    if (!RuntimeServices.EqualityOperator(gameSession.players[index], null) && !gameSession.players[index].isAI)
                         NetworkFunctions.network.RPC(GameNetworkCommand.playerKilled, gameSession.players[index].networkPlayer, new object[3]
                         {
             attackerID,
@@ -1933,7 +1933,7 @@ public class ClientScript : MonoBehaviour
                 if (attackerID != receiverID && (gameSession.teamCount == 0 || victim.teamID != attacker.teamID) && ((bool)victim.networkPlayerController && (bool)victim.networkPlayerController.thePlayerController) && (bool)victim.networkPlayerController.thePlayerController.operable)
                 {
                     OperableSeat driverSeat = victim.networkPlayerController.thePlayerController.operable.driverSeat;
-                    if ((UnityEngine.Object)driverSeat != (UnityEngine.Object)null && (bool)driverSeat.playerController && ((bool)victim.networkPlayerController && (UnityEngine.Object)driverSeat.playerController == (UnityEngine.Object)victim.networkPlayerController.thePlayerController))
+                    if (driverSeat != null && (bool)driverSeat.playerController && ((bool)victim.networkPlayerController && driverSeat.playerController == victim.networkPlayerController.thePlayerController))
                         victim.networkPlayerController.thePlayerController.operable.rewardOperableKill(attacker, GameControllerScript.nullPosition);
                     else
                         attacker.addStats(PlayerStatType.PassengerKills, 1f);
@@ -2025,18 +2025,18 @@ public class ClientScript : MonoBehaviour
         if (receiverID < 0 || receiverID >= players.Length)
             return;
         Player victim = players[receiverID];
-        if (RuntimeServices.EqualityOperator((object) victim, (object) null))
+        if (RuntimeServices.EqualityOperator(victim, null))
             return;
-        UnityEngine.Object victimController = (UnityEngine.Object)victim.networkPlayerController;
-        if (victimController == (UnityEngine.Object)null)
+        UnityEngine.Object victimController = victim.networkPlayerController;
+        if (victimController == null)
             return;
         PlayerController localController = GameControllerScript.thePlayerController;
-        if ((UnityEngine.Object)localController != (UnityEngine.Object)null && (bool)localController.networkPlayerScript && receiverID == localController.networkPlayerScript.playerID)
-            CameraControllerScript.theInstance.doHitEffect(1f * (float)damage / (float)localController.maxHealth);
-        Player attacker = (Player)null;
+        if (localController != null && (bool)localController.networkPlayerScript && receiverID == localController.networkPlayerScript.playerID)
+            CameraControllerScript.theInstance.doHitEffect(1f * damage / localController.maxHealth);
+        Player attacker = null;
         if (attackerID >= 0 && attackerID < players.Length)
             attacker = players[attackerID];
-        if ((UnityEngine.Object)localController != (UnityEngine.Object)null && (bool)localController.networkPlayerScript && (receiverID != attackerID && receiverID == localController.networkPlayerScript.playerID) && (attacker != null && (bool)attacker.networkPlayerController))
+        if (localController != null && (bool)localController.networkPlayerScript && (receiverID != attackerID && receiverID == localController.networkPlayerScript.playerID) && (attacker != null && (bool)attacker.networkPlayerController))
             GameControllerScript.theHudController.addHitDirectionIndicator(attacker.networkPlayerController.theCharacterTransform.position);
         victim.damage = victim.damage - damage;
     }
@@ -2047,10 +2047,10 @@ public class ClientScript : MonoBehaviour
         if (playerKilled < 0 || playerKilled >= players.Length)
             return;
         Player player = players[playerKilled];
-        if (RuntimeServices.EqualityOperator((object) player, (object) null) || playerKilled == playerID)
+        if (RuntimeServices.EqualityOperator(player, null) || playerKilled == playerID)
             return;
         Vector3 vector3;
-        if ((UnityEngine.Object)player.networkPlayerController != (UnityEngine.Object)null)
+        if (player.networkPlayerController != null)
         {
             vector3 = player.networkPlayerController.theCharacterTransform.position;
             HUDController.addDeathIndicator(vector3, player.teamID);
@@ -2058,7 +2058,7 @@ public class ClientScript : MonoBehaviour
         else
             vector3 = GameControllerScript.nullPosition;
         ClientScript.player.addReward(Language.getText("HUD", "Assisted Kill!"), RewardController.xpPerAssistedKill, RewardController.honorsPerAssistedKill, vector3);
-        ClientScript.matchStats.logStat("Assisted Kills", (int)RewardController.xpPerAssistedKill, (int)RewardController.honorsPerAssistedKill);
+        ClientScript.matchStats.logStat("Assisted Kills", RewardController.xpPerAssistedKill, RewardController.honorsPerAssistedKill);
     }
 
     [RPC]
@@ -2070,16 +2070,16 @@ public class ClientScript : MonoBehaviour
         if (receiverID < 0 || receiverID >= players.Length)
             yield break;
         Player victim = players[receiverID];
-        if (RuntimeServices.EqualityOperator((object) victim, (object) null))
+        if (RuntimeServices.EqualityOperator(victim, null))
             yield break;
         NetworkPlayerScript victimController = victim.networkPlayerController;
         if (!(bool)victimController)
             yield break;
-        Player attacker = (Player)null;
+        Player attacker = null;
         if (attackerID >= 0 && attackerID < players.Length)
             attacker = players[attackerID];
         PlayerController localController = GameControllerScript.thePlayerController;
-        if ((UnityEngine.Object)localController != (UnityEngine.Object)null && (bool)localController.networkPlayerScript && (receiverID != attackerID && receiverID == localController.networkPlayerScript.playerID) && (attacker != null && (bool)attacker.networkPlayerController))
+        if (localController != null && (bool)localController.networkPlayerScript && (receiverID != attackerID && receiverID == localController.networkPlayerScript.playerID) && (attacker != null && (bool)attacker.networkPlayerController))
             GameControllerScript.theHudController.addHitDirectionIndicator(attacker.networkPlayerController.theCharacterTransform.position);
         victim.damage = 0;
         victim.lastAttacker = attacker;
@@ -2104,7 +2104,7 @@ public class ClientScript : MonoBehaviour
                 victim.velocity = victim.velocity + normalized * 4.5f;
         }
         Vector3 deathPosition;
-        if ((UnityEngine.Object)victim.networkPlayerController != (UnityEngine.Object)null)
+        if (victim.networkPlayerController != null)
         {
             deathPosition = victim.networkPlayerController.theCharacterTransform.position;
             HUDController.addDeathIndicator(deathPosition, victim.teamID);
@@ -2118,10 +2118,10 @@ public class ClientScript : MonoBehaviour
             victim.networkPlayerController.thePlayerController.operable.rewardOperableKill(attacker, GameControllerScript.nullPosition);
         }
         Vector3 cameraPosition = new Vector3();
-        if ((UnityEngine.Object)localController != (UnityEngine.Object)null && attacker != null && ((bool)attacker.networkPlayerController && receiverID == ClientScript.playerID) && !ClientScript.isShowingDeathSequence)
+        if (localController != null && attacker != null && ((bool)attacker.networkPlayerController && receiverID == ClientScript.playerID) && !ClientScript.isShowingDeathSequence)
         {
             HUDController.HideProgress();
-            GameControllerScript.setView((PlayerController)null);
+            GameControllerScript.setView(null);
             HUDController.OnSpectatedPlayerChanged();
             bool showBody = true;
             if ((bool)localController.operable)
@@ -2144,7 +2144,7 @@ public class ClientScript : MonoBehaviour
             int attackerWeaponType = -1;
             if (!(bool)attacker.networkPlayerController.thePlayerController.operable)
             {
-                InventoryItem inventoryItem = (InventoryItem)null;
+                InventoryItem inventoryItem = null;
                 int weaponIndex = attacker.networkPlayerController.thePlayerController.weaponIndex;
                 if (attacker.equipedItems[weaponIndex] != null)
                 {
@@ -2153,14 +2153,14 @@ public class ClientScript : MonoBehaviour
                         attackerWeaponType = inventoryItem.weaponType;
                 }
             }
-            if ((UnityEngine.Object)victim.networkPlayerController != (UnityEngine.Object)null)
+            if (victim.networkPlayerController != null)
                 yield return StartCoroutine(victim.networkPlayerController.destructorYield(false, showBody, method));
             CharacterControllerScript victimCharacter = victim.networkPlayerController.thePlayerController.theCharacter;
             bool showAttacker = method != 2 && method != 3 && (method != 4 && method != 9) && (method != -2 && attackerWeaponType != 2);
             if (showBody && (bool)victimCharacter.deadReplacement)
                 StartCoroutine(showDeathSequence(attacker.networkPlayerController, victimCharacter.deadReplacement.transform, showAttacker, cameraPosition));
             else
-                StartCoroutine(showDeathSequence(attacker.networkPlayerController, (Transform)null, showAttacker, cameraPosition));
+                StartCoroutine(showDeathSequence(attacker.networkPlayerController, null, showAttacker, cameraPosition));
             victim.networkPlayerController = null;
         }
         else
@@ -2172,7 +2172,7 @@ public class ClientScript : MonoBehaviour
             }
             if (ClientScript.teamCount == 0 || ClientScript.teamID == -1)
             {
-                if ((UnityEngine.Object)localController != (UnityEngine.Object)null && receiverID == localController.networkPlayerScript.playerID && (!RuntimeServices.EqualityOperator((object) attacker, (object) null) && (bool)attacker.networkPlayerController))
+                if (localController != null && receiverID == localController.networkPlayerScript.playerID && (!RuntimeServices.EqualityOperator(attacker, null) && (bool)attacker.networkPlayerController))
                 {
                     GameControllerScript.setView(attacker.networkPlayerController.thePlayerController);
                     HUDController.OnSpectatedPlayerChanged();
@@ -2202,8 +2202,8 @@ public class ClientScript : MonoBehaviour
                     if (attackerID == ClientScript.playerID)
                     {
                         ClientScript.matchStats.headshots.count = ClientScript.matchStats.headshots.count + 1;
-                        ClientScript.matchStats.headshots.honors = ClientScript.matchStats.headshots.honors + (int)((double)RewardController.honorsHeadKill * (double)RewardController.honorsMultiplier);
-                        ClientScript.matchStats.headshots.xp = ClientScript.matchStats.headshots.xp + (int)((double)RewardController.xpHeadKill * (double)RewardController.xpMultiplier * (double)ClientScript.player.getBoostXP());
+                        ClientScript.matchStats.headshots.honors = ClientScript.matchStats.headshots.honors + (int)(RewardController.honorsHeadKill * (double)RewardController.honorsMultiplier);
+                        ClientScript.matchStats.headshots.xp = ClientScript.matchStats.headshots.xp + (int)(RewardController.xpHeadKill * (double)RewardController.xpMultiplier * (double)ClientScript.player.getBoostXP());
                     }
                 }
                 else if (method == 8)
@@ -2213,8 +2213,8 @@ public class ClientScript : MonoBehaviour
                     if (attackerID == ClientScript.playerID)
                     {
                         ClientScript.matchStats.meleeKills.count = ClientScript.matchStats.meleeKills.count + 1;
-                        ClientScript.matchStats.meleeKills.honors = ClientScript.matchStats.meleeKills.honors + (int)((double)RewardController.honorsKnifeKill * (double)RewardController.honorsMultiplier);
-                        ClientScript.matchStats.meleeKills.xp = ClientScript.matchStats.meleeKills.xp + (int)((double)RewardController.xpKnifeKill * (double)RewardController.xpMultiplier * (double)ClientScript.player.getBoostXP());
+                        ClientScript.matchStats.meleeKills.honors = ClientScript.matchStats.meleeKills.honors + (int)(RewardController.honorsKnifeKill * (double)RewardController.honorsMultiplier);
+                        ClientScript.matchStats.meleeKills.xp = ClientScript.matchStats.meleeKills.xp + (int)(RewardController.xpKnifeKill * (double)RewardController.xpMultiplier * (double)ClientScript.player.getBoostXP());
                     }
                 }
                 else if (method == 2 || method == 3 || (method == 4 || method == 9))
@@ -2222,8 +2222,8 @@ public class ClientScript : MonoBehaviour
                     if (attackerID == ClientScript.playerID)
                     {
                         ClientScript.matchStats.explosiveKills.count = ClientScript.matchStats.explosiveKills.count + 1;
-                        ClientScript.matchStats.explosiveKills.honors = ClientScript.matchStats.explosiveKills.honors + (int)((double)RewardController.honorsPerKill * (double)RewardController.honorsMultiplier);
-                        ClientScript.matchStats.explosiveKills.xp = ClientScript.matchStats.explosiveKills.xp + (int)((double)RewardController.xpPerKill * (double)RewardController.xpMultiplier * (double)ClientScript.player.getBoostXP());
+                        ClientScript.matchStats.explosiveKills.honors = ClientScript.matchStats.explosiveKills.honors + (int)(RewardController.honorsPerKill * (double)RewardController.honorsMultiplier);
+                        ClientScript.matchStats.explosiveKills.xp = ClientScript.matchStats.explosiveKills.xp + (int)(RewardController.xpPerKill * (double)RewardController.xpMultiplier * (double)ClientScript.player.getBoostXP());
                     }
                 }
                 else
@@ -2258,12 +2258,12 @@ public class ClientScript : MonoBehaviour
                 }
                 int vehicleType = 0;
                 int killType = -1;
-                if ((bool)victimController && (bool)victimController.thePlayerController && (UnityEngine.Object)victimController.thePlayerController.operable != (UnityEngine.Object)null)
+                if ((bool)victimController && (bool)victimController.thePlayerController && victimController.thePlayerController.operable != null)
                 {
                     System.Type operableType = victimController.thePlayerController.operable.operableBehavior.GetType();
-                    if (RuntimeServices.EqualityOperator((object) operableType, (object) typeof(VehicleController)))
+                    if (RuntimeServices.EqualityOperator(operableType, typeof(VehicleController)))
                         vehicleType = 1;
-                    else if (RuntimeServices.EqualityOperator((object) operableType, (object) typeof(HelicopterController)) || RuntimeServices.EqualityOperator((object) operableType, (object) typeof(AircraftController)))
+                    else if (RuntimeServices.EqualityOperator(operableType, typeof(HelicopterController)) || RuntimeServices.EqualityOperator(operableType, typeof(AircraftController)))
                         vehicleType = 2;
                 }
                 if (vehicleType != 0)
@@ -2296,7 +2296,7 @@ public class ClientScript : MonoBehaviour
                 if (streak == 7)
                     str = Language.getText("HUD", "Rampage") + "!";
                 else
-                    str = Language.getText("HUD", "Current Rampage") + ": " + (object)streak;
+                    str = Language.getText("HUD", "Current Rampage") + ": " + streak;
                 consoleMessage = Language.getText("Messages", "^0 is on a rampage with ^1 kills!").Replace("^0", attacker.playerName).Replace("^1", streak + string.Empty);
             }
             else if (streak >= 4)
@@ -2304,7 +2304,7 @@ public class ClientScript : MonoBehaviour
                 if (streak == 4)
                     str = Language.getText("Achievements", "Killing Spree") + "!";
                 else
-                    str = Language.getText("HUD", "Current Killing Spree") + ": " + (object)streak;
+                    str = Language.getText("HUD", "Current Killing Spree") + ": " + streak;
                 consoleMessage = Language.getText("Messages", "^0 is on a killing spree with ^1 kills!").Replace("^0", attacker.playerName).Replace("^1", streak + string.Empty);
             }
             if (consoleMessage != string.Empty)
@@ -2345,19 +2345,19 @@ public class ClientScript : MonoBehaviour
         Vector3 origin = theCamera.position;
         if ((bool)followObject)
         {
-            if ((double)origin.y > -0.5)
+            if (origin.y > -0.5)
                 origin.y = -0.5f;
             origin.Normalize();
             if ((double)(theCamera.position - followObject.position).sqrMagnitude < 9.0)
             {
                 origin = followObject.position - origin * 3f + Vector3.up * 2.5f;
-                if (Physics.Linecast(followObject.position, origin, out hitInfo, (int)GameControllerScript.theInstance.cameraIgnoreMask.value))
+                if (Physics.Linecast(followObject.position, origin, out hitInfo, GameControllerScript.theInstance.cameraIgnoreMask.value))
                     origin = hitInfo.point + hitInfo.normal * 0.3f;
             }
             else
             {
                 origin = theCamera.position - origin * 0.5f + Vector3.up * 2.5f;
-                if (Physics.Linecast(followObject.position, origin, out hitInfo, (int)GameControllerScript.theInstance.cameraIgnoreMask.value))
+                if (Physics.Linecast(followObject.position, origin, out hitInfo, GameControllerScript.theInstance.cameraIgnoreMask.value))
                     origin = hitInfo.point + hitInfo.normal * 0.3f;
             }
         }
@@ -2376,7 +2376,7 @@ public class ClientScript : MonoBehaviour
                     if (showAttacker)
                     {
                         yield return new WaitForSeconds(0.1f);
-                        if ((UnityEngine.Object)attacker != (UnityEngine.Object)null)
+                        if (attacker != null)
                         {
                             GameControllerScript.setView(attacker.thePlayerController);
                             HUDController.OnSpectatedPlayerChanged();
@@ -2414,7 +2414,7 @@ public class ClientScript : MonoBehaviour
                     angle *= Time.smoothDeltaTime;
                     origin = origin - theCamera.rotation * (Vector3.forward * angle * 2f);
                     theCamera.position = origin;
-                    if (Physics.Linecast(camOrigin, theCamera.position, out hitInfo, (int)GameControllerScript.theInstance.cameraIgnoreMask.value))
+                    if (Physics.Linecast(camOrigin, theCamera.position, out hitInfo, GameControllerScript.theInstance.cameraIgnoreMask.value))
                         theCamera.position = hitInfo.point - (hitInfo.point - camOrigin).normalized * 0.3f;
                 }
                 else if ((bool)followObject)
@@ -2442,7 +2442,7 @@ public class ClientScript : MonoBehaviour
             Vector3 from = position + new Vector3(0.0f, 0.6f, 0.0f);
             Quaternion quaternion = theCamera.rotation;
             Vector3 normalized = (theCamera.position + new Vector3(0.0f, 0.6f, 0.0f) - from).normalized;
-            if (Physics.Raycast(from, normalized, out hitInfo, 6f, (int)GameControllerScript.theInstance.cameraIgnoreMask.value))
+            if (Physics.Raycast(from, normalized, out hitInfo, 6f, GameControllerScript.theInstance.cameraIgnoreMask.value))
                 theCamera.position = Vector3.Lerp(theCamera.position, hitInfo.point + hitInfo.normal * 0.3f, Time.deltaTime * 2f);
             else
                 theCamera.position = Vector3.Lerp(theCamera.position, from + normalized * 6f, Time.deltaTime * 2f);
@@ -2466,7 +2466,7 @@ public class ClientScript : MonoBehaviour
         {
             theCamera.position = position;
             theCamera.position = new Vector3(theCamera.position.x, theCamera.position.y + 0.6f, theCamera.position.z);
-            if (!((UnityEngine.Object)attacker != (UnityEngine.Object)null) || !((UnityEngine.Object)attacker.theCharacterTransform != (UnityEngine.Object)null))
+            if (!(attacker != null) || !(attacker.theCharacterTransform != null))
                 return;
             Vector3 target = attacker.theCharacterTransform.position + new Vector3(0.0f, 0.6f, 0.0f);
             theCamera.LookAt(target);
@@ -2478,7 +2478,7 @@ public class ClientScript : MonoBehaviour
             RaycastHit hitInfo = new RaycastHit();
             Vector3 from = new Vector3(position.x, position.y + 0.6f, position.z);
             Vector3 normalized = (theCamera.position - from).normalized;
-            if (Physics.Raycast(from, normalized, out hitInfo, distance, (int)GameControllerScript.theInstance.cameraIgnoreMask.value))
+            if (Physics.Raycast(from, normalized, out hitInfo, distance, GameControllerScript.theInstance.cameraIgnoreMask.value))
                 theCamera.position = hitInfo.point - normalized.normalized * 0.3f;
             theCamera.LookAt(target);
         }
@@ -2499,7 +2499,7 @@ public class ClientScript : MonoBehaviour
         joinedGame = false;
         unjoinedTimer = Time.time;
         LogMgr.Log(LogCategory.NetworkAndGFX, "Connected to server.");
-        if (LegacyNetwork.IsActive && player_NetworkView.networkView1 == (UnityEngine.Object)null)
+        if (LegacyNetwork.IsActive && player_NetworkView.networkView1 == null)
             player_NetworkView.networkView1 = (NetworkView)player_NetworkView.gameObject.AddComponent(typeof(NetworkView));
         GameSettingsController.theInstance.saveGameSettings();
         NetworkChatScript.theInstance.enabled = true;
@@ -2513,11 +2513,11 @@ public class ClientScript : MonoBehaviour
         GameSettingsController.theInstance.saveGameSettings();
         TimedDestructionScript.removeAllDestroyed();
         DeadReplacement.removeAllDestroyed();
-        LogMgr.LogWarning(LogCategory.NetworkAndGFX, "Connection Lost to game server: " + (object)info);
+        LogMgr.LogWarning(LogCategory.NetworkAndGFX, "Connection Lost to game server: " + info);
         UnityEngine.SceneManagement.SceneManager.LoadScene(BuildTargetController.theInstance.clientSceneName);
         StartCoroutine(unloadAsset(true));
         if ((bool)LevelSettingsScript.theInstance)
-            UnityEngine.Object.Destroy((UnityEngine.Object)LevelSettingsScript.theInstance.gameObject);
+            UnityEngine.Object.Destroy(LevelSettingsScript.theInstance.gameObject);
         if ((bool)TerrainQualityScript.theInstance)
             TerrainQualityScript.theInstance.cleanUp();
         ArenaObject.cleanUp();
@@ -2528,10 +2528,10 @@ public class ClientScript : MonoBehaviour
     {
         if (NetworkFunctions.network.isServer)
             return;
-        if ((UnityEngine.Object)player_NetworkView.networkView1 != (UnityEngine.Object)null)
+        if (player_NetworkView.networkView1 != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)player_NetworkView.networkView1);
-            player_NetworkView.networkView1 = (NetworkView)null;
+            UnityEngine.Object.Destroy(player_NetworkView.networkView1);
+            player_NetworkView.networkView1 = null;
         }
         matchinIsClosing = false;
         if (!isConnecting)
@@ -2544,11 +2544,11 @@ public class ClientScript : MonoBehaviour
                 if (player != null)
                 {
                     if ((bool)player.networkPlayerController)
-                        UnityEngine.Object.Destroy((UnityEngine.Object)player.networkPlayerController.gameObject);
-                    if ((bool)player.networkConnection && (UnityEngine.Object)player.networkConnection != (UnityEngine.Object)player_NetworkView)
+                        UnityEngine.Object.Destroy(player.networkPlayerController.gameObject);
+                    if ((bool)player.networkConnection && player.networkConnection != player_NetworkView)
                     {
-                        player.networkConnection.setPlayer((Player)null);
-                        UnityEngine.Object.Destroy((UnityEngine.Object)player.networkConnection.gameObject);
+                        player.networkConnection.setPlayer(null);
+                        UnityEngine.Object.Destroy(player.networkConnection.gameObject);
                     }
                 }
             }
@@ -2558,8 +2558,8 @@ public class ClientScript : MonoBehaviour
             AnalyticsManager.logProgress(AnalyticsManager.GameProgress.SessionClosedBaseCamp);
         else if (mapID != -1)
             AnalyticsManager.logProgress(AnalyticsManager.GameProgress.SessionClosedSpawned);
-        if ((UnityEngine.Object)PlayerController.firstPersonArmInstance != (UnityEngine.Object)null)
-            UnityEngine.Object.Destroy((UnityEngine.Object)PlayerController.firstPersonArmInstance);
+        if (PlayerController.firstPersonArmInstance != null)
+            UnityEngine.Object.Destroy(PlayerController.firstPersonArmInstance);
         enabled = false;
         samePlayerCount = 0;
         requestedMapID = -1;
@@ -2567,7 +2567,7 @@ public class ClientScript : MonoBehaviour
         if ((bool)GameControllerScript.theInstance)
             GameControllerScript.theInstance.audioListener.parent = GameControllerScript.theInstance.transform;
         GameControllerScript.setGameMenuVisible(true);
-        PlayerAchievement playerAchievement = (PlayerAchievement)null;
+        PlayerAchievement playerAchievement = null;
         for (int index1 = 0; index1 < AchievementController.activeMissions.Count; ++index1)
         {
             playerAchievement = AchievementController.activeMissions[index1];
@@ -2594,18 +2594,18 @@ public class ClientScript : MonoBehaviour
             return;
         char count = char.MinValue;
         stream.Serialize(ref count);
-        int teamTotal = (int)count;
-        if (teamScore == null || teamScore.Length != (int)count)
-            teamScore = new int[(int)count];
+        int teamTotal = count;
+        if (teamScore == null || teamScore.Length != count)
+            teamScore = new int[count];
         for (int index = 0; index < teamTotal; ++index)
         {
             int score = 0;
             stream.Serialize(ref score);
             teamScore[index] = score;
         }
-        Player player = (Player)null;
+        Player player = null;
         stream.Serialize(ref count);
-        for (int index = 0; index < (int)count && index < players.Length; ++index)
+        for (int index = 0; index < count && index < players.Length; ++index)
         {
             int score = 0;
             stream.Serialize(ref score);
@@ -2621,18 +2621,18 @@ public class ClientScript : MonoBehaviour
             return;
         char value = char.MinValue;
         stream.Serialize(ref value);
-        int teamTotal = (int)value;
-        if (teamScore == null || teamScore.Length != (int)value)
-            teamScore = new int[(int)value];
+        int teamTotal = value;
+        if (teamScore == null || teamScore.Length != value)
+            teamScore = new int[value];
         for (int index = 0; index < teamTotal; ++index)
         {
             int score = 0;
             stream.Serialize(ref score, 0);
             teamScore[index] = score;
         }
-        Player player = (Player)null;
+        Player player = null;
         stream.Serialize(ref value);
-        for (int index = 0; index < (int)value && index < players.Length; ++index)
+        for (int index = 0; index < value && index < players.Length; ++index)
         {
             int score = 0;
             stream.Serialize(ref score, 0);
@@ -2658,17 +2658,17 @@ public class ClientScript : MonoBehaviour
         byte playerIndex = 0;
         byte teamTotal = 0;
         stream.Serialize(ref teamTotal);
-        int teamLength = (int)teamTotal;
-        if (teamScore == null || teamScore.Length != (int)teamTotal)
-            teamScore = new int[(int)teamTotal];
-        for (byte index = (byte)0; (int)index < teamLength; ++index)
+        int teamLength = teamTotal;
+        if (teamScore == null || teamScore.Length != teamTotal)
+            teamScore = new int[teamTotal];
+        for (byte index = 0; index < teamLength; ++index)
         {
             short score = 0;
-            if (!stream.Serialize(ref score, deltaID + (int)index))
+            if (!stream.Serialize(ref score, deltaID + index))
                 return false;
-            teamScore[(int)index] = (int)score;
+            teamScore[index] = score;
         }
-        Player player = (Player)null;
+        Player player = null;
         bool hasMore = false;
         for (int scoreDeltaID = deltaID + 4; ; ++scoreDeltaID)
         {
@@ -2679,9 +2679,9 @@ public class ClientScript : MonoBehaviour
             short score = 0;
             if (!stream.Serialize(ref score, scoreDeltaID))
                 return false;
-            player = (int)playerIndex < players.Length ? players[(int)playerIndex] : (Player)null;
+            player = playerIndex < players.Length ? players[playerIndex] : null;
             if (player != null)
-                player.score = (int)score;
+                player.score = score;
         }
         return true;
     }
@@ -2689,12 +2689,12 @@ public class ClientScript : MonoBehaviour
     public virtual bool OnSerializeNetworkUser(BitSerializer stream, GameNetworkMessageInfo info, int networkVersion)
     {
         if (stream.isWriting && networkVersion == 0)
-            ((BinaryStream)stream).WriteFloat(info.timestamp);
+            stream.WriteFloat(info.timestamp);
         short Value = (short)playerID;
         if (stream.isWriting)
-            ((BinaryStream)stream).WriteInt16(Value);
+            stream.WriteInt16(Value);
         else
-            Value = ((BinaryStream)stream).ReadInt16();
+            Value = stream.ReadInt16();
         if (Value < 0 || Value >= players.Length)
             return false;
         if (networkVersion > 0)
@@ -2702,8 +2702,8 @@ public class ClientScript : MonoBehaviour
             if (!stream.Serialize(ref info.timestamp, 0))
                 return false;
         }
-        Player player = players[(int)Value];
-        if (!RuntimeServices.EqualityOperator((object) player, (object) null) && !((UnityEngine.Object) player.networkConnection == (UnityEngine.Object) null) && (stream.isWriting || (double) info.timestamp > (double) player.lastStateTimestamp))
+        Player player = players[Value];
+        if (!RuntimeServices.EqualityOperator(player, null) && !(player.networkConnection == null) && (stream.isWriting || info.timestamp > (double) player.lastStateTimestamp))
         {
             player.lastStateTimestamp = info.timestamp;
             if (!player.networkConnection.OnSerializeNetworkObject(stream, info, true, 1))
@@ -2723,7 +2723,7 @@ public class ClientScript : MonoBehaviour
             return;
         joinedGame = false;
         unjoinedTimer = Time.time;
-        LogMgr.Log("showing deploy " + (object)getDeployState());
+        LogMgr.Log("showing deploy " + getDeployState());
         GameControllerScript.setGameMenuVisible(true);
     }
 
@@ -2745,7 +2745,7 @@ public class ClientScript : MonoBehaviour
     [RPC]
     public virtual IEnumerator beginGame(float timeLeft, float totalTime)
     {
-        LogMgr.Log(LogCategory.NetworkAndGFX, "beginGame: " + (object) timeLeft + "/" + (object) totalTime);
+        LogMgr.Log(LogCategory.NetworkAndGFX, "beginGame: " + timeLeft + "/" + totalTime);
         lastNetworkTime = NetworkFunctions.network.GetNetworkTime();
         timeRemaining = !gameEnded || timeLeft != -1.0 ? timeLeft + lastNetworkTime : totalTime + lastNetworkTime;
         while (!GameControllerScript.isActiveMatch)
@@ -2771,7 +2771,7 @@ public class ClientScript : MonoBehaviour
                     foreach (ArenaObject arenaObject in ArenaObject.list)
                     {
                         if ((bool)arenaObject && (bool)arenaObject.localObject && (arenaObject.networkID >= 0 && !arenaObject.isInstantiated && arenaObject.spawnItemID == -1))
-                            LogMgr.LogWarning(LogCategory.NetworkAndGFX, "Failed to initialize arena object: " + arenaObject.name + " (" + (object)arenaObject.networkID + ")");
+                            LogMgr.LogWarning(LogCategory.NetworkAndGFX, "Failed to initialize arena object: " + arenaObject.name + " (" + arenaObject.networkID + ")");
                     }
                     if (NetworkFunctions.network.isClient)
                         NetworkFunctions.network.Disconnect();
@@ -2807,7 +2807,7 @@ public class ClientScript : MonoBehaviour
             GameControllerScript.gameModeController.OnMatchBegin();
         if (GameControllerScript.gameModeController.gameMode.rounds > 0)
             GameControllerScript.gameModeController.OnRoundBegin();
-        if ((GameModeController.round == 0 || GameControllerScript.gameModeController.gameMode.rounds == 0) && (UnityEngine.Object) ITimeOfDayController.instance != (UnityEngine.Object) null)
+        if ((GameModeController.round == 0 || GameControllerScript.gameModeController.gameMode.rounds == 0) && ITimeOfDayController.instance != null)
         {
             ITimeOfDayController.instance.SetToStartTime();
             float timeElapsed = totalTime - timeLeft;
@@ -2899,19 +2899,19 @@ public class ClientScript : MonoBehaviour
         GameControllerScript.gameModeController.OnMatchEnd(winner1st);
         Player winner;
         if (winner3rd < 0 || winner3rd >= players.Length)
-            winner = (Player)null;
+            winner = null;
         else
             winner = players[winner3rd];
         if (winner != null)
             specialMessage(Language.getText("HUD", "3rd - ^0 - ^1 Kills").Replace("^0", winner.playerName).Replace("^1", winner.kills + string.Empty));
         if (winner2nd < 0 || winner2nd >= players.Length)
-            winner = (Player)null;
+            winner = null;
         else
             winner = players[winner2nd];
         if (winner != null)
             specialMessage(Language.getText("HUD", "2nd - ^0 - ^1 Kills").Replace("^0", winner.playerName).Replace("^1", winner.kills + string.Empty));
         if (winner1st < 0 || winner1st >= players.Length)
-            winner = (Player)null;
+            winner = null;
         else
             winner = players[winner1st];
         if (winner != null)
@@ -3006,7 +3006,7 @@ public class ClientScript : MonoBehaviour
     {
         if (teamID < 0)
             return;
-        LogMgr.Log(LogCategory.NetworkAndGFX, "autoJoinTeam: " + (object)teamID);
+        LogMgr.Log(LogCategory.NetworkAndGFX, "autoJoinTeam: " + teamID);
         autoSetTeam = true;
         teamSelection = teamID;
         ClientScript.teamID = teamID;
@@ -3064,7 +3064,7 @@ public class ClientScript : MonoBehaviour
         }
         if (!playerAchievement.IsCompleted)
             return;
-        string msg = (string)null;
+        string msg = null;
         if (playerAchievement.achievement.type == AchievementType.General)
             msg = Language.getText("Achievements", "^0 earned achievement:") + " " + playerAchievement.achievement.achievementName;
         else if (playerAchievement.achievement.type == AchievementType.Mission)
@@ -3087,7 +3087,7 @@ public class ClientScript : MonoBehaviour
         if (!useSignedRequests)
             return;
         signedData = new SignedData();
-        signedData.version = (byte)b.ReadByte();
+        signedData.version = b.ReadByte();
         signedData.displayName = b.ReadString();
         signedData.xp = b.ReadInt32();
         signedData.clan = b.ReadString();
@@ -3099,10 +3099,10 @@ public class ClientScript : MonoBehaviour
         {
       serverID,
       LobbyController.role,
-      (object) signedData.version,
+       signedData.version,
       signedData.displayName,
       signedData.clan,
-      (object) signedData.xp,
+       signedData.xp,
       signedData.key
         });
     }
@@ -3128,7 +3128,7 @@ public class ClientScript : MonoBehaviour
         waitForMusicPlayingTimer = Time.time;
         while ((double)Time.time - (double)waitForMusicPlayingTimer < 2.0)
         {
-            musicComp.volume = (float)((1.0 - ((double)Time.time - (double)waitForMusicPlayingTimer) / 2.0) * ((double)GameSettingsController.musicVolume / 100.0));
+            musicComp.volume = (float)((1.0 - ((double)Time.time - (double)waitForMusicPlayingTimer) / 2.0) * (GameSettingsController.musicVolume / 100.0));
             yield return null;
         }
         musicComp.Stop();
@@ -3155,7 +3155,7 @@ public class ClientScript : MonoBehaviour
         waitForMusicPlayingTimer = Time.time;
         while ((double)Time.time - (double)waitForMusicPlayingTimer < 2.0)
         {
-            musicComp.volume = (float)((1.0 - ((double)Time.time - (double)waitForMusicPlayingTimer) / 2.0) * ((double)GameSettingsController.musicVolume / 100.0));
+            musicComp.volume = (float)((1.0 - ((double)Time.time - (double)waitForMusicPlayingTimer) / 2.0) * (GameSettingsController.musicVolume / 100.0));
             yield return null;
         }
         musicComp.Stop();
@@ -3192,7 +3192,7 @@ public class ClientScript : MonoBehaviour
     {
         if (theGameType == -1 || theMapID == -1)
             isMatchMaking = true;
-        while ((double)Time.time < (double)delayConnection)
+        while ((double)Time.time < delayConnection)
             yield return null;
         float timer = Time.time + 15;
         while (!NetworkFunctions.network.isClient && (double)Time.time < (double)timer)
@@ -3248,21 +3248,21 @@ public class ClientScript : MonoBehaviour
     {
         yield return new WaitForSeconds(2f);
         DynamicAssets dynamicAssets = LobbyController.theInstance.maps;
-        DynamicAsset dynamicAsset = (DynamicAsset)null;
+        DynamicAsset dynamicAsset = null;
         for (int index = 0; index < dynamicAssets.dynamicAssets.Length; ++index)
         {
             dynamicAsset = dynamicAssets.dynamicAssets[index];
             if (dynamicAsset != null)
             {
-                if ((UnityEngine.Object)dynamicAsset.asset != (UnityEngine.Object)null)
+                if (dynamicAsset.asset != null)
                 {
                     dynamicAsset.asset.Unload(unloadAll);
                     if (unloadAll)
-                        LogMgr.Log(LogCategory.Asset, "<color=green>Unloaded Arena: " + (object)index + "</color>");
+                        LogMgr.Log(LogCategory.Asset, "<color=green>Unloaded Arena: " + index + "</color>");
                 }
                 if (unloadAll)
                 {
-                    dynamicAsset.asset = (AssetBundle)null;
+                    dynamicAsset.asset = null;
                     dynamicAsset.progress = 0.0f;
                 }
             }
@@ -3273,20 +3273,20 @@ public class ClientScript : MonoBehaviour
     public virtual void unloadArenas()
     {
         DynamicAssets maps = LobbyController.theInstance.maps;
-        DynamicAsset dynamicAsset = (DynamicAsset)null;
+        DynamicAsset dynamicAsset = null;
         for (int index = 0; index < maps.dynamicAssets.Length; ++index)
         {
             if (ClientScript.mapID != index)
             {
                 dynamicAsset = maps.dynamicAssets[index];
-                if (dynamicAsset != null && ((double)dynamicAsset.progress <= 0.0 || (double)dynamicAsset.progress >= 1.0))
+                if (dynamicAsset != null && (dynamicAsset.progress <= 0.0 || dynamicAsset.progress >= 1.0))
                 {
-                    if ((UnityEngine.Object)dynamicAsset.asset != (UnityEngine.Object)null)
+                    if (dynamicAsset.asset != null)
                     {
                         dynamicAsset.asset.Unload(true);
-                        LogMgr.Log(LogCategory.Asset, "<color=green>Unloaded Arena: " + (object)index + "</color>");
+                        LogMgr.Log(LogCategory.Asset, "<color=green>Unloaded Arena: " + index + "</color>");
                     }
-                    dynamicAsset.asset = (AssetBundle)null;
+                    dynamicAsset.asset = null;
                     dynamicAsset.progress = 0.0f;
                 }
             }
@@ -3333,7 +3333,7 @@ public class ClientScript : MonoBehaviour
             gameEnded = false;
             theInstance.matchStarted = false;
             GameSettingsController.ambientOcclusion2 = GameSettingsController.ambientOcclusion;
-            if (!RuntimeServices.EqualityOperator((object) teamScore, (object) null))
+            if (!RuntimeServices.EqualityOperator(teamScore, null))
                 teamScore = new int[teamScore.Length];
             MSConnectionClientSide.sendActiveGame();
             playerCount = 0;
@@ -3356,13 +3356,13 @@ public class ClientScript : MonoBehaviour
                 yield break;
             }
         }
-        LogMgr.Log(LogCategory.NetworkAndGFX, "Joining session: " + (object)sessionID + " Player: " + (object)serverID);
-        if (RuntimeServices.EqualityOperator((object) signedData, (object) null))
+        LogMgr.Log(LogCategory.NetworkAndGFX, "Joining session: " + sessionID + " Player: " + serverID);
+        if (RuntimeServices.EqualityOperator(signedData, null))
             yield break;
         if (LegacyNetwork.IsActive)
         {
             player_NetworkView.networkView1.viewID = Network.AllocateViewID();
-            player_NetworkView.networkView1.observed = (UnityEngine.Component) player_NetworkView;
+            player_NetworkView.networkView1.observed = player_NetworkView;
             player_NetworkView.networkView1.stateSynchronization = NetworkStateSynchronization.ReliableDeltaCompressed;
             NetworkFunctions.network.RPC(GameNetworkCommand.connectToGameSession_Legacy, RPCMode.Server, new object[11]
             {
@@ -3409,9 +3409,9 @@ public class ClientScript : MonoBehaviour
         NetworkFunctions.network.RPC(GameNetworkCommand.receivePlayerMissions, RPCMode.Server, new object[4]
         {
       serverID,
-      (object) numArray[0],
-      (object) numArray[1],
-      (object) numArray[2]
+       numArray[0],
+       numArray[1],
+       numArray[2]
         });
     }
 
@@ -3419,7 +3419,7 @@ public class ClientScript : MonoBehaviour
     {
         LogMgr.Log(LogCategory.NetworkAndGFX, "endGame");
         gameEndedPlayerList = new UnityScript.Lang.Array();
-        Player snapshot = (Player)null;
+        Player snapshot = null;
         foreach (Player current in players)
         {
             if (current != null)
@@ -3431,7 +3431,7 @@ public class ClientScript : MonoBehaviour
                 snapshot.kills = current.kills;
                 snapshot.deaths = current.deaths;
                 snapshot.level = current.level;
-                gameEndedPlayerList.Add((object)snapshot);
+                gameEndedPlayerList.Add(snapshot);
             }
         }
         if (!roundsRemain)
@@ -3487,26 +3487,26 @@ public class ClientScript : MonoBehaviour
             {
                 if (FeatureManager.appID == 0)
                 {
-                    if ((int)GameControllerScript.gameModeController.gameMode.id == 1)
+                    if (GameControllerScript.gameModeController.gameMode.id == 1)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeTDMCompleted);
-                    else if ((int)GameControllerScript.gameModeController.gameMode.id == 3)
+                    else if (GameControllerScript.gameModeController.gameMode.id == 3)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeDMCompleted);
-                    else if ((int)GameControllerScript.gameModeController.gameMode.id == 2)
+                    else if (GameControllerScript.gameModeController.gameMode.id == 2)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeCTFCompleted);
-                    else if ((int)GameControllerScript.gameModeController.gameMode.id == 0)
+                    else if (GameControllerScript.gameModeController.gameMode.id == 0)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeQDMCompleted);
                 }
                 else if (FeatureManager.appID == 1)
                 {
-                    if ((int)GameControllerScript.gameModeController.gameMode.id == 0)
+                    if (GameControllerScript.gameModeController.gameMode.id == 0)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeTDMCompleted);
-                    else if ((int)GameControllerScript.gameModeController.gameMode.id == 3)
+                    else if (GameControllerScript.gameModeController.gameMode.id == 3)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeDMCompleted);
-                    else if ((int)GameControllerScript.gameModeController.gameMode.id == 4)
+                    else if (GameControllerScript.gameModeController.gameMode.id == 4)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeADCompleted);
-                    else if ((int)GameControllerScript.gameModeController.gameMode.id == 1)
+                    else if (GameControllerScript.gameModeController.gameMode.id == 1)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeSCompleted);
-                    else if ((int)GameControllerScript.gameModeController.gameMode.id == 2)
+                    else if (GameControllerScript.gameModeController.gameMode.id == 2)
                         AnalyticsManager.logProgress(AnalyticsManager.GameProgress.ModeHPCompleted);
                 }
             }
@@ -3551,7 +3551,7 @@ public class ClientScript : MonoBehaviour
 
     public virtual int getPlayerID() => playerID;
 
-    public static bool playerIsInGame() => !RuntimeServices.EqualityOperator((object) player, (object) null) && player.networkPlayerController != (UnityEngine.Object)null;
+    public static bool playerIsInGame() => !RuntimeServices.EqualityOperator(player, null) && player.networkPlayerController != null;
 
     public static bool hasCompletedBootCamp() => ClientScript.xp >= 10;
 
@@ -3559,7 +3559,7 @@ public class ClientScript : MonoBehaviour
     {
         if (isLateJoiner)
             return false;
-        if (!force && !GameControllerScript.hasRespawns() && !RuntimeServices.EqualityOperator((object) player, (object) null) && player.deaths != 0 && respawnLimit != -1)
+        if (!force && !GameControllerScript.hasRespawns() && !RuntimeServices.EqualityOperator(player, null) && player.deaths != 0 && respawnLimit != -1)
             return false;
         if (gameEnded)
         {
@@ -3575,9 +3575,9 @@ public class ClientScript : MonoBehaviour
         return true;
     }
 
-    public virtual void printChat(string name, string msg) => ((NetworkChatScript) theChatController).printChat(name, msg);
+    public virtual void printChat(string name, string msg) => theChatController.printChat(name, msg);
 
-    public virtual void printConsoleMessage(string msg) => ((NetworkChatScript) theChatController).printConsoleMessage(msg);
+    public virtual void printConsoleMessage(string msg) => theChatController.printConsoleMessage(msg);
 
     public static int GetPlayerClass(Player p) => p == null || p.equipedItems == null || p.equipedItems.Length == 0 ? 0 : (p.equipedItems[0] == null ? 0 : p.equipedItems[0].weaponType);
 

@@ -111,7 +111,7 @@ public class MedKit : ConsumableBehavior {
 		// For example, with armor 50 and a boost of 1.2: round(50 * 1.2 * 0.75) = 45.
 		player.damage = ((int)UnityEngine.Mathf.Round((((armor*boost)*0.75f))));
 		// The item object is removed one second after use.
-		UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject, 1f);
+		UnityEngine.Object.Destroy(this.gameObject, 1f);
 	}
 }
 [System.Serializable]
@@ -128,7 +128,7 @@ public class Parachute : ConsumableBehavior {
 	public virtual void Awake() {
 		// On clients the parachute object is removed after 30 seconds at most.
 		if ((NetworkFunctions.network.isClient)) {
-			UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject, ((float)(30)));
+			UnityEngine.Object.Destroy(this.gameObject, 30);
 		}
 	}
 	public virtual void Update() {
@@ -137,18 +137,18 @@ public class Parachute : ConsumableBehavior {
 			return;
 		}
 		if ((this.networkPlayerController == null)) {
-			UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject);
+			UnityEngine.Object.Destroy(this.gameObject);
 		} else {
 			if (this.deployed) {
 				this.parachuteObject.rotation = this.characterController.myTransform.rotation;
 				if ((this.characterController != null)) {
 					// On landing, the deployable is removed, the character's parachute link and
 					// pending flag are cleared, and the object is destroyed three seconds later.
-					if (((bool)this.characterController.motor.grounded)) {
+					if (characterController.motor.grounded) {
 						this.deployableObject.destroyObject();
 						this.characterController.parachute = null;
 						this.characterController.pendingDeploy = false;
-						this.StartCoroutine(this.delayedDestroy(((float)(3))));
+						this.StartCoroutine(this.delayedDestroy(3));
 						this.enabled = false;
 					}
 				}
@@ -196,12 +196,12 @@ public class Parachute : ConsumableBehavior {
 		// An owner of -1, or an owner not in the player list, means nothing to attach to, so the
 		// object is destroyed.
 		if ((this.deployableObject.ownerID == (-1))) {
-			UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject);
+			UnityEngine.Object.Destroy(this.gameObject);
 			return;
 		}
 		Player owner = ClientScript.players[this.deployableObject.ownerID];
 		if ((owner == null)) {
-			UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject);
+			UnityEngine.Object.Destroy(this.gameObject);
 			return;
 		}
 		this.networkPlayerController = owner.networkPlayerController;
@@ -214,7 +214,7 @@ public class Parachute : ConsumableBehavior {
 			// When the parachute is not yet deployed, all child renderers, including inactive
 			// ones, are turned on.
 			if ((!deployed)) {
-				UnityEngine.Renderer[] renderers = ((UnityEngine.Component)this.parachuteObject).GetComponentsInChildren(typeof(UnityEngine.Renderer), true) as UnityEngine.Renderer[];
+				UnityEngine.Renderer[] renderers = parachuteObject.GetComponentsInChildren(typeof(UnityEngine.Renderer), true) as UnityEngine.Renderer[];
 				if ((renderers != null)) {
 					for (int index = 0; index < renderers.Length; index++) {
 						renderers[index].enabled = true;
@@ -222,14 +222,14 @@ public class Parachute : ConsumableBehavior {
 				}
 			}
 		} else {
-			UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject);
+			UnityEngine.Object.Destroy(this.gameObject);
 		}
 	}
 	public virtual System.Collections.IEnumerator delayedDestroy(float delay) {
 		yield return new UnityEngine.WaitForSeconds(delay);
 		// Stops the fall animation before the object goes.
 		this.OnDeath(this.deployableObject.ownerID);
-		UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject);
+		UnityEngine.Object.Destroy(this.gameObject);
 	}
 	public virtual void OnDeath(int attackerID) {
 		if ((NetworkFunctions.network.isServer)) {
@@ -246,9 +246,9 @@ public class Parachute : ConsumableBehavior {
 		this.parachuteObject.parent = null;
 		if ((this.parachuteAnimation != null)) {
 			this.parachuteAnimation.Play("land");
-			UnityEngine.Object.Destroy(((UnityEngine.Component)this.parachuteObject).gameObject, this.parachuteAnimation["land"].length);
+			UnityEngine.Object.Destroy(parachuteObject.gameObject, this.parachuteAnimation["land"].length);
 		} else {
-			UnityEngine.Object.Destroy(((UnityEngine.Component)this.parachuteObject).gameObject);
+			UnityEngine.Object.Destroy(parachuteObject.gameObject);
 		}
 	}
 	public virtual void OnOwnerLeft() {
@@ -303,6 +303,6 @@ public class RepairKit : ConsumableBehavior {
 				dynamicObject.health = ((int)UnityEngine.Mathf.Floor((spawnable.maxHealth*0.75f)));
 			}
 		}
-		UnityEngine.Object.Destroy(((UnityEngine.Component)this).gameObject, 1f);
+		UnityEngine.Object.Destroy(this.gameObject, 1f);
 	}
 }

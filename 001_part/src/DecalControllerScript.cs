@@ -130,7 +130,7 @@ public class DecalControllerScript : MonoBehaviour {
 			decalTimer = Time.time+1f/theInstance.maxDecalsPerSecound;
 		}
 		
-		newDecal = Instantiate(decalToSpawn, pos, rot) as Transform;
+		newDecal = Instantiate(decalToSpawn, pos, rot);
 		newDecal.Translate(0, .01f, 0);
 		newDecal.Rotate(0, Random.Range(0, 360), 0);
 		// Bullet marks follow the object they hit; blood stays in world space.

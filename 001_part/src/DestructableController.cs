@@ -18,9 +18,9 @@ public class DestructableController : MonoBehaviour {
 	
 	public virtual void OnDamaged (int attackerID) {
 		health = spawner.health;
-		// Integer division happens before the cast. Example: 1000 / (5 - 1) = 250 per stage. A
-		// single geometry divides by zero.
-		float stageHealth = (float)(spawner.maxHealth / (objectGeos.Length - 1));
+		// Integer division happens before the float conversion. Example: 1000 / (5 - 1) = 250 per
+		// stage. A single geometry divides by zero.
+		float stageHealth = spawner.maxHealth / (objectGeos.Length - 1);
 		// Only the attacking client advances the state, so the change is sent once.
 		if (attackerID == ClientScript.playerID) {
 			// Advances one stage when health has dropped to the next stage's threshold. Needs

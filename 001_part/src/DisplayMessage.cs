@@ -29,8 +29,8 @@ public class DisplayMessage : UnityEngine.MonoBehaviour
     }
     public virtual void Start()
     {
-        if (!(((bool)(UnityEngine.Object)instructAudio)))
-            instructAudio = ((UnityEngine.AudioSource)((UnityEngine.Component)this).GetComponent(typeof(UnityEngine.AudioSource)));
+        if (!(((bool)instructAudio)))
+            instructAudio = ((UnityEngine.AudioSource)this.GetComponent(typeof(UnityEngine.AudioSource)));
     }
     public virtual void Update()
     {
@@ -54,18 +54,18 @@ public class DisplayMessage : UnityEngine.MonoBehaviour
     {
         // The parent is searched here, not the root, so the collider must be a direct child of the
         // player; a collider at the hierarchy root yields none.
-        var playerController = (other.transform.parent == null) ? null : ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
-        if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()))
+        var playerController = (other.transform.parent == null) ? null : ((PlayerController)other.transform.parent.GetComponent(typeof(PlayerController)));
+        if (((bool)playerController) && (playerController.networkPlayerScript.isMine()))
         {
             startTime = (int)((UnityEngine.Time.time) + (displayTime));
             displayMessage = true;
         }
         // The audio clip is set and started for any collider that enters, not only the local
         // player. A clip that is already playing is not restarted.
-        if (((bool)(UnityEngine.Object)instructAudio))
+        if (((bool)instructAudio))
         {
             instructAudio.clip = BootcampAudioController.getAudioClip(audioNum);
-            if (!(((bool)instructAudio.isPlaying)))
+            if (!instructAudio.isPlaying)
             {
                 instructAudio.Play();
             }
@@ -76,10 +76,10 @@ public class DisplayMessage : UnityEngine.MonoBehaviour
         UnityEngine.GUI.skin = GameControllerScript.rcskin;
         LobbyController.updateGUISize(1440);
         guiStyle.normal.background = UnityEngine.GUI.skin.box.normal.background;
-        UnityEngine.GUI.backgroundColor = new UnityEngine.Color((float)0, (float)0, (float)0, (float)0.65f);
+        UnityEngine.GUI.backgroundColor = new UnityEngine.Color(0, 0, 0, (float)0.65f);
         // group, text and instructTexture must be at least as long as the highest textNum reached.
         if ((displayMessage) && (textNum > -1))
-            UnityEngine.GUI.Box(new UnityEngine.Rect((float)((UnityEngine.Screen.width) / 2 - 375), (float)(UnityEngine.Screen.height - 150), (float)750, (float)150), new UnityEngine.GUIContent(Language.getText((group)[textNum],(text)[textNum]), (instructTexture)[textNum]), guiStyle);
+            UnityEngine.GUI.Box(new UnityEngine.Rect((UnityEngine.Screen.width) / 2 - 375, UnityEngine.Screen.height - 150, 750, 150), new UnityEngine.GUIContent(Language.getText((group)[textNum],(text)[textNum]), (instructTexture)[textNum]), guiStyle);
     }
     public virtual void Main()
     {

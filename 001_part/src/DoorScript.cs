@@ -18,8 +18,8 @@ public class DoorScript : UnityEngine.MonoBehaviour
     }
     public virtual void Start()
     {
-        myCollider = ((UnityEngine.Collider)((UnityEngine.Component)this).GetComponent(typeof(UnityEngine.Collider)));
-        if (((bool)(UnityEngine.Object)doorAnim))
+        myCollider = ((UnityEngine.Collider)this.GetComponent(typeof(UnityEngine.Collider)));
+        if (((bool)doorAnim))
         {
             // Only the single Fence_Open clip is used. It is played backwards to open the gate and
             // forwards to close it.
@@ -30,7 +30,7 @@ public class DoorScript : UnityEngine.MonoBehaviour
                 doorAnim.Play("Fence_Open");
             else
                 {
-                doorAnim["Fence_Open"].normalizedTime = (float)1;
+                doorAnim["Fence_Open"].normalizedTime = 1;
                 doorAnim["Fence_Open"].speed = -1f;
                 doorAnim.Play("Fence_Open");
             }
@@ -38,9 +38,9 @@ public class DoorScript : UnityEngine.MonoBehaviour
     }
     public virtual void OpenDoor()
     {
-        if (((bool)(UnityEngine.Object)doorAnim) && !(doorOpen))
+        if (((bool)doorAnim) && !(doorOpen))
         {
-            doorAnim["Fence_Open"].normalizedTime = (float)1;
+            doorAnim["Fence_Open"].normalizedTime = 1;
             doorAnim["Fence_Open"].speed = -1f;
             doorAnim.Play("Fence_Open");
         }
@@ -51,9 +51,9 @@ public class DoorScript : UnityEngine.MonoBehaviour
     }
     public virtual void CloseDoor()
     {
-        if (((bool)(UnityEngine.Object)doorAnim) && (doorOpen))
+        if (((bool)doorAnim) && (doorOpen))
         {
-            doorAnim["Fence_Open"].normalizedTime = (float)0;
+            doorAnim["Fence_Open"].normalizedTime = 0;
             doorAnim["Fence_Open"].speed = 1f;
             doorAnim.Play("Fence_Open");
         }
@@ -62,20 +62,20 @@ public class DoorScript : UnityEngine.MonoBehaviour
     }
     public virtual void OnTriggerExit(UnityEngine.Collider other)
     {
-        var playerController = (other.transform.parent == null) ? null : ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
+        var playerController = (other.transform.parent == null) ? null : ((PlayerController)other.transform.parent.GetComponent(typeof(PlayerController)));
         // Runs only once: passedThrough stops a later exit from closing the gate again or
         // re-sending the range message.
-        if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()) && !(passedThrough))
+        if (((bool)playerController) && (playerController.networkPlayerScript.isMine()) && !(passedThrough))
         {
             if ((lockBehind))
                 CloseDoor();
-            if (((bool)(UnityEngine.Object)arrow))
-                ((UnityEngine.Renderer)arrow).enabled = false;
+            if (((bool)arrow))
+                arrow.enabled = false;
             passedThrough = true;
             // Informs the parents whether the player has entered or left the range.
             if (entrance)
-                ((UnityEngine.Component)this).SendMessageUpwards("EnteredRange", null, UnityEngine.SendMessageOptions.DontRequireReceiver);
-            else ((UnityEngine.Component)this).SendMessageUpwards("ExitRange", null, UnityEngine.SendMessageOptions.DontRequireReceiver);
+                this.SendMessageUpwards("EnteredRange", null, UnityEngine.SendMessageOptions.DontRequireReceiver);
+            else this.SendMessageUpwards("ExitRange", null, UnityEngine.SendMessageOptions.DontRequireReceiver);
         }
     }
     public virtual void Main()

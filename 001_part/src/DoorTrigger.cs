@@ -11,8 +11,8 @@ public class DoorTrigger : UnityEngine.MonoBehaviour
     /// </summary>
     public virtual void OnTriggerEnter(UnityEngine.Collider other)
     {
-        var playerController = (other.transform.parent == null) ? null : ((PlayerController)((UnityEngine.Component)((UnityEngine.Component)other).transform.parent).GetComponent(typeof(PlayerController)));
-        if (((bool)(UnityEngine.Object)playerController) && (playerController.networkPlayerScript.isMine()))
+        var playerController = (other.transform.parent == null) ? null : ((PlayerController)other.transform.parent.GetComponent(typeof(PlayerController)));
+        if (((bool)playerController) && (playerController.networkPlayerScript.isMine()))
         {
             door.OpenDoor();
         }

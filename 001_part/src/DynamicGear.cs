@@ -244,18 +244,18 @@ public class DynamicGear
 						// checked here.
 						if(hasAlpha(texture as Texture2D))
 						{
-								(material as Material).EnableKeyword("_SPECGLOSSMAP");
-								(material as Material).DisableKeyword("_METALLICGLOSSMAP");
+								material.EnableKeyword("_SPECGLOSSMAP");
+								material.DisableKeyword("_METALLICGLOSSMAP");
 						}
 						else if(shaderType == 0)
 						{
-								(material as Material).DisableKeyword("_SPECGLOSSMAP");
-								(material as Material).EnableKeyword("_METALLICGLOSSMAP");
+								material.DisableKeyword("_SPECGLOSSMAP");
+								material.EnableKeyword("_METALLICGLOSSMAP");
 						}
 						else
 						{
-								(material as Material).DisableKeyword("_SPECGLOSSMAP");
-								(material as Material).DisableKeyword("_METALLICGLOSSMAP");
+								material.DisableKeyword("_SPECGLOSSMAP");
+								material.DisableKeyword("_METALLICGLOSSMAP");
 						}
 				}
 		
@@ -275,34 +275,34 @@ public class DynamicGear
 				// active. Every other case uses a flat colour with no gloss.
 				if(shaderType == 0 && GameSettingsController.qualitySetting != 0 && InventoryController.standardShader != null)
 				{
-						(material as Material).SetFloat("_Metallic", v);
+						material.SetFloat("_Metallic", v);
 						v = textureShine / 255f;
-						(material as Material).SetFloat("_Glossiness", v);
+						material.SetFloat("_Glossiness", v);
 						material.color = Color.white;
 				}
 				else
 				{
 						if(shaderType == 2)
 						{
-								(material as Material).SetFloat("_Mode", 1f);
-								(material as Material).SetFloat("_Cutoff", .97f);
+								material.SetFloat("_Mode", 1f);
+								material.SetFloat("_Cutoff", .97f);
 						}
 			
 						if(shaderType == 0) material.color = Color.white;
 						else				material.color = new Color(v, v, v, 1f);
-						(material as Material).SetFloat("_Glossiness", 0);
-						(material as Material).SetColor("_SpecColor", Color.black);
+						material.SetFloat("_Glossiness", 0);
+						material.SetColor("_SpecColor", Color.black);
 				}
 			
 				if(GameSettingsController.qualitySetting != 0 && InventoryController.standardShader != null)
 				{
-						if(shaderType == 2) (material as Material).EnableKeyword("_ALPHATEST_ON");
-						else				(material as Material).DisableKeyword("_ALPHATEST_ON");
+						if(shaderType == 2) material.EnableKeyword("_ALPHATEST_ON");
+						else				material.DisableKeyword("_ALPHATEST_ON");
 				
 						// This checks whether the shader has a _BumpMap property, not whether a
 						// bump texture was assigned.
-						if(material.HasProperty("_BumpMap")) 	(material as Material).EnableKeyword("_NORMALMAP");
-						else									(material as Material).DisableKeyword("_NORMALMAP");
+						if(material.HasProperty("_BumpMap")) 	material.EnableKeyword("_NORMALMAP");
+						else									material.DisableKeyword("_NORMALMAP");
 				}
 		}
 		
@@ -323,7 +323,7 @@ public class DynamicGear
 						// Alpha textures also serve as the spec-gloss map. The next shader update
 						// enables the matching keyword.
 						if(hasAlpha(texture as Texture2D))
-								(material as Material).SetTexture("_SpecGlossMap", downloadedTexture);
+								material.SetTexture("_SpecGlossMap", downloadedTexture);
 						updateShader();
 						// Players wearing the item are refreshed only after the material is fully
 						// updated, so they pick up the new look.
@@ -337,7 +337,7 @@ public class DynamicGear
 				if(downloadedTexture && downloadedTexture.width > 10 && downloadedTexture.height > 10 && bumpTexture != downloadedTexture)
 				{
 						bumpTexture = downloadedTexture;
-						(material as Material).SetTexture("_BumpMap", downloadedTexture);
+						material.SetTexture("_BumpMap", downloadedTexture);
 						updateShader();
 						updatePlayers(id);
 				}
@@ -448,18 +448,18 @@ public class AppearanceOption
 						// type 0 uses the metallic path.
 						if(hasAlpha(texture as Texture2D))
 						{
-								(material as Material).EnableKeyword("_SPECGLOSSMAP");
-								(material as Material).DisableKeyword("_METALLICGLOSSMAP");
+								material.EnableKeyword("_SPECGLOSSMAP");
+								material.DisableKeyword("_METALLICGLOSSMAP");
 						}
 						else if(shaderType == 0)
 						{
-								(material as Material).DisableKeyword("_SPECGLOSSMAP");
-								(material as Material).EnableKeyword("_METALLICGLOSSMAP");
+								material.DisableKeyword("_SPECGLOSSMAP");
+								material.EnableKeyword("_METALLICGLOSSMAP");
 						}
 						else
 						{
-								(material as Material).DisableKeyword("_SPECGLOSSMAP");
-								(material as Material).DisableKeyword("_METALLICGLOSSMAP");
+								material.DisableKeyword("_SPECGLOSSMAP");
+								material.DisableKeyword("_METALLICGLOSSMAP");
 						}
 				}
 		
@@ -474,32 +474,32 @@ public class AppearanceOption
 				float v = textureSpecular / 255f;
 				if(shaderType == 0 && GameSettingsController.qualitySetting != 0 && InventoryController.standardShader != null)
 				{
-						(material as Material).SetFloat("_Metallic", v);
+						material.SetFloat("_Metallic", v);
 						v = textureShine / 255f;
-						(material as Material).SetFloat("_Glossiness", v);
+						material.SetFloat("_Glossiness", v);
 						material.color = Color.white;
 				}
 				else
 				{
 						if(shaderType == 2)
 						{
-								(material as Material).SetFloat("_Mode", 1f);
-								(material as Material).SetFloat("_Cutoff", .97f);
+								material.SetFloat("_Mode", 1f);
+								material.SetFloat("_Cutoff", .97f);
 						}
 			
 						if(shaderType == 0) material.color = Color.white;
 						else				material.color = new Color(v, v, v, 1f);
-						(material as Material).SetFloat("_Glossiness", 0);
-						(material as Material).SetColor("_SpecColor", Color.black);
+						material.SetFloat("_Glossiness", 0);
+						material.SetColor("_SpecColor", Color.black);
 				}
 			
 				if(GameSettingsController.qualitySetting != 0 && InventoryController.standardShader != null)
 				{
-						if(shaderType == 2) (material as Material).EnableKeyword("_ALPHATEST_ON");
-						else				(material as Material).DisableKeyword("_ALPHATEST_ON");
+						if(shaderType == 2) material.EnableKeyword("_ALPHATEST_ON");
+						else				material.DisableKeyword("_ALPHATEST_ON");
 				
-						if(material.HasProperty("_BumpMap")) 	(material as Material).EnableKeyword("_NORMALMAP");
-						else									(material as Material).DisableKeyword("_NORMALMAP");
+						if(material.HasProperty("_BumpMap")) 	material.EnableKeyword("_NORMALMAP");
+						else									material.DisableKeyword("_NORMALMAP");
 				}
 		}
 		
@@ -517,7 +517,7 @@ public class AppearanceOption
 						texture = downloadedTexture;
 						material.mainTexture = downloadedTexture;
 						if(hasAlpha(texture as Texture2D))
-								(material as Material).SetTexture("_SpecGlossMap", downloadedTexture);
+								material.SetTexture("_SpecGlossMap", downloadedTexture);
 						updateShader();
 						updatePlayers(id);
 				}
@@ -529,7 +529,7 @@ public class AppearanceOption
 				if(downloadedTexture && downloadedTexture.width > 10 && downloadedTexture.height > 10 && bumpTexture != downloadedTexture)
 				{
 						bumpTexture = downloadedTexture;
-						(material as Material).SetTexture("_BumpMap", downloadedTexture);
+						material.SetTexture("_BumpMap", downloadedTexture);
 						updateShader();
 						updatePlayers(id);
 				}

@@ -69,7 +69,7 @@ public class DynamicObjectPooler : MonoBehaviour
         vehiclePool[id] = new ObjectPool(2, sp, instance.transform, true, 1f);
         // The exact runtime type is compared, so a subclass of VehicleController,
         // HelicopterController or AircraftController gets no wreck pool.
-        t = (((object) (operable.operableBehavior))).GetType();
+        t = operable.operableBehavior.GetType();
             
         if(t == typeof(VehicleController))
         {
@@ -117,15 +117,15 @@ public class DynamicObjectPooler : MonoBehaviour
         // character prefab instead of the prefab itself.
         if(destroyChildren)
         {
-            instance = (IRecyclable)Instantiate(player.characterPrefab);
-            ((Component)instance).gameObject.SetActive(false);
+            instance = Instantiate(player.characterPrefab);
+            instance.gameObject.SetActive(false);
             
             Transform child = null;
             // Children are removed in reverse index order so the loop does not skip any as the
             // list changes.
-            for(int i = ((Component)instance).transform.childCount - 1; i >= 0; i--)
+            for(int i = instance.transform.childCount - 1; i >= 0; i--)
             {
-                child = ((Component)instance).transform.GetChild(i);
+                child = instance.transform.GetChild(i);
                 Destroy(child.gameObject);
             }
 
@@ -160,18 +160,18 @@ public class DynamicObjectPooler : MonoBehaviour
         IRecyclable instance = null;
         instance = playerPool.GetNew();
         
-        // The cast to Component makes this use Unity's null check, which also catches a destroyed
+        // This is Unity's null check on a Component, which also catches a destroyed
         // object and not only a null reference.
-        if((Component)instance == null)
+        if(instance == null)
         {
             Debug.LogError("Failed to Spawn Player!");
             return null;
         }
 
-        ((Component)instance).transform.position = position;
-        ((Component)instance).transform.rotation = rotation;
-        ((Component)instance).transform.SetParent(null); //spawn without a parent
-        ((Component)instance).gameObject.SetActive(true);
+        instance.transform.position = position;
+        instance.transform.rotation = rotation;
+        instance.transform.SetParent(null); //spawn without a parent
+        instance.gameObject.SetActive(true);
         // OnSpawn runs after position, rotation and activation, so it sees the final placement.
         instance.OnSpawn();
         return (CharacterControllerScript)instance;
@@ -213,16 +213,16 @@ public class DynamicObjectPooler : MonoBehaviour
         // calls.
         IRecyclable instance = vehiclePool[item.id].GetNext();
 
-        if((Component)instance == null)
+        if(instance == null)
         {
             Debug.LogError("Failed to Spawn Operable!");
             return null;
         }
 
-        ((Component)instance).transform.position = position;
-        ((Component)instance).transform.rotation = rotation;
-        ((Component)instance).transform.SetParent(null); //spawn without a parent
-        ((Component)instance).gameObject.SetActive(true);
+        instance.transform.position = position;
+        instance.transform.rotation = rotation;
+        instance.transform.SetParent(null); //spawn without a parent
+        instance.gameObject.SetActive(true);
         instance.OnSpawn(); 
 
         return (instance as SpawnableObject);
@@ -246,12 +246,12 @@ public class DynamicObjectPooler : MonoBehaviour
         IRecyclable instance = vehicleDestroyedPool[destroyed].GetNext();
         // The quality setting is applied before the null check below, so a null from GetNext fails
         // here first.
-        InventoryController.theInstance.setObjectQuality(((Component)instance).gameObject);
+        InventoryController.theInstance.setObjectQuality(instance.gameObject);
 
-        ((Component)instance).transform.position = position;
-        ((Component)instance).transform.rotation = rotation;
-        ((Component)instance).transform.SetParent(null); //spawn without a parent
-        ((Component)instance).gameObject.SetActive(true);
+        instance.transform.position = position;
+        instance.transform.rotation = rotation;
+        instance.transform.SetParent(null); //spawn without a parent
+        instance.gameObject.SetActive(true);
         instance.OnSpawn();
         return (instance as VehicleExplosionScript);
     }

@@ -64,7 +64,7 @@ public class EvaIntegration : MonoBehaviour
 	public virtual void OnGetProfile(SocialProfile[] prof)
 	{
 		// An empty profile list is ignored. The first profile is taken as the user.
-		if (((Array)prof).Length != 0)
+		if (prof.Length != 0)
 		{
 			user = prof[0];
 			StartCoroutine(LoadAvatar(prof[0].PicBig, user));
@@ -97,7 +97,7 @@ public class EvaIntegration : MonoBehaviour
 		string[] array = null;
 		// At most 100 friend ids are requested. For 150 friends, only the first 100 are joined,
 		// comma-separated.
-		array = ((((Array)uids).Length <= 100) ? uids : ((IEnumerable<string>)uids).Take(100).ToArray());
+		array = ((uids.Length <= 100) ? uids : uids.Take(100).ToArray());
 		StartCoroutine(IntegationProxy.Adapter.GetProfiles(string.Join(",", array), OnGetFriendsProfiles));
 	}
 
@@ -105,27 +105,27 @@ public class EvaIntegration : MonoBehaviour
 	{
 		// Only the first five profiles fill friend1 to friend5. With fewer profiles, the remaining
 		// slots keep their earlier values.
-		if (((Array)profs).Length > 0)
+		if (profs.Length > 0)
 		{
 			friend1 = profs[0];
 			StartCoroutine(LoadAvatar(friend1.PicMedium, friend1));
 		}
-		if (((Array)profs).Length > 1)
+		if (profs.Length > 1)
 		{
 			friend2 = profs[1];
 			StartCoroutine(LoadAvatar(friend2.PicMedium, friend2));
 		}
-		if (((Array)profs).Length > 2)
+		if (profs.Length > 2)
 		{
 			friend3 = profs[2];
 			StartCoroutine(LoadAvatar(friend3.PicMedium, friend3));
 		}
-		if (((Array)profs).Length > 3)
+		if (profs.Length > 3)
 		{
 			friend4 = profs[3];
 			StartCoroutine(LoadAvatar(friend4.PicMedium, friend4));
 		}
-		if (((Array)profs).Length > 4)
+		if (profs.Length > 4)
 		{
 			friend5 = profs[4];
 			StartCoroutine(LoadAvatar(friend5.PicMedium, friend5));

@@ -96,7 +96,7 @@ public partial class ExplosionController : IRecyclable
             for (int index = 0; index < count; index++)
             {
                 up = systems[index];
-                up.time = (float)0;
+                up.time = 0;
                 up.Play(true);
             }
         }
@@ -138,7 +138,7 @@ public partial class ExplosionController : IRecyclable
     {
         decal.position = lastPosition;
         // Moves the decal 0.12 units back along its local z for each second of fade.
-        decal.Translate((float)0, (float)0, -0.12f * f);
+        decal.Translate(0, 0, -0.12f * f);
     }
 
     public virtual void Main()

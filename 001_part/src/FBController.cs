@@ -75,16 +75,16 @@ public class FBController : MonoBehaviour {
 			LogMgr.LogError("Error retrieve friends! " + www.text);
 			yield break;
 		} else {
-			System.Collections.ArrayList fl = ((friendData[(object)"data"] is System.Collections.ArrayList) ? ((System.Collections.ArrayList)((System.Collections.ArrayList)friendData[(object)"data"])) : ((System.Collections.ArrayList)((System.Collections.ArrayList)Boo.Lang.Runtime.RuntimeServices.Coerce(friendData[(object)"data"], typeof(System.Collections.ArrayList)))));
+			System.Collections.ArrayList fl = ((friendData["data"] is System.Collections.ArrayList) ? (System.Collections.ArrayList)friendData["data"] : (System.Collections.ArrayList)Boo.Lang.Runtime.RuntimeServices.Coerce(friendData["data"], typeof(System.Collections.ArrayList)));
 			// A missing "data" array adds nothing. Entries are walked from the last to the first,
 			// so the list holds them in reverse order.
 			if (fl != null) {
 				SN_Friend f = null;
 				for (int i = fl.Count - 1; i >= 0; i--) {
 					f = new SN_Friend();
-					friendData = ((fl[i] is System.Collections.Hashtable) ? ((System.Collections.Hashtable)((System.Collections.Hashtable)fl[i])) : ((System.Collections.Hashtable)((System.Collections.Hashtable)Boo.Lang.Runtime.RuntimeServices.Coerce(fl[i], typeof(System.Collections.Hashtable)))));
-					f.name = ((friendData[(object)"name"] is string) ? ((string)((string)friendData[(object)"name"])) : ((string)((string)Boo.Lang.Runtime.RuntimeServices.Coerce(friendData[(object)"name"], typeof(string)))));
-					f.id = ((friendData[(object)"id"] is string) ? ((string)((string)friendData[(object)"id"])) : ((string)((string)Boo.Lang.Runtime.RuntimeServices.Coerce(friendData[(object)"id"], typeof(string)))));
+					friendData = ((fl[i] is System.Collections.Hashtable) ? (System.Collections.Hashtable)fl[i] : (System.Collections.Hashtable)Boo.Lang.Runtime.RuntimeServices.Coerce(fl[i], typeof(System.Collections.Hashtable)));
+					f.name = ((friendData["name"] is string) ? (string)friendData["name"] : (string)Boo.Lang.Runtime.RuntimeServices.Coerce(friendData["name"], typeof(string)));
+					f.id = ((friendData["id"] is string) ? (string)friendData["id"] : (string)Boo.Lang.Runtime.RuntimeServices.Coerce(friendData["id"], typeof(string)));
 					// The list is never cleared here, so calling this again appends duplicates.
 					friends.Add(f);
 				}
@@ -102,7 +102,7 @@ public class FBController : MonoBehaviour {
 		// Only friends flagged as requested get an invite; each one posts on its own coroutine,
 		// all at the same time.
 		for (int i = 0; i < friends.length; i++) {
-			f = ((friends[i] is SN_Friend) ? ((SN_Friend)friends[i]) : ((SN_Friend)((SN_Friend)Boo.Lang.Runtime.RuntimeServices.Coerce(friends[i], typeof(SN_Friend)))));
+			f = ((friends[i] is SN_Friend) ? ((SN_Friend)friends[i]) : (SN_Friend)Boo.Lang.Runtime.RuntimeServices.Coerce(friends[i], typeof(SN_Friend)));
 			if (f.requested) {
 				StartCoroutine(sendInvite(f));
 			}

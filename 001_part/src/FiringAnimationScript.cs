@@ -39,9 +39,9 @@ public class FiringAnimationScript : MonoBehaviour
 		// The clip is added under its own name, and the state is looked up by that name. The layer
 		// lets it blend over lower-layer animations.
 		fireAnimation.playAutomatically = false;
-		fireAnimation.AddClip(fireAnimationClip, ((UnityEngine.Object)fireAnimationClip).name);
-		firingState = fireAnimation[((UnityEngine.Object)fireAnimationClip).name];
-		fireAnimation[((UnityEngine.Object)fireAnimationClip).name].layer = layer;
+		fireAnimation.AddClip(fireAnimationClip, fireAnimationClip.name);
+		firingState = fireAnimation[fireAnimationClip.name];
+		fireAnimation[fireAnimationClip.name].layer = layer;
 		firingState.normalizedSpeed = speed;
 	}
 
@@ -55,7 +55,7 @@ public class FiringAnimationScript : MonoBehaviour
 			}
 			// Without interrupting, the clip starts only when its state is disabled or the default
 			// clip is not playing. A shot in progress is left to finish.
-			if ((bool)fireAnimation && (bool)fireAnimation.clip && (!firingState.enabled || !fireAnimation.IsPlaying(((UnityEngine.Object)fireAnimation.clip).name)))
+			if ((bool)fireAnimation && (bool)fireAnimation.clip && (!firingState.enabled || !fireAnimation.IsPlaying(fireAnimation.clip.name)))
 			{
 				fireAnimation.CrossFade(firingState.name, 0f);
 			}

@@ -48,7 +48,7 @@ public class FiringRangeVC : MonoBehaviour {
 		FRListItem itemBuffer = null;
 
 		for (int i = 0; i < listItems.Length; i++) {
-			itemBuffer = Instantiate(listItemPrefab) as FRListItem;
+			itemBuffer = Instantiate(listItemPrefab);
 			itemBuffer.text.text = "Weapon " + i;
 			// Passing false keeps the prefab's local layout instead of keeping its world position.
 			itemBuffer.transform.SetParent(contentParent, false);

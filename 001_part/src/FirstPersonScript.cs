@@ -333,7 +333,7 @@ public class FirstPersonScript : MonoBehaviour
         {
             CameraControllerScript.theInstance.overrideController["Camera_Reload"] = gun.cameraAnimation;
             CameraControllerScript.theInstance.cameraAnimation.runtimeAnimatorController =
-                (RuntimeAnimatorController) CameraControllerScript.theInstance.overrideController;
+                 CameraControllerScript.theInstance.overrideController;
         }
         // updateArms runs before the new gun is parented, and it can unload cached HD weapons
         // whose ids no longer match the player's slots.
@@ -378,7 +378,7 @@ public class FirstPersonScript : MonoBehaviour
             else if ((bool) GameControllerScript.thePlayerController)
             {
                 Player player =
-                    (Player)
+
                         ClientScript.players[
                             GameControllerScript.thePlayerController.networkPlayerScript.playerID];
                 if (player!=null)

@@ -35,7 +35,7 @@ public partial class GameAssetScript : MonoBehaviour
                 ClientScript.theInstance.playerPrefab = (NetworkPlayerScript)gameAssets.dynamicAssets[0].gameObject.GetComponent(typeof(NetworkPlayerScript));
             }
 
-            DynamicObjectPooler.InitPlayerPool((PlayerController)((PlayerController)((Component)ClientScript.theInstance.playerPrefab).GetComponent(typeof(PlayerController)))
+            DynamicObjectPooler.InitPlayerPool((PlayerController)ClientScript.theInstance.playerPrefab.GetComponent(typeof(PlayerController))
                 , false);
             if (ClientScript.theInstance.characterGUI != null)
             {

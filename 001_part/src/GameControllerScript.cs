@@ -165,7 +165,7 @@ public class GameControllerScript  : MonoBehaviour
 
         if(features)
         {
-            features = (Transform)Instantiate(features);
+            features = Instantiate(features);
             features.parent = transform.parent;
             
             if(FeatureManager.offsetAssetVersion)

@@ -156,7 +156,7 @@ public class GameModeController : MonoBehaviour
     {
         this.session = g;
         this.gameMode = GameModeManager.getItem(g.gameType);
-        LogMgr.Log(RuntimeServices.op_Addition("setGameSession: ", ((UnityEngine.Object)g).name));
+        LogMgr.Log(RuntimeServices.op_Addition("setGameSession: ", g.name));
     }
 
     public virtual void declareWinner(int winner)
@@ -819,7 +819,7 @@ public class GameModeController : MonoBehaviour
         if (NetworkFunctions.network.isServer)
         {
             // gameTime is held in minutes, so a gameTime of 10 gives 600 seconds.
-            return (float)(this.session.gameTime * 60);
+            return this.session.gameTime * 60;
         }
         return 0f;
     }

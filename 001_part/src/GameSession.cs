@@ -154,7 +154,7 @@ public class GameSession : MonoBehaviour
 		Transform operableTransform = null;
 		DynamicObject obj = null;
 		for (var i=0; i<this.dynamicObjects.items.Length; i++) {
-			obj = this.dynamicObjects.items[i] as DynamicObject;
+			obj = this.dynamicObjects.items[i];
 			if ( obj != null && obj.spawnable ) {
 				theOperableController = obj.spawnable.GetComponent<OperableController>();
 				if ( theOperableController ) {
@@ -459,7 +459,7 @@ public class GameSession : MonoBehaviour
 		DynamicObject obj = null;
 		OperableController operable = null;
 		for ( var i = 0; i < dynamicObjects.items.Length; i++) {
-			obj = dynamicObjects.items[i] as DynamicObject;
+			obj = dynamicObjects.items[i];
 			if ( obj != null && obj.health > 0 && obj.id != -1 && obj.spawnable && Time.time-obj.respawnTimer >= obj.autoDestructTime ) {
 				operable = obj.spawnable.GetComponent<OperableController>();
 				if ( operable && operable.seatsTaken == 0 ) {
@@ -641,7 +641,7 @@ public class GameSession : MonoBehaviour
 				if ( gameStarted ) {
 					DynamicObject dyn = null;
 					for ( i=0; i<dynamicObjects.items.Length; i++ ) { 
-						dyn = dynamicObjects.items[i] as DynamicObject;
+						dyn = dynamicObjects.items[i];
 						if ( dyn != null ) { spawnObject(dyn, player); }
 					}
 				}
@@ -705,7 +705,7 @@ public class GameSession : MonoBehaviour
 				if (player.operable) {
 					int tempID;
 					tempID = player.operable.spawnable.id;
-					dObj = dynamicObjects.items[tempID] as DynamicObject;
+					dObj = dynamicObjects.items[tempID];
 					NetworkFunctions.theInstance.exitOperable(p.serverID, player.operable.transform.position, player.operable.transform.position, player.operable.transform.rotation, true);
 				}
 				
@@ -727,7 +727,7 @@ public class GameSession : MonoBehaviour
 			
 			for (i=dynamicObjects.items.Length-1; i>=0; i--)
 			{
-				dObj = dynamicObjects.items[i] as DynamicObject;
+				dObj = dynamicObjects.items[i];
 				if (dObj != null && dObj.owner == p.id) 
 				{
 					dObj.owner = -1;
@@ -885,7 +885,7 @@ public class GameSession : MonoBehaviour
 		if ( this.dynamicObjects == null ) { return -1; }
 		DynamicObject obj = null;
 		for ( var i=0; i<this.dynamicObjects.items.Length; i++ ) {
-			obj = this.dynamicObjects.items[i] as DynamicObject;
+			obj = this.dynamicObjects.items[i];
 			if ( obj != null && obj.owner == playerID && obj.item != null && obj.item.objectName == "Mobile Spawn Point" ) {
 				return obj.id;
 			}
@@ -1384,7 +1384,7 @@ public class GameSession : MonoBehaviour
 		
 		DynamicObject dyn = null;
 		for ( i=0; i<this.dynamicObjects.items.Length; i++ ) { 
-			dyn = this.dynamicObjects.items[i] as DynamicObject;
+			dyn = this.dynamicObjects.items[i];
 			if ( dyn != null ) { ServerScript.spawnObjectForAllPlayers(dyn, this); }
 		}
 		

@@ -452,7 +452,7 @@ public class GameSettingsController : MonoBehaviour
         // The current engine level is compared with the target below and stepped one level at a
         // time toward it.
         QualityLevel num = (QualityLevel)QualitySettings.GetQualityLevel();
-        LogMgr.Log(RuntimeServices.op_Addition("Setting quality to ", (object)num));
+        LogMgr.Log(RuntimeServices.op_Addition("Setting quality to ", num));
         QualityLevel num2;
         num2 = default(QualityLevel);
         lastQualitySetting = qualitySetting;
@@ -520,7 +520,7 @@ public class GameSettingsController : MonoBehaviour
             updateThreshold = LevelSettingsScript.theInstance.maxShadowDistance * (shadowDistance / 100f);
             if (QualitySettings.shadowDistance != updateThreshold)
             {
-                LogMgr.Log(RuntimeServices.op_Addition("Shadow: ", (object)updateThreshold));
+                LogMgr.Log(RuntimeServices.op_Addition("Shadow: ", updateThreshold));
                 QualitySettings.shadowDistance = updateThreshold;
                 // Shadow distances above 50 use two cascades; 50 or less uses none.
                 if (!(QualitySettings.shadowDistance <= 50))

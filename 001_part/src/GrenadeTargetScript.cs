@@ -23,8 +23,8 @@ public class GrenadeTargetScript : UnityEngine.MonoBehaviour
     {
         // Any collider carrying a Grenades component scores, and each trigger entry adds
         // pointValue again.
-        var grenades = ((Grenades)((UnityEngine.Component)other).GetComponent(typeof(Grenades)));
-        if (((bool)(UnityEngine.Object)grenades))
+        var grenades = ((Grenades)other.GetComponent(typeof(Grenades)));
+        if (((bool)grenades))
             ApplyScore();
     }
     public virtual void Main()

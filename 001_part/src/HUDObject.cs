@@ -11,11 +11,11 @@ public class HUDObject : BaseHUDObject
 
 	public virtual void Awake()
 	{
-		theTransform = ((Component)this).transform;
+		theTransform = this.transform;
 		// The OperableController is looked up only when this object sits under another root.
 		if (theTransform.root != theTransform)
 		{
-			operable = (OperableController)((Component)theTransform.root).GetComponent(typeof(OperableController));
+			operable = (OperableController)theTransform.root.GetComponent(typeof(OperableController));
 		}
 		isActive = true;
 		progress = 0;

@@ -733,7 +733,7 @@ public class HelicopterController : MonoBehaviour, IOperable
     {
         if (destroyedHelicopter) 
         {
-            VehicleExplosionScript destroyedHelo = (DynamicObjectPooler.SpawnOperableDestroyed(destroyedHelicopter, theTransform.position, theTransform.rotation)) as VehicleExplosionScript;
+            VehicleExplosionScript destroyedHelo = DynamicObjectPooler.SpawnOperableDestroyed(destroyedHelicopter, theTransform.position, theTransform.rotation);
             destroyedHelo.doExplosion(velocity);
         }
     }
@@ -865,7 +865,7 @@ public class HelicopterController : MonoBehaviour, IOperable
             main_Rotors[2].gameObject.SetActive(false);
             tail_Rotors[0].gameObject.SetActive(true);
             tail_Rotors[1].gameObject.SetActive(false);
-            if (UnityScript.Lang.Extensions.get_length((System.Array)(tail_Rotors)) > 2) 
+            if (UnityScript.Lang.Extensions.get_length(tail_Rotors) > 2) 
             {
                 tail_Rotors[2].gameObject.SetActive(false);
             }
@@ -879,7 +879,7 @@ public class HelicopterController : MonoBehaviour, IOperable
             main_Rotors[2].gameObject.SetActive(false);
             tail_Rotors[0].gameObject.SetActive(false);
             tail_Rotors[1].gameObject.SetActive(true);
-            if (UnityScript.Lang.Extensions.get_length((System.Array)(tail_Rotors)) > 2) 
+            if (UnityScript.Lang.Extensions.get_length(tail_Rotors) > 2) 
             {
                 tail_Rotors[2].gameObject.SetActive(false);
             }
@@ -892,7 +892,7 @@ public class HelicopterController : MonoBehaviour, IOperable
             main_Rotors[1].gameObject.SetActive(false);
             main_Rotors[2].gameObject.SetActive(true);
             curRotor = main_Rotors[2];
-            if (UnityScript.Lang.Extensions.get_length((System.Array)(tail_Rotors)) > 2) 
+            if (UnityScript.Lang.Extensions.get_length(tail_Rotors) > 2) 
             {
                 tail_Rotors[0].gameObject.SetActive(false);
                 tail_Rotors[1].gameObject.SetActive(false);

@@ -365,7 +365,7 @@ public class HomePageGUI : INavigable
                 var c = GUI.color;
                 c.a = a;
                 GUI.color = c;
-                GUI.DrawTexture(area, (Texture)GUIControl.TheSkin.box.normal.background);
+                GUI.DrawTexture(area, GUIControl.TheSkin.box.normal.background);
                 GUI.color = Color.white;
             }
             
@@ -1051,7 +1051,7 @@ public class HomePageGUI : INavigable
     {
         if (result == string.Empty)
         {
-            UnityEngine.Debug.Log((object) "logged in!");
+            UnityEngine.Debug.Log("logged in!");
             this.isLoggedIn = true;
             this.connectionStatus = HomePageGUI.ConnectionStatus.Connected;
             this.connecting.activeSelf = false;

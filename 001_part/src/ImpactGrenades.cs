@@ -75,9 +75,9 @@ public class ImpactGrenades : MonoBehaviour
 	{
 		grenade_red.SetActive(false);
 		grenade_blue.SetActive(false);
-		m_audio = (AudioSource)((Component)this).GetComponent(typeof(AudioSource));
-		theRigidbody = (Rigidbody)((Component)this).GetComponent(typeof(Rigidbody));
-		theTransform = ((Component)this).transform;
+		m_audio = (AudioSource)this.GetComponent(typeof(AudioSource));
+		theRigidbody = (Rigidbody)this.GetComponent(typeof(Rigidbody));
+		theTransform = this.transform;
 		previousPosition = theRigidbody.position;
 		// Collisions stay off until OnDeploy, so the undeployed grenade never hits anything.
 		theRigidbody.detectCollisions = false;
@@ -112,7 +112,7 @@ public class ImpactGrenades : MonoBehaviour
 	public virtual void OnDeploy()
 	{
 		// The grenade is removed five seconds after deploy even if it never hits anything.
-		UnityEngine.Object.Destroy((UnityEngine.Object)((Component)this).gameObject, 5f);
+		UnityEngine.Object.Destroy(gameObject, 5f);
 		if (playerControllerScript.networkPlayerScript.isMine() && playerControllerScript.getCameraPrimaryPosition())
 		{
 			FirstPersonScript.setFPSshader(grenade_red.transform, true);
@@ -127,32 +127,32 @@ public class ImpactGrenades : MonoBehaviour
 		theRigidbody.detectCollisions = true;
 		theRigidbody.isKinematic = false;
 		theRigidbody.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
-		((Component)this).transform.parent = null;
+        this.transform.parent = null;
 		grenadeOffset.localPosition = Vector3.zero;
 		if ((bool)playerControllerScript && (bool)playerControllerScript.theCharacter)
 		{
-			if (((Component)playerControllerScript.theCharacter).gameObject.activeInHierarchy)
+			if (playerControllerScript.theCharacter.gameObject.activeInHierarchy)
 			{
 				// Ignores the thrower's own controller, head, chest and the pass-by collider, so
 				// the grenade cannot detonate on them at release.
-				Physics.IgnoreCollision((Collider)((Component)this).GetComponent(typeof(Collider)), (Collider)playerControllerScript.theCharacter.controller, true);
+				Physics.IgnoreCollision((Collider)this.GetComponent(typeof(Collider)), playerControllerScript.theCharacter.controller, true);
 			}
-			if (((Component)playerControllerScript.theCharacter.headCollider).gameObject.activeInHierarchy)
+			if (playerControllerScript.theCharacter.headCollider.gameObject.activeInHierarchy)
 			{
-				Physics.IgnoreCollision((Collider)((Component)this).GetComponent(typeof(Collider)), (Collider)playerControllerScript.theCharacter.headCollider, true);
+				Physics.IgnoreCollision((Collider)this.GetComponent(typeof(Collider)), playerControllerScript.theCharacter.headCollider, true);
 			}
-			if (((Component)playerControllerScript.theCharacter).gameObject.activeInHierarchy)
+			if (playerControllerScript.theCharacter.gameObject.activeInHierarchy)
 			{
-				Physics.IgnoreCollision((Collider)((Component)this).GetComponent(typeof(Collider)), (Collider)playerControllerScript.theCharacter.chestCollider, true);
+				Physics.IgnoreCollision((Collider)this.GetComponent(typeof(Collider)), playerControllerScript.theCharacter.chestCollider, true);
 			}
 			if ((bool)BulletPassBy.theInstance)
 			{
-				Physics.IgnoreCollision((Collider)((Component)this).GetComponent(typeof(Collider)), (Collider)BulletPassBy.theInstance, true);
+				Physics.IgnoreCollision((Collider)this.GetComponent(typeof(Collider)), BulletPassBy.theInstance, true);
 			}
-			theRigidbody.centerOfMass = ((Collider)((Component)this).GetComponent(typeof(Collider))).bounds.center - theTransform.position;
+			theRigidbody.centerOfMass = ((Collider)this.GetComponent(typeof(Collider))).bounds.center - theTransform.position;
 			// Impulse is 25 toward the target point, plus 1 up, plus 0.7 of the thrower's
 			// velocity. Aiming forward while moving forward at 10 gives 32 forward and 1 up.
-			theRigidbody.AddForce((playerControllerScript.targetPoint - ((Component)this).transform.position).normalized * 25f + new Vector3(0f, 1f, 0f) + playerControllerScript.theCharacter.getVelocity() * 0.7f, ForceMode.Impulse);
+			theRigidbody.AddForce((playerControllerScript.targetPoint - this.transform.position).normalized * 25f + new Vector3(0f, 1f, 0f) + playerControllerScript.theCharacter.getVelocity() * 0.7f, ForceMode.Impulse);
 			theRigidbody.AddTorque(UnityEngine.Random.value * 5f, UnityEngine.Random.value * 5f, UnityEngine.Random.value * 5f);
 		}
 		if ((bool)smoke)
@@ -179,7 +179,7 @@ public class ImpactGrenades : MonoBehaviour
 				// Only hits tagged "Ignore Rat Trap" detonate here. vector times 1/magnitude is
 				// the unit travel direction, so the point is pulled back by partialExtent along
 				// the path.
-				if (((Component)hit.collider).CompareTag("Ignore Rat Trap"))
+				if (hit.collider.CompareTag("Ignore Rat Trap"))
 				{
 					theTransform.position = hit.point - vector * (1f / magnitude) * partialExtent;
 					rot = Quaternion.FromToRotation(Vector3.up, hit.normal);
@@ -197,7 +197,7 @@ public class ImpactGrenades : MonoBehaviour
 		if (collision.gameObject.CompareTag("Projectile"))
 		{
 			handleDetonation();
-			UnityEngine.Object.Destroy((UnityEngine.Object)((Component)this).gameObject, 0.25f);
+			UnityEngine.Object.Destroy(gameObject, 0.25f);
 		}
 		else
 		{
@@ -206,7 +206,7 @@ public class ImpactGrenades : MonoBehaviour
 			rot = Quaternion.FromToRotation(Vector3.up, contactPoint.normal);
 			pos = contactPoint.point;
 			handleDetonation();
-			UnityEngine.Object.Destroy((UnityEngine.Object)((Component)this).gameObject, 0.25f);
+			UnityEngine.Object.Destroy(gameObject, 0.25f);
 		}
 	}
 

@@ -256,7 +256,7 @@ public class InventoryController : MonoBehaviour
                             {
                                 mat.shader = reflective;
                                 mat.SetFloat("_Shininess", 0.1f);
-                                mat.SetTexture("_Cube", (Texture)legacyReflection);
+                                mat.SetTexture("_Cube", legacyReflection);
                             }
                             else if(mat.GetFloat("_Mode") == 1)
                                 mat.shader = cutoutDiffuse;      
@@ -423,7 +423,7 @@ public class InventoryController : MonoBehaviour
             for(int i = 0; i < masterItemList.Length; i++)
             {
                 if(!masterItemList[i]) masterItemList[i] = genericItem;
-                masterItemList[i] = (ItemScript)((ItemScript)Instantiate(masterItemList[i]).GetComponent(typeof(ItemScript)));
+                masterItemList[i] = (ItemScript)Instantiate(masterItemList[i]).GetComponent(typeof(ItemScript));
                 masterItemList[i].gameObject.SetActive(false);
                 masterItemList[i].transform.parent = transform;
                 masterItemList[i].spawnable = genericSpawnable;
@@ -661,7 +661,7 @@ public class InventoryController : MonoBehaviour
         InventoryItem item = null;
         foreach(InventoryItem item__ in equipedItems)
         {
-            item = item__ as InventoryItem;
+            item = item__;
             if(item != null && item.id == id) return true;
         }
         
@@ -681,7 +681,7 @@ public class InventoryController : MonoBehaviour
                 {
                     foreach(InventoryItem item__ in player.equipedItems)
                     {
-                        item = item__ as InventoryItem;
+                        item = item__;
                         if(item != null && item.id == id) return true;
                     }
                 }
@@ -703,7 +703,7 @@ public class InventoryController : MonoBehaviour
         {
             foreach(InventoryItem item__ in bag.items)
             {
-                item = item__ as InventoryItem;
+                item = item__;
                 if(item != null && item.id == id) 
                     return item;
             }
@@ -711,7 +711,7 @@ public class InventoryController : MonoBehaviour
         
         foreach(InventoryItem item__ in equipedItems)
         {
-            item = item__ as InventoryItem;
+            item = item__;
             if(item != null && item.id == id) 
                 return item;
         }
@@ -1056,7 +1056,7 @@ public class InventoryController : MonoBehaviour
             if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
                 foreach(ItemScript placeHolder__ in placeHolderWeapons)
                 {
-                    placeHolder = placeHolder__ as ItemScript;
+                    placeHolder = placeHolder__;
                     if(item.objectName == placeHolder.objectName)
                     {
                         loadWeapon(item, placeHolder.weapon);
@@ -1073,7 +1073,7 @@ public class InventoryController : MonoBehaviour
             if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
                 foreach(ItemScript placeHolder__ in testObjects)
                 {
-                    placeHolder = placeHolder__ as ItemScript;
+                    placeHolder = placeHolder__;
                     if(item.objectName == placeHolder.objectName)
                     {
                         loadWeapon(item, placeHolder.weapon, true);
@@ -1085,7 +1085,7 @@ public class InventoryController : MonoBehaviour
             if(item.itemType == ItemType.Spawnable || item.isOperable() || item.itemType == ItemType.AddOn)
                 foreach(ItemScript placeHolder__ in testObjects)
                 {
-                    placeHolder = placeHolder__ as ItemScript;
+                    placeHolder = placeHolder__;
                     if(item.objectName == placeHolder.objectName)
                     {
                         loadSpawnable(item, placeHolder.spawnable);
@@ -1345,7 +1345,7 @@ public class InventoryController : MonoBehaviour
         {
             foreach(InventoryItem itm__ in storeBags[bag].items)
             {
-                itm = itm__ as InventoryItem;
+                itm = itm__;
                 if(itm != null && itm.objectName == packageName)
                 {
                     pkg = itm;

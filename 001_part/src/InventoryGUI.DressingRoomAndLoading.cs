@@ -158,7 +158,7 @@ public partial class InventoryGUI : INavigable
 		// The load happens after every slot is set, so the character is built once from the
 		// complete outfit.
 		this.characterPreview.load(true, this.selectedCharacter, true);
-		((Component)this.characterPreview).gameObject.SetActive(true);
+        characterPreview.gameObject.SetActive(true);
 		// Puts the preview and all its children on the GUI layer so the menu camera renders it.
 		RCUtils.setGUILayerRecursively(this.characterPreview.transform);
 	}
@@ -537,11 +537,11 @@ public partial class InventoryGUI : INavigable
 			}
 			// Animation 0 is set before activation, so the character appears in that pose.
 			characterPreview.setAnimation(0);
-			((Component)characterPreview).gameObject.SetActive(true);
+            characterPreview.gameObject.SetActive(true);
 		}
 		else
 		{
-			((Component)characterPreview).gameObject.SetActive(false);
+            characterPreview.gameObject.SetActive(false);
 		}
 	}
 

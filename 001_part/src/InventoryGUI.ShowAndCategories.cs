@@ -216,14 +216,14 @@ public partial class InventoryGUI : INavigable
 
         // the custom itemInfo thing exists to lay out all the sub-elements
         itemDetailParent.AddChild(itemInfoCustom);
-        itemInfoCustom.drawCall = new WindowManager.Callable((System.Action)DrawItemInfo);
+        itemInfoCustom.drawCall = new WindowManager.Callable(DrawItemInfo);
 
-        itemStatsCustom.drawCall = new WindowManager.Callable((System.Action)DrawItemStats);
+        itemStatsCustom.drawCall = new WindowManager.Callable(DrawItemStats);
 
-        vehicleInfoCustom.drawCall = new WindowManager.Callable((System.Action)DrawVehicleInfo);
+        vehicleInfoCustom.drawCall = new WindowManager.Callable(DrawVehicleInfo);
 
         itemNameParent.AddChild(itemDetailMapModes);
-        itemDetailMapModes.drawCall = new WindowManager.Callable((System.Action)DrawMapModes);
+        itemDetailMapModes.drawCall = new WindowManager.Callable(DrawMapModes);
 
         showArmorButton.SetAction(OnShowArmorButton);
         vehicleInfoCustom.AddChild(showArmorButton);
@@ -243,12 +243,12 @@ public partial class InventoryGUI : INavigable
 
         vehicleArmorLegend.Init();
 
-        vehicleArmorLegend.drawCall = new WindowManager.Callable((System.Action)DrawVehicleLegend);
+        vehicleArmorLegend.drawCall = new WindowManager.Callable(DrawVehicleLegend);
 
         // The sort button only gets a draw call when both its position and screen anchor are
         // non-zero, so a button left unplaced in layout never draws.
         if (listSortButton.position != new Rect(0, 0, 0, 0) && listSortButton.screenAnchor != new Rect(0, 0, 0, 0))
-            listSortButton.drawCall = new WindowManager.Callable((System.Action)DrawSortButton);
+            listSortButton.drawCall = new WindowManager.Callable(DrawSortButton);
 
         area.AddChild(itemNameParent);
 
@@ -302,11 +302,11 @@ public partial class InventoryGUI : INavigable
 
         equippedConsumables.Init();
 
-        equippedWeapons.drawCall = new WindowManager.Callable((System.Action)DrawEqWeaponSlots);
+        equippedWeapons.drawCall = new WindowManager.Callable(DrawEqWeaponSlots);
 
-        equippedGear.drawCall = new WindowManager.Callable((System.Action)DrawEqGearSlots);
+        equippedGear.drawCall = new WindowManager.Callable(DrawEqGearSlots);
 
-        equippedConsumables.drawCall = new WindowManager.Callable((System.Action)DrawEqConsumableSlots);
+        equippedConsumables.drawCall = new WindowManager.Callable(DrawEqConsumableSlots);
 
         equipmentBackground.AddChild(equippedWeapons);
         equipmentBackground.AddChild(equippedGear);

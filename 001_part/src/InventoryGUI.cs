@@ -643,7 +643,7 @@ public partial class InventoryGUI : INavigable
 		listBG.screenAnchor.height = itemList.GetActualHeight() * itemList.screenAnchor.height;
 		
 		// Padding scales with vertical screen ratio: 20 at ratio 1.0 and 30 at 1.5.
-		int padding = (int)((float)20 * GUIControl.screenRatio.y);
+		int padding = (int)(20 * GUIControl.screenRatio.y);
 		if (equipmentBackground.activeSelf)
 		{
 			// The list, its title and the loadout selector sit to the right of the equipment panel

@@ -304,7 +304,7 @@ public class InventoryItem
         AssetBundle bundle;
         foreach (AssetBundle assetBundle in assetBundles)
         {
-            bundle = (AssetBundle)assetBundle;
+            bundle = assetBundle;
             if (bundle)
             {
                 bundle.Unload(true);

@@ -305,7 +305,7 @@ public class InventoryViewController : MonoBehaviour
 		if(item.progressionLevel > 0)
 			retailPrice = RewardController.unlockWeaponHonors;
 		else 
-			retailPrice = (float)item.getHonorPrice(BuyMethod.Permanent);// we want to use the honor price cause it's not going to be on sale for coins by then
+			retailPrice = item.getHonorPrice(BuyMethod.Permanent);// we want to use the honor price cause it's not going to be on sale for coins by then
 		// The cast truncates toward zero. For example, a retail price of 250 honors at a ratio of
 		// 0.1 sells for 25, while a retail price of 5 gives 0.5, which truncates to 0.
 		int sellPrice = (int) ( retailPrice * RewardController.honorSellRatio );	
@@ -447,7 +447,7 @@ public class InventoryViewController : MonoBehaviour
 		// An image equal to the shared generic item image counts as not yet downloaded, so the
 		// real thumbnail is fetched.
 		if(item.image && item.image != InventoryController.theInstance.genericItem.image){
-			OnPreviewLoaded(itemID, (Texture)item.image);
+			OnPreviewLoaded(itemID, item.image);
 		}else
 			InventoryController.downloadThumb(item);
 	}
@@ -457,7 +457,7 @@ public class InventoryViewController : MonoBehaviour
 		InventoryItem package = m_getPackage(objectName, category);
 		if(null==package) return;
 		if(package.image && package.image != InventoryController.theInstance.genericItem.image){
-			OnPreviewLoaded(objectName, category, (Texture)package.image);
+			OnPreviewLoaded(objectName, category, package.image);
 		}else{
 			package.category = category;
 			InventoryController.downloadThumb(package);

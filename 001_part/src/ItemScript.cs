@@ -137,7 +137,7 @@ public class ItemScript : MonoBehaviour
 		// Only Weapon and Temp items look up a WeaponScript on the same object.
 		if ( ( this.itemType == ItemType.Weapon ) || ( this.itemType == ItemType.Temp ) )
 		{
-			this.weapon = ( ( WeaponScript )( this as Component ).GetComponent( typeof( WeaponScript ) ) );
+			this.weapon = ( ( WeaponScript ) this .GetComponent( typeof( WeaponScript ) ) );
 		}
 	}
 

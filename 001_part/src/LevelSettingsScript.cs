@@ -66,7 +66,7 @@ public class LevelSettingsScript : MonoBehaviour
 		
 		if (waterHigh)	waterHigh.SetActive (false);
 
-		if (customEffect)	customEffect = (Transform)Instantiate (customEffect);
+		if (customEffect)	customEffect = Instantiate(customEffect);
 	}
 
 	public void init ()
@@ -80,7 +80,7 @@ public class LevelSettingsScript : MonoBehaviour
 		Light currentLight = null;
 		foreach (Light item in (Light[])FindObjectsOfType(typeof(Light)))
 		{
-			currentLight = (Light)item;
+			currentLight = item;
 			
 			// -524289 is ~(1<<19): clears layer 19 from each scene light except those under
 			// "GameManager".
@@ -159,7 +159,7 @@ public class LevelSettingsScript : MonoBehaviour
 			if (waterHigh)	waterHigh.SetActive (true);
 		}
 
-		Light[] lights = (Light[])FindObjectsOfType (typeof(Light)) as Light[];
+		Light[] lights = (Light[])FindObjectsOfType (typeof(Light));
 		
 		foreach (Light light in lights)
 		{

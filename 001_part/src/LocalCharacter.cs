@@ -236,7 +236,7 @@ public class LocalCharacter : MonoBehaviour
 			if (newWeapon == null) InventoryController.theInstance.downloadWeaponHD(itemID);
 		}
 		if (newWeapon == null) newWeapon = InventoryController.theInstance.masterItemList[itemID].weapon;
-		newWeapon = (WeaponScript)Instantiate(newWeapon, theCharacter.rightGun.position, theCharacter.rightGun.rotation);
+		newWeapon = Instantiate(newWeapon, theCharacter.rightGun.position, theCharacter.rightGun.rotation);
 		newWeapon.transform.parent = theCharacter.rightGun;
 		theCharacter.initWeapon(newWeapon);
 		if (highDetail)

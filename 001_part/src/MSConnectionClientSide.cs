@@ -1448,7 +1448,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		|| LobbyController.loginMode == LoginMode.Website || LobbyController.loginMode == LoginMode.BoaCompra)
 			form.WriteByte((byte)getPlatform());
 		else
-			form.WriteByte((byte)255);
+			form.WriteByte(255);
 		
 		// The order of these fields must match what the server expects to read. Do not reorder
 		// them.
@@ -1599,7 +1599,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		for (int attempt = 0; attempt < 4; attempt++)
 		{
 			BinaryStream form = new BinaryStream();
-			form.WriteByte((byte)14);
+			form.WriteByte(14);
 			
 			form.WriteByte((byte)lastPortalID);
 			form.WriteString(platformName);
@@ -1696,7 +1696,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		else
 		{
 			BinaryStream form = new BinaryStream();
-			form.WriteByte((byte)2);
+			form.WriteByte(2);
 			
 			form.WriteString(verificationCode);
 			form.WriteInt32(inviteID);
@@ -1772,7 +1772,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		}
 
 		BinaryStream form = new BinaryStream();
-		form.WriteByte((byte)7);
+		form.WriteByte(7);
 		
 		form.WriteString(userID);
 		form.WriteString(guestID);
@@ -1843,7 +1843,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		}
 		
 		BinaryStream form = new BinaryStream();
-		form.WriteByte((byte)9);
+		form.WriteByte(9);
 		
 		form.WriteString(userID);
 		form.WriteString(theUserName);
@@ -1908,7 +1908,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		
 		AnalyticsManager.platform = 10;
 		BinaryStream form = new BinaryStream();
-		form.WriteByte((byte)10);
+		form.WriteByte(10);
 		
 		form.WriteString(userID);
 		form.WriteString(name);
@@ -1998,7 +1998,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		}
 		
 		BinaryStream form = new BinaryStream();
-		form.WriteByte((byte)13);
+		form.WriteByte(13);
 		
 		form.WriteString(userID);
 		form.WriteString(name);
@@ -2062,7 +2062,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		
 		AnalyticsManager.platform = 3;		
 		BinaryStream form = new BinaryStream();
-		form.WriteByte((byte)3);
+		form.WriteByte(3);
 		form.WriteString(mys_UserID);
 		form.WriteString(mys_userName);
 		form.WriteByte((byte)regionIdx);
@@ -2130,7 +2130,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		}
 		
 		BinaryStream form = new BinaryStream();
-		form.WriteByte((byte)0);
+		form.WriteByte(0);
 		form.WriteByte((byte)regionIdx);
 		form.WriteString(userName);
 		form.WriteString(userPassword);
@@ -2414,7 +2414,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		form.WriteByte((byte)(matchType+1));
 		
 		if (map == -1)
-			form.WriteByte((byte)255);
+			form.WriteByte(255);
 		else
 			form.WriteByte((byte)map);
 		
@@ -2619,7 +2619,7 @@ public class MSConnectionClientSide : MonoBehaviour
 	{
 		BinaryStream form = new BinaryStream();
 		form.WriteInt32(receipient);
-		form.WriteByte((byte)0);
+		form.WriteByte(0);
 		form.WriteInt32(amount);
 		SendCommand(19, form.GetRawBytes(), form.length);
 	}
@@ -2628,7 +2628,7 @@ public class MSConnectionClientSide : MonoBehaviour
 	{
 		BinaryStream form = new BinaryStream();
 		form.WriteInt32(receipient);
-		form.WriteByte((byte)1);
+		form.WriteByte(1);
 		form.WriteInt32(itemID);
 		SendCommand(19, form.GetRawBytes(), form.length);
 	}
@@ -2746,7 +2746,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		form.WriteByte((byte)faction);
 		// A negative loadout index is sent as 0.
 		if (index < 0)
-			form.WriteByte((byte)0);
+			form.WriteByte(0);
 		else
 			form.WriteByte((byte)index);
 		SendCommand(40, form.GetRawBytes(), form.length);
@@ -2784,7 +2784,7 @@ public class MSConnectionClientSide : MonoBehaviour
 	{
 		BinaryStream form = new BinaryStream();
 		form.WriteInt16((short)itemID);
-		form.WriteByte((byte)1);
+		form.WriteByte(1);
 		form.WriteBoolean(upgradeWithCoins);
 		SendCommand(50, form.GetRawBytes(), form.length);
 	}
@@ -2807,12 +2807,12 @@ public class MSConnectionClientSide : MonoBehaviour
 
 		// -1 for the promo or the slot is sent as the byte 255.
 		if (promoID == -1)
-			form.WriteByte((byte)255);
+			form.WriteByte(255);
 		else
 			form.WriteByte((byte)promoID);
 
 		if (purchasingSlot == -1)
-			form.WriteByte((byte)255);
+			form.WriteByte(255);
 		else
 			form.WriteByte((byte)purchasingSlot);
 			
@@ -2827,7 +2827,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		form.WriteBoolean(useCoins);
 		
 		if (promoID == -1)
-			form.WriteByte((byte)255);
+			form.WriteByte(255);
 		else
 			form.WriteByte((byte)promoID);
 
@@ -2862,7 +2862,7 @@ public class MSConnectionClientSide : MonoBehaviour
 		BinaryStream form = new BinaryStream();
 		form.WriteString(package);
 		form.WriteString(catalog);
-		form.WriteByte((byte)254);
+		form.WriteByte(254);
 	}
 	
 	public static void getMysteryBoxContent(int itemID)

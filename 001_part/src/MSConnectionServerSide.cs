@@ -180,7 +180,7 @@ public class MSConnectionServerSide : MonoBehaviour
 					binaryStream.WriteByte( ( byte ) gameSession.teamCount );
 					binaryStream.WriteInt16( ( short ) gameSession.playerLimit );
 					binaryStream.WriteInt16( ( short ) gameSession.respawnLimit );
-					binaryStream.WriteInt32( ( int ) gameSession.gameTime );
+					binaryStream.WriteInt32(gameSession.gameTime);
 					binaryStream.WriteInt16( ( short ) gameSession.scoreLimit );
 					binaryStream.WriteBoolean( gameSession.hasRadar );
 					binaryStream.WriteBoolean( gameSession.infantryOnly );
@@ -211,9 +211,9 @@ public class MSConnectionServerSide : MonoBehaviour
 
 		AchievementController.SetSubmissionCallback(
 				new Action<int, PlayerAchievement, int, bool>(submitObjectiveProgress),
-				new Action<int, int, int, int>(((ServerScript)ServerScript.theInstance).submitObjectiveProgressToClient),
-				(Action<PlayerAchievement, bool>)null
-			);
+				new Action<int, int, int, int>(ServerScript.theInstance.submitObjectiveProgressToClient),
+                null
+            );
 
 		// The socket is created once and reused; later calls only reconnect it, so listeners are
 		// attached only the first time.
@@ -239,8 +239,8 @@ public class MSConnectionServerSide : MonoBehaviour
 		// Slot 25 of the first stats block feeds a bonus. Example: 2000 gives 2000 / 1000 * 6 = 12
 		// added to both XP and honors.
 		int num = p.stats != null ? ( int )p.stats[ 0 ].values[ 25 ] : 0;
-		int num2 = ( int )( ( float )earnedXP + ( float )num / 1000f * 6f );
-		int num3 = ( int )( ( float )earnedHonors + ( float )num / 1000f * 6f );
+		int num2 = ( int )(earnedXP + num / 1000f * 6f );
+		int num3 = ( int )(earnedHonors + num / 1000f * 6f );
 		BinaryStream binaryStream = new BinaryStream();
 		binaryStream.WriteByte( ( byte )statsType );
 		binaryStream.WriteInt32( userID );

@@ -585,14 +585,14 @@ public class MatchGUI : INavigable
 		// An open kick menu disables every other control drawn after this point. The menu
 		// re-enables GUI itself while it draws.
 		GUI.enabled = !this.showKickMenu;
-		Rect rect = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+		Rect rect = new Rect(0f, 0f, Screen.width, Screen.height);
 		// Cached so DrawPlayerList and DrawConsumablesAndBoosts draw visuals only on repaint,
 		// while their buttons still see input events.
 		this.isRepaintEvent = (Event.current.type == EventType.Repaint);
 		int num;
 		// Places the Last Game button relative to screen height. At 1080 p its x is 1080 × 0.125 +
 		// 30 = 165.
-		this.gameResultsButton.position.x = (float)Screen.height * 0.125f + 30f;
+		this.gameResultsButton.position.x = Screen.height * 0.125f + 30f;
 		this.waitingLabel.position.width = this.waitingLabel.GetContentSize().x;
 		if (this.deployParent.activeSelf)
 		{
@@ -627,7 +627,7 @@ public class MatchGUI : INavigable
 				num = 1;
 				Color color7 = GUI.color;
 				float num6;
-				color7.a = (num6 = (float)num);
+				color7.a = (num6 = num);
 				Color color8;
 				GUI.color = (color8 = color7);
 			}
@@ -710,7 +710,7 @@ public class MatchGUI : INavigable
 				// Menu height = title row + one row per reason + a 2 px gap between rows + 1. With
 				// 4 reasons and 20 px rows: 20 + 80 + 6 + 1 = 107.
 				int num9 = num7 + MatchGUI.kickReasons.Length * num7 + (MatchGUI.kickReasons.Length - 1) * 2 + 1;
-				Rect position = new Rect(this.kickMenuPos.x, this.kickMenuPos.y, (float)num8, (float)num9 * this.kickMenuOpenPercent);
+				Rect position = new Rect(this.kickMenuPos.x, this.kickMenuPos.y, num8, num9 * this.kickMenuOpenPercent);
 				// A click outside the menu, or releasing Escape, closes it and forgets the chosen
 				// player.
 				if ((Event.current.type == EventType.mouseDown && !position.Contains(Event.current.mousePosition)) || (Event.current.type == EventType.keyUp && Event.current.keyCode == KeyCode.Escape))
@@ -719,13 +719,13 @@ public class MatchGUI : INavigable
 					this.kickedPlayerID = -1;
 				}
 				GUI.BeginGroup(position);
-				Rect position2 = new Rect(0f, 0f, (float)num8, (float)num9);
+				Rect position2 = new Rect(0f, 0f, num8, num9);
 				GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[20]);
 				// The box font size is saved here and restored after the title, because the skin
 				// is shared with other GUI code.
 				int fontSize = GUI.skin.box.fontSize;
 				GUI.skin.box.fontSize = (int)(12f * GUIControl.screenRatio.y);
-				Rect rect2 = new Rect(1f, -1f, (float)(num8 - 2), (float)num7);
+				Rect rect2 = new Rect(1f, -1f, num8 - 2, num7);
 				GUI.backgroundColor = Color.black;
 				GUIControl.TheSkin.box.alignment = TextAnchor.MiddleCenter;
 				GUI.Box(rect2, this.kickReasonTitle, GUIControl.TheSkin.box);
@@ -738,7 +738,7 @@ public class MatchGUI : INavigable
 				num = 0;
 				while (num < MatchGUI.kickReasons.Length)
 				{
-					rect2.y += (float)(num7 + 2);
+					rect2.y += num7 + 2;
 					GUI.backgroundColor = ((num % 2 != 0) ? new Color(0.08f, 0.08f, 0.08f, 1f) : new Color(0.1f, 0.1f, 0.1f, 1f));
 					GUI.Box(rect2, string.Empty, GUIControl.TheSkin.box);
 					GUI.backgroundColor = Color.white;
@@ -842,8 +842,8 @@ public class MatchGUI : INavigable
 		{
 			Vector2 vector = new Vector2(100f * GUIControl.screenRatio.y, 10f * GUIControl.screenRatio.y);
 			int num = (int)(10f * GUIControl.screenRatio.y);
-			Vector2 vector2 = new Vector2((float)(Screen.width / 2), (float)(y + num));
-			Rect position = new Rect(vector2.x - (float)num, vector2.y - (float)num, (Mathf.RoundToInt(5f * GUIControl.screenRatio.y)), (float)(num * 2));
+			Vector2 vector2 = new Vector2(Screen.width / 2, y + num);
+			Rect position = new Rect(vector2.x - num, vector2.y - num, (Mathf.RoundToInt(5f * GUIControl.screenRatio.y)), num * 2);
 			Rect position2 = position;
 			int num3;
 			int num2;
@@ -851,8 +851,8 @@ public class MatchGUI : INavigable
 			{
 				// Pips are spaced twice their width apart, and the one for point i sits farther
 				// from the centre the smaller i is.
-				num2 = (int)(position2.width * 2f * (float)(this.scoreLimit - i));
-				position2.x = (float)Mathf.FloorToInt(position.x - vector.x - 20f - (float)num2);
+				num2 = (int)(position2.width * 2f * (this.scoreLimit - i));
+				position2.x = Mathf.FloorToInt(position.x - vector.x - 20f - num2);
 				GUI.color = this.teamColors[0];
 				num3 = this.finalTeamList[this.finalTeamListSorted[0]].score;
 				float num5;
@@ -865,7 +865,7 @@ public class MatchGUI : INavigable
 					GUI.color = (color2 = color);
 				}
 				GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
-				position2.x = (float)Mathf.CeilToInt(position.xMax + vector.x + 20f + (float)num2);
+				position2.x = Mathf.CeilToInt(position.xMax + vector.x + 20f + num2);
 				GUI.color = this.teamColors[1];
 				num3 = (this.finalTeamListSorted.Length > 1) ? this.finalTeamList[this.finalTeamListSorted[1]].score : 0;
 				if (num3 <= i)
@@ -892,14 +892,14 @@ public class MatchGUI : INavigable
 		bool flag = !ClientScript.playerIsInGame() || ClientScript.getDeployState() != DeployState.InProgress;
 		int num = (int)(35f * GUIControl.screenRatio.y);
 		GUI.contentColor = Color.white;
-		Vector2 vector = new Vector2((float)(Screen.width - num * 2), (float)num);
-		Rect position = new Rect(vector.x, vector.y, (float)num, (float)num);
+		Vector2 vector = new Vector2(Screen.width - num * 2, num);
+		Rect position = new Rect(vector.x, vector.y, num, num);
 		Rect rect = position;
-		Rect rect2 = new Rect(vector.x, vector.y, (float)num, (Mathf.RoundToInt((float)num * 0.75f)));
-		Rect rect3 = new Rect(vector.x, rect2.yMax + 2f, (float)num, (Mathf.RoundToInt((float)num * 0.25f)));
+		Rect rect2 = new Rect(vector.x, vector.y, num, (Mathf.RoundToInt(num * 0.75f)));
+		Rect rect3 = new Rect(vector.x, rect2.yMax + 2f, num, (Mathf.RoundToInt(num * 0.25f)));
 		int num2 = 2;
 		// The hit rect is 2 px taller than the icon, so it covers the gap down to the count label.
-		rect.height += (float)num2;
+		rect.height += num2;
 		Texture2D background = GUIControl.TheSkin.box.normal.background;
 		ItemReference itemReference = null;
 		bool flag2;
@@ -1033,19 +1033,19 @@ public class MatchGUI : INavigable
 				}
 			}
 			// Moves every rect one slot width plus the 2 px gap to the left.
-			rect2.x -= rect2.width + (float)num2;
-			rect3.x -= rect2.width + (float)num2;
-			position.x -= position.width + (float)num2;
-			rect.x -= position.width + (float)num2;
+			rect2.x -= rect2.width + num2;
+			rect3.x -= rect2.width + num2;
+			position.x -= position.width + num2;
+			rect.x -= position.width + num2;
 		}
 		// Centres the vote-kick button on the slot just past the last consumable.
 		this.votekickButton.position.x = (position.x + (position.width / 2f));
 		position.x = (rect2.x = (rect3.x = (rect.x = vector.x)));
 		// Second row: rects return to the right edge and move down by one slot height plus 4 px.
-		position.y += rect.height + (float)(num2 * 2);
-		rect.y += rect.height + (float)(num2 * 2);
-		rect2.y += rect.height + (float)(num2 * 2);
-		rect3.y += rect.height + (float)(num2 * 2);
+		position.y += rect.height + num2 * 2;
+		rect.y += rect.height + num2 * 2;
+		rect2.y += rect.height + num2 * 2;
+		rect3.y += rect.height + num2 * 2;
 		int num15 = 0;
 		if (this.boosts != null && this.boosts.Length > 0)
 		{
@@ -1103,10 +1103,10 @@ public class MatchGUI : INavigable
 				NavMenuViewController.OnStore();
 				InventoryViewController.instance.view.NavigateTo(ItemType.Weapon, (ItemWeaponType)(-1), -1);
 			}
-			rect2.x -= rect2.width + (float)num2;
-			rect3.x -= rect2.width + (float)num2;
-			position.x -= position.width + (float)num2;
-			rect.x -= position.width + (float)num2;
+			rect2.x -= rect2.width + num2;
+			rect3.x -= rect2.width + num2;
+			position.x -= position.width + num2;
+			rect.x -= position.width + num2;
 		}
 		ItemData itemData = null;
 		for (int k = 0; k < this.boosts.Length; k++)
@@ -1175,7 +1175,7 @@ public class MatchGUI : INavigable
 					{
 						GUI.color = color4;
 					}
-					float num26 = (float)this.alpha;
+					float num26 = alpha;
 					Color color25 = GUI.color;
 					float num27;
 					color25.a = (num27 = num26);
@@ -1186,7 +1186,7 @@ public class MatchGUI : INavigable
 				else
 				{
 					GUI.color = color4;
-					float num28 = (float)this.alpha;
+					float num28 = alpha;
 					Color color27 = GUI.color;
 					float num29;
 					color27.a = (num29 = num28);
@@ -1216,10 +1216,10 @@ public class MatchGUI : INavigable
 					InventoryViewController.instance.view.NavigateTo(ItemType.Weapon, (ItemWeaponType)(-1), -1);
 				}
 			}
-			rect2.x -= rect2.width + (float)num2;
-			rect3.x -= rect2.width + (float)num2;
-			position.x -= position.width + (float)num2;
-			rect.x -= position.width + (float)num2;
+			rect2.x -= rect2.width + num2;
+			rect3.x -= rect2.width + num2;
+			position.x -= position.width + num2;
+			rect.x -= position.width + num2;
 		}
 		GUIControl.TheSkin.label.fontSize = fontSize;
 		GUIControl.TheSkin.label.normal.background = GUIControl.TheSkin.label.hover.background;
@@ -1255,7 +1255,7 @@ public class MatchGUI : INavigable
 			GUI.color = this.teamColors[this.filterByTeam];
 			Color color = GUI.color;
 			float num;
-			color.a = (num = (float)this.alpha);
+			color.a = (num = alpha);
 			GUI.color = color;
 		}
 		else
@@ -1263,12 +1263,12 @@ public class MatchGUI : INavigable
 			GUI.color = this.teamColors[this.filterByTeam] * new Color(0.25f, 0.25f, 0.25f, 1f);
 			Color color2 = GUI.color;
 			float num2;
-			color2.a = (num2 = (float)this.alpha);
+			color2.a = (num2 = alpha);
 			GUI.color = color2;
 		}
 		Texture2D background = GUIControl.TheSkin.box.normal.background;
 		Rect position = this.listRect;
-		position.height = (float)this.teamHeaderHeight * GUIControl.screenRatio.y;
+		position.height = teamHeaderHeight * GUIControl.screenRatio.y;
 		GUI.DrawTexture(position, background);
 		if (ClientScript.teamCount <= 1)
 		{
@@ -1284,25 +1284,25 @@ public class MatchGUI : INavigable
 		}
 		Color color3 = GUI.color;
 		float num3;
-		color3.a = (num3 = (float)this.alpha);
+		color3.a = (num3 = alpha);
 		GUI.color = color3;
 		GUI.skin.label.alignment = TextAnchor.MiddleCenter;
-		GUI.skin.label.fontSize = (int)((float)this.teamFontSize * GUIControl.screenRatio.y);
+		GUI.skin.label.fontSize = (int)(teamFontSize * GUIControl.screenRatio.y);
 		GUI.Label(position, this.teamNameText);
 		GUI.skin.label.alignment = TextAnchor.MiddleLeft;
 		position.y += position.height;
-		position.height = (float)this.sortHeight * GUIControl.screenRatio.y;
+		position.height = sortHeight * GUIControl.screenRatio.y;
 		listRect.yMin = position.yMax;
 		GUI.color = Color.black;
 		Color color4 = GUI.color;
 		float num4;
-		color4.a = (num4 = (float)this.alpha);
+		color4.a = (num4 = alpha);
 		GUI.color = color4;
 		GUI.DrawTexture(position, background);
 		GUI.color = Color.gray * 1.5f;
 		Color color5 = GUI.color;
 		float num5;
-		color5.a = (num5 = (float)this.alpha);
+		color5.a = (num5 = alpha);
 		GUI.color = color5;
 		position.width = array[0];
 		// r collects the rect of the active sort column, so the arrow can be drawn at its right
@@ -1358,7 +1358,7 @@ public class MatchGUI : INavigable
 		}
 		// The arrow takes a square of half the header height at the right end of the column.
 		r.xMin = r.xMax - r.height * 0.5f;
-		GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+		GUI.color = new Color(1f, 1f, 1f, alpha);
 		if (this.sortDescending)
 		{
 			GUI.DrawTexture(r, this.downArrowTex, ScaleMode.ScaleToFit, true);
@@ -1367,7 +1367,7 @@ public class MatchGUI : INavigable
 		{
 			GUI.DrawTexture(r, this.upArrowTex, ScaleMode.ScaleToFit, true);
 		}
-		GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+		GUI.color = new Color(1f, 1f, 1f, alpha);
 		if (this.sortedPlayers != null && this.sortedPlayers.Length > 0)
 		{
 			// Rows are drawn at the sort bar's height, which replaces the inspector's rowHeight.
@@ -1376,16 +1376,16 @@ public class MatchGUI : INavigable
 			float num7;
 			if (ClientScript.teamCount <= 1)
 			{
-				num7 = (float)(num6 * this.rowHeight);
+				num7 = num6 * this.rowHeight;
 			}
 			else
 			{
 				// The content height for a team panel uses that team's count. The visible height
 				// below still uses the total player count.
-				num7 = (float)(this.teamCounters[this.filterByTeam] * this.rowHeight);
+				num7 = this.teamCounters[this.filterByTeam] * this.rowHeight;
 			}
 			float num8 = (float)this.listRect.width;
-			listRect.height = (float)Mathf.Min(num6 * this.rowHeight, this.listRowCount * this.rowHeight);
+			listRect.height = Mathf.Min(num6 * this.rowHeight, this.listRowCount * this.rowHeight);
 			if (num7 > listRect.height)
 			{
 				// Leaves 10 px for the vertical scrollbar when the content overflows.
@@ -1399,7 +1399,7 @@ public class MatchGUI : INavigable
 			{
 				this.scrollPositions[this.filterByTeam] = GUI.BeginScrollView(listRect, this.scrollPositions[this.filterByTeam], new Rect(0f, 0f, num8, num7), GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
 			}
-			Rect rect2 = new Rect(0f, 0f, array[0], (float)this.rowHeight);
+			Rect rect2 = new Rect(0f, 0f, array[0], rowHeight);
 			Rect rect = default(Rect);
 			Player player = null;
 			int num9 = this.controller.getTeamCount();
@@ -1452,7 +1452,7 @@ public class MatchGUI : INavigable
 					if (player.id == ClientScript.playerID)
 					{
 						GUI.color = color6;
-						float num11 = 0.4f * (float)this.alpha;
+						float num11 = 0.4f * alpha;
 						Color color7 = GUI.color;
 						color7.a = num11;
 						GUI.color = color7;
@@ -1461,7 +1461,7 @@ public class MatchGUI : INavigable
 					else
 					{
 						GUI.color = Color.white;
-						float num12 = this.plBackgroundOpacity * (float)this.alpha;
+						float num12 = this.plBackgroundOpacity * alpha;
 						Color color8 = GUI.color;
 						color8.a = num12;
 						GUI.color = color8;
@@ -1469,7 +1469,7 @@ public class MatchGUI : INavigable
 					}
 				}
 				GUI.color = Color.white;
-				float num13 = (float)this.alpha;
+				float num13 = alpha;
 				Color color9 = GUI.color;
 				float num14;
 				color9.a = (num14 = num13);
@@ -1513,10 +1513,10 @@ public class MatchGUI : INavigable
 				{
 					color6 *= new Color(0.9f, 0.9f, 0.9f, 1f);
 				}
-				color6.a = (float)this.alpha;
+				color6.a = alpha;
 				GUI.color = color6;
 				this.playerStyle.alignment = TextAnchor.MiddleCenter;
-				this.playerStyle.fontSize = (int)((float)this.playerFontSize * GUIControl.screenRatio.y);
+				this.playerStyle.fontSize = (int)(playerFontSize * GUIControl.screenRatio.y);
 				num10 = player.infantryClass;
 				// Class icons exist for indices 0 to 3. Anything else falls back to 0.
 				if (num10 < 0 || num10 > 3)
@@ -1535,7 +1535,7 @@ public class MatchGUI : INavigable
 					{
 						GUI.color *= Color.gray;
 					}
-					float num15 = (float)this.alpha;
+					float num15 = alpha;
 					Color color10 = GUI.color;
 					float num16;
 					color10.a = (num16 = num15);
@@ -3146,9 +3146,9 @@ public class MatchGUI : INavigable
 			}
 			else
 			{
-				this.finalXP = (float)Mathf.Max(num3 - levelXP, 0);
-				this.finalXP = Mathf.Clamp01(this.finalXP / (float)(levelXP2 - levelXP));
-				this.finalXPGained = Mathf.Clamp01(1f * (float)(ClientScript.xp - levelXP) / (float)(levelXP2 - levelXP));
+				this.finalXP = Mathf.Max(num3 - levelXP, 0);
+				this.finalXP = Mathf.Clamp01(this.finalXP / (levelXP2 - levelXP));
+				this.finalXPGained = Mathf.Clamp01(1f * (ClientScript.xp - levelXP) / (levelXP2 - levelXP));
 			}
 		}
 		// Zero teams is treated as one team, so the single-list branch and array sizes stay valid.
@@ -3413,20 +3413,20 @@ public class MatchGUI : INavigable
 		GUIStyle gUIStyle = GUIControl.TheSkin.customStyles[16];
 		int num = (int)(25f * GUIControl.screenRatio.y);
 		int num2 = num * 2;
-		Rect position = new Rect((float)(Screen.width / 2) - (float)num2 * 1.5f, 45f * GUIControl.screenRatio.y, (float)(num2 * 3), (float)num * 1.5f);
+		Rect position = new Rect(Screen.width / 2 - num2 * 1.5f, 45f * GUIControl.screenRatio.y, num2 * 3, num * 1.5f);
 		GUIControl.TheSkin.button.fontSize = (int)(17f * GUIControl.screenRatio.y);
 		GUIControl.TheSkin.button.alignment = TextAnchor.MiddleCenter;
 		GUI.skin.label.normal.background = null;
 		GUI.skin.button.normal.background = null;
 		GUI.color = Color.white;
-		GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), this.mapTexture);
+		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), this.mapTexture);
 		GUI.color = Color.gray;
 		Color color = GUI.color;
 		float num3;
 		color.a = (num3 = 0.4f);
 		Color color2;
 		GUI.color = (color2 = color);
-		GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), background);
+		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), background);
 		int num4 = num;
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
 		Color color3 = GUI.color;
@@ -3434,9 +3434,9 @@ public class MatchGUI : INavigable
 		color3.a = (num5 = 0.8f);
 		Color color4;
 		GUI.color = (color4 = color3);
-		GUI.Box(new Rect(0f, 0f, (float)Screen.width, (float)num4), string.Empty, GUIControl.TheSkin.customStyles[33]);
+		GUI.Box(new Rect(0f, 0f, Screen.width, num4), string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUI.color = Color.white;
-		GUI.Label(new Rect(0f, 0f, (float)Screen.width, (float)(num4)), this.winText, GUIControl.TheSkin.button);
+		GUI.Label(new Rect(0f, 0f, Screen.width, num4), this.winText, GUIControl.TheSkin.button);
 		if (this.endRoundText != string.Empty)
 		{
 			GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
@@ -3445,17 +3445,17 @@ public class MatchGUI : INavigable
 			color5.a = (num6 = 0.8f);
 			Color color6;
 			GUI.color = (color6 = color5);
-			GUI.Box(new Rect(0f, (float)num4, (float)Screen.width, 20f * GUIControl.screenRatio.y), string.Empty, GUIControl.TheSkin.customStyles[33]);
+			GUI.Box(new Rect(0f, num4, Screen.width, 20f * GUIControl.screenRatio.y), string.Empty, GUIControl.TheSkin.customStyles[33]);
 			GUI.color = Color.white;
-			GUI.Label(new Rect(0f, (float)num4, (float)Screen.width, 20f * GUIControl.screenRatio.y), this.endRoundText, GUIControl.TheSkin.button);
+			GUI.Label(new Rect(0f, num4, Screen.width, 20f * GUIControl.screenRatio.y), this.endRoundText, GUIControl.TheSkin.button);
 			// The round strip adds 20 px (scaled) of height, so everything below moves down.
 			this.DrawEndRound(num4);
-			num4 = (int)((float)num4 + 20f * GUIControl.screenRatio.y);
+			num4 = (int)(num4 + 20f * GUIControl.screenRatio.y);
 		}
 		GUI.color = new Color(1f, 1f, 1f, 0.7f);
-		GUI.Box(new Rect(0f, (float)num4, (float)Screen.width, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+		GUI.Box(new Rect(0f, num4, Screen.width, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUIControl.TheSkin.button.fontSize = (int)(18f * GUIControl.screenRatio.y);
-		position.y = ((float)num4 + 10f * GUIControl.screenRatio.y);
+		position.y = (num4 + 10f * GUIControl.screenRatio.y);
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
 		color3 = GUI.color;
 		color3.a = (num5 = 0.8f);
@@ -3487,15 +3487,15 @@ public class MatchGUI : INavigable
 		}
 		// The tab bar is two button widths per tab, centred. One tab is 100 px wide at a 25 px
 		// unit, two tabs are 200 px.
-		position.width = (float)(num2 * array.Length * 2);
-		position.height = (float)num;
-		position.x = (float)(Screen.width / 2) - position.width / 2f;
+		position.width = num2 * array.Length * 2;
+		position.height = num;
+		position.x = Screen.width / 2 - position.width / 2f;
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
 		color3 = GUI.color;
 		color3.a = (num5 = 0.8f);
 		GUI.color = (color4 = color3);
 		GUI.DrawTexture(position, background);
-		position.width /= (float)array.Length;
+		position.width /= array.Length;
 		GUI.color = Color.white;
 		color3 = GUI.color;
 		color3.a = (num3 = 0.4f);
@@ -3505,12 +3505,12 @@ public class MatchGUI : INavigable
 			GUI.Label(position, string.Empty, gUIStyle);
 			position.x += position.width;
 		}
-		position.width *= (float)array.Length;
+		position.width *= array.Length;
 		position.x -= position.width;
 		GUIControl.TheSkin.button.fontSize = (int)(14f * GUIControl.screenRatio.y);
 		num = 1;
 		color3 = GUI.color;
-		color3.a = (num5 = (float)num);
+		color3.a = (num5 = num);
 		GUI.color = (color4 = color3);
 		// SelectionGrid returns the clicked index, or the current one when nothing was clicked.
 		int num8 = GUI.SelectionGrid(position, this.resultTab, array, array.Length, GUIControl.TheSkin.button);
@@ -3521,8 +3521,8 @@ public class MatchGUI : INavigable
 		int width = (int)(600f * GUIControl.screenRatio.y);
 		// The remaining height below the tabs, minus two 30 px margins, is passed on.
 		// DrawFinalScores recomputes its own height.
-		int height = (int)((float)Screen.height - position.yMax - (float)(num7 * 2));
-		Rect pos = new Rect(0f, position.yMax, (float)width, (float)height);
+		int height = (int)(Screen.height - position.yMax - num7 * 2);
+		Rect pos = new Rect(0f, position.yMax, width, height);
 		if (this.resultTab == 0)
 		{
 			this.DrawFinalScores(pos);
@@ -3552,7 +3552,7 @@ public class MatchGUI : INavigable
 		if (this.finalTeamCount < 2)
 		{
 			position.width = pos.width;
-			position.height = (float)(num + num2 + num3 * this.finalTeamList[0].players.Length + num);
+			position.height = num + num2 + num3 * this.finalTeamList[0].players.Length + num;
 		}
 		else if (this.finalTeamCount == 2)
 		{
@@ -3560,26 +3560,26 @@ public class MatchGUI : INavigable
 			// Height for two teams: for each, padding + header + column row + rows (max 9), then
 			// closing padding. With 8 / 20 / 16 px and 12 and 5 players: 8+20+16+144 + 8+20+16+80
 			// + 8 = 320.
-			position.height = (float)(num + num2 + num3 + num3 * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, 9) + num + num2 + num3 + num3 * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[1]].players.Length, 9) + num);
+			position.height = num + num2 + num3 + num3 * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, 9) + num + num2 + num3 + num3 * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[1]].players.Length, 9) + num;
 		}
 		else
 		{
 			position.width = pos.width * 2f;
-			position.height = (float)(num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, this.finalTeamList[this.finalTeamListSorted[1]].players.Length), 9) + num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[2]].players.Length, this.finalTeamListSorted.Length < 4 || this.finalTeamList[this.finalTeamListSorted[3]] == null ? 0 : this.finalTeamList[this.finalTeamListSorted[3]].players.Length), 9) + num);
+			position.height = num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, this.finalTeamList[this.finalTeamListSorted[1]].players.Length), 9) + num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[2]].players.Length, this.finalTeamListSorted.Length < 4 || this.finalTeamList[this.finalTeamListSorted[3]] == null ? 0 : this.finalTeamList[this.finalTeamListSorted[3]].players.Length), 9) + num;
 		}
-		position.x = ((float)Screen.width - position.width) / 2f;
+		position.x = (Screen.width - position.width) / 2f;
 		position.y = pos.y;
 		pos = position;
 		this.DrawFinalFrame(pos);
 		Rect position2 = default(Rect);
-		position2 = new Rect(pos.x + 1f, pos.y + (float)num, pos.width - 2f, (float)num2);
+		position2 = new Rect(pos.x + 1f, pos.y + num, pos.width - 2f, num2);
 		Color[] array = new Color[]
 		{
 			new Color(0f, 0f, 0f, 0.5f),
 			new Color(0f, 0f, 0f, 0.6f)
 		};
 		int num4 = (int)(15f * GUIControl.screenRatio.y);
-		int num5 = (int)(pos.width - (float)(num4 * 2));
+		int num5 = (int)(pos.width - num4 * 2);
 		int num6 = num5;
 		if (this.finalTeamCount > 1)
 		{
@@ -3589,21 +3589,21 @@ public class MatchGUI : INavigable
 		// Column fractions 15/40/12.5/15/17.5 %, which sum to 100 %.
 		int[] array2 = new int[]
 		{
-			Mathf.RoundToInt((float)num6 * 0.15f),
-			Mathf.RoundToInt((float)num6 * 0.4f),
-			Mathf.RoundToInt((float)num6 * 0.125f),
-			Mathf.RoundToInt((float)num6 * 0.15f),
-			Mathf.RoundToInt((float)num6 * 0.175f)
+			Mathf.RoundToInt(num6 * 0.15f),
+			Mathf.RoundToInt(num6 * 0.4f),
+			Mathf.RoundToInt(num6 * 0.125f),
+			Mathf.RoundToInt(num6 * 0.15f),
+			Mathf.RoundToInt(num6 * 0.175f)
 		};
-		Rect position3 = new Rect(position2.x + (float)num4, position2.y, (float)array2[0], position2.height);
+		Rect position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
 		GUIControl.TheSkin.customStyles[33].fontSize = (int)(13f * GUIControl.screenRatio.y);
-		int num7 = (int)((float)pos.height - position2.height - (float)(num * 2));
+		int num7 = (int)((float)pos.height - position2.height - num * 2);
 		// How many rows fit in the single-team box, capped at the player count.
 		int num8 = num7 / num3;
 		num8 = Mathf.Min(num8, this.finalTeamList[0].players.Length);
 		num7 = num8 * num3;
-		Rect rect = new Rect(pos.x, pos.y + (float)num + position2.height, pos.width, (float)num7);
-		Rect rect2 = new Rect(0f, 0f, pos.width, (float)(this.finalTeamList[0].players.Length * num3));
+		Rect rect = new Rect(pos.x, pos.y + num + position2.height, pos.width, num7);
+		Rect rect2 = new Rect(0f, 0f, pos.width, this.finalTeamList[0].players.Length * num3);
 		MatchGUI.DisplayInfo displayInfo = default(MatchGUI.DisplayInfo);
 		MatchGUI.TeamInfo teamInfo = null;
 		int num9;
@@ -3630,7 +3630,7 @@ public class MatchGUI : INavigable
 				this.OnSortClick(0);
 			}
 			position3.x += position3.width;
-			position3.width = (float)array2[1];
+			position3.width = array2[1];
 			GUI.Label(position3, "PLAYER NAME");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Name)
 			{
@@ -3641,7 +3641,7 @@ public class MatchGUI : INavigable
 				this.OnSortClick(1);
 			}
 			position3.x += position3.width;
-			position3.width = (float)array2[2];
+			position3.width = array2[2];
 			GUI.Label(position3, "KILLS");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Kills)
 			{
@@ -3652,7 +3652,7 @@ public class MatchGUI : INavigable
 				this.OnSortClick(2);
 			}
 			position3.x += position3.width;
-			position3.width = (float)array2[3];
+			position3.width = array2[3];
 			GUI.Label(position3, "DEATHS");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Deaths)
 			{
@@ -3663,7 +3663,7 @@ public class MatchGUI : INavigable
 				this.OnSortClick(3);
 			}
 			position3.x += position3.width;
-			position3.width = (float)array2[4];
+			position3.width = array2[4];
 			GUI.Label(position3, "SCORE");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Score)
 			{
@@ -3673,10 +3673,10 @@ public class MatchGUI : INavigable
 			{
 				this.OnSortClick(4);
 			}
-			position3.x = position2.x + (float)num4;
-			position3.width = (float)array2[0];
+			position3.x = position2.x + num4;
+			position3.width = array2[0];
 			position4.xMin = position4.xMax - position4.height * 0.5f;
-			GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+			GUI.color = new Color(1f, 1f, 1f, alpha);
 			if (this.sortDescending)
 			{
 				GUI.DrawTexture(position4, this.downArrowTex, ScaleMode.ScaleToFit, true);
@@ -3685,10 +3685,10 @@ public class MatchGUI : INavigable
 			{
 				GUI.DrawTexture(position4, this.upArrowTex, ScaleMode.ScaleToFit, true);
 			}
-			GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+			GUI.color = new Color(1f, 1f, 1f, alpha);
 			this.listScrolls[0] = GUI.BeginScrollView(rect, this.listScrolls[0], rect2, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
-			position2 = new Rect(1f, 0f, pos.width - 2f, (float)num3);
-			position3 = new Rect(position2.x + (float)num4, position2.y, (float)array2[0], position2.height);
+			position2 = new Rect(1f, 0f, pos.width - 2f, num3);
+			position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
 			teamInfo = this.finalTeamList[0];
 			for (num9 = 0; num9 < teamInfo.players.Length; num9++)
 			{
@@ -3709,29 +3709,29 @@ public class MatchGUI : INavigable
 					GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
 					GUI.DrawTexture(position3, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
 					position3.x += position3.width;
-					position3.width = (float)array2[1];
+					position3.width = array2[1];
 					GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 					// Admin roles 1 and 2 show the name in green.
 					if (displayInfo.ints[1] == 1 || displayInfo.ints[1] == 2)
 					{
-						GUI.color = new Color(0f, 1f, 0f, (float)this.alpha);
+						GUI.color = new Color(0f, 1f, 0f, alpha);
 					}
 					GUI.Label(position3, displayInfo.strings[0]);
-					GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+					GUI.color = new Color(1f, 1f, 1f, alpha);
 					position3.x += position3.width;
-					position3.width = (float)array2[2];
+					position3.width = array2[2];
 					GUI.Label(position3, displayInfo.strings[1]);
 					position3.x += position3.width;
-					position3.width = (float)array2[3];
+					position3.width = array2[3];
 					GUI.Label(position3, displayInfo.strings[2]);
 					position3.x += position3.width;
-					position3.width = (float)array2[4];
+					position3.width = array2[4];
 					GUIControl.TheSkin.label.alignment = TextAnchor.MiddleRight;
 					GUI.Label(position3, displayInfo.strings[3]);
 					GUI.contentColor = this.white;
 				}
 				position2.y += position2.height;
-				position3 = new Rect(position2.x + (float)num4, position2.y, (float)array2[0], position2.height);
+				position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
 			}
 			GUI.EndScrollView(true);
 			GUI.contentColor = Color.white;
@@ -3742,21 +3742,21 @@ public class MatchGUI : INavigable
 		}
 		if (this.finalTeamCount == 2)
 		{
-			position5 = new Rect(position2.x, position2.y, (float)num5, position2.height - (float)num3);
-			num11 = (int)(pos.y + (float)num);
+			position5 = new Rect(position2.x, position2.y, num5, position2.height - num3);
+			num11 = (int)(pos.y + num);
 			for (num10 = 0; num10 < 2; num10++)
 			{
 				position2.x = pos.x + 1f;
-				position5 = new Rect(position2.x + (float)num4, (float)num11, (float)num5, (float)num2);
-				position2.y = (float)num11;
-				position2.height = (float)(num2 + num3);
-				rect.y = (float)(num11 + num2 + num3);
+				position5 = new Rect(position2.x + num4, num11, num5, num2);
+				position2.y = num11;
+				position2.height = num2 + num3;
+				rect.y = num11 + num2 + num3;
 				// All of a team's players are drawn. The viewport shows at most 9, and the scroll
 				// view covers the rest.
 				num8 = this.finalTeamList[this.finalTeamListSorted[num10]].players.Length;
 				num7 = num3 * Mathf.Min(num8, 9);
-				rect.height = (float)num7;
-				rect2.height = (float)(num8 * num3);
+				rect.height = num7;
+				rect2.height = num8 * num3;
 				GUI.color = this.gray;
 				GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
 				GUI.color = new Color(0.9f, 0.9f, 0.9f, 1f);
@@ -3765,16 +3765,16 @@ public class MatchGUI : INavigable
 				GUI.backgroundColor = Color.white;
 				GUI.color = new Color(1f, 1f, 1f, 0.7f);
 				GUI.Box(new Rect(pos.x + 1f, position2.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
-				position2.height -= (float)num3;
-				position2.width = (float)num5;
+				position2.height -= num3;
+				position2.width = num5;
 				position5.x = position2.x;
 				position5.y += position2.height;
-				position5.height = (float)num3;
+				position5.height = num3;
 				position3.y += position2.height;
-				position3.height = (float)num3;
+				position3.height = num3;
 				GUI.color = Color.white;
 				GUIControl.TheSkin.label.fontSize = (int)(11f * GUIControl.screenRatio.y);
-				position3 = new Rect(position5.x + (float)(num4 * 2), position5.y, (float)array2[0], (float)num3);
+				position3 = new Rect(position5.x + num4 * 2, position5.y, array2[0], num3);
 				GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 				GUI.Label(position3, "CLASS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Class)
@@ -3786,7 +3786,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(0);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[1];
+				position3.width = array2[1];
 				GUI.Label(position3, "PLAYER NAME");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Name)
 				{
@@ -3797,7 +3797,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(1);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[2];
+				position3.width = array2[2];
 				GUI.Label(position3, "KILLS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Kills)
 				{
@@ -3808,7 +3808,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(2);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[3];
+				position3.width = array2[3];
 				GUI.Label(position3, "DEATHS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Deaths)
 				{
@@ -3819,7 +3819,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(3);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[4];
+				position3.width = array2[4];
 				GUI.Label(position3, "SCORE");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Score)
 				{
@@ -3829,10 +3829,10 @@ public class MatchGUI : INavigable
 				{
 					this.OnSortClick(4);
 				}
-				position3.width = (float)array2[0];
-				position3.x = position5.x + (float)num4;
+				position3.width = array2[0];
+				position3.x = position5.x + num4;
 				position4.xMin = position4.xMax - position4.height * 0.5f;
-				GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+				GUI.color = new Color(1f, 1f, 1f, alpha);
 				if (this.sortDescending)
 				{
 					GUI.DrawTexture(position4, this.downArrowTex, ScaleMode.ScaleToFit, true);
@@ -3841,9 +3841,9 @@ public class MatchGUI : INavigable
 				{
 					GUI.DrawTexture(position4, this.upArrowTex, ScaleMode.ScaleToFit, true);
 				}
-				GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+				GUI.color = new Color(1f, 1f, 1f, alpha);
 				this.listScrolls[num10] = GUI.BeginScrollView(rect, this.listScrolls[num10], rect2, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
-				position2 = new Rect(1f, 0f, pos.width - 2f, (float)num3);
+				position2 = new Rect(1f, 0f, pos.width - 2f, num3);
 				position5.y = 0f;
 				GUI.contentColor = this.white;
 				for (num9 = 0; num9 < num8; num9++)
@@ -3854,7 +3854,7 @@ public class MatchGUI : INavigable
 					if (num9 < teamInfo.players.Length)
 					{
 						displayInfo = teamInfo.players[teamInfo.sortedIDs[num9]];
-						position5.x = (float)num4;
+						position5.x = num4;
 						// The local player is highlighted only inside their own team's list,
 						// because player ids repeat across snapshot rows by team.
 						if (displayInfo.id == this.finalPlayerID && this.finalTeamListSorted[num10] == this.finalTeamID)
@@ -3864,30 +3864,30 @@ public class MatchGUI : INavigable
 							GUI.backgroundColor = Color.white;
 							GUI.contentColor = Color.black;
 						}
-						position3 = new Rect(position5.x + (float)num4, position2.y, (float)array2[0], position2.height);
+						position3 = new Rect(position5.x + num4, position2.y, array2[0], position2.height);
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
 						GUI.DrawTexture(position3, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
 						position3.x += position3.width;
-						position3.width = (float)array2[1];
+						position3.width = array2[1];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 						if (displayInfo.ints[1] == 1 || displayInfo.ints[1] == 2)
 						{
-							GUI.color = new Color(0f, 1f, 0f, (float)this.alpha);
+							GUI.color = new Color(0f, 1f, 0f, alpha);
 						}
 						GUI.Label(position3, displayInfo.strings[0]);
-						GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+						GUI.color = new Color(1f, 1f, 1f, alpha);
 						position3.x += position3.width;
-						position3.width = (float)array2[2];
+						position3.width = array2[2];
 						GUI.Label(position3, displayInfo.strings[1]);
 						position3.x += position3.width;
-						position3.width = (float)array2[3];
+						position3.width = array2[3];
 						GUI.Label(position3, displayInfo.strings[2]);
 						position3.x += position3.width;
-						position3.width = (float)array2[4];
+						position3.width = array2[4];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleRight;
 						GUI.Label(position3, displayInfo.strings[3]);
 					}
-					position2.y += (float)num3;
+					position2.y += num3;
 					position5.y = position2.y;
 					GUI.contentColor = this.white;
 				}
@@ -3896,7 +3896,7 @@ public class MatchGUI : INavigable
 				GUI.backgroundColor = Color.white;
 				GUI.color = new Color(1f, 1f, 1f, 0.7f);
 				GUI.Box(new Rect(pos.x + 1f, rect.yMax + 1f, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
-				num11 = (int)(rect.yMax + (float)num);
+				num11 = (int)(rect.yMax + num);
 			}
 			return;
 		}
@@ -3904,27 +3904,27 @@ public class MatchGUI : INavigable
 		{
 			// Each grid row takes half the box height, and two teams sit side by side, the second
 			// aligned to the right edge.
-			num11 = (int)(pos.y + (float)num10 * pos.height / 2f + (float)num);
-			position5.y = (float)num11;
+			num11 = (int)(pos.y + num10 * pos.height / 2f + num);
+			position5.y = num11;
 			position2.x = pos.x + 1f;
-			position2.y = (float)num11;
+			position2.y = num11;
 			position2.height = 20f * GUIControl.screenRatio.y;
 			position5.y = position2.y;
-			rect.y = (float)num11 + position2.height + (float)num3;
-			position2.height += (float)num3;
-			num7 = (int)(pos.height / 2f - position2.height - (float)(num * 2));
+			rect.y = num11 + position2.height + num3;
+			position2.height += num3;
+			num7 = (int)(pos.height / 2f - position2.height - num * 2);
 			num8 = num7 / num3;
 			num8 = Mathf.Min(num8, Mathf.Max(this.finalTeamList[this.finalTeamListSorted[num10 * 2]].players.Length, (num10 * 2 + 1 < this.finalTeamListSorted.Length) ? this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].players.Length : 0));
 			num7 = num8 * num3;
-			rect.height = (float)num7;
+			rect.height = num7;
 			GUI.backgroundColor = Color.white;
 			GUI.color = this.gray;
 			GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
-			position5 = new Rect(position2.x, position2.y, (float)num5, position2.height - (float)num3);
+			position5 = new Rect(position2.x, position2.y, num5, position2.height - num3);
 			GUI.color = new Color(0.9f, 0.9f, 0.9f, 1f);
 			GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10 * 2]];
 			GUI.Box(position5, this.finalTeamList[this.finalTeamListSorted[num10 * 2]].name + ": " + this.finalTeamList[this.finalTeamListSorted[num10 * 2]].score, GUIControl.TheSkin.customStyles[33]);
-			position5.x = pos.xMax - (float)num5;
+			position5.x = pos.xMax - num5;
 			if (num10 * 2 + 1 < this.finalTeamListSorted.Length)
 			{
 				GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10 * 2 + 1]];
@@ -3933,19 +3933,19 @@ public class MatchGUI : INavigable
 			GUI.backgroundColor = Color.white;
 			GUI.color = new Color(1f, 1f, 1f, 0.7f);
 			GUI.Box(new Rect(pos.x + 1f, position2.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
-			position2.height -= (float)num3;
-			position2.width = (float)num5;
+			position2.height -= num3;
+			position2.width = num5;
 			position5.x = position2.x;
 			position5.y += position2.height;
-			position5.height = (float)num3;
+			position5.height = num3;
 			position3.y += position2.height;
-			position3.height = (float)num3;
+			position3.height = num3;
 			GUI.color = Color.white;
 			GUIControl.TheSkin.label.fontSize = (int)(11f * GUIControl.screenRatio.y);
 			// The header row is drawn twice, once per column, all bound to the same shared sort.
 			for (num9 = 0; num9 < 2; num9++)
 			{
-				position3 = new Rect(position5.x + (float)num4, position5.y, (float)array2[0], (float)num3);
+				position3 = new Rect(position5.x + num4, position5.y, array2[0], num3);
 				GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 				GUI.Label(position3, "CLASS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Class)
@@ -3957,7 +3957,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(0);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[1];
+				position3.width = array2[1];
 				GUI.Label(position3, "PLAYER NAME");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Name)
 				{
@@ -3968,7 +3968,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(1);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[2];
+				position3.width = array2[2];
 				GUI.Label(position3, "KILLS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Kills)
 				{
@@ -3979,7 +3979,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(2);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[3];
+				position3.width = array2[3];
 				GUI.Label(position3, "DEATHS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Deaths)
 				{
@@ -3990,7 +3990,7 @@ public class MatchGUI : INavigable
 					this.OnSortClick(3);
 				}
 				position3.x += position3.width;
-				position3.width = (float)array2[4];
+				position3.width = array2[4];
 				GUI.Label(position3, "SCORE");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Score)
 				{
@@ -4000,11 +4000,11 @@ public class MatchGUI : INavigable
 				{
 					this.OnSortClick(4);
 				}
-				position3.width = (float)array2[0];
-				position5.x = pos.xMax - (float)num5;
-				position3.x = position5.x + (float)num4;
+				position3.width = array2[0];
+				position5.x = pos.xMax - num5;
+				position3.x = position5.x + num4;
 				position4.xMin = position4.xMax - position4.height * 0.5f;
-				GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+				GUI.color = new Color(1f, 1f, 1f, alpha);
 				if (this.sortDescending)
 				{
 					GUI.DrawTexture(position4, this.downArrowTex, ScaleMode.ScaleToFit, true);
@@ -4013,10 +4013,10 @@ public class MatchGUI : INavigable
 				{
 					GUI.DrawTexture(position4, this.upArrowTex, ScaleMode.ScaleToFit, true);
 				}
-				GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+				GUI.color = new Color(1f, 1f, 1f, alpha);
 			}
 			this.listScrolls[num10] = GUI.BeginScrollView(rect, this.listScrolls[num10], rect2, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
-			position2 = new Rect(1f, 0f, pos.width - 2f, (float)num3);
+			position2 = new Rect(1f, 0f, pos.width - 2f, num3);
 			position5.y = 0f;
 			GUI.contentColor = this.white;
 			for (num9 = 0; num9 < num8; num9++)
@@ -4027,7 +4027,7 @@ public class MatchGUI : INavigable
 				{
 					teamInfo = this.finalTeamList[this.finalTeamListSorted[num10 * 2 + i]];
 					// The second column is offset by one column width plus two margins.
-					position5.x = (float)(i * (num5 + num4 * 2));
+					position5.x = i * (num5 + num4 * 2);
 					if (num9 < teamInfo.players.Length)
 					{
 						displayInfo = teamInfo.players[teamInfo.sortedIDs[num9]];
@@ -4038,26 +4038,26 @@ public class MatchGUI : INavigable
 							GUI.backgroundColor = Color.white;
 							GUI.contentColor = Color.black;
 						}
-						position3 = new Rect(position5.x + (float)num4, position2.y, (float)array2[0], position2.height);
+						position3 = new Rect(position5.x + num4, position2.y, array2[0], position2.height);
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
 						GUI.DrawTexture(position3, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
 						position3.x += position3.width;
-						position3.width = (float)array2[1];
+						position3.width = array2[1];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 						if (displayInfo.ints[1] == 1 || displayInfo.ints[1] == 2)
 						{
-							GUI.color = new Color(0f, 1f, 0f, (float)this.alpha);
+							GUI.color = new Color(0f, 1f, 0f, alpha);
 						}
 						GUI.Label(position3, displayInfo.strings[0]);
-						GUI.color = new Color(1f, 1f, 1f, (float)this.alpha);
+						GUI.color = new Color(1f, 1f, 1f, alpha);
 						position3.x += position3.width;
-						position3.width = (float)array2[2];
+						position3.width = array2[2];
 						GUI.Label(position3, displayInfo.strings[1]);
 						position3.x += position3.width;
-						position3.width = (float)array2[3];
+						position3.width = array2[3];
 						GUI.Label(position3, displayInfo.strings[2]);
 						position3.x += position3.width;
-						position3.width = (float)array2[4];
+						position3.width = array2[4];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleRight;
 						GUI.Label(position3, displayInfo.strings[3]);
 						GUI.contentColor = this.white;
@@ -4065,7 +4065,7 @@ public class MatchGUI : INavigable
 				}
 				position2.y += position2.height;
 				position5.y = position2.y;
-				position3 = new Rect(position2.x + (float)num4, position2.y, (float)array2[0], position2.height);
+				position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
 			}
 			GUI.EndScrollView(true);
 			GUI.contentColor = Color.white;
@@ -4085,13 +4085,13 @@ public class MatchGUI : INavigable
 		int num = (int)(8f * GUIControl.screenRatio.y);
 		int num2 = (int)(16f * GUIControl.screenRatio.y);
 		Rect position = pos;
-		position.x = ((float)Screen.width - position.width) / 2f;
+		position.x = (Screen.width - position.width) / 2f;
 		// Only the first 20 stats are listed, so the scroll view never actually scrolls.
 		int num3 = Mathf.Min(20, this.finalStatList.Count);
-		position.height = (float)num + 25f * GUIControl.screenRatio.y + (float)num + (float)num3 * (float)num2 + (float)num + 30f * GUIControl.screenRatio.y + (float)num;
+		position.height = num + 25f * GUIControl.screenRatio.y + num + num3 * (float)num2 + num + 30f * GUIControl.screenRatio.y + num;
 		pos = position;
 		this.DrawFinalFrame(pos);
-		Rect position2 = new Rect(pos.x + 1f, pos.y + (float)num, pos.width - 2f, 25f * GUIControl.screenRatio.y);
+		Rect position2 = new Rect(pos.x + 1f, pos.y + num, pos.width - 2f, 25f * GUIControl.screenRatio.y);
 		Color[] array = new Color[]
 		{
 			new Color(0f, 0f, 0f, 0.5f),
@@ -4105,8 +4105,8 @@ public class MatchGUI : INavigable
 			Mathf.RoundToInt(75f * GUIControl.screenRatio.y)
 		};
 		int num4 = array2[0] + array2[1] + array2[2] + array2[3];
-		int num5 = (int)((pos.width - (float)num4) / 2f);
-		Rect position3 = new Rect(position2.x + (float)num5, position2.y, (float)array2[0], position2.height);
+		int num5 = (int)((pos.width - num4) / 2f);
+		Rect position3 = new Rect(position2.x + num5, position2.y, array2[0], position2.height);
 		GUI.color = this.gray;
 		GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUIControl.TheSkin.label.fontSize = (int)(18f * GUIControl.screenRatio.y);
@@ -4115,25 +4115,25 @@ public class MatchGUI : INavigable
 		GUI.Label(position3, "STAT NAME");
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
 		position3.x += position3.width;
-		position3.width = (float)array2[1];
+		position3.width = array2[1];
 		GUI.Label(position3, "DETAILS");
 		position3.x += position3.width;
-		position3.width = (float)array2[2];
+		position3.width = array2[2];
 		GUI.Label(position3, "HONOR");
 		position3.x += position3.width;
-		position3.width = (float)array2[3];
+		position3.width = array2[3];
 		GUI.Label(position3, "XP");
-		position3.width = (float)array2[0];
-		position2.y += position2.height + (float)num;
-		position2.height = (float)num2;
+		position3.width = array2[0];
+		position2.y += position2.height + num;
+		position2.height = num2;
 		position3.height = position2.height;
 		GUIControl.TheSkin.label.richText = true;
 		GUIControl.TheSkin.label.fontSize = (int)(11f * GUIControl.screenRatio.y);
-		Rect position4 = new Rect(position2.x, position2.y, position2.width, (float)(Mathf.Min(num3, 20) * num2));
-		Rect rect = new Rect(0f, 0f, position2.width, (float)(num3 * num2));
+		Rect position4 = new Rect(position2.x, position2.y, position2.width, Mathf.Min(num3, 20) * num2);
+		Rect rect = new Rect(0f, 0f, position2.width, num3 * num2);
 		this.listScrolls[2] = GUI.BeginScrollView(position4, this.listScrolls[2], rect, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
 		position2.x = (position2.y = 0f);
-		position3.x = (float)num5;
+		position3.x = num5;
 		position3.y = 0f;
 		for (int i = 0; i < num3; i++)
 		{
@@ -4147,34 +4147,34 @@ public class MatchGUI : INavigable
 				GUI.Label(position3, this.finalStatList[i][0]);
 				GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
 				position3.x += position3.width;
-				position3.width = (float)array2[1];
+				position3.width = array2[1];
 				GUI.Label(position3, this.finalStatList[i][1]);
 				position3.x += position3.width;
-				position3.width = (float)array2[2];
+				position3.width = array2[2];
 				GUI.Label(position3, this.finalStatList[i][2]);
 				position3.x += position3.width;
-				position3.width = (float)array2[3];
+				position3.width = array2[3];
 				GUI.Label(position3, this.finalStatList[i][3]);
 			}
 			position2.y += position2.height;
 			position3.y += position2.height;
-			position3.x = position2.x + (float)num5;
-			position3.width = (float)array2[0];
+			position3.x = position2.x + num5;
+			position3.width = array2[0];
 		}
 		GUI.EndScrollView(true);
 		position2.x = position4.x;
 		GUIControl.TheSkin.label.richText = false;
 		position2.height = 30f * GUIControl.screenRatio.y;
-		position2.y = pos.yMax - position2.height - (float)num;
+		position2.y = pos.yMax - position2.height - num;
 		GUI.color = this.gray;
 		GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUI.color = Color.white;
-		position2 = new Rect(pos.x + (float)num5, position2.y, 50f, 20f * GUIControl.screenRatio.y);
+		position2 = new Rect(pos.x + num5, position2.y, 50f, 20f * GUIControl.screenRatio.y);
 		GUIControl.TheSkin.label.fontSize = (int)(12f * GUIControl.screenRatio.y);
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 		GUI.Label(position2, "LEVEL " + ProgressionController.getLevel(ClientScript.xp));
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-		position2.width = (float)num4;
+		position2.width = num4;
 		position2.y += position2.height;
 		position2.height = 5f * GUIControl.screenRatio.y;
 		GUI.color = new Color(0.1f, 0.1f, 0.1f, 1f);
@@ -4184,7 +4184,7 @@ public class MatchGUI : INavigable
 		position2.width *= this.finalXPGained;
 		GUI.color = Color.gray;
 		GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
-		position2.width = (float)num4 * this.finalXP;
+		position2.width = num4 * this.finalXP;
 		GUI.color = Color.white;
 		GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
 	}
@@ -4227,7 +4227,7 @@ public class MatchGUI : INavigable
 		GUI.Label(rect, string.Empty, GUIControl.TheSkin.customStyles[16]);
 		int num4 = 1;
 		color2 = GUI.color;
-		color2.a = (float)num4;
+		color2.a = num4;
 		GUI.color = color2;
 		if (GUI.Button(rect, "CLOSE", GUIControl.TheSkin.button))
 		{

@@ -84,7 +84,7 @@ public class MatchMakerViewController : MonoBehaviour
 	public virtual void OnPingReceived(string ipAddress, int PING)
 	{
 		System.Collections.Generic.List<GameSessionInfo> gameList = LobbyController.theInstance.getGameList();
-		IEnumerator enumerator = gameList.GetEnumerator() as IEnumerator;
+		IEnumerator enumerator = gameList.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			GameSessionInfo gameSessionInfo = enumerator.Current as GameSessionInfo;

@@ -13,7 +13,7 @@ public class MaterialPulseScript : MonoBehaviour
 	private Color pulseColor;
 
 	public virtual void Awake(){
-		this.targetMaterial = ( ( Renderer )( this as Component ).GetComponent( typeof( Renderer ) ) ).material;
+		this.targetMaterial = ( ( Renderer ) this .GetComponent( typeof( Renderer ) ) ).material;
 		this.targetMaterial.color = Color.black;
 		this.targetMaterial.SetColor( "_SpecColor", Color.black );
 	}

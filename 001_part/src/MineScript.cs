@@ -38,7 +38,7 @@ public class MineScript : MonoBehaviour
 		pc = RCUtils.findPlayerControllerParent( root );
 		if ( ( root.root ) )
 		{
-			oc = ( ( OperableController )( root.root as Component ).GetComponent( typeof( OperableController ) ) );
+			oc = ( ( OperableController ) root.root .GetComponent( typeof( OperableController ) ) );
 		}
 		// Vehicle-only mines skip this infantry check, and infantry-only mines skip the vehicle
 		// check below.
@@ -80,7 +80,7 @@ public class MineScript : MonoBehaviour
 	public virtual void OnNetworkAwake( bool deployed ){
 		if ( deployable.ownerID == -1 )
 		{
-			(gameObject as GameObject).SetActive( false );
+			gameObject.SetActive( false );
 		}
 		else{
 			// A mine that is not yet deployed keeps its body at the parent's origin.
@@ -103,15 +103,15 @@ public class MineScript : MonoBehaviour
 	}
 
 	public virtual void OnDeploy(){
-		(transform as Transform).parent = null;
-		(transform as Transform).position = deployable.targetPosition;
-		(transform as Transform).rotation = deployable.targetRotation;
+		transform.parent = null;
+		transform.position = deployable.targetPosition;
+		transform.rotation = deployable.targetRotation;
 		this.objectOri.localPosition = Vector3.zero;
 		this.objectOri.localRotation = Quaternion.identity;
 	}
 
 	public virtual void OnOwnerLeft(){
-		(gameObject as GameObject).SetActive( false );
+		gameObject.SetActive( false );
 	}
 
 	public virtual void OnDeath(){
@@ -129,24 +129,24 @@ public class MineScript : MonoBehaviour
 		{
 			if ( this.impactType == ExplosiveParticleType.None || this.overrideParticles )
 			{
-				ImpactParticlePooler.CreateCustomParticle( this.explosionPrefabHigh, ( (transform as Transform).position ), ( (transform as Transform).rotation ) );
+				ImpactParticlePooler.CreateCustomParticle( this.explosionPrefabHigh, ( transform.position ), ( transform.rotation ) );
 			}
 			else
 			{
-				ImpactParticlePooler.CreateExplosionParticle( this.impactType, true, ( (transform as Transform).position ), ( (transform as Transform).rotation ) );
+				ImpactParticlePooler.CreateExplosionParticle( this.impactType, true, ( transform.position ), ( transform.rotation ) );
 			}
 		}
 		else{
 			if ( this.impactType == ExplosiveParticleType.None || this.overrideParticles )
 			{
-				ImpactParticlePooler.CreateCustomParticle( this.explosionPrefab, ( (transform as Transform).position ), ( (transform as Transform).rotation ) );
+				ImpactParticlePooler.CreateCustomParticle( this.explosionPrefab, ( transform.position ), ( transform.rotation ) );
 			}
 			else
 			{
-				ImpactParticlePooler.CreateExplosionParticle( this.impactType, false, ( (transform as Transform).position ), ( (transform as Transform).rotation ) );
+				ImpactParticlePooler.CreateExplosionParticle( this.impactType, false, ( transform.position ), ( transform.rotation ) );
 			}
 		}
 		// The object is removed after 0.5 s.
-		UnityEngine.Object.Destroy( (gameObject as GameObject), 0.5f );
+		UnityEngine.Object.Destroy( gameObject, 0.5f );
 	}
 }

@@ -11,7 +11,7 @@ public class MissileScript : MonoBehaviour
 	private Rigidbody m_rigidbody;
 
 	public virtual void Start(){
-		this.m_rigidbody = ( ( Rigidbody )( this as Component ).GetComponent( typeof( Rigidbody ) ) );
+		this.m_rigidbody = ( ( Rigidbody ) this .GetComponent( typeof( Rigidbody ) ) );
 		// The missile explodes by itself after 4 seconds.
 		Invoke( "destroy", 4 );
 	}
@@ -21,7 +21,7 @@ public class MissileScript : MonoBehaviour
 		// giving a corkscrew path.
 		xVel = Mathf.Sin( 3 * Time.time ) * 5;
 		yVel = Mathf.Cos( 3 * Time.time ) * 5;
-		this.m_rigidbody.velocity = (transform as Transform).TransformDirection( xVel, yVel, zVel );
+		this.m_rigidbody.velocity = transform.TransformDirection( xVel, yVel, zVel );
 	}
 
 	public virtual void destroy(){

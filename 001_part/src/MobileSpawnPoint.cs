@@ -39,7 +39,7 @@ public class MobileSpawnPoint : ConsumableBehavior
 		}
 		if ( deployable.ownerID == -1 )
 		{
-			(gameObject as GameObject).SetActive( false );
+			gameObject.SetActive( false );
 		}
 		else{
 			this.owner = ClientScript.players[deployable.ownerID];
@@ -57,7 +57,7 @@ public class MobileSpawnPoint : ConsumableBehavior
 			{
 				if ( ( currentSpawn ) )
 				{
-					( ( SpawnableObject )currentSpawn ).destroyObject();
+                    currentSpawn.destroyObject();
 				}
 				MobileSpawnPoint.currentSpawn = this.deployable;
 				MobileSpawnPoint.currentSpawnCount = 0;
@@ -71,9 +71,9 @@ public class MobileSpawnPoint : ConsumableBehavior
 		{
 			return;
 		}
-		(transform as Transform).parent = null;
-		(transform as Transform).position = deployable.targetPosition;
-		(transform as Transform).rotation = deployable.targetRotation;
+		transform.parent = null;
+		transform.position = deployable.targetPosition;
+		transform.rotation = deployable.targetRotation;
 	}
 
 	public virtual void OnOwnerLeft(){

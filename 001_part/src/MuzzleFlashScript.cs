@@ -24,7 +24,7 @@ public class MuzzleFlashScript : MonoBehaviour {
 		}
 		// An index of -1 means no shared particle system. Out-of-range indices only log a warning.
 		if (sharedParicles > -1 && sharedParicles < SharedAssetManager.particles.Length) {
-			particles = (ParticleSystem)Instantiate(SharedAssetManager.particles[sharedParicles], theTransform.position, theTransform.rotation);
+			particles = Instantiate(SharedAssetManager.particles[sharedParicles], theTransform.position, theTransform.rotation);
 			particles.transform.parent = theTransform;
 		} else if (sharedParicles > -1) {
 			UnityEngine.Debug.LogWarning(("Unknown sharedParicles: " + gameObject.name));

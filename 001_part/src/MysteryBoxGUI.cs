@@ -139,7 +139,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 		
 		for (int i = 0; i < MysteryBoxManager.boxList.Count; i++) {
 			
-			boxInfo = MysteryBoxManager.boxList[i] as MysteryBox;
+			boxInfo = MysteryBoxManager.boxList[i];
 			
 			GUI.color = Color.red;
 			
@@ -200,7 +200,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 			
 		} else {
 		
-			MysteryBox box = MysteryBoxManager.boxList[selectedBox] as MysteryBox;	
+			MysteryBox box = MysteryBoxManager.boxList[selectedBox];	
 			MysteryBoxContents boxContents;
 			
 			int boxContentCount = box.contents.Count;
@@ -218,10 +218,10 @@ public class MysteryBoxGUI : MonoBehaviour {
 			
 			for ( int i = 0; i < boxContentCount; i++ ) {
 				
-				boxContents = box.contents[i] as MysteryBoxContents;
+				boxContents = box.contents[i];
 				contentType = MysteryBoxManager.BoxContentTypes[boxContents.type];
 				
-				angle = ((float)i) * angleInterval * Mathf.Deg2Rad;
+				angle = i * angleInterval * Mathf.Deg2Rad;
 				
 				loc.x = center.x + Mathf.Sin(angle) * radius;
 				loc.y = center.y - Mathf.Cos(angle) * radius;
@@ -405,7 +405,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 			
 			for (int i = 0; i < results.Length; i++) {
 				
-				float posDif = ((float)i - halfTotal) * (boxWidth+20);
+				float posDif = (i - halfTotal) * (boxWidth+20);
 				
 				rect = new Rect( myCenter.x - boxWidth / 2 + posDif , myCenter.y - boxHeight / 2 , boxWidth , boxHeight );
 				
@@ -506,7 +506,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 		
 		for ( int i = 0; i < box.contents.Count; i++ ) {
 			
-			box_content = box.contents[i] as MysteryBoxContents;
+			box_content = box.contents[i];
 			if (box_content.chance == 100) continue;			// skip fixed rolls
 			
 			
@@ -532,7 +532,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 		
 		//first check for 100% chance items
 		for (i = 0; i < box.contents.Count; i++) {
-			box_content = box.contents[i] as MysteryBoxContents;
+			box_content = box.contents[i];
 			if(box_content.chance == 100) rolled.Add(i);
 		}
 		
@@ -540,7 +540,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 			total = 0;
 			roll = UnityEngine.Random.value * 100f;
 			for ( i = 0; i < box.contents.Count; i++ ) {
-				box_content = box.contents[i] as MysteryBoxContents;
+				box_content = box.contents[i];
 				if (box_content.chance == 100) continue; // skip fixed rolls
 			
 				total += box_content.chance;
@@ -562,8 +562,8 @@ public class MysteryBoxGUI : MonoBehaviour {
 		rollResult = (int)v.y;
 		results = new string[1];
 		
-		MysteryBox box = MysteryBoxManager.boxList[selectedBox] as MysteryBox;
-		MysteryBoxContents reward = box.contents[rollResult] as MysteryBoxContents;
+		MysteryBox box = MysteryBoxManager.boxList[selectedBox];
+		MysteryBoxContents reward = box.contents[rollResult];
 		string rewardType = MysteryBoxManager.BoxContentTypes[reward.type];
 		
 		stopAngle = rollResult * 360 / box.contents.Count;
@@ -608,7 +608,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 		
 		selectedBox = items[0];
 		
-		MysteryBox box = MysteryBoxManager.boxList[selectedBox] as MysteryBox;
+		MysteryBox box = MysteryBoxManager.boxList[selectedBox];
 		MysteryBoxContents reward;
 		string rewardType;
 		int i;
@@ -628,7 +628,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 		for (i = 1; i < items.Length; i++) {
 			results[i-1] = string.Empty;
 			int itemIndex = items[i];
-			reward = box.contents[  itemIndex  ] as MysteryBoxContents;
+			reward = box.contents[  itemIndex  ];
 			rewardType = MysteryBoxManager.BoxContentTypes[reward.type];
 			
 			ItemScript item;
@@ -678,7 +678,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 		
 		int count = (items.Length-2)/2;
 		
-		MysteryBox box = MysteryBoxManager.boxList[selectedBox] as MysteryBox;
+		MysteryBox box = MysteryBoxManager.boxList[selectedBox];
 		MysteryBoxContents box_content;
 		string type;
 		int amount;
@@ -692,7 +692,7 @@ public class MysteryBoxGUI : MonoBehaviour {
 			roll = items[2+i];
 			amount = items[2+i+count];
 			
-			box_content = box.contents[  roll  ] as MysteryBoxContents;
+			box_content = box.contents[  roll  ];
 			type = MysteryBoxManager.BoxContentTypes[box_content.type];
 			
 			amount *= box_content.quantity;

@@ -105,7 +105,7 @@ public class MysteryBoxManager : MonoBehaviour
 		MysteryBox w = null;
 		for ( int i = 0; i < boxList.Count; i++ )
 		{
-			w = boxList[i] as MysteryBox;
+			w = boxList[i];
 			if ( ( w.name == name ) )
 			{
 				return w;
@@ -134,7 +134,7 @@ public class MysteryBoxManager : MonoBehaviour
 		}
 		for ( i = 0; i < boxList.Count; i++ )
 		{
-			b = boxList[i] as MysteryBox;
+			b = boxList[i];
 			if ( ( b.type == typeIndex ) )
 			{
 				tempBoxList.Add( b );
@@ -163,7 +163,7 @@ public class MysteryBoxManager : MonoBehaviour
 		}
 		for ( i = 0; i < boxList.Count; i++ )
 		{
-			b = boxList[i] as MysteryBox;
+			b = boxList[i];
 			if ( ( b.rarity == rarityIndex ) )
 			{
 				tempBoxList.Add( b );

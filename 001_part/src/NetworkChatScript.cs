@@ -149,7 +149,7 @@ public class NetworkChatScript : MonoBehaviour {
 		if (chatKeyPressed && (allowChatInput || NavMenuViewController.menuState == MenuState.MatchDeploy) && !isChatInput) {
 			if (messageText != string.Empty && MSConnectionClientSide.checkAntiFlood()) {
 				if (ClientScript.playerID < ClientScript.players.Length) {
-					Player thePlayer = (Player)ClientScript.players[ClientScript.playerID];
+					Player thePlayer = ClientScript.players[ClientScript.playerID];
 					if (thePlayer != null && thePlayer.networkPlayerController)
 						thePlayer.networkPlayerController.thePlayerController.showChat(messageText);
 				}
@@ -301,11 +301,11 @@ public class NetworkChatScript : MonoBehaviour {
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;
 		for (int i = 0; i < chatText.Count; i++) {
 			if (hasScrollBar || count <= 9)
-				message = (Message)chatText[i];
+				message = chatText[i];
 			else {
 				if (i == 9)
 					break;
-				message = (Message)chatText[count - 9 + i];
+				message = chatText[count - 9 + i];
 			}
 			GUILayout.BeginHorizontal();
 			GUILayout.Space(3);
@@ -372,7 +372,7 @@ public class NetworkChatScript : MonoBehaviour {
 				string toSave = null;
 				TextEditor save = new TextEditor();
 				for (int i = 0; i < chatText.Count; i++){
-					message = (Message)chatText[i];
+					message = chatText[i];
 					if (message.text != string.Empty)
 						toSave += message.name + ": " + message.text + "\n";
 					else
@@ -581,7 +581,7 @@ public class NetworkChatScript : MonoBehaviour {
 		{
 			if (ClientScript.playerID < ClientScript.players.Length)
 			{
-				Player thePlayer = (Player)ClientScript.players[ClientScript.playerID];
+				Player thePlayer = ClientScript.players[ClientScript.playerID];
 				if (thePlayer != null && thePlayer.networkPlayerController)
 					thePlayer.networkPlayerController.thePlayerController.showChat(chat);
 			}
@@ -630,7 +630,7 @@ public class NetworkChatScript : MonoBehaviour {
 	public virtual void sendChat(int serverID, int teamID, string name, string message) {
 		Player thePlayer = null;
 		if (NetworkFunctions.network.isServer) {
-			thePlayer = (Player) ServerScript.players[serverID];
+			thePlayer = ServerScript.players[serverID];
 			if (thePlayer != null)
 				foreach (Player thisPlayer in ServerScript.gameSessions[thePlayer.sessionID].players)
 					if (thisPlayer != null && thisPlayer != thePlayer)
@@ -643,7 +643,7 @@ public class NetworkChatScript : MonoBehaviour {
 			else
 				printChat(RCUtils.CleanText(name), RCUtils.CleanText(message), Color.yellow);
 			if (serverID > 0 && serverID < ClientScript.players.Length) {
-				thePlayer = (Player) ClientScript.players[serverID];
+				thePlayer = ClientScript.players[serverID];
 				if (thePlayer != null && thePlayer.networkPlayerController)
 					thePlayer.networkPlayerController.thePlayerController.showChat(RCUtils.CleanText(message));
 			}
@@ -654,7 +654,7 @@ public class NetworkChatScript : MonoBehaviour {
 	public virtual void sendAchievementChat(int serverID, string message){
 		Player thePlayer = null;
 		if (NetworkFunctions.network.isServer){
-			thePlayer = (Player) ServerScript.players[serverID];
+			thePlayer = ServerScript.players[serverID];
 			if (thePlayer != null)
 				foreach (Player thisPlayer in ServerScript.gameSessions[thePlayer.sessionID].players)
 					if (thisPlayer != null && thisPlayer != thePlayer)

@@ -588,7 +588,7 @@ public class NewNavMenu : INavigable
             GUI.color = Color.white;
             if (loadingBackground != null)
             {
-                Rect position = new Rect(0f, 0.06f * (float)Screen.height, Screen.width, 0.84f * (float)Screen.height);
+                Rect position = new Rect(0f, 0.06f * Screen.height, Screen.width, 0.84f * Screen.height);
                 // ScaleAndCrop fills that band without distortion and crops any overflow.
                 GUI.DrawTexture(position, loadingBackground, ScaleMode.ScaleAndCrop, false);
             }
@@ -602,7 +602,7 @@ public class NewNavMenu : INavigable
         lblContent.text = getCoinsButton.text;
         lblStyle.fontSize = coinHonorBar.fontSize;
         Vector2 vector = lblStyle.CalcSize(lblContent);
-        getCoinsButton.position.width = vector.x + (float)num;
+        getCoinsButton.position.width = vector.x + num;
         // The get-coins button is right-aligned so that it ends where the bag button starts.
         getCoinsButton.position.x = bagButton.GetAlignedPos().x - getCoinsButton.position.width;
         lblContent.text = coinCount.text;
@@ -708,11 +708,11 @@ public class NewNavMenu : INavigable
             Vector2 vector2 = tooltipStyle.CalcSize(new GUIContent(currentTooltip));
             // A tooltip that would run past the right or bottom edge is flipped to the other side
             // of the cursor. The extra 30 px clears the 20 px cursor offset.
-            if (!(vector.x <= (float)Screen.width - vector2.x))
+            if (!(vector.x <= Screen.width - vector2.x))
             {
                 vector.x = vector.x - vector2.x - 30f;
             }
-            if (!(vector.y <= (float)Screen.height - vector2.y))
+            if (!(vector.y <= Screen.height - vector2.y))
             {
                 vector.y = vector.y - vector2.y - 30f;
             }

@@ -130,7 +130,7 @@ public class NewsPage : INavigable
 		
 		newsArea.SetPageAction(OnPage);
 		linkButton.SetAction(OnButton);
-		this.newsItem.drawCall = new WindowManager.Callable((System.Action)this.DrawNewsArea);
+		this.newsItem.drawCall = new WindowManager.Callable(this.DrawNewsArea);
 	}
 	
 	#region Actions

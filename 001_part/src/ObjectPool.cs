@@ -84,12 +84,12 @@ public class ObjectPool
 	/// </summary>
 	public virtual void OnDespawn(IRecyclable r)
 	{
-		if ((Object)r == null)
+		if (r == null)
 		{
 			return;
 		}
 		spawned.Remove(r);
-		SetChild(((Component)r).transform);
+		SetChild(r.transform);
 		if (!available.Contains(r))
 		{
 			available.AddLast(r);
@@ -102,7 +102,7 @@ public class ObjectPool
 	/// </summary>
 	public virtual void SetChild(Transform t)
 	{
-		if ((Object)t != null && (Object)parent != null)
+		if (t != null && parent != null)
 		{
 			t.SetParent(parent);
 		}
@@ -115,7 +115,7 @@ public class ObjectPool
 		{
 			LinkedListNode<IRecyclable> next = node.Next;
 			IRecyclable r = node.Value;
-			if ((Object)r == null)
+			if (r == null)
 			{
 				// Destroyed while pooled (a scene change, for one).
 				available.Remove(node);
@@ -134,7 +134,7 @@ public class ObjectPool
 
 	private IRecyclable HandOut(IRecyclable r)
 	{
-		if ((Object)r == null)
+		if (r == null)
 		{
 			return null;
 		}
@@ -146,13 +146,13 @@ public class ObjectPool
 
 	private IRecyclable CreateCopy()
 	{
-		if ((Object)prefab == null)
+		if (prefab == null)
 		{
 			return null;
 		}
-		IRecyclable r = (IRecyclable)Object.Instantiate(prefab);
-		((Component)r).gameObject.SetActive(false);
-		SetChild(((Component)r).transform);
+		IRecyclable r = Object.Instantiate(prefab);
+        r.gameObject.SetActive(false);
+		SetChild(r.transform);
 		r.SetPool(this);
 		// Init may be a coroutine; the copy is inactive, so it is stepped through here.
 		System.Collections.IEnumerator init = r.Init();

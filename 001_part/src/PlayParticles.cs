@@ -20,7 +20,7 @@ public partial class PlayParticles : MonoBehaviour
         {
             for (int i = 0; i < objectCount; i++)
             {
-                Instantiate(inObject, new Vector3(i * 0.2f, (float)0, (float)0), Quaternion.identity);
+                Instantiate(inObject, new Vector3(i * 0.2f, 0, 0), Quaternion.identity);
             }
         }
     }

@@ -177,7 +177,7 @@ public class PlayerController : MonoBehaviour
 		}
 		if (networkPlayerScript.isMine() && !firstPersonArmInstance && (bool)firstPersonArmPrefab)
 		{
-			firstPersonArmInstance = (GameObject)UnityEngine.Object.Instantiate(firstPersonArmPrefab);
+			firstPersonArmInstance = UnityEngine.Object.Instantiate(firstPersonArmPrefab);
 		}
 		if ((bool)theCharacter)
 		{
@@ -844,7 +844,7 @@ public class PlayerController : MonoBehaviour
 			}
 			if ((bool)deployable.deployZone && !checkedCollision && (bool)ClientScript.theInstance.deployZone)
 			{
-				DeployZone zone = (DeployZone)UnityEngine.Object.Instantiate(ClientScript.theInstance.deployZone);
+				DeployZone zone = UnityEngine.Object.Instantiate(ClientScript.theInstance.deployZone);
 				zone.StartCoroutine(zone.checkCollision(this, slot, position, rotation, deployable.deployZone));
 				return;
 			}
@@ -896,7 +896,7 @@ public class PlayerController : MonoBehaviour
 			{
 				return;
 			}
-			deployable = (DeployableObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+			deployable = UnityEngine.Object.Instantiate(prefab, position, rotation);
 			deployable.id = networkID;
 			deployable.itemID = itemID;
 		}
@@ -985,7 +985,7 @@ public class PlayerController : MonoBehaviour
 		bool bail = (bool)seat && seat == oc.driverSeat && !Physics.Raycast(ot.position, -Vector3.up, 3f, GameControllerScript.theInstance.exitVehicleIgnoreMask.value);
 		if (!bail && (bool)ClientScript.theInstance.exitZone && (bool)theCharacter)
 		{
-			ExitZone zone = (ExitZone)UnityEngine.Object.Instantiate(ClientScript.theInstance.exitZone);
+			ExitZone zone = UnityEngine.Object.Instantiate(ClientScript.theInstance.exitZone);
 			yield return zone.StartCoroutine(zone.checkCollision(exitPosition, Quaternion.identity, theCharacter.controller));
 			if (zone.isColliding)
 			{

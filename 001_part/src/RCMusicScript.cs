@@ -21,7 +21,7 @@ public partial class RCMusicScript : MonoBehaviour
         GameObject g = null;
         // Each loaded track is instantiated and kept across scene loads. Its volume starts at 0 so
         // the lobby coroutines can raise it.
-        g = (GameObject)Instantiate(gameAssets.dynamicAssets[id].gameObject);
+        g = Instantiate(gameAssets.dynamicAssets[id].gameObject);
         DontDestroyOnLoad(g);
         if (id == 0)
         {

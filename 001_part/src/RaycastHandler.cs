@@ -25,7 +25,7 @@ public static class RaycastHandler
 	/// </summary>
 	public static int GetCollisionMaterial(Ray ray, ref RaycastHit hit)
 	{
-		if ((Object)hit.collider == null)
+		if (hit.collider == null)
 		{
 			RaycastHit again;
 			if (!Physics.Raycast(ray, out again))
@@ -34,13 +34,13 @@ public static class RaycastHandler
 			}
 			hit = again;
 		}
-		if ((Object)RCUtils.findPlayerControllerParent(hit.transform) != null)
+		if (RCUtils.findPlayerControllerParent(hit.transform) != null)
 		{
 			return IndexOf("Flesh (Instance)");
 		}
 		if (hit.collider is TerrainCollider)
 		{
-			Weather weather = (Object)LevelSettingsScript.theInstance != null ? LevelSettingsScript.theInstance.weather : GameControllerScript.weather;
+			Weather weather = LevelSettingsScript.theInstance != null ? LevelSettingsScript.theInstance.weather : GameControllerScript.weather;
 			if (weather == Weather.Snowing)
 			{
 				return IndexOf("Snow (Instance)");
@@ -52,7 +52,7 @@ public static class RaycastHandler
 			return IndexOf("Dirt (Instance)");
 		}
 		PhysicMaterial material = hit.collider.material;
-		if ((Object)material == null)
+		if (material == null)
 		{
 			return -1;
 		}

@@ -33,16 +33,16 @@ public class RotateBarrelAnimation : MonoBehaviour
 	{
 		if (gunBarrel == null)
 		{
-			Debug.LogError((object)("The variable gunBarrel of RotateBarrelAnimation has not been assigned (" + ((UnityEngine.Object)((Component)this).transform.root).name + ")."));
+			Debug.LogError("The variable gunBarrel of RotateBarrelAnimation has not been assigned (" + transform.root.name + ").");
 			yield break;
 		}
 		// With rotate 25 and updates 2, each step turns 12.5 degrees about axis, for 25 degrees
 		// per shot.
 		float t = 1f / updates;
-		for (int i = 0; (float)i < updates; i++)
+		for (int i = 0; i < updates; i++)
 		{
 			gunBarrel.Rotate(rotate * axis * t);
-			yield return (object)(t * fireTime);
+			yield return t * fireTime;
 		}
 	}
 }

@@ -153,7 +153,7 @@ public class ServerScript : MonoBehaviour
 			new GameNetworkStateUpdateEventListener (OnSerializeNetwork), 
 			new GameNetworkUserStateUpdateEventListener (OnSerializeNetworkUser));
 
-		DynamicObjectPooler.InitPlayerPool (((PlayerController) ClientScript.theInstance.playerPrefab.GetComponent (typeof(PlayerController))) as PlayerController, true);
+		DynamicObjectPooler.InitPlayerPool ((PlayerController) ClientScript.theInstance.playerPrefab.GetComponent (typeof(PlayerController)), true);
 
 		if (disableGUI && Camera.main != null)
 			Camera.main.enabled = false;
@@ -387,16 +387,16 @@ public class ServerScript : MonoBehaviour
 
 	public static void addGameSession (BinaryStream b)
 	{
-		int sessionID = (int)b.ReadInt16 ();
+		int sessionID = b.ReadInt16();
 		if (sessionID >= gameSessions.Length)
 			return;
 		else if (gameSessions [sessionID])
 			removeGameSession (sessionID, true);
 
-		GameSession gs = (GameSession)Instantiate (theInstance.gameSession);
-		gs.init (sessionID, b.ReadString (), (int)b.ReadByte (), (int)b.ReadByte (), (int)b.ReadByte (), 
-			(int)b.ReadInt16 (), (int)b.ReadInt16 (), b.ReadInt32 (), (int)b.ReadInt16 (), b.ReadBoolean (), 
-			b.ReadBoolean (), (int)b.ReadByte (), b.ReadString (),
+		GameSession gs = Instantiate(theInstance.gameSession);
+		gs.init (sessionID, b.ReadString (), b.ReadByte(), b.ReadByte(), b.ReadByte(),
+            b.ReadInt16(), b.ReadInt16(), b.ReadInt32 (), b.ReadInt16(), b.ReadBoolean (), 
+			b.ReadBoolean (), b.ReadByte(), b.ReadString (),
 			b.ReadString ());
 		gameSessions [sessionID] = gs;
 		gs.gameObject.name = "GameSession";
@@ -431,10 +431,10 @@ public class ServerScript : MonoBehaviour
 
 	public virtual void useItem_ACK (BinaryStream b)
 	{
-		int serverID = (int)b.ReadInt32 ();
-		int equipmentID = (int)b.ReadInt16 ();
-		int slotID = (int)b.ReadByte ();
-		int newInventoryCount = (int)b.ReadInt16 ();
+		int serverID = b.ReadInt32();
+		int equipmentID = b.ReadInt16();
+		int slotID = b.ReadByte();
+		int newInventoryCount = b.ReadInt16();
 
 		if (serverID >= players.Length || serverID < 0)
 			return;
@@ -705,7 +705,7 @@ public class ServerScript : MonoBehaviour
 	{
 		int serverID = b.ReadInt32 ();
 		int spawnItemID = b.ReadInt32 ();
-		int team = (int)b.ReadByte ();
+		int team = b.ReadByte();
 		string controllerScriptName = b.ReadString ();
 		Vector3 newPosition = b.ReadVector3 ();
 		Quaternion newRotation = Quaternion.Euler (b.ReadVector3 ());
@@ -988,8 +988,8 @@ public class ServerScript : MonoBehaviour
 		if (sessionID < 0 || sessionID >= gameSessions.Length)
 			return;
 		
-		GameSession gameSession = (GameSession) gameSessions [sessionID];
-		Player p = (Player) players [serverID];
+		GameSession gameSession = gameSessions[sessionID];
+		Player p = players[serverID];
 
 		if (gameSession != null && p != null && p.sessionID == GameConfigs.NO_ID) {
 			p.signedData = signedData;
@@ -1009,8 +1009,8 @@ public class ServerScript : MonoBehaviour
 		if (sessionID < 0 || sessionID >= gameSessions.Length)
 			return;
 		
-		GameSession gameSession = (GameSession)gameSessions [sessionID];
-		Player p = (Player)players [serverID];
+		GameSession gameSession = gameSessions[sessionID];
+		Player p = players[serverID];
 
 		if (gameSession != null && p != null && p.sessionID == GameConfigs.NO_ID) {
 			p.signedData = signedData;
@@ -1127,7 +1127,7 @@ public class ServerScript : MonoBehaviour
 			}
 		}
 		
-		GameSession gameSession = (GameSession)gameSessions [p.sessionID];
+		GameSession gameSession = gameSessions[p.sessionID];
 		if (gameSession == null)
 			return;
 		
@@ -1157,7 +1157,7 @@ public class ServerScript : MonoBehaviour
 		Player [] sessionPlayers = gameSession.players;
 		foreach (Player p2 in sessionPlayers) {
 			if (p2 != null)
-				network.RPC(GameNetworkCommand.USEITEM, p2.networkPlayer, p.id, dynamicObjectID, (int) i.id, (int) maxHealth, targetPoint, targetRotation, targetPlayerID);
+				network.RPC(GameNetworkCommand.USEITEM, p2.networkPlayer, p.id, dynamicObjectID, i.id, maxHealth, targetPoint, targetRotation, targetPlayerID);
 		}
 	}
 
@@ -1229,7 +1229,7 @@ public class ServerScript : MonoBehaviour
 		else
 			spawnable = InventoryController.theInstance.genericSpawnable;
 		
-		spawnable = (SpawnableObject) Instantiate (spawnable, d.position, d.rotation);
+		spawnable = Instantiate(spawnable, d.position, d.rotation);
 
 		OperableController operableController = spawnable.GetComponent (typeof(OperableController)) as OperableController;
 

@@ -14,7 +14,7 @@ public class SetAmmoType2Script : MonoBehaviour
 		// unchanged.
 		if ((int)ammoType <= 13)
 		{
-			wepScript = (WeaponScript)((Component)this).GetComponent(typeof(WeaponScript));
+			wepScript = (WeaponScript)this.GetComponent(typeof(WeaponScript));
 			if ((bool)wepScript)
 			{
 				wepScript.primaryAmmoType = ammoType;

@@ -662,7 +662,7 @@ public class SettingsGUI:INavigable
 		keysParent.AddChild (presetLabel);
 		keysParent.AddChild (presetDropdown);
 		// The key list has no child controls. It is drawn immediate-mode by DrawKeyBindingList.
-		keyList.drawCall = new WindowManager.Callable((System.Action)DrawKeyBindingList);
+		keyList.drawCall = new WindowManager.Callable(DrawKeyBindingList);
 		presetDropdown.SetAction (OnKeysButton);
 
 		okButton.Init ();

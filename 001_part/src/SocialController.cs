@@ -610,7 +610,7 @@ public class SocialController : MonoBehaviour
 	{
 		GUI.depth = -211;
 		GUI.skin = GameControllerScript.rcskin;
-		GUI.enabled = !(bool)isDialogVisible();
+		GUI.enabled = !isDialogVisible();
 		GUI.skin.horizontalScrollbarThumb.normal.background = null;
 		LobbyController.updateGUISize(1440);
 		if (!GUI.enabled)

@@ -42,52 +42,52 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 	/// </summary>
 	public virtual void Awake() {
 		this.audioSource.volume = 1f;
-		this.audioSource.dopplerLevel = ((float)(0));
+		this.audioSource.dopplerLevel = 0;
 		this.audioSource.minDistance = 10f;
 		this.audioSource.maxDistance = 30f;
-		this.speechSource = (UnityEngine.AudioSource)((UnityEngine.Component)this).gameObject.AddComponent(typeof(UnityEngine.AudioSource));
+		this.speechSource = (UnityEngine.AudioSource)this.gameObject.AddComponent(typeof(UnityEngine.AudioSource));
 		this.speechSource.spatialBlend = 1f;
-		this.speechSource.dopplerLevel = ((float)(0));
+		this.speechSource.dopplerLevel = 0;
 		// Two firing sources, used in turn by playFire.
 		this.firingSound = new UnityEngine.AudioSource[2];
 		UnityEngine.AudioSource source = default(UnityEngine.AudioSource);
 		int index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.firingSound)); index++) {
-			source = (UnityEngine.AudioSource)((UnityEngine.Component)this).gameObject.AddComponent(typeof(UnityEngine.AudioSource));
+		for (; (index < UnityScript.Lang.Extensions.get_length(firingSound)); index++) {
+			source = (UnityEngine.AudioSource)this.gameObject.AddComponent(typeof(UnityEngine.AudioSource));
 			this.firingSound[index] = source;
 			source.playOnAwake = false;
-			source.minDistance = ((float)(6));
-			source.maxDistance = ((float)(300));
+			source.minDistance = 6;
+			source.maxDistance = 300;
 			source.rolloffMode = UnityEngine.AudioRolloffMode.Logarithmic;
-			source.dopplerLevel = ((float)(0));
+			source.dopplerLevel = 0;
 			source.spatialBlend = 1f;
 		}
-		this.generalMoveSoundPlayers = new UnityEngine.AudioSource[UnityScript.Lang.Extensions.get_length((System.Array)this.generalMoveSounds)];
+		this.generalMoveSoundPlayers = new UnityEngine.AudioSource[UnityScript.Lang.Extensions.get_length(generalMoveSounds)];
 		index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalMoveSoundPlayers)); index++) {
-			this.generalMoveSoundPlayers[index] = (UnityEngine.AudioSource)((UnityEngine.Component)this).gameObject.AddComponent(typeof(UnityEngine.AudioSource));
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalMoveSoundPlayers)); index++) {
+			this.generalMoveSoundPlayers[index] = (UnityEngine.AudioSource)this.gameObject.AddComponent(typeof(UnityEngine.AudioSource));
 			this.generalMoveSoundPlayers[index].clip = this.generalMoveSounds[index];
-			this.generalMoveSoundPlayers[index].dopplerLevel = ((float)(0));
+			this.generalMoveSoundPlayers[index].dopplerLevel = 0;
 			// Looping sources are started and faded by startGeneralSounds and stopped by the stop
 			// methods.
 			this.generalMoveSoundPlayers[index].loop = true;
 			this.generalMoveSoundPlayers[index].volume = 0.5f;
 			this.generalMoveSoundPlayers[index].spatialBlend = 1f;
-			this.generalMoveSoundPlayers[index].maxDistance = ((float)(200));
+			this.generalMoveSoundPlayers[index].maxDistance = 200;
 		}
-		this.generalSprintSoundPlayers = new UnityEngine.AudioSource[UnityScript.Lang.Extensions.get_length((System.Array)this.generalSprintSounds)];
+		this.generalSprintSoundPlayers = new UnityEngine.AudioSource[UnityScript.Lang.Extensions.get_length(generalSprintSounds)];
 		index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalSprintSoundPlayers)); index++) {
-			this.generalSprintSoundPlayers[index] = (UnityEngine.AudioSource)((UnityEngine.Component)this).gameObject.AddComponent(typeof(UnityEngine.AudioSource));
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalSprintSoundPlayers)); index++) {
+			this.generalSprintSoundPlayers[index] = (UnityEngine.AudioSource)this.gameObject.AddComponent(typeof(UnityEngine.AudioSource));
 			this.generalSprintSoundPlayers[index].clip = this.generalSprintSounds[index];
-			this.generalSprintSoundPlayers[index].dopplerLevel = ((float)(0));
+			this.generalSprintSoundPlayers[index].dopplerLevel = 0;
 			this.generalSprintSoundPlayers[index].loop = true;
 			this.generalSprintSoundPlayers[index].volume = 0.5f;
 			this.generalSprintSoundPlayers[index].spatialBlend = 1f;
-			this.generalSprintSoundPlayers[index].maxDistance = ((float)(200));
+			this.generalSprintSoundPlayers[index].maxDistance = 200;
 		}
 		if ((!((bool)this.cameraTransform) && ((bool)CameraControllerScript.theInstance))) {
-			this.cameraTransform = ((UnityEngine.Component)CameraControllerScript.theInstance).transform;
+			this.cameraTransform = CameraControllerScript.theInstance.transform;
 		}
 	}
 	/// <summary>
@@ -106,7 +106,7 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 		}
 		// Out-of-range indices and a missing source are ignored silently; an empty slot within
 		// range is logged.
-		if ((((i < 0) || (i >= UnityScript.Lang.Extensions.get_length((System.Array)clips))) || (!((bool)source)))) {
+		if ((((i < 0) || (i >= UnityScript.Lang.Extensions.get_length(clips))) || (!((bool)source)))) {
 			return;
 		}
 		if ((bool)clips[i]) {
@@ -122,15 +122,15 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 		// while the previous one is still ringing on the other source.
 		UnityEngine.AudioSource source = this.firingSound[this.audioSourceIndex];
 		this.audioSourceIndex++;
-		if ((this.audioSourceIndex >= UnityScript.Lang.Extensions.get_length((System.Array)this.firingSound))) {
+		if ((this.audioSourceIndex >= UnityScript.Lang.Extensions.get_length(firingSound))) {
 			this.audioSourceIndex = 0;
 		}
-		if ((!((bool)this.cameraTransform) && ((bool)((UnityEngine.Component)CameraControllerScript.theInstance).transform))) {
-			this.cameraTransform = ((UnityEngine.Component)CameraControllerScript.theInstance).transform;
+		if ((!((bool)this.cameraTransform) && ((bool)CameraControllerScript.theInstance.transform))) {
+			this.cameraTransform = CameraControllerScript.theInstance.transform;
 		}
 		// 10000 is the square of 100, so clips chosen from the weapon and type apply only when the
 		// source is within 100 units of the camera; beyond that the far-gun clip is used.
-		if ((((((UnityEngine.Component)source).transform.position-this.cameraTransform.position).sqrMagnitude < 10000))) {
+		if ((((source.transform.position-this.cameraTransform.position).sqrMagnitude < 10000))) {
 			if ((weapon.gunSound != null)) {
 				clip = weapon.gunSound;
 				// A weapon clip that is not yet loaded is used only if it is not set to preload
@@ -162,7 +162,7 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 								if ((weapon.type == WeaponType.Handgun)) {
 									// Handgun picks a random clip from handWeapon each shot, which
 									// needs handWeapon to be non-empty.
-									clip = this.handWeapon[UnityEngine.Random.Range(0, ((System.Array)this.handWeapon).Length)];
+									clip = this.handWeapon[UnityEngine.Random.Range(0, handWeapon.Length)];
 								} else {
 									// Any weapon type not listed falls back to the machine gun
 									// clip.
@@ -185,7 +185,7 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 		}
 		// The clip is rewound every shot, but pitch is set and Play called only when the source is
 		// idle, so a source that is still playing restarts from zero at its current pitch.
-		source.time = ((float)(0));
+		source.time = 0;
 		if ((!source.isPlaying)) {
 			source.pitch = weapon.gunPitch;
 			source.Play();
@@ -196,7 +196,7 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 		this.audioSource.PlayOneShot(this.reload);
 	}
 	public virtual void playReload(int index) {
-		if (((index < 0) || (index >= UnityScript.Lang.Extensions.get_length((System.Array)this.reloadSounds)))) {
+		if (((index < 0) || (index >= UnityScript.Lang.Extensions.get_length(reloadSounds)))) {
 			return;
 		}
 		this.audioSource.pitch = 1f;
@@ -206,8 +206,8 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 	public virtual void playJumpSound() {
 		this.audioSource.pitch = 1f;
 		// An empty jumpSound array plays nothing.
-		if ((UnityScript.Lang.Extensions.get_length((System.Array)this.jumpSound) != 0)) {
-			this.audioSource.PlayOneShot(this.jumpSound[UnityEngine.Random.Range(0, ((System.Array)this.jumpSound).Length)], 1f);
+		if ((UnityScript.Lang.Extensions.get_length(jumpSound) != 0)) {
+			this.audioSource.PlayOneShot(this.jumpSound[UnityEngine.Random.Range(0, jumpSound.Length)], 1f);
 		}
 	}
 	public virtual void playFootStrikeSprint(MaterialType groundMaterial) {
@@ -248,8 +248,8 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 		// Rerolls until the index differs from the last step, so the same clip never plays twice
 		// in a row while the set has more than one clip. With one clip, index 0 is used every
 		// time.
-		for (; ((index == this.lastFootStepIndex) && (((System.Array)clips).Length > 1)); ) {
-			index = UnityEngine.Random.Range(0, ((System.Array)clips).Length);
+		for (; ((index == this.lastFootStepIndex) && (clips.Length > 1)); ) {
+			index = UnityEngine.Random.Range(0, clips.Length);
 		}
 		this.lastFootStepIndex = index;
 		// The volume is scaled again here, so a walking step plays at 0.2 * 0.4 = 0.08 and a
@@ -264,17 +264,17 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 		}
 		this.checkTimer = (UnityEngine.Time.time+0.5f);
 		int index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalSprintSoundPlayers)); index++) {
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalSprintSoundPlayers)); index++) {
 			if (isSprinting) {
 				// Sprinting fades the sprint loops up and the move loops down; walking does the
 				// reverse, so only one set stays audible.
-				this.generalSprintSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalSprintSoundPlayers[index].volume, ((float)(1)), (UnityEngine.Time.deltaTime*4));
+				this.generalSprintSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalSprintSoundPlayers[index].volume, 1, (UnityEngine.Time.deltaTime*4));
 				if ((!this.generalSprintSoundPlayers[index].isPlaying)) {
 					this.generalSprintSoundPlayers[index].Play();
 				}
 			} else {
 				if ((this.generalSprintSoundPlayers[index].isPlaying)) {
-					this.generalSprintSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalSprintSoundPlayers[index].volume, ((float)(0)), (UnityEngine.Time.deltaTime*4));
+					this.generalSprintSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalSprintSoundPlayers[index].volume, 0, (UnityEngine.Time.deltaTime*4));
 					// A loop is stopped once its volume reaches 0.05 or below, rather than waiting
 					// for it to hit exactly zero.
 					if ((!(this.generalSprintSoundPlayers[index].volume > 0.05f))) {
@@ -284,16 +284,16 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 			}
 		}
 		index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalMoveSoundPlayers)); index++) {
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalMoveSoundPlayers)); index++) {
 			if (isSprinting) {
 				if ((this.generalMoveSoundPlayers[index].isPlaying)) {
-					this.generalMoveSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalMoveSoundPlayers[index].volume, ((float)(0)), (UnityEngine.Time.deltaTime*4));
+					this.generalMoveSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalMoveSoundPlayers[index].volume, 0, (UnityEngine.Time.deltaTime*4));
 					if ((!(this.generalMoveSoundPlayers[index].volume > 0.05f))) {
 						this.generalMoveSoundPlayers[index].Stop();
 					}
 				}
 			} else {
-				this.generalMoveSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalMoveSoundPlayers[index].volume, ((float)(1)), (UnityEngine.Time.deltaTime*4));
+				this.generalMoveSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalMoveSoundPlayers[index].volume, 1, (UnityEngine.Time.deltaTime*4));
 				if ((!this.generalMoveSoundPlayers[index].isPlaying)) {
 					this.generalMoveSoundPlayers[index].Play();
 				}
@@ -307,18 +307,18 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 	public virtual void stopGeneralSounds() {
 		int index = default(int);
 		index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalSprintSoundPlayers)); index++) {
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalSprintSoundPlayers)); index++) {
 			if (this.generalSprintSoundPlayers[index].isPlaying) {
-				this.generalSprintSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalSprintSoundPlayers[index].volume, ((float)(0)), (UnityEngine.Time.deltaTime*4));
+				this.generalSprintSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalSprintSoundPlayers[index].volume, 0, (UnityEngine.Time.deltaTime*4));
 				if ((!(this.generalSprintSoundPlayers[index].volume > 0.05f))) {
 					this.generalSprintSoundPlayers[index].Stop();
 				}
 			}
 		}
 		index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalMoveSoundPlayers)); index++) {
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalMoveSoundPlayers)); index++) {
 			if (this.generalMoveSoundPlayers[index].isPlaying) {
-				this.generalMoveSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalMoveSoundPlayers[index].volume, ((float)(0)), (UnityEngine.Time.deltaTime*4));
+				this.generalMoveSoundPlayers[index].volume = UnityEngine.Mathf.MoveTowards(this.generalMoveSoundPlayers[index].volume, 0, (UnityEngine.Time.deltaTime*4));
 				if ((!(this.generalMoveSoundPlayers[index].volume > 0.05f))) {
 					this.generalMoveSoundPlayers[index].Stop();
 				}
@@ -331,16 +331,16 @@ public class SoundEffectController : UnityEngine.MonoBehaviour {
 	public virtual void stopGeneralSoundsImmediate() {
 		int index = default(int);
 		index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalSprintSoundPlayers)); index++) {
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalSprintSoundPlayers)); index++) {
 			if (this.generalSprintSoundPlayers[index].isPlaying) {
-				this.generalSprintSoundPlayers[index].volume = ((float)(0));
+				this.generalSprintSoundPlayers[index].volume = 0;
 				this.generalSprintSoundPlayers[index].Stop();
 			}
 		}
 		index = 0;
-		for (; (index < UnityScript.Lang.Extensions.get_length((System.Array)this.generalMoveSoundPlayers)); index++) {
+		for (; (index < UnityScript.Lang.Extensions.get_length(generalMoveSoundPlayers)); index++) {
 			if (this.generalMoveSoundPlayers[index].isPlaying) {
-				this.generalMoveSoundPlayers[index].volume = ((float)(0));
+				this.generalMoveSoundPlayers[index].volume = 0;
 				this.generalMoveSoundPlayers[index].Stop();
 			}
 		}
@@ -353,14 +353,14 @@ public class WallHackingColliderScript : UnityEngine.MonoBehaviour {
 	/// Only non-trigger colliders on layer 0 count as walls.
 	/// </summary>
 	public virtual void OnTriggerEnter(UnityEngine.Collider other) {
-		if (((other.isTrigger || (((UnityEngine.Component)other).gameObject.layer != 0))))
+		if (((other.isTrigger || (other.gameObject.layer != 0))))
 		{return;
 		}
 		// Geometry in the same hierarchy as the current mobile spawn point is excluded, so players
 		// inside it are not killed.
-		if ((!((bool)MobileSpawnPoint.currentSpawn) || ((UnityEngine.Object)((UnityEngine.Component)other).transform.root != (UnityEngine.Object)((UnityEngine.Component)MobileSpawnPoint.currentSpawn).transform.root)))
+		if ((!((bool)MobileSpawnPoint.currentSpawn) || (other.transform.root != MobileSpawnPoint.currentSpawn.transform.root)))
 		{if (((bool)this.playerController)) {
-				UnityEngine.Debug.LogWarning(("AntiWallGlitch: "+((UnityEngine.Object)((UnityEngine.Component)other).gameObject).name));
+				UnityEngine.Debug.LogWarning(("AntiWallGlitch: "+ other.gameObject.name));
 				// 100000 damage is meant to kill outright whatever the health.
 				this.playerController.applyPlayerDamage(100000, "KillZone", ClientScript.playerID, 0);
 			}

@@ -126,7 +126,7 @@ public class SpawnableObject : SpawnableBase, IUpdateable, IActor {
 						// If Instantiate throws, sp2 keeps its value from an earlier pass of the
 						// loop, so the check below can act on an object made for a different
 						// entry.
-						sp2 = (SpawnableObject) UnityEngine.Object.Instantiate(spn, sp1.transform.position, sp1.transform.rotation);
+						sp2 = UnityEngine.Object.Instantiate(spn, sp1.transform.position, sp1.transform.rotation);
 					}
 					catch(Exception e) {
 						LogMgr.LogWarning("Exception error while spawning: " + spn.itemID);
@@ -147,7 +147,7 @@ public class SpawnableObject : SpawnableBase, IUpdateable, IActor {
 
 						// adjust quality to match user setings
 						GameSettingsController.updateObjectQuality(sp2.gameObject);
-						sp2.SendMessage("OnNetworkAwake", (object)false, SendMessageOptions.DontRequireReceiver);
+						sp2.SendMessage("OnNetworkAwake", false, SendMessageOptions.DontRequireReceiver);
 
 					}
 					
@@ -569,7 +569,7 @@ public class SpawnableObject : SpawnableBase, IUpdateable, IActor {
             GameSession session = ServerScript.gameSessions[0];
             if(session) {
                 DynamicObject dynamicObject = null;
-                dynamicObject = (DynamicObject)session.dynamicObjects.items[id];
+                dynamicObject = session.dynamicObjects.items[id];
                 if(dynamicObject != null && dynamicObject.spawnable) {
                     if(dynamicObject.spawnable.ownerID != playerID) {
                         LogMgr.Log("setOwner of Obj " + id + " from " + dynamicObject.owner + " to " + playerID);
@@ -660,7 +660,7 @@ public class SpawnableObject : SpawnableBase, IUpdateable, IActor {
 
 			GameSession session = ServerScript.gameSessions[0];
 
-			DynamicObject dynamicObject = (DynamicObject) session.dynamicObjects.items[id];
+			DynamicObject dynamicObject = session.dynamicObjects.items[id];
 			if(dynamicObject != null) {
 
                 // piggyback respawn timer here since insta rep spawnables will never call OnDespawn()

@@ -113,7 +113,7 @@ public class TargetScript : MonoBehaviour {
                 if (healthPoints <= 0 && shootingRange.canScore) {
                     shootingRange.curPoints += pointValue;
                     if (destructableTargets) {
-                        if (explosionPrefab) explosion = (GameObject)Instantiate(explosionPrefab, transform.position, transform.rotation);
+                        if (explosionPrefab) explosion = Instantiate(explosionPrefab, transform.position, transform.rotation);
                         foreach (MeshRenderer t in targetMeshes) t.enabled = false;
                         if (destroyedMesh) destroyedMesh.enabled = true;
                         _collider.enabled = false; 
@@ -123,7 +123,7 @@ public class TargetScript : MonoBehaviour {
             else if (shootingRange.canScore) {
                 shootingRange.curPoints += pointValue;
                 if (destructableTargets) {
-                    if (explosionPrefab) explosion = (GameObject)Instantiate(explosionPrefab, transform.position, transform.rotation);
+                    if (explosionPrefab) explosion = Instantiate(explosionPrefab, transform.position, transform.rotation);
                     foreach (MeshRenderer t in targetMeshes) t.enabled = false;
                     if (destroyedMesh) destroyedMesh.enabled = true;
                     _collider.enabled = false;
@@ -135,7 +135,7 @@ public class TargetScript : MonoBehaviour {
                 if (healthPoints <= 0) {
                     obstacleCourse.curPoints += pointValue;
                     if (destructableTargets) {
-                        if (explosionPrefab) explosion = (GameObject)Instantiate(explosionPrefab, transform.position, transform.rotation);
+                        if (explosionPrefab) explosion = Instantiate(explosionPrefab, transform.position, transform.rotation);
                         foreach (MeshRenderer t in targetMeshes) t.enabled = false;
                         if (destroyedMesh) destroyedMesh.enabled = true;
                         _collider.enabled = false;
@@ -146,7 +146,7 @@ public class TargetScript : MonoBehaviour {
             else {
                 obstacleCourse.curPoints += pointValue;
                 if (destructableTargets) {
-                    if (explosionPrefab) explosion = (GameObject)Instantiate(explosionPrefab, transform.position, transform.rotation);
+                    if (explosionPrefab) explosion = Instantiate(explosionPrefab, transform.position, transform.rotation);
                     foreach (MeshRenderer t in targetMeshes) t.enabled = false;
                     if (destroyedMesh) destroyedMesh.enabled = true;
                     _collider.enabled = false;
@@ -160,7 +160,7 @@ public class TargetScript : MonoBehaviour {
             if (hasHealth) {
                 if (healthPoints <= 0) {
                     if (destructableTargets) {
-                        if (explosionPrefab) explosion = (GameObject)Instantiate(explosionPrefab, transform.position, transform.rotation);
+                        if (explosionPrefab) explosion = Instantiate(explosionPrefab, transform.position, transform.rotation);
                         foreach (MeshRenderer t in targetMeshes) t.enabled = false;
                         if (destroyedMesh) destroyedMesh.enabled = true;
                     }

@@ -10,7 +10,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 	
 	public override void OnMatchAwake()         
 	{
-		LogMgr.Log(((object)(("OnMatchAwake"))));
+		LogMgr.Log(("OnMatchAwake"));
 		if (NetworkFunctions.network.isServer)
 		{
 			completionTime = 10;
@@ -26,22 +26,22 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 		redCaptures = getState("redCaptures");
 		blueCaptures = getState("blueCaptures");
 		
-		LogMgr.Log(((object)(("OnMatchBegin"))));
+		LogMgr.Log(("OnMatchBegin"));
 	}
 	
 	public override void OnRoundBegin()         
 	{
-		LogMgr.Log(((object)(("OnRoundBegin"))));
+		LogMgr.Log(("OnRoundBegin"));
 	}
 	
 	public override void OnRoundEnd( int winner )         
 	{
-		LogMgr.Log(((object)(("OnRoundEnd: ") + winner)));
+		LogMgr.Log(("OnRoundEnd: ") + winner);
 	}
 	
 	public override void OnMatchEnd( int winner )         
 	{
-		LogMgr.Log(((object)(("OnMatchEnd: ") + winner)));
+		LogMgr.Log(("OnMatchEnd: ") + winner);
 		
 		if( NetworkFunctions.network.isServer)
 		{
@@ -65,7 +65,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 			{
 				type = null;
 				ObjectiveObject[] data = GameModeController.objectives;	
-				for (int num = 0; num < ((System.Array)data).Length; num++)
+				for (int num = 0; num < data.Length; num++)
 				{
 					o = data[num];
 					if(UnityScript.Lang.Extensions.get_length(o.tagName) <= 12)	
@@ -127,7 +127,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 	
 	public override void OnObjectiveActivated( ObjectiveObject o )         
 	{
-		LogMgr.Log(((object)(("OnObjectiveActivated: ") + o.id)));
+		LogMgr.Log(("OnObjectiveActivated: ") + o.id);
 	
 		Player player				= findPlayer(o.playerActivated);		
 		ControlPoint cp 			= o as ControlPoint;
@@ -157,7 +157,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 				registrationList = o.getRegistrationList(0);
 				if (registrationList != null)
 				{
-					for (int index = 0; index < ((System.Array)registrationList).Length; index++)
+					for (int index = 0; index < registrationList.Length; index++)
 					{
 						// give capture credit
 						addPlayerCapture(registrationList[index], 1);
@@ -194,7 +194,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 				registrationList = o.getRegistrationList(1);
 				if (registrationList != null)
 				{
-					for (int index = 0; index < ((System.Array)registrationList).Length; index++)
+					for (int index = 0; index < registrationList.Length; index++)
 					{
 						// give capture credit
 						addPlayerCapture(registrationList[index], 1);
@@ -214,7 +214,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 	
 	public override void OnObjectiveCancelled( ObjectiveObject o )         
 	{
-		LogMgr.Log(((object)(((((object)(("Capture Point ") + o.id)) + " Canceled by ")) + o.playerCancelled)));
+		LogMgr.Log(((((object)(("Capture Point ") + o.id)) + " Canceled by ")) + o.playerCancelled);
 	
 		Player playerCancelled			= findPlayer(o.playerCancelled);		
 		ControlPoint cp 				= o as ControlPoint;
@@ -245,7 +245,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 				registrationList = o.getRegistrationList(0);
 				if (registrationList != null)
 				{
-					for (int index = 0; index < ((System.Array)registrationList).Length; index++)
+					for (int index = 0; index < registrationList.Length; index++)
 					{
 						// give per neutralize score
 						addPlayerScore(registrationList[index], 10);
@@ -279,7 +279,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 				registrationList = o.getRegistrationList(1);
 				if (registrationList != null)
 				{
-					for (int index = 0; index < ((System.Array)registrationList).Length; index++)
+					for (int index = 0; index < registrationList.Length; index++)
 					{
 						// give per neutralize score
 						addPlayerScore(registrationList[index], 10);
@@ -297,17 +297,17 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 	
 	public override void OnObjectiveFailed( ObjectiveObject o )         
 	{
-		LogMgr.Log(((object)(("OnObjectiveFailed: ") + o.id)));
+		LogMgr.Log(("OnObjectiveFailed: ") + o.id);
 	}
 	
 	public override void OnObjectiveRestarted( ObjectiveObject o )         
 	{
-		LogMgr.Log(((object)(("OnObjectiveRestarted: ") + o.id)));
+		LogMgr.Log(("OnObjectiveRestarted: ") + o.id);
 	}
 	
 	public override void OnStateChanged( string name, int state )         
 	{
-		LogMgr.Log(((object)((((object)(("OnStateChanged: ") + name)) + ", ") + state)));
+		LogMgr.Log((((object)(("OnStateChanged: ") + name)) + ", ") + state);
 		
 		// Only the server writes Majority; clients just mirror the counts into the public fields.
 		if(name == "redCaptures" || name == "blueCaptures")
@@ -339,7 +339,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 			redCaptures = getState("redCaptures");
 			blueCaptures = getState("blueCaptures");
 		}
-		LogMgr.Log(((object)(((((object)(getState("redCaptures"))) + " ")) + (((object)(getState("blueCaptures")))))));
+		LogMgr.Log(((getState("redCaptures") + " ")) + getState("blueCaptures"));
 	}
 	
 	public override void OnDestroyPlayer( int p, bool left )         
@@ -351,7 +351,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 		{
 			type = null;
 			ObjectiveObject[] data = GameModeController.objectives;		
-			for (int num = 0; num < ((System.Array)data).Length; num++)
+			for (int num = 0; num < data.Length; num++)
 			{
 				o = data[num];
 				
@@ -373,7 +373,7 @@ public class Territories_GameMode : ObjectiveBased_GameMode
 				        	cp.unregisterPlayer(p);
 		            
 						if(p == ClientScript.playerID)
-					            	LogMgr.Log(((object)((((object)(findPlayer(p).playerName)) + " Died in Zone"))));
+					            	LogMgr.Log((((object)(findPlayer(p).playerName)) + " Died in Zone"));
 				        }	
 			        }
 		        }

@@ -111,7 +111,7 @@ public class TimedDestructionScript : MonoBehaviour
 		
 		foreach (GameObject o in timedDestroyed)
 		{
-			t = o as GameObject;
+			t = o;
 			UnityEngine.Object.Destroy(t);
 		}
 	}

@@ -149,7 +149,7 @@ public class UIDropdown : MonoBehaviour
 		
 		for(int i = 0; i < names.Length; ++i)
 		{
-			if (!items[i]) items[i] = Instantiate(itemPrefab, content, false) as UIDropdownItem;
+			if (!items[i]) items[i] = Instantiate(itemPrefab, content, false);
 			items[i].text.text = names[i];
 			// With startingValue 10, the third name carries 12.
 			items[i].buttonHandler.intValue = startingValue + i;

@@ -39,7 +39,7 @@ public class VehicleExplosionScript : IRecyclable
 
 		foreach (Rigidbody r in colliders)
 		{
-			currentRB = r as Rigidbody;
+			currentRB = r;
 			currentRB.velocity = vehicleVelocity;
 		}
         Vector3 explosionPos = transform.position;

@@ -93,7 +93,7 @@ public class VehicleSpawnGUI : INavigable
 			RaycastHit hit = new RaycastHit();
 			if (Physics.Raycast(cameraRay, out hit))
 			{
-				SpawnTrigger newTrigger = Instantiate(triggerPrefab, hit.point, Quaternion.identity) as SpawnTrigger;
+				SpawnTrigger newTrigger = Instantiate(triggerPrefab, hit.point, Quaternion.identity);
 				// Triggers placed this way accept every vehicle category.
 				newTrigger.operableTypes = OperableTypeAttribute.Everything;
 			}
@@ -302,7 +302,7 @@ public class VehicleSpawnGUI : INavigable
 		spawnButton.SetAction(OnSpawnButton);
 		closeButton.SetAction((GUIControl.GUIAction)OnCloseButton);
 
-		statsCustom.drawCall = new WindowManager.Callable((System.Action)inventory.DrawVehicleInfo);
+		statsCustom.drawCall = new WindowManager.Callable(inventory.DrawVehicleInfo);
 
 
         // With the extra vehicles on, tabs 5 and 6 are added after the five built-in tabs; Show
@@ -330,8 +330,8 @@ public class VehicleSpawnGUI : INavigable
 		noItems.text = Language.getText("HUD", "No items to display").ToUpper();
 
 		// Trigger enter and exit events send their notices to this menu.
-		SpawnTrigger.TriggerEnterEvent = new WindowManager.Callable((System.Action)OnPlayerEnteredSpawn);
-		SpawnTrigger.TriggerExitEvent = new WindowManager.Callable((System.Action)OnPlayerLeftSpawn);
+		SpawnTrigger.TriggerEnterEvent = new WindowManager.Callable(OnPlayerEnteredSpawn);
+		SpawnTrigger.TriggerExitEvent = new WindowManager.Callable(OnPlayerLeftSpawn);
 
 		noItems.activeSelf = false;
 		cooldown.activeSelf = false;
@@ -490,7 +490,7 @@ public class VehicleSpawnGUI : INavigable
 			{
 				// Each stat line is "label;value". A line without ';' uses its index as the label
 				// and the whole line as the value.
-				array = ((string)list[i]).Split(";"[0]);
+				array = list[i].Split(";"[0]);
 				if (array.Length > 1)
 				{
 					statString += array[0] + "\n";
@@ -658,7 +658,7 @@ public class VehicleSpawnGUI : INavigable
 		//count how many of these things already exist for the team
 		for (int x = 0; x < ClientScript.dynamicObjects.Length; x++)
 		{
-			dynoj = ClientScript.dynamicObjects[x] as DynamicObject;
+			dynoj = ClientScript.dynamicObjects[x];
 			if (dynoj == null)
 				continue;
 			spawnable = dynoj.spawnable;
@@ -706,7 +706,7 @@ public class VehicleSpawnGUI : INavigable
 		//count how many vehicles of these types already exist for the team
 		for (int x = 0; x < ClientScript.dynamicObjects.Length; x++)
 		{
-			dynoj = ClientScript.dynamicObjects[x] as DynamicObject;
+			dynoj = ClientScript.dynamicObjects[x];
 			if (dynoj == null)
 				continue;
 			spawnable = dynoj.spawnable;

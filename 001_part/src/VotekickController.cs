@@ -205,7 +205,7 @@ public class VotekickController : INavigable
 		parentLabel.AddChild(voteCount);
 		kickButton.SetAction(new ButtonAction(this));
 		noKickButton.SetAction(new ButtonAction(this));
-		voteCount.drawCall = new WindowManager.Callable((System.Action)DrawVoteCount);
+		voteCount.drawCall = new WindowManager.Callable(DrawVoteCount);
 		noKickKey = InputMapper.GetKeyBinding("Votekick No-Kick");
 		kickKey = InputMapper.GetKeyBinding("Votekick Kick");
 		// Button captions show the primary key bound at Init time. Rebinding later does not update

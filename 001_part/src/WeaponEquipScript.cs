@@ -39,8 +39,8 @@ public class WeaponEquipScript : MonoBehaviour
 	public virtual void Update()
 	{
 	    //if the text doesn't match, update the text
-		if(weaponText.text != (string) InventoryController.itemList[wepID].title)
-			weaponText.text = (string) InventoryController.itemList[wepID].title;
+		if(weaponText.text != InventoryController.itemList[wepID].title)
+			weaponText.text = InventoryController.itemList[wepID].title;
 		
 		//get the image from the inventory item
 		var downloadedTexture = (Texture) InventoryController.itemList[wepID].image;

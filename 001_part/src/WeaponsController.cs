@@ -191,7 +191,7 @@ public class WeaponsController : MonoBehaviour
 		character.StartCoroutine(character.OnFirePrimary());
 		if (currentGun.primaryUseReload && primaryAmmoCounter >= primaryAmmoCount)
 		{
-			((Component)currentGun).SendMessage("playAmmoOutAnimation", SendMessageOptions.DontRequireReceiver);
+            currentGun.SendMessage("playAmmoOutAnimation", SendMessageOptions.DontRequireReceiver);
 		}
 		return true;
 	}
@@ -532,7 +532,7 @@ public class WeaponsController : MonoBehaviour
 		}
 		if (!p)
 		{
-			p = (ProjectileBehavior)UnityEngine.Object.Instantiate(prefab, origin, Quaternion.identity);
+			p = UnityEngine.Object.Instantiate(prefab, origin, Quaternion.identity);
 			copies.Add(p);
 		}
 		Transform t = p.transform;

@@ -725,12 +725,12 @@ public class WindowManager : MonoBehaviour
 		
 		dummyWinning.Init ();
 		// Draws the won coins, honor and XP next to the winnings list.
-		dummyWinning.drawCall = new WindowManager.Callable((System.Action)CheckDrawCHX);
+		dummyWinning.drawCall = new WindowManager.Callable(CheckDrawCHX);
 		
 		itemWinnings.Init ();
 		// Each Callable turns an ICallable.Call into a delegate call, so these handlers receive
 		// the control that raised the action.
-		itemWinnings.SetAction (new Callable((System.Action<GUIControl>)OnClickedWinnings));
+		itemWinnings.SetAction (new Callable(OnClickedWinnings));
 		
 		itemWindow.AddChild (method);
 		
@@ -772,19 +772,19 @@ public class WindowManager : MonoBehaviour
 		itemWindow.AddChild(dummyWinning);
 		itemWindow.AddChild(itemWinnings);
 		
-		method.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
+		method.SetAction (new Callable(OnItemButton));
 		
-		quantityField.SetAction(new Callable((System.Action<GUIControl>)OnItemButton));
-		quantityField.drawCall = new WindowManager.Callable((System.Action)DrawQuantityField);
+		quantityField.SetAction(new Callable(OnItemButton));
+		quantityField.drawCall = new WindowManager.Callable(DrawQuantityField);
 		
-		duration1.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
-		duration2.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
-		coins.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
-		honor.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
+		duration1.SetAction (new Callable(OnItemButton));
+		duration2.SetAction (new Callable(OnItemButton));
+		coins.SetAction (new Callable(OnItemButton));
+		honor.SetAction (new Callable(OnItemButton));
 		
-		cancelButton.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
-		confirmButton.SetAction (new Callable((System.Action<GUIControl>)OnItemButton));
-		openAllButton.SetAction(new Callable((System.Action<GUIControl>)OnItemButton));
+		cancelButton.SetAction (new Callable(OnItemButton));
+		confirmButton.SetAction (new Callable(OnItemButton));
+		openAllButton.SetAction(new Callable(OnItemButton));
 		
 		coinWindow.Init ();
 
@@ -804,10 +804,10 @@ public class WindowManager : MonoBehaviour
 		coinWindow.AddChild (bankLabel);
 		coinWindow.AddChild (coinsLabel);
 		
-		coinCancel.SetAction (new Callable((System.Action<GUIControl>)OnCoinButton));
-		coinBuy.SetAction (new Callable((System.Action<GUIControl>)OnCoinButton));
+		coinCancel.SetAction (new Callable(OnCoinButton));
+		coinBuy.SetAction (new Callable(OnCoinButton));
 		
-		providerChoice.SetAction(new Callable((System.Action<GUIControl>)OnCoinButton));
+		providerChoice.SetAction(new Callable(OnCoinButton));
 		
 		for (int i = 0; i < options.Length; i++)
 		{
@@ -815,7 +815,7 @@ public class WindowManager : MonoBehaviour
 			
 			coinWindow.AddChild (options[i]);
 			
-			options[i].SetAction(new Callable((System.Action<CoinOption>)OnOption));
+			options[i].SetAction(new Callable(OnOption));
 		}
 		
 		// The first coin option starts selected; makeCoinsWindow later sets the real selection.
@@ -836,12 +836,12 @@ public class WindowManager : MonoBehaviour
 		tosWindow.AddChild (acceptButton);
 		tosWindow.AddChild (closeButton);
 		
-		acceptButton.SetAction(new Callable((System.Action<GUIControl>)OnTosButton));
-		closeButton.SetAction(new Callable((System.Action<GUIControl>)OnTosButton));
+		acceptButton.SetAction(new Callable(OnTosButton));
+		closeButton.SetAction(new Callable(OnTosButton));
 		
 		// The terms text loads asynchronously; until onTOSConentLoaded runs, tosPart1 and tosPart2
 		// are null.
-		StartCoroutine(controller.LoadToSContent(new Callable((System.Action<string>)onTOSConentLoaded)));
+		StartCoroutine(controller.LoadToSContent(new Callable(onTOSConentLoaded)));
 		
 		window.Init ();
 		
@@ -853,15 +853,15 @@ public class WindowManager : MonoBehaviour
 		window.AddChild (centerButton);
 		window.AddChild (rightButton);
 		
-		leftButton.SetAction (new Callable((System.Action<GUIControl>)OnButton));
-		centerButton.SetAction (new Callable((System.Action<GUIControl>)OnButton));
-		rightButton.SetAction (new Callable((System.Action<GUIControl>)OnButton));
+		leftButton.SetAction (new Callable(OnButton));
+		centerButton.SetAction (new Callable(OnButton));
+		rightButton.SetAction (new Callable(OnButton));
 		
 		rewardWindow.Init();
 		rewardCloseButton.Init();
-		rewardCloseButton.SetAction(new Callable((System.Action)OnRewardButton));
+		rewardCloseButton.SetAction(new Callable(OnRewardButton));
 		rewardContent.Init();
-		rewardContent.drawCall = new WindowManager.Callable((System.Action)DrawRewardInfo);
+		rewardContent.drawCall = new WindowManager.Callable(DrawRewardInfo);
 		rewardWindow.AddChild(rewardCloseButton);
 		rewardWindow.AddChild(rewardContent);
 		
@@ -1085,7 +1085,7 @@ public class WindowManager : MonoBehaviour
 				default:
 					// bsud values outside 0 to 4 open a confirm window with null title and
 					// message; its answer goes to OnConfirmBSU.
-					OKCancelWindow(title, message, (System.Action<int>)OnConfirmBSU);
+					OKCancelWindow(title, message, OnConfirmBSU);
 					break;
 			}
 			

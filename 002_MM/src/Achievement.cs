@@ -128,7 +128,7 @@ public class Achievement
 			expiration = (float)((double)d["exp"]);
 		}
 		if (d["timer"].GetType() == typeof(long)) {
-			timer = (float)((long)d["timer"]);
+			timer = (long)d["timer"];
 		} else {
 			timer = (float)((double)d["timer"]);
 		}

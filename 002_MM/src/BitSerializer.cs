@@ -264,7 +264,7 @@ public class BitSerializer : BinaryStream {
 	/// </param>
 	private void WriteDeltaInt(int i, int id) {
 		int total = Mathf.Clamp((int)(i - lastWrite[id]), -128, 127);
-		lastWrite[id] += (float)total;
+		lastWrite[id] += total;
 		WriteByte((byte)(total + 128));
 	}
  
@@ -292,7 +292,7 @@ public class BitSerializer : BinaryStream {
 	/// </param>
 	private void WriteDeltaFloat(float f, int precision, int id) {
 		int total = Mathf.Clamp((int)((f - lastWrite[id]) * precision), -128, 127);
-		lastWrite[id] += (float)total / (float)precision;
+		lastWrite[id] += total / (float)precision;
 		WriteByte((byte)(total + 128));
 	}
  
@@ -322,15 +322,15 @@ public class BitSerializer : BinaryStream {
 	/// </param>
 	private void WriteDeltaVector3(Vector3 v, int precision, int id) {
 		int total = Mathf.Clamp((int)((v.x - lastWrite_v[id].x) * precision), -128, 127);
-		lastWrite_v[id].x += (float)total / (float)precision;
+		lastWrite_v[id].x += total / (float)precision;
 		WriteByte((byte)(total + 128));
  
 		total = Mathf.Clamp((int)((v.y - lastWrite_v[id].y) * precision), -128, 127);
-		lastWrite_v[id].y += (float)total / (float)precision;
+		lastWrite_v[id].y += total / (float)precision;
 		WriteByte((byte)(total + 128));
  
 		total = Mathf.Clamp((int)((v.z - lastWrite_v[id].z) * precision), -128, 127);
-		lastWrite_v[id].z += (float)total / (float)precision;
+		lastWrite_v[id].z += total / (float)precision;
 		WriteByte((byte)(total + 128));
 	}
  

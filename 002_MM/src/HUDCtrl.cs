@@ -1331,7 +1331,7 @@ public class HUDCtrl : MonoBehaviour
 		if(chatMessages.Count < chatHistory)
 		{
 			c = new ChatMessage();
-			g = (GameObject)Instantiate(chatLinePrefab);
+			g = Instantiate(chatLinePrefab);
 			g.transform.SetParent(chatContent);
 			g.transform.localScale = Vector3.one;
 			
@@ -1953,7 +1953,7 @@ public class HUDCtrl : MonoBehaviour
 
         if (playerNames[id] == null)
         {
-            playerNames[id] = Instantiate(playerNamePrefab) as HUDPlayerInfo;
+            playerNames[id] = Instantiate(playerNamePrefab);
             playerNames[id].transform.SetParent(playerNameParent);
             playerNames[id].transform.localScale = Vector3.one;
         }
