@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job M10: the boot camp (arena 14, mode 6), there and back, from the client scene of the build with the base camp
+// The boot camp (arena 14, mode 6), there and back, from the client scene of the build with the base camp
 // (GAME_BASE_CAMP=1). The lobby's boot camp asks for a link inside this process (GameNetwork.Connect,
 // simulated); with no game server here the link itself answers as the game server does for the
 // camp, so nothing runs beside the client and the backend. Then the rules the camp rests on: the
@@ -13,7 +13,7 @@ using Xunit;
 public class BootCampJobTests
 {
 	[Fact]
-	public void M10_ANewPlayerJoinsTheBootCampTrainsAndScoresOnTheFiringRange ()
+	public void ANewPlayerJoinsTheBootCampTrainsAndScoresOnTheFiringRange ()
 	{
 		using (LobbyClient client = BootCamp.Client ())
 		{

@@ -7,13 +7,13 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-// Job M3's explosives besides the grenade (MatchJobTests): a land mine and an artillery strike, bought
+// The match's explosives besides the grenade (MatchJobTests): a land mine and an artillery strike, bought
 // in the lobby and brought into the match in their asset bundles, against the game server Program
 // starts (--server).
 public class ExplosiveJobTests
 {
 	[Fact]
-	public void M3_AnArtilleryStrikeCalledOnTheAIBombsItFromAbove ()
+	public void AnArtilleryStrikeCalledOnTheAIBombsItFromAbove ()
 	{
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -46,7 +46,7 @@ public class ExplosiveJobTests
 	}
 
 	[Fact]
-	public void M3_AMineLaidInTheEnemysPathGoesOffUnderItOnItsOwnClient ()
+	public void AMineLaidInTheEnemysPathGoesOffUnderItOnItsOwnClient ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job M4: the rules of the game modes, on the dedicated game server's side. The server scene as
+// The rules of the game modes, on the dedicated game server's side. The server scene as
 // Program builds it registers with the backend stand-in of this process and listens; the master's
 // session is opened as the master opens it (ServerScript.addGameSession), the arena's objects reach
 // the server as the arena's ArenaObjects send them (createObjectOnServer, then

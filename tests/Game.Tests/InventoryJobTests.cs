@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs L7 to L10 (inventory, store, progression, mystery boxes and the daily reward), run in the client
+// The inventory, store, progression, mystery boxes and the daily reward, run in the client
 // scene against the backend stand-in in this process, driven by scripted input.
 public class InventoryJobTests : IDisposable
 {
@@ -152,10 +152,10 @@ public class InventoryJobTests : IDisposable
 
 	// ---------------------------------------------------------------- the jobs
 
-	// L7: browse the owned weapons by category, sort them by name, equip one, list the owned tank,
+	// Browse the owned weapons by category, sort them by name, equip one, list the owned tank,
 	// unassign a consumable from the quickbar, and switch to another loadout.
 	[Fact]
-	public void L7_InventoryBrowseSortEquipUnequipAndLoadout ()
+	public void InventoryBrowseSortEquipUnequipAndLoadout ()
 	{
 		LogIn (a => { a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 32 }); a.Items.Add (new Backend.Owned { Id = 25 }); });
 		Tap ("CHARACTER");
@@ -197,9 +197,9 @@ public class InventoryJobTests : IDisposable
 		Assert.Equal (2, Backend (a => a.Loadouts [0][0]));
 	}
 
-	// L8: buy with coins and with honors, rent for a day, and buy a bundle on promotion.
+	// Buy with coins and with honors, rent for a day, and buy a bundle on promotion.
 	[Fact]
-	public void L8_StoreBuyWithCoinsAndHonorsRentAndBundle ()
+	public void StoreBuyWithCoinsAndHonorsRentAndBundle ()
 	{
 		LogIn ();
 		Tap ("CHARACTER");
@@ -240,10 +240,10 @@ public class InventoryJobTests : IDisposable
 		Assert.True (Backend (a => a.Find (6) != null && a.Find (9) != null));
 	}
 
-	// L8: sell an item for honors, after buying a handgun (a new item, marked on the weapons' type
+	// Sell an item for honors, after buying a handgun (a new item, marked on the weapons' type
 	// list), with no exception in the log; upgrade another one tier.
 	[Fact]
-	public void L8_InventorySellAndUpgrade ()
+	public void InventorySellAndUpgrade ()
 	{
 		LogIn (a => { a.Xp = 50; a.Items.Add (new Backend.Owned { Id = 2 }); a.Items.Add (new Backend.Owned { Id = 32 }); });
 		var log = new StringWriter ();
@@ -281,10 +281,10 @@ public class InventoryJobTests : IDisposable
 		Assert.True (Backend (a => a.Coins == 380 && a.Honors == 5900 || a.Coins == 410 && a.Honors == 4900), Holdings ());
 	}
 
-	// L8: too few coins: the store refuses (and so does the server when asked anyway); buying coins
+	// Too few coins: the store refuses (and so does the server when asked anyway); buying coins
 	// with money goes to the payment page, which the billing stand-in answers unpaid.
 	[Fact]
-	public void L8_TooFewCoinsRefusedAndCoinsForMoneyUnpaid ()
+	public void TooFewCoinsRefusedAndCoinsForMoneyUnpaid ()
 	{
 		LogIn (a => a.Coins = 100);
 		// The desktop build's log-in mode: coin packs open the payment page.
@@ -313,9 +313,9 @@ public class InventoryJobTests : IDisposable
 		Assert.Equal (100, InventoryController.credits);
 	}
 
-	// L9: an item and an arena are unlocked at the level they open at; the next ones stay locked.
+	// An item and an arena are unlocked at the level they open at; the next ones stay locked.
 	[Fact]
-	public void L9_ProgressionUnlocksItemsAndArenasByLevel ()
+	public void ProgressionUnlocksItemsAndArenasByLevel ()
 	{
 		LogIn (a => a.Xp = 300);
 		Assert.Equal (3, ProgressionController.getLevel (ClientScript.reportedxp));
@@ -346,10 +346,10 @@ public class InventoryJobTests : IDisposable
 		Assert.Equal (500 - 50 - 80, Backend (a => a.Coins));
 	}
 
-	// L10: the daily reward is rolled at log-in and revealed on the card picked; a mystery box from
+	// The daily reward is rolled at log-in and revealed on the card picked; a mystery box from
 	// the inventory is opened.
 	[Fact]
-	public void L10_DailyRewardAndMysteryBox ()
+	public void DailyRewardAndMysteryBox ()
 	{
 		LogIn (a => a.Items.Add (new Backend.Owned { Id = 29, Count = 2 }), true);
 		Assert.True (Until (() => Shows ("DAILY REWARD") && LobbyClient.Controls ().Count (c => c.Item1 == "button" && c.Item3 == "" && c.Item2.height > 100) == 5, 10), "five cards");

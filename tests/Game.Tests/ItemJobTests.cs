@@ -6,14 +6,14 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-// Job M6 and the rules it rests on: a player of a match on the real `--server` process takes ammo
+// Items in a match and the rules they rest on: a player of a match on the real `--server` process takes ammo
 // at the arena's ammo dump, runs faster with a speed boost and calls in an airdrop whose crate it
 // picks up, both bought in the lobby's store; a second player, a client program of its own, heals
 // with a med kit.
 public class ItemJobTests
 {
 	[Fact]
-	public void M6_APlayerTakesAmmoAtTheDumpRunsWithABoostPicksUpItsAirdropAndAnotherHealsWithAMedKit ()
+	public void APlayerTakesAmmoAtTheDumpRunsWithABoostPicksUpItsAirdropAndAnotherHealsWithAMedKit ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))

@@ -13,7 +13,7 @@ using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
-// Jobs L1 to L6: the client started as Program starts it, driven by scripted input against
+// The lobby: the client started as Program starts it, driven by scripted input against
 // the backend stand-in, which runs in this process on free ports.
 public class LobbyJobTests
 {
@@ -21,7 +21,7 @@ public class LobbyJobTests
 		"click emailField\ntype alice@mail.example\nclick CREATE ACCOUNT\nclick ACCEPT\n";
 
 	[Fact]
-	public void L1_TheLoginScreenShowsOnceTheServerListAndTheAddressAreFetched ()
+	public void TheLoginScreenShowsOnceTheServerListAndTheAddressAreFetched ()
 	{
 		using (var client = new LobbyClient ())
 		{
@@ -34,7 +34,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L2_ANewAccountLogsInAndOut ()
+	public void ANewAccountLogsInAndOut ()
 	{
 		using (var client = new LobbyClient ())
 		{
@@ -48,7 +48,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L2_AGuestLogsIn ()
+	public void AGuestLogsIn ()
 	{
 		using (var client = new LobbyClient ())
 		{
@@ -58,7 +58,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L2_AWrongPasswordAndAnEmptyNameAreRefused ()
+	public void AWrongPasswordAndAnEmptyNameAreRefused ()
 	{
 		using (var client = new LobbyClient ())
 		{
@@ -70,7 +70,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L3_APasswordResetIsMailed ()
+	public void APasswordResetIsMailed ()
 	{
 		using (var client = new LobbyClient ())
 		{
@@ -81,7 +81,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L3_AnAccountIsMadeWithTheMailedVerificationCode ()
+	public void AnAccountIsMadeWithTheMailedVerificationCode ()
 	{
 		Environment.SetEnvironmentVariable ("GAME_EMAIL_AS_LOGIN", "1");
 		try
@@ -103,7 +103,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L5_ASavedSettingIsKeptAfterARestartAndTheDefaultApplies ()
+	public void ASavedSettingIsKeptAfterARestartAndTheDefaultApplies ()
 	{
 		using (var client = new LobbyClient ())
 		{
@@ -134,7 +134,7 @@ public class LobbyJobTests
 		}
 	}
 
-	// Jobs L4 and L6: the home page (news, tips, promotions) and the match maker; a stand-in game
+	// The home page (news, tips, promotions) and the match maker; a stand-in game
 	// server on the master's side hosts the matches that the browser lists.
 	// Alice, a returning player (today's daily reward taken), logged in on the home menu.
 	static void HomeMenu (LobbyClient client)
@@ -145,7 +145,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L4_TheHomePageShowsTheNewsPagedByKeyTheTipsAndThePromotions ()
+	public void TheHomePageShowsTheNewsPagedByKeyTheTipsAndThePromotions ()
 	{
 		using (var client = new LobbyClient ())
 		{
@@ -177,7 +177,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L6_TheMatchMakerListsSortsRefreshesAndJoinsAMatch ()
+	public void TheMatchMakerListsSortsRefreshesAndJoinsAMatch ()
 	{
 		using (var client = new LobbyClient ())
 		using (var server = new MasterSideGameServer (client.Server))
@@ -205,7 +205,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L6_CreateAndQuickMatchHaveTheMasterOpenASessionToConnectTo ()
+	public void CreateAndQuickMatchHaveTheMasterOpenASessionToConnectTo ()
 	{
 		using (var client = new LobbyClient ())
 		using (var server = new MasterSideGameServer (client.Server))
@@ -233,7 +233,7 @@ public class LobbyJobTests
 	}
 
 	[Fact]
-	public void L6_AModeFilterHidesTheMatchesOfOtherModes ()
+	public void AModeFilterHidesTheMatchesOfOtherModes ()
 	{
 		using (var client = new LobbyClient ())
 		using (var server = new MasterSideGameServer (client.Server))

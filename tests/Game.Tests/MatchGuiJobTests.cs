@@ -7,14 +7,14 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-// Job M8 (the scoreboard, spectating and the vote kick; the vote's rules run in GameModeTests), the
+// The match screens (the scoreboard, spectating and the vote kick; the vote's rules run in GameModeTests), the
 // scoreboard's order, and the objectives of an objective mode on a joined client: a client through
 // the client scene Program builds, joined to the dedicated game server (--server), its test AI
 // players and other clients.
 public class MatchGuiJobTests
 {
 	[Fact]
-	public void M8_TheMatchInfoKeyShowsTheScoreboard_EachTeamsPlayersWithTheirScores ()
+	public void TheMatchInfoKeyShowsTheScoreboard_EachTeamsPlayersWithTheirScores ()
 	{
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -34,7 +34,7 @@ public class MatchGuiJobTests
 	}
 
 	[Fact]
-	public void M8_ADeadPlayerWatchesATeammateWithTheSpectateKey_NeverAnEnemy ()
+	public void ADeadPlayerWatchesATeammateWithTheSpectateKey_NeverAnEnemy ()
 	{
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -76,7 +76,7 @@ public class MatchGuiJobTests
 	}
 
 	[Fact]
-	public void M8_APlayerOpensAVoteKickOnTheDeployScreen_TheOthersVoteAndTheServerKicks ()
+	public void APlayerOpensAVoteKickOnTheDeployScreen_TheOthersVoteAndTheServerKicks ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		{

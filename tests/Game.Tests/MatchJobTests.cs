@@ -12,13 +12,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs M1, M2, M3 and M7, and the hit zones M3 rests on: the dedicated game server as Program starts
-// it (--server), with the backend stand-in of this process on free ports, and a client through the
-// client scene Program builds.
+// The dedicated server, joining, shooting and chat in a match, and the hit zones shooting rests on:
+// the dedicated game server as Program starts it (--server), with the backend stand-in of this
+// process on free ports, and a client through the client scene Program builds.
 public class MatchJobTests
 {
 	[Fact]
-	public void M1_TheGameServerRegistersListensAndOpensTheSessionTheMasterSends ()
+	public void TheGameServerRegistersListensAndOpensTheSessionTheMasterSends ()
 	{
 		Backend.Log.Quiet = true;
 		Backend.Server backend = new Backend.Server ();
@@ -69,7 +69,7 @@ public class MatchJobTests
 	}
 
 	[Fact]
-	public void M2_AClientJoinsAMatchOnTheServerPicksATeamAndSpawns ()
+	public void AClientJoinsAMatchOnTheServerPicksATeamAndSpawns ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, false))
@@ -89,7 +89,7 @@ public class MatchJobTests
 	}
 
 	[Fact]
-	public void M3_ShotsAtTheServersAIPlayerKillItScoreAndItRespawns ()
+	public void ShotsAtTheServersAIPlayerKillItScoreAndItRespawns ()
 	{
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -114,7 +114,7 @@ public class MatchJobTests
 	}
 
 	[Fact]
-	public void M3_AGrenadeThrownWithGExplodesNearTheAIAndItsSplashHurtsIt ()
+	public void AGrenadeThrownWithGExplodesNearTheAIAndItsSplashHurtsIt ()
 	{
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -157,7 +157,7 @@ public class MatchJobTests
 	}
 
 	[Fact]
-	public void M7_ChatTypedIntoTheHUDReachesTheOtherPlayer_TeamChatATeammate ()
+	public void ChatTypedIntoTheHUDReachesTheOtherPlayer_TeamChatATeammate ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -203,7 +203,7 @@ public class MatchJobTests
 	}
 
 	[Fact]
-	public void M9_TheMatchEndsAtItsScoreLimitTheMasterCreditsXpAndHonorsAndTheClientShowsTheResults ()
+	public void TheMatchEndsAtItsScoreLimitTheMasterCreditsXpAndHonorsAndTheClientShowsTheResults ()
 	{
 		using (LobbyClient client = Match.ClientAskingForAI (2))
 		{

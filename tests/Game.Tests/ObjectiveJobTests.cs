@@ -4,13 +4,13 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-// Job M4 on a joined client: a player of an objective mode on the real `--server` process does the
+// The objective modes on a joined client: a player of an objective mode on the real `--server` process does the
 // objective with its own input, and a player of the other side, a client program of its own, undoes
 // it (the rules themselves run in GameModeTests).
 public class ObjectiveJobTests
 {
 	[Fact]
-	public void M4_APlayerTakesTheEnemyFlagCarriesItHomeAndScoresACapture_ItGoesHomeWhenHeDies ()
+	public void APlayerTakesTheEnemyFlagCarriesItHomeAndScoresACapture_ItGoesHomeWhenHeDies ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -52,7 +52,7 @@ public class ObjectiveJobTests
 	}
 
 	[Fact]
-	public void M4_APlayerWalksIntoTheCapturePointAndHoldsItUntilItIsCapturedForItsTeam ()
+	public void APlayerWalksIntoTheCapturePointAndHoldsItUntilItIsCapturedForItsTeam ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		{
@@ -80,7 +80,7 @@ public class ObjectiveJobTests
 	}
 
 	[Fact]
-	public void M4_AnAttackerTakesTheBombAndPlantsItAtTheSite_ADefenderOfItsOwnProgramDefusesIt ()
+	public void AnAttackerTakesTheBombAndPlantsItAtTheSite_ADefenderOfItsOwnProgramDefusesIt ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))

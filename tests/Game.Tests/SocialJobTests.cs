@@ -14,7 +14,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs L11 to L19 (friends, mail, lobby chat, clans, leaderboards and profile, achievements, helpdesk,
+// The social pages (friends, mail, lobby chat, clans, leaderboards and profile, achievements, helpdesk,
 // platform log-ins, analytics) in the client scene against the backend stand-in in this process; a
 // second player is a plain link to the stand-in. Then the rules the jobs rest on.
 public class SocialJobTests : IDisposable
@@ -221,10 +221,10 @@ public class SocialJobTests : IDisposable
 		public void Dispose () { tcp.Close (); }
 	}
 
-	// ---------------------------------------------------------------- L11 friends
+	// ---------------------------------------------------------------- friends
 
 	[Fact]
-	public void L11_FindAddPresenceMuteRemoveAFriend ()
+	public void FindAddPresenceMuteRemoveAFriend ()
 	{
 		LogIn ();
 		Peer b = Bob ();
@@ -267,7 +267,7 @@ public class SocialJobTests : IDisposable
 	// Bob plays a quick match on the game server (a client program of his own); the master tells Alice
 	// of his game and she joins it from her friends list ("Join Game").
 	[Fact]
-	public void L11_JoinAFriendsGameOnTheServer ()
+	public void JoinAFriendsGameOnTheServer ()
 	{
 		using (GameServerProcess server = new GameServerProcess (backend, false))
 		{
@@ -300,10 +300,10 @@ public class SocialJobTests : IDisposable
 		}
 	}
 
-	// ---------------------------------------------------------------- L12 mail
+	// ---------------------------------------------------------------- mail
 
 	[Fact]
-	public void L12_ListReadReplyRefuseEmptyAndDeleteMail ()
+	public void ListReadReplyRefuseEmptyAndDeleteMail ()
 	{
 		LogIn ();
 		Peer b = Bob ();
@@ -331,7 +331,7 @@ public class SocialJobTests : IDisposable
 	}
 
 	[Fact]
-	public void L12_AcceptAFriendRequestAGiftAndAClanInvitation ()
+	public void AcceptAFriendRequestAGiftAndAClanInvitation ()
 	{
 		LogIn (s => bob.Honors = 5000);
 		Peer b = Bob ();
@@ -375,10 +375,10 @@ public class SocialJobTests : IDisposable
 		Assert.Contains (Db (s => s.Db.Mail), m => m.To == alice.Id && m.Type == 2 && m.Attachment == 1);
 	}
 
-	// ---------------------------------------------------------------- L13 lobby chat
+	// ---------------------------------------------------------------- lobby chat
 
 	[Fact]
-	public void L13_FriendsPrivateAndClanChat ()
+	public void FriendsPrivateAndClanChat ()
 	{
 		LogIn (s =>
 		{
@@ -428,10 +428,10 @@ public class SocialJobTests : IDisposable
 		Assert.True (Until (() => ClanController.messageList.ToBuiltin (typeof (object)).Cast<Message> ().Any (m => m.name == "Bobby" && m.text == "Welcome")), "clan chat");
 	}
 
-	// ---------------------------------------------------------------- L14 clans
+	// ---------------------------------------------------------------- clans
 
 	[Fact]
-	public void L14_CreateApprovePromotePostCommentDonateBuySlotsKickInviteLeave ()
+	public void CreateApprovePromotePostCommentDonateBuySlotsKickInviteLeave ()
 	{
 		LogIn (s =>
 		{
@@ -496,10 +496,10 @@ public class SocialJobTests : IDisposable
 		Assert.Null (Db (s => s.ClanByName ("Wolves")));
 	}
 
-	// ---------------------------------------------------------------- L15 leaderboards and profile
+	// ---------------------------------------------------------------- leaderboards and profile
 
 	[Fact]
-	public void L15_LeaderboardsAndProfileWithStats ()
+	public void LeaderboardsAndProfileWithStats ()
 	{
 		LogIn (s =>
 		{
@@ -537,10 +537,10 @@ public class SocialJobTests : IDisposable
 		Assert.Equal ("5", shown [Array.IndexOf (shown, "Kills") + 1]);
 	}
 
-	// ---------------------------------------------------------------- L16 achievements
+	// ---------------------------------------------------------------- achievements
 
 	[Fact]
-	public void L16_DefinitionsProgressAndMissions ()
+	public void DefinitionsProgressAndMissions ()
 	{
 		LogIn ();
 		Assert.Equal (Db (s => s.Data.Achievements.Values.Count (a => (int)a ["type"] == 0)), AchievementController.achievements.Count);
@@ -578,10 +578,10 @@ public class SocialJobTests : IDisposable
 		Assert.Equal (4, AchievementController.activeMissions.Single ().achievement.id);
 	}
 
-	// ---------------------------------------------------------------- L17 helpdesk
+	// ---------------------------------------------------------------- helpdesk
 
 	[Fact]
-	public void L17_FaqAndARequest ()
+	public void FaqAndARequest ()
 	{
 		// Signed out, from the home page: the FAQ, then a request by login ID.
 		Start ();
@@ -602,7 +602,7 @@ public class SocialJobTests : IDisposable
 		Assert.Equal ((alice.Id.ToString (), "alice@example.org"), (t.GamerId, t.Email));
 	}
 
-	// ---------------------------------------------------------------- L18 platform log-ins
+	// ---------------------------------------------------------------- platform log-ins
 
 	// The hosting page's part: what its script does with GetUnity().SendMessage('NetworkController', ...),
 	// by the scripted input's command for it.
@@ -618,7 +618,7 @@ public class SocialJobTests : IDisposable
 	[InlineData ("MySpace", "myspace:ms1")]
 	[InlineData ("China", "portal13:cn1")]
 	[InlineData ("FaceBook", "fb:fb42")]
-	public void L18_APlatformLogInReachesTheMasterWithItsCode (string platform, string account)
+	public void APlatformLogInReachesTheMasterWithItsCode (string platform, string account)
 	{
 		Start ();
 		switch (platform)
@@ -652,7 +652,7 @@ public class SocialJobTests : IDisposable
 	[InlineData ("", "portal10-1:1234567890")]
 	[InlineData ("api_url=http%3A%2F%2Fapi.vk.com%2Fapi.php&api_id=7&viewer_id=4242&auth_key=A&sid=S&secret=SS", "portal10-0:4242")]
 	[InlineData ("app_id=7&vid=4242&session_key=S&authentication_key=A", "portal10-2:4242")]
-	public void L18_EVALogInThroughTheProxyReachesTheMaster (string vars, string account)
+	public void EVALogInThroughTheProxyReachesTheMaster (string vars, string account)
 	{
 		Environment.SetEnvironmentVariable ("GAME_PLATFORM", "EVA");
 		try
@@ -668,10 +668,10 @@ public class SocialJobTests : IDisposable
 		Assert.Equal (ClientScript.playerName, Db (s => s.ByPortal (account).Name));
 	}
 
-	// ---------------------------------------------------------------- L19 analytics
+	// ---------------------------------------------------------------- analytics
 
 	[Fact]
-	public void L19_DataPointsAndProgressStepsReachTheAnalytics ()
+	public void DataPointsAndProgressStepsReachTheAnalytics ()
 	{
 		LogIn (s => alice.Xp = 0);
 		Assert.True (Until (() => Db (s => s.Db.Events.Any (e => e.Contains ("progress=0&label=LoggedIn&userid=" + alice.Id)))), "progress step of a new player");

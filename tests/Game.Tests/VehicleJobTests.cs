@@ -4,13 +4,13 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-// Job M5 and the rules it rests on: a player of a match on the real `--server` process spawns a
+// Vehicles in a match and the rules they rest on: a player of a match on the real `--server` process spawns a
 // vehicle at the arena's vehicle zone through the vehicle menu, drives it, gets out and back in,
 // and another player of the match has it too.
 public class VehicleJobTests
 {
 	[Fact]
-	public void M5_APlayerSpawnsATankAtTheVehicleZoneDrivesItGetsOutAndBackIn ()
+	public void APlayerSpawnsATankAtTheVehicleZoneDrivesItGetsOutAndBackIn ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
@@ -78,7 +78,7 @@ public class VehicleJobTests
 	// and the action key gets the pilot out on the ground, the helicopter staying (no bail-out), and
 	// back in beside it.
 	[Fact]
-	public void M5_APlayerSpawnsAHelicopterLiftsOffFliesLandsGetsOutAndBackIn ()
+	public void APlayerSpawnsAHelicopterLiftsOffFliesLandsGetsOutAndBackIn ()
 	{
 		using (LobbyClient client = new LobbyClient ())
 		using (GameServerProcess server = new GameServerProcess (client.Server, true))
