@@ -4,13 +4,10 @@ using UnityEngine;
 // training voice clips, the basic-training area in front of the spawn and the firing range beyond
 // it, with the inspector values their scripts dereference; blank art. The player spawns at z 30
 // facing -z: the training area holds the spawn, its door (z 20) opens when training is done, the
-// range's entrance gate is at z 18, its targets at z 8 and its exit gate at z 4.
+// range's entrance gate is at z 18, its targets at z 8 and its exit gate at z 4. Trigger volumes sit on
+// the engine's "Ignore Raycast" layer, as the editor leaves them, so shots pass through them.
 public static class BaseCampScene
 {
-	// Trigger volumes sit on the engine's "Ignore Raycast" layer, as the editor leaves them, so shots
-	// pass through them.
-	const int IgnoreRaycast = 2;
-
 	public static void Build (GameObject root)
 	{
 		// BaseCampController destroys the object of an earlier instance, so it has one of its own.
@@ -28,7 +25,7 @@ public static class BaseCampScene
 	static void Training (GameObject root)
 	{
 		GameObject go = Child (root, "_BasicTraining", new Vector3 (0f, 2f, 30f));
-		go.layer = IgnoreRaycast;
+		go.layer = RCUtils.IgnoreRaycastLayer;
 		BoxCollider volume = go.AddComponent<BoxCollider> ();
 		volume.size = new Vector3 (40f, 4f, 20f);
 		volume.isTrigger = true;
@@ -89,7 +86,7 @@ public static class BaseCampScene
 	static DoorScript Gate (GameObject parent, string name, float z, bool open, bool entrance)
 	{
 		GameObject go = Child (parent, name, new Vector3 (0f, 2f, z));
-		go.layer = IgnoreRaycast;
+		go.layer = RCUtils.IgnoreRaycastLayer;
 		BoxCollider box = go.AddComponent<BoxCollider> ();
 		box.size = new Vector3 (40f, 4f, 1f);
 		box.isTrigger = open;

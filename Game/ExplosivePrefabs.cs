@@ -2,12 +2,10 @@ using UnityEngine;
 
 // What the explosive items' asset bundles hold, registered with the engine stand-in by the items' names
 // (the catalogue's objectName): the frag grenade (GrenadePrefab), the land mine and the artillery strike.
+// Their trigger volumes sit on the engine's "Ignore Raycast" layer, so the splash's line of sight
+// (GameControllerScript.projectileIgnoreMaskIncludeSelf) passes them.
 public static class ExplosivePrefabs
 {
-	// The trigger volumes sit on the engine's "Ignore Raycast" layer, so the splash's line of sight
-	// (GameControllerScript.projectileIgnoreMaskIncludeSelf) passes them.
-	const int IgnoreRaycast = 2;
-
 	public static void Register ()
 	{
 		Headless.BundleContents.Register ("CO_Grenade", () => GrenadePrefab.Build ().gameObject);
@@ -32,7 +30,7 @@ public static class ExplosivePrefabs
 	static SplashDamageScript Splash (GameObject parent, float radius, float damage)
 	{
 		GameObject splash = MatchPrefabs.Child (parent, "SplashDamage");
-		splash.layer = IgnoreRaycast;
+		splash.layer = RCUtils.IgnoreRaycastLayer;
 		splash.AddComponent<Rigidbody> ().isKinematic = true;
 		SphereCollider area = splash.AddComponent<SphereCollider> ();
 		area.isTrigger = true;
@@ -49,7 +47,7 @@ public static class ExplosivePrefabs
 		DeployableObject deployable = Deployable ("CO_Mine");
 		deployable.alwaysDeploy = false;
 		GameObject go = deployable.gameObject;
-		go.layer = IgnoreRaycast;
+		go.layer = RCUtils.IgnoreRaycastLayer;
 		go.AddComponent<Rigidbody> ().isKinematic = true;
 		SphereCollider trigger = go.AddComponent<SphereCollider> ();
 		trigger.isTrigger = true;

@@ -65,7 +65,7 @@ public static class ItemPrefabs
 	{
 		GameObject go = Prefab ("AirdropCrate");
 		// Not on the default layer, so the soldiers' wall-glitch triggers take it for no wall.
-		go.layer = 2;
+		go.layer = RCUtils.IgnoreRaycastLayer;
 		CharacterController body = go.AddComponent<CharacterController> ();
 		body.height = 1f;
 		body.radius = 0.5f;
