@@ -1332,7 +1332,7 @@ public class InventoryController : MonoBehaviour
         int debug = 0;
         InventoryItem itm = null;
         InventoryItem pkg = null;
-        if(bag == 255)
+        if(bag == (int)ItemCategory.Promotions)
         {
             foreach(Promotion promo in PromoController.items)
                 if(promo != null && promo.item != null && promo.item.objectName == packageName)

@@ -363,7 +363,7 @@ public class InventoryItem
 
             // Range for weaponType 7 is stored in tenths, so a stored 125 becomes 12.5. Every
             // other type stores whole units.
-            if (weaponType == 7)
+            if (weaponType == (int)ItemWeaponType.Melee)
             {
                 stats_range = b.ReadInt16() / 10f;
             }
@@ -383,7 +383,7 @@ public class InventoryItem
             {
                 // Formats before 15 stored effective range in tenths for weaponType 7, like
                 // stats_range. From 15 on it is stored as a whole value.
-                if (formatVersion < 15 && weaponType == 7)
+                if (formatVersion < 15 && weaponType == (int)ItemWeaponType.Melee)
                 {
                     stats_effectiveRange = b.ReadInt16() / 10f;
                 }

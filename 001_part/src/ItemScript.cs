@@ -361,7 +361,7 @@ public class ItemScript : MonoBehaviour
 				weapon.recoilSensitivity /= stats_fireRate;
 			}
 			else{
-				if ( fireMode == 1 && weaponType != 2 && weaponType != 3 )
+				if ( fireMode == 1 && weaponType != (int)ItemWeaponType.Sniper && weaponType != (int)ItemWeaponType.Demolitions )
 				{
 					weapon.recoilSensitivity *= 0.1f;
 				}

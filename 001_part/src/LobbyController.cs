@@ -1791,10 +1791,10 @@ public class LobbyController : MonoBehaviour {
 				else if (value1 > 3600) statValue = Mathf.Floor(value1 / 3600f) + "h";
 				else if (value1 > 60) statValue = Mathf.Floor(value1 / 60f) + "m";
 				else statValue = "-";
-			} else if (s == 1 && statsClass == 0) {
+			} else if (s == 1 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "Matches Played");
 				statValue = stats.getStat(PlayerStatType.Matches).ToString("#,0");
-			} else if (s == 2 && statsClass == 0) {
+			} else if (s == 2 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "Win/Loss Ratio");
 				value1 = stats.getStat(PlayerStatType.Wins) + stats.getStat(PlayerStatType.TeamWins);
 				value2 = stats.getStat(PlayerStatType.Losses) + stats.getStat(PlayerStatType.TeamLosses);
@@ -1820,22 +1820,22 @@ public class LobbyController : MonoBehaviour {
 				// Needs at least one minute of battle time; otherwise "-".
 				if (value2 < 1f) statValue = "-";
 				else statValue = Mathf.Round(value1 / value2).ToString("#,0");
-			} else if (s == 6 && statsClass == 0) {
+			} else if (s == 6 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "Team Wins");
 				statValue = stats.getStat(PlayerStatType.TeamWins).ToString("#,0");
-			} else if (s == 7 && statsClass == 0) {
+			} else if (s == 7 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "Team Losses");
 				statValue = stats.getStat(PlayerStatType.TeamLosses).ToString("#,0");
-			} else if (s == 8 && statsClass == 0) {
+			} else if (s == 8 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "Solo Wins");
 				statValue = stats.getStat(PlayerStatType.Wins).ToString("#,0");
-			} else if (s == 9 && statsClass == 0) {
+			} else if (s == 9 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "Solo Losses");
 				statValue = stats.getStat(PlayerStatType.Losses).ToString("#,0");
-			} else if (s == 10 && statsClass == 0) {
+			} else if (s == 10 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "XP");
 				statValue = stats.getStat(PlayerStatType.XP).ToString("#,0");
-			} else if (s == 11 && statsClass == 0) {
+			} else if (s == 11 && statsClass == (int)PlayerStatsClass.All) {
 				statName = Language.getText("Profile", "Honors");
 				statValue = stats.getStat(PlayerStatType.Honors).ToString("#,0");
 			} else if (s == 12) {

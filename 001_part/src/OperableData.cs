@@ -190,7 +190,7 @@ public class OperableData : SpawnableData
 				t = int.Parse( s[ "type" ].ToString() );
 				// Seat type 0 counts as a passenger seat. passengerCount is never reset here, so
 				// calling FromDictionary twice on one object counts passengers twice.
-				if( t == 0 ) passengerCount++;
+				if( t == (int)SeatType.Passenger ) passengerCount++;
 			
 				seatInfo[i].id = int.Parse( s[ "id" ].ToString() );
 				seatInfo[i].type = (SeatType)t;
