@@ -71,7 +71,7 @@ public class Item3DPreview : MonoBehaviour
 			return;
 		}
 		loadedItemID = itemID;
-		GameObject gameObject = obj;
+		GameObject previewObject = obj;
 		InventoryItem inventoryItem = InventoryController.itemList[itemID];
 		if (inventoryItem.itemType == ItemType.Weapon || inventoryItem.itemType == ItemType.Ammo)
 		{
@@ -80,7 +80,7 @@ public class Item3DPreview : MonoBehaviour
 			WeaponScript weaponHD = FirstPersonScript.GetWeaponHD(3, itemID);
 			if (weaponHD != null)
 			{
-				gameObject = weaponHD.gameObject;
+				previewObject = weaponHD.gameObject;
 			}
 			else
 			{
@@ -89,11 +89,11 @@ public class Item3DPreview : MonoBehaviour
 		}
 		// A copy is made so the stripping below never touches the shared source or the high-detail
 		// model.
-		gameObject = UnityEngine.Object.Instantiate(gameObject);
-		gameObject.transform.parent = root;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localRotation = localRotation * Quaternion.Euler(0f, lastRotation, 0f);
-		CapsuleCollider capsuleCollider = (CapsuleCollider)gameObject.GetComponentInChildren(typeof(CapsuleCollider));
+		previewObject = UnityEngine.Object.Instantiate(previewObject);
+		previewObject.transform.parent = root;
+		previewObject.transform.localPosition = Vector3.zero;
+		previewObject.transform.localRotation = localRotation * Quaternion.Euler(0f, lastRotation, 0f);
+		CapsuleCollider capsuleCollider = (CapsuleCollider)previewObject.GetComponentInChildren(typeof(CapsuleCollider));
 		if ((bool)capsuleCollider)
 		{
 			// Camera is pulled back by the larger of radius and half-height and raised by half the
@@ -105,65 +105,65 @@ public class Item3DPreview : MonoBehaviour
 			view.transform.localPosition = new Vector3(0f - localPosition.x, localPosition.y, 0f - localPosition.z);
 		}
 		// Every script is removed so gameplay behaviour of the model never runs inside the menu.
-		MonoBehaviour[] componentsInChildren = gameObject.GetComponentsInChildren<MonoBehaviour>(true);
-		int num = 0;
-		MonoBehaviour[] array = componentsInChildren;
-		for (int length = array.Length; num < length; num++)
+		MonoBehaviour[] childScripts = previewObject.GetComponentsInChildren<MonoBehaviour>(true);
+		int scriptIndex = 0;
+		MonoBehaviour[] scripts = childScripts;
+		for (int scriptCount = scripts.Length; scriptIndex < scriptCount; scriptIndex++)
 		{
-			UnityEngine.Object.Destroy(array[num]);
+			UnityEngine.Object.Destroy(scripts[scriptIndex]);
 		}
-		Renderer[] componentsInChildren2 = gameObject.GetComponentsInChildren<Renderer>(true);
-		int num2 = 0;
-		Renderer[] array2 = componentsInChildren2;
-		for (int length2 = array2.Length; num2 < length2; num2++)
+		Renderer[] childRenderers = previewObject.GetComponentsInChildren<Renderer>(true);
+		int rendererIndex = 0;
+		Renderer[] renderers = childRenderers;
+		for (int rendererCount = renderers.Length; rendererIndex < rendererCount; rendererIndex++)
 		{
-			if ((bool)array2[num2])
+			if ((bool)renderers[rendererIndex])
 			{
-				array2[num2].useLightProbes = false;
+				renderers[rendererIndex].useLightProbes = false;
 			}
 		}
-		AudioSource[] componentsInChildren3 = gameObject.GetComponentsInChildren<AudioSource>(true);
-		int num3 = 0;
-		AudioSource[] array3 = componentsInChildren3;
-		for (int length3 = array3.Length; num3 < length3; num3++)
+		AudioSource[] childAudioSources = previewObject.GetComponentsInChildren<AudioSource>(true);
+		int audioSourceIndex = 0;
+		AudioSource[] audioSources = childAudioSources;
+		for (int audioSourceCount = audioSources.Length; audioSourceIndex < audioSourceCount; audioSourceIndex++)
 		{
-			UnityEngine.Object.Destroy(array3[num3]);
+			UnityEngine.Object.Destroy(audioSources[audioSourceIndex]);
 		}
-		Animation[] componentsInChildren4 = gameObject.GetComponentsInChildren<Animation>(true);
+		Animation[] childAnimations = previewObject.GetComponentsInChildren<Animation>(true);
 		AnimationState animationState = null;
-		int num4 = 0;
-		Animation[] array4 = componentsInChildren4;
-		for (int length4 = array4.Length; num4 < length4; num4++)
+		int animationIndex = 0;
+		Animation[] animations = childAnimations;
+		for (int animationCount = animations.Length; animationIndex < animationCount; animationIndex++)
 		{
-			if (!(bool)array4[num4].clip)
+			if (!(bool)animations[animationIndex].clip)
 			{
 				continue;
 			}
 			// Each default clip is held on its first frame: time 0 and speed 0 freeze the pose.
-			animationState = array4[num4][array4[num4].clip.name];
+			animationState = animations[animationIndex][animations[animationIndex].clip.name];
 			animationState.time = 0f;
 			animationState.speed = 0f;
 		}
-		Rigidbody[] componentsInChildren5 = gameObject.GetComponentsInChildren<Rigidbody>(true);
-		int num5 = 0;
-		Rigidbody[] array5 = componentsInChildren5;
-		for (int length5 = array5.Length; num5 < length5; num5++)
+		Rigidbody[] childRigidbodies = previewObject.GetComponentsInChildren<Rigidbody>(true);
+		int rigidbodyIndex = 0;
+		Rigidbody[] rigidbodies = childRigidbodies;
+		for (int rigidbodyCount = rigidbodies.Length; rigidbodyIndex < rigidbodyCount; rigidbodyIndex++)
 		{
 			// Kinematic bodies stop gravity and collisions from moving the preview.
-			array5[num5].isKinematic = true;
+			rigidbodies[rigidbodyIndex].isKinematic = true;
 		}
-		TrailRenderer[] componentsInChildren6 = gameObject.GetComponentsInChildren<TrailRenderer>(true);
-		int num6 = 0;
-		TrailRenderer[] array6 = componentsInChildren6;
-		for (int length6 = array6.Length; num6 < length6; num6++)
+		TrailRenderer[] childTrails = previewObject.GetComponentsInChildren<TrailRenderer>(true);
+		int trailIndex = 0;
+		TrailRenderer[] trails = childTrails;
+		for (int trailCount = trails.Length; trailIndex < trailCount; trailIndex++)
 		{
-			UnityEngine.Object.Destroy(array6[num6]);
+			UnityEngine.Object.Destroy(trails[trailIndex]);
 		}
 		// Set before ApplyArmorVisibility, which searches currentObject and would otherwise read
 		// the old, destroyed model.
-		currentObject = gameObject;
-		RCUtils.setGUILayerRecursively(gameObject.transform);
-		LODGroup lODGroup = (LODGroup)gameObject.GetComponentInChildren(typeof(LODGroup));
+		currentObject = previewObject;
+		RCUtils.setGUILayerRecursively(previewObject.transform);
+		LODGroup lODGroup = (LODGroup)previewObject.GetComponentInChildren(typeof(LODGroup));
 		if ((bool)lODGroup)
 		{
 			// Forcing the highest detail level keeps the close camera from showing a reduced mesh.
@@ -215,18 +215,18 @@ public class Item3DPreview : MonoBehaviour
 	/// </summary>
 	public virtual void findChildren(string name, Transform theTransform, List<Transform> results)
 	{
-		Transform transform = null;
+		Transform child = null;
 		int childCount = theTransform.childCount;
 		for (int i = 0; i < childCount; i++)
 		{
-			transform = theTransform.GetChild(i);
-			if (transform.name.Contains(name))
+			child = theTransform.GetChild(i);
+			if (child.name.Contains(name))
 			{
-				results.Add(transform);
+				results.Add(child);
 			}
-			if (transform.childCount != 0)
+			if (child.childCount != 0)
 			{
-				findChildren(name, transform, results);
+				findChildren(name, child, results);
 			}
 		}
 	}
@@ -236,22 +236,22 @@ public class Item3DPreview : MonoBehaviour
 	public virtual void ApplyArmorVisibility(bool v)
 	{
 		showHitZones = v;
-		List<Transform> list = new List<Transform>(20);
-		findChildren("HitZone", currentObject.transform, list);
+		List<Transform> hitZones = new List<Transform>(20);
+		findChildren("HitZone", currentObject.transform, hitZones);
 		Renderer renderer = null;
-		if (list.Count <= 0)
+		if (hitZones.Count <= 0)
 		{
 			return;
 		}
-		foreach (Transform item in list)
+		foreach (Transform hitZone in hitZones)
 		{
-			renderer = item.GetComponent<Renderer>();
+			renderer = hitZone.GetComponent<Renderer>();
 			if ((bool)renderer)
 			{
 				renderer.enabled = v;
 				// Only children with a renderer are toggled; plain transforms named HitZone stay
 				// as they are.
-				item.gameObject.SetActive(v);
+				hitZone.gameObject.SetActive(v);
 			}
 		}
 	}
