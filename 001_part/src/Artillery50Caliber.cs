@@ -210,59 +210,59 @@ public class Artillery50Caliber : ProjectileBehavior
 		string mat = null;
 		Quaternion q = Quaternion.FromToRotation(Vector3.up, hit.normal);
 		Quaternion q2 = Quaternion.FromToRotation(Vector3.forward, hit.normal);
-		string text = hit.collider.name;
-		bool flag = default(bool);
+		string hitZoneName = hit.collider.name;
+		bool isCollision10 = default(bool);
 		// Collider names are cut to their last 11 characters to form the hit-zone name; names
 		// ending in "Collision_10" keep 12 and use damage type 11.
-		if (text.Length >= 12 && text.Substring(text.Length - 12) == "Collision_10")
+		if (hitZoneName.Length >= 12 && hitZoneName.Substring(hitZoneName.Length - 12) == "Collision_10")
 		{
-			flag = true;
-			text = "Collision_10";
+			isCollision10 = true;
+			hitZoneName = "Collision_10";
 		}
-		else if (text.Length >= 11)
+		else if (hitZoneName.Length >= 11)
 		{
-			text = text.Substring(text.Length - 11);
+			hitZoneName = hitZoneName.Substring(hitZoneName.Length - 11);
 		}
-		Transform transform = hit.transform;
-		Transform transform2 = transform.root;
+		Transform hitTransform = hit.transform;
+		Transform hitRoot = hitTransform.root;
 		OperableController operableController = null;
 		PlayerController playerController = RCUtils.findPlayerControllerParent(hit.transform);
 		if ((bool)playerController)
 		{
-			transform2 = playerController.transform;
+			hitRoot = playerController.transform;
 			if (playerID == ClientScript.playerID)
 			{
 				if ((bool)splashDamage && directHitSplash)
 				{
-					splashDamage.splash(playerID, transform2, hit, 0);
+					splashDamage.splash(playerID, hitRoot, hit, 0);
 				}
-				if (flag)
+				if (isCollision10)
 				{
-					playerController.applyPlayerDamage((int)damage, text, playerID, 11);
+					playerController.applyPlayerDamage((int)damage, hitZoneName, playerID, 11);
 				}
 				else if (isArmorPiercing)
 				{
-					playerController.applyPlayerDamage((int)damage, text, playerID, 0);
+					playerController.applyPlayerDamage((int)damage, hitZoneName, playerID, 0);
 				}
 				else
 				{
-					playerController.applyPlayerDamage((int)damage, text, playerID, 5);
+					playerController.applyPlayerDamage((int)damage, hitZoneName, playerID, 5);
 				}
 			}
 		}
 		else if (playerID == ClientScript.playerID)
 		{
-			SpawnableObject spawnableObject = (SpawnableObject)transform2.GetComponent(typeof(SpawnableObject));
-			operableController = (OperableController)transform2.GetComponent(typeof(OperableController));
+			SpawnableObject spawnableObject = (SpawnableObject)hitRoot.GetComponent(typeof(SpawnableObject));
+			operableController = (OperableController)hitRoot.GetComponent(typeof(OperableController));
 			if ((bool)operableController)
 			{
 				if (isArmorPiercing)
 				{
-					operableController.applyDamage((int)damage, text, ClientScript.serverID, 0, hit.point);
+					operableController.applyDamage((int)damage, hitZoneName, ClientScript.serverID, 0, hit.point);
 				}
 				else
 				{
-					operableController.applyDamage((int)damage, text, ClientScript.serverID, 5, hit.point);
+					operableController.applyDamage((int)damage, hitZoneName, ClientScript.serverID, 5, hit.point);
 				}
 			}
 			else if ((bool)spawnableObject)
@@ -286,7 +286,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		else
 		{
 			// Remote shots skip all effects when they hit the shooter's own vehicle.
-			operableController = (OperableController)transform2.GetComponent(typeof(OperableController));
+			operableController = (OperableController)hitRoot.GetComponent(typeof(OperableController));
 			if ((bool)operableController && (bool)playerControllerScript && operableController == playerControllerScript.operable)
 			{
 				return;
@@ -296,7 +296,7 @@ public class Artillery50Caliber : ProjectileBehavior
 		// already splashed above.
 		if (playerID == ClientScript.playerID && (bool)splashDamage && !directHitSplash)
 		{
-			splashDamage.splash(playerID, transform2, hit, 0);
+			splashDamage.splash(playerID, hitRoot, hit, 0);
 		}
 		if ((bool)playerController)
 		{
@@ -311,19 +311,19 @@ public class Artillery50Caliber : ProjectileBehavior
 		{
 			mat = RaycastHandler.GetMaterialName(collisionMaterial);
 		}
-		bool flag2 = true;
-		if (flag2 && (bool)transform && !transform.CompareTag("Ignore Decals") && !transform.CompareTag("Ignore Rat Trap") && !playerController && (!transform2 || (!transform2.CompareTag("Ignore Decals") && !transform2.CompareTag("Ignore Rat Trap"))))
+		bool impactEffectsEnabled = true;
+		if (impactEffectsEnabled && (bool)hitTransform && !hitTransform.CompareTag("Ignore Decals") && !hitTransform.CompareTag("Ignore Rat Trap") && !playerController && (!hitRoot || (!hitRoot.CompareTag("Ignore Decals") && !hitRoot.CompareTag("Ignore Rat Trap"))))
 		{
 			// The decal is lifted 0.001 along the normal so it does not z-fight the surface.
-			DecalControllerScript.addBulletDecal(transform, hit.point + hit.normal * 0.001f, q, mat);
+			DecalControllerScript.addBulletDecal(hitTransform, hit.point + hit.normal * 0.001f, q, mat);
 		}
 		// Players get no decals or impact particles here; the character's OnBulletHit handles
 		// them.
-		if (flag2 && (bool)transform && !playerController && DecalControllerScript.canAddParticles())
+		if (impactEffectsEnabled && (bool)hitTransform && !playerController && DecalControllerScript.canAddParticles())
 		{
-			string text2 = mat;
-			string text3 = text2;
-			if (text3 == "Flesh (Instance)")
+			string materialName = mat;
+			string materialCase = materialName;
+			if (materialCase == "Flesh (Instance)")
 			{
 				if (LobbyController.theInstance.childFriendly)
 				{
@@ -353,17 +353,17 @@ public class Artillery50Caliber : ProjectileBehavior
 						// direction, on layer mask 1, to place a blood decal.
 						if (Physics.Raycast(hit.point, Quaternion.Euler(10f, 0f, 0f) * this.transform.forward, out hitInfo, 3f, 1))
 						{
-							Transform transform3 = transform.root;
-							if (!transform3)
+							Transform decalRoot = hitTransform.root;
+							if (!decalRoot)
 							{
-								transform3 = transform;
+								decalRoot = hitTransform;
 							}
-							DecalControllerScript.addBulletDecal(transform, hitInfo.point - hitInfo.normal * 0.001f, Quaternion.FromToRotation(Vector3.up, hitInfo.normal), "Blood", transform3.GetInstanceID());
+							DecalControllerScript.addBulletDecal(hitTransform, hitInfo.point - hitInfo.normal * 0.001f, Quaternion.FromToRotation(Vector3.up, hitInfo.normal), "Blood", decalRoot.GetInstanceID());
 						}
 					}
 				}
 			}
-			else if (text3 == "Metal (Instance)")
+			else if (materialCase == "Metal (Instance)")
 			{
 				if (overrideParticles && sparkParticle != null)
 				{
@@ -374,7 +374,7 @@ public class Artillery50Caliber : ProjectileBehavior
 					ImpactParticlePooler.CreateParticle(BulletParticleType.metal, hit.point, q2);
 				}
 			}
-			else if (text3 == "Wood (Instance)")
+			else if (materialCase == "Wood (Instance)")
 			{
 				if (overrideParticles && dirtParticle != null)
 				{
@@ -385,7 +385,7 @@ public class Artillery50Caliber : ProjectileBehavior
 					ImpactParticlePooler.CreateParticle(BulletParticleType.Wood, hit.point, q2);
 				}
 			}
-			else if (text3 == "Concrete (Instance)")
+			else if (materialCase == "Concrete (Instance)")
 			{
 				if (overrideParticles && dirtParticle != null)
 				{
@@ -396,7 +396,7 @@ public class Artillery50Caliber : ProjectileBehavior
 					ImpactParticlePooler.CreateParticle(BulletParticleType.Concrete, hit.point, q2);
 				}
 			}
-			else if (text3 == "Glass (Instance)")
+			else if (materialCase == "Glass (Instance)")
 			{
 				if (overrideParticles && dirtParticle != null)
 				{
