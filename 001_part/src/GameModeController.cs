@@ -67,33 +67,33 @@ public class GameModeController : MonoBehaviour
         GameModeController.objectivesFailed = 0;
         GameModeController.objectivesActive = 0;
 
-        int num;
-        int num2 = 0;
+        int objectIndex;
+        int objectiveCount = 0;
         DynamicObject dynamicObject = null;
-        num = 0;
-        while (num < Extensions.get_length(dynamicObjects) )
+        objectIndex = 0;
+        while (objectIndex < Extensions.get_length(dynamicObjects) )
         {
-            dynamicObject = dynamicObjects[num];
+            dynamicObject = dynamicObjects[objectIndex];
             // Both passes must use this same test; if they differed, the fill pass would write
             // past the array or leave null slots at its end.
             if ( dynamicObject != null && dynamicObject.objective && (bool)dynamicObject.spawnable )
             {
-                num2++;
+                objectiveCount++;
             }
-            num++;
+            objectIndex++;
         }
-        int num3 = 0;
-        GameModeController.objectives = new ObjectiveObject[num2];
-        num = 0;
-        while ( num < Extensions.get_length(dynamicObjects) )
+        int objectiveIndex = 0;
+        GameModeController.objectives = new ObjectiveObject[objectiveCount];
+        objectIndex = 0;
+        while ( objectIndex < Extensions.get_length(dynamicObjects) )
         {
-            dynamicObject = dynamicObjects[num];
+            dynamicObject = dynamicObjects[objectIndex];
             if ( dynamicObject != null && dynamicObject.objective && (bool)dynamicObject.spawnable )
             {
-                GameModeController.objectives[num3] = (ObjectiveObject)dynamicObject.spawnable;
-                num3++;
+                GameModeController.objectives[objectiveIndex] = (ObjectiveObject)dynamicObject.spawnable;
+                objectiveIndex++;
             }
-            num++;
+            objectIndex++;
         }
     }
 
@@ -110,16 +110,16 @@ public class GameModeController : MonoBehaviour
             GameModeController.objectives[0] = o;
             return;
         }
-        ObjectiveObject[] array = null;
-        array = new ObjectiveObject[Extensions.get_length(GameModeController.objectives) + 1];
+        ObjectiveObject[] grownObjectives = null;
+        grownObjectives = new ObjectiveObject[Extensions.get_length(GameModeController.objectives) + 1];
         int i = 0;
         while (i < Extensions.get_length(GameModeController.objectives))
         {
-            array[i] = GameModeController.objectives[i];
+            grownObjectives[i] = GameModeController.objectives[i];
             i++;
         }
-        array[Extensions.get_length(array) - 1] = o;
-        GameModeController.objectives = array;
+        grownObjectives[Extensions.get_length(grownObjectives) - 1] = o;
+        GameModeController.objectives = grownObjectives;
     }
 
     /// <summary>
@@ -440,7 +440,7 @@ public class GameModeController : MonoBehaviour
 
     public virtual void restartObjective(int id)
     {
-        Player[] array;
+        Player[] players;
         int i;
         if (NetworkFunctions.network.isClient)
         {
@@ -454,10 +454,10 @@ public class GameModeController : MonoBehaviour
         {
             return;
         }
-        array = this.session.players;
-        for ( i = 0; i < array.Length; i++)
+        players = this.session.players;
+        for ( i = 0; i < players.Length; i++)
         {
-            Player player = array[i];
+            Player player = players[i];
             if (player != null)
             {
                 // Each player gets its own RPC, so null slots in the players array are skipped
@@ -495,7 +495,7 @@ public class GameModeController : MonoBehaviour
 
     public virtual void completeObjective(int id)
     {
-        Player[] array;
+        Player[] players;
         int i;
         if (NetworkFunctions.network.isClient)
         {
@@ -507,10 +507,10 @@ public class GameModeController : MonoBehaviour
         {
             return;
         }
-        array = this.session.players;
-        for ( i = 0; i < array.Length; i++)
+        players = this.session.players;
+        for ( i = 0; i < players.Length; i++)
         {
-            Player player = array[i];
+            Player player = players[i];
             if (player != null)
             {
                 this.session.serverNetwork.RPC(GameNetworkCommand.CompleteObjective, player.networkPlayer, new object[]
@@ -545,7 +545,7 @@ public class GameModeController : MonoBehaviour
 
     public virtual void failObjective(int id)
     {
-        Player[] array;
+        Player[] players;
         int i;
         if (NetworkFunctions.network.isClient)
         {
@@ -557,10 +557,10 @@ public class GameModeController : MonoBehaviour
         {
             return;
         }
-        array = this.session.players;
-        for ( i = 0; i < array.Length; i++)
+        players = this.session.players;
+        for ( i = 0; i < players.Length; i++)
         {
-            Player player = array[i];
+            Player player = players[i];
             if (player != null)
             {
                 this.session.serverNetwork.RPC(GameNetworkCommand.FailObjective, player.networkPlayer, new object[]
@@ -949,19 +949,19 @@ public class GameModeController : MonoBehaviour
     public virtual ObjectiveObject findObjectiveObject(int id)
     {
         ObjectiveObject result;
-        int num;
-        ObjectiveObject[] array;
-        int i;
-        num = 0;
-        array = GameModeController.objectives;
+        int objectiveIndex;
+        ObjectiveObject[] searchObjectives;
+        int objectiveCount;
+        objectiveIndex = 0;
+        searchObjectives = GameModeController.objectives;
         // The loop dereferences objectives without a null check, so it needs initStates,
         // clearObjectives or addObjective to have run first; clearObjectives leaves an empty
         // array, which simply returns null.
-        for ( i = array.Length; num < i ; num++ )
+        for ( objectiveCount = searchObjectives.Length; objectiveIndex < objectiveCount ; objectiveIndex++ )
         {
-            if ((bool)array[num] && array[num].id == id)
+            if ((bool)searchObjectives[objectiveIndex] && searchObjectives[objectiveIndex].id == id)
             {
-                result = array[num];
+                result = searchObjectives[objectiveIndex];
                 return result;
             }
         }
@@ -972,18 +972,18 @@ public class GameModeController : MonoBehaviour
     public virtual ObjectiveObject findObjectiveObjectByTag(string tagName)
     {
         ObjectiveObject result;
-        int num;
-        ObjectiveObject[] array;
-        int i;
-        num = 0;
-        array = GameModeController.objectives;
-        for ( i = array.Length; num < i ; num++ )
+        int objectiveIndex;
+        ObjectiveObject[] searchObjectives;
+        int objectiveCount;
+        objectiveIndex = 0;
+        searchObjectives = GameModeController.objectives;
+        for ( objectiveCount = searchObjectives.Length; objectiveIndex < objectiveCount ; objectiveIndex++ )
         {
             // The bool test uses Unity object truthiness, so destroyed ObjectiveObjects still held
             // in the array are skipped.
-            if ((bool)array[num] && array[num].tagName == tagName)
+            if ((bool)searchObjectives[objectiveIndex] && searchObjectives[objectiveIndex].tagName == tagName)
             {
-                result = array[num];
+                result = searchObjectives[objectiveIndex];
                 return result;
             }
         }
@@ -993,18 +993,18 @@ public class GameModeController : MonoBehaviour
 
     public virtual SpawnableObject findSpawnableObject(int id)
     {
-        DynamicObject[] array = null;
+        DynamicObject[] sourceObjects = null;
         if (NetworkFunctions.network.isClient)
         {
-            array = ClientScript.dynamicObjects;
+            sourceObjects = ClientScript.dynamicObjects;
         }
         else if (NetworkFunctions.network.isServer)
         {
-            array = this.session.dynamicObjects.items;
+            sourceObjects = this.session.dynamicObjects.items;
         }
-        // If the process is neither client nor server, array stays null and this throws; ids are
+        // If the process is neither client nor server, sourceObjects stays null and this throws; ids are
         // not range-checked either.
-        DynamicObject dynamicObject = array[id];
+        DynamicObject dynamicObject = sourceObjects[id];
         if (dynamicObject == null)
         {
             return null;
@@ -1014,54 +1014,54 @@ public class GameModeController : MonoBehaviour
 
     public virtual SpawnableObject findSpawnableObjectByItem(int itemID)
     {
-        DynamicObject[] array = null;
+        DynamicObject[] sourceObjects = null;
         if (NetworkFunctions.network.isClient)
         {
-            array = ClientScript.dynamicObjects;
+            sourceObjects = ClientScript.dynamicObjects;
         }
         else if (NetworkFunctions.network.isServer)
         {
-            array = this.session.dynamicObjects.items;
+            sourceObjects = this.session.dynamicObjects.items;
         }
-        DynamicObject[] array2 = array;
-        int num = 0;
-        int num2 = array2.Length;
-        while (num < num2)
+        DynamicObject[] searchObjects = sourceObjects;
+        int objectIndex = 0;
+        int objectCount = searchObjects.Length;
+        while (objectIndex < objectCount)
         {
-            DynamicObject dynamicObject = array2[num];
+            DynamicObject dynamicObject = searchObjects[objectIndex];
             // Returns the first match in array order; the plural variant below collects all of
             // them.
             if (dynamicObject != null && dynamicObject.item.id == itemID)
             {
                 return dynamicObject.spawnable;
             }
-            num++;
+            objectIndex++;
         }
         return null;
     }
 
     public virtual SpawnableObject findSpawnableObjectByTag(string tagName)
     {
-        DynamicObject[] array = null;
+        DynamicObject[] sourceObjects = null;
         if (NetworkFunctions.network.isClient)
         {
-            array = ClientScript.dynamicObjects;
+            sourceObjects = ClientScript.dynamicObjects;
         }
         else if (NetworkFunctions.network.isServer)
         {
-            array = this.session.dynamicObjects.items;
+            sourceObjects = this.session.dynamicObjects.items;
         }
-        DynamicObject[] array2 = array;
-        int num = 0;
-        int num2 = array2.Length;
-        while (num < num2)
+        DynamicObject[] searchObjects = sourceObjects;
+        int objectIndex = 0;
+        int objectCount = searchObjects.Length;
+        while (objectIndex < objectCount)
         {
-            DynamicObject dynamicObject = array2[num];
+            DynamicObject dynamicObject = searchObjects[objectIndex];
             if (dynamicObject != null && dynamicObject.tag == tagName)
             {
                 return dynamicObject.spawnable;
             }
-            num++;
+            objectIndex++;
         }
         return null;
     }
@@ -1083,20 +1083,20 @@ public class GameModeController : MonoBehaviour
         {
             return null;
         }
-        UnityScript.Lang.Array array2 = new UnityScript.Lang.Array();
+        UnityScript.Lang.Array matches = new UnityScript.Lang.Array();
         DynamicObject[] searchObjects = sourceObjects;
-        int num = 0;
-        int num2 = searchObjects.Length;
-        while (num < num2)
+        int objectIndex = 0;
+        int objectCount = searchObjects.Length;
+        while (objectIndex < objectCount)
         {
-            DynamicObject dynamicObject = searchObjects[num];
+            DynamicObject dynamicObject = searchObjects[objectIndex];
             if (dynamicObject != null && dynamicObject.item.id == itemID)
             {
-                array2.Add(dynamicObject.spawnable);
+                matches.Add(dynamicObject.spawnable);
             }
-            num++;
+            objectIndex++;
         }
-        return array2.ToBuiltin(typeof(SpawnableObject)) as SpawnableObject[];
+        return matches.ToBuiltin(typeof(SpawnableObject)) as SpawnableObject[];
     }
 
     public virtual SpawnableObject[] findSpawnableObjectsByTag(string tagName)
@@ -1114,20 +1114,20 @@ public class GameModeController : MonoBehaviour
         {
             return null;
         }
-        UnityScript.Lang.Array array2 = new UnityScript.Lang.Array();
+        UnityScript.Lang.Array matches = new UnityScript.Lang.Array();
         DynamicObject[] searchObjects = sourceObjects;
-        int num = 0;
-        int num2 = searchObjects.Length;
-        while (num < num2)
+        int objectIndex = 0;
+        int objectCount = searchObjects.Length;
+        while (objectIndex < objectCount)
         {
-            DynamicObject dynamicObject = searchObjects[num];
+            DynamicObject dynamicObject = searchObjects[objectIndex];
             if (dynamicObject != null && dynamicObject.tag == tagName)
             {
-                array2.Add(dynamicObject.spawnable);
+                matches.Add(dynamicObject.spawnable);
             }
-            num++;
+            objectIndex++;
         }
-        return array2.ToBuiltin(typeof(SpawnableObject)) as SpawnableObject[];
+        return matches.ToBuiltin(typeof(SpawnableObject)) as SpawnableObject[];
     }
 
     public virtual ObjectiveObject[] findObjectiveObjectsByTag(string tagName)
@@ -1136,20 +1136,20 @@ public class GameModeController : MonoBehaviour
         {
             return null;
         }
-        UnityScript.Lang.Array array2 = new UnityScript.Lang.Array();
-        ObjectiveObject[] array3 = GameModeController.objectives;
-        int num = 0;
-        int num2 = array3.Length;
-        while (num < num2)
+        UnityScript.Lang.Array matches = new UnityScript.Lang.Array();
+        ObjectiveObject[] searchObjectives = GameModeController.objectives;
+        int objectiveIndex = 0;
+        int objectiveCount = searchObjectives.Length;
+        while (objectiveIndex < objectiveCount)
         {
-            ObjectiveObject objectiveObject = array3[num];
+            ObjectiveObject objectiveObject = searchObjectives[objectiveIndex];
             if (objectiveObject && objectiveObject.tagName == tagName)
             {
-                array2.Add(objectiveObject);
+                matches.Add(objectiveObject);
             }
-            num++;
+            objectiveIndex++;
         }
-        return array2.ToBuiltin(typeof(ObjectiveObject)) as ObjectiveObject[];
+        return matches.ToBuiltin(typeof(ObjectiveObject)) as ObjectiveObject[];
     }
 
     /// <summary>
