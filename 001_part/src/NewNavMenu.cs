@@ -346,12 +346,12 @@ public class NewNavMenu : INavigable
             Label label = loadingTitle;
             // A null or empty title hides the label, so no empty box is drawn and the width is not
             // measured.
-            bool activeSelf = loadingTitle.text != null;
-            if (activeSelf)
+            bool hasLoadingTitle = loadingTitle.text != null;
+            if (hasLoadingTitle)
             {
-                activeSelf = loadingTitle.text != emptyString;
+                hasLoadingTitle = loadingTitle.text != emptyString;
             }
-            label.activeSelf = activeSelf;
+            label.activeSelf = hasLoadingTitle;
             if (loadingTitle.activeSelf)
             {
                 // The 1.2 factor leaves margin around the measured text. For a title 200 px wide
@@ -452,14 +452,14 @@ public class NewNavMenu : INavigable
         }
         // The secondary top-right buttons hide on the home screen, when no menu is open, and while
         // the game results are showing.
-        bool activeSelf2 = menuState != MenuState.None && menuState != MenuState.Home && !MatchGUI.drawGameResults;
+        bool showSecondaryButtons = menuState != MenuState.None && menuState != MenuState.Home && !MatchGUI.drawGameResults;
         fullscreen.activeSelf = menuState != MenuState.None;
         // The home button is never shown during a match. The match nav bar takes its place.
-        home.activeSelf = (activeSelf2 && !NavMenuViewController.IsInMatch());
-        settings.activeSelf = activeSelf2;
-        bagButton.activeSelf = activeSelf2;
-        chatButton.activeSelf = activeSelf2;
-        mailButton.activeSelf = activeSelf2;
+        home.activeSelf = (showSecondaryButtons && !NavMenuViewController.IsInMatch());
+        settings.activeSelf = showSecondaryButtons;
+        bagButton.activeSelf = showSecondaryButtons;
+        chatButton.activeSelf = showSecondaryButtons;
+        mailButton.activeSelf = showSecondaryButtons;
         if (menuState == MenuState.MatchDeploy)
         {
             matchNavBar.activeSelf = !MatchGUI.drawGameResults;
@@ -472,12 +472,12 @@ public class NewNavMenu : INavigable
         // The previous frame's tooltip state is kept so that changes on hover start and hover end
         // can be detected.
         hadTooltip = hasTooltip;
-        bool activeSelf3 = GUIControl.activeTooltip != null;
-        if (activeSelf3)
+        bool hasActiveTooltip = GUIControl.activeTooltip != null;
+        if (hasActiveTooltip)
         {
-            activeSelf3 = GUIControl.activeTooltip != emptyString;
+            hasActiveTooltip = GUIControl.activeTooltip != emptyString;
         }
-        hasTooltip = activeSelf3;
+        hasTooltip = hasActiveTooltip;
         if (hasTooltip && !hadTooltip)
         {
             // If the old tooltip is still fading out, its text is kept until the fade ends, so the
@@ -530,20 +530,20 @@ public class NewNavMenu : INavigable
             Button button = returnToMatchButton;
             // The return button needs three things: no request to hide it this frame, no results
             // screen, and either a join earlier in this match or a lobby role above zero.
-            bool activeSelf4 = !noReturnButton;
-            if (activeSelf4)
+            bool showReturnButton = !noReturnButton;
+            if (showReturnButton)
             {
-                activeSelf4 = !MatchGUI.drawGameResults;
+                showReturnButton = !MatchGUI.drawGameResults;
             }
-            if (activeSelf4)
+            if (showReturnButton)
             {
-                activeSelf4 = ClientScript.joinedOncePerMatch;
-                if (!activeSelf4)
+                showReturnButton = ClientScript.joinedOncePerMatch;
+                if (!showReturnButton)
                 {
-                    activeSelf4 = LobbyController.role > 0;
+                    showReturnButton = LobbyController.role > 0;
                 }
             }
-            button.activeSelf = activeSelf4;
+            button.activeSelf = showReturnButton;
         }
         else
         {
@@ -588,31 +588,31 @@ public class NewNavMenu : INavigable
             GUI.color = Color.white;
             if (loadingBackground != null)
             {
-                Rect position = new Rect(0f, 0.06f * Screen.height, Screen.width, 0.84f * Screen.height);
+                Rect loadingBackgroundRect = new Rect(0f, 0.06f * Screen.height, Screen.width, 0.84f * Screen.height);
                 // ScaleAndCrop fills that band without distortion and crops any overflow.
-                GUI.DrawTexture(position, loadingBackground, ScaleMode.ScaleAndCrop, false);
+                GUI.DrawTexture(loadingBackgroundRect, loadingBackground, ScaleMode.ScaleAndCrop, false);
             }
             loadingProgress.Draw();
             loadingParent.Draw();
         }
         // This is extra padding in pixels for the get-coins label. For example, text 80 px wide
         // gives a button 90 px wide.
-        int num = 10;
+        int coinsLabelPadding = 10;
         float height = coinHonorBar.GetAlignedPos().height;
         lblContent.text = getCoinsButton.text;
         lblStyle.fontSize = coinHonorBar.fontSize;
-        Vector2 vector = lblStyle.CalcSize(lblContent);
-        getCoinsButton.position.width = vector.x + num;
+        Vector2 labelSize = lblStyle.CalcSize(lblContent);
+        getCoinsButton.position.width = labelSize.x + coinsLabelPadding;
         // The get-coins button is right-aligned so that it ends where the bag button starts.
         getCoinsButton.position.x = bagButton.GetAlignedPos().x - getCoinsButton.position.width;
         lblContent.text = coinCount.text;
-        vector = lblStyle.CalcSize(lblContent);
+        labelSize = lblStyle.CalcSize(lblContent);
         // The bar height is added so there is room for the square coin and honor icons beside the
         // text.
-        coinCount.position.width = vector.x + height;
+        coinCount.position.width = labelSize.x + height;
         lblContent.text = honorCount.text;
-        vector = lblStyle.CalcSize(lblContent);
-        honorCount.position.width = vector.x + height;
+        labelSize = lblStyle.CalcSize(lblContent);
+        honorCount.position.width = labelSize.x + height;
         if (characterNavBar.activeSelf || matchNavBar.activeSelf || mmParent.activeSelf || NavMenuViewController.getMenuState() == MenuState.Settings || NavMenuViewController.getMenuState() == MenuState.Achievements)
         {
             navBox.Draw();
@@ -626,35 +626,35 @@ public class NewNavMenu : INavigable
             matchNavBar.Draw();
             // The top-right buttons are packed leftward. Each one is placed at the x of the one
             // drawn before it, so hidden buttons leave no gap.
-            int num2 = 0;
+            int nextButtonX = 0;
             if (fullscreen.activeSelf)
             {
                 fullscreen.Draw();
-                num2 = (int)fullscreen.GetAlignedPos().x;
+                nextButtonX = (int)fullscreen.GetAlignedPos().x;
             }
             if (home.activeSelf)
             {
-                home.position.x = num2;
+                home.position.x = nextButtonX;
                 home.Draw();
-                num2 = (int)home.GetAlignedPos().x;
+                nextButtonX = (int)home.GetAlignedPos().x;
             }
             if (settings.activeSelf)
             {
-                settings.position.x = num2;
+                settings.position.x = nextButtonX;
                 settings.Draw();
-                num2 = (int)settings.GetAlignedPos().x;
+                nextButtonX = (int)settings.GetAlignedPos().x;
             }
             // Chat, mail and bag are laid out as one group. Their shared visibility rule in
             // OnUpdate keeps this grouping consistent.
             if (chatButton.activeSelf)
             {
-                chatButton.position.x = num2;
+                chatButton.position.x = nextButtonX;
                 chatButton.Draw();
-                num2 = (int)chatButton.GetAlignedPos().x;
-                mailButton.position.x = num2;
+                nextButtonX = (int)chatButton.GetAlignedPos().x;
+                mailButton.position.x = nextButtonX;
                 mailButton.Draw();
-                num2 = (int)mailButton.GetAlignedPos().x;
-                bagButton.position.x = num2;
+                nextButtonX = (int)mailButton.GetAlignedPos().x;
+                bagButton.position.x = nextButtonX;
                 bagButton.Draw();
             }
         }
@@ -704,32 +704,32 @@ public class NewNavMenu : INavigable
             // The tooltip font scales with screen height: 10 px at a ratio of 1, and 20 px at a
             // ratio of 2.
             tooltipStyle.fontSize = (int)(10f * GUIControl.screenRatio.y);
-            Vector2 vector = Event.current.mousePosition + new Vector2(20f, 20f);
-            Vector2 vector2 = tooltipStyle.CalcSize(new GUIContent(currentTooltip));
+            Vector2 tooltipPos = Event.current.mousePosition + new Vector2(20f, 20f);
+            Vector2 tooltipSize = tooltipStyle.CalcSize(new GUIContent(currentTooltip));
             // A tooltip that would run past the right or bottom edge is flipped to the other side
             // of the cursor. The extra 30 px clears the 20 px cursor offset.
-            if (!(vector.x <= Screen.width - vector2.x))
+            if (!(tooltipPos.x <= Screen.width - tooltipSize.x))
             {
-                vector.x = vector.x - vector2.x - 30f;
+                tooltipPos.x = tooltipPos.x - tooltipSize.x - 30f;
             }
-            if (!(vector.y <= Screen.height - vector2.y))
+            if (!(tooltipPos.y <= Screen.height - tooltipSize.y))
             {
-                vector.y = vector.y - vector2.y - 30f;
+                tooltipPos.y = tooltipPos.y - tooltipSize.y - 30f;
             }
             // This padding gives a 5 px margin on each side horizontally and 2.5 px vertically
             // around the text.
-            Rect position = new Rect(vector.x, vector.y, vector2.x + 10f, vector2.y + 5f);
+            Rect tooltipRect = new Rect(tooltipPos.x, tooltipPos.y, tooltipSize.x + 10f, tooltipSize.y + 5f);
             GUI.contentColor = Color.gray * 1.5f;
-            Color color = GUI.color;
-            color.a = tooltipAlpha;
-            GUI.color = color;
-            GUI.Label(position, currentTooltip, tooltipStyle);
+            Color tooltipColor = GUI.color;
+            tooltipColor.a = tooltipAlpha;
+            GUI.color = tooltipColor;
+            GUI.Label(tooltipRect, currentTooltip, tooltipStyle);
             GUI.contentColor = Color.white;
             // Only the alpha is reset, so GUI.color goes back to opaque white for the rest of the
             // GUI pass.
-            Color color3 = GUI.color;
-            color3.a = 1f;
-            GUI.color = color3;
+            Color opaqueColor = GUI.color;
+            opaqueColor.a = 1f;
+            GUI.color = opaqueColor;
         }
     }
 
@@ -1009,12 +1009,12 @@ public class NewNavMenu : INavigable
     /// </summary>
     private void OnMatchNavBar(GUIControl button)
     {
-        bool active = mnbDeployButton.active;
-        bool active2 = mnbInventoryButton.active;
-        bool active3 = mnbStoreButton.active;
-        bool active4 = mnbUnlockButton.active;
-        bool active5 = mnbSocialButton.active;
-        bool active6 = mnbSettingsButton.active;
+        bool wasDeployActive = mnbDeployButton.active;
+        bool wasInventoryActive = mnbInventoryButton.active;
+        bool wasStoreActive = mnbStoreButton.active;
+        bool wasUnlockActive = mnbUnlockButton.active;
+        bool wasSocialActive = mnbSocialButton.active;
+        bool wasSettingsActive = mnbSettingsButton.active;
         mnbDeployButton.active = false;
         mnbInventoryButton.active = false;
         mnbStoreButton.active = false;
@@ -1025,7 +1025,7 @@ public class NewNavMenu : INavigable
         if (id == mnbDeployButton.id)
         {
             mnbDeployButton.active = true;
-            if (!active)
+            if (!wasDeployActive)
             {
                 // During loading, the deploy tab returns to the loading screen instead of
                 // deploying.
@@ -1042,7 +1042,7 @@ public class NewNavMenu : INavigable
         else if (id == mnbInventoryButton.id)
         {
             mnbInventoryButton.active = true;
-            if (!active2)
+            if (!wasInventoryActive)
             {
                 SetInventoryTabsHighlighted(false);
                 NavMenuViewController.OnInventory();
@@ -1052,7 +1052,7 @@ public class NewNavMenu : INavigable
         else if (id == mnbStoreButton.id)
         {
             mnbStoreButton.active = true;
-            if (!active3)
+            if (!wasStoreActive)
             {
                 NavMenuViewController.OnStore();
                 controller.matchGUI.Show("hidden");
@@ -1061,7 +1061,7 @@ public class NewNavMenu : INavigable
         else if (id == mnbUnlockButton.id)
         {
             mnbUnlockButton.active = true;
-            if (!active4)
+            if (!wasUnlockActive)
             {
                 NavMenuViewController.OnProgression();
                 controller.matchGUI.Show("hidden");
@@ -1070,7 +1070,7 @@ public class NewNavMenu : INavigable
         else if (id == mnbSocialButton.id)
         {
             mnbSocialButton.active = true;
-            if (!active5)
+            if (!wasSocialActive)
             {
                 NavMenuViewController.OnSocialPage(emptyString);
             }
@@ -1078,7 +1078,7 @@ public class NewNavMenu : INavigable
         else if (id == mnbSettingsButton.id)
         {
             mnbSettingsButton.active = true;
-            if (!active6)
+            if (!wasSettingsActive)
             {
                 NavMenuViewController.OnSettingsPage();
             }
@@ -1202,16 +1202,16 @@ public class NewNavMenu : INavigable
             ControlGroup controlGroup = matchNavBar;
             // The match bar is hidden on the Home and VehicleSpawn states, and whenever the nav
             // menu is not visible.
-            bool activeSelf = NavMenuViewController.IsVisible();
-            if (activeSelf)
+            bool showMatchNavBar = NavMenuViewController.IsVisible();
+            if (showMatchNavBar)
             {
-                activeSelf = state != MenuState.Home;
+                showMatchNavBar = state != MenuState.Home;
             }
-            if (activeSelf)
+            if (showMatchNavBar)
             {
-                activeSelf = state != MenuState.VehicleSpawn;
+                showMatchNavBar = state != MenuState.VehicleSpawn;
             }
-            controlGroup.activeSelf = activeSelf;
+            controlGroup.activeSelf = showMatchNavBar;
             characterNavBar.activeSelf = false;
             mnbDeployButton.active = false;
             mnbInventoryButton.active = false;
@@ -1251,13 +1251,13 @@ public class NewNavMenu : INavigable
                     createButton.activeSelf = false;
                     browseButton.activeSelf = false;
                     qmButton.activeSelf = false;
-                    Button button = goBackButton;
-                    bool activeSelf2 = !NavMenuViewController.IsInMatch();
-                    if (activeSelf2)
+                    Button backButton = goBackButton;
+                    bool showGoBackButton = !NavMenuViewController.IsInMatch();
+                    if (showGoBackButton)
                     {
-                        activeSelf2 = !isLoading;
+                        showGoBackButton = !isLoading;
                     }
-                    button.activeSelf = activeSelf2;
+                    backButton.activeSelf = showGoBackButton;
                     playButton.activeSelf = goBackButton.activeSelf;
                     switch (controller.inventoryState)
                     {
@@ -1319,13 +1319,13 @@ public class NewNavMenu : INavigable
                 {
                     bottomArea.activeSelf = true;
                     createButton.activeSelf = (browseButton.activeSelf = (qmButton.activeSelf = false));
-                    Button button2 = goBackButton;
-                    bool activeSelf3 = !NavMenuViewController.IsInMatch();
-                    if (activeSelf3)
+                    Button backButton = goBackButton;
+                    bool showGoBackButton = !NavMenuViewController.IsInMatch();
+                    if (showGoBackButton)
                     {
-                        activeSelf3 = !isLoading;
+                        showGoBackButton = !isLoading;
                     }
-                    button2.activeSelf = activeSelf3;
+                    backButton.activeSelf = showGoBackButton;
                     playButton.activeSelf = goBackButton.activeSelf;
                     mnbSocialButton.active = matchNavBar.activeSelf;
                     mmParent.activeSelf = false;
@@ -1375,8 +1375,8 @@ public class NewNavMenu : INavigable
             }
             else
             {
-                bool flag = ClientScript.playerIsInGame();
-                result = ((!flag || (flag && ClientScript.player.isDead)) ? 1 : 0);
+                bool playerInGame = ClientScript.playerIsInGame();
+                result = ((!playerInGame || (playerInGame && ClientScript.player.isDead)) ? 1 : 0);
             }
         }
         else
@@ -1460,12 +1460,12 @@ public class NewNavMenu : INavigable
         loadingTitle.position.width = loadingTitle.GetSizeOfContent().x;
         loadingMessage.text = controller.GetLoadingMessage();
         Label label = loadingTitle;
-        bool activeSelf = loadingTitle.text != null;
-        if (activeSelf)
+        bool hasLoadingTitle = loadingTitle.text != null;
+        if (hasLoadingTitle)
         {
-            activeSelf = loadingTitle.text != emptyString;
+            hasLoadingTitle = loadingTitle.text != emptyString;
         }
-        label.activeSelf = activeSelf;
+        label.activeSelf = hasLoadingTitle;
         tipLabel.text = controller.GetRandomLoadingTip();
         loadingMessage.position.width = loadingMessage.GetSizeOfContent().x * 1.2f;
         nextTipChangeTime = Time.time + tipActiveTime;
@@ -1547,11 +1547,11 @@ public class NewNavMenu : INavigable
     /// </summary>
     public override void UpdateMailAndChat()
     {
-        int num = Mathf.Max(SocialController.newChatMessages, ClanController.newChatMessages, SocialController.newPrivateMessages);
+        int newChatCount = Mathf.Max(SocialController.newChatMessages, ClanController.newChatMessages, SocialController.newPrivateMessages);
         int newMailCount = SocialController.newMailCount;
-        if (num != lastChatCount)
+        if (newChatCount != lastChatCount)
         {
-            lastChatCount = num;
+            lastChatCount = newChatCount;
             if (lastChatCount > 0)
             {
                 chatButton.tooltip = hasChatTooltip;
