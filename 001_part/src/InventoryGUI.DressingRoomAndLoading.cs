@@ -34,7 +34,7 @@ public partial class InventoryGUI : INavigable
 		{
 			this.characterPreview.weapon = 11;
 		}
-		int num;
+		int slotIndex;
 		// In simple-character mode only the Hat slot is read. Slot 0 feeds the blue character and
 		// slot 1 feeds the red one, chosen by selectedCharacter. Both sides are zeroed first, so
 		// the side that is not selected stays 0.
@@ -68,26 +68,26 @@ public partial class InventoryGUI : INavigable
 			this.characterPreview.mask = 0;
 			if (equippedItems != null && equippedItems.Length > 0)
 			{
-				num = 0;
-				for (; num < equippedItems.Length; num++)
+				slotIndex = 0;
+				for (; slotIndex < equippedItems.Length; slotIndex++)
 				{
-					if (equippedItems[num] != null)
+					if (equippedItems[slotIndex] != null)
 					{
-						if (equippedItems[num].type == ItemType.HeadGear)
+						if (equippedItems[slotIndex].type == ItemType.HeadGear)
 						{
-							this.characterPreview.headGear = equippedItems[num].itemID;
+							this.characterPreview.headGear = equippedItems[slotIndex].itemID;
 						}
-						else if (equippedItems[num].type == ItemType.Skin)
+						else if (equippedItems[slotIndex].type == ItemType.Skin)
 						{
-							this.characterPreview.skin = equippedItems[num].itemID;
+							this.characterPreview.skin = equippedItems[slotIndex].itemID;
 						}
-						else if (equippedItems[num].type == ItemType.EyeWear)
+						else if (equippedItems[slotIndex].type == ItemType.EyeWear)
 						{
-							this.characterPreview.eyeWear = equippedItems[num].itemID;
+							this.characterPreview.eyeWear = equippedItems[slotIndex].itemID;
 						}
 						else
 						{
-							this.characterPreview.mask = equippedItems[num].itemID;
+							this.characterPreview.mask = equippedItems[slotIndex].itemID;
 						}
 					}
 				}
@@ -100,30 +100,30 @@ public partial class InventoryGUI : INavigable
 			this.characterPreview.gloves = 0;
 			if (equippedItems != null && equippedItems.Length > 0)
 			{
-				num = 0;
-				for (; num < equippedItems.Length; num++)
+				slotIndex = 0;
+				for (; slotIndex < equippedItems.Length; slotIndex++)
 				{
-					if (equippedItems[num] != null)
+					if (equippedItems[slotIndex] != null)
 					{
-						if (equippedItems[num].type == ItemType.Vest)
+						if (equippedItems[slotIndex].type == ItemType.Vest)
 						{
-							this.characterPreview.vest = equippedItems[num].itemID;
+							this.characterPreview.vest = equippedItems[slotIndex].itemID;
 						}
-						else if (equippedItems[num].type == ItemType.Shirt)
+						else if (equippedItems[slotIndex].type == ItemType.Shirt)
 						{
-							this.characterPreview.shirt = equippedItems[num].itemID;
+							this.characterPreview.shirt = equippedItems[slotIndex].itemID;
 						}
-						else if (equippedItems[num].type == ItemType.BackPack)
+						else if (equippedItems[slotIndex].type == ItemType.BackPack)
 						{
-							this.characterPreview.backpack = equippedItems[num].itemID;
+							this.characterPreview.backpack = equippedItems[slotIndex].itemID;
 						}
-						else if (equippedItems[num].type == ItemType.WebGear)
+						else if (equippedItems[slotIndex].type == ItemType.WebGear)
 						{
-							this.characterPreview.webgear = equippedItems[num].itemID;
+							this.characterPreview.webgear = equippedItems[slotIndex].itemID;
 						}
 						else
 						{
-							this.characterPreview.gloves = equippedItems[num].itemID;
+							this.characterPreview.gloves = equippedItems[slotIndex].itemID;
 						}
 					}
 				}
@@ -134,22 +134,22 @@ public partial class InventoryGUI : INavigable
 			this.characterPreview.boots = 0;
 			if (equippedItems != null && equippedItems.Length > 0)
 			{
-				num = 0;
-				for (; num < equippedItems.Length; num++)
+				slotIndex = 0;
+				for (; slotIndex < equippedItems.Length; slotIndex++)
 				{
-					if (equippedItems[num] != null)
+					if (equippedItems[slotIndex] != null)
 					{
-						if (equippedItems[num].type == ItemType.Legs)
+						if (equippedItems[slotIndex].type == ItemType.Legs)
 						{
-							this.characterPreview.pants = equippedItems[num].itemID;
+							this.characterPreview.pants = equippedItems[slotIndex].itemID;
 						}
-						else if (equippedItems[num].type == ItemType.Belts)
+						else if (equippedItems[slotIndex].type == ItemType.Belts)
 						{
-							this.characterPreview.belt = equippedItems[num].itemID;
+							this.characterPreview.belt = equippedItems[slotIndex].itemID;
 						}
 						else
 						{
-							this.characterPreview.boots = equippedItems[num].itemID;
+							this.characterPreview.boots = equippedItems[slotIndex].itemID;
 						}
 					}
 				}
@@ -426,7 +426,7 @@ public partial class InventoryGUI : INavigable
 	{
 		nextQuickbarUpdateTime = Time.time + 2f;
 		ItemReference itemReference = null;
-		string text = null;
+		string countText = null;
 		for (int i = 0; i < itemRefs.Length; i++)
 		{
 			itemReference = itemRefs[i];
@@ -434,10 +434,10 @@ public partial class InventoryGUI : INavigable
 			{
 				continue;
 			}
-			text = controller.GetItemCount(itemReference.itemID);
+			countText = controller.GetItemCount(itemReference.itemID);
 			// extraText is indexed in step with itemRefs, so it must have at least as many
 			// entries.
-			itemList.extraText[i] = text;
+			itemList.extraText[i] = countText;
 			if (qbItems == null || qbItems.Length == 0)
 			{
 				continue;
@@ -447,7 +447,7 @@ public partial class InventoryGUI : INavigable
 				if (qbItems[j] != null && itemRefs[i] != null && qbItems[j].itemID == itemRefs[i].itemID)
 				{
 					// eqInfo is indexed in step with qbItems.
-					eqInfo[j].count = text;
+					eqInfo[j].count = countText;
 				}
 				// This check does not depend on j, so it runs once for each quickbar slot. The
 				// result is the same every time.
@@ -615,104 +615,104 @@ public partial class InventoryGUI : INavigable
 		}
 		// The capacity leaves room for the concrete items plus up to three reward entries for
 		// coins, honors and XP.
-		System.Collections.Generic.List<ItemReference> list = new System.Collections.Generic.List<ItemReference>(items.Length * 2);
+		System.Collections.Generic.List<ItemReference> boxContents = new System.Collections.Generic.List<ItemReference>(items.Length * 2);
 		ItemReference itemReference = null;
 		InventoryItem inventoryItem = null;
-		int num = default(int);
-		list.AddRange(items);
+		int index = default(int);
+		boxContents.AddRange(items);
 		int num2;
-		int num3;
+		int maxAmount;
 		if (coins != null && coins.Length > 0)
 		{
 			// Each reward kind is shown as a single entry with its min-max range. For example,
 			// coins {50, 200, 100} give "Coins (50-200)", with coins set to 200.
-			num2 = (num3 = coins[0]);
+			num2 = (maxAmount = coins[0]);
 			itemReference = ItemReference.NewFromCoins(coins[0]);
 			itemReference.thumbnail = homeGUI.coins;
-			for (num = 1; num < coins.Length; num++)
+			for (index = 1; index < coins.Length; index++)
 			{
 				// Because of else-if, a value that raises the max is not tested against the min.
 				// That is sound only because both start at the first element.
-				if (coins[num] > num3)
+				if (coins[index] > maxAmount)
 				{
-					num3 = coins[num];
+					maxAmount = coins[index];
 				}
-				else if (coins[num] < num2)
+				else if (coins[index] < num2)
 				{
-					num2 = coins[num];
+					num2 = coins[index];
 				}
 			}
-			itemReference.coins = num3;
-			itemReference.itemName = Language.getText("General", "Coins") + " (" + num2 + "-" + num3 + ")";
-			list.Add(itemReference);
+			itemReference.coins = maxAmount;
+			itemReference.itemName = Language.getText("General", "Coins") + " (" + num2 + "-" + maxAmount + ")";
+			boxContents.Add(itemReference);
 		}
 		if (honors != null && honors.Length > 0)
 		{
-			num2 = (num3 = honors[0]);
+			num2 = (maxAmount = honors[0]);
 			itemReference = ItemReference.NewFromHonors(honors[0]);
 			itemReference.thumbnail = homeGUI.honors;
-			for (num = 1; num < honors.Length; num++)
+			for (index = 1; index < honors.Length; index++)
 			{
-				if (honors[num] > num3)
+				if (honors[index] > maxAmount)
 				{
-					num3 = honors[num];
+					maxAmount = honors[index];
 				}
-				else if (honors[num] < num2)
+				else if (honors[index] < num2)
 				{
-					num2 = honors[num];
+					num2 = honors[index];
 				}
 			}
-			itemReference.honors = num3;
-			itemReference.itemName = Language.getText("General", "Honor") + " (" + num2 + "-" + num3 + ")";
-			list.Add(itemReference);
+			itemReference.honors = maxAmount;
+			itemReference.itemName = Language.getText("General", "Honor") + " (" + num2 + "-" + maxAmount + ")";
+			boxContents.Add(itemReference);
 		}
 		if (xp != null && xp.Length > 0)
 		{
-			num2 = (num3 = xp[0]);
+			num2 = (maxAmount = xp[0]);
 			itemReference = ItemReference.NewFromXP(xp[0]);
 			itemReference.thumbnail = homeGUI.xp;
-			for (num = 1; num < xp.Length; num++)
+			for (index = 1; index < xp.Length; index++)
 			{
-				if (xp[num] > num3)
+				if (xp[index] > maxAmount)
 				{
-					num3 = xp[num];
+					maxAmount = xp[index];
 				}
-				else if (xp[num] < num2)
+				else if (xp[index] < num2)
 				{
-					num2 = xp[num];
+					num2 = xp[index];
 				}
 			}
 			// For XP the maximum is stored in count, not in a price field.
-			itemReference.count = num3;
-			itemReference.itemName = Language.getText("General", "XP") + " (" + num2 + "-" + num3 + ")";
-			list.Add(itemReference);
+			itemReference.count = maxAmount;
+			itemReference.itemName = Language.getText("General", "XP") + " (" + num2 + "-" + maxAmount + ")";
+			boxContents.Add(itemReference);
 		}
-		packageItems = list.ToArray();
+		packageItems = boxContents.ToArray();
 		num2 = packageItems.Length;
 		contentListing.textures = new Texture2D[num2];
 		contentListing.rarities = new int[num2];
 		contentListing.counts = new string[num2];
 		contentListing.names = new string[num2];
 		contentListing.CalcRows();
-		num = 0;
-		for (; num < num2; num++)
+		index = 0;
+		for (; index < num2; index++)
 		{
-			itemReference = packageItems[num];
+			itemReference = packageItems[index];
 			// Synthetic reward entries have negative item IDs, so they skip the master list lookup
 			// and get rarity 0.
 			if (itemReference.itemID > -1)
 			{
 				inventoryItem = InventoryController.theInstance.masterItemList[itemReference.itemID].getInventoryItem();
-				contentListing.rarities[num] = inventoryItem.rarity;
+				contentListing.rarities[index] = inventoryItem.rarity;
 			}
 			else
 			{
 				inventoryItem = null;
-				contentListing.rarities[num] = 0;
+				contentListing.rarities[index] = 0;
 			}
-			contentListing.textures[num] = itemReference.thumbnail;
-			contentListing.counts[num] = string.Empty;
-			contentListing.names[num] = itemReference.itemName;
+			contentListing.textures[index] = itemReference.thumbnail;
+			contentListing.counts[index] = string.Empty;
+			contentListing.names[index] = itemReference.itemName;
 		}
 		contentListing.selected = -1;
 		if (state == InventoryState.Inventory)
@@ -892,32 +892,32 @@ public partial class InventoryGUI : INavigable
 			return;
 		}
 		ItemCategory itemCategory = default(ItemCategory);
-		CategoryTabs categoryTabs2 = categoryTabs;
-		if (categoryTabs2 == CategoryTabs.Weapons)
+		CategoryTabs header = categoryTabs;
+		if (header == CategoryTabs.Weapons)
 		{
 			itemCategory = weaponTabs[currentDropdown.selected];
 		}
-		else if (categoryTabs2 == CategoryTabs.Vehicles)
+		else if (header == CategoryTabs.Vehicles)
 		{
 			itemCategory = ((!FeatureManager.antiAirAndArtilleryVehicles) ? vehicleTabs[currentDropdown.selected] : extendedVehicleTabs[currentDropdown.selected]);
 		}
-		else if (categoryTabs2 == CategoryTabs.Gear)
+		else if (header == CategoryTabs.Gear)
 		{
 			itemCategory = inventoryGUI.GetCurrentCategory();
 		}
-		else if (categoryTabs2 == CategoryTabs.Items)
+		else if (header == CategoryTabs.Items)
 		{
 			itemCategory = ItemCategory.Items;
 		}
-		else if (categoryTabs2 == CategoryTabs.Bundles)
+		else if (header == CategoryTabs.Bundles)
 		{
 			itemCategory = ItemCategory.Bundles;
 		}
-		else if (categoryTabs2 == CategoryTabs.Promotions)
+		else if (header == CategoryTabs.Promotions)
 		{
 			itemCategory = ItemCategory.Promotions;
 		}
-		else if (categoryTabs2 == CategoryTabs.Characters)
+		else if (header == CategoryTabs.Characters)
 		{
 			itemCategory = characterTabs[currentDropdown.selected];
 		}
@@ -933,7 +933,7 @@ public partial class InventoryGUI : INavigable
 	public override void OnItemInfoLoaded(ItemReference item)
 	{
 		InventoryGUI inventoryGUI = this;
-		int num = default(int);
+		int higherTier = default(int);
 		if (WindowManager.IsItemWindowOpen())
 		{
 			WindowManager.OnItemInfoLoaded(item);
@@ -947,20 +947,20 @@ public partial class InventoryGUI : INavigable
 			}
 			return;
 		}
-		int num2;
+		int index;
 		// On progression tabs other than Arenas, the matching entry is replaced by the fresh data.
 		// The higher of the old and new tiers is kept, so tier never goes down.
 		if (state == InventoryState.Progression && progressionHeaders[categories.selectedTab] != CategoryTabs.Arenas)
 		{
-			for (num2 = 0; num2 < itemRefs.Length; num2++)
+			for (index = 0; index < itemRefs.Length; index++)
 			{
-				if (itemRefs[num2].itemID == item.itemID)
+				if (itemRefs[index].itemID == item.itemID)
 				{
-					num = Mathf.Max(itemRefs[num2].tier, item.tier);
-					itemRefs[num2] = item;
-					itemRefs[num2].tier = num;
-					unlockList.itemTextures[num2] = item.thumbnail;
-					if (num2 == unlockList.selected)
+					higherTier = Mathf.Max(itemRefs[index].tier, item.tier);
+					itemRefs[index] = item;
+					itemRefs[index].tier = higherTier;
+					unlockList.itemTextures[index] = item.thumbnail;
+					if (index == unlockList.selected)
 					{
 						OnProgressionItem(unlockList);
 					}
@@ -984,15 +984,15 @@ public partial class InventoryGUI : INavigable
 			{
 				if (state == InventoryState.Inventory)
 				{
-					num = Mathf.Max(itemRefs[itemList.selected].tier, item.tier);
+					higherTier = Mathf.Max(itemRefs[itemList.selected].tier, item.tier);
 					itemReference = (itemRefs[itemList.selected] = item);
-					itemReference.tier = num;
+					itemReference.tier = higherTier;
 				}
 				else
 				{
-					num = Mathf.Max(itemRefs[storeList.selected].tier, item.tier);
+					higherTier = Mathf.Max(itemRefs[storeList.selected].tier, item.tier);
 					itemReference = (itemRefs[storeList.selected] = item);
-					itemReference.tier = num;
+					itemReference.tier = higherTier;
 				}
 				if (FeatureManager.statNumbers)
 				{
@@ -1012,13 +1012,13 @@ public partial class InventoryGUI : INavigable
 			else if (packageItems != null && packageItems.Length > 0)
 			{
 				LogMgr.LogError(LogCategory.General, "OIIL package " + item.objectName);
-				for (num2 = 0; num2 < packageItems.Length; num2++)
+				for (index = 0; index < packageItems.Length; index++)
 				{
-					if (packageItems[num2] != null && packageItems[num2].objectName == item.objectName)
+					if (packageItems[index] != null && packageItems[index].objectName == item.objectName)
 					{
-						num = Mathf.Max(packageItems[num2].tier, item.tier);
-						itemReference = (packageItems[num2] = item);
-						itemReference.tier = num;
+						higherTier = Mathf.Max(packageItems[index].tier, item.tier);
+						itemReference = (packageItems[index] = item);
+						itemReference.tier = higherTier;
 						if (FeatureManager.statNumbers)
 						{
 							inventoryGUI.FormatStats(itemReference);
@@ -1041,13 +1041,13 @@ public partial class InventoryGUI : INavigable
 	public override void OnPackageItemListLoaded(string objectName, ItemCategory cat)
 	{
 		InventoryGUI inventoryGUI = this;
-		int num = default(int);
-		int num2 = default(int);
+		int index = default(int);
+		int itemCount = default(int);
 		InventoryItem package = controller.GetPackage(objectName, cat);
 		ItemReference itemReference = null;
 		InventoryItem inventoryItem = null;
-		bool flag = ShouldDRBeVisible();
-		if (flag)
+		bool showDressingRoom = ShouldDRBeVisible();
+		if (showDressingRoom)
 		{
 			ResetDressingRoom();
 			SetDressingRoomVisible(true);
@@ -1061,25 +1061,25 @@ public partial class InventoryGUI : INavigable
 		packageItems = controller.GetPackageItemList(objectName, cat);
 		if (packageItems != null)
 		{
-			num2 = packageItems.Length;
+			itemCount = packageItems.Length;
 			// package comes from GetPackage and is dereferenced without a null check, so it is
 			// expected to exist whenever its item list does.
 			if (package.bundle || package.itemType == ItemType.MysteryBox)
 			{
-				contentListing.textures = new Texture2D[num2];
-				contentListing.rarities = new int[num2];
-				contentListing.counts = new string[num2];
-				contentListing.names = new string[num2];
+				contentListing.textures = new Texture2D[itemCount];
+				contentListing.rarities = new int[itemCount];
+				contentListing.counts = new string[itemCount];
+				contentListing.names = new string[itemCount];
 				contentListing.CalcRows();
-				num = 0;
-				for (; num < num2; num++)
+				index = 0;
+				for (; index < itemCount; index++)
 				{
-					itemReference = packageItems[num];
+					itemReference = packageItems[index];
 					inventoryItem = InventoryController.theInstance.masterItemList[itemReference.itemID].getInventoryItem();
-					contentListing.textures[num] = itemReference.thumbnail;
-					contentListing.rarities[num] = inventoryItem.rarity;
-					contentListing.counts[num] = string.Empty;
-					contentListing.names[num] = itemReference.itemName;
+					contentListing.textures[index] = itemReference.thumbnail;
+					contentListing.rarities[index] = inventoryItem.rarity;
+					contentListing.counts[index] = string.Empty;
+					contentListing.names[index] = itemReference.itemName;
 					if (package.bundle)
 					{
 						inventoryGUI.LoadDressingRoomItem(itemReference.itemID);
@@ -1095,7 +1095,7 @@ public partial class InventoryGUI : INavigable
 			{
 				// packageItems[0] is read without a length check, so a non-bundle package is
 				// expected to hold at least one item.
-				if (flag)
+				if (showDressingRoom)
 				{
 					inventoryGUI.LoadDressingRoomItem(packageItems[0].itemID);
 				}
@@ -1104,20 +1104,20 @@ public partial class InventoryGUI : INavigable
 					SetDressingRoomVisible(false);
 					controller.LoadItem3DPreview(packageItems[0].itemID);
 				}
-				contentListing.textures = new Texture2D[num2];
-				contentListing.rarities = new int[num2];
-				contentListing.counts = new string[num2];
-				contentListing.names = new string[num2];
+				contentListing.textures = new Texture2D[itemCount];
+				contentListing.rarities = new int[itemCount];
+				contentListing.counts = new string[itemCount];
+				contentListing.names = new string[itemCount];
 				contentListing.CalcRows();
-				num = 0;
-				for (; num < num2; num++)
+				index = 0;
+				for (; index < itemCount; index++)
 				{
-					itemReference = packageItems[num];
+					itemReference = packageItems[index];
 					inventoryItem = InventoryController.theInstance.masterItemList[itemReference.itemID].getInventoryItem();
-					contentListing.textures[num] = itemReference.thumbnail;
-					contentListing.rarities[num] = inventoryItem.rarity;
-					contentListing.counts[num] = string.Empty;
-					contentListing.names[num] = itemReference.itemName;
+					contentListing.textures[index] = itemReference.thumbnail;
+					contentListing.rarities[index] = inventoryItem.rarity;
+					contentListing.counts[index] = string.Empty;
+					contentListing.names[index] = itemReference.itemName;
 				}
 				contentTitle.text = package.title.ToUpper();
 				inventoryGUI.AutoContentTitleSize();
