@@ -585,7 +585,7 @@ public class MatchGUI : INavigable
 		// An open kick menu disables every other control drawn after this point. The menu
 		// re-enables GUI itself while it draws.
 		GUI.enabled = !this.showKickMenu;
-		Rect rect = new Rect(0f, 0f, Screen.width, Screen.height);
+		Rect screenRect = new Rect(0f, 0f, Screen.width, Screen.height);
 		// Cached so DrawPlayerList and DrawConsumablesAndBoosts draw visuals only on repaint,
 		// while their buttons still see input events.
 		this.isRepaintEvent = (Event.current.type == EventType.Repaint);
@@ -601,35 +601,35 @@ public class MatchGUI : INavigable
 				// Full-screen backdrop in three layers: black at overlay alpha, the map image,
 				// then the box texture at 20 % of that alpha to darken it.
 				GUI.color = Color.black;
-				Color color = GUI.color;
-				float num2;
-				color.a = (num2 = this.alpha);
-				Color color2;
-				GUI.color = (color2 = color);
-				GUI.Box(rect, this.emptyString, GUIControl.TheSkin.box);
+				Color backdropTint = GUI.color;
+				float backdropAlphaApplied;
+				backdropTint.a = (backdropAlphaApplied = this.alpha);
+				Color backdropTintApplied;
+				GUI.color = (backdropTintApplied = backdropTint);
+				GUI.Box(screenRect, this.emptyString, GUIControl.TheSkin.box);
 				GUI.color = Color.white;
-				Color color3 = GUI.color;
-				float num3;
-				color3.a = (num3 = this.alpha);
-				Color color4;
-				GUI.color = (color4 = color3);
+				Color mapTint = GUI.color;
+				float mapAlphaApplied;
+				mapTint.a = (mapAlphaApplied = this.alpha);
+				Color mapTintApplied;
+				GUI.color = (mapTintApplied = mapTint);
 				if (this.mapTexture)
 				{
-					GUI.DrawTexture(rect, this.mapTexture);
+					GUI.DrawTexture(screenRect, this.mapTexture);
 				}
-				float num4 = GUI.color.a * 0.2f;
-				Color color5 = GUI.color;
-				float num5;
-				color5.a = (num5 = num4);
-				Color color6;
-				GUI.color = (color6 = color5);
-				GUI.DrawTexture(rect, GUIControl.TheSkin.box.normal.background);
+				float boxAlpha = GUI.color.a * 0.2f;
+				Color boxTint = GUI.color;
+				float boxAlphaApplied;
+				boxTint.a = (boxAlphaApplied = boxAlpha);
+				Color boxTintApplied;
+				GUI.color = (boxTintApplied = boxTint);
+				GUI.DrawTexture(screenRect, GUIControl.TheSkin.box.normal.background);
 				num = 1;
-				Color color7 = GUI.color;
-				float num6;
-				color7.a = (num6 = num);
-				Color color8;
-				GUI.color = (color8 = color7);
+				Color opaqueTint = GUI.color;
+				float opaqueAlphaApplied;
+				opaqueTint.a = (opaqueAlphaApplied = num);
+				Color opaqueTintApplied;
+				GUI.color = (opaqueTintApplied = opaqueTint);
 			}
 			if (ClientScript.mapID == 14)
 			{
@@ -705,31 +705,31 @@ public class MatchGUI : INavigable
 			if (this.kickMenuOpenPercent > 0f)
 			{
 				GUI.enabled = true;
-				int num7 = (int)(20f * GUIControl.screenRatio.y);
-				int num8 = (int)(150f * GUIControl.screenRatio.y);
+				int kickRowHeight = (int)(20f * GUIControl.screenRatio.y);
+				int kickMenuWidth = (int)(150f * GUIControl.screenRatio.y);
 				// Menu height = title row + one row per reason + a 2 px gap between rows + 1. With
 				// 4 reasons and 20 px rows: 20 + 80 + 6 + 1 = 107.
-				int num9 = num7 + MatchGUI.kickReasons.Length * num7 + (MatchGUI.kickReasons.Length - 1) * 2 + 1;
-				Rect position = new Rect(this.kickMenuPos.x, this.kickMenuPos.y, num8, num9 * this.kickMenuOpenPercent);
+				int kickMenuHeight = kickRowHeight + MatchGUI.kickReasons.Length * kickRowHeight + (MatchGUI.kickReasons.Length - 1) * 2 + 1;
+				Rect kickMenuRect = new Rect(this.kickMenuPos.x, this.kickMenuPos.y, kickMenuWidth, kickMenuHeight * this.kickMenuOpenPercent);
 				// A click outside the menu, or releasing Escape, closes it and forgets the chosen
 				// player.
-				if ((Event.current.type == EventType.mouseDown && !position.Contains(Event.current.mousePosition)) || (Event.current.type == EventType.keyUp && Event.current.keyCode == KeyCode.Escape))
+				if ((Event.current.type == EventType.mouseDown && !kickMenuRect.Contains(Event.current.mousePosition)) || (Event.current.type == EventType.keyUp && Event.current.keyCode == KeyCode.Escape))
 				{
 					this.showKickMenu = false;
 					this.kickedPlayerID = -1;
 				}
-				GUI.BeginGroup(position);
-				Rect position2 = new Rect(0f, 0f, num8, num9);
-				GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[20]);
+				GUI.BeginGroup(kickMenuRect);
+				Rect kickMenuBoxRect = new Rect(0f, 0f, kickMenuWidth, kickMenuHeight);
+				GUI.Box(kickMenuBoxRect, string.Empty, GUIControl.TheSkin.customStyles[20]);
 				// The box font size is saved here and restored after the title, because the skin
 				// is shared with other GUI code.
 				int fontSize = GUI.skin.box.fontSize;
 				GUI.skin.box.fontSize = (int)(12f * GUIControl.screenRatio.y);
-				Rect rect2 = new Rect(1f, -1f, num8 - 2, num7);
+				Rect kickRowRect = new Rect(1f, -1f, kickMenuWidth - 2, kickRowHeight);
 				GUI.backgroundColor = Color.black;
 				GUIControl.TheSkin.box.alignment = TextAnchor.MiddleCenter;
-				GUI.Box(rect2, this.kickReasonTitle, GUIControl.TheSkin.box);
-				rect2.height -= 2f;
+				GUI.Box(kickRowRect, this.kickReasonTitle, GUIControl.TheSkin.box);
+				kickRowRect.height -= 2f;
 				GUIControl.TheSkin.box.alignment = TextAnchor.MiddleLeft;
 				GUI.skin.box.fontSize = fontSize;
 				// Reason texts may spill past the button width. Clipping is restored right after
@@ -738,14 +738,14 @@ public class MatchGUI : INavigable
 				num = 0;
 				while (num < MatchGUI.kickReasons.Length)
 				{
-					rect2.y += num7 + 2;
+					kickRowRect.y += kickRowHeight + 2;
 					GUI.backgroundColor = ((num % 2 != 0) ? new Color(0.08f, 0.08f, 0.08f, 1f) : new Color(0.1f, 0.1f, 0.1f, 1f));
-					GUI.Box(rect2, string.Empty, GUIControl.TheSkin.box);
+					GUI.Box(kickRowRect, string.Empty, GUIControl.TheSkin.box);
 					GUI.backgroundColor = Color.white;
 					// Picking a reason closes the menu, turns vote-kick mode off, and sends the
 					// reason's array index as the reason id. The order of kickReasons therefore
 					// matters.
-					if (GUI.Button(rect2, MatchGUI.kickReasons[num], GUIControl.TheSkin.button))
+					if (GUI.Button(kickRowRect, MatchGUI.kickReasons[num], GUIControl.TheSkin.button))
 					{
 						this.showKickMenu = false;
 						this.showKickButtons = false;
@@ -785,11 +785,11 @@ public class MatchGUI : INavigable
 		this.gameResultsButton.text = Language.getText("Menu", "Last Game").ToUpper();
 		// The "^0" placeholder in the localised "Team ^0" text is replaced with the team number, 1
 		// to 4.
-		string text = Language.getText("General", "Team ^0").ToUpper();
-		this.teamButtons[0].text = text.Replace("^0", "1");
-		this.teamButtons[1].text = text.Replace("^0", "2");
-		this.teamButtons[2].text = text.Replace("^0", "3");
-		this.teamButtons[3].text = text.Replace("^0", "4");
+		string teamFormat = Language.getText("General", "Team ^0").ToUpper();
+		this.teamButtons[0].text = teamFormat.Replace("^0", "1");
+		this.teamButtons[1].text = teamFormat.Replace("^0", "2");
+		this.teamButtons[2].text = teamFormat.Replace("^0", "3");
+		this.teamButtons[3].text = teamFormat.Replace("^0", "4");
 		// Placeholder two-entry array. SetTeamNames replaces it with the real names.
 		this.teamNames = new string[]
 		{
@@ -840,42 +840,42 @@ public class MatchGUI : INavigable
 	{
 		if (this.endRoundBox.activeSelf || MatchGUI.drawGameResults)
 		{
-			Vector2 vector = new Vector2(100f * GUIControl.screenRatio.y, 10f * GUIControl.screenRatio.y);
-			int num = (int)(10f * GUIControl.screenRatio.y);
-			Vector2 vector2 = new Vector2(Screen.width / 2, y + num);
-			Rect position = new Rect(vector2.x - num, vector2.y - num, (Mathf.RoundToInt(5f * GUIControl.screenRatio.y)), num * 2);
-			Rect position2 = position;
-			int num3;
-			int num2;
+			Vector2 pipMargin = new Vector2(100f * GUIControl.screenRatio.y, 10f * GUIControl.screenRatio.y);
+			int halfHeight = (int)(10f * GUIControl.screenRatio.y);
+			Vector2 centre = new Vector2(Screen.width / 2, y + halfHeight);
+			Rect centreRect = new Rect(centre.x - halfHeight, centre.y - halfHeight, (Mathf.RoundToInt(5f * GUIControl.screenRatio.y)), halfHeight * 2);
+			Rect pipRect = centreRect;
+			int teamScore;
+			int pipOffset;
 			for (int i = 0; i < this.scoreLimit; i++)
 			{
 				// Pips are spaced twice their width apart, and the one for point i sits farther
 				// from the centre the smaller i is.
-				num2 = (int)(position2.width * 2f * (this.scoreLimit - i));
-				position2.x = Mathf.FloorToInt(position.x - vector.x - 20f - num2);
+				pipOffset = (int)(pipRect.width * 2f * (this.scoreLimit - i));
+				pipRect.x = Mathf.FloorToInt(centreRect.x - pipMargin.x - 20f - pipOffset);
 				GUI.color = this.teamColors[0];
-				num3 = this.finalTeamList[this.finalTeamListSorted[0]].score;
-				float num5;
-				Color color2;
-				if (num3 <= i)
+				teamScore = this.finalTeamList[this.finalTeamListSorted[0]].score;
+				float dimAlphaApplied;
+				Color dimTintApplied;
+				if (teamScore <= i)
 				{
-					float num4 = 0.4f;
-					Color color = GUI.color;
-					color.a = (num5 = num4);
-					GUI.color = (color2 = color);
+					float dimAlpha = 0.4f;
+					Color dimTint = GUI.color;
+					dimTint.a = (dimAlphaApplied = dimAlpha);
+					GUI.color = (dimTintApplied = dimTint);
 				}
-				GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
-				position2.x = Mathf.CeilToInt(position.xMax + vector.x + 20f + num2);
+				GUI.DrawTexture(pipRect, GUIControl.TheSkin.box.normal.background);
+				pipRect.x = Mathf.CeilToInt(centreRect.xMax + pipMargin.x + 20f + pipOffset);
 				GUI.color = this.teamColors[1];
-				num3 = (this.finalTeamListSorted.Length > 1) ? this.finalTeamList[this.finalTeamListSorted[1]].score : 0;
-				if (num3 <= i)
+				teamScore = (this.finalTeamListSorted.Length > 1) ? this.finalTeamList[this.finalTeamListSorted[1]].score : 0;
+				if (teamScore <= i)
 				{
-					float num6 = 0.4f;
-					Color color3 = GUI.color;
-					color3.a = (num5 = num6);
-					GUI.color = (color2 = color3);
+					float dimAlpha = 0.4f;
+					Color dimTint = GUI.color;
+					dimTint.a = (dimAlphaApplied = dimAlpha);
+					GUI.color = (dimTintApplied = dimTint);
 				}
-				GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
+				GUI.DrawTexture(pipRect, GUIControl.TheSkin.box.normal.background);
 			}
 			GUI.color = Color.white;
 		}
@@ -890,23 +890,23 @@ public class MatchGUI : INavigable
 		// Slots are clickable, and highlight on hover, only while the player is not in game or the
 		// match is not in progress.
 		bool flag = !ClientScript.playerIsInGame() || ClientScript.getDeployState() != DeployState.InProgress;
-		int num = (int)(35f * GUIControl.screenRatio.y);
+		int slotSize = (int)(35f * GUIControl.screenRatio.y);
 		GUI.contentColor = Color.white;
-		Vector2 vector = new Vector2(Screen.width - num * 2, num);
-		Rect position = new Rect(vector.x, vector.y, num, num);
-		Rect rect = position;
-		Rect rect2 = new Rect(vector.x, vector.y, num, (Mathf.RoundToInt(num * 0.75f)));
-		Rect rect3 = new Rect(vector.x, rect2.yMax + 2f, num, (Mathf.RoundToInt(num * 0.25f)));
-		int num2 = 2;
+		Vector2 firstSlotPos = new Vector2(Screen.width - slotSize * 2, slotSize);
+		Rect slotRect = new Rect(firstSlotPos.x, firstSlotPos.y, slotSize, slotSize);
+		Rect rect = slotRect;
+		Rect iconRect = new Rect(firstSlotPos.x, firstSlotPos.y, slotSize, (Mathf.RoundToInt(slotSize * 0.75f)));
+		Rect rect3 = new Rect(firstSlotPos.x, iconRect.yMax + 2f, slotSize, (Mathf.RoundToInt(slotSize * 0.25f)));
+		int slotGap = 2;
 		// The hit rect is 2 px taller than the icon, so it covers the gap down to the count label.
-		rect.height += num2;
+		rect.height += slotGap;
 		Texture2D background = GUIControl.TheSkin.box.normal.background;
 		ItemReference itemReference = null;
-		bool flag2;
+		bool highlighted;
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-		Color color = new Color(0.11f, 0.11f, 0.11f, 1f);
-		Color color2 = Color.gray * 1.5f;
-		Color color3;
+		Color darkShade = new Color(0.11f, 0.11f, 0.11f, 1f);
+		Color lightShade = Color.gray * 1.5f;
+		Color slotBgColor;
 		Color color4;
 		string text = this.emptyString;
 		string[] array = null;
@@ -931,54 +931,54 @@ public class MatchGUI : INavigable
 			}
 			if (this.isRepaintEvent)
 			{
-				bool flag3 = flag;
+				bool hovering = flag;
 				if (flag)
 				{
-					flag3 = rect.Contains(Event.current.mousePosition);
+					hovering = rect.Contains(Event.current.mousePosition);
 				}
-				flag2 = flag3;
-				if (flag2)
+				highlighted = hovering;
+				if (highlighted)
 				{
-					color3 = color2;
-					color4 = color;
+					slotBgColor = lightShade;
+					color4 = darkShade;
 				}
 				else
 				{
-					color3 = color;
-					color4 = color2;
+					slotBgColor = darkShade;
+					color4 = lightShade;
 				}
-				GUI.color = color3;
-				float num5 = this.alpha;
-				Color color5 = GUI.color;
-				float num6;
-				color5.a = (num6 = num5);
-				Color color6;
-				GUI.color = (color6 = color5);
-				GUI.DrawTexture(rect2, background);
+				GUI.color = slotBgColor;
+				float bgAlpha = this.alpha;
+				Color bgTint = GUI.color;
+				float bgAlphaApplied;
+				bgTint.a = (bgAlphaApplied = bgAlpha);
+				Color bgTintApplied;
+				GUI.color = (bgTintApplied = bgTint);
+				GUI.DrawTexture(iconRect, background);
 				GUI.DrawTexture(rect3, background);
 				if (itemReference != null)
 				{
 					GUI.color = color4;
-					float num7 = this.alpha;
-					Color color7 = GUI.color;
-					float num8;
-					color7.a = (num8 = num7);
-					Color color8;
-					GUI.color = (color8 = color7);
+					float iconAlpha = this.alpha;
+					Color iconTint = GUI.color;
+					float iconAlphaApplied;
+					iconTint.a = (iconAlphaApplied = iconAlpha);
+					Color iconTintApplied;
+					GUI.color = (iconTintApplied = iconTint);
 					// A count of 0 halves the icon alpha. A count below 6 turns the quantity text
 					// red.
 					if (itemReference.count == 0)
 					{
-						float num9 = GUI.color.a * 0.5f;
-						Color color9 = GUI.color;
-						float num10;
-						color9.a = (num10 = num9);
-						Color color10;
-						GUI.color = (color10 = color9);
+						float dimmedAlpha = GUI.color.a * 0.5f;
+						Color dimmedTint = GUI.color;
+						float dimmedAlphaApplied;
+						dimmedTint.a = (dimmedAlphaApplied = dimmedAlpha);
+						Color dimmedTintApplied;
+						GUI.color = (dimmedTintApplied = dimmedTint);
 					}
 					if (itemReference.thumbnail != null)
 					{
-						GUI.DrawTexture(rect2, itemReference.thumbnail, ScaleMode.ScaleToFit, true);
+						GUI.DrawTexture(iconRect, itemReference.thumbnail, ScaleMode.ScaleToFit, true);
 					}
 					if (itemReference.count < 6)
 					{
@@ -988,24 +988,24 @@ public class MatchGUI : INavigable
 					{
 						GUI.color = color4;
 					}
-					float num11 = this.alpha;
-					Color color11 = GUI.color;
-					float num12;
-					color11.a = (num12 = num11);
-					Color color12;
-					GUI.color = (color12 = color11);
+					float countAlpha = this.alpha;
+					Color countTint = GUI.color;
+					float countAlphaApplied;
+					countTint.a = (countAlphaApplied = countAlpha);
+					Color countTintApplied;
+					GUI.color = (countTintApplied = countTint);
 					GUI.Label(rect3, "x" + itemReference.count, GUIControl.TheSkin.label);
 				}
 				else
 				{
 					GUI.color = color4;
-					float num13 = this.alpha;
-					Color color13 = GUI.color;
-					float num14;
-					color13.a = (num14 = num13);
-					Color color14;
-					GUI.color = (color14 = color13);
-					GUI.DrawTexture(rect2, this.addConsumableTex, ScaleMode.ScaleToFit, true);
+					float iconAlpha = this.alpha;
+					Color iconTint = GUI.color;
+					float iconAlphaApplied;
+					iconTint.a = (iconAlphaApplied = iconAlpha);
+					Color iconTintApplied;
+					GUI.color = (iconTintApplied = iconTint);
+					GUI.DrawTexture(iconRect, this.addConsumableTex, ScaleMode.ScaleToFit, true);
 					GUI.Label(rect3, this.assignString, GUIControl.TheSkin.label);
 				}
 			}
@@ -1033,69 +1033,69 @@ public class MatchGUI : INavigable
 				}
 			}
 			// Moves every rect one slot width plus the 2 px gap to the left.
-			rect2.x -= rect2.width + num2;
-			rect3.x -= rect2.width + num2;
-			position.x -= position.width + num2;
-			rect.x -= position.width + num2;
+			iconRect.x -= iconRect.width + slotGap;
+			rect3.x -= iconRect.width + slotGap;
+			slotRect.x -= slotRect.width + slotGap;
+			rect.x -= slotRect.width + slotGap;
 		}
 		// Centres the vote-kick button on the slot just past the last consumable.
-		this.votekickButton.position.x = (position.x + (position.width / 2f));
-		position.x = (rect2.x = (rect3.x = (rect.x = vector.x)));
+		this.votekickButton.position.x = (slotRect.x + (slotRect.width / 2f));
+		slotRect.x = (iconRect.x = (rect3.x = (rect.x = firstSlotPos.x)));
 		// Second row: rects return to the right edge and move down by one slot height plus 4 px.
-		position.y += rect.height + num2 * 2;
-		rect.y += rect.height + num2 * 2;
-		rect2.y += rect.height + num2 * 2;
-		rect3.y += rect.height + num2 * 2;
-		int num15 = 0;
+		slotRect.y += rect.height + slotGap * 2;
+		rect.y += rect.height + slotGap * 2;
+		iconRect.y += rect.height + slotGap * 2;
+		rect3.y += rect.height + slotGap * 2;
+		int boostCount = 0;
 		if (this.boosts != null && this.boosts.Length > 0)
 		{
 			for (int j = 0; j < this.boosts.Length; j++)
 			{
 				if (this.boosts[j] != null)
 				{
-					num15++;
+					boostCount++;
 				}
 			}
 		}
 		// The "add" slot only appears while fewer than 4 boosts are equipped. It always opens the
 		// store.
-		if (num15 < 4)
+		if (boostCount < 4)
 		{
 			if (this.isRepaintEvent)
 			{
-				bool flag4 = flag;
+				bool hovering = flag;
 				if (flag)
 				{
-					flag4 = rect.Contains(Event.current.mousePosition);
+					hovering = rect.Contains(Event.current.mousePosition);
 				}
-				flag2 = flag4;
-				if (flag2)
+				highlighted = hovering;
+				if (highlighted)
 				{
-					color3 = color2;
-					color4 = color;
+					slotBgColor = lightShade;
+					color4 = darkShade;
 				}
 				else
 				{
-					color3 = color;
-					color4 = color2;
+					slotBgColor = darkShade;
+					color4 = lightShade;
 				}
-				GUI.color = color3;
-				float num16 = this.alpha;
-				Color color15 = GUI.color;
-				float num17;
-				color15.a = (num17 = num16);
-				Color color16;
-				GUI.color = (color16 = color15);
-				GUI.DrawTexture(rect2, background);
+				GUI.color = slotBgColor;
+				float bgAlpha = this.alpha;
+				Color bgTint = GUI.color;
+				float bgAlphaApplied;
+				bgTint.a = (bgAlphaApplied = bgAlpha);
+				Color bgTintApplied;
+				GUI.color = (bgTintApplied = bgTint);
+				GUI.DrawTexture(iconRect, background);
 				GUI.DrawTexture(rect3, background);
 				GUI.color = color4;
-				float num18 = this.alpha;
-				Color color17 = GUI.color;
-				float num19;
-				color17.a = (num19 = num18);
-				Color color18;
-				GUI.color = (color18 = color17);
-				GUI.DrawTexture(rect2, this.addConsumableTex, ScaleMode.ScaleToFit, true);
+				float iconAlpha = this.alpha;
+				Color iconTint = GUI.color;
+				float iconAlphaApplied;
+				iconTint.a = (iconAlphaApplied = iconAlpha);
+				Color iconTintApplied;
+				GUI.color = (iconTintApplied = iconTint);
+				GUI.DrawTexture(iconRect, this.addConsumableTex, ScaleMode.ScaleToFit, true);
 				GUI.Label(rect3, this.addString, GUIControl.TheSkin.label);
 			}
 			if (flag && GUI.Button(rect, this.emptyString, GUIStyle.none))
@@ -1103,10 +1103,10 @@ public class MatchGUI : INavigable
 				NavMenuViewController.OnStore();
 				InventoryViewController.instance.view.NavigateTo(ItemType.Weapon, (ItemWeaponType)(-1), -1);
 			}
-			rect2.x -= rect2.width + num2;
-			rect3.x -= rect2.width + num2;
-			position.x -= position.width + num2;
-			rect.x -= position.width + num2;
+			iconRect.x -= iconRect.width + slotGap;
+			rect3.x -= iconRect.width + slotGap;
+			slotRect.x -= slotRect.width + slotGap;
+			rect.x -= slotRect.width + slotGap;
 		}
 		ItemData itemData = null;
 		for (int k = 0; k < this.boosts.Length; k++)
@@ -1119,50 +1119,50 @@ public class MatchGUI : INavigable
 			}
 			if (this.isRepaintEvent)
 			{
-				bool flag5 = flag;
+				bool hovering = flag;
 				if (flag)
 				{
-					flag5 = rect.Contains(Event.current.mousePosition);
+					hovering = rect.Contains(Event.current.mousePosition);
 				}
-				flag2 = flag5;
-				if (flag2)
+				highlighted = hovering;
+				if (highlighted)
 				{
-					color3 = color2;
-					color4 = color;
+					slotBgColor = lightShade;
+					color4 = darkShade;
 				}
 				else
 				{
-					color3 = color;
-					color4 = color2;
+					slotBgColor = darkShade;
+					color4 = lightShade;
 				}
-				GUI.color = color3;
-				float num20 = this.alpha;
-				Color color19 = GUI.color;
-				float num21;
-				color19.a = (num21 = num20);
-				Color color20;
-				GUI.color = (color20 = color19);
-				GUI.DrawTexture(rect2, background);
+				GUI.color = slotBgColor;
+				float bgAlpha = this.alpha;
+				Color bgTint = GUI.color;
+				float bgAlphaApplied;
+				bgTint.a = (bgAlphaApplied = bgAlpha);
+				Color bgTintApplied;
+				GUI.color = (bgTintApplied = bgTint);
+				GUI.DrawTexture(iconRect, background);
 				GUI.DrawTexture(rect3, background);
 				if (itemReference != null)
 				{
 					GUI.color = color4;
-					float num22 = this.alpha;
-					Color color21 = GUI.color;
-					float num23;
-					color21.a = (num23 = num22);
-					Color color22;
-					GUI.color = (color22 = color21);
+					float iconAlpha = this.alpha;
+					Color iconTint = GUI.color;
+					float iconAlphaApplied;
+					iconTint.a = (iconAlphaApplied = iconAlpha);
+					Color iconTintApplied;
+					GUI.color = (iconTintApplied = iconTint);
 					if (itemReference.count == 0)
 					{
-						float num24 = GUI.color.a * 0.5f;
-						Color color23 = GUI.color;
-						float num25;
-						color23.a = (num25 = num24);
-						Color color24;
-						GUI.color = (color24 = color23);
+						float dimmedAlpha = GUI.color.a * 0.5f;
+						Color dimmedTint = GUI.color;
+						float dimmedAlphaApplied;
+						dimmedTint.a = (dimmedAlphaApplied = dimmedAlpha);
+						Color dimmedTintApplied;
+						GUI.color = (dimmedTintApplied = dimmedTint);
 					}
-					GUI.DrawTexture(rect2, itemReference.thumbnail, ScaleMode.ScaleToFit, true);
+					GUI.DrawTexture(iconRect, itemReference.thumbnail, ScaleMode.ScaleToFit, true);
 					text = InventoryViewController.instance.GetItemExpiration(itemReference.itemID);
 					itemData = InventoryController.getEquippedItemData(itemReference.itemID);
 					// Boosts whose equipped expiration is under 300 get their time text drawn in
@@ -1186,13 +1186,13 @@ public class MatchGUI : INavigable
 				else
 				{
 					GUI.color = color4;
-					float num28 = alpha;
-					Color color27 = GUI.color;
-					float num29;
-					color27.a = (num29 = num28);
-					Color color28;
-					GUI.color = (color28 = color27);
-					GUI.DrawTexture(rect2, this.addConsumableTex, ScaleMode.ScaleToFit, true);
+					float iconAlpha = alpha;
+					Color iconTint = GUI.color;
+					float iconAlphaApplied;
+					iconTint.a = (iconAlphaApplied = iconAlpha);
+					Color iconTintApplied;
+					GUI.color = (iconTintApplied = iconTint);
+					GUI.DrawTexture(iconRect, this.addConsumableTex, ScaleMode.ScaleToFit, true);
 				}
 			}
 			if (flag && GUI.Button(rect, this.emptyString, GUIStyle.none))
@@ -1216,10 +1216,10 @@ public class MatchGUI : INavigable
 					InventoryViewController.instance.view.NavigateTo(ItemType.Weapon, (ItemWeaponType)(-1), -1);
 				}
 			}
-			rect2.x -= rect2.width + num2;
-			rect3.x -= rect2.width + num2;
-			position.x -= position.width + num2;
-			rect.x -= position.width + num2;
+			iconRect.x -= iconRect.width + slotGap;
+			rect3.x -= iconRect.width + slotGap;
+			slotRect.x -= slotRect.width + slotGap;
+			rect.x -= slotRect.width + slotGap;
 		}
 		GUIControl.TheSkin.label.fontSize = fontSize;
 		GUIControl.TheSkin.label.normal.background = GUIControl.TheSkin.label.hover.background;
@@ -1234,10 +1234,10 @@ public class MatchGUI : INavigable
 		GUI.skin.label.normal.background = null;
 		GUI.skin.button.normal.background = null;
 		this.listRect = this.playerListingParent.GetAlignedPos();
-		Rect r = default(Rect);
+		Rect sortColumnRect = default(Rect);
 		// Column widths as fractions of the panel: class 20 %, name 40 %, kills 10 %, deaths 10 %,
 		// score 20 %. They sum to 100 %.
-		float[] array = new float[]
+		float[] columnWidths = new float[]
 		{
 			this.listRect.width * 0.2f,
 			this.listRect.width * 0.4f,
@@ -1253,23 +1253,23 @@ public class MatchGUI : INavigable
 		else if (ClientScript.teamID == this.filterByTeam)
 		{
 			GUI.color = this.teamColors[this.filterByTeam];
-			Color color = GUI.color;
-			float num;
-			color.a = (num = alpha);
-			GUI.color = color;
+			Color headerTint = GUI.color;
+			float headerAlphaApplied;
+			headerTint.a = (headerAlphaApplied = alpha);
+			GUI.color = headerTint;
 		}
 		else
 		{
 			GUI.color = this.teamColors[this.filterByTeam] * new Color(0.25f, 0.25f, 0.25f, 1f);
-			Color color2 = GUI.color;
-			float num2;
-			color2.a = (num2 = alpha);
-			GUI.color = color2;
+			Color headerTint = GUI.color;
+			float headerAlphaApplied;
+			headerTint.a = (headerAlphaApplied = alpha);
+			GUI.color = headerTint;
 		}
 		Texture2D background = GUIControl.TheSkin.box.normal.background;
-		Rect position = this.listRect;
-		position.height = teamHeaderHeight * GUIControl.screenRatio.y;
-		GUI.DrawTexture(position, background);
+		Rect headerRect = this.listRect;
+		headerRect.height = teamHeaderHeight * GUIControl.screenRatio.y;
+		GUI.DrawTexture(headerRect, background);
 		if (ClientScript.teamCount <= 1)
 		{
 			GUI.color = Color.clear;
@@ -1282,132 +1282,132 @@ public class MatchGUI : INavigable
 		{
 			GUI.color = Color.white;
 		}
-		Color color3 = GUI.color;
-		float num3;
-		color3.a = (num3 = alpha);
-		GUI.color = color3;
+		Color titleTint = GUI.color;
+		float titleAlphaApplied;
+		titleTint.a = (titleAlphaApplied = alpha);
+		GUI.color = titleTint;
 		GUI.skin.label.alignment = TextAnchor.MiddleCenter;
 		GUI.skin.label.fontSize = (int)(teamFontSize * GUIControl.screenRatio.y);
-		GUI.Label(position, this.teamNameText);
+		GUI.Label(headerRect, this.teamNameText);
 		GUI.skin.label.alignment = TextAnchor.MiddleLeft;
-		position.y += position.height;
-		position.height = sortHeight * GUIControl.screenRatio.y;
-		listRect.yMin = position.yMax;
+		headerRect.y += headerRect.height;
+		headerRect.height = sortHeight * GUIControl.screenRatio.y;
+		listRect.yMin = headerRect.yMax;
 		GUI.color = Color.black;
-		Color color4 = GUI.color;
-		float num4;
-		color4.a = (num4 = alpha);
-		GUI.color = color4;
-		GUI.DrawTexture(position, background);
+		Color sortBarTint = GUI.color;
+		float sortBarAlphaApplied;
+		sortBarTint.a = (sortBarAlphaApplied = alpha);
+		GUI.color = sortBarTint;
+		GUI.DrawTexture(headerRect, background);
 		GUI.color = Color.gray * 1.5f;
-		Color color5 = GUI.color;
-		float num5;
-		color5.a = (num5 = alpha);
-		GUI.color = color5;
-		position.width = array[0];
-		// r collects the rect of the active sort column, so the arrow can be drawn at its right
+		Color sortTextTint = GUI.color;
+		float sortTextAlphaApplied;
+		sortTextTint.a = (sortTextAlphaApplied = alpha);
+		GUI.color = sortTextTint;
+		headerRect.width = columnWidths[0];
+		// sortColumnRect collects the rect of the active sort column, so the arrow can be drawn at its right
 		// edge. Sort mode None marks the score column.
 		if (this.sortMode == MatchGUI.PlayerSortMode.Class)
 		{
-			r = position;
+			sortColumnRect = headerRect;
 		}
 		GUI.skin.button.alignment = TextAnchor.MiddleLeft;
-		if (GUI.Button(position, "Class"))
+		if (GUI.Button(headerRect, "Class"))
 		{
 			this.OnSortClick(0);
 		}
-		position.x = position.xMax;
-		position.width = array[1];
+		headerRect.x = headerRect.xMax;
+		headerRect.width = columnWidths[1];
 		if (this.sortMode == MatchGUI.PlayerSortMode.Name)
 		{
-			r = position;
+			sortColumnRect = headerRect;
 		}
-		if (GUI.Button(position, "Player Name"))
+		if (GUI.Button(headerRect, "Player Name"))
 		{
 			this.OnSortClick(1);
 		}
-		position.x = position.xMax;
-		position.width = array[2];
+		headerRect.x = headerRect.xMax;
+		headerRect.width = columnWidths[2];
 		if (this.sortMode == MatchGUI.PlayerSortMode.Kills)
 		{
-			r = position;
+			sortColumnRect = headerRect;
 		}
-		if (GUI.Button(position, "K"))
+		if (GUI.Button(headerRect, "K"))
 		{
 			this.OnSortClick(2);
 		}
-		position.x = position.xMax;
-		position.width = array[3];
+		headerRect.x = headerRect.xMax;
+		headerRect.width = columnWidths[3];
 		if (this.sortMode == MatchGUI.PlayerSortMode.Deaths)
 		{
-			r = position;
+			sortColumnRect = headerRect;
 		}
-		if (GUI.Button(position, "D"))
+		if (GUI.Button(headerRect, "D"))
 		{
 			this.OnSortClick(3);
 		}
-		position.x = position.xMax;
-		position.width = array[4];
+		headerRect.x = headerRect.xMax;
+		headerRect.width = columnWidths[4];
 		if (this.sortMode == MatchGUI.PlayerSortMode.None || this.sortMode == MatchGUI.PlayerSortMode.Score)
 		{
-			r = position;
+			sortColumnRect = headerRect;
 		}
-		if (GUI.Button(position, "Score"))
+		if (GUI.Button(headerRect, "Score"))
 		{
 			this.OnSortClick(4);
 		}
 		// The arrow takes a square of half the header height at the right end of the column.
-		r.xMin = r.xMax - r.height * 0.5f;
+		sortColumnRect.xMin = sortColumnRect.xMax - sortColumnRect.height * 0.5f;
 		GUI.color = new Color(1f, 1f, 1f, alpha);
 		if (this.sortDescending)
 		{
-			GUI.DrawTexture(r, this.downArrowTex, ScaleMode.ScaleToFit, true);
+			GUI.DrawTexture(sortColumnRect, this.downArrowTex, ScaleMode.ScaleToFit, true);
 		}
 		else
 		{
-			GUI.DrawTexture(r, this.upArrowTex, ScaleMode.ScaleToFit, true);
+			GUI.DrawTexture(sortColumnRect, this.upArrowTex, ScaleMode.ScaleToFit, true);
 		}
 		GUI.color = new Color(1f, 1f, 1f, alpha);
 		if (this.sortedPlayers != null && this.sortedPlayers.Length > 0)
 		{
 			// Rows are drawn at the sort bar's height, which replaces the inspector's rowHeight.
-			this.rowHeight = (int)position.height;
-			int num6 = ClientScript.playerCount;
-			float num7;
+			this.rowHeight = (int)headerRect.height;
+			int playerCount = ClientScript.playerCount;
+			float contentHeight;
 			if (ClientScript.teamCount <= 1)
 			{
-				num7 = num6 * this.rowHeight;
+				contentHeight = playerCount * this.rowHeight;
 			}
 			else
 			{
 				// The content height for a team panel uses that team's count. The visible height
 				// below still uses the total player count.
-				num7 = this.teamCounters[this.filterByTeam] * this.rowHeight;
+				contentHeight = this.teamCounters[this.filterByTeam] * this.rowHeight;
 			}
-			float num8 = (float)this.listRect.width;
-			listRect.height = Mathf.Min(num6 * this.rowHeight, this.listRowCount * this.rowHeight);
-			if (num7 > listRect.height)
+			float contentWidth = (float)this.listRect.width;
+			listRect.height = Mathf.Min(playerCount * this.rowHeight, this.listRowCount * this.rowHeight);
+			if (contentHeight > listRect.height)
 			{
 				// Leaves 10 px for the vertical scrollbar when the content overflows.
-				num8 -= 10f;
+				contentWidth -= 10f;
 			}
 			if (ClientScript.teamCount <= 1)
 			{
-				this.scrollPositions[0] = GUI.BeginScrollView(listRect, this.scrollPositions[0], new Rect(0f, 0f, num8, num7), GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
+				this.scrollPositions[0] = GUI.BeginScrollView(listRect, this.scrollPositions[0], new Rect(0f, 0f, contentWidth, contentHeight), GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
 			}
 			else
 			{
-				this.scrollPositions[this.filterByTeam] = GUI.BeginScrollView(listRect, this.scrollPositions[this.filterByTeam], new Rect(0f, 0f, num8, num7), GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
+				this.scrollPositions[this.filterByTeam] = GUI.BeginScrollView(listRect, this.scrollPositions[this.filterByTeam], new Rect(0f, 0f, contentWidth, contentHeight), GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
 			}
-			Rect rect2 = new Rect(0f, 0f, array[0], rowHeight);
-			Rect rect = default(Rect);
+			Rect cellRect = new Rect(0f, 0f, columnWidths[0], rowHeight);
+			Rect rowRect = default(Rect);
 			Player player = null;
-			int num9 = this.controller.getTeamCount();
-			bool flag2 = false;
-			int num10 = 0;
-			Color color6 = new Color(0f, 0f, 0f, 0f);
-			bool flag3 = WindowManager.IsAnyWindowOpen();
-			for (int i = 0; i < num6; i++)
+			int teamCount = this.controller.getTeamCount();
+			bool openProfile = false;
+			int classIndex = 0;
+			Color rowColor = new Color(0f, 0f, 0f, 0f);
+			bool windowOpen = WindowManager.IsAnyWindowOpen();
+			for (int i = 0; i < playerCount; i++)
 			{
 				// Guards against sortedPlayers and internalPlayerList having drifted since the
 				// last sort.
@@ -1430,53 +1430,53 @@ public class MatchGUI : INavigable
 				{
 					continue;
 				}
-				rect2.x = 0f;
-				rect2.width = array[0];
-				rect = new Rect(rect2.x, rect2.y, num8, rect2.height);
+				cellRect.x = 0f;
+				cellRect.width = columnWidths[0];
+				rowRect = new Rect(cellRect.x, cellRect.y, contentWidth, cellRect.height);
 				if (this.showKickButtons)
 				{
 					// Kick mode shifts the row right by one row height, to make room for the X
 					// button.
-					rect.xMin += rect.height;
+					rowRect.xMin += rowRect.height;
 				}
 				if (this.isRepaintEvent)
 				{
 					if (player.teamID == -1)
 					{
-						color6 = Color.gray * 1.5f;
+						rowColor = Color.gray * 1.5f;
 					}
 					else
 					{
-						color6 = this.teamColors[player.teamID];
+						rowColor = this.teamColors[player.teamID];
 					}
 					if (player.id == ClientScript.playerID)
 					{
-						GUI.color = color6;
-						float num11 = 0.4f * alpha;
-						Color color7 = GUI.color;
-						color7.a = num11;
-						GUI.color = color7;
-						GUI.Box(rect, this.emptyString, GUIControl.TheSkin.box);
+						GUI.color = rowColor;
+						float bgAlpha = 0.4f * alpha;
+						Color bgTint = GUI.color;
+						bgTint.a = bgAlpha;
+						GUI.color = bgTint;
+						GUI.Box(rowRect, this.emptyString, GUIControl.TheSkin.box);
 					}
 					else
 					{
 						GUI.color = Color.white;
-						float num12 = this.plBackgroundOpacity * alpha;
-						Color color8 = GUI.color;
-						color8.a = num12;
-						GUI.color = color8;
-						GUI.Box(rect, this.emptyString, GUIControl.TheSkin.customStyles[21]);
+						float bgAlpha = this.plBackgroundOpacity * alpha;
+						Color bgTint = GUI.color;
+						bgTint.a = bgAlpha;
+						GUI.color = bgTint;
+						GUI.Box(rowRect, this.emptyString, GUIControl.TheSkin.customStyles[21]);
 					}
 				}
 				GUI.color = Color.white;
-				float num13 = alpha;
-				Color color9 = GUI.color;
-				float num14;
-				color9.a = (num14 = num13);
-				GUI.color = color9;
+				float buttonAlpha = alpha;
+				Color buttonTint = GUI.color;
+				float buttonAlphaApplied;
+				buttonTint.a = (buttonAlphaApplied = buttonAlpha);
+				GUI.color = buttonTint;
 				// Row clicks are ignored while any window is open. The left/right distinction
 				// comes from rmbDown, set in OnDraw.
-				if (!flag3 && GUI.Button(rect, this.emptyString, GUIControl.TheSkin.button))
+				if (!windowOpen && GUI.Button(rowRect, this.emptyString, GUIControl.TheSkin.button))
 				{
 					// A right-click by a role above StarPlayer during play spectates that player
 					// and closes the menus. Any other click opens the player's profile after the
@@ -1490,7 +1490,7 @@ public class MatchGUI : INavigable
 					else
 					{
 						this.playerClicked = player.userID;
-						flag2 = true;
+						openProfile = true;
 					}
 					this.rmbDown = false;
 				}
@@ -1498,35 +1498,35 @@ public class MatchGUI : INavigable
 				{
 					if (player.isDead)
 					{
-						color6 *= new Color(0.75f, 0.75f, 0.75f, 1f);
+						rowColor *= new Color(0.75f, 0.75f, 0.75f, 1f);
 					}
 					else
 					{
-						color6 = Color.white;
+						rowColor = Color.white;
 					}
 				}
 				else if (player.isDead)
 				{
-					color6 *= Color.gray;
+					rowColor *= Color.gray;
 				}
 				else
 				{
-					color6 *= new Color(0.9f, 0.9f, 0.9f, 1f);
+					rowColor *= new Color(0.9f, 0.9f, 0.9f, 1f);
 				}
-				color6.a = alpha;
-				GUI.color = color6;
+				rowColor.a = alpha;
+				GUI.color = rowColor;
 				this.playerStyle.alignment = TextAnchor.MiddleCenter;
 				this.playerStyle.fontSize = (int)(playerFontSize * GUIControl.screenRatio.y);
-				num10 = player.infantryClass;
+				classIndex = player.infantryClass;
 				// Class icons exist for indices 0 to 3. Anything else falls back to 0.
-				if (num10 < 0 || num10 > 3)
+				if (classIndex < 0 || classIndex > 3)
 				{
-					num10 = 0;
+					classIndex = 0;
 				}
-				GUI.Label(rect2, this.classIcons[num10], this.playerStyle);
+				GUI.Label(cellRect, this.classIcons[classIndex], this.playerStyle);
 				this.playerStyle.alignment = TextAnchor.MiddleLeft;
-				rect2.x += rect2.width;
-				rect2.width = array[1];
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[1];
 				// Admin roles 1 to 3 show the name in green.
 				if (player.adminRole > 0 && player.adminRole < 4)
 				{
@@ -1535,53 +1535,53 @@ public class MatchGUI : INavigable
 					{
 						GUI.color *= Color.gray;
 					}
-					float num15 = alpha;
-					Color color10 = GUI.color;
-					float num16;
-					color10.a = (num16 = num15);
-					Color color11;
-					GUI.color = (color11 = color10);
-					GUI.Label(rect2, player.playerName, this.playerStyle);
-					GUI.color = color6;
+					float nameAlpha = alpha;
+					Color nameTint = GUI.color;
+					float nameAlphaApplied;
+					nameTint.a = (nameAlphaApplied = nameAlpha);
+					Color nameTintApplied;
+					GUI.color = (nameTintApplied = nameTint);
+					GUI.Label(cellRect, player.playerName, this.playerStyle);
+					GUI.color = rowColor;
 				}
 				else
 				{
-					GUI.Label(rect2, player.playerName, this.playerStyle);
+					GUI.Label(cellRect, player.playerName, this.playerStyle);
 				}
-				rect2.x += rect2.width;
-				rect2.width = array[2];
-				GUI.Label(rect2, player.kills.ToString(), this.playerStyle);
-				rect2.x += rect2.width;
-				rect2.width = array[3];
-				GUI.Label(rect2, player.deaths.ToString(), this.playerStyle);
-				rect2.x += rect2.width;
-				rect2.xMax = rect.xMax;
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[2];
+				GUI.Label(cellRect, player.kills.ToString(), this.playerStyle);
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[3];
+				GUI.Label(cellRect, player.deaths.ToString(), this.playerStyle);
+				cellRect.x += cellRect.width;
+				cellRect.xMax = rowRect.xMax;
 				this.playerStyle.alignment = TextAnchor.MiddleRight;
-				GUI.Label(rect2, player.score.ToString(), this.playerStyle);
+				GUI.Label(cellRect, player.score.ToString(), this.playerStyle);
 				// Kick buttons are never shown on the local player or on anyone with an admin
 				// role.
 				if (this.showKickButtons && player.id != ClientScript.playerID && player.adminRole == 0)
 				{
-					rect2.x = rect.x - rect.height;
-					rect2.width = rect.height;
+					cellRect.x = rowRect.x - rowRect.height;
+					cellRect.width = rowRect.height;
 					GUI.color = Color.white;
-					if (GUI.Button(rect2, "X", GUIControl.TheSkin.customStyles[20]))
+					if (GUI.Button(cellRect, "X", GUIControl.TheSkin.customStyles[20]))
 					{
 						this.showKickMenu = true;
 						// The row rect is in scroll-view coordinates. Adding the panel position
 						// gives screen coordinates for the menu, but the scroll offset is not
 						// subtracted.
-						this.kickMenuPos = rect2.position + this.listRect.position;
+						this.kickMenuPos = cellRect.position + this.listRect.position;
 						this.kickedPlayerID = player.userID;
 					}
 				}
-				rect2.y += rect2.height;
+				cellRect.y += cellRect.height;
 			}
 			GUI.EndScrollView(true);
 			GUI.color = Color.white;
 			// Navigation is deferred until after EndScrollView, so the GUI group stack is balanced
 			// first.
-			if (flag2)
+			if (openProfile)
 			{
 				NavMenuViewController.OnSocialPage("friends");
 				LobbyController.showProfile(this.playerClicked);
@@ -1597,15 +1597,15 @@ public class MatchGUI : INavigable
 	/// </summary>
 	private void DrawTeam(int team)
 	{
-		int num = this.controller.getTeamCount();
-		if (num == 0 || num == 1)
+		int teamCount = this.controller.getTeamCount();
+		if (teamCount == 0 || teamCount == 1)
 		{
 			this.filterByTeam = -1;
 			this.playerListingParent.screenAnchor = this.noTeamDummy.screenAnchor;
 			this.playerListingParent.Draw();
 			this.DrawPlayerList();
 		}
-		else if (num == 2)
+		else if (teamCount == 2)
 		{
 			this.playerListingParent.screenAnchor = this.twoTeamDummy.screenAnchor;
 			if (team == 1)
@@ -1910,7 +1910,7 @@ public class MatchGUI : INavigable
 			return;
 		}
 		DeployState deployState = ClientScript.getDeployState();
-		bool flag = ClientScript.isJoinedGame();
+		bool joinedGame = ClientScript.isJoinedGame();
 		bool lateJoiner = ClientScript.getLateJoiner();
 		if (deployState != DeployState.InProgress)
 		{
@@ -1945,16 +1945,16 @@ public class MatchGUI : INavigable
 			else if (this.controller.isClanGame())
 			{
 				this.teamButtons[0].activeSelf = (this.teamButtons[1].activeSelf = (this.teamButtons[2].activeSelf = (this.teamButtons[3].activeSelf = false)));
-				if (!flag && !lateJoiner && !MatchGUI.drawGameResults)
+				if (!joinedGame && !lateJoiner && !MatchGUI.drawGameResults)
 				{
 					// In clan games a player with deaths can always redeploy. Otherwise they need
 					// their clan team to be joinable and must not have the multi-round flag set.
-					bool flag2 = ClientScript.player != null && ClientScript.player.deaths > 0;
-					if (!flag2)
+					bool canDeploy = ClientScript.player != null && ClientScript.player.deaths > 0;
+					if (!canDeploy)
 					{
-						flag2 = (this.controller.CanJoinTeam(ClientScript.theInstance.getClanTeam()) && !this.isJoinedToRBM);
+						canDeploy = (this.controller.CanJoinTeam(ClientScript.theInstance.getClanTeam()) && !this.isJoinedToRBM);
 					}
-					this.SetDeployButton(flag2);
+					this.SetDeployButton(canDeploy);
 					if (this.deployButton.activeSelf)
 					{
 						NewNavMenu.offsetReturnButton = true;
@@ -1985,22 +1985,22 @@ public class MatchGUI : INavigable
 					{
 						this.teamButtons[3].UpdateAlignedPos();
 					}
-					float num = this.teamButtons[3].position.x;
+					float nextButtonX = this.teamButtons[3].position.x;
 					float width = this.teamButtons[3].GetAlignedPos().width;
 					if (this.teamButtons[3].activeSelf)
 					{
-						num += width + this.teamButtons[3].position.x;
+						nextButtonX += width + this.teamButtons[3].position.x;
 					}
 					if (this.teamButtons[2].activeSelf)
 					{
-						this.teamButtons[2].position.x = num;
-						num += this.teamButtons[3].GetAlignedPos().width + this.teamButtons[3].position.x;
+						this.teamButtons[2].position.x = nextButtonX;
+						nextButtonX += this.teamButtons[3].GetAlignedPos().width + this.teamButtons[3].position.x;
 					}
 					if (this.teamButtons[1].activeSelf)
 					{
-						this.teamButtons[1].position.x = num;
-						num += width + this.teamButtons[3].position.x;
-						this.teamButtons[0].position.x = num;
+						this.teamButtons[1].position.x = nextButtonX;
+						nextButtonX += width + this.teamButtons[3].position.x;
+						this.teamButtons[0].position.x = nextButtonX;
 					}
 					// Only the first teamCount buttons get disabled/highlight state. The local
 					// team's button is marked active.
@@ -2046,7 +2046,7 @@ public class MatchGUI : INavigable
 		{
 			DeployState deployState = ClientScript.getDeployState();
 			bool lateJoiner = ClientScript.getLateJoiner();
-			bool activeSelf = false;
+			bool hideLabel = false;
 			if (deployState == DeployState.Starting)
 			{
 				// Countdown in whole seconds, from the match time remaining minus the total time.
@@ -2070,7 +2070,7 @@ public class MatchGUI : INavigable
 				if (this.joinedOnce)
 				{
 					this.waitingLabel.text = this.emptyString;
-					activeSelf = true;
+					hideLabel = true;
 				}
 				else if (lateJoiner)
 				{
@@ -2087,21 +2087,21 @@ public class MatchGUI : INavigable
 				{
 					// When the match is full, the full message is hidden for roles above
 					// StarPlayer.
-					activeSelf = (LobbyController.role > AccessLevel.StarPlayer);
+					hideLabel = (LobbyController.role > AccessLevel.StarPlayer);
 					this.waitingLabel.text = this.infoStrings[6];
 				}
 				else
 				{
 					this.waitingLabel.text = this.emptyString;
-					activeSelf = true;
+					hideLabel = true;
 				}
 			}
 			else
 			{
-				activeSelf = true;
+				hideLabel = true;
 				this.waitingLabel.text = this.infoStrings[0];
 			}
-			this.waitingLabel.activeSelf = !activeSelf;
+			this.waitingLabel.activeSelf = !hideLabel;
 		}
 	}
 
@@ -2153,44 +2153,44 @@ public class MatchGUI : INavigable
 			this.ReCurrentSortFinal();
 			return;
 		}
-		int num = c.id;
-		if (num == this.curSortID)
+		int buttonID = c.id;
+		if (buttonID == this.curSortID)
 		{
 			this.sortDescending = !this.sortDescending;
 			this.FlipSort();
 			this.FlipSortFinal();
 			return;
 		}
-		this.curSortID = num;
-		if (num == this.classSort.id)
+		this.curSortID = buttonID;
+		if (buttonID == this.classSort.id)
 		{
 			this.sortMode = MatchGUI.PlayerSortMode.Class;
 			this.SortPlayers();
 			this.SortPlayersFinal();
 			return;
 		}
-		if (num == this.nameSort.id)
+		if (buttonID == this.nameSort.id)
 		{
 			this.sortMode = MatchGUI.PlayerSortMode.Name;
 			this.SortPlayers();
 			this.SortPlayersFinal();
 			return;
 		}
-		if (num == this.killSort.id)
+		if (buttonID == this.killSort.id)
 		{
 			this.sortMode = MatchGUI.PlayerSortMode.Kills;
 			this.SortPlayers();
 			this.SortPlayersFinal();
 			return;
 		}
-		if (num == this.deathSort.id)
+		if (buttonID == this.deathSort.id)
 		{
 			this.sortMode = MatchGUI.PlayerSortMode.Deaths;
 			this.SortPlayers();
 			this.SortPlayersFinal();
 			return;
 		}
-		if (num == this.scoreSort.id)
+		if (buttonID == this.scoreSort.id)
 		{
 			this.sortMode = MatchGUI.PlayerSortMode.Score;
 			this.SortPlayers();
@@ -2263,221 +2263,221 @@ public class MatchGUI : INavigable
 			return;
 		}
 		int count = this.internalPlayerList.Count;
-		int num;
-		int num2;
-		List<int> list = null;
-		bool flag;
+		int playerIndex;
+		int slot;
+		List<int> sortedIndices = null;
+		bool inserted;
 		switch (this.sortMode)
 		{
 		case MatchGUI.PlayerSortMode.Class:
 		{
-			int num3;
-			int num4;
-			list = new List<int>(count);
-			for (num = 0; num < count; num++)
+			int playerClass;
+			int listedClass;
+			sortedIndices = new List<int>(count);
+			for (playerIndex = 0; playerIndex < count; playerIndex++)
 			{
-				if (this.internalPlayerList[num] != null)
+				if (this.internalPlayerList[playerIndex] != null)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						num3 = this.internalPlayerList[num].infantryClass;
-						for (num2 = 0; num2 < list.Count; num2++)
+						inserted = false;
+						playerClass = this.internalPlayerList[playerIndex].infantryClass;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							num4 = this.internalPlayerList[list[num2]].infantryClass;
+							listedClass = this.internalPlayerList[sortedIndices[slot]].infantryClass;
 							// A new entry goes before the first strictly larger key, so equal keys
 							// keep their list order. After the descending reverse, ties appear in
 							// reverse list order.
-							if (num3 < num4)
+							if (playerClass < listedClass)
 							{
-								list.Insert(num2, num);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 			}
 			if (this.sortDescending)
 			{
-				list.Reverse();
+				sortedIndices.Reverse();
 			}
-			this.sortedPlayers = list.ToArray();
+			this.sortedPlayers = sortedIndices.ToArray();
 			return;
 		}
 		case MatchGUI.PlayerSortMode.Name:
 		{
 			string playerName = null;
-			string playerName2 = null;
-			list = new List<int>(count);
-			for (num = 0; num < count; num++)
+			string listedName = null;
+			sortedIndices = new List<int>(count);
+			for (playerIndex = 0; playerIndex < count; playerIndex++)
 			{
-				if (this.internalPlayerList[num] != null)
+				if (this.internalPlayerList[playerIndex] != null)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						playerName = this.internalPlayerList[num].playerName;
-						for (num2 = 0; num2 < list.Count; num2++)
+						inserted = false;
+						playerName = this.internalPlayerList[playerIndex].playerName;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							playerName2 = this.internalPlayerList[list[num2]].playerName;
+							listedName = this.internalPlayerList[sortedIndices[slot]].playerName;
 							// Case-insensitive compare. It relies on Compare returning exactly -1
 							// for "less".
-							if (string.Compare(playerName, playerName2, true) == -1)
+							if (string.Compare(playerName, listedName, true) == -1)
 							{
-								list.Insert(num2, num);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 			}
 			if (this.sortDescending)
 			{
-				list.Reverse();
+				sortedIndices.Reverse();
 			}
-			this.sortedPlayers = list.ToArray();
+			this.sortedPlayers = sortedIndices.ToArray();
 			return;
 		}
 		case MatchGUI.PlayerSortMode.Kills:
 		{
 			int kills;
-			int kills2;
-			list = new List<int>(count);
-			for (num = 0; num < count; num++)
+			int listedKills;
+			sortedIndices = new List<int>(count);
+			for (playerIndex = 0; playerIndex < count; playerIndex++)
 			{
-				if (this.internalPlayerList[num] != null)
+				if (this.internalPlayerList[playerIndex] != null)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						kills = this.internalPlayerList[num].kills;
-						for (num2 = 0; num2 < list.Count; num2++)
+						inserted = false;
+						kills = this.internalPlayerList[playerIndex].kills;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							kills2 = this.internalPlayerList[list[num2]].kills;
-							if (kills < kills2)
+							listedKills = this.internalPlayerList[sortedIndices[slot]].kills;
+							if (kills < listedKills)
 							{
-								list.Insert(num2, num);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 			}
 			if (this.sortDescending)
 			{
-				list.Reverse();
+				sortedIndices.Reverse();
 			}
-			this.sortedPlayers = list.ToArray();
+			this.sortedPlayers = sortedIndices.ToArray();
 			return;
 		}
 		case MatchGUI.PlayerSortMode.Deaths:
 		{
 			int deaths;
-			int deaths2;
-			list = new List<int>(count);
-			for (num = 0; num < count; num++)
+			int listedDeaths;
+			sortedIndices = new List<int>(count);
+			for (playerIndex = 0; playerIndex < count; playerIndex++)
 			{
-				if (this.internalPlayerList[num] != null)
+				if (this.internalPlayerList[playerIndex] != null)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						deaths = this.internalPlayerList[num].deaths;
-						for (num2 = 0; num2 < list.Count; num2++)
+						inserted = false;
+						deaths = this.internalPlayerList[playerIndex].deaths;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							deaths2 = this.internalPlayerList[list[num2]].deaths;
-							if (deaths < deaths2)
+							listedDeaths = this.internalPlayerList[sortedIndices[slot]].deaths;
+							if (deaths < listedDeaths)
 							{
-								list.Insert(num2, num);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 			}
 			if (this.sortDescending)
 			{
-				list.Reverse();
+				sortedIndices.Reverse();
 			}
-			this.sortedPlayers = list.ToArray();
+			this.sortedPlayers = sortedIndices.ToArray();
 			return;
 		}
 		case MatchGUI.PlayerSortMode.None:
 		case MatchGUI.PlayerSortMode.Score:
 		{
 			int score;
-			int score2;
-			list = new List<int>(count);
-			for (num = 0; num < count; num++)
+			int listedScore;
+			sortedIndices = new List<int>(count);
+			for (playerIndex = 0; playerIndex < count; playerIndex++)
 			{
-				if (this.internalPlayerList[num] != null)
+				if (this.internalPlayerList[playerIndex] != null)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						score = this.internalPlayerList[num].score;
-						for (num2 = 0; num2 < list.Count; num2++)
+						inserted = false;
+						score = this.internalPlayerList[playerIndex].score;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							score2 = this.internalPlayerList[list[num2]].score;
-							if (score < score2)
+							listedScore = this.internalPlayerList[sortedIndices[slot]].score;
+							if (score < listedScore)
 							{
-								list.Insert(num2, num);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 			}
 			if (this.sortDescending)
 			{
-				list.Reverse();
+				sortedIndices.Reverse();
 			}
-			this.sortedPlayers = list.ToArray();
+			this.sortedPlayers = sortedIndices.ToArray();
 			return;
 		}
 		default:
@@ -2491,179 +2491,179 @@ public class MatchGUI : INavigable
 	/// </summary>
 	private void SortPlayersFinal()
 	{
-		int num;
-		int num2;
-		int num3;
-		List<int> list = null;
-		bool flag;
+		int teamIndex;
+		int playerIndex;
+		int slot;
+		List<int> sortedIndices = null;
+		bool inserted;
 		MatchGUI.TeamInfo teamInfo = null;
 		switch (this.sortMode)
 		{
 		case MatchGUI.PlayerSortMode.Class:
 		{
-			int num4;
-			int num5;
-			for (num = 0; num < this.finalTeamCount; num++)
+			int playerClass;
+			int listedClass;
+			for (teamIndex = 0; teamIndex < this.finalTeamCount; teamIndex++)
 			{
-				teamInfo = this.finalTeamList[num];
-				list = new List<int>();
-				for (num2 = 0; num2 < teamInfo.players.Length; num2++)
+				teamInfo = this.finalTeamList[teamIndex];
+				sortedIndices = new List<int>();
+				for (playerIndex = 0; playerIndex < teamInfo.players.Length; playerIndex++)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num2);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						num4 = teamInfo.players[num2].ints[0];
-						for (num3 = 0; num3 < list.Count; num3++)
+						inserted = false;
+						playerClass = teamInfo.players[playerIndex].ints[0];
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							num5 = teamInfo.players[list[num3]].ints[0];
-							if (num4 < num5)
+							listedClass = teamInfo.players[sortedIndices[slot]].ints[0];
+							if (playerClass < listedClass)
 							{
-								list.Insert(num3, num2);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num2);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 				if (this.sortDescending)
 				{
-					list.Reverse();
+					sortedIndices.Reverse();
 				}
-				teamInfo.sortedIDs = list.ToArray();
+				teamInfo.sortedIDs = sortedIndices.ToArray();
 			}
 			return;
 		}
 		case MatchGUI.PlayerSortMode.Name:
 		{
 			string playerName = null;
-			string playerName2 = null;
-			for (num = 0; num < this.finalTeamCount; num++)
+			string listedName = null;
+			for (teamIndex = 0; teamIndex < this.finalTeamCount; teamIndex++)
 			{
-				teamInfo = this.finalTeamList[num];
-				list = new List<int>();
-				for (num2 = 0; num2 < teamInfo.players.Length; num2++)
+				teamInfo = this.finalTeamList[teamIndex];
+				sortedIndices = new List<int>();
+				for (playerIndex = 0; playerIndex < teamInfo.players.Length; playerIndex++)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num2);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						playerName = teamInfo.players[num2].strings[0];
-						for (num3 = 0; num3 < list.Count; num3++)
+						inserted = false;
+						playerName = teamInfo.players[playerIndex].strings[0];
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							playerName2 = teamInfo.players[list[num3]].strings[0];
-							if (string.Compare(playerName, playerName2, true) == -1)
+							listedName = teamInfo.players[sortedIndices[slot]].strings[0];
+							if (string.Compare(playerName, listedName, true) == -1)
 							{
-								list.Insert(num3, num2);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num2);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 				if (this.sortDescending)
 				{
-					list.Reverse();
+					sortedIndices.Reverse();
 				}
-				teamInfo.sortedIDs = list.ToArray();
+				teamInfo.sortedIDs = sortedIndices.ToArray();
 			}
 			return;
 		}
 		case MatchGUI.PlayerSortMode.Kills:
 		{
 			int kills;
-			int kills2;
-			for (num = 0; num < this.finalTeamCount; num++)
+			int listedKills;
+			for (teamIndex = 0; teamIndex < this.finalTeamCount; teamIndex++)
 			{
-				teamInfo = this.finalTeamList[num];
-				list = new List<int>();
-				for (num2 = 0; num2 < teamInfo.players.Length; num2++)
+				teamInfo = this.finalTeamList[teamIndex];
+				sortedIndices = new List<int>();
+				for (playerIndex = 0; playerIndex < teamInfo.players.Length; playerIndex++)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num2);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						kills = teamInfo.players[num2].kills;
-						for (num3 = 0; num3 < list.Count; num3++)
+						inserted = false;
+						kills = teamInfo.players[playerIndex].kills;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							kills2 = teamInfo.players[list[num3]].kills;
-							if (kills < kills2)
+							listedKills = teamInfo.players[sortedIndices[slot]].kills;
+							if (kills < listedKills)
 							{
-								list.Insert(num3, num2);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num2);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 				if (this.sortDescending)
 				{
-					list.Reverse();
+					sortedIndices.Reverse();
 				}
-				teamInfo.sortedIDs = list.ToArray();
+				teamInfo.sortedIDs = sortedIndices.ToArray();
 			}
 			return;
 		}
 		case MatchGUI.PlayerSortMode.Deaths:
 		{
 			int deaths;
-			int deaths2;
-			for (num = 0; num < this.finalTeamCount; num++)
+			int listedDeaths;
+			for (teamIndex = 0; teamIndex < this.finalTeamCount; teamIndex++)
 			{
-				teamInfo = this.finalTeamList[num];
-				list = new List<int>();
-				for (num2 = 0; num2 < teamInfo.players.Length; num2++)
+				teamInfo = this.finalTeamList[teamIndex];
+				sortedIndices = new List<int>();
+				for (playerIndex = 0; playerIndex < teamInfo.players.Length; playerIndex++)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num2);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						deaths = teamInfo.players[num2].deaths;
-						for (num3 = 0; num3 < list.Count; num3++)
+						inserted = false;
+						deaths = teamInfo.players[playerIndex].deaths;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							deaths2 = teamInfo.players[list[num3]].deaths;
-							if (deaths < deaths2)
+							listedDeaths = teamInfo.players[sortedIndices[slot]].deaths;
+							if (deaths < listedDeaths)
 							{
-								list.Insert(num3, num2);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num2);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 				if (this.sortDescending)
 				{
-					list.Reverse();
+					sortedIndices.Reverse();
 				}
-				teamInfo.sortedIDs = list.ToArray();
+				teamInfo.sortedIDs = sortedIndices.ToArray();
 			}
 			return;
 		}
@@ -2671,42 +2671,42 @@ public class MatchGUI : INavigable
 		case MatchGUI.PlayerSortMode.Score:
 		{
 			int score;
-			int score2;
-			for (num = 0; num < this.finalTeamCount; num++)
+			int listedScore;
+			for (teamIndex = 0; teamIndex < this.finalTeamCount; teamIndex++)
 			{
-				teamInfo = this.finalTeamList[num];
-				list = new List<int>();
-				for (num2 = 0; num2 < teamInfo.players.Length; num2++)
+				teamInfo = this.finalTeamList[teamIndex];
+				sortedIndices = new List<int>();
+				for (playerIndex = 0; playerIndex < teamInfo.players.Length; playerIndex++)
 				{
-					if (list.Count == 0)
+					if (sortedIndices.Count == 0)
 					{
-						list.Add(num2);
+						sortedIndices.Add(playerIndex);
 					}
 					else
 					{
-						flag = false;
-						score = teamInfo.players[num2].score;
-						for (num3 = 0; num3 < list.Count; num3++)
+						inserted = false;
+						score = teamInfo.players[playerIndex].score;
+						for (slot = 0; slot < sortedIndices.Count; slot++)
 						{
-							score2 = teamInfo.players[list[num3]].score;
-							if (score < score2)
+							listedScore = teamInfo.players[sortedIndices[slot]].score;
+							if (score < listedScore)
 							{
-								list.Insert(num3, num2);
-								flag = true;
+								sortedIndices.Insert(slot, playerIndex);
+								inserted = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!inserted)
 						{
-							list.Add(num2);
+							sortedIndices.Add(playerIndex);
 						}
 					}
 				}
 				if (this.sortDescending)
 				{
-					list.Reverse();
+					sortedIndices.Reverse();
 				}
-				teamInfo.sortedIDs = list.ToArray();
+				teamInfo.sortedIDs = sortedIndices.ToArray();
 			}
 			return;
 		}
@@ -2779,7 +2779,7 @@ public class MatchGUI : INavigable
 	/// </summary>
 	private void CheckPlayerList()
 	{
-		bool flag = false;
+		bool listChanged = false;
 		Player player = null;
 		for (int i = 0; i < ClientScript.players.Length; i++)
 		{
@@ -2787,12 +2787,12 @@ public class MatchGUI : INavigable
 			if (i >= this.internalPlayerList.Count)
 			{
 				this.internalPlayerList.Add(player);
-				flag = true;
+				listChanged = true;
 			}
 			else if (!object.Equals(this.internalPlayerList[i], player))
 			{
 				this.internalPlayerList[i] = player;
-				flag = true;
+				listChanged = true;
 			}
 		}
 		// Recounts team sizes every call. With fewer than two teams the array is null, so any
@@ -2816,7 +2816,7 @@ public class MatchGUI : INavigable
 			}
 		}
 		// A membership change forces an immediate re-sort rather than waiting for the timer.
-		if (flag)
+		if (listChanged)
 		{
 			this.UpdatePlayerList();
 		}
@@ -2869,93 +2869,93 @@ public class MatchGUI : INavigable
 		WindowManager.CloseOpenWindows();
 		int teamMode = (int)info["teams"];
 		this.roundsRemain = (bool)info["rounds"];
-		string text = string.Empty;
+		string bannerText = string.Empty;
 		// Free-for-all: w1-w3 are the player ids of the top three, and -1 in w1 is a draw. Players
 		// who never joined see the winner's name instead of a placing.
 		if (teamMode == 0)
 		{
-			bool flag = this.joinedOnce;
-			int num = (int)info["w1"];
-			if (num == -1)
+			bool hadJoined = this.joinedOnce;
+			int firstPlaceID = (int)info["w1"];
+			if (firstPlaceID == -1)
 			{
 				if (this.roundsRemain)
 				{
-					text = "DRAW ROUND!";
+					bannerText = "DRAW ROUND!";
 				}
 				else
 				{
-					text = "DRAW GAME!";
+					bannerText = "DRAW GAME!";
 				}
 				// lastGameWin is 1 for a win, 2 or 3 for a placing, -1 for a loss, and 0 for a
 				// draw or when not involved.
 				this.lastGameWin = 0;
 			}
-			else if (flag)
+			else if (hadJoined)
 			{
-				int num2 = (int)info["w2"];
-				int num3 = (int)info["w3"];
-				if (num != -1 && num == ClientScript.playerID)
+				int secondPlaceID = (int)info["w2"];
+				int thirdPlaceID = (int)info["w3"];
+				if (firstPlaceID != -1 && firstPlaceID == ClientScript.playerID)
 				{
 					if (this.roundsRemain)
 					{
-						text = "YOU WON THE ROUND";
+						bannerText = "YOU WON THE ROUND";
 					}
 					else
 					{
-						text = "VICTORY!";
+						bannerText = "VICTORY!";
 					}
 					this.lastGameWin = 1;
 				}
-				else if (num2 != -1 && num2 == ClientScript.playerID)
+				else if (secondPlaceID != -1 && secondPlaceID == ClientScript.playerID)
 				{
-					text = "2nd PLACE!";
+					bannerText = "2nd PLACE!";
 					this.lastGameWin = 2;
 				}
-				else if (num3 != -1 && num3 == ClientScript.playerID)
+				else if (thirdPlaceID != -1 && thirdPlaceID == ClientScript.playerID)
 				{
-					text = "3rd PLACE!";
+					bannerText = "3rd PLACE!";
 					this.lastGameWin = 3;
 				}
 				else
 				{
-					text = "YOU LOSE!";
+					bannerText = "YOU LOSE!";
 					this.lastGameWin = -1;
 				}
 			}
 			else
 			{
 				// Indexes ClientScript.players by the winner's player id.
-				text = ClientScript.players[num].playerName.ToUpper() + " WON THE " + ((!this.roundsRemain) ? "MATCH!" : "ROUND!");
+				bannerText = ClientScript.players[firstPlaceID].playerName.ToUpper() + " WON THE " + ((!this.roundsRemain) ? "MATCH!" : "ROUND!");
 				this.lastGameWin = 0;
 			}
 		}
 		else
 		{
-			int num4 = (int)info["winner"];
-			bool flag2 = ClientScript.teamID != -1;
-			if (num4 == -1)
+			int winningTeam = (int)info["winner"];
+			bool onTeam = ClientScript.teamID != -1;
+			if (winningTeam == -1)
 			{
 				if (this.roundsRemain)
 				{
-					text = "DRAW ROUND!";
+					bannerText = "DRAW ROUND!";
 				}
 				else
 				{
-					text = "DRAW GAME!";
+					bannerText = "DRAW GAME!";
 				}
 				this.lastGameWin = 0;
 			}
-			else if (flag2)
+			else if (onTeam)
 			{
-				if (num4 == ClientScript.teamID)
+				if (winningTeam == ClientScript.teamID)
 				{
 					if (this.roundsRemain)
 					{
-						text = "ROUND WON!";
+						bannerText = "ROUND WON!";
 					}
 					else
 					{
-						text = "MATCH WON!";
+						bannerText = "MATCH WON!";
 					}
 					this.lastGameWin = 1;
 				}
@@ -2963,11 +2963,11 @@ public class MatchGUI : INavigable
 				{
 					if (this.roundsRemain)
 					{
-						text = "ROUND LOST!";
+						bannerText = "ROUND LOST!";
 					}
 					else
 					{
-						text = "MATCH LOST!";
+						bannerText = "MATCH LOST!";
 					}
 					this.lastGameWin = -1;
 				}
@@ -2976,7 +2976,7 @@ public class MatchGUI : INavigable
 			{
 				// Spectators without a team get the winning team's name. lastGameWin is left
 				// unchanged here.
-				text = HUDController.instance.getTeamName(num4).ToUpper() + " WON THE " + ((!this.roundsRemain) ? "MATCH!" : "ROUND!");
+				bannerText = HUDController.instance.getTeamName(winningTeam).ToUpper() + " WON THE " + ((!this.roundsRemain) ? "MATCH!" : "ROUND!");
 			}
 		}
 		// Copies the key fields into new Player objects, so the end-of-match list no longer tracks
@@ -2991,21 +2991,21 @@ public class MatchGUI : INavigable
 			this.teamCounters = new int[ClientScript.teamCount];
 		}
 		Player player = null;
-		Player item = null;
+		Player frozenPlayer = null;
 		for (int i = 0; i < ClientScript.players.Length; i++)
 		{
 			player = ClientScript.players[i];
 			if (player != null && player.teamID >= -1)
 			{
-				item = new Player(player.id);
-				item.playerName = player.playerName;
-				item.teamID = player.teamID;
-				item.score = player.score;
-				item.kills = player.kills;
-				item.deaths = player.deaths;
-				item.level = player.level;
-				item.adminRole = player.adminRole;
-				this.internalPlayerList.Add(item);
+				frozenPlayer = new Player(player.id);
+				frozenPlayer.playerName = player.playerName;
+				frozenPlayer.teamID = player.teamID;
+				frozenPlayer.score = player.score;
+				frozenPlayer.kills = player.kills;
+				frozenPlayer.deaths = player.deaths;
+				frozenPlayer.level = player.level;
+				frozenPlayer.adminRole = player.adminRole;
+				this.internalPlayerList.Add(frozenPlayer);
 				if (player.teamID > -1)
 				{
 					this.teamCounters[player.teamID]++;
@@ -3017,8 +3017,8 @@ public class MatchGUI : INavigable
 		// ended, not between rounds.
 		this.shouldDrawPlayerStats = (this.joinedOnce && !this.roundsRemain);
 		this.SetupEndGameInfo();
-		this.winText = text;
-		this.endMessage.text = text;
+		this.winText = bannerText;
+		this.endMessage.text = bannerText;
 		this.rounds = GameControllerScript.gameModeController.gameMode.rounds;
 		if (this.rounds > 1)
 		{
@@ -3117,38 +3117,38 @@ public class MatchGUI : INavigable
 		{
 			Hashtable matchStats = this.controller.GetFinalMatchStats();
 			this.finalStatList = new List<string[]>(matchStats.Count);
-			string[] array2 = null;
+			string[] statRow = null;
 			for (int i = 0; i < matchStats.Count; i++)
 			{
 				// Match stat rows are expected as string[]. Other types are coerced through Boo's
 				// runtime.
-				array2 = (string[])((!(matchStats[i] is string[])) ? RuntimeServices.Coerce(matchStats[i], typeof(string[])) : matchStats[i]);
-				this.finalStatList.Add(array2);
+				statRow = (string[])((!(matchStats[i] is string[])) ? RuntimeServices.Coerce(matchStats[i], typeof(string[])) : matchStats[i]);
+				this.finalStatList.Add(statRow);
 			}
-			int num2 = (ClientScript.player == null) ? 0 : ClientScript.player.xpEarned;
+			int xpEarned = (ClientScript.player == null) ? 0 : ClientScript.player.xpEarned;
 			// XP earned counts as 0 when either opponent string is "_P".
 			if (ClientScript.opponent1 == "_P" || ClientScript.opponent2 == "_P")
 			{
-				num2 = 0;
+				xpEarned = 0;
 			}
 			// XP bar fractions within the current level. With level thresholds 1000 and 2000, xp
 			// 1600 and 300 earned: before = (1300 - 1000) / 1000 = 0.3, after = 0.6. A start below
 			// the level floors to 0.
-			int num3 = ClientScript.xp - num2;
+			int xpBefore = ClientScript.xp - xpEarned;
 			int level = ProgressionController.getLevel(ClientScript.xp);
 			int levelXP = ProgressionController.getLevelXP(level);
-			int levelXP2 = ProgressionController.getLevelXP(level + 1);
+			int nextLevelXP = ProgressionController.getLevelXP(level + 1);
 			// Equal thresholds would divide by zero, so the bar is shown full.
-			if (levelXP == levelXP2)
+			if (levelXP == nextLevelXP)
 			{
 				this.finalXP = 1f;
 				this.finalXPGained = 1f;
 			}
 			else
 			{
-				this.finalXP = Mathf.Max(num3 - levelXP, 0);
-				this.finalXP = Mathf.Clamp01(this.finalXP / (levelXP2 - levelXP));
-				this.finalXPGained = Mathf.Clamp01(1f * (ClientScript.xp - levelXP) / (levelXP2 - levelXP));
+				this.finalXP = Mathf.Max(xpBefore - levelXP, 0);
+				this.finalXP = Mathf.Clamp01(this.finalXP / (nextLevelXP - levelXP));
+				this.finalXPGained = Mathf.Clamp01(1f * (ClientScript.xp - levelXP) / (nextLevelXP - levelXP));
 			}
 		}
 		// Zero teams is treated as one team, so the single-list branch and array sizes stay valid.
@@ -3158,12 +3158,12 @@ public class MatchGUI : INavigable
 		}
 		this.finalTeamList = new MatchGUI.TeamInfo[this.finalTeamCount];
 		this.finalTeamListSorted = new int[this.finalTeamCount];
-		List<MatchGUI.DisplayInfo> list = null;
+		List<MatchGUI.DisplayInfo> teamRows = null;
 		MatchGUI.DisplayInfo displayInfo = default(MatchGUI.DisplayInfo);
 		Player player = null;
 		if (this.finalTeamCount < 2)
 		{
-			list = new List<MatchGUI.DisplayInfo>();
+			teamRows = new List<MatchGUI.DisplayInfo>();
 			for (int i = 0; i < ClientScript.players.Length; i++)
 			{
 				player = ClientScript.players[i];
@@ -3192,18 +3192,18 @@ public class MatchGUI : INavigable
 						player.deaths.ToString(),
 						player.score.ToString()
 					};
-					list.Add(displayInfo);
+					teamRows.Add(displayInfo);
 				}
 			}
 			this.finalTeamList[0] = new MatchGUI.TeamInfo();
-			this.finalTeamList[0].players = list.ToArray();
+			this.finalTeamList[0].players = teamRows.ToArray();
 			this.finalTeamListSorted[0] = 0;
 		}
 		else
 		{
 			for (int i = 0; i < this.finalTeamCount; i++)
 			{
-				list = new List<MatchGUI.DisplayInfo>();
+				teamRows = new List<MatchGUI.DisplayInfo>();
 				for (int j = 0; j < ClientScript.players.Length; j++)
 				{
 					player = ClientScript.players[j];
@@ -3230,11 +3230,11 @@ public class MatchGUI : INavigable
 							player.deaths.ToString(),
 							player.score.ToString()
 						};
-						list.Add(displayInfo);
+						teamRows.Add(displayInfo);
 					}
 				}
 				this.finalTeamList[i] = new MatchGUI.TeamInfo();
-				this.finalTeamList[i].players = list.ToArray();
+				this.finalTeamList[i].players = teamRows.ToArray();
 				this.finalTeamList[i].score = ClientScript.teamScore[i];
 				this.finalTeamList[i].name = HUDController.instance.getTeamName(i);
 				this.finalTeamListSorted[i] = i;
@@ -3247,9 +3247,9 @@ public class MatchGUI : INavigable
 				{
 					if (this.finalTeamList[this.finalTeamListSorted[j]].score < this.finalTeamList[this.finalTeamListSorted[i]].score)
 					{
-						int num4 = this.finalTeamListSorted[i];
+						int teamIndex = this.finalTeamListSorted[i];
 						this.finalTeamListSorted[i] = this.finalTeamListSorted[j];
-						this.finalTeamListSorted[j] = num4;
+						this.finalTeamListSorted[j] = teamIndex;
 					}
 				}
 			}
@@ -3325,11 +3325,11 @@ public class MatchGUI : INavigable
 	/// </summary>
 	public override void SetTeamNames()
 	{
-		int num = this.controller.getTeamCount();
-		if (num > 1)
+		int teamCount = this.controller.getTeamCount();
+		if (teamCount > 1)
 		{
-			this.teamNames = new string[num];
-			for (int i = 0; i < num; i++)
+			this.teamNames = new string[teamCount];
+			for (int i = 0; i < teamCount; i++)
 			{
 				this.teamNames[i] = HUDController.instance.getTeamName(i);
 				if (this.teamNames[i] == null)
@@ -3410,10 +3410,10 @@ public class MatchGUI : INavigable
 	private void DrawGameResults()
 	{
 		Texture2D background = GUIControl.TheSkin.box.normal.background;
-		GUIStyle gUIStyle = GUIControl.TheSkin.customStyles[16];
+		GUIStyle frameStyle = GUIControl.TheSkin.customStyles[16];
 		int num = (int)(25f * GUIControl.screenRatio.y);
-		int num2 = num * 2;
-		Rect position = new Rect(Screen.width / 2 - num2 * 1.5f, 45f * GUIControl.screenRatio.y, num2 * 3, num * 1.5f);
+		int buttonWidth = num * 2;
+		Rect headerRect = new Rect(Screen.width / 2 - buttonWidth * 1.5f, 45f * GUIControl.screenRatio.y, buttonWidth * 3, num * 1.5f);
 		GUIControl.TheSkin.button.fontSize = (int)(17f * GUIControl.screenRatio.y);
 		GUIControl.TheSkin.button.alignment = TextAnchor.MiddleCenter;
 		GUI.skin.label.normal.background = null;
@@ -3421,58 +3421,58 @@ public class MatchGUI : INavigable
 		GUI.color = Color.white;
 		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), this.mapTexture);
 		GUI.color = Color.gray;
-		Color color = GUI.color;
-		float num3;
-		color.a = (num3 = 0.4f);
-		Color color2;
-		GUI.color = (color2 = color);
+		Color grayTint = GUI.color;
+		float faintAlphaApplied;
+		grayTint.a = (faintAlphaApplied = 0.4f);
+		Color grayTintApplied;
+		GUI.color = (grayTintApplied = grayTint);
 		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), background);
-		int num4 = num;
+		int bannerBottom = num;
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
-		Color color3 = GUI.color;
-		float num5;
-		color3.a = (num5 = 0.8f);
-		Color color4;
-		GUI.color = (color4 = color3);
-		GUI.Box(new Rect(0f, 0f, Screen.width, num4), string.Empty, GUIControl.TheSkin.customStyles[33]);
+		Color tint = GUI.color;
+		float alphaApplied;
+		tint.a = (alphaApplied = 0.8f);
+		Color tintApplied;
+		GUI.color = (tintApplied = tint);
+		GUI.Box(new Rect(0f, 0f, Screen.width, bannerBottom), string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUI.color = Color.white;
-		GUI.Label(new Rect(0f, 0f, Screen.width, num4), this.winText, GUIControl.TheSkin.button);
+		GUI.Label(new Rect(0f, 0f, Screen.width, bannerBottom), this.winText, GUIControl.TheSkin.button);
 		if (this.endRoundText != string.Empty)
 		{
 			GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
-			Color color5 = GUI.color;
-			float num6;
-			color5.a = (num6 = 0.8f);
-			Color color6;
-			GUI.color = (color6 = color5);
-			GUI.Box(new Rect(0f, num4, Screen.width, 20f * GUIControl.screenRatio.y), string.Empty, GUIControl.TheSkin.customStyles[33]);
+			Color stripTint = GUI.color;
+			float stripAlphaApplied;
+			stripTint.a = (stripAlphaApplied = 0.8f);
+			Color stripTintApplied;
+			GUI.color = (stripTintApplied = stripTint);
+			GUI.Box(new Rect(0f, bannerBottom, Screen.width, 20f * GUIControl.screenRatio.y), string.Empty, GUIControl.TheSkin.customStyles[33]);
 			GUI.color = Color.white;
-			GUI.Label(new Rect(0f, num4, Screen.width, 20f * GUIControl.screenRatio.y), this.endRoundText, GUIControl.TheSkin.button);
+			GUI.Label(new Rect(0f, bannerBottom, Screen.width, 20f * GUIControl.screenRatio.y), this.endRoundText, GUIControl.TheSkin.button);
 			// The round strip adds 20 px (scaled) of height, so everything below moves down.
-			this.DrawEndRound(num4);
-			num4 = (int)(num4 + 20f * GUIControl.screenRatio.y);
+			this.DrawEndRound(bannerBottom);
+			bannerBottom = (int)(bannerBottom + 20f * GUIControl.screenRatio.y);
 		}
 		GUI.color = new Color(1f, 1f, 1f, 0.7f);
-		GUI.Box(new Rect(0f, num4, Screen.width, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+		GUI.Box(new Rect(0f, bannerBottom, Screen.width, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUIControl.TheSkin.button.fontSize = (int)(18f * GUIControl.screenRatio.y);
-		position.y = (num4 + 10f * GUIControl.screenRatio.y);
+		headerRect.y = (bannerBottom + 10f * GUIControl.screenRatio.y);
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
-		color3 = GUI.color;
-		color3.a = (num5 = 0.8f);
-		GUI.color = (color4 = color3);
-		GUI.DrawTexture(position, background);
+		tint = GUI.color;
+		tint.a = (alphaApplied = 0.8f);
+		GUI.color = (tintApplied = tint);
+		GUI.DrawTexture(headerRect, background);
 		GUI.color = Color.white;
-		GUI.Label(position, "GAME RESULTS", GUIControl.TheSkin.button);
-		color3 = GUI.color;
-		color3.a = (num3 = 0.4f);
-		GUI.color = (color4 = color3);
-		GUI.Label(position, string.Empty, gUIStyle);
-		int num7 = (int)(30f * GUIControl.screenRatio.y);
-		position.y += position.height + 5f * GUIControl.screenRatio.y;
-		string[] array = null;
+		GUI.Label(headerRect, "GAME RESULTS", GUIControl.TheSkin.button);
+		tint = GUI.color;
+		tint.a = (faintAlphaApplied = 0.4f);
+		GUI.color = (tintApplied = tint);
+		GUI.Label(headerRect, string.Empty, frameStyle);
+		int margin = (int)(30f * GUIControl.screenRatio.y);
+		headerRect.y += headerRect.height + 5f * GUIControl.screenRatio.y;
+		string[] tabNames = null;
 		if (this.shouldDrawPlayerStats)
 		{
-			array = new string[]
+			tabNames = new string[]
 			{
 				"SCORES",
 				"STATS"
@@ -3480,49 +3480,49 @@ public class MatchGUI : INavigable
 		}
 		else
 		{
-			array = new string[]
+			tabNames = new string[]
 			{
 				"SCORES"
 			};
 		}
 		// The tab bar is two button widths per tab, centred. One tab is 100 px wide at a 25 px
 		// unit, two tabs are 200 px.
-		position.width = num2 * array.Length * 2;
-		position.height = num;
-		position.x = Screen.width / 2 - position.width / 2f;
+		headerRect.width = buttonWidth * tabNames.Length * 2;
+		headerRect.height = num;
+		headerRect.x = Screen.width / 2 - headerRect.width / 2f;
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
-		color3 = GUI.color;
-		color3.a = (num5 = 0.8f);
-		GUI.color = (color4 = color3);
-		GUI.DrawTexture(position, background);
-		position.width /= array.Length;
+		tint = GUI.color;
+		tint.a = (alphaApplied = 0.8f);
+		GUI.color = (tintApplied = tint);
+		GUI.DrawTexture(headerRect, background);
+		headerRect.width /= tabNames.Length;
 		GUI.color = Color.white;
-		color3 = GUI.color;
-		color3.a = (num3 = 0.4f);
-		GUI.color = (color4 = color3);
-		for (int i = 0; i < array.Length; i++)
+		tint = GUI.color;
+		tint.a = (faintAlphaApplied = 0.4f);
+		GUI.color = (tintApplied = tint);
+		for (int i = 0; i < tabNames.Length; i++)
 		{
-			GUI.Label(position, string.Empty, gUIStyle);
-			position.x += position.width;
+			GUI.Label(headerRect, string.Empty, frameStyle);
+			headerRect.x += headerRect.width;
 		}
-		position.width *= array.Length;
-		position.x -= position.width;
+		headerRect.width *= tabNames.Length;
+		headerRect.x -= headerRect.width;
 		GUIControl.TheSkin.button.fontSize = (int)(14f * GUIControl.screenRatio.y);
 		num = 1;
-		color3 = GUI.color;
-		color3.a = (num5 = num);
-		GUI.color = (color4 = color3);
+		tint = GUI.color;
+		tint.a = (alphaApplied = num);
+		GUI.color = (tintApplied = tint);
 		// SelectionGrid returns the clicked index, or the current one when nothing was clicked.
-		int num8 = GUI.SelectionGrid(position, this.resultTab, array, array.Length, GUIControl.TheSkin.button);
-		if (num8 != this.resultTab)
+		int clickedTab = GUI.SelectionGrid(headerRect, this.resultTab, tabNames, tabNames.Length, GUIControl.TheSkin.button);
+		if (clickedTab != this.resultTab)
 		{
-			this.resultTab = num8;
+			this.resultTab = clickedTab;
 		}
 		int width = (int)(600f * GUIControl.screenRatio.y);
 		// The remaining height below the tabs, minus two 30 px margins, is passed on.
 		// DrawFinalScores recomputes its own height.
-		int height = (int)(Screen.height - position.yMax - num7 * 2);
-		Rect pos = new Rect(0f, position.yMax, width, height);
+		int height = (int)(Screen.height - headerRect.yMax - margin * 2);
+		Rect pos = new Rect(0f, headerRect.yMax, width, height);
 		if (this.resultTab == 0)
 		{
 			this.DrawFinalScores(pos);
@@ -3545,155 +3545,155 @@ public class MatchGUI : INavigable
 	/// </summary>
 	private void DrawFinalScores(Rect pos)
 	{
-		int num = (int)(8f * GUIControl.screenRatio.y);
-		int num2 = (int)(20f * GUIControl.screenRatio.y);
-		int num3 = (int)(16f * GUIControl.screenRatio.y);
-		Rect position = default(Rect);
+		int padding = (int)(8f * GUIControl.screenRatio.y);
+		int headerHeight = (int)(20f * GUIControl.screenRatio.y);
+		int lineHeight = (int)(16f * GUIControl.screenRatio.y);
+		Rect frameRect = default(Rect);
 		if (this.finalTeamCount < 2)
 		{
-			position.width = pos.width;
-			position.height = num + num2 + num3 * this.finalTeamList[0].players.Length + num;
+			frameRect.width = pos.width;
+			frameRect.height = padding + headerHeight + lineHeight * this.finalTeamList[0].players.Length + padding;
 		}
 		else if (this.finalTeamCount == 2)
 		{
-			position.width = pos.width;
+			frameRect.width = pos.width;
 			// Height for two teams: for each, padding + header + column row + rows (max 9), then
 			// closing padding. With 8 / 20 / 16 px and 12 and 5 players: 8+20+16+144 + 8+20+16+80
 			// + 8 = 320.
-			position.height = num + num2 + num3 + num3 * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, 9) + num + num2 + num3 + num3 * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[1]].players.Length, 9) + num;
+			frameRect.height = padding + headerHeight + lineHeight + lineHeight * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, 9) + padding + headerHeight + lineHeight + lineHeight * Mathf.Min(this.finalTeamList[this.finalTeamListSorted[1]].players.Length, 9) + padding;
 		}
 		else
 		{
-			position.width = pos.width * 2f;
-			position.height = num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, this.finalTeamList[this.finalTeamListSorted[1]].players.Length), 9) + num + num2 + num3 + num3 * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[2]].players.Length, this.finalTeamListSorted.Length < 4 || this.finalTeamList[this.finalTeamListSorted[3]] == null ? 0 : this.finalTeamList[this.finalTeamListSorted[3]].players.Length), 9) + num;
+			frameRect.width = pos.width * 2f;
+			frameRect.height = padding + headerHeight + lineHeight + lineHeight * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[0]].players.Length, this.finalTeamList[this.finalTeamListSorted[1]].players.Length), 9) + padding + headerHeight + lineHeight + lineHeight * Mathf.Min(Mathf.Max(this.finalTeamList[this.finalTeamListSorted[2]].players.Length, this.finalTeamListSorted.Length < 4 || this.finalTeamList[this.finalTeamListSorted[3]] == null ? 0 : this.finalTeamList[this.finalTeamListSorted[3]].players.Length), 9) + padding;
 		}
-		position.x = (Screen.width - position.width) / 2f;
-		position.y = pos.y;
-		pos = position;
+		frameRect.x = (Screen.width - frameRect.width) / 2f;
+		frameRect.y = pos.y;
+		pos = frameRect;
 		this.DrawFinalFrame(pos);
-		Rect position2 = default(Rect);
-		position2 = new Rect(pos.x + 1f, pos.y + num, pos.width - 2f, num2);
-		Color[] array = new Color[]
+		Rect rowRect = default(Rect);
+		rowRect = new Rect(pos.x + 1f, pos.y + padding, pos.width - 2f, headerHeight);
+		Color[] rowShades = new Color[]
 		{
 			new Color(0f, 0f, 0f, 0.5f),
 			new Color(0f, 0f, 0f, 0.6f)
 		};
-		int num4 = (int)(15f * GUIControl.screenRatio.y);
-		int num5 = (int)(pos.width - num4 * 2);
-		int num6 = num5;
+		int margin = (int)(15f * GUIControl.screenRatio.y);
+		int columnWidth = (int)(pos.width - margin * 2);
+		int tableWidth = columnWidth;
 		if (this.finalTeamCount > 1)
 		{
 			// Multi-team columns lose two more margins for the inner inset.
-			num6 = num5 - num4 * 2;
+			tableWidth = columnWidth - margin * 2;
 		}
 		// Column fractions 15/40/12.5/15/17.5 %, which sum to 100 %.
-		int[] array2 = new int[]
+		int[] columnWidths = new int[]
 		{
-			Mathf.RoundToInt(num6 * 0.15f),
-			Mathf.RoundToInt(num6 * 0.4f),
-			Mathf.RoundToInt(num6 * 0.125f),
-			Mathf.RoundToInt(num6 * 0.15f),
-			Mathf.RoundToInt(num6 * 0.175f)
+			Mathf.RoundToInt(tableWidth * 0.15f),
+			Mathf.RoundToInt(tableWidth * 0.4f),
+			Mathf.RoundToInt(tableWidth * 0.125f),
+			Mathf.RoundToInt(tableWidth * 0.15f),
+			Mathf.RoundToInt(tableWidth * 0.175f)
 		};
-		Rect position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
+		Rect cellRect = new Rect(rowRect.x + margin, rowRect.y, columnWidths[0], rowRect.height);
 		GUIControl.TheSkin.customStyles[33].fontSize = (int)(13f * GUIControl.screenRatio.y);
-		int num7 = (int)((float)pos.height - position2.height - num * 2);
+		int viewHeight = (int)((float)pos.height - rowRect.height - padding * 2);
 		// How many rows fit in the single-team box, capped at the player count.
-		int num8 = num7 / num3;
-		num8 = Mathf.Min(num8, this.finalTeamList[0].players.Length);
-		num7 = num8 * num3;
-		Rect rect = new Rect(pos.x, pos.y + num + position2.height, pos.width, num7);
-		Rect rect2 = new Rect(0f, 0f, pos.width, this.finalTeamList[0].players.Length * num3);
+		int rowCount = viewHeight / lineHeight;
+		rowCount = Mathf.Min(rowCount, this.finalTeamList[0].players.Length);
+		viewHeight = rowCount * lineHeight;
+		Rect viewRect = new Rect(pos.x, pos.y + padding + rowRect.height, pos.width, viewHeight);
+		Rect contentRect = new Rect(0f, 0f, pos.width, this.finalTeamList[0].players.Length * lineHeight);
 		MatchGUI.DisplayInfo displayInfo = default(MatchGUI.DisplayInfo);
 		MatchGUI.TeamInfo teamInfo = null;
 		int num9;
-		int num10;
-		int num11;
-		Rect position4 = default(Rect);
-		Rect position5 = default(Rect);
+		int listIndex;
+		int sectionTop;
+		Rect sortColumnRect = default(Rect);
+		Rect columnRect = default(Rect);
 		if (this.finalTeamCount < 2)
 		{
 			GUI.color = this.gray;
-			GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
+			GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 			GUI.color = new Color(1f, 1f, 1f, 0.7f);
-			GUI.Box(new Rect(pos.x + 1f, position2.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+			GUI.Box(new Rect(pos.x + 1f, rowRect.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
 			GUIControl.TheSkin.label.fontSize = (int)(11f * GUIControl.screenRatio.y);
 			GUI.color = Color.white;
 			GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
-			GUI.Label(position3, "CLASS");
+			GUI.Label(cellRect, "CLASS");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Class)
 			{
-				position4 = position3;
+				sortColumnRect = cellRect;
 			}
-			if (GUI.Button(position3, string.Empty))
+			if (GUI.Button(cellRect, string.Empty))
 			{
 				this.OnSortClick(0);
 			}
-			position3.x += position3.width;
-			position3.width = array2[1];
-			GUI.Label(position3, "PLAYER NAME");
+			cellRect.x += cellRect.width;
+			cellRect.width = columnWidths[1];
+			GUI.Label(cellRect, "PLAYER NAME");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Name)
 			{
-				position4 = position3;
+				sortColumnRect = cellRect;
 			}
-			if (GUI.Button(position3, string.Empty))
+			if (GUI.Button(cellRect, string.Empty))
 			{
 				this.OnSortClick(1);
 			}
-			position3.x += position3.width;
-			position3.width = array2[2];
-			GUI.Label(position3, "KILLS");
+			cellRect.x += cellRect.width;
+			cellRect.width = columnWidths[2];
+			GUI.Label(cellRect, "KILLS");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Kills)
 			{
-				position4 = position3;
+				sortColumnRect = cellRect;
 			}
-			if (GUI.Button(position3, string.Empty))
+			if (GUI.Button(cellRect, string.Empty))
 			{
 				this.OnSortClick(2);
 			}
-			position3.x += position3.width;
-			position3.width = array2[3];
-			GUI.Label(position3, "DEATHS");
+			cellRect.x += cellRect.width;
+			cellRect.width = columnWidths[3];
+			GUI.Label(cellRect, "DEATHS");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Deaths)
 			{
-				position4 = position3;
+				sortColumnRect = cellRect;
 			}
-			if (GUI.Button(position3, string.Empty))
+			if (GUI.Button(cellRect, string.Empty))
 			{
 				this.OnSortClick(3);
 			}
-			position3.x += position3.width;
-			position3.width = array2[4];
-			GUI.Label(position3, "SCORE");
+			cellRect.x += cellRect.width;
+			cellRect.width = columnWidths[4];
+			GUI.Label(cellRect, "SCORE");
 			if (this.sortMode == MatchGUI.PlayerSortMode.Score)
 			{
-				position4 = position3;
+				sortColumnRect = cellRect;
 			}
-			if (GUI.Button(position3, string.Empty))
+			if (GUI.Button(cellRect, string.Empty))
 			{
 				this.OnSortClick(4);
 			}
-			position3.x = position2.x + num4;
-			position3.width = array2[0];
-			position4.xMin = position4.xMax - position4.height * 0.5f;
+			cellRect.x = rowRect.x + margin;
+			cellRect.width = columnWidths[0];
+			sortColumnRect.xMin = sortColumnRect.xMax - sortColumnRect.height * 0.5f;
 			GUI.color = new Color(1f, 1f, 1f, alpha);
 			if (this.sortDescending)
 			{
-				GUI.DrawTexture(position4, this.downArrowTex, ScaleMode.ScaleToFit, true);
+				GUI.DrawTexture(sortColumnRect, this.downArrowTex, ScaleMode.ScaleToFit, true);
 			}
 			else
 			{
-				GUI.DrawTexture(position4, this.upArrowTex, ScaleMode.ScaleToFit, true);
+				GUI.DrawTexture(sortColumnRect, this.upArrowTex, ScaleMode.ScaleToFit, true);
 			}
 			GUI.color = new Color(1f, 1f, 1f, alpha);
-			this.listScrolls[0] = GUI.BeginScrollView(rect, this.listScrolls[0], rect2, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
-			position2 = new Rect(1f, 0f, pos.width - 2f, num3);
-			position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
+			this.listScrolls[0] = GUI.BeginScrollView(viewRect, this.listScrolls[0], contentRect, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
+			rowRect = new Rect(1f, 0f, pos.width - 2f, lineHeight);
+			cellRect = new Rect(rowRect.x + margin, rowRect.y, columnWidths[0], rowRect.height);
 			teamInfo = this.finalTeamList[0];
 			for (num9 = 0; num9 < teamInfo.players.Length; num9++)
 			{
-				GUI.backgroundColor = array[num9 % 2];
-				GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
+				GUI.backgroundColor = rowShades[num9 % 2];
+				GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 				displayInfo = teamInfo.players[teamInfo.sortedIDs[num9]];
 				// Rows are drawn only on repaint. Their boxes and the header buttons still run on
 				// every event.
@@ -3702,377 +3702,377 @@ public class MatchGUI : INavigable
 					if (displayInfo.id == this.finalPlayerID)
 					{
 						GUI.backgroundColor = new Color(0.3f, 0.3f, 0.3f, 1f);
-						GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
+						GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 						GUI.backgroundColor = Color.white;
 						GUI.contentColor = Color.black;
 					}
 					GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-					GUI.DrawTexture(position3, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
-					position3.x += position3.width;
-					position3.width = array2[1];
+					GUI.DrawTexture(cellRect, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
+					cellRect.x += cellRect.width;
+					cellRect.width = columnWidths[1];
 					GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 					// Admin roles 1 and 2 show the name in green.
 					if (displayInfo.ints[1] == 1 || displayInfo.ints[1] == 2)
 					{
 						GUI.color = new Color(0f, 1f, 0f, alpha);
 					}
-					GUI.Label(position3, displayInfo.strings[0]);
+					GUI.Label(cellRect, displayInfo.strings[0]);
 					GUI.color = new Color(1f, 1f, 1f, alpha);
-					position3.x += position3.width;
-					position3.width = array2[2];
-					GUI.Label(position3, displayInfo.strings[1]);
-					position3.x += position3.width;
-					position3.width = array2[3];
-					GUI.Label(position3, displayInfo.strings[2]);
-					position3.x += position3.width;
-					position3.width = array2[4];
+					cellRect.x += cellRect.width;
+					cellRect.width = columnWidths[2];
+					GUI.Label(cellRect, displayInfo.strings[1]);
+					cellRect.x += cellRect.width;
+					cellRect.width = columnWidths[3];
+					GUI.Label(cellRect, displayInfo.strings[2]);
+					cellRect.x += cellRect.width;
+					cellRect.width = columnWidths[4];
 					GUIControl.TheSkin.label.alignment = TextAnchor.MiddleRight;
-					GUI.Label(position3, displayInfo.strings[3]);
+					GUI.Label(cellRect, displayInfo.strings[3]);
 					GUI.contentColor = this.white;
 				}
-				position2.y += position2.height;
-				position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
+				rowRect.y += rowRect.height;
+				cellRect = new Rect(rowRect.x + margin, rowRect.y, columnWidths[0], rowRect.height);
 			}
 			GUI.EndScrollView(true);
 			GUI.contentColor = Color.white;
 			GUI.backgroundColor = Color.white;
 			GUI.color = new Color(1f, 1f, 1f, 0.7f);
-			GUI.Box(new Rect(pos.x + 1f, rect.yMax + 1f, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+			GUI.Box(new Rect(pos.x + 1f, viewRect.yMax + 1f, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
 			return;
 		}
 		if (this.finalTeamCount == 2)
 		{
-			position5 = new Rect(position2.x, position2.y, num5, position2.height - num3);
-			num11 = (int)(pos.y + num);
-			for (num10 = 0; num10 < 2; num10++)
+			columnRect = new Rect(rowRect.x, rowRect.y, columnWidth, rowRect.height - lineHeight);
+			sectionTop = (int)(pos.y + padding);
+			for (listIndex = 0; listIndex < 2; listIndex++)
 			{
-				position2.x = pos.x + 1f;
-				position5 = new Rect(position2.x + num4, num11, num5, num2);
-				position2.y = num11;
-				position2.height = num2 + num3;
-				rect.y = num11 + num2 + num3;
+				rowRect.x = pos.x + 1f;
+				columnRect = new Rect(rowRect.x + margin, sectionTop, columnWidth, headerHeight);
+				rowRect.y = sectionTop;
+				rowRect.height = headerHeight + lineHeight;
+				viewRect.y = sectionTop + headerHeight + lineHeight;
 				// All of a team's players are drawn. The viewport shows at most 9, and the scroll
 				// view covers the rest.
-				num8 = this.finalTeamList[this.finalTeamListSorted[num10]].players.Length;
-				num7 = num3 * Mathf.Min(num8, 9);
-				rect.height = num7;
-				rect2.height = num8 * num3;
+				rowCount = this.finalTeamList[this.finalTeamListSorted[listIndex]].players.Length;
+				viewHeight = lineHeight * Mathf.Min(rowCount, 9);
+				viewRect.height = viewHeight;
+				contentRect.height = rowCount * lineHeight;
 				GUI.color = this.gray;
-				GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
+				GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 				GUI.color = new Color(0.9f, 0.9f, 0.9f, 1f);
-				GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10]];
-				GUI.Box(position5, this.finalTeamList[this.finalTeamListSorted[num10]].name + ": " + this.finalTeamList[this.finalTeamListSorted[num10]].score, GUIControl.TheSkin.customStyles[33]);
+				GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[listIndex]];
+				GUI.Box(columnRect, this.finalTeamList[this.finalTeamListSorted[listIndex]].name + ": " + this.finalTeamList[this.finalTeamListSorted[listIndex]].score, GUIControl.TheSkin.customStyles[33]);
 				GUI.backgroundColor = Color.white;
 				GUI.color = new Color(1f, 1f, 1f, 0.7f);
-				GUI.Box(new Rect(pos.x + 1f, position2.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
-				position2.height -= num3;
-				position2.width = num5;
-				position5.x = position2.x;
-				position5.y += position2.height;
-				position5.height = num3;
-				position3.y += position2.height;
-				position3.height = num3;
+				GUI.Box(new Rect(pos.x + 1f, rowRect.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+				rowRect.height -= lineHeight;
+				rowRect.width = columnWidth;
+				columnRect.x = rowRect.x;
+				columnRect.y += rowRect.height;
+				columnRect.height = lineHeight;
+				cellRect.y += rowRect.height;
+				cellRect.height = lineHeight;
 				GUI.color = Color.white;
 				GUIControl.TheSkin.label.fontSize = (int)(11f * GUIControl.screenRatio.y);
-				position3 = new Rect(position5.x + num4 * 2, position5.y, array2[0], num3);
+				cellRect = new Rect(columnRect.x + margin * 2, columnRect.y, columnWidths[0], lineHeight);
 				GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
-				GUI.Label(position3, "CLASS");
+				GUI.Label(cellRect, "CLASS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Class)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(0);
 				}
-				position3.x += position3.width;
-				position3.width = array2[1];
-				GUI.Label(position3, "PLAYER NAME");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[1];
+				GUI.Label(cellRect, "PLAYER NAME");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Name)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(1);
 				}
-				position3.x += position3.width;
-				position3.width = array2[2];
-				GUI.Label(position3, "KILLS");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[2];
+				GUI.Label(cellRect, "KILLS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Kills)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(2);
 				}
-				position3.x += position3.width;
-				position3.width = array2[3];
-				GUI.Label(position3, "DEATHS");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[3];
+				GUI.Label(cellRect, "DEATHS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Deaths)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(3);
 				}
-				position3.x += position3.width;
-				position3.width = array2[4];
-				GUI.Label(position3, "SCORE");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[4];
+				GUI.Label(cellRect, "SCORE");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Score)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(4);
 				}
-				position3.width = array2[0];
-				position3.x = position5.x + num4;
-				position4.xMin = position4.xMax - position4.height * 0.5f;
+				cellRect.width = columnWidths[0];
+				cellRect.x = columnRect.x + margin;
+				sortColumnRect.xMin = sortColumnRect.xMax - sortColumnRect.height * 0.5f;
 				GUI.color = new Color(1f, 1f, 1f, alpha);
 				if (this.sortDescending)
 				{
-					GUI.DrawTexture(position4, this.downArrowTex, ScaleMode.ScaleToFit, true);
+					GUI.DrawTexture(sortColumnRect, this.downArrowTex, ScaleMode.ScaleToFit, true);
 				}
 				else
 				{
-					GUI.DrawTexture(position4, this.upArrowTex, ScaleMode.ScaleToFit, true);
+					GUI.DrawTexture(sortColumnRect, this.upArrowTex, ScaleMode.ScaleToFit, true);
 				}
 				GUI.color = new Color(1f, 1f, 1f, alpha);
-				this.listScrolls[num10] = GUI.BeginScrollView(rect, this.listScrolls[num10], rect2, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
-				position2 = new Rect(1f, 0f, pos.width - 2f, num3);
-				position5.y = 0f;
+				this.listScrolls[listIndex] = GUI.BeginScrollView(viewRect, this.listScrolls[listIndex], contentRect, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
+				rowRect = new Rect(1f, 0f, pos.width - 2f, lineHeight);
+				columnRect.y = 0f;
 				GUI.contentColor = this.white;
-				for (num9 = 0; num9 < num8; num9++)
+				for (num9 = 0; num9 < rowCount; num9++)
 				{
-					GUI.backgroundColor = array[num9 % 2];
-					GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
-					teamInfo = this.finalTeamList[this.finalTeamListSorted[num10]];
+					GUI.backgroundColor = rowShades[num9 % 2];
+					GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
+					teamInfo = this.finalTeamList[this.finalTeamListSorted[listIndex]];
 					if (num9 < teamInfo.players.Length)
 					{
 						displayInfo = teamInfo.players[teamInfo.sortedIDs[num9]];
-						position5.x = num4;
+						columnRect.x = margin;
 						// The local player is highlighted only inside their own team's list,
 						// because player ids repeat across snapshot rows by team.
-						if (displayInfo.id == this.finalPlayerID && this.finalTeamListSorted[num10] == this.finalTeamID)
+						if (displayInfo.id == this.finalPlayerID && this.finalTeamListSorted[listIndex] == this.finalTeamID)
 						{
-							GUI.backgroundColor = this.playerHighlights[this.finalTeamListSorted[num10]];
-							GUI.Box(position5, string.Empty, GUIControl.TheSkin.customStyles[33]);
+							GUI.backgroundColor = this.playerHighlights[this.finalTeamListSorted[listIndex]];
+							GUI.Box(columnRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 							GUI.backgroundColor = Color.white;
 							GUI.contentColor = Color.black;
 						}
-						position3 = new Rect(position5.x + num4, position2.y, array2[0], position2.height);
+						cellRect = new Rect(columnRect.x + margin, rowRect.y, columnWidths[0], rowRect.height);
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-						GUI.DrawTexture(position3, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
-						position3.x += position3.width;
-						position3.width = array2[1];
+						GUI.DrawTexture(cellRect, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[1];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 						if (displayInfo.ints[1] == 1 || displayInfo.ints[1] == 2)
 						{
 							GUI.color = new Color(0f, 1f, 0f, alpha);
 						}
-						GUI.Label(position3, displayInfo.strings[0]);
+						GUI.Label(cellRect, displayInfo.strings[0]);
 						GUI.color = new Color(1f, 1f, 1f, alpha);
-						position3.x += position3.width;
-						position3.width = array2[2];
-						GUI.Label(position3, displayInfo.strings[1]);
-						position3.x += position3.width;
-						position3.width = array2[3];
-						GUI.Label(position3, displayInfo.strings[2]);
-						position3.x += position3.width;
-						position3.width = array2[4];
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[2];
+						GUI.Label(cellRect, displayInfo.strings[1]);
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[3];
+						GUI.Label(cellRect, displayInfo.strings[2]);
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[4];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleRight;
-						GUI.Label(position3, displayInfo.strings[3]);
+						GUI.Label(cellRect, displayInfo.strings[3]);
 					}
-					position2.y += num3;
-					position5.y = position2.y;
+					rowRect.y += lineHeight;
+					columnRect.y = rowRect.y;
 					GUI.contentColor = this.white;
 				}
 				GUI.EndScrollView(true);
 				GUI.contentColor = Color.white;
 				GUI.backgroundColor = Color.white;
 				GUI.color = new Color(1f, 1f, 1f, 0.7f);
-				GUI.Box(new Rect(pos.x + 1f, rect.yMax + 1f, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
-				num11 = (int)(rect.yMax + num);
+				GUI.Box(new Rect(pos.x + 1f, viewRect.yMax + 1f, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+				sectionTop = (int)(viewRect.yMax + padding);
 			}
 			return;
 		}
-		for (num10 = 0; num10 < 2; num10++)
+		for (listIndex = 0; listIndex < 2; listIndex++)
 		{
 			// Each grid row takes half the box height, and two teams sit side by side, the second
 			// aligned to the right edge.
-			num11 = (int)(pos.y + num10 * pos.height / 2f + num);
-			position5.y = num11;
-			position2.x = pos.x + 1f;
-			position2.y = num11;
-			position2.height = 20f * GUIControl.screenRatio.y;
-			position5.y = position2.y;
-			rect.y = num11 + position2.height + num3;
-			position2.height += num3;
-			num7 = (int)(pos.height / 2f - position2.height - num * 2);
-			num8 = num7 / num3;
-			num8 = Mathf.Min(num8, Mathf.Max(this.finalTeamList[this.finalTeamListSorted[num10 * 2]].players.Length, (num10 * 2 + 1 < this.finalTeamListSorted.Length) ? this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].players.Length : 0));
-			num7 = num8 * num3;
-			rect.height = num7;
+			sectionTop = (int)(pos.y + listIndex * pos.height / 2f + padding);
+			columnRect.y = sectionTop;
+			rowRect.x = pos.x + 1f;
+			rowRect.y = sectionTop;
+			rowRect.height = 20f * GUIControl.screenRatio.y;
+			columnRect.y = rowRect.y;
+			viewRect.y = sectionTop + rowRect.height + lineHeight;
+			rowRect.height += lineHeight;
+			viewHeight = (int)(pos.height / 2f - rowRect.height - padding * 2);
+			rowCount = viewHeight / lineHeight;
+			rowCount = Mathf.Min(rowCount, Mathf.Max(this.finalTeamList[this.finalTeamListSorted[listIndex * 2]].players.Length, (listIndex * 2 + 1 < this.finalTeamListSorted.Length) ? this.finalTeamList[this.finalTeamListSorted[listIndex * 2 + 1]].players.Length : 0));
+			viewHeight = rowCount * lineHeight;
+			viewRect.height = viewHeight;
 			GUI.backgroundColor = Color.white;
 			GUI.color = this.gray;
-			GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
-			position5 = new Rect(position2.x, position2.y, num5, position2.height - num3);
+			GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
+			columnRect = new Rect(rowRect.x, rowRect.y, columnWidth, rowRect.height - lineHeight);
 			GUI.color = new Color(0.9f, 0.9f, 0.9f, 1f);
-			GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10 * 2]];
-			GUI.Box(position5, this.finalTeamList[this.finalTeamListSorted[num10 * 2]].name + ": " + this.finalTeamList[this.finalTeamListSorted[num10 * 2]].score, GUIControl.TheSkin.customStyles[33]);
-			position5.x = pos.xMax - num5;
-			if (num10 * 2 + 1 < this.finalTeamListSorted.Length)
+			GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[listIndex * 2]];
+			GUI.Box(columnRect, this.finalTeamList[this.finalTeamListSorted[listIndex * 2]].name + ": " + this.finalTeamList[this.finalTeamListSorted[listIndex * 2]].score, GUIControl.TheSkin.customStyles[33]);
+			columnRect.x = pos.xMax - columnWidth;
+			if (listIndex * 2 + 1 < this.finalTeamListSorted.Length)
 			{
-				GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[num10 * 2 + 1]];
-				GUI.Box(position5, this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].name + ": " + this.finalTeamList[this.finalTeamListSorted[num10 * 2 + 1]].score, GUIControl.TheSkin.customStyles[33]);
+				GUI.backgroundColor = this.teamColors2[this.finalTeamListSorted[listIndex * 2 + 1]];
+				GUI.Box(columnRect, this.finalTeamList[this.finalTeamListSorted[listIndex * 2 + 1]].name + ": " + this.finalTeamList[this.finalTeamListSorted[listIndex * 2 + 1]].score, GUIControl.TheSkin.customStyles[33]);
 			}
 			GUI.backgroundColor = Color.white;
 			GUI.color = new Color(1f, 1f, 1f, 0.7f);
-			GUI.Box(new Rect(pos.x + 1f, position2.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
-			position2.height -= num3;
-			position2.width = num5;
-			position5.x = position2.x;
-			position5.y += position2.height;
-			position5.height = num3;
-			position3.y += position2.height;
-			position3.height = num3;
+			GUI.Box(new Rect(pos.x + 1f, rowRect.y, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+			rowRect.height -= lineHeight;
+			rowRect.width = columnWidth;
+			columnRect.x = rowRect.x;
+			columnRect.y += rowRect.height;
+			columnRect.height = lineHeight;
+			cellRect.y += rowRect.height;
+			cellRect.height = lineHeight;
 			GUI.color = Color.white;
 			GUIControl.TheSkin.label.fontSize = (int)(11f * GUIControl.screenRatio.y);
 			// The header row is drawn twice, once per column, all bound to the same shared sort.
 			for (num9 = 0; num9 < 2; num9++)
 			{
-				position3 = new Rect(position5.x + num4, position5.y, array2[0], num3);
+				cellRect = new Rect(columnRect.x + margin, columnRect.y, columnWidths[0], lineHeight);
 				GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
-				GUI.Label(position3, "CLASS");
+				GUI.Label(cellRect, "CLASS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Class)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(0);
 				}
-				position3.x += position3.width;
-				position3.width = array2[1];
-				GUI.Label(position3, "PLAYER NAME");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[1];
+				GUI.Label(cellRect, "PLAYER NAME");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Name)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(1);
 				}
-				position3.x += position3.width;
-				position3.width = array2[2];
-				GUI.Label(position3, "KILLS");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[2];
+				GUI.Label(cellRect, "KILLS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Kills)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(2);
 				}
-				position3.x += position3.width;
-				position3.width = array2[3];
-				GUI.Label(position3, "DEATHS");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[3];
+				GUI.Label(cellRect, "DEATHS");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Deaths)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(3);
 				}
-				position3.x += position3.width;
-				position3.width = array2[4];
-				GUI.Label(position3, "SCORE");
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[4];
+				GUI.Label(cellRect, "SCORE");
 				if (this.sortMode == MatchGUI.PlayerSortMode.Score)
 				{
-					position4 = position3;
+					sortColumnRect = cellRect;
 				}
-				if (GUI.Button(position3, string.Empty))
+				if (GUI.Button(cellRect, string.Empty))
 				{
 					this.OnSortClick(4);
 				}
-				position3.width = array2[0];
-				position5.x = pos.xMax - num5;
-				position3.x = position5.x + num4;
-				position4.xMin = position4.xMax - position4.height * 0.5f;
+				cellRect.width = columnWidths[0];
+				columnRect.x = pos.xMax - columnWidth;
+				cellRect.x = columnRect.x + margin;
+				sortColumnRect.xMin = sortColumnRect.xMax - sortColumnRect.height * 0.5f;
 				GUI.color = new Color(1f, 1f, 1f, alpha);
 				if (this.sortDescending)
 				{
-					GUI.DrawTexture(position4, this.downArrowTex, ScaleMode.ScaleToFit, true);
+					GUI.DrawTexture(sortColumnRect, this.downArrowTex, ScaleMode.ScaleToFit, true);
 				}
 				else
 				{
-					GUI.DrawTexture(position4, this.upArrowTex, ScaleMode.ScaleToFit, true);
+					GUI.DrawTexture(sortColumnRect, this.upArrowTex, ScaleMode.ScaleToFit, true);
 				}
 				GUI.color = new Color(1f, 1f, 1f, alpha);
 			}
-			this.listScrolls[num10] = GUI.BeginScrollView(rect, this.listScrolls[num10], rect2, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
-			position2 = new Rect(1f, 0f, pos.width - 2f, num3);
-			position5.y = 0f;
+			this.listScrolls[listIndex] = GUI.BeginScrollView(viewRect, this.listScrolls[listIndex], contentRect, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
+			rowRect = new Rect(1f, 0f, pos.width - 2f, lineHeight);
+			columnRect.y = 0f;
 			GUI.contentColor = this.white;
-			for (num9 = 0; num9 < num8; num9++)
+			for (num9 = 0; num9 < rowCount; num9++)
 			{
-				GUI.backgroundColor = array[num9 % 2];
-				GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
-				for (int i = 0; i < 2 && num10 * 2 + i < this.finalTeamListSorted.Length; i++)
+				GUI.backgroundColor = rowShades[num9 % 2];
+				GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
+				for (int i = 0; i < 2 && listIndex * 2 + i < this.finalTeamListSorted.Length; i++)
 				{
-					teamInfo = this.finalTeamList[this.finalTeamListSorted[num10 * 2 + i]];
+					teamInfo = this.finalTeamList[this.finalTeamListSorted[listIndex * 2 + i]];
 					// The second column is offset by one column width plus two margins.
-					position5.x = i * (num5 + num4 * 2);
+					columnRect.x = i * (columnWidth + margin * 2);
 					if (num9 < teamInfo.players.Length)
 					{
 						displayInfo = teamInfo.players[teamInfo.sortedIDs[num9]];
-						if (displayInfo.id == this.finalPlayerID && this.finalTeamListSorted[num10 * 2 + i] == this.finalTeamID)
+						if (displayInfo.id == this.finalPlayerID && this.finalTeamListSorted[listIndex * 2 + i] == this.finalTeamID)
 						{
-							GUI.backgroundColor = this.playerHighlights[this.finalTeamListSorted[num10 * 2 + i]];
-							GUI.Box(position5, string.Empty, GUIControl.TheSkin.customStyles[33]);
+							GUI.backgroundColor = this.playerHighlights[this.finalTeamListSorted[listIndex * 2 + i]];
+							GUI.Box(columnRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 							GUI.backgroundColor = Color.white;
 							GUI.contentColor = Color.black;
 						}
-						position3 = new Rect(position5.x + num4, position2.y, array2[0], position2.height);
+						cellRect = new Rect(columnRect.x + margin, rowRect.y, columnWidths[0], rowRect.height);
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-						GUI.DrawTexture(position3, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
-						position3.x += position3.width;
-						position3.width = array2[1];
+						GUI.DrawTexture(cellRect, this.classIcons[displayInfo.ints[0]], ScaleMode.ScaleToFit);
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[1];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
 						if (displayInfo.ints[1] == 1 || displayInfo.ints[1] == 2)
 						{
 							GUI.color = new Color(0f, 1f, 0f, alpha);
 						}
-						GUI.Label(position3, displayInfo.strings[0]);
+						GUI.Label(cellRect, displayInfo.strings[0]);
 						GUI.color = new Color(1f, 1f, 1f, alpha);
-						position3.x += position3.width;
-						position3.width = array2[2];
-						GUI.Label(position3, displayInfo.strings[1]);
-						position3.x += position3.width;
-						position3.width = array2[3];
-						GUI.Label(position3, displayInfo.strings[2]);
-						position3.x += position3.width;
-						position3.width = array2[4];
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[2];
+						GUI.Label(cellRect, displayInfo.strings[1]);
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[3];
+						GUI.Label(cellRect, displayInfo.strings[2]);
+						cellRect.x += cellRect.width;
+						cellRect.width = columnWidths[4];
 						GUIControl.TheSkin.label.alignment = TextAnchor.MiddleRight;
-						GUI.Label(position3, displayInfo.strings[3]);
+						GUI.Label(cellRect, displayInfo.strings[3]);
 						GUI.contentColor = this.white;
 					}
 				}
-				position2.y += position2.height;
-				position5.y = position2.y;
-				position3 = new Rect(position2.x + num4, position2.y, array2[0], position2.height);
+				rowRect.y += rowRect.height;
+				columnRect.y = rowRect.y;
+				cellRect = new Rect(rowRect.x + margin, rowRect.y, columnWidths[0], rowRect.height);
 			}
 			GUI.EndScrollView(true);
 			GUI.contentColor = Color.white;
 			GUI.backgroundColor = Color.white;
 			GUI.color = new Color(1f, 1f, 1f, 0.7f);
-			GUI.Box(new Rect(pos.x + 1f, rect.yMax + 1f, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
-			rect.y += pos.height / 2f;
+			GUI.Box(new Rect(pos.x + 1f, viewRect.yMax + 1f, pos.width - 2f, 1f), string.Empty, GUIControl.TheSkin.customStyles[33]);
+			viewRect.y += pos.height / 2f;
 		}
 	}
 
@@ -4082,111 +4082,111 @@ public class MatchGUI : INavigable
 	/// </summary>
 	private void DrawFinalStats(Rect pos)
 	{
-		int num = (int)(8f * GUIControl.screenRatio.y);
-		int num2 = (int)(16f * GUIControl.screenRatio.y);
-		Rect position = pos;
-		position.x = (Screen.width - position.width) / 2f;
+		int padding = (int)(8f * GUIControl.screenRatio.y);
+		int lineHeight = (int)(16f * GUIControl.screenRatio.y);
+		Rect frameRect = pos;
+		frameRect.x = (Screen.width - frameRect.width) / 2f;
 		// Only the first 20 stats are listed, so the scroll view never actually scrolls.
-		int num3 = Mathf.Min(20, this.finalStatList.Count);
-		position.height = num + 25f * GUIControl.screenRatio.y + num + num3 * (float)num2 + num + 30f * GUIControl.screenRatio.y + num;
-		pos = position;
+		int statCount = Mathf.Min(20, this.finalStatList.Count);
+		frameRect.height = padding + 25f * GUIControl.screenRatio.y + padding + statCount * (float)lineHeight + padding + 30f * GUIControl.screenRatio.y + padding;
+		pos = frameRect;
 		this.DrawFinalFrame(pos);
-		Rect position2 = new Rect(pos.x + 1f, pos.y + num, pos.width - 2f, 25f * GUIControl.screenRatio.y);
-		Color[] array = new Color[]
+		Rect rowRect = new Rect(pos.x + 1f, pos.y + padding, pos.width - 2f, 25f * GUIControl.screenRatio.y);
+		Color[] rowShades = new Color[]
 		{
 			new Color(0f, 0f, 0f, 0.5f),
 			new Color(0f, 0f, 0f, 0.6f)
 		};
-		int[] array2 = new int[]
+		int[] columnWidths = new int[]
 		{
 			Mathf.RoundToInt(225f * GUIControl.screenRatio.y),
 			Mathf.RoundToInt(100f * GUIControl.screenRatio.y),
 			Mathf.RoundToInt(75f * GUIControl.screenRatio.y),
 			Mathf.RoundToInt(75f * GUIControl.screenRatio.y)
 		};
-		int num4 = array2[0] + array2[1] + array2[2] + array2[3];
-		int num5 = (int)((pos.width - num4) / 2f);
-		Rect position3 = new Rect(position2.x + num5, position2.y, array2[0], position2.height);
+		int tableWidth = columnWidths[0] + columnWidths[1] + columnWidths[2] + columnWidths[3];
+		int tableIndent = (int)((pos.width - tableWidth) / 2f);
+		Rect cellRect = new Rect(rowRect.x + tableIndent, rowRect.y, columnWidths[0], rowRect.height);
 		GUI.color = this.gray;
-		GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
+		GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUIControl.TheSkin.label.fontSize = (int)(18f * GUIControl.screenRatio.y);
 		GUI.color = Color.white;
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
-		GUI.Label(position3, "STAT NAME");
+		GUI.Label(cellRect, "STAT NAME");
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-		position3.x += position3.width;
-		position3.width = array2[1];
-		GUI.Label(position3, "DETAILS");
-		position3.x += position3.width;
-		position3.width = array2[2];
-		GUI.Label(position3, "HONOR");
-		position3.x += position3.width;
-		position3.width = array2[3];
-		GUI.Label(position3, "XP");
-		position3.width = array2[0];
-		position2.y += position2.height + num;
-		position2.height = num2;
-		position3.height = position2.height;
+		cellRect.x += cellRect.width;
+		cellRect.width = columnWidths[1];
+		GUI.Label(cellRect, "DETAILS");
+		cellRect.x += cellRect.width;
+		cellRect.width = columnWidths[2];
+		GUI.Label(cellRect, "HONOR");
+		cellRect.x += cellRect.width;
+		cellRect.width = columnWidths[3];
+		GUI.Label(cellRect, "XP");
+		cellRect.width = columnWidths[0];
+		rowRect.y += rowRect.height + padding;
+		rowRect.height = lineHeight;
+		cellRect.height = rowRect.height;
 		GUIControl.TheSkin.label.richText = true;
 		GUIControl.TheSkin.label.fontSize = (int)(11f * GUIControl.screenRatio.y);
-		Rect position4 = new Rect(position2.x, position2.y, position2.width, Mathf.Min(num3, 20) * num2);
-		Rect rect = new Rect(0f, 0f, position2.width, num3 * num2);
-		this.listScrolls[2] = GUI.BeginScrollView(position4, this.listScrolls[2], rect, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
-		position2.x = (position2.y = 0f);
-		position3.x = num5;
-		position3.y = 0f;
-		for (int i = 0; i < num3; i++)
+		Rect viewRect = new Rect(rowRect.x, rowRect.y, rowRect.width, Mathf.Min(statCount, 20) * lineHeight);
+		Rect contentRect = new Rect(0f, 0f, rowRect.width, statCount * lineHeight);
+		this.listScrolls[2] = GUI.BeginScrollView(viewRect, this.listScrolls[2], contentRect, GUIStyle.none, GUIControl.TheSkin.verticalScrollbar);
+		rowRect.x = (rowRect.y = 0f);
+		cellRect.x = tableIndent;
+		cellRect.y = 0f;
+		for (int i = 0; i < statCount; i++)
 		{
-			GUI.color = array[i % 2];
-			GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
+			GUI.color = rowShades[i % 2];
+			GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 			// Rows with an empty name keep their striped background but show no text.
 			if (this.finalStatList[i] != null && this.finalStatList[i][0] != string.Empty)
 			{
 				GUI.color = Color.white;
 				GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
-				GUI.Label(position3, this.finalStatList[i][0]);
+				GUI.Label(cellRect, this.finalStatList[i][0]);
 				GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-				position3.x += position3.width;
-				position3.width = array2[1];
-				GUI.Label(position3, this.finalStatList[i][1]);
-				position3.x += position3.width;
-				position3.width = array2[2];
-				GUI.Label(position3, this.finalStatList[i][2]);
-				position3.x += position3.width;
-				position3.width = array2[3];
-				GUI.Label(position3, this.finalStatList[i][3]);
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[1];
+				GUI.Label(cellRect, this.finalStatList[i][1]);
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[2];
+				GUI.Label(cellRect, this.finalStatList[i][2]);
+				cellRect.x += cellRect.width;
+				cellRect.width = columnWidths[3];
+				GUI.Label(cellRect, this.finalStatList[i][3]);
 			}
-			position2.y += position2.height;
-			position3.y += position2.height;
-			position3.x = position2.x + num5;
-			position3.width = array2[0];
+			rowRect.y += rowRect.height;
+			cellRect.y += rowRect.height;
+			cellRect.x = rowRect.x + tableIndent;
+			cellRect.width = columnWidths[0];
 		}
 		GUI.EndScrollView(true);
-		position2.x = position4.x;
+		rowRect.x = viewRect.x;
 		GUIControl.TheSkin.label.richText = false;
-		position2.height = 30f * GUIControl.screenRatio.y;
-		position2.y = pos.yMax - position2.height - num;
+		rowRect.height = 30f * GUIControl.screenRatio.y;
+		rowRect.y = pos.yMax - rowRect.height - padding;
 		GUI.color = this.gray;
-		GUI.Box(position2, string.Empty, GUIControl.TheSkin.customStyles[33]);
+		GUI.Box(rowRect, string.Empty, GUIControl.TheSkin.customStyles[33]);
 		GUI.color = Color.white;
-		position2 = new Rect(pos.x + num5, position2.y, 50f, 20f * GUIControl.screenRatio.y);
+		rowRect = new Rect(pos.x + tableIndent, rowRect.y, 50f, 20f * GUIControl.screenRatio.y);
 		GUIControl.TheSkin.label.fontSize = (int)(12f * GUIControl.screenRatio.y);
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleLeft;
-		GUI.Label(position2, "LEVEL " + ProgressionController.getLevel(ClientScript.xp));
+		GUI.Label(rowRect, "LEVEL " + ProgressionController.getLevel(ClientScript.xp));
 		GUIControl.TheSkin.label.alignment = TextAnchor.MiddleCenter;
-		position2.width = num4;
-		position2.y += position2.height;
-		position2.height = 5f * GUIControl.screenRatio.y;
+		rowRect.width = tableWidth;
+		rowRect.y += rowRect.height;
+		rowRect.height = 5f * GUIControl.screenRatio.y;
 		GUI.color = new Color(0.1f, 0.1f, 0.1f, 1f);
-		GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
+		GUI.DrawTexture(rowRect, GUIControl.TheSkin.box.normal.background);
 		// The bar is dark for the full width, gray up to the post-match fraction, then white up to
 		// the pre-match fraction. The gray part is the XP gained.
-		position2.width *= this.finalXPGained;
+		rowRect.width *= this.finalXPGained;
 		GUI.color = Color.gray;
-		GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
-		position2.width = num4 * this.finalXP;
+		GUI.DrawTexture(rowRect, GUIControl.TheSkin.box.normal.background);
+		rowRect.width = tableWidth * this.finalXP;
 		GUI.color = Color.white;
-		GUI.DrawTexture(position2, GUIControl.TheSkin.box.normal.background);
+		GUI.DrawTexture(rowRect, GUIControl.TheSkin.box.normal.background);
 	}
 
 	private void DrawFinalProgress(Rect pos)
@@ -4202,34 +4202,34 @@ public class MatchGUI : INavigable
 	{
 		GUI.backgroundColor = (GUI.contentColor = Color.white);
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
-		Color color = GUI.color;
-		float num;
-		color.a = (num = 0.8f);
-		GUI.color = color;
+		Color menuTint = GUI.color;
+		float panelAlphaApplied;
+		menuTint.a = (panelAlphaApplied = 0.8f);
+		GUI.color = menuTint;
 		GUI.DrawTexture(pos, GUIControl.TheSkin.box.normal.background);
 		GUI.color = Color.white;
-		Color color2 = GUI.color;
-		float num2;
-		color2.a = (num2 = 0.4f);
-		GUI.color = color2;
+		Color whiteTint = GUI.color;
+		float outlineAlphaApplied;
+		whiteTint.a = (outlineAlphaApplied = 0.4f);
+		GUI.color = whiteTint;
 		GUI.Label(pos, string.Empty, GUIControl.TheSkin.customStyles[16]);
 		GUI.color = this.menuTints[Mathf.Min(this.menuTints.Length - 1, FeatureManager.appID)];
-		color = GUI.color;
-		float num3;
-		color.a = (num3 = 0.8f);
-		GUI.color = color;
-		Rect rect = new Rect(pos.xMax - 100f * GUIControl.screenRatio.y, pos.yMax + 10f, 100f * GUIControl.screenRatio.y, 25f * GUIControl.screenRatio.y);
-		GUI.DrawTexture(rect, GUIControl.TheSkin.box.normal.background);
+		menuTint = GUI.color;
+		float buttonAlphaApplied;
+		menuTint.a = (buttonAlphaApplied = 0.8f);
+		GUI.color = menuTint;
+		Rect closeButtonRect = new Rect(pos.xMax - 100f * GUIControl.screenRatio.y, pos.yMax + 10f, 100f * GUIControl.screenRatio.y, 25f * GUIControl.screenRatio.y);
+		GUI.DrawTexture(closeButtonRect, GUIControl.TheSkin.box.normal.background);
 		GUI.color = Color.white;
-		color2 = GUI.color;
-		color2.a = (num2 = 0.4f);
-		GUI.color = color2;
-		GUI.Label(rect, string.Empty, GUIControl.TheSkin.customStyles[16]);
-		int num4 = 1;
-		color2 = GUI.color;
-		color2.a = num4;
-		GUI.color = color2;
-		if (GUI.Button(rect, "CLOSE", GUIControl.TheSkin.button))
+		whiteTint = GUI.color;
+		whiteTint.a = (outlineAlphaApplied = 0.4f);
+		GUI.color = whiteTint;
+		GUI.Label(closeButtonRect, string.Empty, GUIControl.TheSkin.customStyles[16]);
+		int opaqueAlpha = 1;
+		whiteTint = GUI.color;
+		whiteTint.a = opaqueAlpha;
+		GUI.color = whiteTint;
+		if (GUI.Button(closeButtonRect, "CLOSE", GUIControl.TheSkin.button))
 		{
 			MatchGUI.drawGameResults = false;
 		}
