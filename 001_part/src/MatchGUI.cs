@@ -1528,7 +1528,7 @@ public class MatchGUI : INavigable
 				cellRect.x += cellRect.width;
 				cellRect.width = columnWidths[1];
 				// Admin roles 1 to 3 show the name in green.
-				if (player.adminRole > 0 && player.adminRole < 4)
+				if (player.adminRole > PlayerAdminRole.None && player.adminRole < PlayerAdminRole.Admin)
 				{
 					GUI.color = Color.green;
 					if (player.isDead)
@@ -1560,7 +1560,7 @@ public class MatchGUI : INavigable
 				GUI.Label(cellRect, player.score.ToString(), this.playerStyle);
 				// Kick buttons are never shown on the local player or on anyone with an admin
 				// role.
-				if (this.showKickButtons && player.id != ClientScript.playerID && player.adminRole == 0)
+				if (this.showKickButtons && player.id != ClientScript.playerID && player.adminRole == PlayerAdminRole.None)
 				{
 					cellRect.x = rowRect.x - rowRect.height;
 					cellRect.width = rowRect.height;
