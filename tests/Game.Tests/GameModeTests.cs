@@ -177,6 +177,22 @@ public class GameModeTests
 			Assert.Equal (0, s.teamScore [attackers]);
 			Assert.Equal (attackers, s.getDefendingTeam ());
 		}
+		using (ModeServer server = new ModeServer ())
+		{
+			// A site that goes off in the round's last 5 seconds: the time runs out while the
+			// explosion plays, and the round is still the attackers'.
+			GameSession s = server.Open (ModeServer.AttackAndDefend, 2, 0, 2, 5);
+			server.ArenaObject ("SiteA", "PrimaryObjective", new Vector3 (0f, 0f, 40f), true, "DetonationSiteScript");
+			Player blue = server.Join ("Blue", 0), red = server.Join ("Red", 1);
+			server.Begin ();
+			int attackers = s.getAttackingTeam ();
+			Player attacker = blue.teamID == attackers ? blue : red;
+			server.Run (120f - ObjectiveBased_GameMode.completionTime - 3f);
+			server.Objective ("PrimaryObjective").activateObjective (attacker.id);
+			server.Run (ObjectiveBased_GameMode.completionTime + 8f);
+			Assert.Equal (1, s.roundsPlayed);
+			Assert.Equal (1, s.teamScore [attackers]);
+		}
 	}
 
 	[Fact]
