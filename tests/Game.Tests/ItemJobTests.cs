@@ -167,6 +167,20 @@ public class ItemJobTests
 			Assert.Equal (0, b.score);
 			Assert.Single (server.Session.gameModeController.findSpawnableObjectsByTag ("LifePickup"));
 		}
+		using (ModeServer server = new ModeServer ())
+		{
+			// With two item spawns the draw repeats the last spawn; the second pickup comes at the
+			// other one, and both stay.
+			server.Open (ModeServer.Survivor, 0, -1, 10, 0);
+			for (int i = 0; i < 2; i++)
+				server.ArenaObject ("ItemSpawn" + i, "ItemSpawn", new Vector3 (i * 5f, 0f, 20f), false, string.Empty);
+			server.Join ("Alpha", -1);
+			server.Join ("Bravo", -1);
+			server.Begin ();
+			Assert.True (Until (server, () => server.Session.gameModeController.findSpawnableObjectsByTag ("LifePickup").Length == 2), "two pickups");
+			server.Run (1f);
+			Assert.Equal (2, server.Session.gameModeController.findSpawnableObjectsByTag ("LifePickup").Length);
+		}
 	}
 
 	// Who a consumable may be used on (ConsumableBehavior.allowConsume, asked by the user's client;
