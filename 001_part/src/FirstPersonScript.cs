@@ -184,8 +184,8 @@ public class FirstPersonScript : MonoBehaviour
                 if ((bool)renderer.material) renderer.material.shader = InventoryController.diffuse;
                 foreach (var o in watch.transform)
                 {
-                    Transform transform = (Transform) RuntimeServices.Coerce(o, typeof (Transform));
-                    transform.gameObject.SetActive(false);
+                    Transform watchChild = (Transform) RuntimeServices.Coerce(o, typeof (Transform));
+                    watchChild.gameObject.SetActive(false);
                 }
             }
     }
@@ -429,10 +429,10 @@ public class FirstPersonScript : MonoBehaviour
     public static void setFPSshader(Transform t, bool FPSmode)
     {
         if (!t) return;
-        Renderer[] componentsInChildren = t.GetComponentsInChildren<Renderer>(true);
+        Renderer[] childRenderers = t.GetComponentsInChildren<Renderer>(true);
         int i = 0;
-        Renderer[] array = componentsInChildren;
-        for (int length = array.Length; i < length; i++) setFPSshader(array[i], FPSmode);
+        Renderer[] renderers = childRenderers;
+        for (int length = renderers.Length; i < length; i++) setFPSshader(renderers[i], FPSmode);
     }
 
     public static void setFPSshader(Renderer r, bool FPSmode)
@@ -453,23 +453,23 @@ public class FirstPersonScript : MonoBehaviour
 
     public virtual void updateAnimation(Transform theTarget, Transform theCamera)
     {
-        float num = 0;
+        float groundSpeed = 0;
         if ((bool) theCamera)
         {
             theTransform.position = theCamera.position;
             theTransform.rotation = theCamera.rotation;
-            num = 0;
+            groundSpeed = 0;
             // lastPosition is a Vector3 value type, so this test is always true. The speed is the
             // horizontal velocity of the target, with vertical movement dropped.
             if (!Equals(lastPosition, null))
             {
-                Vector3 vector = (theTarget.position - lastPosition)/Time.deltaTime;
+                Vector3 velocity = (theTarget.position - lastPosition)/Time.deltaTime;
                 lastPosition = theTarget.position;
-                vector.y = 0;
-                num = vector.magnitude;
+                velocity.y = 0;
+                groundSpeed = velocity.magnitude;
             }
             else
-                num = 0;
+                groundSpeed = 0;
         }
         // Seconds since the last accepted gun change. The first 0.25 s lowers the body by 0.5
         // units, the next 0.25 s raises it back, and shooting stays blocked until 0.5 s has
@@ -478,28 +478,28 @@ public class FirstPersonScript : MonoBehaviour
         if (num2 < 0.5f)
             if (num2 < 0.25f)
             {
-                float num4 = Mathf.Lerp(initialRootPosition.y, initialRootPosition.y - 0.5f, num2/0.25f);
-                Vector3 local = body.localPosition;
-                local.y = num4;
-                body.localPosition = local;
+                float bodyY = Mathf.Lerp(initialRootPosition.y, initialRootPosition.y - 0.5f, num2/0.25f);
+                Vector3 bodyPosition = body.localPosition;
+                bodyPosition.y = bodyY;
+                body.localPosition = bodyPosition;
                 if ((bool) gunSprintState)
                     gunSprintState.weight = Mathf.MoveTowards(gunSprintState.weight, 1, Time.deltaTime*4.5f);
             }
             else
             {
-                float num5 = Mathf.Lerp(initialRootPosition.y - 0.5f, initialRootPosition.y, (num2 - 0.25f)/0.25f);
-                Vector3 local = body.localPosition;
-                local.y = num5;
-                body.localPosition = local;
+                float bodyY = Mathf.Lerp(initialRootPosition.y - 0.5f, initialRootPosition.y, (num2 - 0.25f)/0.25f);
+                Vector3 bodyPosition = body.localPosition;
+                bodyPosition.y = bodyY;
+                body.localPosition = bodyPosition;
                 if ((bool) gunSprintState)
                     gunSprintState.weight = Mathf.MoveTowards(0.7f, 0.001f, (num2 - 0.25f)/0.25f);
             }
         else
         {
-            float num5 = initialRootPosition.y;
-            Vector3 local = body.localPosition;
-            local.y = num5;
-            body.localPosition = local;
+            float bodyY = initialRootPosition.y;
+            Vector3 bodyPosition = body.localPosition;
+            bodyPosition.y = bodyY;
+            body.localPosition = bodyPosition;
         }
         // Reloading or attacking lowers the sprint pose. Sprinting raises it. After the change-gun
         // window, anything else lowers it.
@@ -537,9 +537,9 @@ public class FirstPersonScript : MonoBehaviour
         // len. While airborne the move cycle keeps playing at 0.6 × len, but only idle is
         // weighted.
         if (gunOwner.motor.grounded)
-            if (!(num <= 2) && !GameControllerScript.thePlayerController.isIronSight())
+            if (!(groundSpeed <= 2) && !GameControllerScript.thePlayerController.isIronSight())
             {
-                moveState.speed = num/3*len;
+                moveState.speed = groundSpeed/3*len;
                 if (gunOwner.motor.isSprinting && (bool)gunSprintState)
                 {
                     sprintState.weight = Mathf.MoveTowards(sprintState.weight, 1, Time.deltaTime*5);
@@ -555,9 +555,9 @@ public class FirstPersonScript : MonoBehaviour
                 moveState.weight = Mathf.MoveTowards(moveState.weight, 0, Time.deltaTime*5);
                 idleState.weight = Mathf.MoveTowards(idleState.weight, 0, Time.deltaTime*5);
             }
-            else if (!(num <= 0.5f))
+            else if (!(groundSpeed <= 0.5f))
             {
-                moveState.speed = num/2*len;
+                moveState.speed = groundSpeed/2*len;
                 sprintState.weight = Mathf.MoveTowards(sprintState.weight, 0, Time.deltaTime*5);
                 runState.weight = Mathf.MoveTowards(runState.weight, 0, Time.deltaTime*5);
                 moveState.weight = Mathf.MoveTowards(moveState.weight, 1, Time.deltaTime*5);
@@ -597,10 +597,10 @@ public class FirstPersonScript : MonoBehaviour
         }
         if (!(gunFireShakeState.normalizedTime < 1)) gunFireShakeState.enabled = false;
         if (!(currentFireRecoilState.normalizedTime < 1)) currentFireRecoilState.enabled = false;
-        float num6 = 0f;
-        float num7 = 0f;
-        num6 = 0.4f;
-        num7 = 0.9f;
+        float firstStepThreshold = 0f;
+        float secondStepThreshold = 0f;
+        firstStepThreshold = 0.4f;
+        secondStepThreshold = 0.9f;
         if (gunOwner.motor.grounded && !gunOwner.motor.isCrouch)
         {
             // Fractional phase of the walk cycle. A step is fired once when the phase passes 0.4
@@ -608,8 +608,8 @@ public class FirstPersonScript : MonoBehaviour
             // below its threshold. The reverse-speed branch re-arms between the threshold and
             // threshold + 0.2.
             num2 = moveState.normalizedTime - Mathf.Floor(moveState.normalizedTime);
-            if (!(moveState.speed <= 0) && num2 > num6 ||
-                !(moveState.speed >= 0) && !(num2 >= num6 + 0.2f))
+            if (!(moveState.speed <= 0) && num2 > firstStepThreshold ||
+                !(moveState.speed >= 0) && !(num2 >= firstStepThreshold + 0.2f))
             {
                 if (!footStep1)
                 {
@@ -622,7 +622,7 @@ public class FirstPersonScript : MonoBehaviour
             }
             else
                 footStep1 = false;
-            if (!(moveState.speed <= 0) && num2 > num7 || !(moveState.speed >= 0) && !(num2 >= num7 + 0.2f))
+            if (!(moveState.speed <= 0) && num2 > secondStepThreshold || !(moveState.speed >= 0) && !(num2 >= secondStepThreshold + 0.2f))
             {
                 if (!footStep2)
                 {
@@ -639,7 +639,7 @@ public class FirstPersonScript : MonoBehaviour
                 footStep2 = false;
         }
         if ((bool)theCamera && gunOwner.motor.grounded)
-            CameraControllerScript.theInstance.updateMoveAnimation(gunOwner.motor.isSprinting, num*1.5f);
+            CameraControllerScript.theInstance.updateMoveAnimation(gunOwner.motor.isSprinting, groundSpeed*1.5f);
         else
             CameraControllerScript.theInstance.updateMoveAnimation(gunOwner.motor.isSprinting, 0f);
         if (gunReload)
@@ -819,16 +819,16 @@ public class FirstPersonScript : MonoBehaviour
 
     public virtual bool isDeployingObject()
     {
-        bool flag = (bool) deployableObject;
-        if (!flag)
+        bool deploying = (bool) deployableObject;
+        if (!deploying)
         {
-            flag = (deployState != null);
-            if (flag)
+            deploying = (deployState != null);
+            if (deploying)
             {
-                flag = deployState.enabled;
+                deploying = deployState.enabled;
             }
         }
-        return flag;
+        return deploying;
     }
 
     public virtual bool isRunning()
