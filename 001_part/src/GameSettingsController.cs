@@ -451,10 +451,10 @@ public class GameSettingsController : MonoBehaviour
     {
         // The current engine level is compared with the target below and stepped one level at a
         // time toward it.
-        QualityLevel num = (QualityLevel)QualitySettings.GetQualityLevel();
-        LogMgr.Log(RuntimeServices.op_Addition("Setting quality to ", num));
-        QualityLevel num2;
-        num2 = default(QualityLevel);
+        QualityLevel currentLevel = (QualityLevel)QualitySettings.GetQualityLevel();
+        LogMgr.Log(RuntimeServices.op_Addition("Setting quality to ", currentLevel));
+        QualityLevel targetLevel;
+        targetLevel = default(QualityLevel);
         lastQualitySetting = qualitySetting;
         float updateThreshold;
         // Each setting 0..3 maps to an engine quality level, a particle emission multiplier and a
@@ -462,7 +462,7 @@ public class GameSettingsController : MonoBehaviour
         // default.
         if (qualitySetting == 0)
         {
-            num2 = QualityLevel.Fastest;
+            targetLevel = QualityLevel.Fastest;
             emissionRate = 0.5f;
             DynamicGI.updateThreshold = 100;
         }
@@ -470,7 +470,7 @@ public class GameSettingsController : MonoBehaviour
         {
             if (qualitySetting == 1)
             {
-                num2 = QualityLevel.Fast;
+                targetLevel = QualityLevel.Fast;
                 emissionRate = 0.7f;
                 DynamicGI.updateThreshold = 50;
             }
@@ -478,7 +478,7 @@ public class GameSettingsController : MonoBehaviour
             {
                 if (qualitySetting == 2)
                 {
-                    num2 = QualityLevel.Simple;
+                    targetLevel = QualityLevel.Simple;
                     emissionRate = 0.8f;
                     DynamicGI.updateThreshold = 25;
                 }
@@ -486,29 +486,29 @@ public class GameSettingsController : MonoBehaviour
                 {
                     if (qualitySetting == 3)
                     {
-                        num2 = QualityLevel.Good;
+                        targetLevel = QualityLevel.Good;
                         emissionRate = 1f;
                         DynamicGI.updateThreshold = 25;
                     }
                 }
             }
         }
-        if ((int)num < (int)num2)
+        if ((int)currentLevel < (int)targetLevel)
         {
-            while ((int)num < (int)num2)
+            while ((int)currentLevel < (int)targetLevel)
             {
                 QualitySettings.IncreaseLevel();
-                num = (QualityLevel)QualitySettings.GetQualityLevel();
+                currentLevel = (QualityLevel)QualitySettings.GetQualityLevel();
             }
         }
         else
         {
-            if ((int)num > (int)num2)
+            if ((int)currentLevel > (int)targetLevel)
             {
-                while ((int)num > (int)num2)
+                while ((int)currentLevel > (int)targetLevel)
                 {
                     QualitySettings.DecreaseLevel();
-                    num = (QualityLevel)QualitySettings.GetQualityLevel();
+                    currentLevel = (QualityLevel)QualitySettings.GetQualityLevel();
                 }
             }
         }
@@ -581,30 +581,30 @@ public class GameSettingsController : MonoBehaviour
 
     public static void setResolution(bool force)
     {
-        int num = 0;
-        int num2 = 0;
+        int width = 0;
+        int height = 0;
         // With no stored size, the desktop resolution is used, capped to 1280x720 when wider than
         // 1280.
         if (resolutionWidthSetting == 0 || resolutionHeightSetting == 0)
         {
-            num = Screen.currentResolution.width;
-            num2 = Screen.currentResolution.height;
-            if (num > 1280)
+            width = Screen.currentResolution.width;
+            height = Screen.currentResolution.height;
+            if (width > 1280)
             {
-                num = 1280;
-                num2 = 720;
+                width = 1280;
+                height = 720;
             }
         }
         else
         {
-            num = resolutionWidthSetting;
-            num2 = resolutionHeightSetting;
+            width = resolutionWidthSetting;
+            height = resolutionHeightSetting;
         }
         // FB_Gameroom never changes resolution. Elsewhere it changes when forced, or when
         // fullscreen and the target differs from the current resolution.
-        if (LobbyController.loginMode != LoginMode.FB_Gameroom && (force || ((num != Screen.currentResolution.width || num2 != Screen.currentResolution.height) && Screen.fullScreen)))
+        if (LobbyController.loginMode != LoginMode.FB_Gameroom && (force || ((width != Screen.currentResolution.width || height != Screen.currentResolution.height) && Screen.fullScreen)))
         {
-            Screen.SetResolution(num, num2, true);
+            Screen.SetResolution(width, height, true);
         }
     }
 
