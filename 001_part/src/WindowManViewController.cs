@@ -40,8 +40,8 @@ public class WindowManViewController : MonoBehaviour
 	public virtual Hashtable GetPackageCostInfo(ItemReference item, ItemCategory category)
 	{
 		WindowManViewController windowManViewController = this;
-		InventoryItem item2 = windowManViewController.m_getPackage(item.objectName, category);
-		return windowManViewController.m_GetCostInfo(item2);
+		InventoryItem package = windowManViewController.m_getPackage(item.objectName, category);
+		return windowManViewController.m_GetCostInfo(package);
 	}
 
 	public virtual Hashtable GetCostInfo(int itemID)
@@ -395,12 +395,12 @@ public class WindowManViewController : MonoBehaviour
 		// True only for the standalone build outside the BoaCompra and Mac login modes, in region
 		// index 0.
 		bool cond_usePortal = ((!LobbyController.isStandAlone() || LobbyController.loginMode == LoginMode.BoaCompra || LobbyController.loginMode == LoginMode.Mac || MSConnectionClientSide.theInstance.regionIdx != 0) ? false : true);
-		int[] array = null;
+		int[] providerIDs = null;
 		// The checks run in priority order and the first match wins. Every path gives at least one
 		// provider id.
 		if (LobbyController.loginMode == LoginMode.Mac && Application.platform != RuntimePlatform.OSXEditor)
 		{
-			array = new int[]
+			providerIDs = new int[]
 			{
 				9
 			};
@@ -409,7 +409,7 @@ public class WindowManViewController : MonoBehaviour
 		{
 			if (LobbyController.loginMode == LoginMode.VK)
 			{
-				array = new int[]
+				providerIDs = new int[]
 				{
 					6
 				};
@@ -418,7 +418,7 @@ public class WindowManViewController : MonoBehaviour
 			{
 				if (LobbyController.loginMode == LoginMode.EVA)
 				{
-					array = new int[]
+					providerIDs = new int[]
 					{
 						6 + EvaIntegration.portalID
 					};
@@ -427,7 +427,7 @@ public class WindowManViewController : MonoBehaviour
 				{
 					if (LobbyController.loginMode == LoginMode.Kongregate && !LobbyController.isGuest)
 					{
-						array = new int[]
+						providerIDs = new int[]
 						{
 							10
 						};
@@ -436,7 +436,7 @@ public class WindowManViewController : MonoBehaviour
 					{
 						if (LobbyController.loginMode == LoginMode.BoaCompra)
 						{
-							array = new int[]
+							providerIDs = new int[]
 							{
 								0,
 								1,
@@ -449,7 +449,7 @@ public class WindowManViewController : MonoBehaviour
 						{
 							if (MSConnectionClientSide.theInstance.regionIdx == 2)
 							{
-								array = new int[]
+								providerIDs = new int[]
 								{
 									5
 								};
@@ -458,7 +458,7 @@ public class WindowManViewController : MonoBehaviour
 							{
 								if (cond_usePortal)
 								{
-									array = new int[]
+									providerIDs = new int[]
 									{
 										9,
 										0,
@@ -470,7 +470,7 @@ public class WindowManViewController : MonoBehaviour
 								}
 								else
 								{
-									array = new int[]
+									providerIDs = new int[]
 									{
 										9
 									};
@@ -481,7 +481,7 @@ public class WindowManViewController : MonoBehaviour
 				}
 			}
 		}
-		return array;
+		return providerIDs;
 	}
 
 	public virtual string GetProviderName(int provider)
@@ -492,63 +492,63 @@ public class WindowManViewController : MonoBehaviour
 	public virtual int[] GetCoinAmounts(int provider)
 	{
 		PriceItem[] prices = GetCoinPriceGroup(provider).prices;
-		int[] array = new int[prices.Length];
-		for (int i = 0; i < array.Length; i++)
+		int[] coinAmounts = new int[prices.Length];
+		for (int i = 0; i < coinAmounts.Length; i++)
 		{
-			array[i] = prices[i].coins;
+			coinAmounts[i] = prices[i].coins;
 		}
-		return array;
+		return coinAmounts;
 	}
 
 	public virtual string[] GetCoinDisplayPrice(int provider)
 	{
 		PriceItem[] prices = GetCoinPriceGroup(provider).prices;
-		string[] array = new string[prices.Length];
-		for (int i = 0; i < array.Length; i++)
+		string[] displayPrices = new string[prices.Length];
+		for (int i = 0; i < displayPrices.Length; i++)
 		{
-			array[i] = prices[i].name;
+			displayPrices[i] = prices[i].name;
 		}
-		return array;
+		return displayPrices;
 	}
 
 	public virtual float[] GetCoinPrice(int provider)
 	{
 		PriceItem[] prices = GetCoinPriceGroup(provider).prices;
-		float[] array = new float[prices.Length];
-		for (int i = 0; i < array.Length; i++)
+		float[] coinPrices = new float[prices.Length];
+		for (int i = 0; i < coinPrices.Length; i++)
 		{
-			array[i] = prices[i].value;
+			coinPrices[i] = prices[i].value;
 		}
-		return array;
+		return coinPrices;
 	}
 
 	public virtual string[] GetCoinSavings(int provider)
 	{
 		PriceItem[] prices = GetCoinPriceGroup(provider).prices;
-		string[] array = new string[prices.Length];
-		float num = default(float);
+		string[] savingsLabels = new string[prices.Length];
+		float packPrice = default(float);
 		// Savings are measured against the first pack's price per coin. The expression reduces to
 		// 100 − (unit price / first unit price) × 100, floored. E.g. first pack 100 coins for 1.0
 		// and this pack 1200 coins for 10.0 gives "Save 16%". The first pack gets an empty label.
-		float num2 = prices[0].value;
-		float num3 = default(float);
-		float num4 = prices[0].coins;
-		array[0] = string.Empty;
-		for (int i = 1; i < array.Length; i++)
+		float firstPackPrice = prices[0].value;
+		float packCoins = default(float);
+		float firstPackCoins = prices[0].coins;
+		savingsLabels[0] = string.Empty;
+		for (int i = 1; i < savingsLabels.Length; i++)
 		{
-			num = prices[i].value;
-			num3 = prices[i].coins;
+			packPrice = prices[i].value;
+			packCoins = prices[i].coins;
 			// The value pack shows an offer label instead of a savings figure.
-			if (num3 == RewardController.valuePackCoins)
+			if (packCoins == RewardController.valuePackCoins)
 			{
-				array[i] = Language.getText("Store", "One time offer").ToUpper();
+				savingsLabels[i] = Language.getText("Store", "One time offer").ToUpper();
 			}
 			else
 			{
-				array[i] = Language.getText("Store", "Save ^0%").Replace("^0", RuntimeServices.op_Addition(Mathf.Floor(100 - (num / num2) / (num3 / num4) * num3 / num3 * 100), string.Empty));
+				savingsLabels[i] = Language.getText("Store", "Save ^0%").Replace("^0", RuntimeServices.op_Addition(Mathf.Floor(100 - (packPrice / firstPackPrice) / (packCoins / firstPackCoins) * packCoins / packCoins * 100), string.Empty));
 			}
 		}
-		return array;
+		return savingsLabels;
 	}
 
 	public static PriceGroup GetCoinPriceGroup(int provider)
@@ -580,29 +580,29 @@ public class WindowManViewController : MonoBehaviour
 	{
 		PriceItem[] prices = GetCoinPriceGroup(provider).prices;
 		bool cond_standAloneIdx0 = ((!LobbyController.isStandAlone() || LobbyController.loginMode == LoginMode.BoaCompra || LobbyController.loginMode == LoginMode.Mac || MSConnectionClientSide.theInstance.regionIdx != 0) ? false : true);
-		Texture2D[] array = new Texture2D[prices.Length];
-		int num = default(int);
+		Texture2D[] thumbnails = new Texture2D[prices.Length];
+		int packIndex = default(int);
 		if (cond_standAloneIdx0)
 		{
-			num = 0;
-			for(; num < prices.Length; num++)
+			packIndex = 0;
+			for(; packIndex < prices.Length; packIndex++)
 			{
-				array[num] = prices[num].itemTexture;
+				thumbnails[packIndex] = prices[packIndex].itemTexture;
 			}
-			return array;
+			return thumbnails;
 		}
 		else
 		{
 			// Outside the standalone region-0 case, only the 750-coin pack gets a thumbnail; the
 			// other entries stay null.
-			for (num = 0; num < prices.Length; num++)
+			for (packIndex = 0; packIndex < prices.Length; packIndex++)
 			{
-				if (prices[num].coins == 750)
+				if (prices[packIndex].coins == 750)
 				{
-					array[num] = prices[num].itemTexture;
+					thumbnails[packIndex] = prices[packIndex].itemTexture;
 				}
 			}
-			return array;
+			return thumbnails;
 		}
 	}
 
