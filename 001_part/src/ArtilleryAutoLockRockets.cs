@@ -145,12 +145,12 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 
 	public override void Update()
 	{
-		Vector3 vector = (!(hitTransform != null)) ? relativeHitPoint : (relativeHitPoint + hitTransform.position);
-		Vector3 vector2 = vector - theTransform.position;
-		vector2.Normalize();
+		Vector3 aimPoint = (!(hitTransform != null)) ? relativeHitPoint : (relativeHitPoint + hitTransform.position);
+		Vector3 targetDirection = aimPoint - theTransform.position;
+		targetDirection.Normalize();
 		// Steers only while the target is within about 60° of forward (dot > 0.5); a target
 		// further off is no longer chased.
-		if (!(Vector3.Dot(theTransform.forward, vector2) <= 0.5f))
+		if (!(Vector3.Dot(theTransform.forward, targetDirection) <= 0.5f))
 		{
 			float maxDegreesDelta = default(float);
 			// Turn rate is 30°/s for the first half second, then 60°/s.
@@ -162,15 +162,15 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 			{
 				maxDegreesDelta = 60f;
 			}
-			theTransform.rotation = Quaternion.RotateTowards(theTransform.rotation, Quaternion.LookRotation(vector2), maxDegreesDelta * Time.deltaTime);
+			theTransform.rotation = Quaternion.RotateTowards(theTransform.rotation, Quaternion.LookRotation(targetDirection), maxDegreesDelta * Time.deltaTime);
 		}
 		theTransform.Translate(0f, 0f, 200f * Time.deltaTime);
 		// Collision rays are cast only after moving more than one unit, so hits are checked over
 		// segments at least that long.
 		if (!((previousPosition - theTransform.position).sqrMagnitude <= sqrMinimumExtent))
 		{
-			Vector3 vector3 = theTransform.position - previousPosition;
-			float magnitude = vector3.magnitude;
+			Vector3 segment = theTransform.position - previousPosition;
+			float segmentLength = segment.magnitude;
 			int layerMask = default(int);
 			if (playerID == ClientScript.playerID)
 			{
@@ -180,16 +180,16 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 			{
 				layerMask = GameControllerScript.theInstance.projectileIgnoreMaskIncludeSelf.value;
 			}
-			if (Physics.Raycast(previousPosition, vector3, out hit, magnitude, layerMask))
+			if (Physics.Raycast(previousPosition, segment, out hit, segmentLength, layerMask))
 			{
-				theTransform.position = hit.point - vector3 / magnitude * partialExtent;
+				theTransform.position = hit.point - segment / segmentLength * partialExtent;
 				// Distance is time × the fixed 200 units/s speed, e.g. 2 s gives 400 units,
 				// compared against effectiveRange.
 				handleRayCastCollision((!(200f * (Time.time - startTime) <= effectiveRange)) ? minDamagePoints : damagePoints);
 			}
-			else if (isLocalPlayer && Physics.Raycast(previousPosition + vector3, -vector3, out hit, magnitude, layerMask) && !hit.transform.CompareTag("Ignore Rat Trap"))
+			else if (isLocalPlayer && Physics.Raycast(previousPosition + segment, -segment, out hit, segmentLength, layerMask) && !hit.transform.CompareTag("Ignore Rat Trap"))
 			{
-				theTransform.position = hit.point - vector3 / magnitude * partialExtent;
+				theTransform.position = hit.point - segment / segmentLength * partialExtent;
 				handleRayCastCollision((!(200f * (Time.time - startTime) <= effectiveRange)) ? minDamagePoints : damagePoints);
 			}
 			previousPosition = theTransform.position;
@@ -251,28 +251,28 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 		}
 		isExploded = true;
 		Quaternion q = Quaternion.FromToRotation(Vector3.up, hit.normal);
-		Transform transform = hit.transform.root;
+		Transform hitRoot = hit.transform.root;
 		if (playerID == ClientScript.playerID)
 		{
-			string text = hit.collider.name;
-			if (text.Length > 11)
+			string colliderName = hit.collider.name;
+			if (colliderName.Length > 11)
 			{
-				text = text.Substring(text.Length - 11);
+				colliderName = colliderName.Substring(colliderName.Length - 11);
 			}
 			OperableController operableController = null;
 			PlayerController playerController = RCUtils.findPlayerControllerParent(hit.transform);
 			if ((bool)playerController)
 			{
-				transform = playerController.transform;
-				playerController.applyPlayerDamage((int)damage, text, playerID, 0);
+				hitRoot = playerController.transform;
+				playerController.applyPlayerDamage((int)damage, colliderName, playerID, 0);
 			}
 			else if (playerID == ClientScript.playerID)
 			{
-				SpawnableObject spawnableObject = (SpawnableObject)transform.GetComponent(typeof(SpawnableObject));
-				operableController = (OperableController)transform.GetComponent(typeof(OperableController));
+				SpawnableObject spawnableObject = (SpawnableObject)hitRoot.GetComponent(typeof(SpawnableObject));
+				operableController = (OperableController)hitRoot.GetComponent(typeof(OperableController));
 				if ((bool)operableController)
 				{
-					operableController.applyDamage((int)damage, text, ClientScript.serverID, 0, hit.point);
+					operableController.applyDamage((int)damage, colliderName, ClientScript.serverID, 0, hit.point);
 				}
 				else if ((bool)spawnableObject)
 				{
@@ -285,11 +285,11 @@ public class ArtilleryAutoLockRockets : ProjectileBehavior
 					targetScript.ApplyScore();
 				}
 			}
-			splashDamage.splash(playerID, transform, hit, 0);
+			splashDamage.splash(playerID, hitRoot, hit, 0);
 		}
 		else
 		{
-			OperableController operableController = (OperableController)transform.GetComponent(typeof(OperableController));
+			OperableController operableController = (OperableController)hitRoot.GetComponent(typeof(OperableController));
 			if ((bool)operableController && (bool)playerControllerScript && operableController == playerControllerScript.operable)
 			{
 				isExploded = false;
