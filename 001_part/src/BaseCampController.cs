@@ -79,9 +79,9 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         // Depth -1 draws these dialogs above GUI drawn at a higher depth.
         UnityEngine.GUI.depth = -1;
         UnityEngine.GUI.skin = GameControllerScript.rcskin;
-        var flag = GameControllerScript.isDialogVisible();
+        var gameDialogVisible = GameControllerScript.isDialogVisible();
         // Input to these dialogs is disabled while any game or social dialog is open.
-        UnityEngine.GUI.enabled = !(Boo.Lang.Runtime.RuntimeServices.ToBool((!flag) ? SocialController.isDialogVisible() : flag));
+        UnityEngine.GUI.enabled = !(Boo.Lang.Runtime.RuntimeServices.ToBool((!gameDialogVisible) ? SocialController.isDialogVisible() : gameDialogVisible));
         LobbyController.updateGUISize(1440);
         // The flag is cleared right after the coroutine starts, so endBasicTraining is started
         // only once per request even though OnGUI runs many times a frame.
@@ -108,14 +108,14 @@ public class BaseCampController : UnityEngine.MonoBehaviour
         int height = 200;
         // The dialog is centred horizontally and drawn 80 px above the vertical centre. For
         // example, on a 1920x1080 screen the 400x200 box is placed at (760, 360).
-        UnityEngine.Rect rect1 = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
-        UnityEngine.GUILayout.BeginArea(rect1);
+        UnityEngine.Rect dialogRect = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
+        UnityEngine.GUILayout.BeginArea(dialogRect);
         UnityEngine.GUILayout.BeginVertical(Language.getText("Friends", "Join Clan"), GameControllerScript.theHudController.backgroundFrame);
         // Forces the GUI colour's alpha back to 1 so the dialog is fully opaque.
-        var float1 = 1f;
-        var item1 = UnityEngine.GUI.color;
-        var item2 = item1.a = float1;
-        var color1 = UnityEngine.GUI.color = item1;
+        var fullAlpha = 1f;
+        var opaqueColor = UnityEngine.GUI.color;
+        var appliedAlpha = opaqueColor.a = fullAlpha;
+        var appliedColor = UnityEngine.GUI.color = opaqueColor;
         UnityEngine.GUILayout.Space(40);
         UnityEngine.GUILayout.BeginHorizontal();
         UnityEngine.GUILayout.FlexibleSpace();
@@ -153,9 +153,9 @@ public class BaseCampController : UnityEngine.MonoBehaviour
     {
         var width = 450;
         var height = 200;
-        UnityEngine.Rect rect1 = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
+        UnityEngine.Rect dialogRect = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
         UnityEngine.GUI.color = new UnityEngine.Color((float)0.1f, (float)0.1f, (float)0.1f, 1);
-        UnityEngine.GUILayout.BeginArea(rect1, UnityEngine.GUI.skin.customStyles[14]);
+        UnityEngine.GUILayout.BeginArea(dialogRect, UnityEngine.GUI.skin.customStyles[14]);
         UnityEngine.GUI.color = UnityEngine.Color.white;
         UnityEngine.GUI.backgroundColor = new UnityEngine.Color((float)0.7f, (float)0.7f, (float)0.7f, 1);
         UnityEngine.GUILayout.BeginHorizontal("TitleBar");
@@ -215,13 +215,13 @@ public class BaseCampController : UnityEngine.MonoBehaviour
             height = 225;
         // Each button is half the panel width less 45 px: (520 * 0.5) - 45 = 215.
         int buttonWidth = (int)(width * 0.5f - 45);
-        UnityEngine.Rect rect1 = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
-        UnityEngine.GUILayout.BeginArea(rect1);
+        UnityEngine.Rect panelRect = new UnityEngine.Rect(UnityEngine.Screen.width / 2 - width / 2, UnityEngine.Screen.height / 2 - height / 2 - 80, width, height);
+        UnityEngine.GUILayout.BeginArea(panelRect);
         UnityEngine.GUILayout.BeginHorizontal(GameControllerScript.theHudController.backgroundFrame);
-        var float1 = 1f;
-        var item1 = UnityEngine.GUI.color;
-        var item2 = item1.a = float1;
-        var color1 = UnityEngine.GUI.color = item1;
+        var fullAlpha = 1f;
+        var opaqueColor = UnityEngine.GUI.color;
+        var appliedAlpha = opaqueColor.a = fullAlpha;
+        var appliedColor = UnityEngine.GUI.color = opaqueColor;
         UnityEngine.GUILayout.Space(10);
         UnityEngine.GUILayout.BeginVertical();
         UnityEngine.GUILayout.BeginHorizontal();
