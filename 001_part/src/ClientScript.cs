@@ -530,10 +530,10 @@ public class ClientScript : MonoBehaviour
 
     public virtual bool getJoinGame()
     {
-        bool flag = teamSelection == -1;
-        if (flag)
-            flag = teamCount > 1;
-        if (!(!flag && !gameEnded && (!isShowingDeathSequence && !isLateJoiner && (!joinedGame && playerID >= 0))))
+        bool mustPickTeam = teamSelection == -1;
+        if (mustPickTeam)
+            mustPickTeam = teamCount > 1;
+        if (!(!mustPickTeam && !gameEnded && (!isShowingDeathSequence && !isLateJoiner && (!joinedGame && playerID >= 0))))
             return false;
         return true;
     }
@@ -834,7 +834,7 @@ public class ClientScript : MonoBehaviour
         PlayerController thePlayerController = null;
         OperableSeat operableSeat = null;
         OperableController operableController = null;
-        Transform transform = null;
+        Transform operableTransform = null;
         foreach (DynamicObject dynamicObject in dynamicObjects)
         {
             if (dynamicObject != null && dynamicObject.spawnable != null)
@@ -842,7 +842,7 @@ public class ClientScript : MonoBehaviour
                 operableController = (OperableController)dynamicObject.spawnable.GetComponent(typeof(OperableController));
                 if ((bool)operableController)
                 {
-                    transform = operableController.transform;
+                    operableTransform = operableController.transform;
                     foreach (OperableSeat seat in operableController.seats)
                     {
                         operableSeat = seat;
@@ -850,7 +850,7 @@ public class ClientScript : MonoBehaviour
                         {
                             thePlayerController = operableSeat.playerController;
                             if ((bool)thePlayerController)
-                                thePlayerController.OnExit(transform.position, transform.rotation, true);
+                                thePlayerController.OnExit(operableTransform.position, operableTransform.rotation, true);
                         }
                     }
                 }
@@ -870,7 +870,7 @@ public class ClientScript : MonoBehaviour
 
     public virtual int getPlayerIDByScore(int index)
     {
-        UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+        UnityScript.Lang.Array scoredPlayers = new UnityScript.Lang.Array();
         foreach (Player player in players)
         {
             if (player != null)
@@ -878,10 +878,10 @@ public class ClientScript : MonoBehaviour
                 player.sortOrder = player.score;
                 if (teamCount > 0 && player.teamID < 0)
                     player.sortOrder = player.sortOrder - 20000;
-                array.Add(player);
+                scoredPlayers.Add(player);
             }
         }
-        Player[] sortArray = (Player[])array.ToBuiltin(typeof(Player));
+        Player[] sortArray = (Player[])scoredPlayers.ToBuiltin(typeof(Player));
         Array.Sort(sortArray, new PlayerScoreSorter());
         return index >= sortArray.Length ? -1 : sortArray[index].id;
     }
@@ -950,17 +950,17 @@ public class ClientScript : MonoBehaviour
             return 1;
         int[] playersPerTeam = new int[teamCount];
         int teamsRemaining = 0;
-        int index1 = 0;
-        for (int length = players.Length; index1 < length; ++index1)
+        int playerIndex = 0;
+        for (int length = players.Length; playerIndex < length; ++playerIndex)
         {
-            Player player = players[index1];
+            Player player = players[playerIndex];
             if (player != null && player.teamID > -1 && ((bool)player.networkPlayerController || player.deaths <= respawnLimit))
                 ++playersPerTeam[player.teamID];
         }
-        int index2 = 0;
-        for (int length = playersPerTeam.Length; index2 < length; ++index2)
+        int teamIndex = 0;
+        for (int length = playersPerTeam.Length; teamIndex < length; ++teamIndex)
         {
-            if (playersPerTeam[index2] > 0)
+            if (playersPerTeam[teamIndex] > 0)
                 ++teamsRemaining;
         }
         return teamsRemaining;
@@ -1122,21 +1122,21 @@ public class ClientScript : MonoBehaviour
         if (initiator_playerID == playerID)
             --votes;
         currentVoteKickInitiator = initiator_playerID;
-        string str = string.Empty;
-        bool flag = false;
+        string kickTargetName = string.Empty;
+        bool kickTargetFound = false;
         foreach (Player player in players)
         {
             if (player != null && player.userID == playerToKickUserID)
             {
-                str = player.playerName;
-                flag = true;
+                kickTargetName = player.playerName;
+                kickTargetFound = true;
                 break;
             }
         }
-        if (!flag)
+        if (!kickTargetFound)
             return;
         votesNeed = neededToKick;
-        VotekickController.OnVoteKickStarted(str, players[initiator_playerID].playerName, voteKickReasonID, neededToKick, voteKickTime, initiator_playerID == playerID);
+        VotekickController.OnVoteKickStarted(kickTargetName, players[initiator_playerID].playerName, voteKickReasonID, neededToKick, voteKickTime, initiator_playerID == playerID);
     }
 
     [RPC]
@@ -1208,25 +1208,25 @@ public class ClientScript : MonoBehaviour
             if (!arenaObjectsInitialized)
             {
                 bool initialized = false;
-                Dictionary<int, bool> dictionary = new Dictionary<int, bool>();
-                for (int index1 = ArenaObject.list.Count - 1; index1 >= 0; --index1)
+                Dictionary<int, bool> seenNetworkIDs = new Dictionary<int, bool>();
+                for (int arenaIndex = ArenaObject.list.Count - 1; arenaIndex >= 0; --arenaIndex)
                 {
-                    arenaObject = ArenaObject.list[index1];
+                    arenaObject = ArenaObject.list[arenaIndex];
                     if (arenaObject != null && arenaObject.networkID >= 0)
                     {
-                        if (dictionary.ContainsKey(arenaObject.networkID))
+                        if (seenNetworkIDs.ContainsKey(arenaObject.networkID))
                         {
                             LogMgr.LogError(LogCategory.NetworkAndGFX, "Duplicate networkID found for arena object: " + arenaObject.name + " (" + arenaObject.networkID + ")");
-                            for (int index2 = ArenaObject.list.Count - 1; index2 >= 0; --index2)
+                            for (int otherIndex = ArenaObject.list.Count - 1; otherIndex >= 0; --otherIndex)
                             {
-                                ArenaObject duplicate = ArenaObject.list[index2];
+                                ArenaObject duplicate = ArenaObject.list[otherIndex];
                                 if (duplicate != null && duplicate.networkID == arenaObject.networkID)
-                                    ArenaObject.list[index2] = null;
+                                    ArenaObject.list[otherIndex] = null;
                             }
                             arenaObject = null;
                         }
                         else
-                            dictionary[arenaObject.networkID] = true;
+                            seenNetworkIDs[arenaObject.networkID] = true;
                     }
                     if (arenaObject != null && !arenaObject.isInit)
                     {
@@ -1459,10 +1459,10 @@ public class ClientScript : MonoBehaviour
         newPlayer.deaths = deaths;
         newPlayer.level = level;
         newPlayer.isFriend = SocialController.isFriends(newPlayer.userID);
-        bool flag = clanName != string.Empty;
-        if (flag)
-            flag = newPlayer.clanName == clanName;
-        newPlayer.isClan = flag;
+        bool sameClan = clanName != string.Empty;
+        if (sameClan)
+            sameClan = newPlayer.clanName == clanName;
+        newPlayer.isClan = sameClan;
         players[id] = newPlayer;
         if (teamID > -1 && teamID < teamCounter.Length)
             ++teamCounter[teamID];
@@ -1683,17 +1683,17 @@ public class ClientScript : MonoBehaviour
             }
             if (mapID == 14 && networkPlayer.isMine())
             {
-                GameObject gameObject = null;
+                GameObject teleporter = null;
                 if (BaseCampController.spawnOption == 1)
-                    gameObject = GameObject.Find("TankTrainingTeleport");
+                    teleporter = GameObject.Find("TankTrainingTeleport");
                 else if (BaseCampController.spawnOption == 2)
-                    gameObject = GameObject.Find("ObstacleCourseTeleport");
+                    teleporter = GameObject.Find("ObstacleCourseTeleport");
                 else if (BaseCampController.spawnOption == 3)
-                    gameObject = GameObject.Find("ArmoryTeleport");
-                if (gameObject != null)
+                    teleporter = GameObject.Find("ArmoryTeleport");
+                if (teleporter != null)
                 {
                     BaseCampController.spawnOption = 0;
-                    ((TeleportScript)gameObject.GetComponent(typeof(TeleportScript))).teleportPlayer(networkPlayer.thePlayerController);
+                    ((TeleportScript)teleporter.GetComponent(typeof(TeleportScript))).teleportPlayer(networkPlayer.thePlayerController);
                 }
             }
             networkPlayer.thePlayerController.theCharacter.updatePosition();
@@ -2049,15 +2049,15 @@ public class ClientScript : MonoBehaviour
         Player player = players[playerKilled];
         if (RuntimeServices.EqualityOperator(player, null) || playerKilled == playerID)
             return;
-        Vector3 vector3;
+        Vector3 victimPosition;
         if (player.networkPlayerController != null)
         {
-            vector3 = player.networkPlayerController.theCharacterTransform.position;
-            HUDController.addDeathIndicator(vector3, player.teamID);
+            victimPosition = player.networkPlayerController.theCharacterTransform.position;
+            HUDController.addDeathIndicator(victimPosition, player.teamID);
         }
         else
-            vector3 = GameControllerScript.nullPosition;
-        ClientScript.player.addReward(Language.getText("HUD", "Assisted Kill!"), RewardController.xpPerAssistedKill, RewardController.honorsPerAssistedKill, vector3);
+            victimPosition = GameControllerScript.nullPosition;
+        ClientScript.player.addReward(Language.getText("HUD", "Assisted Kill!"), RewardController.xpPerAssistedKill, RewardController.honorsPerAssistedKill, victimPosition);
         ClientScript.matchStats.logStat("Assisted Kills", RewardController.xpPerAssistedKill, RewardController.honorsPerAssistedKill);
     }
 
@@ -2093,15 +2093,15 @@ public class ClientScript : MonoBehaviour
         if (attacker != null && (bool)attacker.networkPlayerController && (!(bool)attacker.networkPlayerController.thePlayerController.operable && (bool)victim.networkPlayerController))
         {
             victim.velocity = victim.networkPlayerController.networkCharacter.theCharacterController.getVelocity() * 0.75f;
-            Vector3 normalized = (victim.networkPlayerController.theCharacterTransform.position - attacker.networkPlayerController.theCharacterTransform.position).normalized;
+            Vector3 knockbackDirection = (victim.networkPlayerController.theCharacterTransform.position - attacker.networkPlayerController.theCharacterTransform.position).normalized;
             if (method == 8)
-                victim.velocity = victim.velocity + normalized * 5f;
+                victim.velocity = victim.velocity + knockbackDirection * 5f;
             else if (method == 6)
-                victim.velocity = victim.velocity + normalized * 8.5f;
+                victim.velocity = victim.velocity + knockbackDirection * 8.5f;
             else if (method != 1 && method != 2 && (method != 3 && method != 4) && method != 9)
-                victim.velocity = victim.velocity + normalized * 6f;
+                victim.velocity = victim.velocity + knockbackDirection * 6f;
             else
-                victim.velocity = victim.velocity + normalized * 4.5f;
+                victim.velocity = victim.velocity + knockbackDirection * 4.5f;
         }
         Vector3 deathPosition;
         if (victim.networkPlayerController != null)
@@ -2285,26 +2285,26 @@ public class ClientScript : MonoBehaviour
                 attacker.addReward(vehicleType, killType, -1, -1);
             }
             string consoleMessage = string.Empty;
-            string str = string.Empty;
+            string streakLabel = string.Empty;
             int streak = attacker.streak;
             if (streak == 2)
-                str = Language.getText("HUD", "Double Kill!");
+                streakLabel = Language.getText("HUD", "Double Kill!");
             else if (streak == 3)
-                str = Language.getText("HUD", "Triple Kill!");
+                streakLabel = Language.getText("HUD", "Triple Kill!");
             else if (streak >= 7)
             {
                 if (streak == 7)
-                    str = Language.getText("HUD", "Rampage") + "!";
+                    streakLabel = Language.getText("HUD", "Rampage") + "!";
                 else
-                    str = Language.getText("HUD", "Current Rampage") + ": " + streak;
+                    streakLabel = Language.getText("HUD", "Current Rampage") + ": " + streak;
                 consoleMessage = Language.getText("Messages", "^0 is on a rampage with ^1 kills!").Replace("^0", attacker.playerName).Replace("^1", streak + string.Empty);
             }
             else if (streak >= 4)
             {
                 if (streak == 4)
-                    str = Language.getText("Achievements", "Killing Spree") + "!";
+                    streakLabel = Language.getText("Achievements", "Killing Spree") + "!";
                 else
-                    str = Language.getText("HUD", "Current Killing Spree") + ": " + streak;
+                    streakLabel = Language.getText("HUD", "Current Killing Spree") + ": " + streak;
                 consoleMessage = Language.getText("Messages", "^0 is on a killing spree with ^1 kills!").Replace("^0", attacker.playerName).Replace("^1", streak + string.Empty);
             }
             if (consoleMessage != string.Empty)
@@ -2323,8 +2323,8 @@ public class ClientScript : MonoBehaviour
             else
             {
                 if (streak == attacker.headStreak || streak == attacker.knifeStreak)
-                    str = string.Empty;
-                attacker.reward_KillStreak(method, str, deathPosition);
+                    streakLabel = string.Empty;
+                attacker.reward_KillStreak(method, streakLabel, deathPosition);
             }
         }
         victim.clearAttackers();
@@ -2440,14 +2440,14 @@ public class ClientScript : MonoBehaviour
         {
             RaycastHit hitInfo = new RaycastHit();
             Vector3 from = position + new Vector3(0.0f, 0.6f, 0.0f);
-            Quaternion quaternion = theCamera.rotation;
-            Vector3 normalized = (theCamera.position + new Vector3(0.0f, 0.6f, 0.0f) - from).normalized;
-            if (Physics.Raycast(from, normalized, out hitInfo, 6f, GameControllerScript.theInstance.cameraIgnoreMask.value))
+            Quaternion previousRotation = theCamera.rotation;
+            Vector3 cameraDirection = (theCamera.position + new Vector3(0.0f, 0.6f, 0.0f) - from).normalized;
+            if (Physics.Raycast(from, cameraDirection, out hitInfo, 6f, GameControllerScript.theInstance.cameraIgnoreMask.value))
                 theCamera.position = Vector3.Lerp(theCamera.position, hitInfo.point + hitInfo.normal * 0.3f, Time.deltaTime * 2f);
             else
-                theCamera.position = Vector3.Lerp(theCamera.position, from + normalized * 6f, Time.deltaTime * 2f);
+                theCamera.position = Vector3.Lerp(theCamera.position, from + cameraDirection * 6f, Time.deltaTime * 2f);
             theCamera.LookAt(from);
-            theCamera.rotation = Quaternion.Lerp(quaternion, theCamera.rotation, Time.deltaTime * 3f);
+            theCamera.rotation = Quaternion.Lerp(previousRotation, theCamera.rotation, Time.deltaTime * 3f);
         }
         catch (Exception)
         {
@@ -2470,16 +2470,16 @@ public class ClientScript : MonoBehaviour
                 return;
             Vector3 target = attacker.theCharacterTransform.position + new Vector3(0.0f, 0.6f, 0.0f);
             theCamera.LookAt(target);
-            Vector3 eulerAngles = theCamera.eulerAngles;
-            eulerAngles.x = 0.0f;
-            theCamera.eulerAngles = eulerAngles;
+            Vector3 cameraAngles = theCamera.eulerAngles;
+            cameraAngles.x = 0.0f;
+            theCamera.eulerAngles = cameraAngles;
             theCamera.Translate(0.0f, 0.0f, -distance);
             theCamera.LookAt(target);
             RaycastHit hitInfo = new RaycastHit();
             Vector3 from = new Vector3(position.x, position.y + 0.6f, position.z);
-            Vector3 normalized = (theCamera.position - from).normalized;
-            if (Physics.Raycast(from, normalized, out hitInfo, distance, GameControllerScript.theInstance.cameraIgnoreMask.value))
-                theCamera.position = hitInfo.point - normalized.normalized * 0.3f;
+            Vector3 cameraDirection = (theCamera.position - from).normalized;
+            if (Physics.Raycast(from, cameraDirection, out hitInfo, distance, GameControllerScript.theInstance.cameraIgnoreMask.value))
+                theCamera.position = hitInfo.point - cameraDirection.normalized * 0.3f;
             theCamera.LookAt(target);
         }
         catch (Exception)
@@ -2568,15 +2568,15 @@ public class ClientScript : MonoBehaviour
             GameControllerScript.theInstance.audioListener.parent = GameControllerScript.theInstance.transform;
         GameControllerScript.setGameMenuVisible(true);
         PlayerAchievement playerAchievement = null;
-        for (int index1 = 0; index1 < AchievementController.activeMissions.Count; ++index1)
+        for (int missionIndex = 0; missionIndex < AchievementController.activeMissions.Count; ++missionIndex)
         {
-            playerAchievement = AchievementController.activeMissions[index1];
+            playerAchievement = AchievementController.activeMissions[missionIndex];
             if (playerAchievement != null)
             {
-                for (int index2 = 0; index2 < playerAchievement.achievement.objectives.Count; ++index2)
+                for (int objectiveIndex = 0; objectiveIndex < playerAchievement.achievement.objectives.Count; ++objectiveIndex)
                 {
-                    if (playerAchievement.achievement.objectives[index2].submissionRule == ObjectiveSubmissionRule.Session && playerAchievement.objectiveProgress[index2] < playerAchievement.achievement.ranks[playerAchievement.achievement.ranks.Length - 1].objectiveValues[index2] && !playerAchievement.achievement.Verify(playerAchievement.objectiveProgress, -1))
-                        playerAchievement.objectiveProgress[index2] = 0;
+                    if (playerAchievement.achievement.objectives[objectiveIndex].submissionRule == ObjectiveSubmissionRule.Session && playerAchievement.objectiveProgress[objectiveIndex] < playerAchievement.achievement.ranks[playerAchievement.achievement.ranks.Length - 1].objectiveValues[objectiveIndex] && !playerAchievement.achievement.Verify(playerAchievement.objectiveProgress, -1))
+                        playerAchievement.objectiveProgress[objectiveIndex] = 0;
                 }
             }
         }
@@ -2619,11 +2619,11 @@ public class ClientScript : MonoBehaviour
     {
         if (!NetworkFunctions.network.isClient || !stream.isReading)
             return;
-        char value = char.MinValue;
-        stream.Serialize(ref value);
-        int teamTotal = value;
-        if (teamScore == null || teamScore.Length != value)
-            teamScore = new int[value];
+        char entryCount = char.MinValue;
+        stream.Serialize(ref entryCount);
+        int teamTotal = entryCount;
+        if (teamScore == null || teamScore.Length != entryCount)
+            teamScore = new int[entryCount];
         for (int index = 0; index < teamTotal; ++index)
         {
             int score = 0;
@@ -2631,8 +2631,8 @@ public class ClientScript : MonoBehaviour
             teamScore[index] = score;
         }
         Player player = null;
-        stream.Serialize(ref value);
-        for (int index = 0; index < value && index < players.Length; ++index)
+        stream.Serialize(ref entryCount);
+        for (int index = 0; index < entryCount && index < players.Length; ++index)
         {
             int score = 0;
             stream.Serialize(ref score, 0);
@@ -2690,19 +2690,19 @@ public class ClientScript : MonoBehaviour
     {
         if (stream.isWriting && networkVersion == 0)
             stream.WriteFloat(info.timestamp);
-        short Value = (short)playerID;
+        short streamPlayerID = (short)playerID;
         if (stream.isWriting)
-            stream.WriteInt16(Value);
+            stream.WriteInt16(streamPlayerID);
         else
-            Value = stream.ReadInt16();
-        if (Value < 0 || Value >= players.Length)
+            streamPlayerID = stream.ReadInt16();
+        if (streamPlayerID < 0 || streamPlayerID >= players.Length)
             return false;
         if (networkVersion > 0)
         {
             if (!stream.Serialize(ref info.timestamp, 0))
                 return false;
         }
-        Player player = players[Value];
+        Player player = players[streamPlayerID];
         if (!RuntimeServices.EqualityOperator(player, null) && !(player.networkConnection == null) && (stream.isWriting || info.timestamp > (double) player.lastStateTimestamp))
         {
             player.lastStateTimestamp = info.timestamp;
@@ -2752,16 +2752,16 @@ public class ClientScript : MonoBehaviour
             yield return null;
         if (ArenaObject.list.Count > 0)
         {
-            bool flag;
+            bool allArenaObjectsReady;
             float timer = Time.time + 15f;
             do
             {
-                flag = true;
+                allArenaObjectsReady = true;
                 foreach (ArenaObject arenaObject in ArenaObject.list)
                 {
                     if ((bool)arenaObject && (bool)arenaObject.localObject && (arenaObject.networkID >= 0 && arenaObject.isInit) && (!arenaObject.isInstantiated && arenaObject.spawnItemID == -1))
                     {
-                        flag = false;
+                        allArenaObjectsReady = false;
                         break;
                     }
                 }
@@ -2780,7 +2780,7 @@ public class ClientScript : MonoBehaviour
                     yield break;
                 }
             }
-            while (!flag);
+            while (!allArenaObjectsReady);
         }
         if (gameEnded && timeLeft == -1.0)
         {
@@ -2876,12 +2876,12 @@ public class ClientScript : MonoBehaviour
         if ((double)getTimeRemaining() > 10.0 && winner != -1 && teamScore[winner] < scoreLimit)
             teamScore[winner] = scoreLimit;
         gameWinner = winner;
-        Hashtable hashtable = new Hashtable();
-        hashtable.Add("teams", teamCount);
-        hashtable.Add("winner", winner);
-        hashtable.Add("rounds", roundsRemain);
-        hashtable.Add("round", GameModeController.round + 1);
-        NavMenuViewController.OnMatchEnded(hashtable);
+        Hashtable matchResult = new Hashtable();
+        matchResult.Add("teams", teamCount);
+        matchResult.Add("winner", winner);
+        matchResult.Add("rounds", roundsRemain);
+        matchResult.Add("round", GameModeController.round + 1);
+        NavMenuViewController.OnMatchEnded(matchResult);
         yield return new WaitForSeconds(1f);
         endGame(roundsRemain);
         if (LobbyController.loginMode == LoginMode.Kongregate && !LobbyController.isGuest)
@@ -2951,13 +2951,13 @@ public class ClientScript : MonoBehaviour
             }
         }
         gameWinner = -1;
-        Hashtable hashtable = new Hashtable();
-        hashtable.Add("teams", 0);
-        hashtable.Add("w1", winner1st);
-        hashtable.Add("w2", winner2nd);
-        hashtable.Add("w3", winner3rd);
-        hashtable.Add("rounds", false);
-        NavMenuViewController.OnMatchEnded(hashtable);
+        Hashtable matchResult = new Hashtable();
+        matchResult.Add("teams", 0);
+        matchResult.Add("w1", winner1st);
+        matchResult.Add("w2", winner2nd);
+        matchResult.Add("w3", winner3rd);
+        matchResult.Add("rounds", false);
+        NavMenuViewController.OnMatchEnded(matchResult);
         yield return new WaitForSeconds(1f);
         endGame(false);
         if (playerWon && LobbyController.loginMode == LoginMode.Kongregate && !LobbyController.isGuest)
@@ -2967,35 +2967,35 @@ public class ClientScript : MonoBehaviour
     [RPC]
     public virtual void resetGame(bool resetTeams)
     {
-        int index1;
+        int teamIndex;
         if (teamCount > 0)
         {
-            for (index1 = 0; index1 < teamScore.Length; ++index1)
+            for (teamIndex = 0; teamIndex < teamScore.Length; ++teamIndex)
             {
-                teamScore[index1] = 0;
+                teamScore[teamIndex] = 0;
                 if (resetTeams)
-                    teamCounter[index1] = 0;
+                    teamCounter[teamIndex] = 0;
             }
         }
-        int index2 = 0;
-        for (int length = players.Length; index2 < length; ++index2)
+        int playerIndex = 0;
+        for (int length = players.Length; playerIndex < length; ++playerIndex)
         {
-            if (players[index2] != null)
+            if (players[playerIndex] != null)
             {
                 if ((bool)GameControllerScript.gameModeController && GameControllerScript.gameModeController.gameMode.inverseScoring)
-                    players[index2].score = scoreLimit;
+                    players[playerIndex].score = scoreLimit;
                 else
-                    players[index2].score = 0;
-                players[index2].kills = 0;
-                players[index2].deaths = 0;
-                players[index2].streak = 0;
-                players[index2].headStreak = 0;
-                players[index2].knifeStreak = 0;
-                players[index2].isDead = false;
-                players[index2].clearAttackers();
-                players[index2].resetOperableDamage();
+                    players[playerIndex].score = 0;
+                players[playerIndex].kills = 0;
+                players[playerIndex].deaths = 0;
+                players[playerIndex].streak = 0;
+                players[playerIndex].headStreak = 0;
+                players[playerIndex].knifeStreak = 0;
+                players[playerIndex].isDead = false;
+                players[playerIndex].clearAttackers();
+                players[playerIndex].resetOperableDamage();
                 if (resetTeams)
-                    players[index2].teamID = -2;
+                    players[playerIndex].teamID = -2;
             }
         }
         timeRemaining = 0.0f;
@@ -3170,10 +3170,10 @@ public class ClientScript : MonoBehaviour
             if (player != null)
             {
                 player.isFriend = SocialController.isFriends(player.userID);
-                bool flag = clanName != string.Empty;
-                if (flag)
-                    flag = player.clanName == clanName;
-                player.isClan = flag;
+                bool sameClan = clanName != string.Empty;
+                if (sameClan)
+                    sameClan = player.clanName == clanName;
+                player.isClan = sameClan;
             }
         }
     }
@@ -3398,20 +3398,20 @@ public class ClientScript : MonoBehaviour
 
     public virtual void sendPlayerMissions()
     {
-        int[] numArray = new int[3];
-        for (int index = 0; index < numArray.Length; ++index)
-            numArray[index] = -1;
+        int[] missionIDs = new int[3];
+        for (int index = 0; index < missionIDs.Length; ++index)
+            missionIDs[index] = -1;
         for (int index = 0; index < AchievementController.activeMissions.Count; ++index)
         {
             if (AchievementController.activeMissions[index] != null)
-                numArray[index] = AchievementController.activeMissions[index].achievement.id;
+                missionIDs[index] = AchievementController.activeMissions[index].achievement.id;
         }
         NetworkFunctions.network.RPC(GameNetworkCommand.receivePlayerMissions, RPCMode.Server, new object[4]
         {
       serverID,
-       numArray[0],
-       numArray[1],
-       numArray[2]
+       missionIDs[0],
+       missionIDs[1],
+       missionIDs[2]
         });
     }
 
@@ -3420,17 +3420,17 @@ public class ClientScript : MonoBehaviour
         LogMgr.Log(LogCategory.NetworkAndGFX, "endGame");
         gameEndedPlayerList = new UnityScript.Lang.Array();
         Player snapshot = null;
-        foreach (Player current in players)
+        foreach (Player matchPlayer in players)
         {
-            if (current != null)
+            if (matchPlayer != null)
             {
-                snapshot = new Player(current.id);
-                snapshot.playerName = current.playerName;
-                snapshot.teamID = current.teamID;
-                snapshot.score = current.score;
-                snapshot.kills = current.kills;
-                snapshot.deaths = current.deaths;
-                snapshot.level = current.level;
+                snapshot = new Player(matchPlayer.id);
+                snapshot.playerName = matchPlayer.playerName;
+                snapshot.teamID = matchPlayer.teamID;
+                snapshot.score = matchPlayer.score;
+                snapshot.kills = matchPlayer.kills;
+                snapshot.deaths = matchPlayer.deaths;
+                snapshot.level = matchPlayer.level;
                 gameEndedPlayerList.Add(snapshot);
             }
         }
@@ -3465,10 +3465,10 @@ public class ClientScript : MonoBehaviour
         {
             if (respawnLimit > 0)
             {
-                foreach (Player current in players)
+                foreach (Player matchPlayer in players)
                 {
-                    if (current != null)
-                        current.deaths = 0;
+                    if (matchPlayer != null)
+                        matchPlayer.deaths = 0;
                 }
             }
             ++GameModeController.round;
@@ -3585,19 +3585,19 @@ public class ClientScript : MonoBehaviour
     {
         int count = AchievementController.playerAchievements.Count;
         int objectiveCount = 0;
-        for (int index1 = 0; index1 < count; ++index1)
+        for (int achievementIndex = 0; achievementIndex < count; ++achievementIndex)
         {
-            PlayerAchievement playerAchievement = AchievementController.playerAchievements[index1];
+            PlayerAchievement playerAchievement = AchievementController.playerAchievements[achievementIndex];
             if (playerAchievement != null && !playerAchievement.IsCompleted && !playerAchievement.IsFailed)
             {
                 objectiveCount = playerAchievement.achievement.objectives.Count;
                 bool changed = false;
-                for (int index2 = 0; index2 < objectiveCount; ++index2)
+                for (int objectiveIndex = 0; objectiveIndex < objectiveCount; ++objectiveIndex)
                 {
-                    AchievementObjective achievementObjective = playerAchievement.achievement.objectives[index2];
+                    AchievementObjective achievementObjective = playerAchievement.achievement.objectives[objectiveIndex];
                     if (achievementObjective != null && (playerAchievement.achievement.type == AchievementType.Mission || achievementObjective.owner == ObjectiveControl.Client) && (playerAchievement.achievement.lifetime == AchievementLifetime.Match && !playerAchievement.achievement.Verify(playerAchievement.objectiveProgress, -1)))
                     {
-                        playerAchievement.objectiveProgress[index2] = 0;
+                        playerAchievement.objectiveProgress[objectiveIndex] = 0;
                         changed = true;
                     }
                 }
