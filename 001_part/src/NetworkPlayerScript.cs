@@ -227,8 +227,8 @@ public class NetworkPlayerScript : MonoBehaviour
 				{
 					// triggerShot weapons are fired through firePrimaryWeapon(target) so the shot
 					// goes toward the received gun point instead of the local aim.
-					bool flag = (theWeaponsController.triggerShot ? firePrimaryWeapon(thePlayerController.gunPoint) : theWeaponsController.firePrimaryWeapon());
-					if (flag)
+					bool primaryFired = (theWeaponsController.triggerShot ? firePrimaryWeapon(thePlayerController.gunPoint) : theWeaponsController.firePrimaryWeapon());
+					if (primaryFired)
 					{
 						// Falling more than five shots behind skips straight to the total instead
 						// of replaying them all. For example, local 10 and total 17 jumps to 17;
@@ -258,8 +258,8 @@ public class NetworkPlayerScript : MonoBehaviour
 			{
 				return;
 			}
-			bool flag2 = (theWeaponsController.triggerShotSecondary ? fireSecondaryWeapon(thePlayerController.gunPoint) : theWeaponsController.fireSecondaryWeapon());
-			if (flag2)
+			bool secondaryFired = (theWeaponsController.triggerShotSecondary ? fireSecondaryWeapon(thePlayerController.gunPoint) : theWeaponsController.fireSecondaryWeapon());
+			if (secondaryFired)
 			{
 				if (secondaryTotalBulletCounter - localSecondaryBulletCounter > 5)
 				{
@@ -287,12 +287,12 @@ public class NetworkPlayerScript : MonoBehaviour
 		}
 		// The blend factor is capped at 1.4, so the aim point may overshoot the last received
 		// point by up to 40% before it stops.
-		float num = (Time.time - interpolateTargetPointTimer) / interpolationTime;
-		num = ((!(num <= 1.4f)) ? 1.4f : num);
-		Vector3 vector2 = Vector3.Lerp(lastTargetPoint, targetPoint, num);
+		float blendFactor = (Time.time - interpolateTargetPointTimer) / interpolationTime;
+		blendFactor = ((!(blendFactor <= 1.4f)) ? 1.4f : blendFactor);
+		Vector3 extrapolatedPoint = Vector3.Lerp(lastTargetPoint, targetPoint, blendFactor);
 		// A second lerp toward the extrapolated point damps the jitter; 0.75 moves three quarters
 		// of the way each call.
-		currentTargetPoint = Vector3.Lerp(currentTargetPoint, vector2, 0.75f);
+		currentTargetPoint = Vector3.Lerp(currentTargetPoint, extrapolatedPoint, 0.75f);
 	}
 
 	/// <summary>
@@ -372,9 +372,9 @@ public class NetworkPlayerScript : MonoBehaviour
 	public virtual Vector3 getInterpolatedPosition()
 	{
 		// The lerp factor t is not clamped here; Vector3.Lerp clamps it to 0..1.
-		float num = (Time.time - interpolatePositionTimer) / interpolationTime;
-		Vector3 position = Vector3.Lerp(lastPosition, targetPosition, num);
-		currentPosition = Vector3.Lerp(currentPosition, position, 0.75f);
+		float lerpFactor = (Time.time - interpolatePositionTimer) / interpolationTime;
+		Vector3 blendedPosition = Vector3.Lerp(lastPosition, targetPosition, lerpFactor);
+		currentPosition = Vector3.Lerp(currentPosition, blendedPosition, 0.75f);
 		if (float.IsNaN(currentPosition.x + currentPosition.y + currentPosition.z))
 		{
 			currentPosition = targetPosition;
@@ -391,9 +391,9 @@ public class NetworkPlayerScript : MonoBehaviour
 
 	public virtual Quaternion getInterpolatedRotation()
 	{
-		float num = (Time.time - interpolateRotationTimer) / interpolationTime;
-		Quaternion rotation = Quaternion.Lerp(lastRotation, targetRotation, num);
-		currentRotation = Quaternion.Lerp(currentRotation, rotation, 0.75f);
+		float lerpFactor = (Time.time - interpolateRotationTimer) / interpolationTime;
+		Quaternion blendedRotation = Quaternion.Lerp(lastRotation, targetRotation, lerpFactor);
+		currentRotation = Quaternion.Lerp(currentRotation, blendedRotation, 0.75f);
 		if (float.IsNaN(currentRotation.x + currentRotation.y + currentRotation.z + currentRotation.w))
 		{
 			currentRotation = targetRotation;
@@ -521,9 +521,9 @@ public class NetworkPlayerScript : MonoBehaviour
 	/// </summary>
 	public virtual void initializeNetworkPlayer(int sessionID, int id, string playerName, string clanName, int theTypeID, int theInfantryClass, int theTeamID)
 	{
-		// On a client num stays 0, so instantiateCharacter and the log use type 0 whatever
+		// On a client characterType stays 0, so instantiateCharacter and the log use type 0 whatever
 		// theTypeID is. On a server a typeID of -1 also falls back to 0.
-		int num = 0;
+		int characterType = 0;
 		playerID = id;
 		if (NetworkFunctions.network.isServer)
 		{
@@ -534,10 +534,10 @@ public class NetworkPlayerScript : MonoBehaviour
 			base.gameObject.name = playerName;
 			base.transform.parent = ServerScript.gameSessions[sessionID].transform;
 			sessionIndex = sessionID;
-			num = theTypeID;
-			if (num == -1)
+			characterType = theTypeID;
+			if (characterType == -1)
 			{
-				num = 0;
+				characterType = 0;
 			}
 			thePlayerController.theCharacter = (CharacterControllerScript)DynamicObjectPooler.SpawnPlayer(targetPosition, targetRotation).GetComponent(typeof(CharacterControllerScript));
 			thePlayerController.theCharacter.transform.parent = base.transform;
@@ -545,17 +545,17 @@ public class NetworkPlayerScript : MonoBehaviour
 		}
 		else
 		{
-			thePlayerController.instantiateCharacter(num);
+			thePlayerController.instantiateCharacter(characterType);
 		}
 		thePlayerController.setPlayerName(playerName);
 		thePlayerController.setClanName(clanName);
-		// The type passed here is num, so typeID ends up as 0 on clients.
-		initializeNetworkPlayer(id, num, theInfantryClass, theTeamID);
+		// The type passed here is characterType, so typeID ends up as 0 on clients.
+		initializeNetworkPlayer(id, characterType, theInfantryClass, theTeamID);
 		if (NetworkFunctions.network.isClient)
 		{
 			networkCharacter.setBoneQuality(0f);
 		}
-		LogMgr.Log(playerName + " Initialized, Type: " + num);
+		LogMgr.Log(playerName + " Initialized, Type: " + characterType);
 	}
 
 	public virtual void initializeNetworkPlayer(int id, int theTypeID, int theInfantryClass, int theTeamID)
@@ -769,20 +769,20 @@ public class NetworkPlayerScript : MonoBehaviour
 		if (NetworkFunctions.network.isServer)
 		{
 			// The server keeps per-slot ammo totals, and a refill sets them back to zero.
-			for (int num = 0; num < primaryNetworkTotalAmmoCount.Length; num++)
+			for (int slotIndex = 0; slotIndex < primaryNetworkTotalAmmoCount.Length; slotIndex++)
 			{
-				primaryNetworkTotalAmmoCount[num] = 0;
-				secondaryNetworkTotalAmmoCount[num] = 0;
+				primaryNetworkTotalAmmoCount[slotIndex] = 0;
+				secondaryNetworkTotalAmmoCount[slotIndex] = 0;
 			}
 			return;
 		}
-		WeaponScript[] array = thePlayerController.weaponSlot;
-		foreach (WeaponScript weaponScript2 in array)
+		WeaponScript[] slotWeapons = thePlayerController.weaponSlot;
+		foreach (WeaponScript slotWeapon in slotWeapons)
 		{
-			if ((bool)weaponScript2)
+			if ((bool)slotWeapon)
 			{
-				weaponScript2.primaryTotalAmmoCounter = 0;
-				weaponScript2.secondaryTotalAmmoCounter = 0;
+				slotWeapon.primaryTotalAmmoCounter = 0;
+				slotWeapon.secondaryTotalAmmoCounter = 0;
 			}
 		}
 		if (dontReload)
@@ -931,12 +931,12 @@ public class NetworkPlayerScript : MonoBehaviour
 			// just get the weapon attached.
 			if (slot == thePlayerController.weaponIndex)
 			{
-				int num = thePlayerController.weaponIndex;
-				if (num == -1)
+				int heldSlot = thePlayerController.weaponIndex;
+				if (heldSlot == -1)
 				{
-					num = 0;
+					heldSlot = 0;
 				}
-				StartCoroutine(thePlayerController.equipWeapon(num));
+				StartCoroutine(thePlayerController.equipWeapon(heldSlot));
 				resetLocalBulletCount();
 			}
 			thePlayerController.setCurrentWeaponVisible(true);
@@ -981,12 +981,12 @@ public class NetworkPlayerScript : MonoBehaviour
 			primaryWeaponTimer = Time.time;
 			return false;
 		}
-		Vector3 targetPoint = thePlayerController.targetPoint;
+		Vector3 previousTargetPoint = thePlayerController.targetPoint;
 		thePlayerController.targetPoint = target;
 		thePlayerController.gunPoint = target;
-		bool result = theWeaponsController.firePrimaryWeapon(true);
-		thePlayerController.targetPoint = targetPoint;
-		return result;
+		bool fired = theWeaponsController.firePrimaryWeapon(true);
+		thePlayerController.targetPoint = previousTargetPoint;
+		return fired;
 	}
 
 	public virtual bool fireSecondaryWeapon(Vector3 target)
@@ -996,12 +996,12 @@ public class NetworkPlayerScript : MonoBehaviour
 			secondaryWeaponTimer = Time.time;
 			return false;
 		}
-		Vector3 targetPoint = thePlayerController.targetPoint;
+		Vector3 previousTargetPoint = thePlayerController.targetPoint;
 		thePlayerController.targetPoint = target;
 		thePlayerController.gunPoint = target;
-		bool result = theWeaponsController.fireSecondaryWeapon(true);
-		thePlayerController.targetPoint = targetPoint;
-		return result;
+		bool fired = theWeaponsController.fireSecondaryWeapon(true);
+		thePlayerController.targetPoint = previousTargetPoint;
+		return fired;
 	}
 
 	public virtual void reloadWeapons()
