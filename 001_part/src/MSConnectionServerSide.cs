@@ -113,9 +113,9 @@ public class MSConnectionServerSide : MonoBehaviour
 		else if (command == 18)
 		{
 			// Any nonzero value quits the process; zero is only logged.
-			byte b3 = b.ReadByte();
-			LogMgr.Log(LogCategory.Networking, "Close server: " + b3);
-			if (b3 >= 1)
+			byte closeCode = b.ReadByte();
+			LogMgr.Log(LogCategory.Networking, "Close server: " + closeCode);
+			if (closeCode >= 1)
 			{
 				ServerScript.isShuttingDown = true;
 				UnityEngine.Debug.Log("Shuting Down...");
@@ -238,15 +238,15 @@ public class MSConnectionServerSide : MonoBehaviour
 	{
 		// Slot 25 of the first stats block feeds a bonus. Example: 2000 gives 2000 / 1000 * 6 = 12
 		// added to both XP and honors.
-		int num = p.stats != null ? ( int )p.stats[ 0 ].values[ 25 ] : 0;
-		int num2 = ( int )(earnedXP + num / 1000f * 6f );
-		int num3 = ( int )(earnedHonors + num / 1000f * 6f );
+		int bonusStatValue = p.stats != null ? ( int )p.stats[ 0 ].values[ 25 ] : 0;
+		int totalXP = ( int )(earnedXP + bonusStatValue / 1000f * 6f );
+		int totalHonors = ( int )(earnedHonors + bonusStatValue / 1000f * 6f );
 		BinaryStream binaryStream = new BinaryStream();
 		binaryStream.WriteByte( ( byte )statsType );
 		binaryStream.WriteInt32( userID );
 		// XP and honors are sent as short, so totals above 32767 wrap.
-		binaryStream.WriteInt16( ( short )num2 );
-		binaryStream.WriteInt16( ( short )num3 );
+		binaryStream.WriteInt16( ( short )totalXP );
+		binaryStream.WriteInt16( ( short )totalHonors );
 		binaryStream.WriteInt16( ( short )mapID );
 		binaryStream.WriteInt16( ( short )gameModeID );
 		if ( p.stats != null )
