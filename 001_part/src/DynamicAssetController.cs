@@ -127,16 +127,16 @@ public class DynamicAssetController : MonoBehaviour
 	public static bool IsDownloading()
 	{
 		// True while any of the three kinds of download still holds a slot.
-		bool result = theInstance.downloadCount > 0;
-		if (!result)
+		bool downloading = theInstance.downloadCount > 0;
+		if (!downloading)
 		{
-			result = theInstance.downloadImageCount > 0;
+			downloading = theInstance.downloadImageCount > 0;
 		}
-		if (!result)
+		if (!downloading)
 		{
-			result = theInstance.downloadThumbCount > 0;
+			downloading = theInstance.downloadThumbCount > 0;
 		}
-		return result;
+		return downloading;
 	}
 
 	public static bool IsSecurePath()
@@ -146,10 +146,10 @@ public class DynamicAssetController : MonoBehaviour
 
 	public static string GetSecureURL(string str)
 	{
-		string text = str;
-		text = text.Replace("http://api.cdn.studio.example", "https://api_cdn.studio.example");
-		text = text.Replace("http://api2.cdn.studio.example", "https://api2_cdn.studio.example");
-		return text.Replace("http://", "https://");
+		string secureURL = str;
+		secureURL = secureURL.Replace("http://api.cdn.studio.example", "https://api_cdn.studio.example");
+		secureURL = secureURL.Replace("http://api2.cdn.studio.example", "https://api2_cdn.studio.example");
+		return secureURL.Replace("http://", "https://");
 	}
 
 	public virtual void Awake()
@@ -308,47 +308,47 @@ public class DynamicAssetController : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int slotLimit = 0;
 		if ((bool)NetworkFunctions.network && NetworkFunctions.network.isClient)
 		{
 			// Clients in play with no menu and the vehicle spawn screen closed get at most one
 			// item slot, so gameplay keeps more bandwidth.
-			num = ((NavMenuViewController.getMenuState() != MenuState.None || VehicleSpawnGUI.theInstance.IsOpen()) ? downloadSlots : Mathf.Min(downloadSlots, 1));
+			slotLimit = ((NavMenuViewController.getMenuState() != MenuState.None || VehicleSpawnGUI.theInstance.IsOpen()) ? downloadSlots : Mathf.Min(downloadSlots, 1));
 		}
 		else
 		{
-			num = downloadSlots;
+			slotLimit = downloadSlots;
 		}
-		if (downloadCount < num && downloadQueue.Count > 0)
+		if (downloadCount < slotLimit && downloadQueue.Count > 0)
 		{
 			// The queue head is always removed; an entry with itemID -1 or an already active path
 			// is dropped, not requeued.
-			DownloadQueue downloadQueue = this.downloadQueue[0];
+			DownloadQueue nextItemDownload = this.downloadQueue[0];
 			this.downloadQueue.RemoveAt(0);
-			if (downloadQueue.itemID != -1 && !dynamicAssetController.isActiveDownloadPath(downloadQueue.path))
+			if (nextItemDownload.itemID != -1 && !dynamicAssetController.isActiveDownloadPath(nextItemDownload.path))
 			{
 				downloadCount++;
-				activeDownloadPaths.Add(downloadQueue.path);
-				StartCoroutine(dynamicAssetController.downloadItemFromQueue(downloadQueue.itemID, downloadQueue.path, downloadQueue.version, downloadQueue.isHD));
+				activeDownloadPaths.Add(nextItemDownload.path);
+				StartCoroutine(dynamicAssetController.downloadItemFromQueue(nextItemDownload.itemID, nextItemDownload.path, nextItemDownload.version, nextItemDownload.isHD));
 			}
 		}
 		if ((bool)NetworkFunctions.network && NetworkFunctions.network.isClient)
 		{
-			num = ((NavMenuViewController.getMenuState() != MenuState.None || VehicleSpawnGUI.theInstance.IsOpen()) ? downloadImageSlots : Mathf.Min(downloadImageSlots, 1));
+			slotLimit = ((NavMenuViewController.getMenuState() != MenuState.None || VehicleSpawnGUI.theInstance.IsOpen()) ? downloadImageSlots : Mathf.Min(downloadImageSlots, 1));
 		}
 		else
 		{
-			num = downloadImageSlots;
+			slotLimit = downloadImageSlots;
 		}
-		if (downloadImageCount < num && downloadImageQueue.Count > 0)
+		if (downloadImageCount < slotLimit && downloadImageQueue.Count > 0)
 		{
-			DownloadQueue downloadQueue2 = downloadImageQueue[0];
+			DownloadQueue nextImageDownload = downloadImageQueue[0];
 			downloadImageQueue.RemoveAt(0);
-			if (downloadQueue2.gearID != -1 && !dynamicAssetController.isActiveDownloadPath(downloadQueue2.path))
+			if (nextImageDownload.gearID != -1 && !dynamicAssetController.isActiveDownloadPath(nextImageDownload.path))
 			{
 				downloadImageCount++;
-				activeDownloadPaths.Add(downloadQueue2.path);
-				StartCoroutine(downloadImageFromQueue(downloadQueue2.gearID, downloadQueue2.path, downloadQueue2.version, downloadQueue2.manualManage, (TextureCallback)RuntimeServices.Coerce(downloadQueue2.callback, typeof(TextureCallback))));
+				activeDownloadPaths.Add(nextImageDownload.path);
+				StartCoroutine(downloadImageFromQueue(nextImageDownload.gearID, nextImageDownload.path, nextImageDownload.version, nextImageDownload.manualManage, (TextureCallback)RuntimeServices.Coerce(nextImageDownload.callback, typeof(TextureCallback))));
 			}
 		}
 		// Thumbnails wait for any active download of the same path rather than being dropped.
@@ -393,8 +393,8 @@ public class DynamicAssetController : MonoBehaviour
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(activeDownloadPaths);
 		while (enumerator.MoveNext())
 		{
-			string text = (string)RuntimeServices.Coerce(enumerator.Current, typeof(string));
-			if (path == text)
+			string activePath = (string)RuntimeServices.Coerce(enumerator.Current, typeof(string));
+			if (path == activePath)
 			{
 				return true;
 			}
@@ -418,9 +418,9 @@ public class DynamicAssetController : MonoBehaviour
 	{
 		if (theInstance.useLocalAssets)
 		{
-			string text = Application.dataPath;
-			text = ((Application.platform != RuntimePlatform.OSXPlayer) ? RuntimeServices.op_Addition(text, "/..") : RuntimeServices.op_Addition(text, "/../.."));
-			return RuntimeServices.op_Addition(RuntimeServices.op_Addition("file://", text), "/SharedData/");
+			string localRoot = Application.dataPath;
+			localRoot = ((Application.platform != RuntimePlatform.OSXPlayer) ? RuntimeServices.op_Addition(localRoot, "/..") : RuntimeServices.op_Addition(localRoot, "/../.."));
+			return RuntimeServices.op_Addition(RuntimeServices.op_Addition("file://", localRoot), "/SharedData/");
 		}
 		return s_baseURL;
 	}
@@ -430,10 +430,10 @@ public class DynamicAssetController : MonoBehaviour
 	/// </summary>
 	public static string getDownloadPath(InventoryItem item)
 	{
-		string text = string.Empty;
+		string assetPath = string.Empty;
 		if (!string.IsNullOrEmpty(item.path) && item.path != string.Empty)
 		{
-			text = item.path;
+			assetPath = item.path;
 		}
 		if (item.isGear())
 		{
@@ -441,39 +441,39 @@ public class DynamicAssetController : MonoBehaviour
 		}
 		if (item.itemType == ItemType.Track || item.isOperable() || item.itemType == ItemType.Skin || item.itemType == ItemType.Cosmetic)
 		{
-			if (text == string.Empty)
+			if (assetPath == string.Empty)
 			{
-				text = RuntimeServices.op_Addition(item.objectName, ".spn");
+				assetPath = RuntimeServices.op_Addition(item.objectName, ".spn");
 			}
 			// Low-quality builds and WebGL use the "_low" spawnable variant under spawnables_low/.
 			if (InventoryController.theInstance.allowLowSpawnables && (GameSettingsController.qualitySetting == 0 || Application.platform == RuntimePlatform.WebGLPlayer))
 			{
-				text = RuntimeServices.op_Addition("spawnables_low/", text.Replace(".spn", "_low.spn"));
+				assetPath = RuntimeServices.op_Addition("spawnables_low/", assetPath.Replace(".spn", "_low.spn"));
 			}
 			else
 			{
-				text = RuntimeServices.op_Addition("spawnables/", text);
+				assetPath = RuntimeServices.op_Addition("spawnables/", assetPath);
 			}
 		}
 		else
 		{
-			if (text == string.Empty)
+			if (assetPath == string.Empty)
 			{
-				text = RuntimeServices.op_Addition(item.objectName, ".bin");
+				assetPath = RuntimeServices.op_Addition(item.objectName, ".bin");
 			}
-			text = RuntimeServices.op_Addition("weapons_low/", text.Replace(".bin", "_low.bin"));
+			assetPath = RuntimeServices.op_Addition("weapons_low/", assetPath.Replace(".bin", "_low.bin"));
 		}
 		// Spaces become underscores and the name is lowercased; "+" from escaping becomes %20 and
 		// escaped slashes are restored so subfolders remain.
-		return RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(s_baseURL, theInstance.sharedPath), theInstance.downloadPath), WWW.EscapeURL(text.ToLower().Replace(" ", "_")).Replace("+", "%20").Replace("%2f", "/")), assetExtension);
+		return RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(s_baseURL, theInstance.sharedPath), theInstance.downloadPath), WWW.EscapeURL(assetPath.ToLower().Replace(" ", "_")).Replace("+", "%20").Replace("%2f", "/")), assetExtension);
 	}
 
 	public static string getName(string path)
 	{
 		// Returns the last path segment minus its final extension. Example: "a/b/c.spn" gives "c".
-		string[] array = path.Split("/"[0]);
-		string[] array2 = path.Split("."[0]);
-		return array[array.Length - 1].Replace(RuntimeServices.op_Addition(".", array2[array2.Length - 1]), string.Empty);
+		string[] pathSegments = path.Split("/"[0]);
+		string[] dotParts = path.Split("."[0]);
+		return pathSegments[pathSegments.Length - 1].Replace(RuntimeServices.op_Addition(".", dotParts[dotParts.Length - 1]), string.Empty);
 	}
 
 	public virtual void loadItem(int id, string path, int version)
@@ -632,13 +632,13 @@ public class DynamicAssetController : MonoBehaviour
 				{
 					assets = assetBundle.LoadAllAssets(typeof(Texture));
 				}
-				object[] array = assets;
+				object[] loadedAssets = assets;
 				int i = 0;
-				for (int num = array.Length; i < num; i++)
+				for (int assetCount = loadedAssets.Length; i < assetCount; i++)
 				{
-					if (typeof(Texture).IsAssignableFrom(array[i].GetType()))
+					if (typeof(Texture).IsAssignableFrom(loadedAssets[i].GetType()))
 					{
-						mainAsset = array[i];
+						mainAsset = loadedAssets[i];
 						break;
 					}
 				}
@@ -673,12 +673,12 @@ public class DynamicAssetController : MonoBehaviour
 			LogMgr.Log(RuntimeServices.op_Addition("callback for: ", path));
 			// The 1x1 size is a placeholder; LoadImageIntoTexture resizes it, and Compress(true)
 			// compresses it in high quality.
-			Texture2D texture2D = new Texture2D(1, 1, TextureFormat.DXT1, true);
-			www.LoadImageIntoTexture(texture2D);
-			texture2D.Compress(true);
+			Texture2D image = new Texture2D(1, 1, TextureFormat.DXT1, true);
+			www.LoadImageIntoTexture(image);
+			image.Compress(true);
 			if (callback != null)
 			{
-				callback(id, texture2D);
+				callback(id, image);
 			}
 		}
 		removeActiveDownloadPath(path);
@@ -731,10 +731,10 @@ public class DynamicAssetController : MonoBehaviour
 		}
 		WWW www = null;
 		AssetBundle assetBundle = null;
-		int num = 0;
+		int attempt = 0;
 		// Up to 4 attempts, 5 seconds apart; a 404 or the last failure marks the path as failed so
 		// it is not requested again.
-		while (num < 4)
+		while (attempt < 4)
 		{
 			www = new WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(s_baseURL, sharedPath), downloadPath), WWW.EscapeURL(path.ToLower().Replace(" ", "_")).Replace("+", "%20").Replace("%2f", "/")));
 			www.threadPriority = ThreadPriority.Low;
@@ -743,7 +743,7 @@ public class DynamicAssetController : MonoBehaviour
 			{
 				break;
 			}
-			if (num + 1 == 4)
+			if (attempt + 1 == 4)
 			{
 				failedDownloads[path] = true;
 				break;
@@ -759,7 +759,7 @@ public class DynamicAssetController : MonoBehaviour
 				www = null;
 			}
 			yield return new WaitForSeconds(5f);
-			num++;
+			attempt++;
 		}
 		// The slot is freed once the attempts end, before the result is processed, so a new
 		// download can begin meanwhile.
@@ -796,13 +796,13 @@ public class DynamicAssetController : MonoBehaviour
 					assets = assetBundle.LoadAllAssets(typeof(Texture));
 				}
 				int i = 0;
-				object[] array = assets;
-				int num2 = array.Length;
-				while (i < num2)
+				object[] loadedAssets = assets;
+				int assetCount = loadedAssets.Length;
+				while (i < assetCount)
 				{
-					if (typeof(Texture).IsAssignableFrom(array[i].GetType()))
+					if (typeof(Texture).IsAssignableFrom(loadedAssets[i].GetType()))
 					{
-						mainAsset = array[i];
+						mainAsset = loadedAssets[i];
 						break;
 					}
 					i++;
@@ -839,10 +839,10 @@ public class DynamicAssetController : MonoBehaviour
 			if (callback != null)
 			{
 				// Mipmaps are made only for gear images; thumbnails (id -1) are left without them.
-				Texture2D texture2D = new Texture2D(1, 1, TextureFormat.DXT1, id != -1);
-				www.LoadImageIntoTexture(texture2D);
-				texture2D.Compress(true);
-				callback(id, texture2D);
+				Texture2D image = new Texture2D(1, 1, TextureFormat.DXT1, id != -1);
+				www.LoadImageIntoTexture(image);
+				image.Compress(true);
+				callback(id, image);
 			}
 		}
 		removeActiveDownloadPath(path);
@@ -954,13 +954,13 @@ public class DynamicAssetController : MonoBehaviour
 					assets = assetBundle.LoadAllAssets(typeof(Texture));
 				}
 				int i = 0;
-				object[] array = assets;
-				int num = array.Length;
-				while (i < num)
+				object[] loadedAssets = assets;
+				int assetCount = loadedAssets.Length;
+				while (i < assetCount)
 				{
-					if (typeof(Texture).IsAssignableFrom(array[i].GetType()))
+					if (typeof(Texture).IsAssignableFrom(loadedAssets[i].GetType()))
 					{
-						mainAsset = array[i];
+						mainAsset = loadedAssets[i];
 						break;
 					}
 					i++;
@@ -1000,10 +1000,10 @@ public class DynamicAssetController : MonoBehaviour
 			LogMgr.Log(RuntimeServices.op_Addition("callback for: ", path));
 			if (callback != null)
 			{
-				Texture2D texture2D = new Texture2D(1, 1, TextureFormat.DXT1, id != -1);
-				www.LoadImageIntoTexture(texture2D);
-				texture2D.Compress(true);
-				callback(id, texture2D);
+				Texture2D image = new Texture2D(1, 1, TextureFormat.DXT1, id != -1);
+				www.LoadImageIntoTexture(image);
+				image.Compress(true);
+				callback(id, image);
 			}
 		}
 		removeActiveDownloadPath(path);
@@ -1142,13 +1142,13 @@ public class DynamicAssetController : MonoBehaviour
 				}
 				assets = assetRequest.allAssets;
 				int i = 0;
-				object[] array = assets;
-				int num = array.Length;
-				while (i < num)
+				object[] loadedAssets = assets;
+				int assetCount = loadedAssets.Length;
+				while (i < assetCount)
 				{
-					if ((bool)(ItemScript)((GameObject)RuntimeServices.Coerce(array[i], typeof(GameObject))).GetComponent(typeof(ItemScript)))
+					if ((bool)(ItemScript)((GameObject)RuntimeServices.Coerce(loadedAssets[i], typeof(GameObject))).GetComponent(typeof(ItemScript)))
 					{
-						mainAsset = (GameObject)RuntimeServices.Coerce(array[i], typeof(GameObject));
+						mainAsset = (GameObject)RuntimeServices.Coerce(loadedAssets[i], typeof(GameObject));
 						break;
 					}
 					i++;
@@ -1158,14 +1158,14 @@ public class DynamicAssetController : MonoBehaviour
 			// wins, not the first.
 			if (mainAsset == null)
 			{
-				object obj = null;
+				object loadedAsset = null;
 				string[] allAssetNames = assetBundle.GetAllAssetNames();
 				for (count = 0; count < allAssetNames.Length; count++)
 				{
-					obj = assetBundle.LoadAsset(allAssetNames[count]);
-					if (RuntimeServices.EqualityOperator(obj.GetType(), typeof(GameObject)) && (bool)(ItemScript)(obj as GameObject).GetComponent(typeof(ItemScript)))
+					loadedAsset = assetBundle.LoadAsset(allAssetNames[count]);
+					if (RuntimeServices.EqualityOperator(loadedAsset.GetType(), typeof(GameObject)) && (bool)(ItemScript)(loadedAsset as GameObject).GetComponent(typeof(ItemScript)))
 					{
-						mainAsset = obj as GameObject;
+						mainAsset = loadedAsset as GameObject;
 					}
 				}
 			}
@@ -1224,12 +1224,12 @@ public class DynamicAssetController : MonoBehaviour
 
 	private Texture getTexture(string path)
 	{
-		string text = path.Replace(" ", "_");
+		string textureKey = path.Replace(" ", "_");
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(loadedTextures);
 		while (enumerator.MoveNext())
 		{
 			LoadedTexture loadedTexture = (LoadedTexture)RuntimeServices.Coerce(enumerator.Current, typeof(LoadedTexture));
-			if (loadedTexture.key == text)
+			if (loadedTexture.key == textureKey)
 			{
 				return loadedTexture.getTexture();
 			}
@@ -1239,12 +1239,12 @@ public class DynamicAssetController : MonoBehaviour
 
 	private Texture getImage(string path)
 	{
-		string text = path.Replace(" ", "_");
+		string textureKey = path.Replace(" ", "_");
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(loadedImages);
 		while (enumerator.MoveNext())
 		{
 			LoadedTexture loadedTexture = (LoadedTexture)RuntimeServices.Coerce(enumerator.Current, typeof(LoadedTexture));
-			if (loadedTexture.key == text)
+			if (loadedTexture.key == textureKey)
 			{
 				return loadedTexture.getTexture();
 			}
@@ -1327,8 +1327,8 @@ public class DynamicAssetController : MonoBehaviour
 			// One entry is inspected per frame; the list can change between frames, so an index
 			// taken here may point elsewhere by the time it is unloaded.
 			yield return null;
-			int num = i + 1;
-			i = num;
+			int nextIndex = i + 1;
+			i = nextIndex;
 		}
 		// Unload in reverse index order so removing one entry does not shift the indices of the
 		// others still to be removed. Example: picks {1, 3} remove index 3 first, then 1.
@@ -1413,16 +1413,16 @@ public class DynamicAssetController : MonoBehaviour
 			else
 			{
 				item.nextUnloadCheck = Time.time + UnityEngine.Random.Range(8f, 11f);
-				bool b = SpawnableObject.isLoaded(item.id);
-				if (!b)
+				bool stillNeeded = SpawnableObject.isLoaded(item.id);
+				if (!stillNeeded)
 				{
-					b = InventoryController.isEquippedByAnyPlayer(item.id);
+					stillNeeded = InventoryController.isEquippedByAnyPlayer(item.id);
 				}
-				if (!b)
+				if (!stillNeeded)
 				{
-					b = Item3DPreview.getItemPreview() == item.id;
+					stillNeeded = Item3DPreview.getItemPreview() == item.id;
 				}
-				isInUse = b;
+				isInUse = stillNeeded;
 				if (!isInUse)
 				{
 					item.nextUnloadCheck = 0;
@@ -1438,8 +1438,8 @@ public class DynamicAssetController : MonoBehaviour
 				}
 			}
 			yield return null;
-			int num = i + 1;
-			i = num;
+			int nextIndex = i + 1;
+			i = nextIndex;
 		}
 		for (i = itemsUnloaded - 1; i >= 0; i--)
 		{
@@ -1469,16 +1469,16 @@ public class DynamicAssetController : MonoBehaviour
 			else
 			{
 				item.nextUnloadCheck = Time.time + UnityEngine.Random.Range(8f, 11f);
-				bool b = Item3DPreview.getItemPreview() == item.id;
-				if (!b)
+				bool stillNeeded = Item3DPreview.getItemPreview() == item.id;
+				if (!stillNeeded)
 				{
-					b = InventoryController.isEquippedByAnyPlayer(item.id);
+					stillNeeded = InventoryController.isEquippedByAnyPlayer(item.id);
 				}
-				if (!b)
+				if (!stillNeeded)
 				{
-					b = LocalCharacter.isEquippedByAnyCharacter(item.id);
+					stillNeeded = LocalCharacter.isEquippedByAnyCharacter(item.id);
 				}
-				isInUse = b;
+				isInUse = stillNeeded;
 				if (!isInUse)
 				{
 					item.nextUnloadCheck = 0;
@@ -1494,8 +1494,8 @@ public class DynamicAssetController : MonoBehaviour
 				}
 			}
 			yield return null;
-			int num = i + 1;
-			i = num;
+			int nextIndex = i + 1;
+			i = nextIndex;
 		}
 		for (i = itemsUnloaded - 1; i >= 0; i--)
 		{
