@@ -56,8 +56,8 @@ public class MenuController : MonoBehaviour
 			// A click outside the control while idle dismisses the menu without a pick.
 			if (!showMenu && !closeMenu)
 			{
-				Rect position = new Rect (menuRect.x, menuRect.y, lastRect.width, lastRect.height);
-				if (!position.Contains (new Vector2 (Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
+				Rect controlRect = new Rect (menuRect.x, menuRect.y, lastRect.width, lastRect.height);
+				if (!controlRect.Contains (new Vector2 (Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
 				{
 					showMenu = false;
 					closeMenu = true;
@@ -98,9 +98,9 @@ public class MenuController : MonoBehaviour
 
 		// Font size scales with screen width: 12 at 800 px or less, 20 at 1280 px or more; e.g.
 		// 1040 px gives 240/480*8+12 = 16.
-		int size2  = (int) (Mathf.Max (0, Mathf.Min(Screen.width, 1280) - 800) / 480f * (8.0f) + 12);
-		GUI.skin.label.fontSize = size2;
-		GUI.skin.button.fontSize = size2;		
+		int fontSize  = (int) (Mathf.Max (0, Mathf.Min(Screen.width, 1280) - 800) / 480f * (8.0f) + 12);
+		GUI.skin.label.fontSize = fontSize;
+		GUI.skin.button.fontSize = fontSize;		
 		
 		GUI.skin.box.padding = new RectOffset (0, 0, 0, 0);
 		if (showMenu || !showMenu && Time.time - clickTimer < 0.15f)
@@ -273,9 +273,9 @@ public class MenuController : MonoBehaviour
 			if (!theInstance.enabled)
 			{
 				menuheight = (int)rect.height;
-				Vector2 vector2 = GUIUtility.GUIToScreenPoint (new Vector2 (rect.x, rect.y));
-				menuRect.x = vector2.x;
-				menuRect.y = vector2.y;
+				Vector2 screenPoint = GUIUtility.GUIToScreenPoint (new Vector2 (rect.x, rect.y));
+				menuRect.x = screenPoint.x;
+				menuRect.y = screenPoint.y;
 				menuRect.height = items.Length * (menuheight + 2);
 				menuRect.width = rect.width;
 				lastRect = rect;
