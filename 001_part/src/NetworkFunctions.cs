@@ -296,18 +296,18 @@ public class NetworkFunctions : MonoBehaviour
     public virtual void setOperableInvincible(int id, bool value)
     {
         if (network.isServer) return;
-        DynamicObject obj = null;
+        DynamicObject dynamicObject = null;
         OperableController vc = null;
 
         if (id >= ClientScript.dynamicObjects.Length)
             LogMgr.LogWarning("setOperableInvincible; Invalid object id: " + id);
         else
         {
-            obj = ClientScript.dynamicObjects[id];
+            dynamicObject = ClientScript.dynamicObjects[id];
 
-            if (obj != null && obj.spawnable)
+            if (dynamicObject != null && dynamicObject.spawnable)
             {
-                vc = (OperableController)obj.spawnable.GetComponent(typeof(OperableController));
+                vc = (OperableController)dynamicObject.spawnable.GetComponent(typeof(OperableController));
 
                 if (vc)
                     vc.isInvincible = value;
@@ -745,9 +745,9 @@ public class NetworkFunctions : MonoBehaviour
                         {
                             sobj.spawnable.registrationList[playerID] = true;
 
-                            foreach (Player player2 in players)
+                            foreach (Player sessionPlayer in players)
                             {
-                                player = player2;
+                                player = sessionPlayer;
 
                                 if (player != null)
                                     network.RPC(GameNetworkCommand.SERVER_REG, player.networkPlayer, id, playerID, onlyRegisterIfAlive);
@@ -1702,13 +1702,13 @@ public class NetworkFunctions : MonoBehaviour
             player.networkPlayerController.transform.parent = gameSession.transform;
 
             Player[] players = gameSession.players;
-            Player pl2 = null;
+            Player recipient = null;
 
             for (int i = 0, c = players.GetLength(0); i < c; ++i)
             {
-                pl2 = players[i];
-                if (pl2 != null)
-                    network.RPC(GameNetworkCommand.SERVER_PLAYER_EXIT_OPERABLE, pl2.networkPlayer, player.id, position, operablePosition, operableRotation, destroy);
+                recipient = players[i];
+                if (recipient != null)
+                    network.RPC(GameNetworkCommand.SERVER_PLAYER_EXIT_OPERABLE, recipient.networkPlayer, player.id, position, operablePosition, operableRotation, destroy);
             }
 
             if (destroy && sobj != null)
@@ -1719,9 +1719,9 @@ public class NetworkFunctions : MonoBehaviour
 
                 for (int i = 0, c = players.GetLength(0); i < c; ++i)
                 {
-                    pl2 = players[i];
-                    if (pl2 != null)
-                        network.RPC(GameNetworkCommand.SERVER_OBJ_DESTROY, pl2.networkPlayer, objID, -1, true);
+                    recipient = players[i];
+                    if (recipient != null)
+                        network.RPC(GameNetworkCommand.SERVER_OBJ_DESTROY, recipient.networkPlayer, objID, -1, true);
                 }
                 Destroy(sobj.spawnable.gameObject);
             }
