@@ -409,7 +409,7 @@ public class ServerScript : MonoBehaviour
 		if (serverID >= players.Length)
 			return;
 
-		int position = b.position;
+		int dataStart = b.position;
 
 		Player p = players [serverID];
 		if (p != null) {
@@ -419,7 +419,7 @@ public class ServerScript : MonoBehaviour
 			GameSession gs = gameSessions [sessionID];
 			if (gs) {
 				p.equipedItemData = b.Read (dataSize - 4);
-				b.position = position;
+				b.position = dataStart;
 				InventoryController.theInstance.updatePlayerEquipedItems (p, b);
 				gs.updatePlayerEquipedItems (p);
 				if (p.getTimePlayed () >= 1f) {
@@ -760,14 +760,14 @@ public class ServerScript : MonoBehaviour
 			id = gameSessions [0].getDefendingTeam ();
 		}
 
-		DynamicObject d2 = createObject(name, networkID, spawnItemID, tagName, respawnTime, autoDestructTime, health, id, state, tier, level, position,
+		DynamicObject createdObject = createObject(name, networkID, spawnItemID, tagName, respawnTime, autoDestructTime, health, id, state, tier, level, position,
 			rotation, controllerScriptName, persistent, objective
 		);
 
-		if (d2 == null)
+		if (createdObject == null)
 			return;
 
-		spawnObjectForAllPlayers (d2, gameSessions [0]);
+		spawnObjectForAllPlayers (createdObject, gameSessions [0]);
 	}
 
 	public virtual DynamicObject createObject (
@@ -1155,9 +1155,9 @@ public class ServerScript : MonoBehaviour
 		}
 		
 		Player [] sessionPlayers = gameSession.players;
-		foreach (Player p2 in sessionPlayers) {
-			if (p2 != null)
-				network.RPC(GameNetworkCommand.USEITEM, p2.networkPlayer, p.id, dynamicObjectID, i.id, maxHealth, targetPoint, targetRotation, targetPlayerID);
+		foreach (Player recipient in sessionPlayers) {
+			if (recipient != null)
+				network.RPC(GameNetworkCommand.USEITEM, recipient.networkPlayer, p.id, dynamicObjectID, i.id, maxHealth, targetPoint, targetRotation, targetPlayerID);
 		}
 	}
 
