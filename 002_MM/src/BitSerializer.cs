@@ -263,9 +263,9 @@ public class BitSerializer : BinaryStream {
 	/// <param name='id'>
 	/// </param>
 	private void WriteDeltaInt(int i, int id) {
-		int total = Mathf.Clamp((int)(i - lastWrite[id]), -128, 127);
-		lastWrite[id] += total;
-		WriteByte((byte)(total + 128));
+		int delta = Mathf.Clamp((int)(i - lastWrite[id]), -128, 127);
+		lastWrite[id] += delta;
+		WriteByte((byte)(delta + 128));
 	}
  
 	/// <summary>
@@ -291,9 +291,9 @@ public class BitSerializer : BinaryStream {
 	/// <param name='id'>
 	/// </param>
 	private void WriteDeltaFloat(float f, int precision, int id) {
-		int total = Mathf.Clamp((int)((f - lastWrite[id]) * precision), -128, 127);
-		lastWrite[id] += total / (float)precision;
-		WriteByte((byte)(total + 128));
+		int delta = Mathf.Clamp((int)((f - lastWrite[id]) * precision), -128, 127);
+		lastWrite[id] += delta / (float)precision;
+		WriteByte((byte)(delta + 128));
 	}
  
 	/// <summary>
@@ -321,17 +321,17 @@ public class BitSerializer : BinaryStream {
 	/// <param name='id'>
 	/// </param>
 	private void WriteDeltaVector3(Vector3 v, int precision, int id) {
-		int total = Mathf.Clamp((int)((v.x - lastWrite_v[id].x) * precision), -128, 127);
-		lastWrite_v[id].x += total / (float)precision;
-		WriteByte((byte)(total + 128));
+		int delta = Mathf.Clamp((int)((v.x - lastWrite_v[id].x) * precision), -128, 127);
+		lastWrite_v[id].x += delta / (float)precision;
+		WriteByte((byte)(delta + 128));
  
-		total = Mathf.Clamp((int)((v.y - lastWrite_v[id].y) * precision), -128, 127);
-		lastWrite_v[id].y += total / (float)precision;
-		WriteByte((byte)(total + 128));
+		delta = Mathf.Clamp((int)((v.y - lastWrite_v[id].y) * precision), -128, 127);
+		lastWrite_v[id].y += delta / (float)precision;
+		WriteByte((byte)(delta + 128));
  
-		total = Mathf.Clamp((int)((v.z - lastWrite_v[id].z) * precision), -128, 127);
-		lastWrite_v[id].z += total / (float)precision;
-		WriteByte((byte)(total + 128));
+		delta = Mathf.Clamp((int)((v.z - lastWrite_v[id].z) * precision), -128, 127);
+		lastWrite_v[id].z += delta / (float)precision;
+		WriteByte((byte)(delta + 128));
 	}
  
 	/// <summary>
@@ -357,10 +357,10 @@ public class BitSerializer : BinaryStream {
 	/// <param name='q'>
 	/// </param>
 	private void WriteDeltaQuaternion(Quaternion q) {
-		Vector3 v = q.eulerAngles;
-		WriteByte((byte)(v.x / 360f * 255f));
-		WriteByte((byte)(v.y / 360f * 255f));
-		WriteByte((byte)(v.z / 360f * 255f));
+		Vector3 euler = q.eulerAngles;
+		WriteByte((byte)(euler.x / 360f * 255f));
+		WriteByte((byte)(euler.y / 360f * 255f));
+		WriteByte((byte)(euler.z / 360f * 255f));
 	}
 	
 	/// <summary>
@@ -370,11 +370,11 @@ public class BitSerializer : BinaryStream {
 	/// The delta quaternion.
 	/// </returns>
 	private Quaternion ReadDeltaQuaternion() {
-		Vector3 v;
-		v.x = (float)ReadByte() / 255 * 360;
-		v.y = (float)ReadByte() / 255 * 360;
-		v.z = (float)ReadByte() / 255 * 360;
-		return Quaternion.Euler(v);
+		Vector3 euler;
+		euler.x = (float)ReadByte() / 255 * 360;
+		euler.y = (float)ReadByte() / 255 * 360;
+		euler.z = (float)ReadByte() / 255 * 360;
+		return Quaternion.Euler(euler);
 	}
 	
 	#endregion
