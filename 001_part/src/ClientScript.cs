@@ -1850,7 +1850,7 @@ public class ClientScript : MonoBehaviour
                     weaponItem = InventoryController.itemList[equippedWeapon.id];
                     boostLevelAttacker = equippedWeapon.level + 1;
                 }
-                if (weaponItem != null && weaponItem.weaponType == 3)
+                if (weaponItem != null && weaponItem.weaponType == (int)ItemWeaponType.Demolitions)
                 {
                     damage = (int)(damage / 50f * victim.characterHealth);
                 }

@@ -399,7 +399,7 @@ public class NetworkFunctions : MonoBehaviour
                     else
                         item = InventoryController.itemList[item.id];
 
-                    if (item != null && item.weaponType != 3)
+                    if (item != null && item.weaponType != (int)ItemWeaponType.Demolitions)
                     {
                         rDamage = item.stats_damage;
                         aDamage = rDamage;

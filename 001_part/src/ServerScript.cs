@@ -484,7 +484,7 @@ public class ServerScript : MonoBehaviour
 
 		LogMgr.Log("Starting VoteKick...");
 
-		if (initPlayer.adminRole > 0) {
+		if (initPlayer.adminRole > PlayerAdminRole.None) {
 			MSConnectionServerSide.kickPlayer(userID, initPlayer.userID, voteKickReason);
 			kickPlayer(0, userID);
 			return;
@@ -622,7 +622,7 @@ public class ServerScript : MonoBehaviour
 					if (p.userID == kickGamerID) {
 						playerExists = true;
 
-						if (p.adminRole > 0 || Time.time < p.allowVoteKickTime) {
+						if (p.adminRole > PlayerAdminRole.None || Time.time < p.allowVoteKickTime) {
 							network.RPC (GameNetworkCommand.VOTEKICK_DECLINED, initPlayer.networkPlayer, ((int) VoteKickZippedData.PLAYER_NOT_REQUESTABLE));
 							return;
 						}
