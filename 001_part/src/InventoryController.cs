@@ -239,16 +239,16 @@ public class InventoryController : MonoBehaviour
         if(GameSettingsController.qualitySetting != 0) return;
         Component[] renderers = gobj.GetComponentsInChildren(typeof(Renderer), true);
         Material mat = null;
-        Renderer renderer____ = null;
+        Renderer childRenderer = null;
         
-        foreach (Component renderer__ in renderers)
+        foreach (Component component in renderers)
         {
-            renderer____ = renderer__ as Renderer;
-            if(renderer____ != null) 
+            childRenderer = component as Renderer;
+            if(childRenderer != null) 
             {
-                for(int i = 0; i < renderer____.sharedMaterials.Length; i++)
+                for(int i = 0; i < childRenderer.sharedMaterials.Length; i++)
                 {
-                    mat = renderer____.sharedMaterials[i];
+                    mat = childRenderer.sharedMaterials[i];
                     
                     if(mat != null && mat.shader != null)
                         if(mat.shader.name == "Standard" || mat.shader.name == "Standard (Specular setup)")
@@ -277,9 +277,9 @@ public class InventoryController : MonoBehaviour
         Component[] lights = gobj.GetComponentsInChildren(typeof(Light), true);
         Light light = null;
        
-        foreach (Component light__ in lights)
+        foreach (Component component in lights)
         {
-            light = light__ as Light;
+            light = component as Light;
             if(light != null)
             {
                 light.bounceIntensity = 0;
@@ -1267,8 +1267,8 @@ public class InventoryController : MonoBehaviour
                 {
                     if(isValidItemID(invItem.id) && !hasItem[invItem.id] && storeBags[bag].isLoaded)
                     {
-                        int debug__ = storeBags[bag].items.Length;
-                        for(int j = 0; j < debug__; j++)
+                        int itemCount = storeBags[bag].items.Length;
+                        for(int j = 0; j < itemCount; j++)
                         {
                             removeItem = storeBags[bag].items[j];
                             if(removeItem != null && invItem.id == removeItem.id && expire == -1 && removeItem.itemType != ItemType.AddOn && removeItem.itemType != ItemType.Class && removeItem.itemType != ItemType.Grenade && removeItem.itemType != ItemType.Promotion)
