@@ -87,7 +87,8 @@ public class TargetArea : MonoBehaviour {
     {
         // The PlayerController or OperableController is looked up on the hit collider's parent;
         // a collider at the hierarchy root yields neither.
-        PlayerController isInfantry = (other.transform.parent == null) ? null : other.transform.parent.GetComponent<PlayerController>();
+        Transform parent = other.transform.parent;
+        PlayerController isInfantry = (parent == null) ? null : parent.GetComponent<PlayerController>();
 
         if (isInfantry)
         {
@@ -109,7 +110,7 @@ public class TargetArea : MonoBehaviour {
             }
         }
 
-        OperableController vehicleHit = (other.transform.parent == null) ? null : other.transform.parent.GetComponent<OperableController>();
+        OperableController vehicleHit = (parent == null) ? null : parent.GetComponent<OperableController>();
 
          if (vehicleHit)
          {
