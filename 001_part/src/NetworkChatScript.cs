@@ -627,15 +627,23 @@ public class NetworkChatScript : MonoBehaviour {
 	}
 
 	[RPC]
-	public virtual void sendChat(int serverID, int teamID, string name, string message) {
+	public virtual void sendChat(int serverID, int teamID, string name, string message, GameNetworkMessageInfo info) {
 		Player thePlayer = null;
 		if (NetworkFunctions.network.isServer) {
+			if (serverID < 0 || serverID >= ServerScript.players.Length)
+				return;
 			thePlayer = ServerScript.players[serverID];
-			if (thePlayer != null)
+			// Only the sender's own player speaks, under its signed name, to its own team.
+			if (thePlayer != null && thePlayer.signedData != null && (info.sender == null || info.sender == thePlayer.networkPlayer)) {
+				if (teamID != -1)
+					teamID = thePlayer.teamID;
+				if (message.Length > 150)	//	Limit messages to 150 characters
+					message = message.Substring(0, 150);
 				foreach (Player thisPlayer in ServerScript.gameSessions[thePlayer.sessionID].players)
 					if (thisPlayer != null && thisPlayer != thePlayer)
 						if (teamID == -1 || thisPlayer.teamID == teamID)
-							NetworkFunctions.network.RPC(GameNetworkCommand.SendChat, thisPlayer.networkPlayer, new object[] { thePlayer.id, teamID, name, message });
+							NetworkFunctions.network.RPC(GameNetworkCommand.SendChat, thisPlayer.networkPlayer, new object[] { thePlayer.id, teamID, thePlayer.signedData.displayName, message });
+			}
 		}
 		else {
 			if (teamID == -1)
@@ -651,11 +659,13 @@ public class NetworkChatScript : MonoBehaviour {
 	}
 
 	[RPC]
-	public virtual void sendAchievementChat(int serverID, string message){
+	public virtual void sendAchievementChat(int serverID, string message, GameNetworkMessageInfo info){
 		Player thePlayer = null;
 		if (NetworkFunctions.network.isServer){
+			if (serverID < 0 || serverID >= ServerScript.players.Length)
+				return;
 			thePlayer = ServerScript.players[serverID];
-			if (thePlayer != null)
+			if (thePlayer != null && (info.sender == null || info.sender == thePlayer.networkPlayer))
 				foreach (Player thisPlayer in ServerScript.gameSessions[thePlayer.sessionID].players)
 					if (thisPlayer != null && thisPlayer != thePlayer)
 						NetworkFunctions.network.RPC(GameNetworkCommand.SendAchievementChat, thisPlayer.networkPlayer, new object[] { thePlayer.id, message });

@@ -569,12 +569,12 @@ public class ServerScript : MonoBehaviour
 	}
 
 	[RPC]
-	public virtual void submitObjectiveProgressToServer(int userID, int achievementID, int objectiveID, int progress, bool isFailed)
+	public virtual void submitObjectiveProgressToServer(int userID, int achievementID, int objectiveID, int progress, bool isFailed, GameNetworkMessageInfo info)
 	{
 		GameSession gameSession = gameSessions [0];
 
 		Player p = gameSession.players [userID];
-		if (p == null)
+		if (p == null || (info.sender != null && info.sender != p.networkPlayer))
 			return;
 
 		PlayerAchievement pa = p.GetOrAddPlayerAchievement (achievementID);
@@ -1092,10 +1092,10 @@ public class ServerScript : MonoBehaviour
 	}
 
 	[RPC]
-	public virtual void server_useItem (int serverID, int slotID, int maxHealth, Vector3 targetPoint, Quaternion targetRotation, string controllerScript, string consumeScript, bool createOnServer, int targetPlayerID)
+	public virtual void server_useItem (int serverID, int slotID, int maxHealth, Vector3 targetPoint, Quaternion targetRotation, string controllerScript, string consumeScript, bool createOnServer, int targetPlayerID, GameNetworkMessageInfo info)
 	{
 		Player p = players [serverID];
-		if (p == null || !p.isEquippedItemReady [slotID])
+		if (p == null || (info.sender != null && info.sender != p.networkPlayer) || !p.isEquippedItemReady [slotID])
 			return;
 		
 		InventoryItem i = p.equipedItems [slotID];

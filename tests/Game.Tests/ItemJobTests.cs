@@ -259,7 +259,7 @@ public class ItemJobTests
 
 	static void UseItem (Player p, string consumeScript, bool createOnServer)
 	{
-		ServerScript.theInstance.server_useItem (p.serverID, 26, -1, Vector3.zero, Quaternion.identity, string.Empty, consumeScript, createOnServer, -1);
+		ServerScript.theInstance.server_useItem (p.serverID, 26, -1, Vector3.zero, Quaternion.identity, string.Empty, consumeScript, createOnServer, -1, new GameNetworkMessageInfo ());
 	}
 
 	static bool Until (ModeServer server, Func<bool> done)
