@@ -887,7 +887,7 @@ public partial class InventoryGUI : INavigable
 			{
 				inventoryGUI.LoadDressingRoomItem(itemID);
 				// The loading label stays visible while the 3D preview download is below 100%.
-				loadingLabel.activeSelf = !(controller.Get3DPreviewDownloadProgress(itemID) < 1f);
+				loadingLabel.activeSelf = controller.Get3DPreviewDownloadProgress(itemID) < 1f;
 				controller.LoadItem3DPreview(itemID);
 			}
 		}
