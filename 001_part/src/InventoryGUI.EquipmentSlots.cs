@@ -320,7 +320,7 @@ public partial class InventoryGUI : INavigable {
 		}
 		else toggle = GUI.Toggle(itemRect, selectedEquipmentSlot==1, string.Empty,  GUI.skin.button);
 		if(toggle!=(selectedEquipmentSlot==1))
-			NavigateTo(ItemType.SecondaryItem, ItemWeaponType.Assault, eqItems[1]==null? -1 : eqItems[1].itemID);
+			NavigateTo(ItemType.SecondaryItem, (ItemWeaponType)weptype2, eqItems[1]==null? -1 : eqItems[1].itemID);
 		
 		tempW = 1.0f*(promoPage.weaponTextures[weptype2]).width/(promoPage.weaponTextures[weptype2]).height;
 		
