@@ -505,7 +505,7 @@ public partial class InventoryGUI : INavigable
 				{
 					// For bands 1..4 the size starts at 0 and is set by the scan. If no item of
 					// rarity i exists, the size stays 0 and that band is skipped. Example:
-					// rarities [1,1,2,5] give band sizes 2,1,0,0,1 for i=1..5.
+					// rarities [1,1,2,5] give band sizes 0,2,0,0,1 for i=1..5.
 					groupSize = ((i != 5) ? 0 : (list.Count - index));
 					for (int j = index; j < list.Count; j++)
 					{
