@@ -997,6 +997,7 @@ public class NavMenuViewController : MonoBehaviour {
 						if(p.isOnline && p.activeGame != null && p.activeGame.map == index) {
 							b = true;
 							LobbyController.joinSession(p.activeGame.address, p.activeGame.port, p.activeGame.sessionID, p.activeGame.map, p.activeGame.gameType, false);
+							break;
 						}
 					}
 				}
