@@ -347,12 +347,17 @@ public partial class InventoryGUI : INavigable
             return;
         }
 
-        if (item == ItemType.Weapon)
+        if (item == ItemType.Weapon || item == ItemType.PrimaryWeapon || item == ItemType.SecondaryItem)
         {
             lastCat = CategoryTabs.Weapons;
             // Weapon types below 4 map directly to weapon subtabs 0 to 3; anything higher falls
-            // back to tab 0. Grenades use 4, or 5 for mines.
-            if ((int)weapon < 4)
+            // back to tab 0. A secondary item uses 4, or 5 for a melee weapon; grenades use 4, or
+            // 5 for mines.
+            if (item == ItemType.SecondaryItem)
+            {
+                lastWeaponTab = weapon == ItemWeaponType.Melee ? 5 : 4;
+            }
+            else if ((int)weapon < 4)
             {
                 lastWeaponTab = (int)weapon;
             }

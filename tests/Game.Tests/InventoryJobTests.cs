@@ -169,6 +169,11 @@ public class InventoryJobTests : IDisposable
 		Tap ("WEAPONS");
 		Tap ("ASSAULT");
 		Assert.True (Until (() => Listed.Length == 3, 5));
+		// The equipped weapons' rows (their labels at the left edge) open their own lists.
+		TapAt (LobbyClient.Controls ().Last (c => c.Item1 == "label" && c.Item3 == "SECONDARY" && c.Item2.x == 0).Item2);
+		Expect (() => Listed.SequenceEqual (new[] { "SERVICE PISTOL" }), string.Join (",", Listed));
+		TapAt (LobbyClient.Controls ().Last (c => c.Item1 == "label" && c.Item3 == "PRIMARY" && c.Item2.x == 0).Item2);
+		Expect (() => Listed.Length == 3, string.Join (",", Listed));
 
 		TapAt (Inventory.listSortButton.GetAlignedPos ());
 		Tap ("Name");
