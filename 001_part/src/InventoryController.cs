@@ -370,17 +370,18 @@ public class InventoryController : MonoBehaviour
     {   
         if(p.networkPlayerController == null) return;
         
-        for(int i = 0; i < equipedItems.Length; i++)
-            if(equipedItems[i] != null)
+        InventoryItem[] playerItems = new InventoryItem[p.equipedItems.Length];
+        for(int i = 0; i < playerItems.Length; i++)
+            if(p.equipedItems[i] != null)
             {
-                equipedItems[i] = itemList[equipedItems[i].id];
-                if(equipedItems[i].isGear() || equipedItems[i].itemType == ItemType.PrimaryWeapon || equipedItems[i].itemType == ItemType.SecondaryItem)
-                    if(!equipedItems[i].downloadItemCompleted) return;
+                playerItems[i] = itemList[p.equipedItems[i].id];
+                if(playerItems[i].isGear() || playerItems[i].itemType == ItemType.PrimaryWeapon || playerItems[i].itemType == ItemType.SecondaryItem)
+                    if(!playerItems[i].downloadItemCompleted) return;
             }
 
         int weaponId = 0;
         int weaponSlot = 0;
-        foreach(InventoryItem item in equipedItems)
+        foreach(InventoryItem item in playerItems)
             if(item != null) if(item.isGear())
                 p.networkPlayerController.networkCharacter.theCharacterController.loadGear(item.gear, p.teamID);
             else if(item.itemType == ItemType.PrimaryWeapon || item.itemType == ItemType.SecondaryItem)
