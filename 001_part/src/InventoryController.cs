@@ -1207,7 +1207,6 @@ public class InventoryController : MonoBehaviour
         int len = b.ReadInt16();
         int count = 0;
         float expire; 
-        bool justUpdated = false;
         
         if(len < 0 || bag >= inventoryBags.Length || bag >= storeBags.Length || bag >= theInstance.hasItemChecked.Length) return;
         
@@ -1227,7 +1226,6 @@ public class InventoryController : MonoBehaviour
                 if(items[i] != null && isValidItemID(items[i].id))
                     hasItem[items[i].id] = false;
             
-            justUpdated = !theInstance.hasItemChecked[bag];
             theInstance.hasItemChecked[bag] = true;
             
             inventoryBags[bag] = new InventoryBag(len);
@@ -1280,7 +1278,7 @@ public class InventoryController : MonoBehaviour
                         }
                     }
 
-                    if(justUpdated && !invItem.consumable && isValidItemID(invItem.id)) hasItem[invItem.id] = true;
+                    if(!invItem.consumable && isValidItemID(invItem.id)) hasItem[invItem.id] = true;
 
                     if(expire != -1 || invItem.itemType == ItemType.Class || invItem.itemType == ItemType.AddOn || invItem.itemType == ItemType.Grenade)
                     {

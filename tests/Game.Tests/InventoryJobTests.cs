@@ -225,6 +225,8 @@ public class InventoryJobTests : IDisposable
 		Tap ("BUY");
 		Expect (() => InventoryController.honorPoints == 3700, "honors after buying: " + InventoryController.honorPoints);
 		Assert.NotNull (Backend (a => a.Find (32)));
+		// The weapons bag sent again after the second purchase still marks both rifles as owned.
+		Expect (() => InventoryController.hasItem [2] && InventoryController.hasItem [32], "owned after the bag came again");
 
 		Tap ("WEAPONS", true);
 		Tap ("SUPPORT");
