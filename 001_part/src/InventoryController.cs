@@ -484,6 +484,8 @@ public class InventoryController : MonoBehaviour
         while(retries < 3)
         {
             w = new WWW(url);
+            startTime = Time.time;
+            timeOut = false;
             while(Time.time - startTime < 30)
             {
                 if(w.isDone)

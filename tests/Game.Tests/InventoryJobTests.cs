@@ -408,6 +408,28 @@ public class InventoryJobTests : IDisposable
 		InventoryController.credits = InventoryController.honorPoints = 0;
 	}
 
+	// A first catalogue request that takes over 30 seconds is given up, and the retry loads it.
+	[Fact]
+	public void TheItemCatalogueLoadsOnRetryAfterASlowFirstRequest ()
+	{
+		EngineSettings.HttpBase = "http://127.0.0.1:" + ports.Http;
+		EngineSettings.DataDir = Path.Combine (Path.GetTempPath (), "invtest_" + Guid.NewGuid ().ToString ("N"));
+		NewScene ();
+		SceneManager.LoadScene (BuildTargetController.theInstance.clientSceneName);
+		// The catalogue is asked for once the spawnables are in; the backend answers no request
+		// while its lock is held.
+		for (int n = 0; !SpawnableDataManager.IsInit (); n++)
+		{
+			Assert.True (n < 2000, "spawnable data");
+			Thread.Sleep (2);
+			EngineLoop.Step (0.05f);
+		}
+		lock (backend.Sync)
+			for (int i = 0; i < 40; i++)
+				EngineLoop.Step (1f);
+		Assert.True (Until (() => InventoryController.itemDataLoaded, 20), "item data");
+	}
+
 	// The catalogue the web stand-in serves, as the game's own loader reads it into the item list.
 	[Fact]
 	public void TheItemCatalogueParses ()
