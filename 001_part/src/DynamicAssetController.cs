@@ -1444,8 +1444,8 @@ public class DynamicAssetController : MonoBehaviour
 		for (i = itemsUnloaded - 1; i >= 0; i--)
 		{
 			// The spawnable list is released through the same unloadItem path, with isSpawnable
-			// passed as false.
-			StartCoroutine(unloadItem(itemsToRemove[i], items, timeOut, false));
+			// passed as true.
+			StartCoroutine(unloadItem(itemsToRemove[i], items, timeOut, true));
 		}
 	}
 

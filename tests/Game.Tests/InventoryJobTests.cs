@@ -408,6 +408,24 @@ public class InventoryJobTests : IDisposable
 		InventoryController.credits = InventoryController.honorPoints = 0;
 	}
 
+	// A spawnable picked for unloading stays loaded when it is placed in the world during the grace
+	// period.
+	[Fact]
+	public void APlacedSpawnableIsNotUnloaded ()
+	{
+		LogIn ();
+		InventoryItem airdrop = InventoryController.itemList [484];
+		var loaded = new List<InventoryItem> { airdrop };
+		DynamicAssetController.theInstance.StartCoroutine (DynamicAssetController.theInstance.unloadSpawnable (loaded, false));
+		Assert.True (Until (() => loaded.Count == 0, 5), "picked for unloading");
+		GameObject go = new GameObject ("Airdrop");
+		go.SetActive (false);
+		SpawnableObject placed = go.AddComponent<SpawnableObject> ();
+		placed.itemID = 484;
+		ClientScript.dynamicObjects [1] = new DynamicObject { spawnable = placed };
+		Assert.True (Until (() => loaded.Contains (airdrop), 15), "kept while placed");
+	}
+
 	// A first catalogue request that takes over 30 seconds is given up, and the retry loads it.
 	[Fact]
 	public void TheItemCatalogueLoadsOnRetryAfterASlowFirstRequest ()
