@@ -103,7 +103,6 @@ public class InventoryItem
         setImageCallback = onImageDownloaded;
 
         id = theID;
-        count = theCount;
 
         if (id == -1)
         {
@@ -114,6 +113,7 @@ public class InventoryItem
             copy(InventoryController.itemList[id]);
         }
 
+        count = theCount;
        
     }
 
