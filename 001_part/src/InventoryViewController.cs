@@ -401,7 +401,8 @@ public class InventoryViewController : MonoBehaviour
 		observer(ir);
 	}
 
-	public virtual IEnumerator LoadItemInfo(int itemID, ItemReference ir)
+	// The caller's ir[0] receives the reference, or null when the info has not come within 10 seconds.
+	public virtual IEnumerator LoadItemInfo(int itemID, ItemReference[] ir)
 	{	
 		InventoryItem item = InventoryController.itemList[itemID];
 		if(null==item){
@@ -409,18 +410,18 @@ public class InventoryViewController : MonoBehaviour
 			yield break;
 		}
 		if(item.receivedInfo){
-			ir = m_GetItemReference(item, 0, 1);// can't be sold, rented, or both
+			ir[0] = m_GetItemReference(item, 0, 1);// can't be sold, rented, or both
 			yield break;
 		}
 		float timeoutBreaker = Time.time;
 		while(!item.receivedInfo){
 			yield return null;// wait for info
 			if(Time.time - timeoutBreaker > 10){
-				ir = null;
+				ir[0] = null;
 				yield break;				
 			}
 		}
-		ir = m_GetItemReference(item, 0, 1);// can't be sold, rented, or both
+		ir[0] = m_GetItemReference(item, 0, 1);// can't be sold, rented, or both
 	}
 	
 	public virtual void LoadItem3DPreview(int itemID)
