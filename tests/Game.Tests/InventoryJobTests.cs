@@ -436,12 +436,7 @@ public class InventoryJobTests : IDisposable
 		SceneManager.LoadScene (BuildTargetController.theInstance.clientSceneName);
 		// The catalogue is asked for once the spawnables are in; the backend answers no request
 		// while its lock is held.
-		for (int n = 0; !SpawnableDataManager.IsInit (); n++)
-		{
-			Assert.True (n < 2000, "spawnable data");
-			Thread.Sleep (2);
-			EngineLoop.Step (0.05f);
-		}
+		Assert.True (Until (() => SpawnableDataManager.IsInit (), 20), "spawnable data");
 		lock (backend.Sync)
 			for (int i = 0; i < 40; i++)
 				EngineLoop.Step (1f);
