@@ -19,4 +19,13 @@ public class GameNetworkMessageInfo
 		this.sender = sender;
 		this.interpolationTime = interpolationTime;
 	}
+
+	/// <summary>
+	/// True when the message came over the given user's connection, or from the server itself (no
+	/// sender): a call that names a player is taken only from that player.
+	/// </summary>
+	public bool IsFrom(NetworkUser user)
+	{
+		return sender == null || sender == user;
+	}
 }

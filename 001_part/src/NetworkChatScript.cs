@@ -634,7 +634,7 @@ public class NetworkChatScript : MonoBehaviour {
 				return;
 			thePlayer = ServerScript.players[serverID];
 			// Only the sender's own player speaks, under its signed name, to its own team.
-			if (thePlayer != null && thePlayer.signedData != null && (info.sender == null || info.sender == thePlayer.networkPlayer)) {
+			if (thePlayer != null && thePlayer.signedData != null && info.IsFrom(thePlayer.networkPlayer)) {
 				if (teamID != -1)
 					teamID = thePlayer.teamID;
 				if (message.Length > 150)	//	Limit messages to 150 characters
@@ -665,7 +665,7 @@ public class NetworkChatScript : MonoBehaviour {
 			if (serverID < 0 || serverID >= ServerScript.players.Length)
 				return;
 			thePlayer = ServerScript.players[serverID];
-			if (thePlayer != null && (info.sender == null || info.sender == thePlayer.networkPlayer))
+			if (thePlayer != null && info.IsFrom(thePlayer.networkPlayer))
 				foreach (Player thisPlayer in ServerScript.gameSessions[thePlayer.sessionID].players)
 					if (thisPlayer != null && thisPlayer != thePlayer)
 						NetworkFunctions.network.RPC(GameNetworkCommand.SendAchievementChat, thisPlayer.networkPlayer, new object[] { thePlayer.id, message });

@@ -574,7 +574,7 @@ public class ServerScript : MonoBehaviour
 		GameSession gameSession = gameSessions [0];
 
 		Player p = gameSession.players [userID];
-		if (p == null || (info.sender != null && info.sender != p.networkPlayer))
+		if (p == null || !info.IsFrom(p.networkPlayer))
 			return;
 
 		PlayerAchievement pa = p.GetOrAddPlayerAchievement (achievementID);
@@ -1095,7 +1095,7 @@ public class ServerScript : MonoBehaviour
 	public virtual void server_useItem (int serverID, int slotID, int maxHealth, Vector3 targetPoint, Quaternion targetRotation, string controllerScript, string consumeScript, bool createOnServer, int targetPlayerID, GameNetworkMessageInfo info)
 	{
 		Player p = players [serverID];
-		if (p == null || (info.sender != null && info.sender != p.networkPlayer) || !p.isEquippedItemReady [slotID])
+		if (p == null || !info.IsFrom(p.networkPlayer) || !p.isEquippedItemReady [slotID])
 			return;
 		
 		InventoryItem i = p.equipedItems [slotID];
